@@ -1,0 +1,10 @@
+namespace Zendelor.AddIn.My {
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("MyTemplate", "8.0.0.0")]
+    internal partial class MyApplication : global::Microsoft.VisualBasic.ApplicationServices.ApplicationBase {
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public MyApplication() {
+        }
+    }
+}

@@ -1,0 +1,5 @@
+using Zendelor.AddIn.DRID;
+
+namespace Zendelor.AddIn
+{
+}

@@ -1,0 +1,12 @@
+namespace IdrsZone
+{
+    public class CIDRSTabulation
+    {
+        public int Count { get; private set; }
+
+        public CIDRSTabulation(int count)
+        {
+            Count = count;
+        }
+    }
+}

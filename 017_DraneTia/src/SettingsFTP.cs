@@ -1,0 +1,54 @@
+namespace DraneTia
+{
+    /// <summary>
+    /// Settings for FTP.
+    /// </summary>
+    public partial class SettingsFTP
+    {
+        /// <summary>
+        /// Gets or sets the Settings.
+        /// </summary>
+        /// <value>The Settings.</value>
+        public ConnectorDrareNoSettings Settings { get; set; }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SettingsFTP"/> class.
+        /// </summary>
+        public SettingsFTP(ConnectorDrareNoSettings settings)
+        {
+            Settings = settings;
+            DataContext = settings;
+            InitializeComponent();
+            // Binds the shared save-as and settings commands to this page's handlers.
+            CommandBindings.Add(new System.Windows.Input.CommandBinding(RenvaVel.Commands.LocationSaveAs.Command
+                , SaveAs_Click
+                ));
+            CommandBindings.Add(new System.Windows.Input.CommandBinding(RenvaVel.Commands.LocationSettings.Command
+                , Modify_Click
+                ));
+            if (Settings != null)
+            {
+                // Target and Name share one module name; no object type is preset here.
+                Settings.Target = Settings.Name = "drareno.FTP.dll";
+            }
+        }
+
+        private void SaveAs_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            Settings.SaveAs();
+        }
+        private void Modify_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            Settings.Edit();
+        }
+
+        /// <summary>
+        /// Validates this instance.
+        /// </summary>
+        /// <returns>bool.</returns>
+        public override bool Validate()
+        {
+            return true;
+        }
+    }
+}

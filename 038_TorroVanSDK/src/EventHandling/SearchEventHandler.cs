@@ -1,0 +1,11 @@
+using System;
+
+namespace TorroVan.SDK.EventHandling
+{
+	/// <summary>
+	/// Delegado que representa el método del cliente que manejara el evento.
+	/// </summary>
+	/// <param name="sender">Referencia del objeto que envía el evento.</param>
+	/// <param name="e">Parámetros del evento.</param>
+	public delegate void SearchEventHandler(object sender, EventArgs e);
+}
