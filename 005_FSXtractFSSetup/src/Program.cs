@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.ServiceProcess;
 
 using FSXtractFSSetup.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 
 using Microsoft.Win32;
 
@@ -145,7 +146,7 @@ namespace FSXtractFSSetup
 
         private static bool isProtected(string entryname,List<string> protect)
         {
-            string dirmatch = entryname.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
+            string dirmatch = entryname.Replace('/', '\\');
 
             foreach (string s in protect)
             {
