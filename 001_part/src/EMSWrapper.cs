@@ -4,6 +4,9 @@ using System.IO.Compression;
 using System.Security.Cryptography.X509Certificates;
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using ValmevexWrappers.Http;
+using ValmevexWrappers.Http.Resource;
+using ValmevexWrappers.Util;
 
 public partial class EMSWrapper<T>
 {
