@@ -9,7 +9,6 @@ using System.IO;
 using System.Xml;
 using System.Collections.ObjectModel;
 using System.Linq;
-using LogLevel = IPSxCore.Trace.TraceFlags;
 using WPFLocalizeExtension.Engine;
 
 namespace IPSxCore

@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Runtime.InteropServices;
+
+namespace IPSxCore.Exceptions
+{
+    /// <summary>
+    /// An error meant for the user: its message is shown as is (no stack), with an optional
+    /// caption and diagnostic line.
+    /// </summary>
+    public class UserException : Exception
+    {
+        public UserException() { }
+        public UserException(string message) : base(message) { }
+        public UserException(string message, Exception inner) : base(message, inner) { }
+        public UserException(string message, params object[] args)
+            : base(args == null || args.Length == 0 || !message.Contains("{0}") ? message : string.Format(message, args))
+        {
+            if (args != null && args.Length == 1 && args[0] is string caption && !message.Contains("{0}"))
+                Caption = caption;
+        }
+
+        public string Caption { get; set; }
+        public string Diagnostic { get; set; }
+    }
+
+    /// <summary>A native plug-in DLL failed (load, entry point or call).</summary>
+    public class DllException : Exception
+    {
+        public DllException(string message) : base(message) { }
+        public DllException(string message, Exception inner) : base(message, inner) { }
+    }
+}
+
+namespace IPSxCore
+{
+    /// <summary>Marks a host that reports exceptions to the user.</summary>
+    public interface IException { }
+
+    /// <summary>A host that shows the progress of a run.</summary>
+    public interface IProgressListener
+    {
+        bool InProgress();
+    }
+
+    public enum ProgressPhase
+    {
+        Entire,
+        Prepare,
+        Image,
+        OCR,
+    }
+
+    /// <summary>
+    /// Progress of the current run: the phase and page being worked on, and the abort request
+    /// long loops poll through IsAborting.
+    /// </summary>
+    public static class Progress
+    {
+        private static volatile bool _aborting;
+
+        public static ProgressPhase Phase { get; private set; }
+        public static string PageName { get; private set; }
+        public static int PageIndex { get; private set; }
+
+        /// <summary>Raised on every change; handlers may run on any thread.</summary>
+        public static event Action<ProgressPhase> Changed;
+
+        public static bool IsAborting() => _aborting;
+
+        public static void Abort(ProgressPhase phase)
+        {
+            _aborting = true;
+            Phase = phase;
+            Changed?.Invoke(phase);
+        }
+
+        public static void Reset(ProgressPhase phase = ProgressPhase.Entire)
+        {
+            _aborting = false;
+            Phase = phase;
+            PageName = null;
+            PageIndex = 0;
+            Changed?.Invoke(phase);
+        }
+
+        public static void Notify(ProgressPhase phase)
+        {
+            Phase = phase;
+            Changed?.Invoke(phase);
+        }
+
+        public static void SetPageIndex(string name, int index)
+        {
+            PageName = name;
+            PageIndex = index;
+            Changed?.Invoke(Phase);
+        }
+    }
+
+    /// <summary>Holds the option enums (Unit, Location) for `using static`.</summary>
+    public static class Options { }
+
+    /// <summary>Measuring unit of rulers and zone coordinates.</summary>
+    public enum Unit
+    {
+        Auto,
+        Pixel,
+        px = Pixel,
+        Inch,
+        Centimeter,
+        Percent,
+        HorizontalPercent,
+        VerticalPercent,
+    }
+
+    /// <summary>Where on the page something is searched.</summary>
+    public enum Location
+    {
+        Any,
+        None,
+        Left,
+        Right,
+        Top,
+        Bottom,
+    }
+
+    public enum MergeChangeType
+    {
+        Next,
+        Previous,
+        Prev = Previous,
+    }
+
+    /// <summary>How much of a loaded item is freed: 1 the image cache, 2 the data as well.</summary>
+    public enum UnloadLevel
+    {
+        Level1 = 1,
+        Level2 = 2,
+    }
+
+    [Flags]
+    public enum TruncateOptions
+    {
+        Default = 0,
+        FinishWord = 1,
+        AllowLastWordToGoOverMaxLength = 2,
+        IncludeEllipsis = 4,
+        IncludeHtmlEllipsis = 8,
+        FirstLine = 16,
+    }
+
+    public delegate void UndoEventHandler(Change change);
+
+    public delegate void ChangedEventHandler(object sender, EventArgs e);
+
+    public delegate void SetIsCreatingFct(bool value);
+
+    /// <summary>The Win32 COPYDATASTRUCT sent with WM_COPYDATA (string payload).</summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct COPYDATASTRUCT
+    {
+        public IntPtr dwData;
+        public int cbData;
+        [MarshalAs(UnmanagedType.LPWStr)]
+        public string lpData;
+    }
+
+    /// <summary>The Win32 RECT.</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct RECT
+    {
+        public int left;
+        public int top;
+        public int right;
+        public int bottom;
+    }
+
+    public static class MarshalEx
+    {
+        /// <summary>
+        /// Reads a native array of ANSI strings ended by a null pointer (char**), freeing the
+        /// native memory (CoTaskMem) when free is set.
+        /// </summary>
+        public static string[] GetAnsiStrings(IntPtr pointer, bool free)
+        {
+            var result = new List<string>();
+            if (pointer == IntPtr.Zero) return result.ToArray();
+            for (int i = 0; ; i++)
+            {
+                IntPtr item = Marshal.ReadIntPtr(pointer, i * IntPtr.Size);
+                if (item == IntPtr.Zero) break;
+                result.Add(Marshal.PtrToStringAnsi(item));
+                if (free) Marshal.FreeCoTaskMem(item);
+            }
+            if (free) Marshal.FreeCoTaskMem(pointer);
+            return result.ToArray();
+        }
+    }
+
+    /// <summary>A culture as chosen for a project: its code and the CultureInfo behind it.</summary>
+    public class Culture
+    {
+        public Culture(string code) : this(code, CultureInfo.GetCultureInfo(code)) { }
+
+        public Culture(string code, CultureInfo info)
+        {
+            Code = code;
+            Info = info;
+        }
+
+        public string Code { get; }
+        public CultureInfo Info { get; }
+        public string Name => Info?.DisplayName ?? Code;
+        public DateTimeFormatInfo DateTimeFormat => Info?.DateTimeFormat;
+
+        /// <summary>The culture of the user's regional settings.</summary>
+        public static CultureInfo GetUserDefaultCulture() => CultureInfo.CurrentCulture;
+
+        public override string ToString() => Name;
+    }
+}
