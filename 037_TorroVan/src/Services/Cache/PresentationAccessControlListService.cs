@@ -109,13 +109,13 @@ namespace TorroVan.Services.Cache
          {
             // Callers receive a new object built from the cached one, so changes they make do not
             // alter the cached entry.
-            return new TorroVan.Messages.MAccessControlListInstanceInfo((mitem as TorroVan.Messages.MAtomicValue));
+            return new TorroVan.Messages.MAccessControlListInstanceInfo(mitem);
          }
          else
          {
             mitem = this.accessControlListService.LoadInstance(tmpparamcode);
             this.cacheInstance.Put(tmpparamcode, mitem);
-            return new TorroVan.Messages.MAccessControlListInstanceInfo((mitem as TorroVan.Messages.MAtomicValue));
+            return new TorroVan.Messages.MAccessControlListInstanceInfo(mitem);
          }
       }
       

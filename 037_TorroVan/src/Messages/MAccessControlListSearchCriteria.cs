@@ -1,0 +1,71 @@
+using TorroVan.LowLevel;
+using TorroVan.Types;
+using Newtonsoft.Json;
+using System.Collections.Generic;
+
+namespace TorroVan.Messages
+{
+    /// <summary>
+    /// Search criteria for access control lists; unset filters match everything.
+    /// </summary>
+    [System.Serializable]
+    public class MAccessControlListSearchCriteria : MSearchCriteria
+    {
+        [JsonProperty(PropertyName = "codeContaining")]
+        public string CodeContaining;
+
+        [JsonProperty(PropertyName = "labelContaining")]
+        public string LabelContaining;
+
+        [JsonProperty(PropertyName = "descriptionContaining")]
+        public string DescriptionContaining;
+
+        [JsonProperty(PropertyName = "id")]
+        public MCode Id;
+
+        [JsonProperty(PropertyName = "ids")]
+        public IList<MCode> Ids = new List<MCode>();
+
+        [JsonProperty(PropertyName = "state")]
+        public MState State;
+
+        [JsonProperty(PropertyName = "states")]
+        public IList<MState> States = new List<MState>();
+
+        #region Constructor
+        public MAccessControlListSearchCriteria()
+            : base()
+        {
+            // Do not modify - Start
+            // Do not modify - End
+            InitializeSpecificFields();
+        }
+
+        /// <summary>
+        /// Copy constructor will perform a deep copy of the toCopy object.
+        /// </summary>
+        ///<param name="toCopy">The source object to copy from</param> 
+        public MAccessControlListSearchCriteria(MAccessControlListSearchCriteria toCopy)
+            : base(toCopy)
+        {
+            CodeContaining = toCopy.CodeContaining;
+            LabelContaining = toCopy.LabelContaining;
+            DescriptionContaining = toCopy.DescriptionContaining;
+            Id = toCopy.Id != null ? (MCode)System.Activator.CreateInstance(toCopy.Id.GetType(), new object[] { toCopy.Id }) : null;
+            Ids = toCopy.Ids != null ? new List<MCode>(toCopy.Ids) : null;
+            State = toCopy.State != null ? (MState)System.Activator.CreateInstance(toCopy.State.GetType(), new object[] { toCopy.State }) : null;
+            States = toCopy.States != null ? new List<MState>(toCopy.States) : null;
+        }
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            InitializeSpecificFields();
+        }
+
+        private void InitializeSpecificFields()
+        {
+        }
+        #endregion
+    }
+}

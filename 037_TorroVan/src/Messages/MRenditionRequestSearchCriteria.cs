@@ -1,0 +1,42 @@
+using TorroVan.LowLevel;
+using TorroVan.Types;
+using Newtonsoft.Json;
+
+namespace TorroVan.Messages
+{
+    /// <summary>
+    /// MRenditionRequestSearchCriteria
+    /// </summary>
+    [System.Serializable]
+    public class MRenditionRequestSearchCriteria : MSearchCriteria
+    {
+        #region Constructor
+        public MRenditionRequestSearchCriteria()
+            : base()
+        {
+            // Do not modify - Start
+            // Do not modify - End
+            InitializeSpecificFields();
+        }
+
+        /// <summary>
+        /// Copy constructor will perform a deep copy of the toCopy object.
+        /// </summary>
+        ///<param name="toCopy">The source object to copy from</param> 
+        public MRenditionRequestSearchCriteria(MRenditionRequestSearchCriteria toCopy)
+            : base(toCopy)
+        {
+        }
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            InitializeSpecificFields();
+        }
+
+        private void InitializeSpecificFields()
+        {
+        }
+        #endregion
+    }
+}

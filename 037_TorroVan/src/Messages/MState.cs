@@ -1,0 +1,46 @@
+using TorroVan.LowLevel;
+using TorroVan.Types;
+using Newtonsoft.Json;
+
+namespace TorroVan.Messages
+{
+    /// <summary>
+    /// The state of a server object (for example NEW or EMPTY).
+    /// </summary>
+    [System.Serializable]
+    public class MState : MAtomicValue
+    {
+        [JsonProperty(PropertyName = "value")]
+        public string Value;
+
+        #region Constructor
+        public MState()
+            : base()
+        {
+            // Do not modify - Start
+            // Do not modify - End
+            InitializeSpecificFields();
+        }
+
+        /// <summary>
+        /// Copy constructor will perform a deep copy of the toCopy object.
+        /// </summary>
+        ///<param name="toCopy">The source object to copy from</param> 
+        public MState(MState toCopy)
+            : base(toCopy)
+        {
+            Value = toCopy.Value;
+        }
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            InitializeSpecificFields();
+        }
+
+        private void InitializeSpecificFields()
+        {
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,39 @@
+using TorroVan.LowLevel;
+using TorroVan.Types;
+using Newtonsoft.Json;
+
+namespace TorroVan.Messages
+{
+    /// <summary>
+    /// MUserPersonalizationKeyCreateData
+    /// </summary>
+    [System.Serializable]
+    public class MUserPersonalizationKeyCreateData : IMessage
+    {
+        #region Constructor
+        public MUserPersonalizationKeyCreateData()
+        {
+            // Do not modify - Start
+            // Do not modify - End
+            InitializeSpecificFields();
+        }
+
+        /// <summary>
+        /// Copy constructor will perform a deep copy of the toCopy object.
+        /// </summary>
+        ///<param name="toCopy">The source object to copy from</param> 
+        public MUserPersonalizationKeyCreateData(MUserPersonalizationKeyCreateData toCopy)
+        {
+        }
+
+        public virtual void Initialize()
+        {
+            InitializeSpecificFields();
+        }
+
+        private void InitializeSpecificFields()
+        {
+        }
+        #endregion
+    }
+}
