@@ -1,0 +1,269 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Windows.Media;
+
+namespace IPSxCore
+{
+    /// <summary>
+    /// An element of the project tree shown in the designer: it knows its parent and its children.
+    /// </summary>
+    public interface IHierarchicalData : INotifyPropertyChanged, ICloneable
+    {
+        Guid Id { get; }
+        IHierarchicalData Parent { get; set; }
+        IList Children { get; }
+        string DisplayName { get; set; }
+        ImageSource Icon { get; }
+        ImageSource WarningOverlay { get; }
+        bool HasError { get; set; }
+        bool IsSelected { get; set; }
+        bool IsExpanded { get; set; }
+        bool IsMovable { get; }
+        bool IsRemovable { get; }
+    }
+
+    /// <summary>
+    /// Shared rules of the tree: giving an element a parent moves it into that parent's children.
+    /// </summary>
+    internal static class HierarchicalDataRules
+    {
+        public static void Reparent(IHierarchicalData data, IHierarchicalData oldParent, IHierarchicalData newParent)
+        {
+            oldParent?.Children?.Remove(data);
+            var children = newParent?.Children;
+            if (children != null && !children.Contains(data))
+                children.Add(data);
+        }
+    }
+
+    /// <summary>
+    /// Leaf or node of the project tree without children of its own unless a subclass gives some.
+    /// </summary>
+    public abstract class HierarchicalData : IHierarchicalData
+    {
+        private IHierarchicalData _parent;
+        private Guid _id = Guid.NewGuid();
+        private string _displayName;
+        private bool _hasError;
+        private bool _isSelected;
+        private bool _isExpanded;
+
+        public virtual Guid Id
+        {
+            get => _id;
+            set
+            {
+                if (_id == value) return;
+                _id = value;
+                OnPropertyChanged(nameof(Id));
+            }
+        }
+
+        Guid IHierarchicalData.Id => Id;
+
+        public virtual IHierarchicalData Parent
+        {
+            get => _parent;
+            set
+            {
+                if (_parent == value) return;
+                var old = _parent;
+                _parent = value;
+                HierarchicalDataRules.Reparent(this, old, value);
+                OnPropertyChanged(nameof(Parent));
+            }
+        }
+
+        public virtual IList Children => null;
+
+        public virtual string DisplayName
+        {
+            get => _displayName;
+            set
+            {
+                if (_displayName == value) return;
+                _displayName = value;
+                OnPropertyChanged(nameof(DisplayName));
+            }
+        }
+
+        public virtual ImageSource Icon => null;
+
+        public virtual ImageSource WarningOverlay => null;
+
+        public virtual bool HasError
+        {
+            get => _hasError;
+            set
+            {
+                if (_hasError == value) return;
+                _hasError = value;
+                OnPropertyChanged(nameof(HasError));
+                OnPropertyChanged(nameof(WarningOverlay));
+            }
+        }
+
+        public virtual bool IsSelected
+        {
+            get => _isSelected;
+            set
+            {
+                if (_isSelected == value) return;
+                _isSelected = value;
+                OnPropertyChanged(nameof(IsSelected));
+            }
+        }
+
+        public virtual bool IsExpanded
+        {
+            get => _isExpanded;
+            set
+            {
+                if (_isExpanded == value) return;
+                _isExpanded = value;
+                OnPropertyChanged(nameof(IsExpanded));
+            }
+        }
+
+        public virtual bool IsMovable => false;
+
+        public virtual bool IsRemovable => true;
+
+        public virtual object Clone() => MemberwiseClone();
+
+        public override string ToString() => DisplayName;
+
+        [field: NonSerialized]
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public virtual void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+
+    /// <summary>
+    /// A tree element whose children are the items of the collection itself.
+    /// </summary>
+    public class HierarchicalDataCollection<T> : ObservableCollectionEx<T>, IHierarchicalData
+    {
+        private IHierarchicalData _parent;
+        private Guid _id = Guid.NewGuid();
+        private string _displayName;
+        private bool _hasError;
+        private bool _isSelected;
+        private bool _isExpanded;
+
+        public HierarchicalDataCollection()
+        {
+        }
+
+        public HierarchicalDataCollection(IEnumerable<T> collection) : base(collection)
+        {
+        }
+
+        public virtual Guid Id
+        {
+            get => _id;
+            set
+            {
+                if (_id == value) return;
+                _id = value;
+                OnPropertyChanged(nameof(Id));
+            }
+        }
+
+        Guid IHierarchicalData.Id => Id;
+
+        public virtual IHierarchicalData Parent
+        {
+            get => _parent;
+            set
+            {
+                if (_parent == value) return;
+                var old = _parent;
+                _parent = value;
+                HierarchicalDataRules.Reparent(this, old, value);
+                OnPropertyChanged(nameof(Parent));
+            }
+        }
+
+        public IList Children => this;
+
+        public virtual string DisplayName
+        {
+            get => _displayName;
+            set
+            {
+                if (_displayName == value) return;
+                _displayName = value;
+                OnPropertyChanged(nameof(DisplayName));
+            }
+        }
+
+        public virtual ImageSource Icon => null;
+
+        public virtual ImageSource WarningOverlay => null;
+
+        public virtual bool HasError
+        {
+            get => _hasError;
+            set
+            {
+                if (_hasError == value) return;
+                _hasError = value;
+                OnPropertyChanged(nameof(HasError));
+                OnPropertyChanged(nameof(WarningOverlay));
+            }
+        }
+
+        public virtual bool IsSelected
+        {
+            get => _isSelected;
+            set
+            {
+                if (_isSelected == value) return;
+                _isSelected = value;
+                OnPropertyChanged(nameof(IsSelected));
+            }
+        }
+
+        public virtual bool IsExpanded
+        {
+            get => _isExpanded;
+            set
+            {
+                if (_isExpanded == value) return;
+                _isExpanded = value;
+                OnPropertyChanged(nameof(IsExpanded));
+            }
+        }
+
+        public virtual bool IsMovable => false;
+
+        public virtual bool IsRemovable => true;
+
+        public virtual object Clone() => MemberwiseClone();
+
+        public override string ToString() => DisplayName;
+
+        public void OnPropertyChanged(string propertyName)
+        {
+            OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Items that are tree elements get this collection as their parent when they are added.
+        /// </summary>
+        protected override void InsertItem(int index, T item)
+        {
+            base.InsertItem(index, item);
+            if (item is IHierarchicalData data && data.Parent != this)
+                data.Parent = this;
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using System;
+
+namespace IPSxCore
+{
+    /// <summary>
+    /// Where scanned pages go relative to the insert point, or how a deletion is carried out.
+    /// </summary>
+    public enum ScanOperation
+    {
+        None,
+        InsertBefore,
+        InsertAfter,
+        Append,
+        Replace,
+        Run,
+        Closing,
+        Delete,
+        VirtualDelete,
+        ManagedDelete,
+        PhysicalDelete,
+        SoftDeleting,
+        SoftSoftDeleting,
+        DeleteMeta
+    }
+
+    /// <summary>
+    /// How Storage.Import brings the image files of another image set in.
+    /// </summary>
+    public enum HardwareMode
+    {
+        InPlace,
+        CopyOnly,
+        CopyDelete,
+        PlainMove,
+        SmartMove
+    }
+
+    /// <summary>
+    /// Error state reported by a scanner plug-in.
+    /// </summary>
+    public enum ScannerError
+    {
+        None,
+        Unknown,
+        NotInitialized,
+        NotConnected,
+        ConnectionLost,
+        UserCancel
+    }
+
+    /// <summary>
+    /// Sides fed by the scanner; the order is the bit order of ScanningSideHelper's masks.
+    /// </summary>
+    public enum ScanningSide
+    {
+        Auto,
+        Simplex,
+        Duplex,
+        Flatbed,
+        FlatbedDuplex
+    }
+
+    /// <summary>
+    /// Imprinter or endorser position; the order is the one of ScanPrinterHelper's names.
+    /// </summary>
+    public enum ScanPrinter
+    {
+        ImprinterTopBefore,
+        ImprinterTopAfter,
+        ImprinterBottomBefore,
+        ImprinterBottomAfter,
+        EndorserTopBefore,
+        EndorserTopAfter,
+        EndorserBottomBefore,
+        EndorserBottomAfter
+    }
+
+    /// <summary>
+    /// Split or merge of scanned sides; the order is the one of ArrangementHelper's names.
+    /// </summary>
+    public enum Arrangement
+    {
+        Disabled,
+        SplitAuto,
+        SplitVertically,
+        SplitHorizontally,
+        FoldHorizontally,
+        MergeAuto,
+        MergeVertically,
+        MergeHorizontally
+    }
+}
