@@ -4,3 +4,4 @@ namespace TorroVan.Persistence { }
 namespace TorroVan.Persistence.Security { }
 namespace TorroVan.Schema { }
 namespace TorroVan.Extensions { }
+namespace TorroVan.Metadata { }

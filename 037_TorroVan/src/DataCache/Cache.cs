@@ -24,6 +24,20 @@ namespace TorroVan.DataCache
             }
         }
 
+        public bool Contains(K key)
+        {
+            lock (items) {
+                return key != null && items.ContainsKey(key);
+            }
+        }
+
+        public void Clear()
+        {
+            lock (items) {
+                items.Clear();
+            }
+        }
+
         public void Remove(K key)
         {
             lock (items) {
