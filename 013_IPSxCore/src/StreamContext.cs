@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using IDRSNET = IRISSnapIn.IDRS;
-using IsString = IPSxCore.Expression.IsString;
 using StringExpression = IPSxCore.Expression.StringExpression;
 using BooleanExpression = IPSxCore.Expression.BooleanExpression;
 

@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+
+namespace IPSxCore.Expression
+{
+    /// <summary>
+    /// A variable an expression can read: its name, category and description for the editors,
+    /// and for a script function the function and its argument expressions.
+    /// </summary>
+    public abstract class Variable
+    {
+        protected Variable(string name) : this(name, null, null, false) { }
+
+        protected Variable(string name, string category) : this(name, category, null, false) { }
+
+        protected Variable(string name, string category, string description) : this(name, category, description, false) { }
+
+        protected Variable(string name, string category, string description, bool isHidden)
+        {
+            Name = name;
+            Category = category;
+            Description = description;
+            IsHidden = isHidden;
+        }
+
+        protected Variable(string name, string category, string description, FunctionType function)
+            : this(name, category, description, false)
+        {
+            Function = function;
+        }
+
+        /// <summary>The value type name: "String", "Integer", "Boolean" or "DateTime".</summary>
+        public abstract string Type { get; }
+
+        public string Name { get; set; }
+
+        public string ShortName => Name;
+
+        /// <summary>The name used in expressions; script functions are prefixed "Function.".</summary>
+        public string FullName => Function != null ? "Function." + Name : Name;
+
+        public string Category { get; set; }
+
+        public string Description { get; set; }
+
+        public bool IsHidden { get; set; }
+
+        public FunctionType Function { get; }
+
+        /// <summary>Argument expressions of a function variable, one per parameter.</summary>
+        public List<ExpressionBase> Expressions { get; } = new List<ExpressionBase>();
+
+        public object Value { get; set; }
+
+        /// <summary>How many expressions name this variable, counted by ExpressionBase.Refactor.</summary>
+        public int ReferenceCount { get; set; }
+
+        public override string ToString() => FullName;
+    }
+}
