@@ -1,3 +1,4 @@
+using Wrapper = DrareNo.Base.Wrapper;
 using System;
 using System.Threading;
 using System.Windows.Forms;
