@@ -12,6 +12,7 @@ namespace TorroVan.Messages
     public class MDCObjectSearchFilterOnLinkedObject : MDCObjectSearchFilterBase
     {
         public static readonly string DIRECTION_INCOMING = "INCOMING";
+        public static readonly string DIRECTION_OUTGOING = "OUTGOING";
 
         [JsonProperty(PropertyName = "linkCategory")]
         public MCode LinkCategory;
