@@ -151,6 +151,16 @@ namespace DrareNo
             Title = title;
         }
 
+        /// <summary>
+        /// The message is the inner exception's.
+        /// </summary>
+        public ICException(ErrorCode code, string title, System.Exception inner)
+            : base(inner?.Message, inner)
+        {
+            Code = code;
+            Title = title;
+        }
+
         public ICException(ErrorCode code, string title, string message, System.Exception inner)
             : base(message, inner)
         {
