@@ -8,6 +8,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
 using IManage;
+using DrareNo.Base;
 using ICBase = DrareNo.Base.ConfigBase;
 using RuleSet = DrareNo.Base.RuleSetBase;
 using Rule = DrareNo.Base.RuleBase;
