@@ -3,5 +3,4 @@ namespace TorroVan.PropertyLogic { }
 namespace TorroVan.Persistence { }
 namespace TorroVan.Persistence.Security { }
 namespace TorroVan.Schema { }
-namespace TorroVan.Extensions { }
 namespace TorroVan.Metadata { }

@@ -10,7 +10,7 @@ namespace TorroVan.SDK
     /// </summary>
     public static class ConnectionModeTools
     {
-        public static bool IsSSO(ConnectionMode value)
+        public static bool IsSSO(this ConnectionMode value)
         {
             return value != ConnectionMode.Normal;
         }
