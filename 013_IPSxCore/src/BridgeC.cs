@@ -11,7 +11,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Threading.Tasks.Schedulers;
 using System.Windows;
-using IPSxCore.PluginHelpers;
 using WPFLocalizeExtension.Engine;
 
 namespace IPSxCore

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Xml;
-using IPSxAPI.Log;
 using NLog;
 
 namespace IPSxCore

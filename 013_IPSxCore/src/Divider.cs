@@ -1,4 +1,3 @@
-using IRISApiDocument;
 
 namespace IPSxCore
 {

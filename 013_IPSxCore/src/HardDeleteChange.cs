@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using IRIS.Law.Data2Server;
 
-using IRIS.X4D.Utility;
 
 namespace IPSxCore
 {

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Windows;
-using IPSxCore.Resources;
 using System.Drawing.Imaging;
 
 using Int32Rect = System.Windows.Int32Rect;

@@ -1,4 +1,3 @@
-using IPSxApi;
 using IPSxCore.Extensions;
 using IPSxCore.Expression;
 using System;

@@ -1,6 +1,5 @@
 using System.Linq;
 
-using IRIS.Utility;
 
 namespace IPSxCore
 {

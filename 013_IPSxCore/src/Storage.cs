@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Diagnostics;
-using IRIS.Design.ObjectModel;
-using IRIS.X4D.Log;
 
 namespace IPSxCore
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using IDRSNET = IRISSnapIn.IDRS;
 using StringExpression = IPSxCore.Expression.StringExpression;
 using BooleanExpression = IPSxCore.Expression.BooleanExpression;
 
@@ -737,7 +736,7 @@ namespace IPSxCore
             global.ScanDateTime = string.IsNullOrEmpty(path) || !File.Exists(path) ? DateTime.Now : File.GetLastWriteTimeUtc(path);
         }
 
-		public void SetScannedImage(string path, IRISSnapIn.Scan.ScanImageInfo info, IPSxCore.Common.IInputScanSettings scanSettings)
+		public void SetScannedImage(string path, ScanImageInfo info, IInputScanSettings scanSettings)
 		{
 			if(info == null)
 				return;
@@ -746,7 +745,7 @@ namespace IPSxCore
 
             var type = info.ImageInfo != null ? Image.GetFromBpp(info.ImageInfo.BitsPerPixel) : Image.GetFromPath( path );
             if (type == ImageType.Rgb24 && info.ImageInfo != null && 
-				info.ImageInfo.PixelType == IRISSnapIn.Scan.ScanPixelType.Mono && info.ImageInfo.SamplesPerPixel == 1)
+				info.ImageInfo.PixelType == 0 /* TWPT_BW */ && info.ImageInfo.SamplesPerPixel == 1)
                 type = ImageType.Bitonal;
 
 			// Get Page number for inserting in context

@@ -1,10 +1,6 @@
 #region Using directives
 #region Using directives
 
-using Aspose.Zip;
-using IPSxCore.Commands.Operations.FileOperations;
-using IPSxCore.Commands.Operations.FileWatcher;
-using IRISSecurity;
 
 using System;
 using System.Collections.Generic;
@@ -430,6 +426,12 @@ namespace IPSxCore
             return AssemblyName.StartsWith("IRISmart") || AppRootDir.StartsWith("IRISmart");
         }
 
+        /// <summary>The Express edition.</summary>
+        public static bool VelvaNia()
+        {
+            return AssemblyName.StartsWith("VelvaNia") || AppRootDir.StartsWith("VelvaNia");
+        }
+
         public static string GetApplicationDir() => AppDomain.CurrentDomain.BaseDirectory;
 
         /// <summary>
@@ -668,6 +670,18 @@ namespace IPSxCore
 
         public static bool DottedLineHighlights { get; set; }
         public static bool ImportPdfAnnotations { get; set; }
+
+        public static bool BinarizationAdvanced { get; set; }
+        public static bool OldOutputFormat { get; set; }
+        public static uint OutputDocumentThreadMemoryUsage { get; set; }
+        public static uint OutputDocumentThreadMemoryUsageImageLoading { get; set; }
+
+        /// <summary>Names of the scanner buttons that start and stop a scan, as the native plug-in reports them.</summary>
+        public static string StartScanButton { get; set; } = "StartScanButton";
+        public static string StopScanButton { get; set; } = "StopScanButton";
+
+        /// <summary>Suffix of the native scan plug-in file ("DraneTia.Input.Scan" + DllND).</summary>
+        public static string DllND => ".dll";
 
         #endregion
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
-using IRIS.Law.Data2Server;
 
 using NLog;
 

@@ -11,19 +11,12 @@ using System.Xml;
 
 namespace IPSxCore
 {
-  using IDRSAxNET;
 
-  using IpsCore;
-  using IpsCore.Extensions;
-  using IpsCore.Imaging;
-  using IpsCore.Shapes;
 
   using IDRSNET;
   using IDRSNET.Page;
 
-  using Annotations;
   using Extensions;
-  using IDRSNET.Forms;
 
   public sealed class ZoneCollection : HierarchicalDataCollection<Zone>, IDisposable
   {

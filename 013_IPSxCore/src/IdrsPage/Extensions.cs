@@ -1,4 +1,3 @@
-using Aspose.BarCode;
 using IDRSNET;
 using IdrsImage;
 using IdrsRect;

@@ -38,12 +38,6 @@ namespace IPSxCore
     /// <summary>Marks a host that reports exceptions to the user.</summary>
     public interface IException { }
 
-    /// <summary>A host that shows the progress of a run.</summary>
-    public interface IProgressListener
-    {
-        bool InProgress();
-    }
-
     public enum ProgressPhase
     {
         Entire,
