@@ -14,17 +14,11 @@ using System.Data;
 using Zendelor.AddIn;
 
 using Zendelor.AddIn.DCore;
-using Zendelor.AddIn.BAPI;
-using Zendelor.AddIn.BAPI.Interface.SInterface;
 using Zendelor.AddIn.DRID;
 using Zendelor.AddIn.Verify;
-using Zendelor.AddIn.VDITypes.Interface;
-using Zendelor.AddIn.SPCommon;
 
 using System.Windows.Forms;
 using Zendelor.AddIn.LibDGraph2;
-using Zendelor.AddIn.ExchangeLocationEditorLib;
-using Zendelor.AddIn.ExchangeLocationEditorLib.ELE;
 
 namespace Zendelor.AddIn
 {

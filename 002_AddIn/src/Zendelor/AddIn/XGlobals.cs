@@ -2,7 +2,6 @@ using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using System;
 using System.CodeDom.Compiler;
-using Zendelor.AddIn.DCID;
 using Zendelor.AddIn.DCore;
 using Zendelor.AddIn.DRID;
 using IRIS.X4D.SPAP;
