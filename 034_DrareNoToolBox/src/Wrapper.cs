@@ -438,7 +438,9 @@ namespace DrareNo.ToolBox {
 		}
 
 		static void ExecuteCommandSync (object command) {
-			var procStartInfo = new ProcessStartInfo ("cmd", String.Format ("/c {0}", command)) {
+			// Commands run through the platform's shell: cmd on Windows, sh elsewhere.
+			var unix = Environment.OSVersion.Platform == PlatformID.Unix;
+			var procStartInfo = new ProcessStartInfo (unix ? "/bin/sh" : "cmd", String.Format (unix ? "-c {0}" : "/c {0}", command)) {
 				RedirectStandardOutput = true,
 				UseShellExecute = false,
 				CreateNoWindow = true

@@ -1,0 +1,41 @@
+using System.IO;
+using System.Text;
+
+namespace DrareNo.Tests
+{
+    static class Helpers
+    {
+        public static string Folder => Path.GetDirectoryName(typeof(Api.Output).Assembly.Location);
+
+        public static string NewDir()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "drareno-" + Path.GetRandomFileName())).FullName;
+        }
+
+        /// <summary>
+        /// Writes a configuration the way the host does: UTF-16, ruleset beside the connection.
+        /// </summary>
+        public static string WriteConfig(string dir, string name, string xml)
+        {
+            var path = Path.Combine(dir, name);
+            File.WriteAllText(path, xml, Encoding.Unicode);
+            return path;
+        }
+
+        public static Api.Output Load(string target)
+        {
+            var output = new Api.Output();
+            output.SetParameter("baseDirectory", Folder);
+            Xunit.Assert.True(output.Load(target), output.GetLastError().Message);
+            return output;
+        }
+
+        public static Api.Config Browse(string target)
+        {
+            var config = new Api.Config();
+            config.SetParameter("baseDirectory", Folder);
+            Xunit.Assert.True(config.Load(target), config.GetLastError().Message);
+            return config;
+        }
+    }
+}
