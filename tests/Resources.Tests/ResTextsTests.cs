@@ -1,0 +1,21 @@
+using WPFLocalizeExtension.Engine;
+using Xunit;
+
+namespace Resources.Tests
+{
+    // 004 ResTexts: the strings the localisation layer serves.
+    public class ResTextsTests
+    {
+        [Fact]
+        public void ServesTheTableTextAndGivesBackTheKeyWhenThereIsNone()
+        {
+            Assert.Equal("The selected project cannot be opened, because it is in use", Babl.GetString("ManagedProjectInUseError"));
+            Assert.True(Babl.TryGetString("ManagedProjectInUseError", out _));
+
+            // NoInputFolder is declared in ResTexts, but its file gives no text for it.
+            Assert.Equal("NoInputFolder", Babl.GetString("NoInputFolder"));
+            Assert.False(Babl.TryGetString("NoInputFolder", out var missing));
+            Assert.Null(missing);
+        }
+    }
+}
