@@ -7,6 +7,7 @@ using System.Text;
 using System.Windows.Forms;
 
 using Microsoft.Win32;
+using DrareNo.Base;
 
 namespace DrareNo.Therefore
 {
