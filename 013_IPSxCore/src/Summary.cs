@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using IDRSNET;
-using Rect = IDRSNET.Rect;
 using WPFLocalizeExtension.Engine;
 
 namespace IPSxCore {

@@ -666,6 +666,9 @@ namespace IPSxCore.Expression
                 switch (name.ToLowerInvariant())
                 {
                     case "isnullorempty": return first == null || ToText(first).Length == 0;
+                    case "abs":
+                        if (first is int n) return Math.Abs(n);
+                        return Math.Abs((double)ToDouble(first));
                     case "istrue": return ToBoolean(first);
                     case "isfalse": return !ToBoolean(first);
                     case "string": return ToText(first);
