@@ -5,14 +5,11 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// A stored binary content: file name, MIME type and storage.
+    /// A stored binary content.
     /// </summary>
     [System.Serializable]
     public class MBinaryContentInfo : IMessage
     {
-        [JsonProperty(PropertyName = "baseInfo")]
-        public MBinaryContentBaseInfo BaseInfo;
-
         [JsonProperty(PropertyName = "storageInfo")]
         public MBinaryContentStorageInfo StorageInfo;
 
@@ -30,7 +27,6 @@ namespace TorroVan.Messages
         ///<param name="toCopy">The source object to copy from</param> 
         public MBinaryContentInfo(MBinaryContentInfo toCopy)
         {
-            BaseInfo = toCopy.BaseInfo != null ? (MBinaryContentBaseInfo)System.Activator.CreateInstance(toCopy.BaseInfo.GetType(), new object[] { toCopy.BaseInfo }) : null;
             StorageInfo = toCopy.StorageInfo != null ? (MBinaryContentStorageInfo)System.Activator.CreateInstance(toCopy.StorageInfo.GetType(), new object[] { toCopy.StorageInfo }) : null;
         }
 

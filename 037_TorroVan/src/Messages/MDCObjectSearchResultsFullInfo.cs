@@ -12,12 +12,6 @@ namespace TorroVan.Messages
     public class MDCObjectSearchResultsFullInfo : IMessage
     {
         /// <summary>
-        /// Number of results the server counted (see MSearchCounting).
-        /// </summary>
-        [JsonProperty(PropertyName = "size")]
-        public int Size;
-
-        /// <summary>
         /// The results of the requested page.
         /// </summary>
         [JsonProperty(PropertyName = "results")]
@@ -37,7 +31,6 @@ namespace TorroVan.Messages
         ///<param name="toCopy">The source object to copy from</param> 
         public MDCObjectSearchResultsFullInfo(MDCObjectSearchResultsFullInfo toCopy)
         {
-            Size = toCopy.Size;
             Results = toCopy.Results != null ? new List<MDCObjectFullInfo>(toCopy.Results) : null;
         }
 

@@ -11,9 +11,6 @@ namespace TorroVan.Messages
     [System.Serializable]
     public class MIndexModelFieldGroupInfo : IMessage
     {
-        [JsonProperty(PropertyName = "code")]
-        public MCode Code;
-
         [JsonProperty(PropertyName = "fields")]
         public IList<MIndexModelFieldInfo> Fields = new List<MIndexModelFieldInfo>();
 
@@ -31,7 +28,6 @@ namespace TorroVan.Messages
         ///<param name="toCopy">The source object to copy from</param> 
         public MIndexModelFieldGroupInfo(MIndexModelFieldGroupInfo toCopy)
         {
-            Code = toCopy.Code != null ? (MCode)System.Activator.CreateInstance(toCopy.Code.GetType(), new object[] { toCopy.Code }) : null;
             Fields = toCopy.Fields != null ? new List<MIndexModelFieldInfo>(toCopy.Fields) : null;
         }
 
