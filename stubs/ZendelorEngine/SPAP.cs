@@ -108,7 +108,7 @@ namespace IRIS.X4D.SPAP
 
     public class Context_AccPay
     {
-        private static Context_AccPay instance;
+        private static readonly Dictionary<Controller, Context_AccPay> instances = new Dictionary<Controller, Context_AccPay>();
         private readonly Dictionary<string, object> config = new Dictionary<string, object>();
 
         private Context_AccPay(Controller app, ObjectFactory objectFactory)
@@ -120,12 +120,16 @@ namespace IRIS.X4D.SPAP
             Forwards = new List<Forward>();
         }
 
-        /// <summary>One context for the engine's controller; a new controller gets a new context.</summary>
+        /// <summary>One context for each engine controller (client), made on first request.</summary>
         public static Context_AccPay GetInstance(Controller app, ObjectFactory objectFactory)
         {
-            if (instance == null || instance.App != app)
-                instance = new Context_AccPay(app, objectFactory);
-            return instance;
+            lock (instances)
+            {
+                Context_AccPay context;
+                if (!instances.TryGetValue(app, out context))
+                    instances[app] = context = new Context_AccPay(app, objectFactory);
+                return context;
+            }
         }
 
         public Controller App { get; private set; }
