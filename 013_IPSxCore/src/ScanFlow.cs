@@ -329,7 +329,7 @@ namespace IPSxCore
                                         if (guid == Guid.Empty)
                                             guid = Guid.NewGuid();
 
-                                        scanFlow = new ScanFlow(name, guid);
+                                        scanFlow = new DataFlow(name, guid);
                                         AddScanFlow(scanFlow);
                                     }
 

@@ -15,6 +15,18 @@ namespace IPSxCore
         public VariableCollection(IDictionary<string, object> other)
             : base(other ?? new Dictionary<string, object>(), StringComparer.InvariantCultureIgnoreCase) { }
 
+        /// <summary>Sets name.Top, .Left, .Bottom, .Right, .Width and .Height from rect (null rect sets nothing).</summary>
+        public void AddRectangle(string name, IpsRect rect)
+        {
+            if (rect == null) return;
+            this[name + ".Top"] = rect.Top;
+            this[name + ".Left"] = rect.Left;
+            this[name + ".Bottom"] = rect.Bottom;
+            this[name + ".Right"] = rect.Right;
+            this[name + ".Width"] = rect.Right - rect.Left;
+            this[name + ".Height"] = rect.Bottom - rect.Top;
+        }
+
         public new object this[string name]
         {
             get { return TryGetValue(name, out object value) ? value : null; }
