@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MActiveTaskInfo
+    /// An active task as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MActiveTaskInfo : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MActiveTaskSearchCriteria
+    /// Search criteria for active tasks.
     /// </summary>
     [System.Serializable]
     public class MActiveTaskSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MActiveTaskSummaryInfo
+    /// An active task summary as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MActiveTaskSummaryInfo : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MApplicationExportOptions
+    /// Options of the application export.
     /// </summary>
     [System.Serializable]
     public class MApplicationExportOptions : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MApplicationImport
+    /// An application import message.
     /// </summary>
     [System.Serializable]
     public class MApplicationImport : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MAuthenticationMethodConfigurationBase
+    /// An authentication method configuration base message.
     /// </summary>
     [System.Serializable]
     public class MAuthenticationMethodConfigurationBase : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MAuthenticationMethodConfigurationMain
+    /// An authentication method configuration main message.
     /// </summary>
     [System.Serializable]
     public class MAuthenticationMethodConfigurationMain : IMessage

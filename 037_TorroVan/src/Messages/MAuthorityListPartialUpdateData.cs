@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MAuthorityListPartialUpdateData
+    /// Changes to an authority list partial.
     /// </summary>
     [System.Serializable]
     public class MAuthorityListPartialUpdateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MAuthorityListSearchCriteria
+    /// Search criteria for authority lists.
     /// </summary>
     [System.Serializable]
     public class MAuthorityListSearchCriteria : MSearchCriteria

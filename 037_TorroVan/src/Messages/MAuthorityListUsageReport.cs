@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MAuthorityListUsageReport
+    /// Where an authority list is used.
     /// </summary>
     [System.Serializable]
     public class MAuthorityListUsageReport : IMessage

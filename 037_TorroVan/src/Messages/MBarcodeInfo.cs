@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MBarcodeInfo
+    /// A barcode as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MBarcodeInfo : IMessage

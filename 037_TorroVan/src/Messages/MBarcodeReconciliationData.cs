@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MBarcodeReconciliationData
+    /// Definition of a barcode reconciliation.
     /// </summary>
     [System.Serializable]
     public class MBarcodeReconciliationData : IMessage

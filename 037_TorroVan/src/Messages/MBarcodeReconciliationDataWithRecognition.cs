@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MBarcodeReconciliationDataWithRecognition
+    /// A barcode reconciliation data with recognition message.
     /// </summary>
     [System.Serializable]
     public class MBarcodeReconciliationDataWithRecognition : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MBarcodeSearchCriteria
+    /// Search criteria for barcodes.
     /// </summary>
     [System.Serializable]
     public class MBarcodeSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MChartProfileCreateData
+    /// Definition of a new chart profile.
     /// </summary>
     [System.Serializable]
     public class MChartProfileCreateData : IMessage

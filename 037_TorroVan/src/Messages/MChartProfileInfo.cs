@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MChartProfileInfo
+    /// A chart profile as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MChartProfileInfo : MChartProfileCreateData

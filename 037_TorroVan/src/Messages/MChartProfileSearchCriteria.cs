@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MChartProfileSearchCriteria
+    /// Search criteria for chart profiles.
     /// </summary>
     [System.Serializable]
     public class MChartProfileSearchCriteria : MSearchCriteria

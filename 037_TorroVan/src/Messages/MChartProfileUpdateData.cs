@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MChartProfileUpdateData
+    /// Changes to a chart profile.
     /// </summary>
     [System.Serializable]
     public class MChartProfileUpdateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MChunkCreateData
+    /// Definition of a new chunk.
     /// </summary>
     [System.Serializable]
     public class MChunkCreateData : MChunkData

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MChunkData
+    /// Definition of a chunk.
     /// </summary>
     [System.Serializable]
     public class MChunkData : IMessage

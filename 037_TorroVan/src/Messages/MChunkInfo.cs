@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MChunkInfo
+    /// A chunk as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MChunkInfo : MChunkCreateData

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MChunkSearchCriteria
+    /// Search criteria for chunks.
     /// </summary>
     [System.Serializable]
     public class MChunkSearchCriteria : MSearchCriteria

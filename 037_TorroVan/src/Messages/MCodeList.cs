@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MCodeList
+    /// A code list message.
     /// </summary>
     [System.Serializable]
     public class MCodeList : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDCObjectClassCreateData
+    /// Definition of a new DCObject class.
     /// </summary>
     [System.Serializable]
     public class MDCObjectClassCreateData : IMessage

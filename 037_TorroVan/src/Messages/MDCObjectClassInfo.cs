@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDCObjectClassInfo
+    /// A DCObject class as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MDCObjectClassInfo : MDCObjectClassCreateData

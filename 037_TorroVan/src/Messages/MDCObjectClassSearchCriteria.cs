@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDCObjectClassSearchCriteria
+    /// Search criteria for DCObject classs.
     /// </summary>
     [System.Serializable]
     public class MDCObjectClassSearchCriteria : MSearchCriteria

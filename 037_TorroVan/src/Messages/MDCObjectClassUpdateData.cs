@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDCObjectClassUpdateData
+    /// Changes to a DCObject class.
     /// </summary>
     [System.Serializable]
     public class MDCObjectClassUpdateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDCObjectMail
+    /// A DCObject mail message.
     /// </summary>
     [System.Serializable]
     public class MDCObjectMail : IMessage

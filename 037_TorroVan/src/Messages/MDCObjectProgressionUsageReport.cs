@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDCObjectProgressionUsageReport
+    /// Where a DCObject progression is used.
     /// </summary>
     [System.Serializable]
     public class MDCObjectProgressionUsageReport : IMessage

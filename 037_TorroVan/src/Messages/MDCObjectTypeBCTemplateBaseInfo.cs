@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDCObjectTypeBCTemplateBaseInfo
+    /// Base information on a DCObject type BC template.
     /// </summary>
     [System.Serializable]
     public class MDCObjectTypeBCTemplateBaseInfo : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDCObjectTypeBCTemplateCreateData
+    /// Definition of a new DCObject type BC template.
     /// </summary>
     [System.Serializable]
     public class MDCObjectTypeBCTemplateCreateData : IMessage

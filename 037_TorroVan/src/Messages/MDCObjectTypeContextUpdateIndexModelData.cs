@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDCObjectTypeContextUpdateIndexModelData
+    /// Definition of a DCObject type context update index model.
     /// </summary>
     [System.Serializable]
     public class MDCObjectTypeContextUpdateIndexModelData : IMessage

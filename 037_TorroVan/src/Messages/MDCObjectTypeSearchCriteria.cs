@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDCObjectTypeSearchCriteria
+    /// Search criteria for DCObject types.
     /// </summary>
     [System.Serializable]
     public class MDCObjectTypeSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDCObjectTypeSigningCertificateBaseInfo
+    /// Base information on a DCObject type signing certificate.
     /// </summary>
     [System.Serializable]
     public class MDCObjectTypeSigningCertificateBaseInfo : IMessage

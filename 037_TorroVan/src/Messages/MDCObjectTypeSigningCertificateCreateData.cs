@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDCObjectTypeSigningCertificateCreateData
+    /// Definition of a new DCObject type signing certificate.
     /// </summary>
     [System.Serializable]
     public class MDCObjectTypeSigningCertificateCreateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDCObjectUsageReport
+    /// Where a DCObject is used.
     /// </summary>
     [System.Serializable]
     public class MDCObjectUsageReport : IMessage

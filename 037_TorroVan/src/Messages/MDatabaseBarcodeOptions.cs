@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDatabaseBarcodeOptions
+    /// Options of the database barcode.
     /// </summary>
     [System.Serializable]
     public class MDatabaseBarcodeOptions : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDatabaseConfigurationInstallOptions
+    /// Options of the database configuration install.
     /// </summary>
     [System.Serializable]
     public class MDatabaseConfigurationInstallOptions : IMessage

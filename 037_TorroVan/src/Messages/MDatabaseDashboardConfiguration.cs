@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDatabaseDashboardConfiguration
+    /// Configuration of the database dashboard.
     /// </summary>
     [System.Serializable]
     public class MDatabaseDashboardConfiguration : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDatabaseViewerOptions
+    /// Options of the database viewer.
     /// </summary>
     [System.Serializable]
     public class MDatabaseViewerOptions : IMessage

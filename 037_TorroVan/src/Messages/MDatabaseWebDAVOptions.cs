@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDatabaseWebDAVOptions
+    /// Options of the database WebDAV.
     /// </summary>
     [System.Serializable]
     public class MDatabaseWebDAVOptions : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDatabaseWelcomePageConfiguration
+    /// Configuration of the database welcome page.
     /// </summary>
     [System.Serializable]
     public class MDatabaseWelcomePageConfiguration : IMessage

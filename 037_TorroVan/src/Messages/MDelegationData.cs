@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDelegationData
+    /// Definition of a delegation.
     /// </summary>
     [System.Serializable]
     public class MDelegationData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDelegationDefinitionCreateData
+    /// Definition of a new delegation definition.
     /// </summary>
     [System.Serializable]
     public class MDelegationDefinitionCreateData : MDelegationDefinitionData

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDelegationDefinitionData
+    /// Definition of a delegation definition.
     /// </summary>
     [System.Serializable]
     public class MDelegationDefinitionData : IMessage

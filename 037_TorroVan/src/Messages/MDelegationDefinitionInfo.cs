@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDelegationDefinitionInfo
+    /// A delegation definition as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MDelegationDefinitionInfo : MDelegationDefinitionCreateData

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDelegationDefinitionSearchCriteria
+    /// Search criteria for delegation definitions.
     /// </summary>
     [System.Serializable]
     public class MDelegationDefinitionSearchCriteria : MSearchCriteria

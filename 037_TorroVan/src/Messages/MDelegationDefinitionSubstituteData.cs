@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDelegationDefinitionSubstituteData
+    /// Definition of a delegation definition substitute.
     /// </summary>
     [System.Serializable]
     public class MDelegationDefinitionSubstituteData : IMessage

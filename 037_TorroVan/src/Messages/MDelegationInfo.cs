@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDelegationInfo
+    /// A delegation as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MDelegationInfo : MDelegationData

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MDelegationSearchCriteria
+    /// Search criteria for delegations.
     /// </summary>
     [System.Serializable]
     public class MDelegationSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MExternalTableListValuesEntriesData
+    /// Definition of an external table list values entries.
     /// </summary>
     [System.Serializable]
     public class MExternalTableListValuesEntriesData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MFSM
+    /// An FSM message.
     /// </summary>
     [System.Serializable]
     public class MFSM : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MFileSystemEntry
+    /// A file system entry message.
     /// </summary>
     [System.Serializable]
     public class MFileSystemEntry : IMessage

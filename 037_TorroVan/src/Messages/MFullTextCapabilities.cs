@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MFullTextCapabilities
+    /// A full text capabilities message.
     /// </summary>
     [System.Serializable]
     public class MFullTextCapabilities : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MFullTextConfiguration
+    /// Configuration of the full text.
     /// </summary>
     [System.Serializable]
     public class MFullTextConfiguration : IMessage

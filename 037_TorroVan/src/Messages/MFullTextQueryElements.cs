@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MFullTextQueryElements
+    /// A full text query elements message.
     /// </summary>
     [System.Serializable]
     public class MFullTextQueryElements : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MImportBatchCreateData
+    /// Definition of a new import batch.
     /// </summary>
     [System.Serializable]
     public class MImportBatchCreateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MImportBatchDocumentCreateData
+    /// Definition of a new import batch document.
     /// </summary>
     [System.Serializable]
     public class MImportBatchDocumentCreateData : IMessage

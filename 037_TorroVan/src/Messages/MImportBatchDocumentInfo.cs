@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MImportBatchDocumentInfo
+    /// An import batch document as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MImportBatchDocumentInfo : MImportBatchDocumentCreateData

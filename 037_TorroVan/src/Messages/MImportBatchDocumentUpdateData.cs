@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MImportBatchDocumentUpdateData
+    /// Changes to an import batch document.
     /// </summary>
     [System.Serializable]
     public class MImportBatchDocumentUpdateData : IMessage

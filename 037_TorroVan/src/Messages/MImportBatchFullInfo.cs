@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MImportBatchFullInfo
+    /// An import batch with all its details, as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MImportBatchFullInfo : MImportBatchInfo

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MImportBatchInfo
+    /// An import batch as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MImportBatchInfo : MImportBatchCreateData

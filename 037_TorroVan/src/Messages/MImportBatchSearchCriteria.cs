@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MImportBatchSearchCriteria
+    /// Search criteria for import batchs.
     /// </summary>
     [System.Serializable]
     public class MImportBatchSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MImportBatchUpdateData
+    /// Changes to an import batch.
     /// </summary>
     [System.Serializable]
     public class MImportBatchUpdateData : IMessage

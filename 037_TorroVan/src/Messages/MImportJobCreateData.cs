@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MImportJobCreateData
+    /// Definition of a new import job.
     /// </summary>
     [System.Serializable]
     public class MImportJobCreateData : IMessage

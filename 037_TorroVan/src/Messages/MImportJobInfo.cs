@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MImportJobInfo
+    /// An import job as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MImportJobInfo : MImportJobCreateData

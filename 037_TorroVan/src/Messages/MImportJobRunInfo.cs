@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MImportJobRunInfo
+    /// An import job run as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MImportJobRunInfo : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MImportJobRunSearchCriteria
+    /// Search criteria for import job runs.
     /// </summary>
     [System.Serializable]
     public class MImportJobRunSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MImportJobSearchCriteria
+    /// Search criteria for import jobs.
     /// </summary>
     [System.Serializable]
     public class MImportJobSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MImportJobUpdateData
+    /// Changes to an import job.
     /// </summary>
     [System.Serializable]
     public class MImportJobUpdateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLDAPUserLicenseTypeConfiguration
+    /// Configuration of the LDAP user license type.
     /// </summary>
     [System.Serializable]
     public class MLDAPUserLicenseTypeConfiguration : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLTARequestInfo
+    /// An LTA request as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MLTARequestInfo : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLTARequestSearchCriteria
+    /// Search criteria for LTA requests.
     /// </summary>
     [System.Serializable]
     public class MLTARequestSearchCriteria : MSearchCriteria

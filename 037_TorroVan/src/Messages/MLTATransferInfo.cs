@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLTATransferInfo
+    /// An LTA transfer as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MLTATransferInfo : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLTATransferSearchCriteria
+    /// Search criteria for LTA transfers.
     /// </summary>
     [System.Serializable]
     public class MLTATransferSearchCriteria : MSearchCriteria

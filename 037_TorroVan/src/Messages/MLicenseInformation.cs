@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLicenseInformation
+    /// A license information message.
     /// </summary>
     [System.Serializable]
     public class MLicenseInformation : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLicenseRuntimeInformation
+    /// A license runtime information message.
     /// </summary>
     [System.Serializable]
     public class MLicenseRuntimeInformation : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLifeCycleInfo
+    /// A life cycle as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MLifeCycleInfo : IMessage

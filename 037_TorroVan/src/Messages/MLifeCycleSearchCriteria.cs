@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLifeCycleSearchCriteria
+    /// Search criteria for life cycles.
     /// </summary>
     [System.Serializable]
     public class MLifeCycleSearchCriteria : MSearchCriteria

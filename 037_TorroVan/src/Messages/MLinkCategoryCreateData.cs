@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLinkCategoryCreateData
+    /// Definition of a new link category.
     /// </summary>
     [System.Serializable]
     public class MLinkCategoryCreateData : MLinkCategoryData

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLinkCategoryData
+    /// Definition of a link category.
     /// </summary>
     [System.Serializable]
     public class MLinkCategoryData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLinkCategoryInfo
+    /// A link category as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MLinkCategoryInfo : MLinkCategoryCreateData

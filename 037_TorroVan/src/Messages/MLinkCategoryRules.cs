@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLinkCategoryRules
+    /// A link category rules message.
     /// </summary>
     [System.Serializable]
     public class MLinkCategoryRules : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLinkCategorySearchCriteria
+    /// Search criteria for link categorys.
     /// </summary>
     [System.Serializable]
     public class MLinkCategorySearchCriteria : MSearchCriteria

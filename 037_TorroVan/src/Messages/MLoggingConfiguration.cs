@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLoggingConfiguration
+    /// Configuration of the logging.
     /// </summary>
     [System.Serializable]
     public class MLoggingConfiguration : IMessage

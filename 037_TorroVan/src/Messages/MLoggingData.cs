@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLoggingData
+    /// Definition of a logging.
     /// </summary>
     [System.Serializable]
     public class MLoggingData : IMessage

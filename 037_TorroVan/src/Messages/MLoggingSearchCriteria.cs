@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLoggingSearchCriteria
+    /// Search criteria for loggings.
     /// </summary>
     [System.Serializable]
     public class MLoggingSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MLoggingShortData
+    /// Definition of a logging short.
     /// </summary>
     [System.Serializable]
     public class MLoggingShortData : IMessage

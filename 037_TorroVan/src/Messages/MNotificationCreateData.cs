@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MNotificationCreateData
+    /// Definition of a new notification.
     /// </summary>
     [System.Serializable]
     public class MNotificationCreateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MNotificationInfo
+    /// A notification as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MNotificationInfo : MNotificationCreateData

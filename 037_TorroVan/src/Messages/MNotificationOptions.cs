@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MNotificationOptions
+    /// Options of the notification.
     /// </summary>
     [System.Serializable]
     public class MNotificationOptions : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MNotificationSearchCriteria
+    /// Search criteria for notifications.
     /// </summary>
     [System.Serializable]
     public class MNotificationSearchCriteria : MSearchCriteria

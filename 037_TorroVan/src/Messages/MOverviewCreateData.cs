@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MOverviewCreateData
+    /// Definition of a new overview.
     /// </summary>
     [System.Serializable]
     public class MOverviewCreateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MPasswordChange
+    /// A password change message.
     /// </summary>
     [System.Serializable]
     public class MPasswordChange : IMessage

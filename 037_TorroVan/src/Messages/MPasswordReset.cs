@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MPasswordReset
+    /// A password reset message.
     /// </summary>
     [System.Serializable]
     public class MPasswordReset : IMessage

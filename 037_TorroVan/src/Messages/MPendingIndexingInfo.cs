@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MPendingIndexingInfo
+    /// A pending indexing as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MPendingIndexingInfo : IMessage

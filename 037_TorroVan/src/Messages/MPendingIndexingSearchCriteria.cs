@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MPendingIndexingSearchCriteria
+    /// Search criteria for pending indexings.
     /// </summary>
     [System.Serializable]
     public class MPendingIndexingSearchCriteria : MSearchCriteria

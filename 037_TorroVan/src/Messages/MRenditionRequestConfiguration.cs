@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MRenditionRequestConfiguration
+    /// Configuration of the rendition request.
     /// </summary>
     [System.Serializable]
     public class MRenditionRequestConfiguration : IMessage

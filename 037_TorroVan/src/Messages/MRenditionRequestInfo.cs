@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MRenditionRequestInfo
+    /// A rendition request as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MRenditionRequestInfo : IMessage

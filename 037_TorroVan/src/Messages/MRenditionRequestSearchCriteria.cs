@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MRenditionRequestSearchCriteria
+    /// Search criteria for rendition requests.
     /// </summary>
     [System.Serializable]
     public class MRenditionRequestSearchCriteria : MSearchCriteria

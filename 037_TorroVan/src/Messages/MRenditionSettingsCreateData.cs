@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MRenditionSettingsCreateData
+    /// Definition of a new rendition settings.
     /// </summary>
     [System.Serializable]
     public class MRenditionSettingsCreateData : MRenditionSettingsData

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MRenditionSettingsData
+    /// Definition of a rendition settings.
     /// </summary>
     [System.Serializable]
     public class MRenditionSettingsData : IMessage

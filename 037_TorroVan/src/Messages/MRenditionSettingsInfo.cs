@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MRenditionSettingsInfo
+    /// A rendition settings as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MRenditionSettingsInfo : MRenditionSettingsCreateData

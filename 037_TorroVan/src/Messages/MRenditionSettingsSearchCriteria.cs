@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MRenditionSettingsSearchCriteria
+    /// Search criteria for rendition settingss.
     /// </summary>
     [System.Serializable]
     public class MRenditionSettingsSearchCriteria : MSearchCriteria

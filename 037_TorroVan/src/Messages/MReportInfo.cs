@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MReportInfo
+    /// A report as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MReportInfo : IMessage

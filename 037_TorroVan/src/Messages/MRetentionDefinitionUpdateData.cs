@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MRetentionDefinitionUpdateData
+    /// Changes to a retention definition.
     /// </summary>
     [System.Serializable]
     public class MRetentionDefinitionUpdateData : IMessage

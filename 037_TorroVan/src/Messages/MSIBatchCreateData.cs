@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIBatchCreateData
+    /// Definition of a new SI batch.
     /// </summary>
     [System.Serializable]
     public class MSIBatchCreateData : IMessage

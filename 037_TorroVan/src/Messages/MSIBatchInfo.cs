@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIBatchInfo
+    /// An SI batch as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MSIBatchInfo : MSIBatchCreateData

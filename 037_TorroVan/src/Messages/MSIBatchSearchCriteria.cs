@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIBatchSearchCriteria
+    /// Search criteria for SI batchs.
     /// </summary>
     [System.Serializable]
     public class MSIBatchSearchCriteria : MSearchCriteria

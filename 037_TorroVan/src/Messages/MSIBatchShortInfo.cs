@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIBatchShortInfo
+    /// Summary of an SI batch.
     /// </summary>
     [System.Serializable]
     public class MSIBatchShortInfo : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIBatchUpdateData
+    /// Changes to an SI batch.
     /// </summary>
     [System.Serializable]
     public class MSIBatchUpdateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIDocument
+    /// An SI document message.
     /// </summary>
     [System.Serializable]
     public class MSIDocument : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIDocumentCreateData
+    /// Definition of a new SI document.
     /// </summary>
     [System.Serializable]
     public class MSIDocumentCreateData : IMessage

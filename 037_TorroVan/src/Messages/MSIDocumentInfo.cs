@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIDocumentInfo
+    /// An SI document as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MSIDocumentInfo : MSIDocumentCreateData

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIDocumentShortInfo
+    /// Summary of an SI document.
     /// </summary>
     [System.Serializable]
     public class MSIDocumentShortInfo : IMessage

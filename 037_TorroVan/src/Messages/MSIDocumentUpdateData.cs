@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIDocumentUpdateData
+    /// Changes to an SI document.
     /// </summary>
     [System.Serializable]
     public class MSIDocumentUpdateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIPageCreateData
+    /// Definition of a new SI page.
     /// </summary>
     [System.Serializable]
     public class MSIPageCreateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIPageInfo
+    /// An SI page as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MSIPageInfo : MSIPageCreateData

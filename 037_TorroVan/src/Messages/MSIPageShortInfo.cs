@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIPageShortInfo
+    /// Summary of an SI page.
     /// </summary>
     [System.Serializable]
     public class MSIPageShortInfo : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIPageUpdateData
+    /// Changes to an SI page.
     /// </summary>
     [System.Serializable]
     public class MSIPageUpdateData : IMessage

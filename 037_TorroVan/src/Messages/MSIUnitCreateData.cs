@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIUnitCreateData
+    /// Definition of a new SI unit.
     /// </summary>
     [System.Serializable]
     public class MSIUnitCreateData : IMessage

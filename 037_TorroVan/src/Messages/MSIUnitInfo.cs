@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIUnitInfo
+    /// An SI unit as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MSIUnitInfo : MSIUnitCreateData

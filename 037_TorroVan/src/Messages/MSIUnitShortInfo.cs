@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIUnitShortInfo
+    /// Summary of an SI unit.
     /// </summary>
     [System.Serializable]
     public class MSIUnitShortInfo : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSIUnitUpdateData
+    /// Changes to an SI unit.
     /// </summary>
     [System.Serializable]
     public class MSIUnitUpdateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MScheduledJobCreateData
+    /// Definition of a new scheduled job.
     /// </summary>
     [System.Serializable]
     public class MScheduledJobCreateData : IMessage

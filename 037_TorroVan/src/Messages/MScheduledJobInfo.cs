@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MScheduledJobInfo
+    /// A scheduled job as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MScheduledJobInfo : MScheduledJobCreateData

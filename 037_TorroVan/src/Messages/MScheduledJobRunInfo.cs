@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MScheduledJobRunInfo
+    /// A scheduled job run as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MScheduledJobRunInfo : IMessage

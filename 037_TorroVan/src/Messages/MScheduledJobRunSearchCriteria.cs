@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MScheduledJobRunSearchCriteria
+    /// Search criteria for scheduled job runs.
     /// </summary>
     [System.Serializable]
     public class MScheduledJobRunSearchCriteria : MSearchCriteria

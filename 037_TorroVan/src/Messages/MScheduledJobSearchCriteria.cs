@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MScheduledJobSearchCriteria
+    /// Search criteria for scheduled jobs.
     /// </summary>
     [System.Serializable]
     public class MScheduledJobSearchCriteria : MSearchCriteria

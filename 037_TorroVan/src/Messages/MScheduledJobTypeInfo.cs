@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MScheduledJobTypeInfo
+    /// A scheduled job type as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MScheduledJobTypeInfo : IMessage

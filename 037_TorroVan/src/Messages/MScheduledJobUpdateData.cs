@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MScheduledJobUpdateData
+    /// Changes to a scheduled job.
     /// </summary>
     [System.Serializable]
     public class MScheduledJobUpdateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MServerInformation
+    /// A server information message.
     /// </summary>
     [System.Serializable]
     public class MServerInformation : IMessage

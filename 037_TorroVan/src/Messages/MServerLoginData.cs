@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MServerLoginData
+    /// Definition of a server login.
     /// </summary>
     [System.Serializable]
     public class MServerLoginData : IMessage

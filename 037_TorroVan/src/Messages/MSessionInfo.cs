@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSessionInfo
+    /// A session as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MSessionInfo : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSignatureAddData
+    /// Definition of a signature add.
     /// </summary>
     [System.Serializable]
     public class MSignatureAddData : IMessage

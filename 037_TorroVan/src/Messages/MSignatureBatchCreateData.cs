@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSignatureBatchCreateData
+    /// Definition of a new signature batch.
     /// </summary>
     [System.Serializable]
     public class MSignatureBatchCreateData : MSignatureBatchData

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSignatureBatchData
+    /// Definition of a signature batch.
     /// </summary>
     [System.Serializable]
     public class MSignatureBatchData : IMessage

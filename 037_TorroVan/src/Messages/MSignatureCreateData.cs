@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSignatureCreateData
+    /// Definition of a new signature.
     /// </summary>
     [System.Serializable]
     public class MSignatureCreateData : MSignatureData

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSignatureData
+    /// Definition of a signature.
     /// </summary>
     [System.Serializable]
     public class MSignatureData : IMessage

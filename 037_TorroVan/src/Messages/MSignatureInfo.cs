@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSignatureInfo
+    /// A signature as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MSignatureInfo : MSignatureCreateData

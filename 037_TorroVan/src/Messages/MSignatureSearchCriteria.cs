@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSignatureSearchCriteria
+    /// Search criteria for signatures.
     /// </summary>
     [System.Serializable]
     public class MSignatureSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MSignatureValidationInfo
+    /// A signature validation as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MSignatureValidationInfo : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MStorageEngineInfo
+    /// A storage engine as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MStorageEngineInfo : IMessage

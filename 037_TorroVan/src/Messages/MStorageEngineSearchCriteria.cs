@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MStorageEngineSearchCriteria
+    /// Search criteria for storage engines.
     /// </summary>
     [System.Serializable]
     public class MStorageEngineSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTMSReportingRequest
+    /// A TMS reporting request message.
     /// </summary>
     [System.Serializable]
     public class MTMSReportingRequest : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTMSReportingServiceInfo
+    /// A TMS reporting service as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MTMSReportingServiceInfo : IMessage

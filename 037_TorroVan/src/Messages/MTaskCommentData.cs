@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskCommentData
+    /// Definition of a task comment.
     /// </summary>
     [System.Serializable]
     public class MTaskCommentData : IMessage

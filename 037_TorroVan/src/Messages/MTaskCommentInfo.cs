@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskCommentInfo
+    /// A task comment as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MTaskCommentInfo : MTaskCommentData

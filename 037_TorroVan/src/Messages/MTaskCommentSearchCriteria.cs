@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskCommentSearchCriteria
+    /// Search criteria for task comments.
     /// </summary>
     [System.Serializable]
     public class MTaskCommentSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskCreateData
+    /// Definition of a new task.
     /// </summary>
     [System.Serializable]
     public class MTaskCreateData : MTaskData

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskData
+    /// Definition of a task.
     /// </summary>
     [System.Serializable]
     public class MTaskData : IMessage

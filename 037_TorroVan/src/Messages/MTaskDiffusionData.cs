@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskDiffusionData
+    /// Definition of a task diffusion.
     /// </summary>
     [System.Serializable]
     public class MTaskDiffusionData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskFullInfo
+    /// A task with all its details, as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MTaskFullInfo : MTaskInfo

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskInfo
+    /// A task as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MTaskInfo : MTaskCreateData

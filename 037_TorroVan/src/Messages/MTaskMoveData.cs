@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskMoveData
+    /// Definition of a task move.
     /// </summary>
     [System.Serializable]
     public class MTaskMoveData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskNotificationData
+    /// Definition of a task notification.
     /// </summary>
     [System.Serializable]
     public class MTaskNotificationData : IMessage

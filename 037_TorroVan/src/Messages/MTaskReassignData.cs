@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskReassignData
+    /// Definition of a task reassign.
     /// </summary>
     [System.Serializable]
     public class MTaskReassignData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskReport
+    /// A task report message.
     /// </summary>
     [System.Serializable]
     public class MTaskReport : IMessage

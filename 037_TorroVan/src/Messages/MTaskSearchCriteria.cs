@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskSearchCriteria
+    /// Search criteria for tasks.
     /// </summary>
     [System.Serializable]
     public class MTaskSearchCriteria : MSearchCriteria

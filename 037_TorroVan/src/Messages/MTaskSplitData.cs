@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskSplitData
+    /// Definition of a task split.
     /// </summary>
     [System.Serializable]
     public class MTaskSplitData : IMessage

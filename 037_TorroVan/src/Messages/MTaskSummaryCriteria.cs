@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskSummaryCriteria
+    /// A task summary criteria message.
     /// </summary>
     [System.Serializable]
     public class MTaskSummaryCriteria : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskTypeCreateData
+    /// Definition of a new task type.
     /// </summary>
     [System.Serializable]
     public class MTaskTypeCreateData : MTaskTypeData

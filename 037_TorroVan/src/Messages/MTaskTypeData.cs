@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskTypeData
+    /// Definition of a task type.
     /// </summary>
     [System.Serializable]
     public class MTaskTypeData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskTypeInfo
+    /// A task type as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MTaskTypeInfo : MTaskTypeCreateData

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MTaskTypeSearchCriteria
+    /// Search criteria for task types.
     /// </summary>
     [System.Serializable]
     public class MTaskTypeSearchCriteria : MSearchCriteria

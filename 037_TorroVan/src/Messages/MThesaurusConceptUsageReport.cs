@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MThesaurusConceptUsageReport
+    /// Where a thesaurus concept is used.
     /// </summary>
     [System.Serializable]
     public class MThesaurusConceptUsageReport : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MThesaurusSearchCriteria
+    /// Search criteria for thesauruss.
     /// </summary>
     [System.Serializable]
     public class MThesaurusSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MThesaurusShortInfo
+    /// Summary of a thesaurus.
     /// </summary>
     [System.Serializable]
     public class MThesaurusShortInfo : IMessage

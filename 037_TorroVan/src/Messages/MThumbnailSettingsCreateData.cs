@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MThumbnailSettingsCreateData
+    /// Definition of a new thumbnail settings.
     /// </summary>
     [System.Serializable]
     public class MThumbnailSettingsCreateData : MThumbnailSettingsData

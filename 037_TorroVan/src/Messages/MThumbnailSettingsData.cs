@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MThumbnailSettingsData
+    /// Definition of a thumbnail settings.
     /// </summary>
     [System.Serializable]
     public class MThumbnailSettingsData : IMessage

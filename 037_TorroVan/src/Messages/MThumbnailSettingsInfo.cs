@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MThumbnailSettingsInfo
+    /// A thumbnail settings as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MThumbnailSettingsInfo : MThumbnailSettingsCreateData

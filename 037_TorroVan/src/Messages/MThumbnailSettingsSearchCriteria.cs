@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MThumbnailSettingsSearchCriteria
+    /// Search criteria for thumbnail settingss.
     /// </summary>
     [System.Serializable]
     public class MThumbnailSettingsSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MUserContextUpdateIndexModelData
+    /// Definition of a user context update index model.
     /// </summary>
     [System.Serializable]
     public class MUserContextUpdateIndexModelData : IMessage

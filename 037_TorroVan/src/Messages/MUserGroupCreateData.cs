@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MUserGroupCreateData
+    /// Definition of a new user group.
     /// </summary>
     [System.Serializable]
     public class MUserGroupCreateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MUserGroupInfo
+    /// A user group as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MUserGroupInfo : MUserGroupCreateData

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MUserGroupSearchCriteria
+    /// Search criteria for user groups.
     /// </summary>
     [System.Serializable]
     public class MUserGroupSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MUserGroupShortInfo
+    /// Summary of a user group.
     /// </summary>
     [System.Serializable]
     public class MUserGroupShortInfo : IMessage

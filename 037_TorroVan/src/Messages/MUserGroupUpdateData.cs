@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MUserGroupUpdateData
+    /// Changes to a user group.
     /// </summary>
     [System.Serializable]
     public class MUserGroupUpdateData : IMessage

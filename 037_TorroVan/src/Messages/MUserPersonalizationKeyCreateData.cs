@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MUserPersonalizationKeyCreateData
+    /// Definition of a new user personalization key.
     /// </summary>
     [System.Serializable]
     public class MUserPersonalizationKeyCreateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MUserPersonalizationKeyInfo
+    /// A user personalization key as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MUserPersonalizationKeyInfo : MUserPersonalizationKeyCreateData

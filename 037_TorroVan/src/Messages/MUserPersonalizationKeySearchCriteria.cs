@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MUserPersonalizationKeySearchCriteria
+    /// Search criteria for user personalization keys.
     /// </summary>
     [System.Serializable]
     public class MUserPersonalizationKeySearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MUserPhotoInfo
+    /// A user photo as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MUserPhotoInfo : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MUserSearchCriteria
+    /// Search criteria for users.
     /// </summary>
     [System.Serializable]
     public class MUserSearchCriteria : MSearchCriteria

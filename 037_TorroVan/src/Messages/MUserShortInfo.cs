@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MUserShortInfo
+    /// Summary of a user.
     /// </summary>
     [System.Serializable]
     public class MUserShortInfo : IMessage

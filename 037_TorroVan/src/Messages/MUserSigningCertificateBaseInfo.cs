@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MUserSigningCertificateBaseInfo
+    /// Base information on a user signing certificate.
     /// </summary>
     [System.Serializable]
     public class MUserSigningCertificateBaseInfo : IMessage

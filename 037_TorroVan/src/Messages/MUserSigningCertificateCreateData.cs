@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MUserSigningCertificateCreateData
+    /// Definition of a new user signing certificate.
     /// </summary>
     [System.Serializable]
     public class MUserSigningCertificateCreateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MUsersConfiguration
+    /// Configuration of the users.
     /// </summary>
     [System.Serializable]
     public class MUsersConfiguration : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFEventLogDetailCreateObject
+    /// A WF event log detail create object message.
     /// </summary>
     [System.Serializable]
     public class MWFEventLogDetailCreateObject : IMessage

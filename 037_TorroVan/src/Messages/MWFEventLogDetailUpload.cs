@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFEventLogDetailUpload
+    /// A WF event log detail upload message.
     /// </summary>
     [System.Serializable]
     public class MWFEventLogDetailUpload : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFEventLogInfo
+    /// A WF event log as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MWFEventLogInfo : IMessage

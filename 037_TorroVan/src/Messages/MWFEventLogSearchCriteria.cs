@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFEventLogSearchCriteria
+    /// Search criteria for WF event logs.
     /// </summary>
     [System.Serializable]
     public class MWFEventLogSearchCriteria : MSearchCriteria

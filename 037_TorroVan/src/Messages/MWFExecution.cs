@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFExecution
+    /// A WF execution message.
     /// </summary>
     [System.Serializable]
     public class MWFExecution : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFExecutionSearchCriteria
+    /// Search criteria for WF executions.
     /// </summary>
     [System.Serializable]
     public class MWFExecutionSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFExecutionShortInfo
+    /// Summary of a WF execution.
     /// </summary>
     [System.Serializable]
     public class MWFExecutionShortInfo : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFForm
+    /// A WF form message.
     /// </summary>
     [System.Serializable]
     public class MWFForm : IMessage

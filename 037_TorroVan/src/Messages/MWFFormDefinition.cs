@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFFormDefinition
+    /// A WF form definition message.
     /// </summary>
     [System.Serializable]
     public class MWFFormDefinition : IMessage

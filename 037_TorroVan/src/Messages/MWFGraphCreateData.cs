@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFGraphCreateData
+    /// Definition of a new WF graph.
     /// </summary>
     [System.Serializable]
     public class MWFGraphCreateData : MWFGraphData

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFGraphData
+    /// Definition of a WF graph.
     /// </summary>
     [System.Serializable]
     public class MWFGraphData : IMessage

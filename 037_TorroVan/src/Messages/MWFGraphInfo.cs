@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFGraphInfo
+    /// A WF graph as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MWFGraphInfo : MWFGraphCreateData

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFGraphNodePair
+    /// A WF graph node pair message.
     /// </summary>
     [System.Serializable]
     public class MWFGraphNodePair : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFGraphSearchCriteria
+    /// Search criteria for WF graphs.
     /// </summary>
     [System.Serializable]
     public class MWFGraphSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFGraphShortInfo
+    /// Summary of a WF graph.
     /// </summary>
     [System.Serializable]
     public class MWFGraphShortInfo : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFNode
+    /// A WF node message.
     /// </summary>
     [System.Serializable]
     public class MWFNode : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFSearchBaseData
+    /// Definition of a WF search base.
     /// </summary>
     [System.Serializable]
     public class MWFSearchBaseData : IMessage

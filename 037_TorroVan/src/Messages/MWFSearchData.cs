@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFSearchData
+    /// Definition of a WF search.
     /// </summary>
     [System.Serializable]
     public class MWFSearchData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFStartExecutionData
+    /// Definition of a WF start execution.
     /// </summary>
     [System.Serializable]
     public class MWFStartExecutionData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFTask
+    /// A WF task message.
     /// </summary>
     [System.Serializable]
     public class MWFTask : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFTaskSearchBaseData
+    /// Definition of a WF task search base.
     /// </summary>
     [System.Serializable]
     public class MWFTaskSearchBaseData : IMessage

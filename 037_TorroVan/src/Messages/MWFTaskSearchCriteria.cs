@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFTaskSearchCriteria
+    /// Search criteria for WF tasks.
     /// </summary>
     [System.Serializable]
     public class MWFTaskSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFTaskSearchData
+    /// Definition of a WF task search.
     /// </summary>
     [System.Serializable]
     public class MWFTaskSearchData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFTaskUploadData
+    /// Definition of a WF task upload.
     /// </summary>
     [System.Serializable]
     public class MWFTaskUploadData : IMessage

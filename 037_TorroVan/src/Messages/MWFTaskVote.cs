@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWFTaskVote
+    /// A WF task vote message.
     /// </summary>
     [System.Serializable]
     public class MWFTaskVote : IMessage

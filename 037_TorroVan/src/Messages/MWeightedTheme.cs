@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MWeightedTheme
+    /// A weighted theme message.
     /// </summary>
     [System.Serializable]
     public class MWeightedTheme : IMessage

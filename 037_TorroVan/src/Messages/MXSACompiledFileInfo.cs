@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MXSACompiledFileInfo
+    /// An XSA compiled file as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MXSACompiledFileInfo : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MXSAMasterDataTableCreateData
+    /// Definition of a new XSA master data table.
     /// </summary>
     [System.Serializable]
     public class MXSAMasterDataTableCreateData : IMessage

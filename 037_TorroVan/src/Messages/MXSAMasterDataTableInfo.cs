@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MXSAMasterDataTableInfo
+    /// An XSA master data table as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MXSAMasterDataTableInfo : MXSAMasterDataTableCreateData

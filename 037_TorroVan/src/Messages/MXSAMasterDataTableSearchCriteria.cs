@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MXSAMasterDataTableSearchCriteria
+    /// Search criteria for XSA master data tables.
     /// </summary>
     [System.Serializable]
     public class MXSAMasterDataTableSearchCriteria : MSearchCriteria

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MXSAMasterDataTableUpdateData
+    /// Changes to an XSA master data table.
     /// </summary>
     [System.Serializable]
     public class MXSAMasterDataTableUpdateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MXSAVersionCreateData
+    /// Definition of a new XSA version.
     /// </summary>
     [System.Serializable]
     public class MXSAVersionCreateData : IMessage

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MXSAVersionInfo
+    /// An XSA version as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MXSAVersionInfo : MXSAVersionCreateData

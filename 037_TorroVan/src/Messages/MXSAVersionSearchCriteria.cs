@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MXSAVersionSearchCriteria
+    /// Search criteria for XSA versions.
     /// </summary>
     [System.Serializable]
     public class MXSAVersionSearchCriteria : MSearchCriteria

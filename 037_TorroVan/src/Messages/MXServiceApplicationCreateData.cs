@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MXServiceApplicationCreateData
+    /// Definition of a new XService application.
     /// </summary>
     [System.Serializable]
     public class MXServiceApplicationCreateData : IMessage

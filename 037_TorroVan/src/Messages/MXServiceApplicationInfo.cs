@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MXServiceApplicationInfo
+    /// An XService application as the server describes it.
     /// </summary>
     [System.Serializable]
     public class MXServiceApplicationInfo : MXServiceApplicationCreateData

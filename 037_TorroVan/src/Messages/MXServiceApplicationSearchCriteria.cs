@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MXServiceApplicationSearchCriteria
+    /// Search criteria for XService applications.
     /// </summary>
     [System.Serializable]
     public class MXServiceApplicationSearchCriteria : MSearchCriteria

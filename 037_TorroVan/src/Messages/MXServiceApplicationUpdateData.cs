@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace TorroVan.Messages
 {
     /// <summary>
-    /// MXServiceApplicationUpdateData
+    /// Changes to an XService application.
     /// </summary>
     [System.Serializable]
     public class MXServiceApplicationUpdateData : IMessage
