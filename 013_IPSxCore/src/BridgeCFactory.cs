@@ -189,7 +189,7 @@ namespace IPSxCore
 			return IsLoaded && GetProcAddress (dllHandle, procedureName) != IntPtr.Zero;
 		}
 
-		internal Delegate TryGetDelegate (string procedureName, Type t)
+		internal Delegate TryGetDelegate (string procedureName, System.Type t)
 		{
 			Delegate del = null;
 			if (IsLoaded) {
@@ -200,7 +200,7 @@ namespace IPSxCore
 			return del;
 		}
 
-		internal Delegate GetDelegate (string procedureName, Type t)
+		internal Delegate GetDelegate (string procedureName, System.Type t)
 		{
 			// Unlike TryGetDelegate this does not check the handle or the address, so callers must
 			// have confirmed the export exists first.

@@ -438,13 +438,13 @@ namespace IPSxCore
             // set, differs from the primary, is not lngIGNORE, and is compatible with the primary.
             // For example, with primary 0 and secondary 0 the result holds only 0.
             var languages = new Int32Collection { PrimaryLanguage };
-            if ((SecondaryLanguage != -1) && (SecondaryLanguage != PrimaryLanguage) && (SecondaryLanguage != (int)Language.lngIGNORE) &&
+            if ((SecondaryLanguage != -1) && (SecondaryLanguage != PrimaryLanguage) && (SecondaryLanguage != (int)IDRSNET.Language.lngIGNORE) &&
                 CLngUtils.TestCompatibility((IDRSNET.Language)SecondaryLanguage, (IDRSNET.Language)PrimaryLanguage))
                 languages.Add(SecondaryLanguage);
-            if ((ThirdLanguage != -1) && (ThirdLanguage != PrimaryLanguage) && (ThirdLanguage != (int)Language.lngIGNORE) &&
+            if ((ThirdLanguage != -1) && (ThirdLanguage != PrimaryLanguage) && (ThirdLanguage != (int)IDRSNET.Language.lngIGNORE) &&
                 CLngUtils.TestCompatibility((IDRSNET.Language)ThirdLanguage, (IDRSNET.Language)PrimaryLanguage))
                 languages.Add(ThirdLanguage);
-            if ((FourthLanguage != -1) && (FourthLanguage != PrimaryLanguage) && (FourthLanguage != (int)Language.lngIGNORE) &&
+            if ((FourthLanguage != -1) && (FourthLanguage != PrimaryLanguage) && (FourthLanguage != (int)IDRSNET.Language.lngIGNORE) &&
                 CLngUtils.TestCompatibility((IDRSNET.Language)FourthLanguage, (IDRSNET.Language)PrimaryLanguage))
                 languages.Add(FourthLanguage);
 
@@ -648,17 +648,17 @@ namespace IPSxCore
                 // The charset for language 0 is computed once and cached in a static field that
                 // all instances share.
                 if (englishCharset == null)
-                    englishCharset = CLngUtils.ComputeCharset((Language)language);
+                    englishCharset = CLngUtils.ComputeCharset((IDRSNET.Language)language);
                 charset = englishCharset;
                 }
             else
-                charset = CLngUtils.ComputeCharset((Language)language);
+                charset = CLngUtils.ComputeCharset((IDRSNET.Language)language);
             }
         else
             {
             var idrsLanguages = new CIDRSObjArray<Language>();
             foreach (var language in languages)
-                idrsLanguages.Add((Language)language);
+                idrsLanguages.Add((IDRSNET.Language)language);
                 charset = CLngUtils.ComputeCharset(idrsLanguages);
            }
             return charset;
@@ -670,26 +670,26 @@ namespace IPSxCore
             {
             get
                 {
-                var language = Language.lngIGNORE;
+                var language = IDRSNET.Language.lngIGNORE;
                 // Special fonts such as CMC7, E13B, OCR-A and OCR-B take their fixed charset from
                 // the font itself, whatever the zone languages are.
                 if (TextType == IdrsZone.TextTypeEx.Cmc7)
-                    language = Language.lngCMC7;
+                    language = IDRSNET.Language.lngCMC7;
                 else if (TextType == IdrsZone.TextTypeEx.E13B)
-                    language = Language.lngE13B;
+                    language = IDRSNET.Language.lngE13B;
                 else if (TextType == IdrsZone.TextTypeEx.OCRA1Alphanum)
-                    language = Language.lngOCRA1Alphanum;
+                    language = IDRSNET.Language.lngOCRA1Alphanum;
                 else if (TextType == IdrsZone.TextTypeEx.OCRA1Eurobank)
-                    language = Language.lngOCRA1Eurobank;
+                    language = IDRSNET.Language.lngOCRA1Eurobank;
                 else if (TextType == IdrsZone.TextTypeEx.OCRA1Numeric)
-                    language = Language.lngOCRA1Numeric;
+                    language = IDRSNET.Language.lngOCRA1Numeric;
                 else if (TextType == IdrsZone.TextTypeEx.OCRB1Alphanum)
-                    language = Language.lngOCRB1Alphanum;
+                    language = IDRSNET.Language.lngOCRB1Alphanum;
                 else if (TextType == IdrsZone.TextTypeEx.OCRB1Eurobank)
-                    language = Language.lngOCRB1Eurobank;
+                    language = IDRSNET.Language.lngOCRB1Eurobank;
                 else if (TextType == IdrsZone.TextTypeEx.OCRB1Numeric)
-                    language = Language.lngOCRB1Numeric;
-                if (language != Language.lngIGNORE)
+                    language = IDRSNET.Language.lngOCRB1Numeric;
+                if (language != IDRSNET.Language.lngIGNORE)
                     {
                     var set = CLngUtils.ComputeCharset(language);
                     return set;
@@ -709,7 +709,7 @@ namespace IPSxCore
 
             // The context is built with the image type cast to the engine's text type, but that
             // value is then overwritten further down.
-            var icrContext = new IDRSNET.COcrContext((Language)pLanguage)
+            var icrContext = new IDRSNET.COcrContext((IDRSNET.Language)pLanguage)
                 {
                 TextType = (IDRSNET.TextType)(int)type,
             };
@@ -755,24 +755,24 @@ namespace IPSxCore
             if (TextType == IdrsZone.TextTypeEx.Cmc7)
             {
                 textype = IDRSNET.TextType.TextType_Normal;
-                language = (int)Language.lngCMC7;
+                language = (int)IDRSNET.Language.lngCMC7;
             }
 
             if (TextType == IdrsZone.TextTypeEx.E13B)
             {
                 textype = IDRSNET.TextType.TextType_Normal;
-                language = (int)Language.lngE13B;
+                language = (int)IDRSNET.Language.lngE13B;
             }
             if (TextType == IdrsZone.TextTypeEx.OCRA1Numeric || TextType == IdrsZone.TextTypeEx.OCRA1Alphanum || TextType == IdrsZone.TextTypeEx.OCRA1Eurobank)
             {
                 textype = IDRSNET.TextType.TextType_Normal;
 
                 if (TextType == IdrsZone.TextTypeEx.OCRA1Numeric)
-                    language = (int)Language.lngOCRA1Numeric;
+                    language = (int)IDRSNET.Language.lngOCRA1Numeric;
                 if (TextType == IdrsZone.TextTypeEx.OCRA1Alphanum)
-                    language = (int)Language.lngOCRA1Alphanum;
+                    language = (int)IDRSNET.Language.lngOCRA1Alphanum;
                 if (TextType == IdrsZone.TextTypeEx.OCRA1Eurobank)
-                    language = (int)Language.lngOCRA1Eurobank;
+                    language = (int)IDRSNET.Language.lngOCRA1Eurobank;
             }
 
             if (TextType == IdrsZone.TextTypeEx.OCRB1Numeric || TextType == IdrsZone.TextTypeEx.OCRB1Alphanum || TextType == IdrsZone.TextTypeEx.OCRB1Eurobank)
@@ -780,11 +780,11 @@ namespace IPSxCore
                 textype = IDRSNET.TextType.TextType_Normal;
 
                 if (TextType == IdrsZone.TextTypeEx.OCRB1Numeric)
-                    language = (int)Language.lngOCRB1Numeric;
+                    language = (int)IDRSNET.Language.lngOCRB1Numeric;
                 if (TextType == IdrsZone.TextTypeEx.OCRB1Alphanum)
-                    language = (int)Language.lngOCRB1Alphanum;
+                    language = (int)IDRSNET.Language.lngOCRB1Alphanum;
                 if (TextType == IdrsZone.TextTypeEx.OCRB1Eurobank)
-                    language = (int)Language.lngOCRB1Eurobank;
+                    language = (int)IDRSNET.Language.lngOCRB1Eurobank;
             }
             // A negative language here means the text type is not a special font, so the zone's
             // own language list is used.
@@ -810,20 +810,20 @@ namespace IPSxCore
                 {
                 switch (ocrContext.Languages[0])
                     {
-                    case Language.lngCMC7:
+                    case IDRSNET.Language.lngCMC7:
                         textype = IDRSNET.TextType.TextType_Normal;
                         break;
-                    case Language.lngE13B:
+                    case IDRSNET.Language.lngE13B:
                         textype = IDRSNET.TextType.TextType_Normal;
                         break;
-                    case Language.lngOCRA1Alphanum:
-                    case Language.lngOCRA1Eurobank:
-                    case Language.lngOCRA1Numeric:
+                    case IDRSNET.Language.lngOCRA1Alphanum:
+                    case IDRSNET.Language.lngOCRA1Eurobank:
+                    case IDRSNET.Language.lngOCRA1Numeric:
                         textype = IDRSNET.TextType.TextType_Normal;
                         break;
-                    case Language.lngOCRB1Alphanum:
-                    case Language.lngOCRB1Eurobank:
-                    case Language.lngOCRB1Numeric:
+                    case IDRSNET.Language.lngOCRB1Alphanum:
+                    case IDRSNET.Language.lngOCRB1Eurobank:
+                    case IDRSNET.Language.lngOCRB1Numeric:
                         textype = IDRSNET.TextType.TextType_Normal;
                         break;
                     }
@@ -1002,11 +1002,11 @@ namespace IPSxCore
                 }
             // An OCR-A language read from the file forces the matching text type, so the context
             // and charset builders treat it as a special font.
-            if (PrimaryLanguage == (int)Language.lngOCRA1Numeric)
+            if (PrimaryLanguage == (int)IDRSNET.Language.lngOCRA1Numeric)
                 TextType = IdrsZone.TextTypeEx.OCRA1Numeric;
-            if (PrimaryLanguage == (int)Language.lngOCRA1Alphanum)
+            if (PrimaryLanguage == (int)IDRSNET.Language.lngOCRA1Alphanum)
                 TextType = IdrsZone.TextTypeEx.OCRA1Alphanum;
-            if (PrimaryLanguage == (int)Language.lngOCRA1Eurobank)
+            if (PrimaryLanguage == (int)IDRSNET.Language.lngOCRA1Eurobank)
                 TextType = IdrsZone.TextTypeEx.OCRA1Eurobank;
             }
         }

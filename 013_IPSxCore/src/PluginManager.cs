@@ -192,7 +192,7 @@ namespace IPSxCore
             }
         }
 
-        private static bool IsFactory(Type type)
+        private static bool IsFactory(System.Type type)
         {
             // Can only handle public types
             if (type.Namespace == "IPSx" || !type.Name.EndsWith("Factory"))
@@ -280,8 +280,8 @@ namespace IPSxCore
 
                 if (assembly != null)
                 {
-                    Type[] types = assembly.GetExportedTypes();
-                    foreach (Type type in types)
+                    System.Type[] types = assembly.GetExportedTypes();
+                    foreach (System.Type type in types)
                     {
                         if (!PluginManager.IsFactory(type))
                         {

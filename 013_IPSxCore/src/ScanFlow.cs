@@ -488,7 +488,7 @@ namespace IPSxCore
         /// IsSubclassOf excludes the type itself, so a child of exactly that type is not returned.
         /// The search descends only into children whose type is exactly ScanFlow.
         /// </summary>
-        public Settings Find(Type type)
+        public Settings Find(System.Type type)
         {
             foreach (var child in children)
             {

@@ -83,9 +83,9 @@ namespace IPSxCore
             if(assembly == null)
                 return;
 
-            Type IEventListenerType = typeof(IEventListener);
+            System.Type IEventListenerType = typeof(IEventListener);
 
-            foreach(Type type in assembly.GetTypes())
+            foreach(System.Type type in assembly.GetTypes())
             {
                 if(!type.IsClass || !type.IsPublic)
                     continue;

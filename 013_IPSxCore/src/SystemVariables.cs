@@ -354,7 +354,7 @@ namespace IPSxCore
 
             // Snapshots every public Boolean property after loading, so Reset can restore those
             // values later. Properties of any other type are not captured.
-            Type type = typeof(SystemVariables);
+            System.Type type = typeof(SystemVariables);
             foreach (PropertyInfo property in type.GetProperties())
             {
                 if (property.PropertyType.IsPublic && property.PropertyType.FullName == "System.Boolean")
@@ -368,7 +368,7 @@ namespace IPSxCore
         /// </summary>
         public static void Reset()
         {
-            Type type = typeof(SystemVariables);
+            System.Type type = typeof(SystemVariables);
             foreach (string key in Values.Keys)
             {
                 type.GetProperty(key).SetValue(type, Values[key]);

@@ -102,7 +102,7 @@ namespace IPSxCore
       return null;
     }
 
-    public IEnumerable<Type> GetAllowedChildrenTypes()
+    public IEnumerable<System.Type> GetAllowedChildrenTypes()
     {
       return null;
     }

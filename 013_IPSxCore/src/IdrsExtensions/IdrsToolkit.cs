@@ -1,4 +1,5 @@
 using IDRSNET;
+using Language = IDRSNET.Language;
 using IPSxCore;
 using IPSxCore.Extensions;
 using IPSxCore.iDRS;
