@@ -168,10 +168,10 @@ namespace DrareNo.ODBC
             var connectionString = db.Id;
 
             if (!string.IsNullOrEmpty(_username))
-                connectionString += $"; Uid={_username}";
+                connectionString += $";Uid={_username}";
 
             if (!string.IsNullOrEmpty(_password))
-                connectionString += $"; Pwd={_password}";
+                connectionString += $";Pwd={_password}";
 
             _cnn = new OdbcConnection(connectionString);
             Config.Debug($"Opening connection to: {db.Id}", null);
