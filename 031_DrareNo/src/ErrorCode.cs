@@ -152,6 +152,25 @@ namespace DrareNo
         }
 
         /// <summary>
+        /// The message is the title.
+        /// </summary>
+        public ICException(ErrorCode code, string title)
+            : this(code, title, title)
+        {
+        }
+
+        /// <summary>
+        /// Level first: the message is also the title.
+        /// </summary>
+        public ICException(ErrorLevel level, ErrorCode code, string message)
+            : this(code, message, message)
+        {
+            Level = level;
+        }
+
+        public ErrorLevel Level { get; } = ErrorLevel.Error;
+
+        /// <summary>
         /// The message is the inner exception's.
         /// </summary>
         public ICException(ErrorCode code, string title, System.Exception inner)

@@ -56,6 +56,10 @@ namespace DrareNo
 
         public static void TraceVerbose(string message) => Trace(TraceEventType.Verbose, message);
 
+        public static void TraceVerbose(string format, params object[] args) => Trace(TraceEventType.Verbose, string.Format(format, args));
+
+        public static void TraceVerbose(string message, Exception exception) => Trace(TraceEventType.Verbose, $"{message}{Environment.NewLine}{exception}");
+
         public static void TraceInformation(string message) => Trace(TraceEventType.Information, message);
 
         public static void TraceWarning(string message) => Trace(TraceEventType.Warning, message);

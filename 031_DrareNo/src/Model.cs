@@ -65,6 +65,16 @@ namespace DrareNo
         public string Type { get; set; }
         public string Path { get; set; }
 
+        /// <summary>
+        /// Icon name a browser shows for the item ("Folder", "Category", "File"...).
+        /// </summary>
+        public string Icon { get; set; }
+
+        /// <summary>
+        /// Whether the item may be chosen as a target; category entries are not.
+        /// </summary>
+        public bool Selectable { get; set; } = true;
+
         public override string ToString() => Name;
     }
 
@@ -88,6 +98,7 @@ namespace DrareNo
         public bool Unique { get; set; }
         public bool External { get; set; }
         public bool Dependent { get; set; }
+        public string Language { get; set; }
 
         public bool IsRequired => Required;
         public bool IsForbidden => Forbidden;

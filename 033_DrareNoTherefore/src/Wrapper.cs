@@ -1264,7 +1264,7 @@ namespace DrareNo.Therefore
             return indexFields;
         }
 
-        public override List<ObjectType> GetObjectTypes(string id)
+        public override List<ObjectType> GetObjectTypes(string id = null)
         {
             Logger.TraceVerbose(string.Format("Therefore.Wrapper.GetObjectTypes:: \"{0}\"", id));
             var objectTypes = new List<ObjectType>();

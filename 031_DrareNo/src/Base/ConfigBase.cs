@@ -134,6 +134,17 @@ namespace DrareNo.Base
             Log("ERROR", $"{title}: {message}", exception);
         }
 
+        /// <summary>
+        /// Short forms some connectors use: the text is both title and message.
+        /// </summary>
+        public void Warn(string message) => Warn(ErrorCode.Error, message, message);
+
+        public void Warn(ErrorCode code, string message) => Warn(code, message, message);
+
+        public void Warn(ErrorCode code, string message, Exception exception) => Warn(code, message, exception?.Message ?? message, exception);
+
+        public void Err(ErrorCode code, string message, Exception exception) => Err(code, message, exception?.Message ?? message, exception);
+
         private void Log(string level, string message, Exception exception)
         {
             var line = $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} {level} {message}";

@@ -11,7 +11,10 @@ namespace DrareNo.Base
     {
         public string ProxyHost { get; set; } = "";
         public string ProxyPort { get; set; } = "";
-        public string ProxyBypass { get; set; } = "";
+        /// <summary>
+        /// Whether local addresses bypass the proxy.
+        /// </summary>
+        public bool ProxyBypass { get; set; } = true;
         public string ProxyBypassList { get; set; } = "";
 
         /// <summary>
@@ -41,7 +44,7 @@ namespace DrareNo.Base
                     ProxyPort = value ?? "";
                     return true;
                 case "proxybypass":
-                    ProxyBypass = value ?? "";
+                    ProxyBypass = Tools.CreateLogical(value);
                     return true;
                 case "proxybypasslist":
                     ProxyBypassList = value ?? "";
@@ -75,7 +78,7 @@ namespace DrareNo.Base
             var bypassList = string.IsNullOrEmpty(ProxyBypassList)
                 ? new string[0]
                 : ProxyBypassList.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
-            return Proxy = new WebProxy(new Uri(url), Tools.CreateLogical(ProxyBypass), bypassList)
+            return Proxy = new WebProxy(new Uri(url), ProxyBypass, bypassList)
             {
                 UseDefaultCredentials = true
             };
