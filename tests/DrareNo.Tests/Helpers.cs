@@ -5,7 +5,8 @@ namespace DrareNo.Tests
 {
     static class Helpers
     {
-        public static string Folder => Path.GetDirectoryName(typeof(Api.Output).Assembly.Location);
+        // CodeBase: the test runner may run a shadow copy of the assemblies from elsewhere.
+        public static string Folder => Path.GetDirectoryName(new System.Uri(typeof(Api.Output).Assembly.CodeBase).LocalPath);
 
         public static string NewDir()
         {
