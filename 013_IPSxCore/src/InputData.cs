@@ -13,6 +13,8 @@ namespace IPSxCore
 
         #region Properties
 
+        public InputData(Settings settings) : base(ActivityCategory.Input, ActivityId.InputScan) => _settings = settings;
+
         private InputScanSettings InputScanSettings => _settings as InputScanSettings;
 
         /// <summary>

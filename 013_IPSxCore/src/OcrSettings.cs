@@ -656,7 +656,7 @@ namespace IPSxCore
             }
         else
             {
-            var idrsLanguages = new CIDRSObjArray<Language>();
+            var idrsLanguages = new CIDRSObjArray<IDRSNET.Language>();
             foreach (var language in languages)
                 idrsLanguages.Add((IDRSNET.Language)language);
                 charset = CLngUtils.ComputeCharset(idrsLanguages);

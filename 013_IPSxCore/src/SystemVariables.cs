@@ -25,6 +25,9 @@ namespace IPSxCore
     /// </summary>
     public static class SystemVariables
     {
+        /// <summary>The registry key of the shared (project manager) installation.</summary>
+        private const string ProjectManager = nameof(ProjectManager);
+
         private static string appName, displayAppName, applicationKey;
         private static string stationName, userName;
 

@@ -15,6 +15,13 @@ namespace IPSxCore
         public VariableCollection(IDictionary<string, object> other)
             : base(other ?? new Dictionary<string, object>(), StringComparer.InvariantCultureIgnoreCase) { }
 
+        /// <summary>Copies every value of other into this collection (replacing values of the same name).</summary>
+        public void Add(VariableCollection other)
+        {
+            foreach (var pair in other)
+                this[pair.Key] = pair.Value;
+        }
+
         /// <summary>Sets name.Top, .Left, .Bottom, .Right, .Width and .Height from rect (null rect sets nothing).</summary>
         public void AddRectangle(string name, IpsRect rect)
         {

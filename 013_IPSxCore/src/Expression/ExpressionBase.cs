@@ -169,7 +169,8 @@ namespace IPSxCore.Expression
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        private void Parse()
+        /// <summary>Parses the text (once per change); HasError and Error tell the result.</summary>
+        public void Parse()
         {
             if (_parsed) return;
             _parsed = true;

@@ -87,7 +87,7 @@ namespace IdrsPatch
       return Patch.Type_None;
     }
 
-    public static Patch GetTypeFromValue(string value)
+    public static Patch GetTypeFromValue(this string value)
     {
       if (string.IsNullOrWhiteSpace(value))
         return Patch.Type_None;

@@ -10,7 +10,7 @@ namespace IdrsText
     {
         public static bool HasText(this CPageZone zone, int confidence = 0)
         {
-            if (zone == null || zone.ZoneType == ZoneType.Graphic)
+            if (zone == null || zone.ZoneType == IdrsZone.ZoneType.Graphic)
                 return false;
             CPageZoneText ct = zone as CPageZoneText;
             if (ct == null)

@@ -149,7 +149,7 @@ namespace IPSxCore
         }
 
         /// <summary>Waits until the file exists and can be opened for reading.</summary>
-        public static bool Wait(string path, int timeout)
+        public static bool Wait(string path, int timeout = 30000)
         {
             var end = DateTime.UtcNow.AddMilliseconds(timeout);
             do

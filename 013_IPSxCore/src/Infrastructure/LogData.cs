@@ -56,21 +56,21 @@ namespace IPSxCore
         protected LogData(ActivityCategory activityCategory, ActivityId? activityId, string projectName)
         {
             Time = DateTime.Now;
-            ActivityCategory = activityCategory;
-            ActivityId = activityId;
+            Category = activityCategory;
+            Activity = activityId;
             ProjectName = projectName ?? SystemVariables.ProjectName;
         }
 
         public DateTime Time { get; }
-        public ActivityCategory ActivityCategory { get; }
-        public ActivityId? ActivityId { get; }
+        public ActivityCategory Category { get; }
+        public ActivityId? Activity { get; }
         public string ProjectName { get; }
 
         /// <summary>Time, station, user, project, category and activity label.</summary>
         public virtual string Layout()
         {
-            string activity = ActivityId.HasValue ? string.Empty.ToString(ActivityId.Value) : string.Empty;
-            return $"{Time:yyyy-MM-dd HH:mm:ss.fff}|{SystemVariables.MachineName}|{SystemVariables.UserName}|{ProjectName}|{ActivityCategory}|{activity}";
+            string activity = Activity.HasValue ? string.Empty.ToString(Activity.Value) : string.Empty;
+            return $"{Time:yyyy-MM-dd HH:mm:ss.fff}|{SystemVariables.MachineName}|{SystemVariables.UserName}|{ProjectName}|{Category}|{activity}";
         }
 
         public override string ToString() => Layout();

@@ -25,16 +25,17 @@ namespace IPSxCore.Exceptions
         public string Diagnostic { get; set; }
     }
 
+}
+
+namespace IPSxCore
+{
     /// <summary>A native plug-in DLL failed (load, entry point or call).</summary>
     public class DllException : Exception
     {
         public DllException(string message) : base(message) { }
         public DllException(string message, Exception inner) : base(message, inner) { }
     }
-}
 
-namespace IPSxCore
-{
     /// <summary>Marks a host that reports exceptions to the user.</summary>
     public interface IException { }
 
@@ -93,8 +94,23 @@ namespace IPSxCore
         }
     }
 
-    /// <summary>Holds the option enums (Unit, Location) for `using static`.</summary>
-    public static class Options { }
+    /// <summary>Display options of measures.</summary>
+    public static class Options
+    {
+        /// <summary>Format of a rectangle "x,y-wxh" in unit (arguments x, y, width, height).</summary>
+        public static string GetFormat(Unit unit)
+        {
+            switch (unit)
+            {
+                case Unit.Inch: return "{0:0.00},{1:0.00}-{2:0.00}x{3:0.00} in";
+                case Unit.Centimeter: return "{0:0.00},{1:0.00}-{2:0.00}x{3:0.00} cm";
+                case Unit.Percent:
+                case Unit.HorizontalPercent:
+                case Unit.VerticalPercent: return "{0:0.#},{1:0.#}-{2:0.#}x{3:0.#} %";
+                default: return "{0:0},{1:0}-{2:0}x{3:0} px";
+            }
+        }
+    }
 
     /// <summary>Measuring unit of rulers and zone coordinates.</summary>
     public enum Unit
@@ -213,5 +229,14 @@ namespace IPSxCore
         public static CultureInfo GetUserDefaultCulture() => CultureInfo.CurrentCulture;
 
         public override string ToString() => Name;
+    }
+}
+
+namespace IPSxCore
+{
+    public static class LocalizationExtensions
+    {
+        /// <summary>The text of the resource key in the user's language.</summary>
+        public static string GetString(this string key) => WPFLocalizeExtension.Engine.Babl.GetString(key);
     }
 }

@@ -144,15 +144,6 @@ namespace IPSxCore
             if (stop > start) text.Append(value, start, stop - start);
         }
     }
-}
-
-namespace IPSxCore.iDRS
-{
-    public static class CompressionQualityExtensions
-    {
-        /// <summary>A 0..255 quality byte as the engine's JPEG quality 1..100.</summary>
-        public static int ToCompressionQuality(this byte quality) => Math.Max(1, (int)Math.Round(quality * 100 / 255.0));
-    }
 
     public static class ImageFileFormats
     {
@@ -218,6 +209,15 @@ namespace IPSxCore.iDRS
             }
             return bitmap;
         }
+    }
+}
+
+namespace IPSxCore.iDRS
+{
+    public static class CompressionQualityExtensions
+    {
+        /// <summary>A 0..255 quality byte as the engine's JPEG quality 1..100.</summary>
+        public static int ToCompressionQuality(this byte quality) => Math.Max(1, (int)Math.Round(quality * 100 / 255.0));
     }
 
     /// <summary>
