@@ -28,7 +28,7 @@ namespace TorroVanServer
         private readonly Dictionary<string, DatabaseState> databases = new Dictionary<string, DatabaseState>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, SessionState> sessions = new Dictionary<string, SessionState>();
         private readonly Dictionary<string, UploadState> uploads = new Dictionary<string, UploadState>();
-        private HttpListener listener;
+        private TcpListener listener;
         private Thread loop;
         private int nextId;
 
@@ -147,56 +147,172 @@ namespace TorroVanServer
 
         #region Listener
 
+        /// <summary>
+        /// One HTTP request as read from the connection.
+        /// </summary>
+        private class Request
+        {
+            public string HttpMethod;
+            public string Path;
+            public System.Collections.Specialized.NameValueCollection Headers = new System.Collections.Specialized.NameValueCollection(StringComparer.OrdinalIgnoreCase);
+            public byte[] Body = new byte[0];
+
+            public string ContentType { get { return Headers["Content-Type"]; } }
+
+            public Stream InputStream { get { return new MemoryStream(Body); } }
+
+            public string GetCookie(string name)
+            {
+                string header = Headers["Cookie"];
+                if (header == null) {
+                    return null;
+                }
+                foreach (string pair in header.Split(';')) {
+                    string[] kv = pair.Trim().Split(new[] { '=' }, 2);
+                    if (kv.Length == 2 && kv[0] == name) {
+                        return kv[1];
+                    }
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The answer to a request, written once the request is handled.
+        /// </summary>
+        private class Response
+        {
+            public int StatusCode = 200;
+            public string ContentType;
+            public List<KeyValuePair<string, string>> Headers = new List<KeyValuePair<string, string>>();
+            public byte[] Body = new byte[0];
+        }
+
+        private class Exchange
+        {
+            public Request Request = new Request();
+            public Response Response = new Response();
+        }
+
         public void Start()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            this.BaseUrl = "http://127.0.0.1:" + port + "/";
-            listener = new HttpListener();
-            listener.Prefixes.Add(this.BaseUrl);
+            listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
+            this.BaseUrl = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
             loop = new Thread(Listen) { IsBackground = true, Name = "TorroVanServer" };
             loop.Start();
         }
 
         private void Listen()
         {
-            while (listener.IsListening) {
-                HttpListenerContext context;
+            while (true) {
+                TcpClient client;
                 try {
-                    context = listener.GetContext();
+                    client = listener.AcceptTcpClient();
                 } catch (Exception) {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
+                ThreadPool.QueueUserWorkItem(_ => Serve(client));
             }
         }
 
         public void Dispose()
         {
-            if (listener != null && listener.IsListening) {
+            if (listener != null) {
                 listener.Stop();
-                listener.Close();
+                listener = null;
             }
         }
 
-        private void Handle(HttpListenerContext context)
+        /// <summary>
+        /// Reads one request from the connection, answers it and closes the connection.
+        /// </summary>
+        private void Serve(TcpClient client)
+        {
+            using (client)
+            using (NetworkStream stream = client.GetStream()) {
+                var exchange = new Exchange();
+                Request request = exchange.Request;
+                string[] line = ReadLine(stream).Split(' ');
+                request.HttpMethod = line[0];
+                request.Path = line[1].Split('?')[0];
+                string header;
+                while ((header = ReadLine(stream)).Length > 0) {
+                    int colon = header.IndexOf(':');
+                    request.Headers.Add(header.Substring(0, colon).Trim(), header.Substring(colon + 1).Trim());
+                }
+                if (string.Equals(request.Headers["Expect"], "100-continue", StringComparison.OrdinalIgnoreCase)) {
+                    byte[] goOn = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
+                    stream.Write(goOn, 0, goOn.Length);
+                }
+                var body = new MemoryStream();
+                if (string.Equals(request.Headers["Transfer-Encoding"], "chunked", StringComparison.OrdinalIgnoreCase)) {
+                    int size;
+                    while ((size = Convert.ToInt32(ReadLine(stream).Split(';')[0], 16)) > 0) {
+                        Copy(stream, body, size);
+                        ReadLine(stream);
+                    }
+                    ReadLine(stream);
+                } else if (request.Headers["Content-Length"] != null) {
+                    Copy(stream, body, long.Parse(request.Headers["Content-Length"]));
+                }
+                request.Body = body.ToArray();
+
+                Handle(exchange);
+
+                Response response = exchange.Response;
+                var head = new StringBuilder();
+                head.Append("HTTP/1.1 ").Append(response.StatusCode).Append(' ').Append(((HttpStatusCode)response.StatusCode).ToString()).Append("\r\n");
+                if (response.ContentType != null) {
+                    head.Append("Content-Type: ").Append(response.ContentType).Append("\r\n");
+                }
+                foreach (var h in response.Headers) {
+                    head.Append(h.Key).Append(": ").Append(h.Value).Append("\r\n");
+                }
+                head.Append("Content-Length: ").Append(response.Body.Length).Append("\r\n");
+                head.Append("Connection: close\r\n\r\n");
+                byte[] headBytes = Encoding.UTF8.GetBytes(head.ToString());
+                stream.Write(headBytes, 0, headBytes.Length);
+                stream.Write(response.Body, 0, response.Body.Length);
+                stream.Flush();
+            }
+        }
+
+        private static string ReadLine(Stream stream)
+        {
+            var bytes = new List<byte>();
+            int b;
+            while ((b = stream.ReadByte()) >= 0 && b != '\n') {
+                if (b != '\r') {
+                    bytes.Add((byte)b);
+                }
+            }
+            return Encoding.UTF8.GetString(bytes.ToArray());
+        }
+
+        private static void Copy(Stream input, Stream output, long count)
+        {
+            byte[] buffer = new byte[8192];
+            while (count > 0) {
+                int n = input.Read(buffer, 0, (int)Math.Min(buffer.Length, count));
+                if (n <= 0) {
+                    throw new IOException("Connection closed in the middle of a request body");
+                }
+                output.Write(buffer, 0, n);
+                count -= n;
+            }
+        }
+
+        private void Handle(Exchange context)
         {
             try {
-                try {
-                    Dispatch(context);
-                } catch (ServerError e) {
-                    WriteJson(context.Response, e.Status, new JObject { ["nature"] = e.Nature, ["message"] = e.Message, ["details"] = "" });
-                } catch (JsonException e) {
-                    WriteJson(context.Response, 400, new JObject { ["nature"] = "USER", ["message"] = "Invalid message: " + e.Message, ["details"] = "" });
-                }
+                Dispatch(context);
+            } catch (ServerError e) {
+                WriteJson(context.Response, e.Status, new JObject { ["nature"] = e.Nature, ["message"] = e.Message, ["details"] = "" });
+            } catch (JsonException e) {
+                WriteJson(context.Response, 400, new JObject { ["nature"] = "USER", ["message"] = "Invalid message: " + e.Message, ["details"] = "" });
             } catch (Exception e) {
-                try {
-                    WriteJson(context.Response, 500, new JObject { ["nature"] = "SYSTEM", ["message"] = e.Message, ["details"] = e.ToString() });
-                } catch (Exception) {
-                }
+                WriteJson(context.Response, 500, new JObject { ["nature"] = "SYSTEM", ["message"] = e.Message, ["details"] = e.ToString() });
             }
         }
 
@@ -206,10 +322,10 @@ namespace TorroVanServer
 
         private static readonly Regex DatabaseRoute = new Regex(@"^/database/code\(([^)/]*)\)(/.*)?$");
 
-        private void Dispatch(HttpListenerContext context)
+        private void Dispatch(Exchange context)
         {
-            HttpListenerRequest request = context.Request;
-            string path = request.Url.AbsolutePath;
+            Request request = context.Request;
+            string path = request.Path;
             if (!path.StartsWith(RestPrefix)) {
                 throw new ServerError(404, "USER", "No such route: " + path);
             }
@@ -232,7 +348,7 @@ namespace TorroVanServer
             SessionState session = GetSession(request);
             if (method == "POST" && path == "/server/logout") {
                 lock (sync) {
-                    sessions.Remove(request.Cookies[SessionCookie].Value);
+                    sessions.Remove(request.GetCookie(SessionCookie));
                 }
                 WriteEmpty(context.Response, 204);
                 return;
@@ -259,9 +375,9 @@ namespace TorroVanServer
 
         private static readonly Regex CodeRoute = new Regex(@"^/(\w+)/code\(([^)/]*)\)(/.*)?$");
 
-        private void DispatchDatabase(HttpListenerContext context, string method, string rest, DatabaseState db, SessionState session)
+        private void DispatchDatabase(Exchange context, string method, string rest, DatabaseState db, SessionState session)
         {
-            HttpListenerResponse response = context.Response;
+            Response response = context.Response;
             if (rest == "" && method == "GET") {
                 var languages = new JArray(db.Languages.Select((l, i) => new JObject { ["language"] = l, ["required"] = i == 0 }));
                 WriteJson(response, 200, new JObject { ["code"] = Code(db.Code), ["languages"] = languages });
@@ -358,7 +474,7 @@ namespace TorroVanServer
 
         #region Log-in
 
-        private void Login(HttpListenerContext context)
+        private void Login(Exchange context)
         {
             JObject login = JObject.Parse(ReadText(context.Request));
             string dbCode = (string)login.SelectToken("database.code");
@@ -375,17 +491,17 @@ namespace TorroVanServer
                 }
                 string id = Guid.NewGuid().ToString("N");
                 sessions[id] = new SessionState { Database = db.Code, Login = user.Login };
-                context.Response.AppendCookie(new Cookie(SessionCookie, id, "/"));
+                context.Response.Headers.Add(new KeyValuePair<string, string>("Set-Cookie", SessionCookie + "=" + id + "; Path=/"));
             }
             WriteEmpty(context.Response, 204);
         }
 
-        private SessionState GetSession(HttpListenerRequest request)
+        private SessionState GetSession(Request request)
         {
-            Cookie cookie = request.Cookies[SessionCookie];
+            string cookie = request.GetCookie(SessionCookie);
             lock (sync) {
                 SessionState session;
-                if (cookie == null || !sessions.TryGetValue(cookie.Value, out session)) {
+                if (cookie == null || !sessions.TryGetValue(cookie, out session)) {
                     throw new ServerError(401, "SECURITY", "No session: log in first");
                 }
                 return session;
@@ -396,9 +512,9 @@ namespace TorroVanServer
 
         #region Large file upload
 
-        private void CreateUpload(HttpListenerContext context)
+        private void CreateUpload(Exchange context)
         {
-            HttpListenerRequest request = context.Request;
+            Request request = context.Request;
             var upload = new UploadState();
             string length = request.Headers["Upload-Length"];
             if (length != null) {
@@ -418,11 +534,11 @@ namespace TorroVanServer
                 id = "U" + (++nextId);
                 uploads[id] = upload;
             }
-            context.Response.Headers["Location"] = RestPrefix + "/largeupload/" + id;
+            context.Response.Headers.Add(new KeyValuePair<string, string>("Location", RestPrefix + "/largeupload/" + id));
             WriteEmpty(context.Response, 201);
         }
 
-        private void AppendUpload(HttpListenerContext context, string id)
+        private void AppendUpload(Exchange context, string id)
         {
             UploadState upload;
             lock (sync) {
@@ -439,7 +555,7 @@ namespace TorroVanServer
                 if (upload.Length.HasValue && upload.Content.Length > upload.Length.Value) {
                     throw new ServerError(400, "USER", "More data than the announced upload length");
                 }
-                context.Response.Headers["Upload-Offset"] = upload.Content.Length.ToString();
+                context.Response.Headers.Add(new KeyValuePair<string, string>("Upload-Offset", upload.Content.Length.ToString()));
             }
             WriteEmpty(context.Response, 204);
         }
@@ -448,7 +564,7 @@ namespace TorroVanServer
 
         #region Objects
 
-        private ObjectState CreateObject(HttpListenerRequest request, DatabaseState db, SessionState session)
+        private ObjectState CreateObject(Request request, DatabaseState db, SessionState session)
         {
             JObject message;
             Dictionary<string, Part> parts = null;
@@ -689,7 +805,7 @@ namespace TorroVanServer
             public byte[] Content;
         }
 
-        private static Dictionary<string, Part> ReadMultipart(HttpListenerRequest request)
+        private static Dictionary<string, Part> ReadMultipart(Request request)
         {
             string boundary = Regex.Match(request.ContentType, "boundary=\"?([^\";]+)").Groups[1].Value;
             byte[] body;
@@ -728,7 +844,7 @@ namespace TorroVanServer
             return parts;
         }
 
-        private static string ReadText(HttpListenerRequest request)
+        private static string ReadText(Request request)
         {
             using (var reader = new StreamReader(request.InputStream, Encoding.UTF8)) {
                 return reader.ReadToEnd();
@@ -740,31 +856,24 @@ namespace TorroVanServer
             return new JObject { ["code"] = code };
         }
 
-        private static void WriteJson(HttpListenerResponse response, int status, JToken body)
+        private static void WriteJson(Response response, int status, JToken body)
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(body.ToString(Formatting.None));
             response.StatusCode = status;
             response.ContentType = "application/json; charset=utf-8";
-            response.ContentLength64 = bytes.Length;
-            response.OutputStream.Write(bytes, 0, bytes.Length);
-            response.Close();
+            response.Body = Encoding.UTF8.GetBytes(body.ToString(Formatting.None));
         }
 
-        private static void WriteEmpty(HttpListenerResponse response, int status)
+        private static void WriteEmpty(Response response, int status)
         {
             response.StatusCode = status;
-            response.ContentLength64 = 0;
-            response.Close();
         }
 
-        private static void WriteFile(HttpListenerResponse response, VersionState v)
+        private static void WriteFile(Response response, VersionState v)
         {
             response.StatusCode = 200;
             response.ContentType = v.MimeType;
-            response.Headers["Content-Disposition"] = "attachment; filename=\"" + v.FileName + "\"";
-            response.ContentLength64 = v.Content.Length;
-            response.OutputStream.Write(v.Content, 0, v.Content.Length);
-            response.Close();
+            response.Headers.Add(new KeyValuePair<string, string>("Content-Disposition", "attachment; filename=\"" + v.FileName + "\""));
+            response.Body = v.Content;
         }
 
         #endregion
