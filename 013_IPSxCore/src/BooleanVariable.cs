@@ -20,7 +20,7 @@ namespace IPSxCore
         public BooleanVariable(string name, string category, string description) : base(name, category, description)
         { }
 
-        public BooleanVariable(string name, string category, string description, bool isHidden) : base(name, category, description, isHidden)
+        public BooleanVariable(string name, string category, string description, bool readOnly) : base(name, category, description, readOnly)
         { }
 
         /// <summary>
