@@ -3,6 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using Protocol = DrareNo.FTP.ConnectionType;
 
 namespace DrareNo.FTP
 {

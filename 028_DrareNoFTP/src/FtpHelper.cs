@@ -17,6 +17,7 @@ using Renci.SshNet.Sftp;
 using WinSCP;
 using ICLogger = DrareNo.General.Logger;
 using PrivateKeyFile = Renci.SshNet.PrivateKeyFile;
+using Session = WinSCP.Session;
 
 namespace DrareNo.FTP
 {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using DrareNo.Base;
 using Renci.SshNet;
+using Protocol = DrareNo.FTP.ConnectionType;
 
 namespace DrareNo.FTP
 {
@@ -233,7 +234,7 @@ namespace DrareNo.FTP
 
                 result += "<config target=\"DrareNo.FTP.dll\">";
                 result += "<connection ";
-                result += $"protocol=\"{_protocol}\" ";
+                result += $"protocol=\"{(int) _protocol}\" ";
                 result += $"server=\"{_host}\" ";
                 result += $"port=\"{_port}\" ";
                 result += $"username=\"{_username}\" ";
