@@ -19,7 +19,8 @@ namespace DrareNo.Tests
         public static string WriteConfig(string dir, string name, string xml)
         {
             var path = Path.Combine(dir, name);
-            File.WriteAllText(path, xml, Encoding.Unicode);
+            // With the declaration and in UTF-16, as the host writes it.
+            File.WriteAllText(path, "<?xml version=\"1.0\" encoding=\"utf-16\"?>" + xml, Encoding.Unicode);
             return path;
         }
 
