@@ -122,7 +122,7 @@ namespace IManage
         string ID { get; }
         string Name { get; }
         bool SubClassRequired { get; }
-        /// <summary>The attribute ids a document of this class must have.</summary>
+        /// <summary>The attribute ids (numbers) a document of this class must have.</summary>
         IEnumerable RequiredFields { get; }
         IManDocumentClasses GetSubClasses(string pattern, imSearchAttributeType type, bool returnAll);
     }

@@ -39,7 +39,7 @@ namespace IManage
         public string Name => _item.Name;
         public bool SubClassRequired => _item.GetBool("subRequired");
         public IEnumerable RequiredFields => (_item.Get("required") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
-            .Select(s => (imProfileAttributeID)int.Parse(s)).ToList();
+            .Select(int.Parse).ToList();
         public IManDocumentClasses GetSubClasses(string pattern, imSearchAttributeType type, bool returnAll) => _db.Classes(_item.Id, pattern);
     }
 
@@ -120,7 +120,6 @@ namespace IManage
             var docs = Store.OfKind("document").Where(d => p.MatchesProfile(d, id =>
             {
                 if (id == (int)imProfileAttributeID.imProfileDocNum) return d.Id;
-                if (id == (int)imProfileAttributeID.imProfileContainerID) return null;
                 return d.Get("a:" + id);
             }));
             foreach (var c in p.Profile.Where(x => x.id == (int)imProfileAttributeID.imProfileContainerID).ToList())

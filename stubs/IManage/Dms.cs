@@ -236,7 +236,8 @@ namespace IManage
         internal bool MatchesProfile(StoreItem item, Func<int, string> value = null)
         {
             value = value ?? (id => item.Get("a:" + id));
-            return _profile.All(p => Like(value(p.id), p.value));
+            // The container is no profile value: the database filters on it by the folder tree.
+            return _profile.Where(p => p.id != (int)imProfileAttributeID.imProfileContainerID).All(p => Like(value(p.id), p.value));
         }
 
         internal bool MatchesFolder(StoreItem item, Database db) => _folder.All(f =>
