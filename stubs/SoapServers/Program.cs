@@ -1,0 +1,30 @@
+// Starts one of the SOAP stand-ins from the command line: SoapServers <service> [port].
+using System;
+
+namespace SoapServers
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            var port = args.Length > 1 ? int.Parse(args[1]) : 0;
+            SoapServer server;
+            switch (args.Length > 0 ? args[0].ToLowerInvariant() : "")
+            {
+                case "easydocuments":
+                    var documents = new DocumentsServer(port);
+                    documents.AddUser("demo", "scanner", "secret");
+                    documents.AddFileType("Invoice", "number:Number:string", "date:Date:date");
+                    server = documents;
+                    break;
+                default:
+                    Console.Error.WriteLine("usage: SoapServers easydocuments|actanova|cmis|contentserver [port]");
+                    return 2;
+            }
+            Console.WriteLine(server.BaseUrl);
+            Console.ReadLine();
+            server.Dispose();
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,150 @@
+// Stand-in plumbing for the SOAP servers the ActaNova, EasyDocuments, CMIS and ContentServer
+// connectors talk to, which cannot be had here: an HTTP listener on 127.0.0.1 (free port) that
+// reads SOAP 1.1/1.2 envelopes (text encoding) and hands the first body element to the service.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+
+namespace SoapServers
+{
+    /// <summary>
+    /// A SOAP fault the service answers with.
+    /// </summary>
+    public class SoapFault : Exception
+    {
+        public string Code { get; }
+
+        public SoapFault(string code, string message) : base(message)
+        {
+            Code = code;
+        }
+    }
+
+    public abstract class SoapServer : IDisposable
+    {
+        public static readonly XNamespace Soap11 = "http://schemas.xmlsoap.org/soap/envelope/";
+        public static readonly XNamespace Soap12 = "http://www.w3.org/2003/05/soap-envelope";
+
+        protected readonly object Sync = new object();
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly Thread _loop;
+
+        /// <summary>
+        /// Address of the server, ending in a slash.
+        /// </summary>
+        public string BaseUrl { get; }
+
+        protected SoapServer(int port = 0)
+        {
+            if (port == 0)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            BaseUrl = $"http://127.0.0.1:{port}/";
+            _listener.Prefixes.Add(BaseUrl);
+            _listener.Start();
+            _loop = new Thread(Loop) { IsBackground = true };
+            _loop.Start();
+        }
+
+        private void Loop()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = _listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                ThreadPool.QueueUserWorkItem(_ => Serve(context));
+            }
+        }
+
+        private void Serve(HttpListenerContext context)
+        {
+            var envelopeNs = Soap11;
+            XElement answer;
+            var status = 200;
+            try
+            {
+                XDocument request;
+                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                {
+                    request = XDocument.Parse(reader.ReadToEnd());
+                }
+                envelopeNs = request.Root.Name.Namespace;
+                var header = request.Root.Element(envelopeNs + "Header");
+                var body = request.Root.Element(envelopeNs + "Body").Elements().First();
+                var path = context.Request.Url.AbsolutePath.Trim('/');
+                XElement result;
+                lock (Sync)
+                {
+                    result = Handle(path, body, header, context);
+                }
+                answer = new XElement(envelopeNs + "Envelope", new XElement(envelopeNs + "Body", result));
+            }
+            catch (Exception e)
+            {
+                status = 500;
+                var code = (e as SoapFault)?.Code ?? "Server";
+                answer = envelopeNs == Soap12
+                    ? new XElement(envelopeNs + "Envelope", new XElement(envelopeNs + "Body", new XElement(envelopeNs + "Fault",
+                        new XElement(envelopeNs + "Code", new XElement(envelopeNs + "Value", "soap:Receiver"),
+                            new XElement(envelopeNs + "Subcode", new XElement(envelopeNs + "Value", code))),
+                        new XElement(envelopeNs + "Reason", new XElement(envelopeNs + "Text", new XAttribute(XNamespace.Xml + "lang", "en"), e.Message)))))
+                    : new XElement(envelopeNs + "Envelope", new XElement(envelopeNs + "Body", new XElement(envelopeNs + "Fault",
+                        new XElement("faultcode", "soap:" + code), new XElement("faultstring", e.Message))));
+                answer.SetAttributeValue(XNamespace.Xmlns + "soap", envelopeNs.NamespaceName);
+            }
+            try
+            {
+                var bytes = new UTF8Encoding(false).GetBytes(answer.ToString(SaveOptions.DisableFormatting));
+                context.Response.StatusCode = status;
+                context.Response.ContentType = (envelopeNs == Soap12 ? "application/soap+xml" : "text/xml") + "; charset=utf-8";
+                context.Response.ContentLength64 = bytes.Length;
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+            catch (Exception)
+            {
+                // The client went away.
+            }
+        }
+
+        /// <summary>
+        /// Answers one operation: <paramref name="request"/> is the first element of the body, the
+        /// result is the element to put in the answer's body.
+        /// </summary>
+        protected abstract XElement Handle(string path, XElement request, XElement header, HttpListenerContext context);
+
+        /// <summary>
+        /// Text of a child element by local name, null when absent.
+        /// </summary>
+        protected static string Value(XElement parent, string name)
+        {
+            return parent?.Elements().FirstOrDefault(e => e.Name.LocalName == name)?.Value;
+        }
+
+        protected static XElement Child(XElement parent, string name)
+        {
+            return parent?.Elements().FirstOrDefault(e => e.Name.LocalName == name);
+        }
+
+        public void Dispose()
+        {
+            _listener.Close();
+        }
+    }
+}
