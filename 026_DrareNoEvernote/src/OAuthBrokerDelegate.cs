@@ -8,7 +8,7 @@ namespace DrareNo.Evernote
     /// How a user authorizes this application at Evernote (OAuth 1.0): a temporary token for the
     /// application key, the user's sign-in and approval on the service's sign-in page, which
     /// sends the verifier to the callback, then the exchange for the access token. The answer is
-    /// the token string the broker keeps ("oauth_token=...&amp;edam_noteStoreUrl=...").
+    /// the token string the broker keeps ("oauth_token=...&amp;evernoteurl=...").
     /// </summary>
     internal class OAuthBrokerDelegate : OAuthBrokerDelegateBase
     {
@@ -39,19 +39,25 @@ namespace DrareNo.Evernote
             if (string.IsNullOrEmpty(verifier))
                 throw new ICException(ErrorCode.OAuthError, "Authorization denied", $"{user} did not authorize the application");
 
+            string response;
             try
             {
-                return SignIn.GetAccessToken(ServiceUrl, AppKey, AppSecret, temporaryToken, verifier);
+                response = SignIn.GetAccessToken(ServiceUrl, AppKey, AppSecret, temporaryToken, verifier);
             }
             catch (UnauthorizedAccessException e)
             {
                 throw new ICException(ErrorCode.OAuthError, "Authorization denied", e.Message, e);
             }
+            // The note store address is kept as "evernoteurl", the part the wrapper reads.
+            var noteStoreUrl = GetValue(response, "edam_noteStoreUrl");
+            return $"{response}&evernoteurl={Uri.EscapeDataString(noteStoreUrl ?? "")}";
         }
 
-        private static string GetQueryValue(Uri uri, string name)
+        private static string GetQueryValue(Uri uri, string name) => GetValue(uri.Query.TrimStart('?'), name);
+
+        private static string GetValue(string query, string name)
         {
-            foreach (var part in uri.Query.TrimStart('?').Split('&'))
+            foreach (var part in query.Split('&'))
             {
                 var index = part.IndexOf('=');
                 if (index > 0 && part.Substring(0, index) == name)
