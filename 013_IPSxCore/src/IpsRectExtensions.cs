@@ -41,7 +41,7 @@ namespace IPSxCore
         public static int GetWidth(this IpsRect rect) { return rect.Right - rect.Left; }
         public static int GetHeight(this IpsRect rect) { return rect.Bottom - rect.Top; }
 
-        public static bool AreClose(this IpsRect rect, int width, int height, int tolerance) { return width.AreClose(rect.GetWidth(), tolerance) && height.AreClose(rect.GetHeight(), tolerance); }
+        public static bool AreClose(this IpsRect rect, int width, int height, int tolerance) { return IPSxCore.Extensions.Values.AreClose(width, rect.GetWidth(), tolerance) && IPSxCore.Extensions.Values.AreClose(height, rect.GetHeight(), tolerance); }
         /// <summary>
         /// The tolerance argument is not used; edges that only touch do not count as intersecting,
         /// because the comparisons are strict.

@@ -14,7 +14,8 @@ namespace IPSxCore
 
 
   using IDRSNET;
-  using IDRSNET.Page;
+  using IdrsPage;
+  using IdrsRect;
 
   using Extensions;
 
@@ -629,9 +630,9 @@ namespace IPSxCore
         if (page == null)
           return null;
 
-        var width = page.Width;
-        var heights = page.Height;
-        var resolution = page.Resolution;
+        var width = (int)page.Width;
+        var heights = (int)page.Height;
+        var resolution = (int)page.Resolution;
 
         var k = 0;
         var zones = page.PageContent.GetZonesInOrder();

@@ -149,6 +149,29 @@ namespace IPSxCore.Expression
             }
         }
 
+        /// <summary>
+        /// Adds to blobs the names of the blobs the expression reads through Blob(...), e.g.
+        /// "Keyword" for Blob(Keyword.Top); names already listed are not repeated.
+        /// </summary>
+        public void GetBlobs(ref List<string> blobs)
+        {
+            Parse();
+            if (_root == null) return;
+            var found = blobs ?? (blobs = new List<string>());
+            _root.Visit(node =>
+            {
+                if (node.Operator != Operators.Function || !node.Name.Equals("Blob", StringComparison.InvariantCultureIgnoreCase))
+                    return;
+                foreach (var argument in node.Children)
+                {
+                    if (argument.Operator != Operators.Variable) continue;
+                    int dot = argument.Name.LastIndexOf('.');
+                    string name = dot > 0 ? argument.Name.Substring(0, dot) : argument.Name;
+                    if (!found.Contains(name)) found.Add(name);
+                }
+            });
+        }
+
         /// <summary>Writes the expression as the text of an element named name.</summary>
         public void Write(XmlWriter xml, string name)
         {
@@ -570,6 +593,12 @@ namespace IPSxCore.Expression
             public List<Node> Children { get; }
             public object Value { get; set; }
             public string Name { get; set; }
+
+            public void Visit(Action<Node> action)
+            {
+                action(this);
+                foreach (var child in Children) child.Visit(action);
+            }
 
             public object Evaluate(Scope scope)
             {

@@ -105,7 +105,7 @@ namespace IdrsZone
                                         if (textElement.Style.FontStyle != null)
                                         {
                                             blob.Font = textElement.Style.FontStyle.PageFont.FontFamilyName;
-                                            blob.FontSize = textElement.Style.FontStyle.FontSize;
+                                            blob.FontSize = (int)textElement.Style.FontStyle.FontSize;
                                         }
                                         switch (textElement.Style.TextDirection)
                                         {
