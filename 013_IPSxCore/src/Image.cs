@@ -80,7 +80,7 @@ namespace IPSxCore
         {
         }
 
-        public Image(string path, ImageType type, ImageSide side) : base(path, ItemType.Image)
+        public Image(string path, ImageType type = ImageType.None, ImageSide side = default) : base(path, ItemType.Image)
         {
             // With no type given, a custom link with an extension takes its type from the file's
             // bit depth.
