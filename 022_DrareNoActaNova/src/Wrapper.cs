@@ -260,7 +260,7 @@ namespace DrareNo.ActaNova
             };
         }
             
-        public override List<ObjectType> GetObjectTypes(string id)
+        public override List<ObjectType> GetObjectTypes(string id = null)
         {
             Logger.TraceVerbose(String.Format("ActaNova.Wrapper.GetObjectTypes:: \"{0}\"", id));
             if (!Prepare()) return new List<ObjectType>();

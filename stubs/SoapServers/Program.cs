@@ -17,6 +17,11 @@ namespace SoapServers
                     documents.AddFileType("Invoice", "number:Number:string", "date:Date:date");
                     server = documents;
                     break;
+                case "actanova":
+                    var scan = new ScanProcessServer(port);
+                    scan.AddUser("scanner", "secret", "post:Post office", "finance:Finance");
+                    server = scan;
+                    break;
                 default:
                     Console.Error.WriteLine("usage: SoapServers easydocuments|actanova|cmis|contentserver [port]");
                     return 2;

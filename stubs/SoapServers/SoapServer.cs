@@ -85,6 +85,7 @@ namespace SoapServers
                     request = XDocument.Parse(reader.ReadToEnd());
                 }
                 envelopeNs = request.Root.Name.Namespace;
+                if (Environment.GetEnvironmentVariable("SOAP_DUMP") != null) File.AppendAllText(Environment.GetEnvironmentVariable("SOAP_DUMP"), request + "\n");
                 var header = request.Root.Element(envelopeNs + "Header");
                 var body = request.Root.Element(envelopeNs + "Body").Elements().First();
                 var path = context.Request.Url.AbsolutePath.Trim('/');
