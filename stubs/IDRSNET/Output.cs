@@ -1,7 +1,7 @@
 // Stand-in for the outside OCR/imaging SDK "IDRSNET": document output (PDF, XPS, RTF, DOCX)
 // parameters as plain data, and the document writer. With no recognized text here, the writer
-// puts each page image on a page of its own; PDF is written with PDFsharp, the other formats
-// are refused.
+// puts each page image on a page of its own: PDF with PDFsharp, DOCX with DocumentFormat.OpenXml,
+// RTF as text; XPS (a WPF format) is refused.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -296,10 +296,14 @@ namespace IDRSNET
 
         public void Save(string path, CDocumentOutputParameters parameters, IEnumerable<CDocumentOutputPage> pages)
         {
-            var pdf = parameters as CPdfOutputParameters;
-            if (pdf == null)
+            if (parameters is CPdfOutputParameters)
+                PdfOutput.Write(path, (CPdfOutputParameters)parameters, pages);
+            else if (parameters is CRtfOutputParameters)
+                WordOutput.WriteRtf(path, pages);
+            else if (parameters is CDocxOutputParameters)
+                WordOutput.WriteDocx(path, pages);
+            else
                 throw new CIDRSException(0x300, "Output format " + parameters?.GetType().Name + " cannot be written by this engine");
-            PdfOutput.Write(path, pdf, pages);
         }
     }
 }
