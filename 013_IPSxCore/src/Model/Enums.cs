@@ -88,3 +88,17 @@ namespace IPSxCore
         Focus
     }
 }
+
+namespace IPSxCore
+{
+    /// <summary>
+    /// Quarter turns of an image, in the order of System.Windows.Media.Imaging.Rotation.
+    /// </summary>
+    public enum Orientation
+    {
+        Degree0,
+        Degree90,
+        Degree180,
+        Degree270
+    }
+}

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Media;
 
 namespace IPSxCore
@@ -193,6 +194,8 @@ namespace IPSxCore
         }
 
         public IList Children => this;
+
+        public T[] ToArray() => Items.ToArray();
 
         public virtual string DisplayName
         {

@@ -61,7 +61,7 @@ namespace IPSxCore
         /// </summary>
         public ScanningContext ScanningContext
         {
-            get => _scanningContext ?? Node.CurrentScanningContext ?? Node.GetContext(0);
+            get => _scanningContext;
             set
             {
                 _scanningContext = value;
@@ -82,7 +82,7 @@ namespace IPSxCore
             set { }
         }
 
-        public bool IsAttached => Node.RealParent != null;
+        public bool IsAttached => Node.IsAttached;
 
         public virtual string PathOnDisk => null;
 

@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Media.Imaging;
+
+namespace IPSxCore
+{
+    /// <summary>
+    /// Operations on several nodes at once (undoable changes call them twice to undo, so each one
+    /// undoes itself when run again on the same list).
+    /// </summary>
+    public partial class Node
+    {
+        internal const uint DropMarkFlag = 0x10000;
+        internal const uint AttachedFlag = 0x20000;
+
+        /// <summary>
+        /// A placeholder shown where dragged nodes would be dropped.
+        /// </summary>
+        public bool IsDropMark
+        {
+            get => GetBoolean(DropMarkFlag);
+            set => SetBoolean(DropMarkFlag, value);
+        }
+
+        /// <summary>
+        /// A page attached to the page before it (they are exported as one).
+        /// </summary>
+        public bool IsAttached
+        {
+            get => GetBoolean(AttachedFlag);
+            set => SetBoolean(AttachedFlag, value);
+        }
+
+        /// <summary>
+        /// The front side of a page.
+        /// </summary>
+        public Side Front => (Item as Page)?.Front;
+
+        public void SetImageType(ImageType type) => ImageType = type;
+
+        /// <summary>
+        /// Takes the node out of its parent.
+        /// </summary>
+        public void Detatch() => _parent?.Detatch(this);
+
+        /// <summary>
+        /// Takes the node out of the tree; with <paramref name="deleteFiles"/> the files of its
+        /// images go too.
+        /// </summary>
+        public void Delete(bool deleteFiles)
+        {
+            if (deleteFiles)
+            {
+                foreach (var node in Descendants())
+                {
+                    if (!(node.LoadedItem is ExternalFile file) || file.IsSample || !file.HasPath)
+                        continue;
+                    file.Free();
+                    FileIO.TryDelete(file.Link);
+                }
+            }
+            Delete();
+        }
+
+        /// <summary>
+        /// Identifier of the node for the activity log: the Guids of its items from the root down.
+        /// </summary>
+        public string ToPathId()
+        {
+            var ids = new List<string>();
+            for (var node = this; node != null; node = node._parent)
+                ids.Insert(0, node.Id.ToString("N"));
+            return string.Join("/", ids);
+        }
+
+        /// <summary>
+        /// Turns the images of the node (the node itself, or the images of a page, document...)
+        /// by a number of degrees; the turn is applied to the pixels when the image is processed.
+        /// </summary>
+        public void RotateStream(int degree)
+        {
+            foreach (var node in Descendants().Where(n => n.Type == ItemType.Image))
+                node.OrientationInDegrees += degree;
+        }
+
+        private static void Exchange(Node a, Node b)
+        {
+            if (a == null || b == null || a == b)
+                return;
+            var parentA = a._parent;
+            var parentB = b._parent;
+            var indexA = parentA?.GetLocationOf(a) ?? -1;
+            var indexB = parentB?.GetLocationOf(b) ?? -1;
+            if (parentA == null || parentB == null)
+                return;
+            if (parentA == parentB)
+            {
+                var first = Math.Min(indexA, indexB);
+                var second = Math.Max(indexA, indexB);
+                parentA.Children.Move(second, first);
+                parentA.Children.Move(first + 1, second);
+                return;
+            }
+            parentA.Detatch(a);
+            parentB.Detatch(b);
+            parentA.Insert(indexA, b);
+            parentB.Insert(indexB, a);
+        }
+
+        /// <summary>
+        /// Exchanges the places of the nodes two by two.
+        /// </summary>
+        public static void Swap(List<Node> nodes)
+        {
+            for (var i = 0; i + 1 < nodes.Count; i += 2)
+                Exchange(nodes[i], nodes[i + 1]);
+        }
+
+        /// <summary>
+        /// Exchanges the images of the pages two by two (the pages and their fields stay).
+        /// </summary>
+        public static void SwapPages(List<Node> nodes)
+        {
+            for (var i = 0; i + 1 < nodes.Count; i += 2)
+            {
+                var a = nodes[i];
+                var b = nodes[i + 1];
+                var imagesA = a.HasChildren() ? a.Children.ToArray() : new Node[0];
+                var imagesB = b.HasChildren() ? b.Children.ToArray() : new Node[0];
+                a.Add(imagesB);
+                b.Add(imagesA);
+            }
+        }
+
+        /// <summary>
+        /// Makes the front images of each page rear ones and the reverse.
+        /// </summary>
+        public static void SwapSides(List<Node> nodes)
+        {
+            foreach (var page in nodes)
+            {
+                if (!page.HasChildren())
+                    continue;
+                foreach (var image in page.Children.Where(n => n.Type == ItemType.Image))
+                    image.Side = image.Side == ImageSide.Rear ? ImageSide.Front : ImageSide.Rear;
+                if (page.Item is Page item)
+                {
+                    var front = new Side();
+                    front.Copy(item.Front);
+                    item.Front.Copy(item.Rear);
+                    item.Rear.Copy(front);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Puts the nodes, in the order of the list, in the places they hold; the list then holds
+        /// their former order, so sorting again on it puts them back.
+        /// </summary>
+        public static void Sort(List<Node> nodes)
+        {
+            var slots = nodes.Where(n => n._parent != null)
+                .GroupBy(n => n._parent)
+                .SelectMany(g => g.Select(n => g.Key.GetLocationOf(n)).OrderBy(i => i).Select(i => Tuple.Create(g.Key, i)))
+                .ToList();
+            var former = slots.Select(s => s.Item1.Children[s.Item2]).ToList();
+            var placed = nodes.Where(n => n._parent != null).GroupBy(n => n._parent).SelectMany(g => g).ToList();
+            foreach (var node in placed)
+                node._parent.Detatch(node);
+            for (var i = 0; i < placed.Count; i++)
+                slots[i].Item1.Insert(slots[i].Item2, placed[i]);
+            nodes.Clear();
+            nodes.AddRange(former);
+        }
+
+        /// <summary>
+        /// Attaches each page to the page before it.
+        /// </summary>
+        public static void AttachPages(List<Node> nodes)
+        {
+            foreach (var node in nodes)
+                node.IsAttached = true;
+        }
+
+        public static void DetachPages(List<Node> nodes)
+        {
+            foreach (var node in nodes)
+                node.IsAttached = false;
+        }
+    }
+}

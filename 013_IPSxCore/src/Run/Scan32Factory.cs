@@ -1,0 +1,201 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Pipes;
+using System.Text;
+using Newtonsoft.Json;
+
+namespace IPSxCore
+{
+    /// <summary>
+    /// Scanner input through the 32-bit scan helper (IPSxScan.exe): a 32-bit native scan plug-in
+    /// cannot be loaded in this process, so the helper loads it and sends the scanned images over
+    /// a named pipe ("IPS11Twain-" or "IPS11Isis-" followed by the process hash).
+    /// </summary>
+    public class Scan32Factory : PluginFactory
+    {
+        public Scan32Factory(string name)
+        {
+            Description = new PluginDescription("Input", name, name, "Scanner through the 32-bit scan helper", 1, 0);
+            SourceType = name.IndexOf("Isis", StringComparison.InvariantCultureIgnoreCase) >= 0 ? "isis" : "twain";
+        }
+
+        /// <summary>
+        /// Driver kind the helper loads ("twain" or "isis").
+        /// </summary>
+        public string SourceType { get; }
+
+        public string PipePrefix => SourceType == "twain" ? "IPS11Twain-" : "IPS11Isis-";
+
+        public override Plugin CreateInstance(IService service) => new Scan32(this);
+
+        public override Settings CreateSettings() => new Scan32Settings(this);
+    }
+
+    /// <summary>
+    /// Settings of the 32-bit scanner input: the scanner and the options sent to the helper.
+    /// </summary>
+    public class Scan32Settings : Settings, IInputScanSettings
+    {
+        public Scan32Settings(PluginFactory factory) : base(factory)
+        {
+        }
+
+        public string ScannerCode { get; set; }
+        public bool Duplex { get; set; }
+        public bool ForceSimplex { get; set; }
+        public int FrontStreams { get; set; } = 1;
+        public int RearStreams { get; set; } = 1;
+        public string ScannerManufacturer { get; set; }
+        public string ScannerProductName { get; set; }
+        public string ScannerSerialNumber { get; set; }
+        public string ScannerMaximumResolution { get; set; }
+
+        public override bool SetOption(string name, string value)
+        {
+            switch (name)
+            {
+                case "scanner":
+                    ScannerCode = value;
+                    return true;
+                case "duplex":
+                    Duplex = bool.TryParse(value, out var duplex) && duplex;
+                    return true;
+                case "forceSimplex":
+                    ForceSimplex = bool.TryParse(value, out var simplex) && simplex;
+                    return true;
+                case "frontStreams":
+                    FrontStreams = int.TryParse(value, out var front) ? front : 1;
+                    return true;
+                case "rearStreams":
+                    RearStreams = int.TryParse(value, out var rear) ? rear : 1;
+                    return true;
+                default:
+                    return base.SetOption(name, value);
+            }
+        }
+
+        public override void Write(System.Xml.XmlWriter xml)
+        {
+            if (!string.IsNullOrEmpty(ScannerCode))
+                xml.WriteAttributeString("scanner", ScannerCode);
+            xml.WriteAttributeString("duplex", Duplex.ToString());
+            xml.WriteAttributeString("forceSimplex", ForceSimplex.ToString());
+            xml.WriteAttributeString("frontStreams", FrontStreams.ToString());
+            xml.WriteAttributeString("rearStreams", RearStreams.ToString());
+            base.Write(xml);
+        }
+    }
+
+    /// <summary>
+    /// Runs a scan through the helper: one message from here lets it scan once and send the
+    /// result (an image, the end, or an error).
+    /// </summary>
+    public class Scan32 : Plugin
+    {
+        private readonly Scan32Factory _factory;
+
+        public Scan32(Scan32Factory factory)
+        {
+            _factory = factory;
+        }
+
+        public override PluginFactory Factory => _factory;
+
+        private class Context : IPluginContext
+        {
+            public Context(Settings settings) : base(settings)
+            {
+            }
+
+            public NamedPipeServerStream Pipe;
+            public Process Helper;
+            public bool Aborted;
+        }
+
+        public override IPluginContext Begin(Settings settings)
+        {
+            var context = new Context(settings);
+            var hash = Process.GetCurrentProcess().Id.ToString();
+            context.Pipe = new NamedPipeServerStream(_factory.PipePrefix + hash, PipeDirection.InOut, 1, PipeTransmissionMode.Message);
+            var scannerCode = (settings as Scan32Settings)?.ScannerCode ?? string.Empty;
+            var arguments = string.Join(" ", new[]
+            {
+                Quote(SystemVariables.ApplicationName), Quote(SystemVariables.AppRootDir), Quote(SystemVariables.ProjectName),
+                _factory.SourceType, hash, "scan", Quote(SystemVariables.ScannerTimeout), Quote(scannerCode)
+            });
+            context.Helper = Process.Start(new ProcessStartInfo(Path.Combine(SystemVariables.GetApplicationDir(), "IPSxScan.exe"), arguments)
+            {
+                UseShellExecute = false,
+                CreateNoWindow = true
+            });
+            context.Pipe.WaitForConnection();
+            Send(context.Pipe, new ScanSendContext { MsgType = MessageScanSendType.Settings });
+            return context;
+        }
+
+        private static string Quote(string value) => "\"" + (value ?? string.Empty) + "\"";
+
+        /// <summary>
+        /// One pass: the helper scans once and answers; an image goes into the stream, the end
+        /// stops the stream, an error is thrown as a ScannerException.
+        /// </summary>
+        public override void Run(IPluginContext pluginContext)
+        {
+            var context = (Context)pluginContext;
+            Send(context.Pipe, new ScanSendContext { MsgType = context.Aborted ? MessageScanSendType.Abort : MessageScanSendType.Continue, Aborted = context.Aborted });
+            var reply = Receive(context.Pipe);
+            if (reply == null || reply.Status == StreamContext.StatusStop)
+            {
+                context.Stream.Status = StreamContext.StatusStop;
+                return;
+            }
+            if (reply.MsgType == MessageScanType.ScanError)
+            {
+                context.Stream.Status = StreamContext.StatusStop;
+                if (reply.Exception != null)
+                    throw reply.Exception;
+                throw new ScannerException((context.Settings as Scan32Settings)?.ScannerCode ?? string.Empty, reply.Error, reply.ExtendedError);
+            }
+            context.Stream.SetScannedImage(reply.ImageFilePath, reply.ScanImageInfo, context.Settings as IInputScanSettings);
+        }
+
+        public override void Abort(IPluginContext pluginContext)
+        {
+            if (pluginContext is Context context)
+                context.Aborted = true;
+        }
+
+        public override void Free(IPluginContext pluginContext)
+        {
+            if (!(pluginContext is Context context))
+                return;
+            context.Pipe?.Dispose();
+            context.Pipe = null;
+            if (context.Helper != null && !context.Helper.WaitForExit(5000))
+                context.Helper.Kill();
+            context.Helper = null;
+        }
+
+        private static void Send(NamedPipeServerStream pipe, ScanSendContext message)
+        {
+            var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(message));
+            pipe.Write(bytes, 0, bytes.Length);
+        }
+
+        private static ScanShareContext Receive(NamedPipeServerStream pipe)
+        {
+            var text = new StringBuilder();
+            var buffer = new byte[2500];
+            do
+            {
+                var count = pipe.Read(buffer, 0, buffer.Length);
+                if (count == 0)
+                    break;
+                text.Append(Encoding.UTF8.GetString(buffer, 0, count));
+            }
+            while (!pipe.IsMessageComplete);
+            return text.Length == 0 ? null : JsonConvert.DeserializeObject<ScanShareContext>(text.ToString());
+        }
+    }
+}
