@@ -1908,7 +1908,7 @@ namespace DrareNo.CMIS
         private static string GetIntegerValue(cmisProperty property)
         {
             var integerProperty = property as cmisPropertyInteger;
-            return integerProperty?.value?.FirstOrDefault();
+            return integerProperty?.value?.FirstOrDefault().ToString();
         }
 
         private static void InjectSecurityHeaders<T>(ClientBase<T> serviceClient, string username, string password) where T : class
