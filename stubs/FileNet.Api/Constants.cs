@@ -58,8 +58,6 @@ namespace FileNet.Api.Util
             return id != null && Guid.TryParse(id, out g);
         }
 
-        public Guid ToGuid() => _guid;
-
         public override string ToString() => _guid.ToString("B").ToUpperInvariant();
 
         public override bool Equals(object obj) => obj is Id o && o._guid == _guid;

@@ -56,7 +56,6 @@ namespace FileNet.Api.Core
 
     public interface IConnection
     {
-        string URI { get; }
     }
 
     public interface IDomain
@@ -125,7 +124,6 @@ namespace FileNet.Api.Core
     internal class Connection : IConnection
     {
         internal string Folder;
-        public string URI { get; internal set; }
     }
 
     internal class Domain : IDomain
@@ -606,7 +604,7 @@ namespace FileNet.Api.Core
                     throw new EngineRuntimeException("The server cannot be reached.", new WebException("Only local (file:) domains are served by this stand-in.", WebExceptionStatus.NameResolutionFailure));
                 else
                     throw new EngineRuntimeException("Invalid URI.", new UriFormatException(uri));
-                return new Core.Connection { URI = uri, Folder = folder };
+                return new Core.Connection { Folder = folder };
             }
         }
 

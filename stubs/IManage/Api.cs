@@ -202,7 +202,6 @@ namespace IManage
         string Name { get; }
         string Description { get; }
         int Number { get; }
-        int Version { get; }
         bool Locked { get; }
         IManDatabase Database { get; }
         IManObject Parent { get; }
@@ -211,8 +210,6 @@ namespace IManage
         void CheckOut(string path, imCheckOutOptions options, DateTime dueDate, string comments);
         IManCheckinResult CheckInWithResults(string path, imCheckinDisposition disposition, imCheckinOptions options);
         void UnlockContent();
-        /// <summary>The path of the stored file of the latest version.</summary>
-        string ContentPath { get; }
     }
 
     public interface IManDocument4 : IManDocument

@@ -323,11 +323,10 @@ namespace IManage
         public string Name => _item.Get("a:4");
         public string Description => _item.Get("a:3");
         public int Number => _new ? 0 : int.Parse(_item.Id);
-        public int Version => _item.Version;
         public bool Locked => !string.IsNullOrEmpty(_item.CheckedOutBy);
         public IManDatabase Database => _db;
         public IManObject Parent => _item.Parent == "" ? null : _db.Wrap(_db.Store.Find(_item.Parent));
-        public string ContentPath => _item.Files.Count == 0 ? null : _db.Store.FilePath(_item.Files.Last());
+        private string ContentPath => _item.Files.Count == 0 ? null : _db.Store.FilePath(_item.Files.Last());
 
         public object GetAttributeByID(imProfileAttributeID id)
         {

@@ -276,14 +276,6 @@ namespace MFilesAPI
             }).ToList());
         }
 
-        /// <summary>Stand-in helper for readers: the stored path of a file of an object.</summary>
-        public string GetPathInDefaultView(ObjID objID, int fileID)
-        {
-            var o = V.Object(objID);
-            var parts = o.Files.Select(f => f.Split('|')).First(p => p[3] == fileID.ToString(CultureInfo.InvariantCulture));
-            return S.FilePath(parts[0]);
-        }
-
         public void UploadFile(int fileID, int fileVersion, string sourcePath)
         {
             lock (S)

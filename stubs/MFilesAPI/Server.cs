@@ -111,7 +111,6 @@ namespace MFilesAPI
     {
         internal readonly LocalStore Store;
         internal readonly string User;
-        private bool _open = true;
 
         internal Vault(LocalStore store, string user)
         {
@@ -146,11 +145,9 @@ namespace MFilesAPI
 
         public void TestConnectionToVault()
         {
-            if (!_open || !File.Exists(Path.Combine(Store.Folder, "items.xml")))
+            if (!File.Exists(Path.Combine(Store.Folder, "items.xml")))
                 throw new InvalidOperationException("The connection to the vault is lost.");
         }
-
-        public void LogOutSilent() => _open = false;
 
         // ------------------------------------------------------------ store access
 

@@ -479,11 +479,9 @@ namespace Therefore.API
         {
             var item = server.Document(docNo);
             DocNo = int.Parse(item.Id);
-            Version = item.Version;
         }
 
         public int DocNo { get; private set; }
-        public int Version { get; private set; }
     }
 
     public interface ITheCase

@@ -249,8 +249,6 @@ namespace Therefore.API
             if (!Rows.TryGetValue(row, out var columns)) Rows[row] = columns = new Dictionary<int, object>();
             columns[fieldNo] = value;
         }
-
-        public object GetValue(int fieldNo, int row) => Rows.TryGetValue(row, out var c) && c.TryGetValue(fieldNo, out var v) ? v : null;
     }
 
     public class TheIntArray

@@ -7,18 +7,12 @@ using System.Net;
 
 namespace Thrift.Transport
 {
-    public abstract class TTransport : IDisposable
+    public abstract class TTransport
     {
-        public abstract bool IsOpen { get; }
-        public abstract void Open();
-        public abstract void Close();
-        public void Dispose() => Close();
     }
 
     public class THttpClient : TTransport
     {
-        private bool _open;
-
         public THttpClient(Uri uri)
         {
             Url = uri ?? throw new ArgumentNullException(nameof(uri));
@@ -37,12 +31,6 @@ namespace Thrift.Transport
         public void SetConnectTimeout(int timeout) => ConnectTimeout = timeout;
 
         public void SetReadTimeout(int timeout) => ReadTimeout = timeout;
-
-        public override bool IsOpen => _open;
-
-        public override void Open() => _open = true;
-
-        public override void Close() => _open = false;
     }
 }
 
