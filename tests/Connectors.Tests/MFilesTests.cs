@@ -54,6 +54,34 @@ namespace Connectors.Tests
             Assert.Contains("<prop name=\"p:1001\">42</prop>", File.ReadAllText(Path.Combine(server, "Sample Vault", "items.xml")));
         }
 
+        /// <summary>
+        /// With overwrite "4" a second export of the same name makes a new version of the object
+        /// (checked out, properties and file replaced, checked in) instead of a second object.
+        /// </summary>
+        [Fact]
+        public void OverwriteVersionsTheExistingObject()
+        {
+            var dir = NewDir();
+            var server = NewDir("mfiles");
+            var page = Path.Combine(dir, "page1.pdf");
+            File.WriteAllText(page, "first");
+            var config = Write(dir, "mfiles.xml", Config(server, Vault(server), @"<rule type=""0"" class=""0"" overwrite=""4"">
+      <field label=""0"">'Contract'</field>
+    </rule>"));
+
+            var output = Output("DrareNo.MFiles.dll", config);
+            Assert.True(output.AddObject("Contract", "Doc1", page), output.GetLastError().Message);
+            File.WriteAllText(page, "second");
+            Assert.True(output.AddObject("Contract", "Doc1", page), output.GetLastError().Message);
+            output.Release();
+
+            var items = System.Xml.Linq.XDocument.Load(Path.Combine(server, "Sample Vault", "items.xml")).Root.Elements("item")
+                .Where(i => (string)i.Attribute("kind") == "object" && i.Elements("prop").Any(p => (string)p.Attribute("name") == "p:0" && p.Value == "Contract")).ToList();
+            Assert.Equal("2", (string)items.Single().Attribute("version"));
+            var stored = items.Single().Element("file").Value.Split('|')[0];
+            Assert.Equal("second", File.ReadAllText(Path.Combine(server, "Sample Vault", "content", stored)));
+        }
+
         [Fact]
         public void UnknownObjectClassIsRefused()
         {
