@@ -22,6 +22,12 @@ namespace SoapServers
                     scan.AddUser("scanner", "secret", "post:Post office", "finance:Finance");
                     server = scan;
                     break;
+                case "cmis":
+                    var cmis = new CmisServer(port);
+                    cmis.AddUser("scanner", "secret");
+                    cmis.AddRepository("main", "Main repository").AddType("inv:invoice", "Invoice", "cmis:document", "inv:number:Number:integer:required", "inv:customer:Customer:string");
+                    server = cmis;
+                    break;
                 default:
                     Console.Error.WriteLine("usage: SoapServers easydocuments|actanova|cmis|contentserver [port]");
                     return 2;

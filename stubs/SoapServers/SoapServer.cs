@@ -2,6 +2,7 @@
 // connectors talk to, which cannot be had here: an HTTP listener on 127.0.0.1 (free port) that
 // reads SOAP 1.1/1.2 envelopes (text encoding) and hands the first body element to the service.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -18,6 +19,13 @@ namespace SoapServers
     public class SoapFault : Exception
     {
         public string Code { get; }
+
+        /// <summary>
+        /// Namespace of the code; null for the envelope's own codes (Client, Server).
+        /// </summary>
+        public string CodeNamespace { get; set; }
+
+        public XElement Detail { get; set; }
 
         public SoapFault(string code, string message) : base(message)
         {
@@ -76,6 +84,7 @@ namespace SoapServers
         {
             var envelopeNs = Soap11;
             XElement answer;
+            XElement header = null;
             var status = 200;
             try
             {
@@ -86,7 +95,7 @@ namespace SoapServers
                 }
                 envelopeNs = request.Root.Name.Namespace;
                 if (Environment.GetEnvironmentVariable("SOAP_DUMP") != null) File.AppendAllText(Environment.GetEnvironmentVariable("SOAP_DUMP"), request + "\n");
-                var header = request.Root.Element(envelopeNs + "Header");
+                header = request.Root.Element(envelopeNs + "Header");
                 var body = request.Root.Element(envelopeNs + "Body").Elements().First();
                 var path = context.Request.Url.AbsolutePath.Trim('/');
                 XElement result;
@@ -94,19 +103,24 @@ namespace SoapServers
                 {
                     result = Handle(path, body, header, context);
                 }
-                answer = new XElement(envelopeNs + "Envelope", new XElement(envelopeNs + "Body", result));
+                answer = new XElement(envelopeNs + "Envelope", new XElement(envelopeNs + "Header", ReplyHeaders()), new XElement(envelopeNs + "Body", result));
             }
             catch (Exception e)
             {
                 status = 500;
-                var code = (e as SoapFault)?.Code ?? "Server";
-                answer = envelopeNs == Soap12
-                    ? new XElement(envelopeNs + "Envelope", new XElement(envelopeNs + "Body", new XElement(envelopeNs + "Fault",
-                        new XElement(envelopeNs + "Code", new XElement(envelopeNs + "Value", "soap:Receiver"),
+                var fault = e as SoapFault ?? new SoapFault("Server", e.Message);
+                var code = (fault.CodeNamespace != null ? "f:" : "soap:") + fault.Code;
+                var body = envelopeNs == Soap12
+                    ? new XElement(envelopeNs + "Fault",
+                        new XElement(envelopeNs + "Code", new XElement(envelopeNs + "Value", fault.Code == "Client" ? "soap:Sender" : "soap:Receiver"),
                             new XElement(envelopeNs + "Subcode", new XElement(envelopeNs + "Value", code))),
-                        new XElement(envelopeNs + "Reason", new XElement(envelopeNs + "Text", new XAttribute(XNamespace.Xml + "lang", "en"), e.Message)))))
-                    : new XElement(envelopeNs + "Envelope", new XElement(envelopeNs + "Body", new XElement(envelopeNs + "Fault",
-                        new XElement("faultcode", "soap:" + code), new XElement("faultstring", e.Message))));
+                        new XElement(envelopeNs + "Reason", new XElement(envelopeNs + "Text", new XAttribute(XNamespace.Xml + "lang", "en"), fault.Message)),
+                        fault.Detail == null ? null : new XElement(envelopeNs + "Detail", fault.Detail))
+                    : new XElement(envelopeNs + "Fault",
+                        new XElement("faultcode", code), new XElement("faultstring", fault.Message),
+                        fault.Detail == null ? null : new XElement("detail", fault.Detail));
+                if (fault.CodeNamespace != null) body.SetAttributeValue(XNamespace.Xmlns + "f", fault.CodeNamespace);
+                answer = new XElement(envelopeNs + "Envelope", new XElement(envelopeNs + "Header", ReplyHeaders()), new XElement(envelopeNs + "Body", body));
                 answer.SetAttributeValue(XNamespace.Xmlns + "soap", envelopeNs.NamespaceName);
             }
             try
@@ -129,6 +143,14 @@ namespace SoapServers
         /// result is the element to put in the answer's body.
         /// </summary>
         protected abstract XElement Handle(string path, XElement request, XElement header, HttpListenerContext context);
+
+        /// <summary>
+        /// Headers to put on every answer, faults included.
+        /// </summary>
+        protected virtual IEnumerable<XElement> ReplyHeaders()
+        {
+            return Enumerable.Empty<XElement>();
+        }
 
         /// <summary>
         /// Text of a child element by local name, null when absent.
