@@ -60,6 +60,45 @@ namespace IPSx.Api
         OnExportEnd,
     }
 
+    public enum IPSxNodeType
+    {
+        Batch = 0,
+        Folder,
+        Document,
+        Page,
+    }
+
+    /// <summary>A field handed to the scripts: its label and value, which a script may change.</summary>
+    public class IPSxField
+    {
+        public IPSxField(string label, object value)
+        {
+            Label = label;
+            Value = value;
+        }
+
+        public string Label { get; set; }
+        public object Value { get; set; }
+    }
+
+    /// <summary>A batch, folder, document or page as the scripts see it: identity, name, kind and fields.</summary>
+    public class IPSxNode
+    {
+        public IPSxNode(IPSxNodeType type, System.Guid id, string name, string kind)
+        {
+            Type = type;
+            Id = id;
+            Name = name;
+            Kind = kind;
+        }
+
+        public IPSxNodeType Type { get; }
+        public System.Guid Id { get; }
+        public string Name { get; set; }
+        public string Kind { get; set; }
+        public System.Collections.Generic.List<IPSxField> Fields { get; } = new System.Collections.Generic.List<IPSxField>();
+    }
+
     /// <summary>An event sent to the scripts, with the batch, document or page it concerns.</summary>
     public class ScriptEventArg
     {
