@@ -28,6 +28,16 @@ namespace IPSxCore
                 return _instance;
             }
         }
+
+        /// <summary>Frees the engine handle; the next use of Instance makes a new one (e.g. after the language modules changed).</summary>
+        public static void Reset()
+        {
+            lock (_lock)
+            {
+                _instance?.Dispose();
+                _instance = null;
+            }
+        }
     }
 
     /// <summary>How recognized text is copied: minimum line height, the mark for rejected characters, and the blobs (words) met.</summary>
