@@ -50,6 +50,15 @@ namespace Core.Tests
             Assert.Equal("Supplier.Name + \"-\" + Supplier + \" Vendor\"", expression.Expression);
         }
 
+        // The console wraps the input folder in quotes to make a file path expression (036).
+        [Fact]
+        public void QuotedFolderKeepsItsBackslashes()
+        {
+            var path = new StringExpression("\"" + @"C:\scans\in\" + "\"").Evaluate(null, new VariableCollection());
+
+            Assert.Equal(@"C:\scans\in\", path);
+        }
+
         [Fact]
         public void VariablesAreReadWithoutRegardToCase()
         {

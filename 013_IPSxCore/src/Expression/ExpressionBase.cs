@@ -350,12 +350,13 @@ namespace IPSxCore.Expression
                 int start = i;
                 if (c == '"' || c == '\'')
                 {
+                    // Text up to the closing quote, taken as is (paths keep their backslashes); a
+                    // doubled quote stands for one quote.
                     var sb = new StringBuilder();
                     i++;
                     while (true)
                     {
                         if (i >= text.Length) { error = "Missing closing quote at " + start; return null; }
-                        if (text[i] == '\\' && i + 1 < text.Length && (text[i + 1] == c || text[i + 1] == '\\')) { sb.Append(text[i + 1]); i += 2; continue; }
                         if (text[i] == c)
                         {
                             if (i + 1 < text.Length && text[i + 1] == c) { sb.Append(c); i += 2; continue; }
