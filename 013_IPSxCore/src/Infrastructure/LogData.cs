@@ -81,15 +81,12 @@ namespace IPSxCore
     {
         private static readonly object _lock = new object();
 
-        /// <summary>Records are not written while false.</summary>
-        public static bool Enabled { get; set; } = true;
-
         /// <summary>The activity log of the day, in the log folder.</summary>
         public static string FilePath => Path.Combine(Log.LogDir, "Activity_" + DateTime.Today.ToString("yyyyMMdd") + ".log");
 
         public static void LogData(LogData data)
         {
-            if (!Enabled || data == null) return;
+            if (data == null) return;
             try
             {
                 string line = data.Layout();

@@ -59,16 +59,12 @@ namespace IPSxCore
         public static string PageName { get; private set; }
         public static int PageIndex { get; private set; }
 
-        /// <summary>Raised on every change; handlers may run on any thread.</summary>
-        public static event Action<ProgressPhase> Changed;
-
         public static bool IsAborting() => _aborting;
 
         public static void Abort(ProgressPhase phase)
         {
             _aborting = true;
             Phase = phase;
-            Changed?.Invoke(phase);
         }
 
         public static void Reset(ProgressPhase phase = ProgressPhase.Entire)
@@ -77,20 +73,17 @@ namespace IPSxCore
             Phase = phase;
             PageName = null;
             PageIndex = 0;
-            Changed?.Invoke(phase);
         }
 
         public static void Notify(ProgressPhase phase)
         {
             Phase = phase;
-            Changed?.Invoke(phase);
         }
 
         public static void SetPageIndex(string name, int index)
         {
             PageName = name;
             PageIndex = index;
-            Changed?.Invoke(Phase);
         }
     }
 
