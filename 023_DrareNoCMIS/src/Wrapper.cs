@@ -1843,8 +1843,12 @@ namespace DrareNo.CMIS
                 return property;
             }
 
-            // Update keeps raw values for every type except boolean, so numbers and dates must
-            // arrive already converted.
+            // Numbers and dates hold value-type arrays, which the object-array path below cannot
+            // fill: they are converted as on create.
+            if (property is cmisPropertyInteger || property is cmisPropertyDecimal || property is cmisPropertyDateTime)
+                return CreatePropertyFromClass(propertyType, propertyName, propertyValue);
+
+            // Update keeps raw values for text and ids.
             if (!(property is cmisPropertyBoolean))
             {
                 object[] singleValue;
