@@ -40,6 +40,16 @@ namespace IPSxCore
             Version = (major << 8) + minor;
         }
 
+        public PluginDescription(string category, string name, string niceName, string description, PluginKind kind, PluginGroup group) : this(category, name, niceName, description, 1, 0)
+        {
+            Kind = kind;
+            Group = group;
+        }
+
+        public PluginKind Kind { get; }
+
+        public PluginGroup Group { get; }
+
         public string Name { get; }
 
         /// <summary>
@@ -67,5 +77,17 @@ namespace IPSxCore
         public int Version { get; }
         public int MajorVersion { get => Version >> 8; }
         public int MinorVersion { get => Version & 0xFF; }
+    }
+
+    /// <summary>Kind of a plug-in, given by its factory's description.</summary>
+    public enum PluginKind
+    {
+        Normal
+    }
+
+    /// <summary>Group a plug-in is shown in; Mini steps have no editor of their own in the mini view.</summary>
+    public enum PluginGroup
+    {
+        Mini
     }
 }
