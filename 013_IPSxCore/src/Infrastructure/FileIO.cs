@@ -185,23 +185,30 @@ namespace IPSxCore
         }
 
         /// <summary>
-        /// True when path can be written: its folder is made, the file is created when missing
-        /// (unless create is false) or removed when delete is set.
+        /// True when path can be written: its folder is made, an existing file must open for
+        /// writing (not locked, not read-only) and a missing one is created when create is set.
+        /// With retry a locked file is tried again for about a second.
         /// </summary>
-        public static bool TryWrite(string path, bool create = true, bool delete = false)
+        public static bool TryWrite(string path, bool create = true, bool retry = false)
         {
-            try
+            for (int i = 0; ; i++)
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
-                if (delete)
-                    return TryDelete(path) || !File.Exists(path);
-                if (create || File.Exists(path))
-                    using (new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite)) { }
-                return true;
-            }
-            catch (Exception)
-            {
-                return false;
+                try
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+                    if (File.Exists(path) || create)
+                        using (new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None)) { }
+                    return true;
+                }
+                catch (IOException)
+                {
+                    if (!retry || i >= 5) return false;
+                    Thread.Sleep(200);
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    return false;
+                }
             }
         }
 
