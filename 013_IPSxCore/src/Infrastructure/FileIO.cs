@@ -234,7 +234,8 @@ namespace IPSxCore
 
         /// <summary>
         /// Makes path ready to be written: creates its folder and, unless appending, removes the
-        /// existing file (or moves it aside with Rename, or into BackupDir with Backup).
+        /// existing file (or moves it aside with Rename, or into BackupDir with Backup). With no
+        /// flag at all an existing file is refused (IOException).
         /// </summary>
         public static void PrepareWrite(this string path, CopyFlags flags = CopyFlags.Overwrite, int retries = 0)
         {
@@ -244,6 +245,8 @@ namespace IPSxCore
                 {
                     string dir = Path.GetDirectoryName(Path.GetFullPath(path));
                     Directory.CreateDirectory(dir);
+                    if (File.Exists(path) && flags == CopyFlags.None)
+                        throw new IOException("The file already exists: " + path);
                     if (File.Exists(path) && (flags & CopyFlags.AppendToFile) == 0)
                     {
                         if ((flags & CopyFlags.AllowForce) != 0 || (flags & CopyFlags.Overwrite) != 0)
