@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 
 namespace IPSxCore.Expression
 {
@@ -6,7 +7,7 @@ namespace IPSxCore.Expression
     /// A variable an expression can read: its name, category and description for the editors,
     /// and for a script function the function and its argument expressions.
     /// </summary>
-    public abstract class Variable
+    public abstract class Variable : INotifyPropertyChanged
     {
         protected Variable(string name) : this(name, null, null, false) { }
 
@@ -49,7 +50,21 @@ namespace IPSxCore.Expression
         /// <summary>Argument expressions of a function variable, one per parameter.</summary>
         public List<ExpressionBase> Expressions { get; } = new List<ExpressionBase>();
 
-        public object Value { get; set; }
+        private object _value;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>The value last given to the variable; setting another one notifies "Value".</summary>
+        public object Value
+        {
+            get => _value;
+            set
+            {
+                if (Equals(_value, value)) return;
+                _value = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Value)));
+            }
+        }
 
         /// <summary>How many expressions name this variable, counted by ExpressionBase.Refactor.</summary>
         public int ReferenceCount { get; set; }
