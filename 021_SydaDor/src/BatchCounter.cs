@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Xml;
-using IPSxApi;
 using IPSxCore;
 
 namespace SydaDor

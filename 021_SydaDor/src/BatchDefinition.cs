@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Media;
 
 using IPSxCore;
+using IPSxCore.Expression;
 
 namespace SydaDor
 {

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using IPSxCore;
-using IPSxCore.Controls.Dialogs;
 using WPFLocalizeExtension.Engine;
 
 namespace SydaDor

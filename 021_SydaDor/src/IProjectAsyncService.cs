@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using IPSxCore;
-using DraneTia.Helper;
 
 namespace SydaDor {
 	/// <summary>

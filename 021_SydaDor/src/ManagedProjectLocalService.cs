@@ -229,7 +229,7 @@ namespace SydaDor
                 return ProjectManagerService != null && ProjectManagerService.TryLockProject(Token, project, exclusive);
         }
 
-        public bool TryUnlockProject(ManagedProject project, bool force)
+        public bool TryUnlockProject(ManagedProject project, bool force = false)
         {
                 return ProjectManagerService != null && ProjectManagerService.TryUnlockProject(Token, project, force);
         }
@@ -345,7 +345,7 @@ namespace SydaDor
                 return ProjectManagerService != null && ProjectManagerService.TryLockBatch(Token, batch);
         }
 
-        public bool TryUnlockBatch(ManagedBatch batch, bool force)
+        public bool TryUnlockBatch(ManagedBatch batch, bool force = false)
         {
                 return ProjectManagerService != null && ProjectManagerService.TryUnlockBatch(Token, batch, force);
         }
@@ -355,7 +355,7 @@ namespace SydaDor
                 return ProjectManagerService != null && ProjectManagerService.TryLockBatch(Token, projectId, batch);
         }
 
-        public bool TryUnlockBatch(Guid projectId, ManagedBatch batch, bool force)
+        public bool TryUnlockBatch(Guid projectId, ManagedBatch batch, bool force = false)
         {
                 return ProjectManagerService != null && ProjectManagerService.TryUnlockBatch(Token, projectId, batch, force);
         }
@@ -540,7 +540,7 @@ namespace SydaDor
         /// Logging
         /// </summary>
 
-        public void Log(string message, string project, string batch, string activity, string status)
+        public void Log(string message, string project, string batch = null, string activity = null, string status = null)
         {
             if (ProjectManagerService == null)
                 return;

@@ -493,7 +493,7 @@ namespace SydaDor
             // Always signs in interactively, whatever the caller's context.
             return (client).Login(username, passwordHash, passwordSalt, true);
         }
-        public void Log(string message, string project, string batch, string activity, string status)
+        public void Log(string message, string project, string batch = null, string activity = null, string status = null)
         {
         }
 

@@ -677,7 +677,7 @@ namespace SydaDor
         /// Exports a Project into a managed project, creating a new one when none is passed, which
         /// also makes PutProject treat it as new.
         /// </summary>
-        public static ManagedProject ExportToService(Project project, ManagedProject managedProject)
+        public static ManagedProject ExportToService(Project project, ManagedProject managedProject = null)
         {
             IManagedProjectService service = ManagedProjectServiceFacade.LocalService;
             bool createNew = false;

@@ -1,4 +1,3 @@
-using IPSxApi;
 using IPSxCore;
 using System;
 using System.Collections.Generic;

@@ -711,7 +711,7 @@ namespace SydaDor
 
             IPSxCore.OcrSettings.ProjectLanguage = Language.PrimaryLanguage;
 
-            var s1 = Path.Combine(_path, "Samples");
+            var s1 = System.IO.Path.Combine(_path, "Samples");
 
             // The Samples folder is created beforehand because the upgrade and cleanup steps below
             // move images into it and list its files.
@@ -1054,7 +1054,7 @@ namespace SydaDor
             // after SystemVariables.ProjectName was already set from the unchanged name.
             if (!string.IsNullOrEmpty(DisplayName))
             {
-                var invalidChars = Path.GetInvalidFileNameChars();
+                var invalidChars = System.IO.Path.GetInvalidFileNameChars();
 
                 foreach (var x in invalidChars)
                 {

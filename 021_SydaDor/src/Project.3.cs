@@ -1,7 +1,6 @@
 using RenvaVel;
 using IPSxCore;
 using IPSxCore.Extensions;
-using DraneTia.Operation;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

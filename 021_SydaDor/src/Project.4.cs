@@ -3,16 +3,6 @@
 using IPSxCore;
 using IPSxCore.Expression;
 using DraneTia;
-using DraneTia.ActivityStacks;
-using DraneTia.Async;
-using IPSxServicesApi.SmartExtract;
-using SydaDor.EventHandler;
-using SydaDor.SmartSeparate;
-using SydaDor.WebConfigTransformations;
-using IPSxServicesApi.SmartSeparate;
-using IPSx.Classes.Projects.Activities.SetStatus;
-using IPSx.Classes.Datasource;
-using SydaDor.Completeness;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -23,9 +13,7 @@ using System.Windows;
 using System.Xml;
 using WPFLocalizeExtension.Engine;
 using IPSx.Api;
-using RenvaVel.Preview;
 using RenvaVel;
-using IPSxCore.CsExpression;
 #endregion
 
 namespace SydaDor

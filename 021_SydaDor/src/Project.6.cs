@@ -1,13 +1,8 @@
 	using IPSx.Api;
-	using IPSxApi;
-	using RenvaVel.Expression;
 	using IPSxCore;
 	using IPSxCore.Expression;
 	using IPSxCore.Extensions;
 	using DraneTia;
-	using DraneTia.Common;
-	using DraneTia.ImageProcessing;
-	using DraneTia.Operation;
 	using System;
 	using System.Collections.Generic;
 	using System.ComponentModel;
@@ -19,7 +14,6 @@
 	using System.Xml;
 	using System.Xml.Serialization;
 	using System.ServiceModel;
-	using idrsnet15;
 
 namespace SydaDor
 {

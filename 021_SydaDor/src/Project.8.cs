@@ -1,13 +1,11 @@
 using IPSxCore;
 using IPSxCore.Expression;
 using DraneTia;
-using DraneTia.Operation;
 using System;
 using System.ComponentModel;
 using System.IO;
 using System.Windows;
 using System.Xml.Serialization;
-using Expression = IPSxCore.Expression.Expression;
 
 namespace SydaDor
 {

@@ -1,12 +1,8 @@
 using IdrsLanguage;
 using IPSx;
 using IPSx.Api;
-using IPSx.Api.Component.ImageProcessing;
-using IPSx.Api.Definition.Operation;
-using IPSx.Api.Project;
 using IPSxCore;
 using IPSxCore.Expression;
-using IPSxCore.Filter;
 using RenvaVel;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using IPSxCore;
 using IPSxCore.Expression;
 using DraneTia;
-using DraneTia.Operation;
 using System;
 using System.Collections.ObjectModel;
 using System.Xml;
