@@ -29,11 +29,6 @@ namespace IPSxCore
         /// Back to the default type of the item's kind (a restored item after a hard delete).
         /// </summary>
         public void ResetKind() => SetKind((string)null);
-
-        /// <summary>
-        /// Path where the item's outputs were written (set by the output plug-ins).
-        /// </summary>
-        public string OutputPath { get; set; }
     }
 
     /// <summary>
@@ -95,6 +90,13 @@ namespace IPSxCore
             Node.Descendants().Skip(1).Where(n => n.Type == ItemType.Page && !n.IsDeleted).Select(n => n.Item as Page).Where(p => p != null);
 
         public int PageCount => Pages.Count();
+
+        /// <summary>
+        /// Moves a node (a page, a document) into the folder.
+        /// </summary>
+        public void Add(Node node) => Node.Add(node);
+
+        public void Add(Item item) => Node.Add(item.Node);
     }
 
     /// <summary>

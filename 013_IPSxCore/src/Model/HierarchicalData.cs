@@ -134,6 +134,22 @@ namespace IPSxCore
 
         public virtual bool IsRemovable => true;
 
+        public virtual bool HasContextMenu => true;
+
+        /// <summary>
+        /// The name shown to the user, in the user's language.
+        /// </summary>
+        public virtual string LocalizedName => DisplayName;
+
+        /// <summary>
+        /// Takes the values of the same element read again (from the server or a file).
+        /// </summary>
+        public virtual void Update(HierarchicalData other)
+        {
+            if (other != null)
+                DisplayName = other.DisplayName;
+        }
+
         public virtual object Clone() => MemberwiseClone();
 
         public override string ToString() => DisplayName;
@@ -267,6 +283,20 @@ namespace IPSxCore
             base.InsertItem(index, item);
             if (item is IHierarchicalData data && data.Parent != this)
                 data.Parent = this;
+        }
+    }
+
+    public static class HierarchicalDataExtensions
+    {
+        /// <summary>
+        /// The element itself or its nearest parent of type <typeparamref name="T"/>.
+        /// </summary>
+        public static T FindAncestorOfType<T>(this IHierarchicalData data) where T : class
+        {
+            for (var current = data; current != null; current = current.Parent)
+                if (current is T found)
+                    return found;
+            return null;
         }
     }
 }

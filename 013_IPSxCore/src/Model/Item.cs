@@ -86,6 +86,11 @@ namespace IPSxCore
 
         public virtual string PathOnDisk => null;
 
+        /// <summary>
+        /// Path where the item's outputs were written (set by the output plug-ins).
+        /// </summary>
+        public string OutputPath { get; set; }
+
         #region Validity
 
         public virtual bool ToBeChecked => false;

@@ -41,6 +41,39 @@ namespace IPSxCore
         public void SetImageType(ImageType type) => ImageType = type;
 
         /// <summary>
+        /// Takes every child out (unloading their items).
+        /// </summary>
+        public void Clear()
+        {
+            if (!HasChildren())
+                return;
+            foreach (var child in _children.ToArray())
+                child.UnloadItem(UnloadLevel.Level1, true);
+            ClearChildren();
+        }
+
+        /// <summary>
+        /// Computes the validity of the item again and shows it.
+        /// </summary>
+        public void UpdateValidity() => Item?.Validate(true);
+
+        /// <summary>
+        /// The name with the names of its parents (root excluded).
+        /// </summary>
+        public string LongName => PathName;
+
+        /// <summary>
+        /// Writes the images of the node to the log, with a message (to follow a batch).
+        /// </summary>
+        public void TraceImage(string message)
+        {
+            var images = Descendants().Where(n => n.Type == ItemType.Image).ToArray();
+            Log.TraceInformation(string.Format("{0}: {1} image(s)", message, images.Length));
+            foreach (var image in images)
+                Log.TraceInformation(string.Format("  {0} {1}{2}", (image.LoadedItem as ExternalFile)?.PathOnDisk, image.Side, image.IsDeleted ? " deleted" : string.Empty));
+        }
+
+        /// <summary>
         /// Takes the node out of its parent.
         /// </summary>
         public void Detatch() => _parent?.Detatch(this);

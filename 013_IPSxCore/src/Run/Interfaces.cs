@@ -94,6 +94,27 @@ namespace IPSxCore
         /// Set by the host when a project is opened; null before.
         /// </summary>
         public static IContext Context { get; set; }
+
+        /// <summary>
+        /// The wizard the designer registers, which edits types, expressions and the like.
+        /// </summary>
+        public static IWizard Wizard { get; set; }
+
+        /// <summary>
+        /// Tells the project's scripts an event on a node.
+        /// </summary>
+        public static void SendEvent(Node node, IPSx.Api.ScriptEvent scriptEvent)
+        {
+            Context?.SendEvent(new IPSx.Api.ScriptEventArg { eventType = scriptEvent, node = node });
+        }
+    }
+
+    /// <summary>
+    /// A wizard editing an element (a field type, an expression...); it returns the result.
+    /// </summary>
+    public interface IWizard
+    {
+        object Show(object source, string type = null, object parameter = null);
     }
 
     /// <summary>

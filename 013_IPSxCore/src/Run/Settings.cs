@@ -56,7 +56,7 @@ namespace IPSxCore
         /// </summary>
         public virtual string Name => Factory?.Name ?? GetType().Name;
 
-        public virtual string LocalizedName
+        public override string LocalizedName
         {
             get
             {
@@ -94,7 +94,7 @@ namespace IPSxCore
         /// <summary>
         /// Key of the icon resource shown for the plug-in.
         /// </summary>
-        public string IconString
+        public virtual string IconString
         {
             get => iconString;
             set
@@ -174,6 +174,27 @@ namespace IPSxCore
         /// Condition under which the plug-in runs.
         /// </summary>
         public BooleanExpression Condition { get; set; }
+
+        /// <summary>
+        /// The element of the project owning these settings (a data source, an output type...).
+        /// </summary>
+        public object Friend { get; set; }
+
+        /// <summary>
+        /// The settings are removed from the project: the files they keep in the project
+        /// directory (&lt;project&gt;\&lt;Guid&gt;) go with them.
+        /// </summary>
+        public virtual void Cleanup()
+        {
+            var directory = System.IO.Path.Combine(SystemVariables.ProjectDirectory ?? string.Empty, Guid.ToString());
+            if (System.IO.Directory.Exists(directory))
+                FileIO.TryDeleteDirectory(directory, "*.*");
+        }
+
+        /// <summary>
+        /// The zones the plug-in reads (extraction plug-ins), else null.
+        /// </summary>
+        public virtual ZoneCollection Zones => null;
 
         /// <summary>
         /// The variables the plug-in sets.
@@ -309,6 +330,13 @@ namespace IPSxCore
         }
 
         /// <summary>
+        /// Called once the settings were read (the partner of BeginReading).
+        /// </summary>
+        protected virtual void EndReading()
+        {
+        }
+
+        /// <summary>
         /// Names of the project changed (a variable renamed): expressions are parsed again.
         /// </summary>
         public virtual void Refactor(string oldValue, string newValue)
@@ -350,6 +378,7 @@ namespace IPSxCore
                             Condition = new BooleanExpression(xml.ReadElementContentAsString());
                     }
                 }
+                EndReading();
             }
             finally
             {
@@ -455,6 +484,30 @@ namespace IPSxCore
         }
 
         public Settings Find(Guid guid) => this.FirstOrDefault(s => s.Guid == guid);
+
+        /// <summary>
+        /// The whole list is on (its plug-ins are run).
+        /// </summary>
+        public bool IsEnabled { get; set; } = true;
+
+        public bool HasEnabled => this.Any(s => s.IsEnabled);
+
+        /// <summary>
+        /// Adds the settings of a plug-in by the name of its factory; null when there is none.
+        /// </summary>
+        public Settings AddPlugin(string name)
+        {
+            var settings = PluginManager.GetFactory(name)?.CreateSettings();
+            if (settings != null)
+                Add(settings);
+            return settings;
+        }
+
+        public void OnProjectPathChanged(string oldDir, string newDir)
+        {
+            foreach (var settings in this)
+                settings.OnProjectPathChanged(oldDir, newDir);
+        }
 
         public IEnumerable<Settings> FindByCategory(string category) =>
             this.Where(s => s.Factory != null && string.Equals(s.Factory.Category, category, StringComparison.InvariantCultureIgnoreCase));
