@@ -43,7 +43,11 @@ namespace IPSxCore
         Indexed1,
         Indexed2,
         Indexed4,
-        Indexed8
+        Indexed8,
+        Unknown = None,
+        BlackAndWhite = Bitonal,
+        Grayscale = Gray8,
+        Color = Rgb24
     }
 
     /// <summary>

@@ -207,6 +207,11 @@ namespace IPSxCore
     /// </summary>
     public class Page : ItemWithFields
     {
+        /// <summary>
+        /// Pixel type of the image shown for a page when it has several (colour, grey, bitonal).
+        /// </summary>
+        public static ImageType DefaultDisplayImageType { get; set; } = ImageType.Color;
+
         private readonly Side _front = new Side();
         private readonly Side _rear = new Side();
 

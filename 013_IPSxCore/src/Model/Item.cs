@@ -17,6 +17,16 @@ namespace IPSxCore
         /// </summary>
         public static readonly string[] TypeNames = Enum.GetNames(typeof(ItemType));
 
+        /// <summary>
+        /// Names of the item types in the user's language (SetCulture).
+        /// </summary>
+        public static string[] LocalizedTypeNames { get; private set; } = TypeNames;
+
+        public static void SetCulture()
+        {
+            LocalizedTypeNames = TypeNames.Select(n => WPFLocalizeExtension.Engine.Babl.TryGetString(n, out var text) ? text : n).ToArray();
+        }
+
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private Node _node;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]

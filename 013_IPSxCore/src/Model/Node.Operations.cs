@@ -40,6 +40,111 @@ namespace IPSxCore
 
         public void SetImageType(ImageType type) => ImageType = type;
 
+        internal const uint SealedFlag = 0x40000;
+
+        /// <summary>
+        /// Closed for changes (an exported or released batch).
+        /// </summary>
+        public bool IsSealed
+        {
+            get => GetBoolean(SealedFlag);
+            set => SetBoolean(SealedFlag, value);
+        }
+
+        /// <summary>
+        /// Pixel type of the image shown for the page (ImageType.None: Page.DefaultDisplayImageType).
+        /// </summary>
+        public ImageType DisplayType { get; set; }
+
+        public static void SetDisplayType(IEnumerable<Node> nodes, ImageType type)
+        {
+            if (nodes == null)
+                return;
+            foreach (var node in nodes)
+            {
+                node.DisplayType = type;
+                node.OnPropertyChanged(nameof(DisplayType));
+                node._item?.InvalidateThumbnail();
+            }
+        }
+
+        /// <summary>
+        /// The nearest parent of a type (the node itself excluded).
+        /// </summary>
+        public Node GetParent(ItemType type) => GetRealAncestors().FirstOrDefault(n => n.Type == type);
+
+        /// <summary>
+        /// Whether a node like <paramref name="child"/> may be put under this one: folders hold
+        /// folders and batches, batches hold documents (and loose pages), documents hold pages and
+        /// dividers, pages hold images and layouts.
+        /// </summary>
+        public bool CanContains(Node child)
+        {
+            if (child == null || child == this || child.Contains(this))
+                return false;
+            switch (Type)
+            {
+                case ItemType.RootFolder:
+                case ItemType.Folder:
+                case ItemType.XFolder:
+                    return child.Type == ItemType.Folder || child.Type == ItemType.Batch;
+                case ItemType.Batch:
+                    return child.Type == ItemType.Document || child.Type == ItemType.Page || child.Type == ItemType.Divider;
+                case ItemType.Document:
+                    return child.Type == ItemType.Page || child.Type == ItemType.Divider;
+                case ItemType.Page:
+                    return child.Type == ItemType.Image || child.Type == ItemType.Layout;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// Gives a new node its first child: a batch in a folder, a document in a batch.
+        /// </summary>
+        public void CreateChildren()
+        {
+            if (HasChildren())
+                return;
+            ItemType type;
+            switch (Type)
+            {
+                case ItemType.RootFolder:
+                case ItemType.Folder:
+                    type = ItemType.Batch;
+                    break;
+                case ItemType.Batch:
+                    type = ItemType.Document;
+                    break;
+                default:
+                    return;
+            }
+            Add(Folder.Create(this, type, Stealth).Node);
+        }
+
+        /// <summary>
+        /// Validates every item of the subtree again and refreshes them.
+        /// </summary>
+        public void UpdateAll()
+        {
+            foreach (var node in Descendants())
+            {
+                node._item?.Validate(true);
+                node.OnPropertyChanged(nameof(DisplayName));
+            }
+        }
+
+        /// <summary>
+        /// The language of the user interface changed: the names made from it are refreshed.
+        /// </summary>
+        public static void SetCulture()
+        {
+            foreach (var root in new[] { _master, _stealthMaster, _pending })
+                if (root != null)
+                    foreach (var node in root.Descendants())
+                        node.OnPropertyChanged(nameof(DisplayName));
+        }
+
         /// <summary>
         /// Takes every child out (unloading their items).
         /// </summary>

@@ -28,7 +28,17 @@ namespace IPSxCore
         /// </summary>
         event AppEventHandler Event;
 
+        /// <summary>
+        /// Dispatcher of the application's thread (null for a console host).
+        /// </summary>
+        System.Windows.Threading.Dispatcher Dispatcher { get; }
+
         IntPtr WindowHandle { get; }
+
+        /// <summary>
+        /// Set when the user aborts.
+        /// </summary>
+        EventWaitHandle AbortEvent { get; }
 
         /// <summary>
         /// Native handle of the event set when the user aborts (given to native scan plug-ins).
