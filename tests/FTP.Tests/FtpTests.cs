@@ -20,11 +20,11 @@ namespace FTP.Tests
 
         static string Unique() => "t" + Path.GetRandomFileName().Replace(".", "");
 
-        static string Config(string dir, int protocol, int port, string password, string folderOverwrite = "0")
+        static string Config(string dir, int protocol, int port, string password, string folderOverwrite = "0", string key = "")
         {
             var path = Path.Combine(dir, "ftp.xml");
             File.WriteAllText(path, $@"<config target=""DrareNo.FTP.dll"">
-  <connection name=""(default)"" protocol=""{protocol}"" server=""127.0.0.1"" port=""{port}"" username=""ftpuser"" password=""{password}"" disablestricthostkeyverification=""True"" />
+  <connection name=""(default)"" protocol=""{protocol}"" server=""127.0.0.1"" port=""{port}"" username=""ftpuser"" password=""{password}"" disablestricthostkeyverification=""True""{key} />
   <ruleset name=""(default)"" type="""">
     <rule type=""folder"" path=""'upload'"" name=""fields['Batch.Name']"" overwrite=""{folderOverwrite}"" />
     <rule type=""document"" name=""name+extension"" overwrite=""0"" />
@@ -68,6 +68,25 @@ namespace FTP.Tests
 
             Assert.Equal("image " + protocol, File.ReadAllText(Path.Combine(Home, "upload", batch, "Doc1.tif")));
             Assert.Contains(batch + "/Doc1.tif", File.ReadAllText(Path.Combine(dir, "trace.txt")));
+        }
+
+        /// <summary>
+        /// SFTP login by key: a PuTTY key file (which SSH.NET cannot read) is converted and logs in
+        /// even with a password the server refuses.
+        /// </summary>
+        [Fact]
+        public void LogsInWithPuttyKey()
+        {
+            var dir = NewDir();
+            var page = Path.Combine(dir, "page1.tif");
+            File.WriteAllText(page, "keyed");
+            var batch = Unique();
+
+            var config = Config(dir, 2, 2222, "wrong-pw", key: @" authmode=""1"" keypath=""/etc/ipsx-ci/ftpuser.ppk""");
+            var output = Export(config, dir, batch, page);
+            Assert.True(output.AddObject("Invoice", "Doc1", page), output.GetLastError().Message);
+            output.Release();
+            Assert.Equal("keyed", File.ReadAllText(Path.Combine(Home, "upload", batch, "Doc1.tif")));
         }
 
         /// <summary>
