@@ -84,9 +84,13 @@ namespace IPSxCore
         /// <summary>The activity log of the day, in the log folder.</summary>
         public static string FilePath => Path.Combine(Log.LogDir, "Activity_" + DateTime.Today.ToString("yyyyMMdd") + ".log");
 
+        /// <summary>
+        /// Appends the record to the day's activity log. The "...Silently" activities are the
+        /// silent variants of their actions and are not written.
+        /// </summary>
         public static void LogData(LogData data)
         {
-            if (data == null) return;
+            if (data == null || data.Activity.ToString().EndsWith("Silently")) return;
             try
             {
                 string line = data.Layout();
