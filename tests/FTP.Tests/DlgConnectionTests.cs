@@ -18,6 +18,10 @@ namespace FTP.Tests
         }
     }
 
+    /// <summary>
+    /// FtpHelper keeps one SFTP session for the process: the classes using it run one at a time.
+    /// </summary>
+    [Collection("SFTP session")]
     public class DlgConnectionTests
     {
         static T Control<T>(Form form, string name) =>

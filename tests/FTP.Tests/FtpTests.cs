@@ -10,6 +10,7 @@ namespace FTP.Tests
     /// 2990) and OpenSSH (SFTP on 2222, ftpuser jailed in its home), user ftpuser/ftppass, files
     /// under /home/ftpuser/upload.
     /// </summary>
+    [Collection("SFTP session")]
     public class FtpTests
     {
         const string Home = "/home/ftpuser";
