@@ -195,7 +195,7 @@ namespace DraneTia
 
         private class Context : IPluginContext
         {
-            private Page _front;
+            private IPSxCore.Page _front;
             private bool _delete;
             /// <summary>
             /// Static, so the page GUIDs marked for deletion outlive each context and are shared by

@@ -1255,8 +1255,8 @@ namespace DraneTia
                 }
 
                 var loadOptions = new Aspose.Words.LoadOptions { LoadFormat = loadFormat };
-                var srcDoc = new Document(source, loadOptions);
-                var dstDoc = new Document(target, loadOptions);
+                var srcDoc = new Aspose.Words.Document(source, loadOptions);
+                var dstDoc = new Aspose.Words.Document(target, loadOptions);
                 // Makes the appended document begin on a new page instead of running on from the
                 // last page of the target.
                 srcDoc.FirstSection.PageSetup.SectionStart = SectionStart.NewPage;

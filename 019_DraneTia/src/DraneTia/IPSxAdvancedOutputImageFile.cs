@@ -8,6 +8,7 @@ namespace DraneTia
     using IPSxCore;
     using RenvaVel;
     using IdrsImage;
+    using TiffCompression = IDRSNET.TiffCompression;
 
     /// <summary>
     /// Settings for the plugin that gathers pages into one file per document; the format, JPEG
@@ -387,13 +388,13 @@ namespace DraneTia
                 }
 
                 // Progress
-                if (Stream.Global.PageIndex < 2 && Application.Current != null)
+                if (Stream.Global.PageIndex < 2 && System.Windows.Application.Current != null)
                 {
                     IdrsProgressWindow.Instance.SetCaption(Stream.Global.Caption);
                     IdrsProgressWindow.Instance.SetMessage(WPFLocalizeExtension.Engine.Babl.GetString("ProgressCreateImages"));
                     IdrsProgressWindow.Instance.Reset(Stream.Global.PageCount);
                 }
-                if (Application.Current != null)
+                if (System.Windows.Application.Current != null)
                 {
                     // PageIndex counts from one, so the bar shows pages already done.
                     IdrsProgressWindow.Instance.Set(Stream.Global.PageIndex - 1);

@@ -14,17 +14,11 @@ using BitMiracle.LibTiff.Classic;
 using IDRSNET;
 using IdrsExtensions;
 using RenvaVel;
-using RenvaVel.Xceed;
 using IPSxCore;
-using IPSxCore.Events;
 using IPSxCore.Exceptions;
 using DraneTia.Output.Document;
 using WPFLocalizeExtension.Engine;
-using FrameDimension = IPSxCore.FrameDimension;
-using HorizontalAlignment = IPSxCore.HorizontalAlignment;
 using Image = IPSxCore.Image;
-using Sharpness = IPSxCore.Sharpness;
-using VerticalAlignment = IPSxCore.VerticalAlignment;
 
 namespace DraneTia
 {
@@ -642,6 +636,7 @@ namespace DraneTia
 		/// </summary>
 		public void Abort()
 		{
+			Processes.Instance.Abort();
 			if (reader != null)
 			{
 				Progress.Abort(ProgressPhase.OCR);

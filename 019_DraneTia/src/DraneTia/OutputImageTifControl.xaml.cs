@@ -1,5 +1,4 @@
 using RenvaVel;
-using IrsTypes;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -19,19 +18,19 @@ namespace DraneTia
             set { SetValue(QualityProperty, value); }
         }
 
-        static public readonly DependencyProperty TiffColorCompressionProperty = DependencyProperty.Register("TiffColorCompression", typeof(IdrsImage.TiffCompression), typeof(OutputImageTifControl));
+        static public readonly DependencyProperty TiffColorCompressionProperty = DependencyProperty.Register("TiffColorCompression", typeof(IDRSNET.TiffCompression), typeof(OutputImageTifControl));
 
-        public IdrsImage.TiffCompression TiffColorCompression
+        public IDRSNET.TiffCompression TiffColorCompression
         {
-            get { return (IdrsImage.TiffCompression)GetValue(TiffColorCompressionProperty); }
+            get { return (IDRSNET.TiffCompression)GetValue(TiffColorCompressionProperty); }
             set { SetValue(TiffColorCompressionProperty, value); }
         }
 
-        static public readonly DependencyProperty TiffBlackAndWhiteCompressionProperty = DependencyProperty.Register("TiffBlackAndWhiteCompression", typeof(IdrsImage.TiffCompression), typeof(OutputImageTifControl));
+        static public readonly DependencyProperty TiffBlackAndWhiteCompressionProperty = DependencyProperty.Register("TiffBlackAndWhiteCompression", typeof(IDRSNET.TiffCompression), typeof(OutputImageTifControl));
 
-        public IdrsImage.TiffCompression TiffBlackAndWhiteCompression
+        public IDRSNET.TiffCompression TiffBlackAndWhiteCompression
         {
-            get { return (IdrsImage.TiffCompression)GetValue(TiffBlackAndWhiteCompressionProperty); }
+            get { return (IDRSNET.TiffCompression)GetValue(TiffBlackAndWhiteCompressionProperty); }
             set { SetValue(TiffBlackAndWhiteCompressionProperty, value); }
         }
 
@@ -57,14 +56,14 @@ namespace DraneTia
             TiffBlackAndWhiteCompression = settings.TiffBlackAndWhiteCompression;
             quality = settings.JpegQuality;
 
-            if (TiffColorCompression == IdrsImage.TiffCompression.LZW)
+            if (TiffColorCompression == IDRSNET.TiffCompression.LZW)
             {
-                TiffColorCompression = IdrsImage.TiffCompression.PACKBITS;
+                TiffColorCompression = IDRSNET.TiffCompression.PACKBITS;
             }
 
-            if (TiffBlackAndWhiteCompression == IdrsImage.TiffCompression.LZW)
+            if (TiffBlackAndWhiteCompression == IDRSNET.TiffCompression.LZW)
             {
-                TiffBlackAndWhiteCompression = IdrsImage.TiffCompression.G4;
+                TiffBlackAndWhiteCompression = IDRSNET.TiffCompression.G4;
             }
 
             // Integer division truncates toward zero, so a stored quality is rounded down to a

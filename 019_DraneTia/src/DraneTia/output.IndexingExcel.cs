@@ -2,8 +2,7 @@ using IPSxCore;
 using IDRSNET;
 using System.Windows.Controls;
 using IPSxCore.Extensions;
-using CDI.IKVT.Contracts;
-using DraneTia.IdrsProcessing;
+using IdrsProcessing;
 
 namespace DraneTia
 {

@@ -3,8 +3,7 @@ using IPSxCore;
 using IDRSNET;
 using System.Windows.Controls;
 using IPSxCore.Extensions;
-using CDI.IKVT.Contracts;
-using DraneTia.IdrsProcessing;
+using IdrsProcessing;
 
 namespace DraneTia
 {
@@ -39,7 +38,7 @@ namespace DraneTia
       if(outputIndexingXmlSettings != null && outputIndexingXmlSettings.Format.Equals("XLSX"))
         return new OutputIndexingExcelControl(outputIndexingXmlSettings);
 
-      return new OutputIndexingXmlControl(outputIndexingXmlSettings);
+      return new IPSxOutputIndexingXmlControl(outputIndexingXmlSettings);
     }
   }
 }
