@@ -116,7 +116,7 @@ namespace SydaDor
             Output = output;
         }
         // create the context for a specific node/flow execution
-        public ExecutionContext(DataFlow flow, Node input, Node output, Node insertPoint, bool isRescanning, bool isFreeing, bool isAttaching, ScanOperation operation, uint maxPages = uint.MaxValue, ScanningContext scanningContext = null)
+        public ExecutionContext(DataFlow flow, Node input, Node output, Node insertPoint, bool isRescanning, bool isFreeing = false, bool isAttaching = false, ScanOperation operation = ScanOperation.None, uint maxPages = uint.MaxValue, ScanningContext scanningContext = null)
         {
             Flow = flow;
             Input = input;

@@ -36,7 +36,7 @@ namespace SydaDor
         #endregion
 
         #region Constructors
-        public ActivityCollection(XmlReader xml, IHierarchicalData parent)
+        public ActivityCollection(XmlReader xml, IHierarchicalData parent = null)
         {
             if (xml != null)
             {

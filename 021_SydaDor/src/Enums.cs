@@ -47,8 +47,6 @@ namespace SydaDor
         Done,
     }
 
-    /// <summary>Called for each item an Update removes from a collection.</summary>
-    public delegate void OnDelete(IHierarchicalData data);
 
     /// <summary>A filter a list view offers: its name, the values to choose and the test.</summary>
     public interface IDataFilter

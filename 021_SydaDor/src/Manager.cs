@@ -169,7 +169,7 @@ namespace SydaDor {
 		/// initialised only after the DLL handle is signalled, otherwise UserException is thrown
 		/// after Timeout.
 		/// </summary>
-		public static void Start(bool isPrefetching, Modules modules = Modules.All, bool logging = true) {
+		public static void Start(bool isPrefetching = true, Modules modules = Modules.All, bool logging = true) {
 			DataFlow.InitializeDefaultXmlSettings();
 			PluginManager.Folder = SystemVariables.GetApplicationDir();
 			if(isPrefetching) {

@@ -17,10 +17,12 @@ namespace SydaDor {
 		ImageFile = 0x00000080,
 		SnowBound = 0x00000100,
 		Format6 = 0x00001000,
+		IDRS_MODULE_PDF = 0x00002000,
 
 		/// <summary>
 		/// All includes bits with no named module.
 		/// </summary>
 		All = 0x0000FFFF,
+		IDRS_MOD_ALL = All,
 	}
 }

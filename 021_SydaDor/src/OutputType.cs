@@ -233,7 +233,7 @@ namespace SydaDor
 
         private IHierarchicalData Find(string name)
         {
-            IEnumerable<IHierarchicalData> collection = Parent.Children;
+            IEnumerable<IHierarchicalData> collection = Parent.Children.Cast<IHierarchicalData>();
             foreach (IHierarchicalData d in collection)
             {
                 if (d.DisplayName.Equals(name, StringComparison.InvariantCultureIgnoreCase))

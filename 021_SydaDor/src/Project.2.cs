@@ -22,6 +22,8 @@ using SydaDor;
 using IdrsLanguage;
 using WPFLocalizeExtension.Engine;
 
+using Language = IdrsLanguage.Language;
+
 namespace SydaDor
 {
     public partial class Project : HierarchicalData, IContext, INotifyPropertyChanged

@@ -164,7 +164,7 @@ namespace SydaDor
         {
             value = null;
             // When there are no script types, this returns false and value stays null.
-            return ScriptTypes != null && ScriptTypes.Evaluate(function, parameters, ref value);
+            return ScriptTypes != null && ScriptTypes.Evaluate(function, parameters, out value);
         }
 
         #endregion

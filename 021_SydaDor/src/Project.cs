@@ -1,4 +1,5 @@
 using IdrsLanguage;
+using Language = IdrsLanguage.Language;
 using IPSx;
 using IPSx.Api;
 using IPSxCore;
@@ -668,6 +669,6 @@ namespace SydaDor
         }
 
         public bool Upgrade { get; private set; }
-        bool Safe { get; set; }
+        static bool Safe { get; set; }
     }
 }

@@ -152,6 +152,16 @@ namespace SydaDor
             return result;
         }
 
+        /// <summary>The ids of the permissions the user has through its groups.</summary>
+        public IEnumerable<Guid> FindUserPermissions(Guid userId)
+        {
+            var user = FindUser(userId);
+            if (user == null || user.Memberships == null || Groups == null)
+                return new Guid[0];
+            return Groups.ToArray().Where(g => user.Memberships.Contains(g.Id) && g.Permissions != null)
+                .SelectMany(g => g.Permissions).Distinct().ToArray();
+        }
+
         /// <summary>The permissions of the signed-in user.</summary>
         public List<string> CurrentPermissions => GetUserPermissions(CurrentUser);
 

@@ -78,7 +78,7 @@ namespace SydaDor
                 }
             }
         }
-        public void AddParameter(string label, string value, string[] values, bool isDefault)
+        public void AddParameter(string label, string value, string[] values = null, bool isDefault = false)
         {
             ObservableCollection<string> pars = null;
             if (values != null)

@@ -5,6 +5,10 @@ namespace SydaDor {
 	public enum ReposType {
 		Server,
 		Service,
-		Client
+		Client,
+		MultiClientLocal,
+		CommonStructure,
+		ServiceStructure,
+		Production
 	}
 }

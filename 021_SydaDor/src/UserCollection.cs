@@ -41,10 +41,10 @@ namespace SydaDor
         {
             get
             {
-                if (parent == null)
+                if (Parent == null)
                     return new List<Guid>();
                 else
-                    return (parent as ProjectManager).AccessControl.Groups.Select(g => g.Id).ToList();
+                    return (Parent as ProjectManager).AccessControl.Groups.Select(g => g.Id).ToList();
             }
         }
 

@@ -6,6 +6,7 @@ namespace SydaDor {
 	/// </summary>
 	[DataContract(Name = "UserStatus")] public enum UserStatus {
 		[EnumMember] Active,
-		[EnumMember] Inactive
+		[EnumMember] Inactive,
+		[EnumMember] Guest
 	}
 }

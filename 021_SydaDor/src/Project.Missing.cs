@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using System.Xml;
+using IPSxCore;
+
+namespace SydaDor
+{
+    /// <summary>The members of Project that its halves call and none of them declares.</summary>
+    public partial class Project
+    {
+        /// <summary>
+        /// Writes the project file (FilePath), under another name or guid when given. With touch
+        /// the modification date and user become now and the current user.
+        /// </summary>
+        public void Save(string alternateName, string alternateGuid, bool touch)
+        {
+            if (touch)
+            {
+                ModificationDateTime = DateTime.UtcNow;
+                ModificationUser = UserData.Current.UserName;
+            }
+            FileIO.PrepareWrite(FilePath, CopyFlags.CreatePath | CopyFlags.Overwrite, 0);
+            using (var xml = XmlWriter.Create(FilePath, IPSxCore.Extensions.Xml.Settings))
+                Write(xml, alternateName, alternateGuid);
+            TakeFootprint();
+        }
+
+        /// <summary>Registers the project's data sources (emptying the list first with clear).</summary>
+        void UpdateDataSources(bool clear)
+        {
+            var context = DataSourceContext.Instance;
+            if (clear)
+                context.Clear();
+            if (DataSourceTypes == null)
+                return;
+            foreach (DataSourceType dataSource in DataSourceTypes)
+            {
+                if (dataSource.Settings != null)
+                    context.Register(dataSource.DisplayName, dataSource.Settings);
+            }
+        }
+    }
+}
