@@ -5,7 +5,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Windows.Media.Imaging;
 using IDRSNET;
 using ColorMode = IDRSNET.ColorMode;
 
@@ -131,20 +130,22 @@ namespace IPSxCore
         {
             _bitmap = bitmap;
             d = depth;
-            ImageType = Image.GetFromBpp(depth);
+            ImageType = depth == 1 ? ImageType.Bitonal : depth == 2 ? ImageType.Gray2 : depth == 4 ? ImageType.Gray4 : depth == 8 ? ImageType.Gray8 : ImageType.Rgb24;
         }
 
         private void Apply(DecodeOptions options)
         {
-            switch (options.Orientation)
+            // The quarter turns are the low two bits of the flags (DecodeOptions.Orientation);
+            // they are read there so the decoding does not need PresentationCore.
+            switch ((int)options.Flags & 3)
             {
-                case Rotation.Rotate90:
+                case 1:
                     _bitmap.RotateFlip(RotateFlipType.Rotate90FlipNone);
                     break;
-                case Rotation.Rotate180:
+                case 2:
                     _bitmap.RotateFlip(RotateFlipType.Rotate180FlipNone);
                     break;
-                case Rotation.Rotate270:
+                case 3:
                     _bitmap.RotateFlip(RotateFlipType.Rotate270FlipNone);
                     break;
             }

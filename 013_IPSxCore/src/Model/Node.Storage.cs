@@ -110,7 +110,7 @@ namespace IPSxCore
             index.Write(_flags & ~VolatileFlags);
             index.Write((byte)_imageType);
             index.Write((byte)_side);
-            index.Write((int)_rotation);
+            index.Write(_rotation);
             if (item != null)
             {
                 index.Write(data.BaseStream.Position);
@@ -159,7 +159,7 @@ namespace IPSxCore
             _flags = index.ReadUInt32();
             _imageType = (ImageType)index.ReadByte();
             _side = (ImageSide)index.ReadByte();
-            _rotation = (Rotation)index.ReadInt32();
+            _rotation = index.ReadInt32();
             _dataOffset = index.ReadInt64();
             if (_item == null)
                 Type = type;
