@@ -1,5 +1,6 @@
 // Stand-in for the WinSCP .NET assembly (namespace WinSCP): the members the FTP connector calls,
-// FTP and explicit FTPS only, each operation one FtpWebRequest.
+// FTP and explicit FTPS only, each operation one FtpWebRequest. Accepting any TLS certificate sets
+// the process-wide ServicePointManager callback (FtpWebRequest has no callback of its own).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -121,9 +122,10 @@ namespace WinSCP
                         return true;
             }
             catch (SessionException e) when (e.InnerException is WebException w && w.Response is FtpWebResponse r &&
-                                             r.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
+                                             (r.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable ||
+                                              r.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailableOrBusy))
             {
-                // 550: the parent does not exist either.
+                // 550 or 450: the parent does not exist either.
             }
             return false;
         }
