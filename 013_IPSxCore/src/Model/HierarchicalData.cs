@@ -150,6 +150,16 @@ namespace IPSxCore
                 DisplayName = other.DisplayName;
         }
 
+        /// <summary>
+        /// Computes again what the element shows (its error state, its children).
+        /// </summary>
+        public virtual void Update()
+        {
+            OnPropertyChanged(nameof(HasError));
+            OnPropertyChanged(nameof(WarningOverlay));
+            OnPropertyChanged(nameof(Children));
+        }
+
         public virtual object Clone() => MemberwiseClone();
 
         public override string ToString() => DisplayName;
@@ -265,6 +275,16 @@ namespace IPSxCore
         public virtual bool IsMovable => false;
 
         public virtual bool IsRemovable => true;
+
+        /// <summary>
+        /// Computes again what the list shows (its error state, its children).
+        /// </summary>
+        public virtual void Update()
+        {
+            OnPropertyChanged(nameof(HasError));
+            OnPropertyChanged(nameof(WarningOverlay));
+            OnPropertyChanged(nameof(Children));
+        }
 
         public virtual object Clone() => MemberwiseClone();
 

@@ -26,7 +26,7 @@ namespace IPSxCore
         protected string description;
         protected string iconString;
         private PluginFactory _factory;
-        private bool _isDisabled;
+        protected bool isDisabled;
         private bool _isModified;
 
         protected Settings(PluginFactory factory, string description = null)
@@ -120,11 +120,11 @@ namespace IPSxCore
 
         public bool IsDisabled
         {
-            get => _isDisabled;
+            get => isDisabled;
             set
             {
-                if (_isDisabled == value) return;
-                _isDisabled = value;
+                if (isDisabled == value) return;
+                isDisabled = value;
                 OnPropertyChanged(nameof(IsDisabled));
                 OnPropertyChanged(nameof(IsEnabled));
             }
@@ -201,7 +201,25 @@ namespace IPSxCore
         /// </summary>
         public virtual List<Variable> Variables => new List<Variable>();
 
-        public bool IsValid => Validate(false, out _);
+        /// <summary>
+        /// The settings can be run; a plug-in may set it after its own checks, else Validate
+        /// decides.
+        /// </summary>
+        public bool IsValid
+        {
+            get => _isValid ?? Validate(false, out _);
+            set
+            {
+                _isValid = value;
+                base.OnPropertyChanged(nameof(IsValid));
+                base.OnPropertyChanged(nameof(HasError));
+                base.OnPropertyChanged(nameof(WarningOverlay));
+            }
+        }
+
+        private bool? _isValid;
+
+        public bool Validate() => Validate(false, out _);
 
         /// <summary>
         /// Checks the settings; <paramref name="message"/> tells what is wrong.
@@ -236,7 +254,7 @@ namespace IPSxCore
             Guid = other.Guid;
             description = other.description;
             iconString = other.iconString;
-            _isDisabled = other._isDisabled;
+            isDisabled = other.isDisabled;
             IsVolatile = other.IsVolatile;
             IsFrozen = other.IsFrozen;
             IsInteractive = other.IsInteractive;
@@ -526,16 +544,25 @@ namespace IPSxCore
             return clone;
         }
 
-        public void Write(XmlWriter xml)
+        /// <summary>
+        /// Writes the list as an Operations element holding a Plugin element per settings (Read
+        /// reads it back); with <paramref name="isLimited"/> the settings made for one run only are
+        /// left out.
+        /// </summary>
+        public void Write(XmlWriter xml, bool isLimited = false)
         {
+            xml.WriteStartElement("Operations");
             foreach (var settings in this)
             {
+                if (isLimited && settings.IsVolatile)
+                    continue;
                 xml.WriteStartElement("Plugin");
                 xml.WriteAttributeString("type", settings.Factory?.Name ?? string.Empty);
                 xml.WriteAttributeString("guid", settings.Guid.ToString());
                 settings.Write(xml);
                 xml.WriteEndElement();
             }
+            xml.WriteEndElement();
         }
 
         /// <summary>
