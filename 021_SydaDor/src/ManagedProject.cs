@@ -188,6 +188,24 @@ namespace SydaDor
 
         #endregion
 
+        /// <summary>Takes the workflow as the service (default: the local one) stores it.</summary>
+        public void UpdateActivitiesFromService(IManagedProjectService service = null)
+        {
+            var activities = (service ?? ManagedProjectServiceFacade.LocalService)?.GetActivityCollection(Id);
+            if (activities != null && activities != Activities)
+                activities.Clone(this);
+            OnPropertyChanged("Activities");
+        }
+
+        /// <summary>Takes the batches as the service (default: the local one) stores them.</summary>
+        public void UpdateBatchesFromService(IManagedProjectService service = null)
+        {
+            var batches = (service ?? ManagedProjectServiceFacade.LocalService)?.GetBatchCollection(Id);
+            if (batches != null && batches != Batches)
+                Batches.Update(batches, b => { });
+            OnPropertyChanged("Batches");
+        }
+
         /// <summary>Marks the project as modified now.</summary>
         public void Touch()
         {

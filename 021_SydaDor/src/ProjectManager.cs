@@ -16,7 +16,7 @@ namespace SydaDor
     /// and the users, groups and permissions (AccessControl, "*.ipmx" at the root).
     /// The static part holds the signed-in user and the local repository's place.
     /// </summary>
-    public class ProjectManager : HierarchicalData
+    public partial class ProjectManager : HierarchicalData
     {
         #region Static
 
