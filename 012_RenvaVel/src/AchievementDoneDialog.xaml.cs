@@ -1,5 +1,4 @@
 using IPSxCore;
-using RenvaVel.Properties;
 using System;
 using System.Windows;
 using System.Windows.Input;

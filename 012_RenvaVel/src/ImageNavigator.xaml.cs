@@ -1,5 +1,5 @@
 using RenvaVel;
-using MiviRiaCore.Extensions;
+using IPSxCore.Extensions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -277,9 +277,9 @@ namespace RenvaVel
 
                 if (value != null)
                 {
-                    foreach (var zone in zones)
+                    foreach (var item in zones)
                     {
-                        zone.PropertyChanged += OnUpdate;
+                        item.PropertyChanged += OnUpdate;
                     }
 
                     value.CollectionChanged += OnRedrawZones;
@@ -474,7 +474,7 @@ namespace RenvaVel
         /// </summary>
         private void UpdateRectangle(Rectangle r, Zone zone)
         {
-            var idrs = zone.BoundingRect;
+            var idrs = zone.BoundingRect.ToIdrs();
             var scaled = GetRectFromIdrs(idrs);
             SetLocation(r, scaled.Location);
 

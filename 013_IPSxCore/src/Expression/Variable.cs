@@ -45,6 +45,9 @@ namespace IPSxCore.Expression
 
         public bool IsHidden { get; set; }
 
+        /// <summary>Stands for a value typed into the expression rather than a named variable.</summary>
+        public bool IsLiteral { get; set; }
+
         public FunctionType Function { get; }
 
         /// <summary>Argument expressions of a function variable, one per parameter.</summary>
