@@ -28,6 +28,13 @@ namespace SoapServers
                     cmis.AddRepository("main", "Main repository").AddType("inv:invoice", "Invoice", "cmis:document", "inv:number:Number:integer:required", "inv:customer:Customer:string");
                     server = cmis;
                     break;
+                case "contentserver":
+                    var cs = new ContentServer(port);
+                    cs.AddUser("scanner", "secret");
+                    var invoice = cs.AddCategory("Invoice", "Number:Integer:required", "Customer:String", "Status:String:open|paid");
+                    cs.AddFolder(cs.EnterpriseId, "Invoices", invoice.Id);
+                    server = cs;
+                    break;
                 default:
                     Console.Error.WriteLine("usage: SoapServers easydocuments|actanova|cmis|contentserver [port]");
                     return 2;

@@ -85,16 +85,19 @@ namespace SoapServers
             var envelopeNs = Soap11;
             XElement answer;
             XElement header = null;
+            var mtom = false;
             var status = 200;
             try
             {
                 XDocument request;
-                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                {
-                    request = XDocument.Parse(reader.ReadToEnd());
-                }
+                var raw = new MemoryStream();
+                context.Request.InputStream.CopyTo(raw);
+                var contentType = context.Request.ContentType ?? "";
+                mtom = contentType.StartsWith("multipart/related", StringComparison.OrdinalIgnoreCase);
+                request = mtom
+                    ? Xop.Read(raw.ToArray(), contentType)
+                    : XDocument.Parse(new StreamReader(new MemoryStream(raw.ToArray()), Encoding.UTF8).ReadToEnd());
                 envelopeNs = request.Root.Name.Namespace;
-                if (Environment.GetEnvironmentVariable("SOAP_DUMP") != null) File.AppendAllText(Environment.GetEnvironmentVariable("SOAP_DUMP"), request + "\n");
                 header = request.Root.Element(envelopeNs + "Header");
                 var body = request.Root.Element(envelopeNs + "Body").Elements().First();
                 var path = context.Request.Url.AbsolutePath.Trim('/');
@@ -125,9 +128,23 @@ namespace SoapServers
             }
             try
             {
-                var bytes = new UTF8Encoding(false).GetBytes(answer.ToString(SaveOptions.DisableFormatting));
+                var text = answer.ToString(SaveOptions.DisableFormatting);
+                var type = envelopeNs == Soap12 ? "application/soap+xml" : "text/xml";
+                if (mtom)
+                {
+                    // An MTOM client reads only MTOM: the envelope goes back as the root part.
+                    const string boundary = "uuid:soapservers-reply";
+                    text = $"--{boundary}\r\nContent-ID: <root>\r\nContent-Transfer-Encoding: 8bit\r\n" +
+                           $"Content-Type: application/xop+xml;charset=utf-8;type=\"{type}\"\r\n\r\n{text}\r\n--{boundary}--\r\n";
+                    type = $"multipart/related;type=\"application/xop+xml\";boundary=\"{boundary}\";start=\"<root>\";start-info=\"{type}\"";
+                }
+                else
+                {
+                    type += "; charset=utf-8";
+                }
+                var bytes = new UTF8Encoding(false).GetBytes(text);
                 context.Response.StatusCode = status;
-                context.Response.ContentType = (envelopeNs == Soap12 ? "application/soap+xml" : "text/xml") + "; charset=utf-8";
+                context.Response.ContentType = type;
                 context.Response.ContentLength64 = bytes.Length;
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 context.Response.Close();
