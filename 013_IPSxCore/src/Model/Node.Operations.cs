@@ -158,6 +158,41 @@ namespace IPSxCore
         }
 
         /// <summary>
+        /// Takes the given nodes out of the tree, wherever they are below this node; their files
+        /// go too.
+        /// </summary>
+        public void DeleteChildren(IEnumerable<Node> nodes)
+        {
+            foreach (var node in nodes.ToArray())
+                if (node != this && Contains(node))
+                    node.Delete(true);
+        }
+
+        /// <summary>
+        /// Number of image files below the node (deleted images excluded).
+        /// </summary>
+        public int CountExternalFiles() =>
+            Descendants().Count(n => n.Type == ItemType.Image && !n.IsDeleted && n.LoadedItem is ExternalFile file && file.HasPath && File.Exists(file.Link));
+
+        /// <summary>
+        /// The colour image of a page (or the image itself), null when there is none.
+        /// </summary>
+        public Image GetColor() => FindImage(n => n.IsTrueColor);
+
+        public Image GetGrayscale() => FindImage(n => n.IsGrayscale);
+
+        public Image GetBitonal() => FindImage(n => n.IsBitonal);
+
+        private Image FindImage(Func<Node, bool> predicate)
+        {
+            if (Type == ItemType.Image)
+                return predicate(this) ? Item as Image : null;
+            if (!HasChildren())
+                return null;
+            return _children.Where(n => n.Type == ItemType.Image && !n.IsDeleted && predicate(n)).Select(n => n.Item as Image).FirstOrDefault();
+        }
+
+        /// <summary>
         /// Computes the validity of the item again and shows it.
         /// </summary>
         public void UpdateValidity() => Item?.Validate(true);
