@@ -317,7 +317,7 @@ namespace NorbeTo
         private void cmbGroup_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Every group's member list is refreshed so it reflects the new membership.
-            foreach (Group g in ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration.Groups)
+            foreach (SydaDor.Group g in ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration.Groups)
                 g.RefreshMembers();
         }
 

@@ -50,6 +50,12 @@ namespace SydaDor
     }
     public static class IHierarchicalDataExtensions
     {
+        /// <summary>The nearest ancestor of type T (called as a static method; the extension form is the core's).</summary>
+        public static T FindAncestorOfType<T>(IHierarchicalData data) where T : class
+        {
+            return HierarchicalDataExtensions.FindAncestorOfType<T>(data);
+        }
+
         public static Project GetProject(this IHierarchicalData child)
         {
             return child.FindAncestorOfType<Project>();

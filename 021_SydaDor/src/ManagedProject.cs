@@ -320,9 +320,10 @@ namespace SydaDor
 
         /// <summary>
         /// Brings this collection in line with other by id: projects gone from other are detached
-        /// after onDelete, the others take over the state of other (batches merged in place).
+        /// after onDelete, the others take over the state of other (with updateBatches, their
+        /// batches are merged in place too).
         /// </summary>
-        public void Update(ManagedProjectCollection other, OnDelete onDelete)
+        public void Update(ManagedProjectCollection other, OnDelete onDelete, bool updateBatches = true)
         {
             var mine = ToArray();
             var theirs = other.ToArray();
@@ -345,7 +346,8 @@ namespace SydaDor
                 current.ModificationDateTime = project.ModificationDateTime;
                 current.Owner = project.Owner;
                 current.ErrorMessage = project.ErrorMessage;
-                current.Batches.Update(project.Batches, onDelete);
+                if (updateBatches)
+                    current.Batches.Update(project.Batches, onDelete ?? (d => { }));
             }
         }
     }

@@ -303,7 +303,7 @@ namespace SydaDor
                 if (project != null)
                     project.Parent = loaded;
             }
-            ManagedProjects.Update(loaded, null);
+            ManagedProjects.Update(loaded, d => { }, false);
             if (!loadBatches)
                 return;
             foreach (var project in ManagedProjects.ToArray())
