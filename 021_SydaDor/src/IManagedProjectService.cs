@@ -118,3 +118,26 @@ namespace SydaDor
         void SetMessage(string message);
     }
 }
+
+namespace SydaDor
+{
+    using System;
+    using IPSxCore;
+
+    public static class ManagedProjectServiceExtensions
+    {
+        /// <summary>
+        /// Gives back a checked-out batch without its changes: the batch's current activity is
+        /// marked Discarded (the service later makes it Ready again) and its lock is released.
+        /// The caller removes node from the local tree.
+        /// </summary>
+        public static void DiscardBatch(this IManagedProjectService service, Guid projectId, Guid batchId, Node node)
+        {
+            var batch = service.GetManagedBatch(projectId, batchId);
+            if (batch == null)
+                return;
+            service.UpdateManagedBatch(batch, ActivityStatus.Discarded, ProjectManager.CurrentUser?.Id ?? Guid.Empty, string.Empty, false);
+            service.TryUnlockBatch(projectId, batch, false);
+        }
+    }
+}
