@@ -68,6 +68,12 @@ namespace IPSxCore
 
         public static void WriteScanningContexts(BinaryWriter writer)
         {
+            // The sessions of the items in the trees are listed (again, after a load cleared the
+            // list) before they are written.
+            foreach (var root in new[] { _master, Storage.Root, _stealthMaster })
+                if (root != null)
+                    foreach (var node in root.Descendants())
+                        AddContext(node.LoadedItem?.ScanningContext);
             writer.Write(ScanningContext.Version);
             writer.Write(_contextList.Count);
             foreach (var context in _contextList)
@@ -75,8 +81,8 @@ namespace IPSxCore
         }
 
         /// <summary>
-        /// Appends the contexts of a file to the list; items refer to them by their position
-        /// counted from the first one read here.
+        /// Appends the contexts of a file to the list (Storage.Import counts the added ones);
+        /// items refer to them by their position counted from the first one read here.
         /// </summary>
         public static void ReadScanningContexts(BinaryReader reader)
         {
