@@ -225,57 +225,74 @@ namespace TorroVanServer
         }
 
         /// <summary>
-        /// Reads one request from the connection, answers it and closes the connection.
+        /// Answers the requests of the connection in turn, until the client closes it or asks for
+        /// it to be closed: the client keeps its connections open between requests and reuses them.
         /// </summary>
         private void Serve(TcpClient client)
         {
             using (client)
             using (NetworkStream stream = client.GetStream()) {
-                var exchange = new Exchange();
-                Request request = exchange.Request;
-                string[] line = ReadLine(stream).Split(' ');
-                request.HttpMethod = line[0];
-                request.Path = line[1].Split('?')[0];
-                string header;
-                while ((header = ReadLine(stream)).Length > 0) {
-                    int colon = header.IndexOf(':');
-                    request.Headers.Add(header.Substring(0, colon).Trim(), header.Substring(colon + 1).Trim());
-                }
-                if (string.Equals(request.Headers["Expect"], "100-continue", StringComparison.OrdinalIgnoreCase)) {
-                    byte[] goOn = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
-                    stream.Write(goOn, 0, goOn.Length);
-                }
-                var body = new MemoryStream();
-                if (string.Equals(request.Headers["Transfer-Encoding"], "chunked", StringComparison.OrdinalIgnoreCase)) {
-                    int size;
-                    while ((size = Convert.ToInt32(ReadLine(stream).Split(';')[0], 16)) > 0) {
-                        Copy(stream, body, size);
-                        ReadLine(stream);
+                try {
+                    string first;
+                    while ((first = ReadLine(stream)).Length > 0 && !ServeOne(stream, first)) {
                     }
-                    ReadLine(stream);
-                } else if (request.Headers["Content-Length"] != null) {
-                    Copy(stream, body, long.Parse(request.Headers["Content-Length"]));
+                } catch (IOException) {
+                    // The client went away in the middle of an exchange.
                 }
-                request.Body = body.ToArray();
-
-                Handle(exchange);
-
-                Response response = exchange.Response;
-                var head = new StringBuilder();
-                head.Append("HTTP/1.1 ").Append(response.StatusCode).Append(' ').Append(((HttpStatusCode)response.StatusCode).ToString()).Append("\r\n");
-                if (response.ContentType != null) {
-                    head.Append("Content-Type: ").Append(response.ContentType).Append("\r\n");
-                }
-                foreach (var h in response.Headers) {
-                    head.Append(h.Key).Append(": ").Append(h.Value).Append("\r\n");
-                }
-                head.Append("Content-Length: ").Append(response.Body.Length).Append("\r\n");
-                head.Append("Connection: close\r\n\r\n");
-                byte[] headBytes = Encoding.UTF8.GetBytes(head.ToString());
-                stream.Write(headBytes, 0, headBytes.Length);
-                stream.Write(response.Body, 0, response.Body.Length);
-                stream.Flush();
             }
+        }
+
+        /// <summary>
+        /// Reads the rest of one request, answers it and tells whether the connection is to be closed.
+        /// </summary>
+        private bool ServeOne(NetworkStream stream, string first)
+        {
+            var exchange = new Exchange();
+            Request request = exchange.Request;
+            string[] line = first.Split(' ');
+            request.HttpMethod = line[0];
+            request.Path = line[1].Split('?')[0];
+            string header;
+            while ((header = ReadLine(stream)).Length > 0) {
+                int colon = header.IndexOf(':');
+                request.Headers.Add(header.Substring(0, colon).Trim(), header.Substring(colon + 1).Trim());
+            }
+            if (string.Equals(request.Headers["Expect"], "100-continue", StringComparison.OrdinalIgnoreCase)) {
+                byte[] goOn = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
+                stream.Write(goOn, 0, goOn.Length);
+            }
+            var body = new MemoryStream();
+            if (string.Equals(request.Headers["Transfer-Encoding"], "chunked", StringComparison.OrdinalIgnoreCase)) {
+                int size;
+                while ((size = Convert.ToInt32(ReadLine(stream).Split(';')[0], 16)) > 0) {
+                    Copy(stream, body, size);
+                    ReadLine(stream);
+                }
+                ReadLine(stream);
+            } else if (request.Headers["Content-Length"] != null) {
+                Copy(stream, body, long.Parse(request.Headers["Content-Length"]));
+            }
+            request.Body = body.ToArray();
+
+            Handle(exchange);
+
+            Response response = exchange.Response;
+            var head = new StringBuilder();
+            head.Append("HTTP/1.1 ").Append(response.StatusCode).Append(' ').Append(((HttpStatusCode)response.StatusCode).ToString()).Append("\r\n");
+            if (response.ContentType != null) {
+                head.Append("Content-Type: ").Append(response.ContentType).Append("\r\n");
+            }
+            foreach (var h in response.Headers) {
+                head.Append(h.Key).Append(": ").Append(h.Value).Append("\r\n");
+            }
+            head.Append("Content-Length: ").Append(response.Body.Length).Append("\r\n");
+            bool close = string.Equals(request.Headers["Connection"], "close", StringComparison.OrdinalIgnoreCase);
+            head.Append(close ? "Connection: close\r\n\r\n" : "Connection: keep-alive\r\n\r\n");
+            byte[] headBytes = Encoding.UTF8.GetBytes(head.ToString());
+            stream.Write(headBytes, 0, headBytes.Length);
+            stream.Write(response.Body, 0, response.Body.Length);
+            stream.Flush();
+            return close;
         }
 
         private static string ReadLine(Stream stream)
