@@ -48,7 +48,7 @@ namespace DraneTia
         private string _type;
         private int _counter;
 
-        internal UpdateSettings() : base(UpdateFactory.Instance)
+        public UpdateSettings() : base(UpdateFactory.Instance)
         {
         }
 
