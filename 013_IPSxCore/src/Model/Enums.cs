@@ -24,7 +24,9 @@ namespace IPSxCore
         Group,
         Table,
         Zone,
-        Field
+        Field,
+        Undefined = None,
+        Root = RootFolder
     }
 
     /// <summary>

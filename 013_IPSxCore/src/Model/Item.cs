@@ -15,7 +15,11 @@ namespace IPSxCore
         /// <summary>
         /// Names of the item types, indexed by the byte value of ItemType.
         /// </summary>
-        public static readonly string[] TypeNames = Enum.GetNames(typeof(ItemType));
+        public static readonly string[] TypeNames =
+        {
+            "None", "RootFolder", "Folder", "Batch", "Document", "Divider", "Page", "Image", "Layout",
+            "RecycleBin", "XFolder", "Application", "Project", "Group", "Table", "Zone", "Field"
+        };
 
         /// <summary>
         /// Names of the item types in the user's language (SetCulture).
