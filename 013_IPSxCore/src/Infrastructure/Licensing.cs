@@ -17,6 +17,7 @@ namespace IPSxCore
         Disguised,
         HideDestinations,
         PerpetualUsage,
+        IHQC,
     }
 
     /// <summary>
@@ -87,6 +88,9 @@ namespace IPSxCore
         public static bool HasBackgroundProcessing() => IsActivated("IPS_10X_BackgroundProcessing") || IsActivated("IPS_11_IMS");
 
         public static bool HasIsis() => IsActivated("IPS_10X_Isis");
+
+        /// <summary>The high-quality compression (iHQC) output, at any of its levels.</summary>
+        public static bool HasIhqc() => IsActivated(FeatureType.IHQC) || ActiveFeatures.Any(f => f.Name != null && f.Name.StartsWith("IPS_10X_IHQC", StringComparison.InvariantCultureIgnoreCase));
 
         public static bool HasFingerprint() => IsActivated("IPS_10X_Fingerprint");
 
