@@ -51,9 +51,38 @@ namespace RenvaVel
         private Action<Window> _action;
         private Window _actionOwner;
 
-        private CMessageBox(string message, string caption, eMessageBoxButton button, eMessageBoxImage icon, eMessageBoxResult defaultResult)
+        /// <summary>
+        /// A box to show with ShowDialog and read with GetResult. content and userControl are
+        /// shown under the message; action, when showAction is set, gets a button of its own and
+        /// is called with actionOwner.
+        /// </summary>
+        public CMessageBox(eMessageBoxButton button, eMessageBoxImage icon, string message, string caption,
+            eMessageBoxResult defaultResult = eMessageBoxResult.None, Window owner = null, Action<Window> action = null,
+            Window actionOwner = null, object content = null, object userControl = null, bool showAction = false)
         {
             InitializeComponent();
+            pnlContent.Content = content;
+            pnlUserControl.Content = userControl;
+            if (showAction && action != null)
+            {
+                _action = action;
+                _actionOwner = actionOwner;
+                btnAction.Content = Babl.GetString(action.Method.Name);
+                btnAction.Visibility = Visibility.Visible;
+            }
+
+            if (owner == null)
+                owner = Application.Current?.MainWindow;
+            if (owner != null && owner != this && owner.IsLoaded && owner.IsVisible)
+            {
+                Owner = owner;
+                WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            }
+            else
+            {
+                WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            }
+
             Title = caption ?? string.Empty;
             txtMessage.Text = message ?? string.Empty;
             imgIcon.Source = GetIcon(icon);
@@ -134,28 +163,15 @@ namespace RenvaVel
                 return (eMessageBoxResult)dispatcher.Invoke(new Func<eMessageBoxResult>(() =>
                     Show(owner, action, actionOwner, message, showAction, caption, button, icon, defaultResult)));
 
-            var box = new CMessageBox(message, caption, button, icon, defaultResult);
-            if (showAction && action != null)
-            {
-                box._action = action;
-                box._actionOwner = actionOwner;
-                box.btnAction.Content = Babl.GetString(action.Method.Name);
-                box.btnAction.Visibility = Visibility.Visible;
-            }
-
-            if (owner == null)
-                owner = Application.Current?.MainWindow;
-            if (owner != null && owner.IsLoaded && owner.IsVisible)
-            {
-                box.Owner = owner;
-                box.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            }
-            else
-            {
-                box.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            }
+            var box = new CMessageBox(button, icon, message, caption, defaultResult, owner, action, actionOwner, null, null, showAction);
             box.ShowDialog();
-            return box._result;
+            return box.GetResult();
+        }
+
+        /// <summary>The button the box was closed with (see the class).</summary>
+        public eMessageBoxResult GetResult()
+        {
+            return _result;
         }
 
         /// <summary>Blocks the owner's input while a background job runs; HideModal gives it back.</summary>
