@@ -54,3 +54,39 @@ namespace IPSxCore.Notifier
         private static string Plural(int count, string unit) => count + " " + unit + (count == 1 ? "" : "s") + " ago";
     }
 }
+
+namespace IPSxCore
+{
+    /// <summary>The icon a notification is shown with.</summary>
+    public enum NotifyIcon
+    {
+        None,
+        Info,
+        Warning,
+        Error,
+    }
+
+    /// <summary>
+    /// Notifications of a background program (the batch service): the message, a resource key
+    /// or a text, goes to the log at the level its icon stands for.
+    /// </summary>
+    public class NotifyHelper
+    {
+        public void Notify(string message, NotifyIcon icon)
+        {
+            string text = WPFLocalizeExtension.Engine.Babl.TryGetString(message, out string localized) && !string.IsNullOrEmpty(localized) ? localized : message;
+            switch (icon)
+            {
+                case NotifyIcon.Error:
+                    Log.TraceError(text);
+                    break;
+                case NotifyIcon.Warning:
+                    Log.TraceWarning(text);
+                    break;
+                default:
+                    Log.TraceInformation(text);
+                    break;
+            }
+        }
+    }
+}
