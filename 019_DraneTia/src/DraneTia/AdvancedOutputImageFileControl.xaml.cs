@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using IdrsImage;
+using TiffCompression = IDRSNET.TiffCompression;
 
 namespace DraneTia
 {

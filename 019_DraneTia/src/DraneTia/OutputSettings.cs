@@ -100,7 +100,7 @@ namespace DraneTia
     private bool _includeGraphics = true;
     private bool _includeGraphicsIsEnabled = true;
     private eRetainColorMode _retainColorMode;
-    private uint _jpegQualityFactor = 75;
+    private byte _jpegQualityFactor = 75;
     private bool _mergeLinesIntoParagraphs;
     private bool _addImageAsPageBackground;
     private bool _addImageIsEnabled = true;
@@ -129,7 +129,7 @@ namespace DraneTia
       set { _retainColorMode = value; OnPropertyChanged("RetainColorMode"); }
     }
 
-    public uint JpegQualityFactor
+    public byte JpegQualityFactor
     {
       get { return _jpegQualityFactor; }
       set { _jpegQualityFactor = value; OnPropertyChanged("JpegQualityFactor"); }
@@ -183,7 +183,7 @@ namespace DraneTia
     public void SetAttribute(string name, string value)
     {
       bool flag;
-      uint number;
+      byte number;
       switch (name.ToLower())
       {
         case "includegraphics":
@@ -197,7 +197,7 @@ namespace DraneTia
           break;
         case "jpeg":
         case "jpegqualityfactor":
-          if (uint.TryParse(value, out number))
+          if (byte.TryParse(value, out number))
             JpegQualityFactor = number;
           break;
         case "mergelinesintoparagraphs":
