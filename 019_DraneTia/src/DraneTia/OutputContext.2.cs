@@ -173,10 +173,14 @@ namespace DraneTia
 			var threads = 0;
 			using (var xml = XmlReader.Create(path))
 			{
-				while (xml.Read())
+				xml.MoveToContent();
+				while (!xml.EOF)
 				{
 					if (xml.NodeType != XmlNodeType.Element)
+					{
+						xml.Read();
 						continue;
+					}
 
 					switch (xml.Name)
 					{
@@ -196,15 +200,25 @@ namespace DraneTia
 								SystemVariables.OutputDocumentThreadMemoryUsage = threadMemory;
 							if (uint.TryParse(xml.GetAttribute("WorkerThreadMemoryUsageImageOnly"), out var imageMemory))
 								SystemVariables.OutputDocumentThreadMemoryUsageImageLoading = imageMemory;
+							xml.Read();
 							break;
 						case "Settings":
-							settings.Read(xml);
+							// The output's own reading stays inside the Settings element.
+							using (var subtree = xml.ReadSubtree())
+							{
+								subtree.Read();
+								settings.Read(subtree);
+							}
+							xml.Read();
 							break;
 						case "Output":
 							outputPath = xml.ReadElementContentAsString();
 							break;
 						case "File":
 							_files.Add(xml.ReadElementContentAsString());
+							break;
+						default:
+							xml.Read();
 							break;
 					}
 				}
