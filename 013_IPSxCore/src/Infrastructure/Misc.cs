@@ -36,8 +36,15 @@ namespace IPSxCore
         public DllException(string message, Exception inner) : base(message, inner) { }
     }
 
-    /// <summary>Marks a host that reports exceptions to the user.</summary>
-    public interface IException { }
+    public delegate void ExceptionEventHandler(AppEvent appEvent);
+
+    /// <summary>A host that reports exceptions to the user: listeners get each one through ExceptionEvent.</summary>
+    public interface IException
+    {
+        event ExceptionEventHandler ExceptionEvent;
+
+        void SendExceptionEvent(AppEvent appEvent);
+    }
 
     public enum ProgressPhase
     {
