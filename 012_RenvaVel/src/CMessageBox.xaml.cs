@@ -144,7 +144,7 @@ namespace RenvaVel
             return Show(null, message, caption, button, icon, defaultResult);
         }
 
-        public static eMessageBoxResult Show(Window owner, string message, string caption, eMessageBoxButton button = eMessageBoxButton.OK,
+        public static eMessageBoxResult Show(Window owner, string message, string caption = null, eMessageBoxButton button = eMessageBoxButton.OK,
             eMessageBoxImage icon = eMessageBoxImage.None, eMessageBoxResult defaultResult = eMessageBoxResult.None)
         {
             return Show(owner, null, null, message, false, caption, button, icon, defaultResult);

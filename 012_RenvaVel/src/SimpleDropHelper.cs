@@ -15,23 +15,21 @@ namespace RenvaVel
         public Point DropPosition { get; set; }
     }
 
-    /// <summary>Decides on or performs a drop; true when accepted.</summary>
-    public delegate bool SimpleDropCallback(SimpleDropInfo info);
-
     /// <summary>
     /// Makes elements take drops of objects dragged with SimpleDragHelper. An element with
     /// IsDroppable accepts a drag while its CanDropCallback says yes (always when it has none) and
-    /// hands the drop to its DropCallback. Setting a callback makes the element droppable.
+    /// hands the drop to its DropCallback (callbacks answer true when they accept). Setting a
+    /// callback makes the element droppable.
     /// </summary>
     public static class SimpleDropHelper
     {
         public static readonly DependencyProperty IsDroppableProperty = DependencyProperty.RegisterAttached("IsDroppable", typeof(bool), typeof(SimpleDropHelper),
             new PropertyMetadata(false, OnIsDroppableChanged));
 
-        public static readonly DependencyProperty DropCallbackProperty = DependencyProperty.RegisterAttached("DropCallback", typeof(SimpleDropCallback), typeof(SimpleDropHelper),
+        public static readonly DependencyProperty DropCallbackProperty = DependencyProperty.RegisterAttached("DropCallback", typeof(Func<SimpleDropInfo, bool>), typeof(SimpleDropHelper),
             new PropertyMetadata(null, (o, e) => SetIsDroppable(o as UIElement, true)));
 
-        public static readonly DependencyProperty CanDropCallbackProperty = DependencyProperty.RegisterAttached("CanDropCallback", typeof(SimpleDropCallback), typeof(SimpleDropHelper),
+        public static readonly DependencyProperty CanDropCallbackProperty = DependencyProperty.RegisterAttached("CanDropCallback", typeof(Func<SimpleDropInfo, bool>), typeof(SimpleDropHelper),
             new PropertyMetadata(null, (o, e) => SetIsDroppable(o as UIElement, true)));
 
         public static bool GetIsDroppable(UIElement element)
@@ -44,12 +42,12 @@ namespace RenvaVel
             element?.SetValue(IsDroppableProperty, value);
         }
 
-        public static void SetDropCallback(UIElement element, SimpleDropCallback callback)
+        public static void SetDropCallback(UIElement element, Func<SimpleDropInfo, bool> callback)
         {
             element.SetValue(DropCallbackProperty, callback);
         }
 
-        public static void SetCanDropCallback(UIElement element, SimpleDropCallback callback)
+        public static void SetCanDropCallback(UIElement element, Func<SimpleDropInfo, bool> callback)
         {
             element.SetValue(CanDropCallbackProperty, callback);
         }
@@ -81,7 +79,7 @@ namespace RenvaVel
         {
             var element = (UIElement)sender;
             var info = GetInfo(e, element);
-            var canDrop = element.GetValue(CanDropCallbackProperty) as SimpleDropCallback;
+            var canDrop = element.GetValue(CanDropCallbackProperty) as Func<SimpleDropInfo, bool>;
             var accepted = info != null && element.GetValue(DropCallbackProperty) != null && (canDrop == null || canDrop(info));
             e.Effects = accepted ? DragDropEffects.Move : DragDropEffects.None;
             e.Handled = true;
@@ -91,8 +89,8 @@ namespace RenvaVel
         {
             var element = (UIElement)sender;
             var info = GetInfo(e, element);
-            var drop = element.GetValue(DropCallbackProperty) as SimpleDropCallback;
-            var canDrop = element.GetValue(CanDropCallbackProperty) as SimpleDropCallback;
+            var drop = element.GetValue(DropCallbackProperty) as Func<SimpleDropInfo, bool>;
+            var canDrop = element.GetValue(CanDropCallbackProperty) as Func<SimpleDropInfo, bool>;
             if (info == null || drop == null || (canDrop != null && !canDrop(info)))
                 return;
             e.Effects = drop(info) ? DragDropEffects.Move : DragDropEffects.None;
