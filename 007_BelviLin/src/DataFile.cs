@@ -1,5 +1,5 @@
-using MiviRiaCore;
-using MiviRiaCore.Expression;
+using IPSxCore;
+using IPSxCore.Expression;
 using SydaDor;
 using System;
 using System.Collections.Generic;
