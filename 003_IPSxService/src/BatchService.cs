@@ -1,7 +1,6 @@
 using IPSx.Api;
 using IPSxCore;
 using DraneTia;
-using IPSxService.Properties;
 using SydaDor;
 using System;
 using System.Collections.Generic;
