@@ -37,7 +37,7 @@ namespace NorbeTo
         /// <param name="parameter">The converter parameter to use.</param>
         /// <param name="culture">The culture to use in the converter.</param>
         /// <returns>The converted value.</returns>
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        public object Convert(object value, System.Type targetType, object parameter, CultureInfo culture)
         {
             // True only when the status equals the member named by the string parameter. A missing
             // or non-string parameter, or a non-status value, gives false. An unknown name makes
@@ -54,7 +54,7 @@ namespace NorbeTo
         /// <summary>
         /// Returns null instead of throwing, so a two-way binding does not write anything back.
         /// </summary>
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        public object ConvertBack(object value, System.Type targetType, object parameter, CultureInfo culture)
         {
             return null;
         }

@@ -4,7 +4,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using MiviRiaCore;
+using IPSxCore;
 using RenvaVel;
 using SydaDor;
 using WPFLocalizeExtension.Engine;

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using RenvaVel;
-using MiviRiaCore;
+using IPSxCore;
 using SydaDor;
 using WPFLocalizeExtension.Engine;
 

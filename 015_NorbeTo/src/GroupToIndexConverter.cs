@@ -40,7 +40,7 @@ namespace NorbeTo
         /// <param name="parameter">The converter parameter to use.</param>
         /// <param name="culture">The culture to use in the converter.</param>
         /// <returns>The converted value.</returns>
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        public object Convert(object value, System.Type targetType, object parameter, CultureInfo culture)
         {
             // Index 0 stands for no group. Group n is at index n, counting from 1 in
             // Configuration.Groups order. Example: the third group maps to index 3.
@@ -68,7 +68,7 @@ namespace NorbeTo
             return 0;
         }
 
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        public object ConvertBack(object value, System.Type targetType, object parameter, CultureInfo culture)
         {
             // Index 0 gives an empty collection. Index n gives a one-element collection holding
             // the id of group n-1, counting from 0. Example: index 3 gives the third group's id.

@@ -12,7 +12,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using RenvaVel;
-using MiviRiaCore;
+using IPSxCore;
 using SydaDor;
 using WPFLocalizeExtension.Engine;
 
@@ -57,17 +57,17 @@ namespace NorbeTo
             }
             // A stored width of -1 or less means none was saved, so the column keeps its XAML
             // width.
-            if (MiviRiaCore.UserSettings.Current.GroupsColumn0 > -1)
+            if (IPSxCore.UserSettings.Current.GroupsColumn0 > -1)
             {
-                view.Columns[0].Width = MiviRiaCore.UserSettings.Current.GroupsColumn0;
+                view.Columns[0].Width = IPSxCore.UserSettings.Current.GroupsColumn0;
             }
-            if (MiviRiaCore.UserSettings.Current.GroupsColumn1 > -1)
+            if (IPSxCore.UserSettings.Current.GroupsColumn1 > -1)
             {
-                view.Columns[1].Width = MiviRiaCore.UserSettings.Current.GroupsColumn1;
+                view.Columns[1].Width = IPSxCore.UserSettings.Current.GroupsColumn1;
             }
-            if (MiviRiaCore.UserSettings.Current.GroupsColumn2 > -1)
+            if (IPSxCore.UserSettings.Current.GroupsColumn2 > -1)
             {
-                view.Columns[2].Width = MiviRiaCore.UserSettings.Current.GroupsColumn2;
+                view.Columns[2].Width = IPSxCore.UserSettings.Current.GroupsColumn2;
             }
 
             // Subscribed after the saved widths are applied, so restoring them is not written
@@ -306,15 +306,15 @@ namespace NorbeTo
                 return;
             if (header.Name == "col0")
             {
-                MiviRiaCore.UserSettings.Current.GroupsColumn0 = e.NewSize.Width;
+                IPSxCore.UserSettings.Current.GroupsColumn0 = e.NewSize.Width;
             }
             if (header.Name == "col1")
             {
-                MiviRiaCore.UserSettings.Current.GroupsColumn1 = e.NewSize.Width;
+                IPSxCore.UserSettings.Current.GroupsColumn1 = e.NewSize.Width;
             }
             if (header.Name == "col2")
             {
-                MiviRiaCore.UserSettings.Current.GroupsColumn2 = e.NewSize.Width;
+                IPSxCore.UserSettings.Current.GroupsColumn2 = e.NewSize.Width;
             }
         }
 

@@ -37,7 +37,7 @@ namespace NorbeTo
         /// <param name="parameter">The converter parameter to use.</param>
         /// <param name="culture">The culture to use in the converter.</param>
         /// <returns>The converted value.</returns>
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        public object Convert(object value, System.Type targetType, object parameter, CultureInfo culture)
         {
             if (value == null)
             {
@@ -61,7 +61,7 @@ namespace NorbeTo
             return null;
         }
 
-           public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+           public object ConvertBack(object value, System.Type targetType, object parameter, CultureInfo culture)
         {
             // A null group converts back to the empty Guid. A non-null object that is not a Group
             // causes a NullReferenceException.

@@ -24,6 +24,7 @@ namespace NorbeTo
             Tree.OnAddObject += Tree_OnAddObject; 
             Tree.OnRemoveObject += Tree_OnRemoveObject; 
             Tree.SelectionsChanged += Tree_SelectionChanged;
+            SimpleDropHelper.SetDropCallback(this, OnDrop);
         }
 
         private void Tree_OnAddObject(object sender, RoutedEventContainerArgs<IHierarchicalData> e)

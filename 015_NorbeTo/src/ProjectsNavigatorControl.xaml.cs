@@ -363,7 +363,7 @@ namespace NorbeTo
         }
 
         // делает Exception если что-то пошло не так
-        private string[] ImportProjects(string sourcePath, ManagedProjectTO[] projects, InputType[] allInputTypes, CancellationToken token)
+        private string[] ImportProjects(string sourcePath, ManagedProjectTO[] projects, SydaDor.InputType[] allInputTypes, CancellationToken token)
         {
             //что импортировали (если были конфликты с именами проектов, то реальное имя может быть изменено)
             List<string> importedProjectsNames = new List<string>();

@@ -42,14 +42,15 @@ namespace SydaDor
     /// </summary>
     public class Logs : HierarchicalDataCollection<LogEntry>
     {
+        private readonly ProjectManager _manager;
         private long _position;
 
-        public Logs(ProjectManager parent)
+        public Logs(ProjectManager manager)
         {
-            Parent = parent;
+            _manager = manager;
         }
 
-        public string FilePath => Path.Combine(((ProjectManager)Parent).RepositoryPath, "Logs", "current");
+        public string FilePath => Path.Combine(_manager.RepositoryPath, "Logs", "current");
 
         public override string DisplayName => Babl.GetString("Logs");
 
