@@ -173,7 +173,7 @@ namespace IPSxCore
         /// <summary>
         /// Condition under which the plug-in runs.
         /// </summary>
-        public BooleanExpression Condition { get; set; }
+        public BooleanExpression Condition { get; set; } = new BooleanExpression();
 
         /// <summary>
         /// The element of the project owning these settings (a data source, an output type...).
@@ -410,7 +410,8 @@ namespace IPSxCore
         /// </summary>
         public virtual void Write(XmlWriter xml)
         {
-            Condition?.Write(xml, "Condition");
+            if (Condition != null && !Condition.IsEmpty)
+                Condition.Write(xml, "Condition");
         }
 
         /// <summary>
