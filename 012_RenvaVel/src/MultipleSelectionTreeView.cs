@@ -80,7 +80,7 @@ namespace RenvaVel
     /// OnAddObject and OnRemoveObject. With AllowDrag items are dragged with SimpleDragHelper;
     /// Menu is shown on a right click on an item.
     /// </summary>
-    public class MultipleSelectionTreeView : TreeView
+    public class MultipleSelectionTreeView : System.Windows.Controls.TreeView
     {
         public static readonly RoutedEvent OnAddObjectEvent = EventManager.RegisterRoutedEvent("OnAddObject", RoutingStrategy.Bubble,
             typeof(EventHandler<RoutedEventContainerArgs<IHierarchicalData>>), typeof(MultipleSelectionTreeView));
@@ -139,6 +139,13 @@ namespace RenvaVel
             var container = FindContainer(this, data);
             container?.BringIntoView();
             container?.Focus();
+        }
+
+        /// <summary>Opens the item's branch (014 wizard shows what it added).</summary>
+        public void ExpandItem(IHierarchicalData data)
+        {
+            var container = FindContainer(this, data);
+            if (container != null) container.IsExpanded = true;
         }
 
         /// <summary>Drops the item from the selection and from its parent.</summary>
