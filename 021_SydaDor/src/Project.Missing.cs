@@ -25,6 +25,9 @@ namespace SydaDor
             TakeFootprint();
         }
 
+        /// <summary>The project stamps its images (a stamp position is chosen in its image operations).</summary>
+        public bool EnableStamp => !string.IsNullOrEmpty(ImageOperations?.StampPosition) && ImageOperations.StampPosition != "None";
+
         /// <summary>Registers the project's data sources (emptying the list first with clear).</summary>
         void UpdateDataSources(bool clear)
         {
