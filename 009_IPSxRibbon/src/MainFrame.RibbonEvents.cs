@@ -19,7 +19,7 @@ using SydaDor;
 using Microsoft.Win32;
 using Window = System.Windows.Window;
 using TraceLevel = IPSxCore.TraceLevel;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using Babl = WPFLocalizeExtension.Engine;
 
 namespace IPSxRibbon

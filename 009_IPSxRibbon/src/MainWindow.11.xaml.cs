@@ -28,9 +28,8 @@ using DraneTia.Operation;
 using DraneTia.Printer;
 using SydaDor;
 using IPSxService;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using Microsoft.Win32;
-using RibbonControlsLibrary;
 using WPFLocalizeExtension.Engine;
 using Application = System.Windows.Application;
 using Binding = System.Windows.Data.Binding;
@@ -45,7 +44,6 @@ using RadioButton = System.Windows.Controls.RadioButton;
 using TreeView = System.Windows.Controls.TreeView;
 using TreeViewItem = System.Windows.Controls.TreeViewItem;
 using Window = System.Windows.Window;
-using RibbonCombo = RibbonControlsLibrary.RibbonCombo;
 using ResultContainer = RenvaVel.SearchControl.ResultContainer;
 
 #endregion
@@ -217,7 +215,7 @@ namespace IPSxRibbon
         /// A width is remembered only when it is above 99. Dragging a pane almost shut therefore
         /// keeps the last usable width as the preferred one.
         /// </summary>
-        private static void Resize(Next.DockPanel panel)
+        private static void Resize(Next.DockPanel.DockPanel panel)
         {
             double width = panel.Column.ActualWidth;
             if (width > 99)
@@ -553,7 +551,7 @@ namespace IPSxRibbon
 
         private void OpenCreatePane(object o, ExecutedRoutedEventArgs e)
         {
-            if (!SecurityManager.HasPermissions("Create Project"))
+            if (!SydaDor.SecurityManager.HasPermissions("Create Project"))
                 return;
             Click(MenuItemCreateProject, e);
         }
@@ -648,7 +646,7 @@ namespace IPSxRibbon
             SaveConfirm();
             ProjectManagerHelper.SaveConfiguration();
             UserSettings.Save();
-            string fileName = Process.GetCurrentProcess().Modules[0].FileName;
+            string fileName = System.Diagnostics.Process.GetCurrentProcess().Modules[0].FileName;
             // Under the Visual Studio hosting process the module file name is the host, so
             // starting it again would not relaunch the application.
             if (fileName.EndsWith("vshost.exe", StringComparison.InvariantCultureIgnoreCase))
@@ -656,7 +654,7 @@ namespace IPSxRibbon
                 CMessageBox.Show(this, "Restart doesn't work if the application is launched from Visual Studio",Babl.GetString("Login"), eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.None);
                 return;
             }
-            Process.Start(fileName, "/restart");
+            System.Diagnostics.Process.Start(fileName, "/restart");
 
             Application.Current.Shutdown();
         }
@@ -676,22 +674,22 @@ namespace IPSxRibbon
 
         private void ShowVideo(object sender, RoutedEventArgs e)
         {
-            Process.Start(UserSettings.Current.Video);
+            System.Diagnostics.Process.Start(UserSettings.Current.Video);
         }
 
         private void ShowSupport(object sender, RoutedEventArgs e)
         {
-            Process.Start(UserSettings.Current.Support);
+            System.Diagnostics.Process.Start(UserSettings.Current.Support);
         }
 
         private void ShowFeedback(object sender, RoutedEventArgs e)
         {
-            Process.Start(UserSettings.Current.Support);
+            System.Diagnostics.Process.Start(UserSettings.Current.Support);
         }
 
         private void ShowRefill(object sender, RoutedEventArgs e)
         {
-            Process.Start(UserSettings.Current.Refill);
+            System.Diagnostics.Process.Start(UserSettings.Current.Refill);
         }
 
         private void ShowUpdate(object sender, RoutedEventArgs e)
@@ -707,7 +705,7 @@ namespace IPSxRibbon
 
         private void ShowUpgrade(object sender, RoutedEventArgs e)
         {
-            Process.Start(UserSettings.Current.Upgrade);
+            System.Diagnostics.Process.Start(UserSettings.Current.Upgrade);
         }
 
         #endregion
@@ -723,7 +721,7 @@ namespace IPSxRibbon
             string port = Project.Current.GetParameter("WebVerifyPort");
             if (String.IsNullOrEmpty(port))
                 port = "8082";
-            Process.Start($"http://localhost:{port}/profile_Verify_FS_1?Lang={UserSettings.Current.Language.Code}");
+            System.Diagnostics.Process.Start($"http://localhost:{port}/profile_Verify_FS_1?Lang={UserSettings.Current.Language.Code}");
         }
 
         /// <summary>
@@ -773,7 +771,7 @@ namespace IPSxRibbon
 
         private void OnLaunchMasterData(object sender, RoutedEventArgs e)
         {
-            Process.Start("BelviLin.exe");
+            System.Diagnostics.Process.Start("BelviLin.exe");
         }
 
         #endregion

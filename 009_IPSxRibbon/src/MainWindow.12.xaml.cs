@@ -11,7 +11,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using IPSxCore;
 using Page = IPSxCore.Page;
 using IPSxDesigner;
@@ -205,7 +205,7 @@ namespace IPSxRibbon
             }
 
             BitmapImage image = TryFindResource("BloodImage") as BitmapImage;
-            Image img = new Image { Source = image };
+            System.Windows.Controls.Image img = new System.Windows.Controls.Image { Source = image };
             MainAdornerLayer.Children.Add(img);
             MainAdornerLayer.Visibility = Visibility.Visible;
             Button btn = sender as Button;
@@ -257,7 +257,7 @@ namespace IPSxRibbon
             HideExtra();
 
             BitmapImage image = TryFindResource("ZombieImage") as BitmapImage;
-            Image img = new Image { Source = image };
+            System.Windows.Controls.Image img = new System.Windows.Controls.Image { Source = image };
             Button btn = new Button { Style = TryFindResource("NoBorderButtonStyle") as Style, Content = img };
             MainAdornerLayer.Children.Add(btn);
             MainAdornerLayer.Visibility = Visibility.Visible;

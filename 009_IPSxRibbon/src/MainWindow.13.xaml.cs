@@ -12,7 +12,7 @@ using DraneTia;
 
 using SydaDor;
 
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System;
 using System.Collections.Generic;
 

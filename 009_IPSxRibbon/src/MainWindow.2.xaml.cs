@@ -5,7 +5,7 @@ using IPSxCore.Exceptions;
 using IPSxDesigner;
 using DraneTia;
 using SydaDor;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using Next;
 using System;
 using System.ComponentModel;

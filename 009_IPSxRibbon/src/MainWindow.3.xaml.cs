@@ -9,7 +9,7 @@ namespace IPSxRibbon
     using NorbeTo;
     using DraneTia;
     using SydaDor;
-    using Microsoft.Windows.Controls.Ribbon;
+    using System.Windows.Controls.Ribbon;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;

@@ -1,4 +1,4 @@
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System;
 using System.Linq;
 using System.Windows;
@@ -82,7 +82,7 @@ namespace IPSxRibbon {
     }
 
     void UpdateViews() {
-      if (_state == MainWindowState.Design) {
+      if (_state == MainWindowState.Designer) {
         Tree.Update();
         List.Update();
       }
@@ -91,7 +91,7 @@ namespace IPSxRibbon {
     }
     private void UpdateDetails() {
       this.rbnDetails.IsChecked = Project.Current != null && Project.Current.ShowDetails;
-      Details.Visibility = boolToVisibility(_state == MainWindowState.Design && this.rbnDetails.IsChecked == true && NodeSelection.GetNodes().Count > 0);
+      Details.Visibility = boolToVisibility(_state == MainWindowState.Designer && this.rbnDetails.IsChecked == true && NodeSelection.GetNodes().Count > 0);
     }
 
     void UpdateFields(Node node = null) {

@@ -3,7 +3,7 @@ using IPSxDesigner;
 using NorbeTo;
 using DraneTia.Operation;
 using SydaDor;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using Microsoft.Win32;
 using System;
 using System.IO;
@@ -200,17 +200,17 @@ namespace IPSxRibbon
                     // SingleOrDefault throws if the assembly declares more than one interface
                     // named IRibbonPlugin. GetTypes can also throw if some types fail to load.
                     // Neither exception is caught here.
-                    Type itf = assembly.GetTypes().SingleOrDefault(t => t.IsInterface && t.Name.Equals("IRibbonPlugin"));
+                    System.Type itf = assembly.GetTypes().SingleOrDefault(t => t.IsInterface && t.Name.Equals("IRibbonPlugin"));
                     if (itf != null)
                     {
                         // Only public methods whose names match a member of the interface are
                         // registered. Overloaded names would raise a duplicate-key exception in
                         // the per-type dictionary.
                         List<string> itfMembers = itf.GetMembers().Select(m => m.Name).ToList();
-                        List<Type> types = assembly.GetTypes().Where(t => t.IsClass && t.GetInterface("IRibbonPlugin") != null).ToList();
+                        List<System.Type> types = assembly.GetTypes().Where(t => t.IsClass && t.GetInterface("IRibbonPlugin") != null).ToList();
                         if (types.Any())
                         {
-                            foreach (Type type in types)
+                            foreach (System.Type type in types)
                             {
                                 object obj = Activator.CreateInstance(type);
                                 // Keyed by full type name, so the Initialize and Execute lookups

@@ -1,8 +1,7 @@
 #region NameSpaces
 
 using Microsoft.Win32;
-using Microsoft.Windows.Controls;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using Next;
 using System;
 using System.Collections.Generic;

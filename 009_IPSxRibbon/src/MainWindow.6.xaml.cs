@@ -8,7 +8,7 @@ using DraneTia;
 using IPSxRibbon.Properties;
 using SydaDor;
 using Microsoft.Win32;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using Next;
 using System;
 using System.Collections;
@@ -693,7 +693,7 @@ namespace IPSxRibbon
 
 			// REBOOT=ReallySuppress and /norestart are standard installer options that stop a
 			// restart. The application shuts down without waiting for the installer.
-			Process.Start(Path.Combine(SystemVariables.AppSettingsDir, UpdateManager.AskedVersion, SystemVariables.AssemblyName + ".msi"), " REBOOT=ReallySuppress /norestart");
+			System.Diagnostics.Process.Start(Path.Combine(SystemVariables.AppSettingsDir, UpdateManager.AskedVersion, SystemVariables.AssemblyName + ".msi"), " REBOOT=ReallySuppress /norestart");
 			Application.Current.Shutdown();
 		}
 

@@ -10,7 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 using System.IO;
 using System.Windows.Threading;
@@ -783,7 +783,7 @@ namespace IPSxRibbon
                 (editableObject as EditableControl).EndEdit();
             }
 
-            Microsoft.Windows.Controls.KeyTipService.DismissKeyTips();
+            System.Windows.Controls.KeyTipService.DismissKeyTips();
 
             PART_Popup.Visibility = System.Windows.Visibility.Visible;
             PART_Popup.Focus();

@@ -6,7 +6,7 @@ using IPSxDesigner;
 using IPSxRibbon.Commands;
 using SydaDor;
 using Microsoft.Win32;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;

@@ -7,7 +7,7 @@ using IPSxDesigner;
 using NorbeTo;
 using DraneTia;
 using SydaDor;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -28,7 +28,7 @@ using NorbeTo.Properties;
 using SydaDor;
 using VelvaNia.Properties;
 using Microsoft.Win32;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using Math = System.Math;
 using Size = System.Drawing.Size;
 using Next;
@@ -53,15 +53,6 @@ namespace IPSxRibbon
 
 		#region Public properties
 
-		/// <summary>
-		/// Null when nothing is selected or the selection is not a Node.
-		/// </summary>
-		public Node SelectedItem => Tree.SelectedItem as Node;
-
-		/// <summary>
-		/// OfType drops nulls and items that are not Node.
-		/// </summary>
-		private IEnumerable<Node> SelectedItems => Tree.SelectedItems.OfType<Node>();
 
 		#endregion
 
@@ -219,10 +210,6 @@ namespace IPSxRibbon
 		[DllImport("Kernel32.dll", EntryPoint = "SetLastError")]
 		private static extern void SetLastError(uint value);
 
-		/// <summary>
-		/// Gets a value indicating whether the window is in design mode or not.
-		/// </summary>
-		public bool IsInDesignMode => MainGrid.AreAnyAncestorsVisible();
 
 		/// <summary>
 		/// Only acts while the designer is shown. When the tree is hidden and a previous selection

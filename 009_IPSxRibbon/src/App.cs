@@ -1,0 +1,31 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using IPSxCore;
+using WPFLocalizeExtension.Engine;
+
+namespace IPSxRibbon
+{
+    /// <summary>
+    /// The desktop program: loads the system settings, sets the user's language and shows the
+    /// main window. The window makes closing it end the program once it has rendered
+    /// (OnContentRendered), so until then only an explicit shutdown ends it.
+    /// </summary>
+    public class App : Application
+    {
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            SystemVariables.Load();
+            // Without a saved language, the one of the system's UI culture (or the first one).
+            if (UserSettings.Current.Language == null)
+                UserSettings.Current.Language = Languages.GetAt(Math.Max(0, Languages.FindByCode(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)));
+            Babl.Instance.Culture = UserSettings.Current.Language.Culture;
+
+            MainWindow.IsBundleVersion = false;
+            MainWindow.IsLimitedOnStart = false;
+
+            new App { ShutdownMode = ShutdownMode.OnExplicitShutdown }.Run(new MainWindow());
+        }
+    }
+}
