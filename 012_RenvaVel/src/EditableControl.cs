@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -8,8 +9,16 @@ namespace RenvaVel
     /// editor is shown, asks IsValid/CanAccept before accepting and then calls EndEdit, or asks
     /// CanCancel and calls CancelEdit when the user cancels.
     /// </summary>
-    public class EditableControl : UserControl
+    public class EditableControl : UserControl, INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>Tells bindings on the editor's own properties (pages bind to themselves).</summary>
+        protected void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
         /// <summary>
         /// Valid while no element of the editor reports a validation error.
         /// </summary>

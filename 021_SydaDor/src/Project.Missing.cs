@@ -29,7 +29,7 @@ namespace SydaDor
         public bool EnableStamp => !string.IsNullOrEmpty(ImageOperations?.StampPosition) && ImageOperations.StampPosition != "None";
 
         /// <summary>Registers the project's data sources (emptying the list first with clear).</summary>
-        void UpdateDataSources(bool clear)
+        public void UpdateDataSources(bool clear)
         {
             var context = DataSourceContext.Instance;
             if (clear)

@@ -36,6 +36,9 @@ namespace IPSxCore.Expression
 
         public string ShortName => Name;
 
+        /// <summary>Resource key of the variable's image in the designer's lists.</summary>
+        public string Icon { get; set; } = "VariableImage";
+
         /// <summary>The name used in expressions; script functions are prefixed "Function.".</summary>
         public string FullName => Function != null ? "Function." + Name : Name;
 

@@ -286,6 +286,29 @@ namespace IPSxCore
 
         #endregion
 
+        #region Tree view state (014 TreeView)
+
+        private bool _isExpanded;
+        private bool _isSelected;
+
+        /// <summary>Children shown in the tree views.</summary>
+        public bool IsExpanded
+        {
+            get => _isExpanded;
+            set { if (_isExpanded == value) return; _isExpanded = value; OnPropertyChanged(nameof(IsExpanded)); }
+        }
+
+        public bool IsSelected
+        {
+            get => _isSelected;
+            set { if (_isSelected == value) return; _isSelected = value; OnPropertyChanged(nameof(IsSelected)); }
+        }
+
+        /// <summary>Row of the item in the tree's visible top-down order.</summary>
+        public long NextIndex { get; set; }
+
+        #endregion
+
         public override string ToString() => Name;
 
         [field: NonSerialized]

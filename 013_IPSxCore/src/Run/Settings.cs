@@ -51,6 +51,9 @@ namespace IPSxCore
 
         public virtual PluginFactory Factory => _factory;
 
+        /// <summary>The plug-in's view of these settings by name (a wizard page, an editor).</summary>
+        public System.Windows.Controls.Control CreateUserInterface(object parameter = null) => Factory?.CreateUserInterface(this, parameter);
+
         /// <summary>
         /// Name of the plug-in (its factory's name).
         /// </summary>
