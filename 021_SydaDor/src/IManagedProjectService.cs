@@ -10,7 +10,7 @@ namespace SydaDor
     /// server (ManagedProjectRemoteService). The Task members come back unstarted: the caller
     /// starts them or runs them synchronously.
     /// </summary>
-    public interface IManagedProjectService
+    public interface IManagedProjectService : ILoginService
     {
         string Name { get; }
         bool Available { get; }

@@ -257,6 +257,8 @@ namespace SydaDor
             if (int.TryParse(xml.GetAttribute("avgIpm"), out i)) AvgIpm = i;
             if (int.TryParse(xml.GetAttribute("ipd"), out i)) Ipd = i;
             if (int.TryParse(xml.GetAttribute("ppd"), out i)) ProcessesPerDay = i;
+            if (DateTime.TryParse(xml.GetAttribute("counterDay"), CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+                _lastCounterDay = date;
             if (xml.IsEmptyElement)
                 return;
             int depth = xml.Depth;
@@ -276,6 +278,8 @@ namespace SydaDor
                 }
                 else if (xml.Name == "Counter")
                     Counter.Read(xml);
+                else if (xml.Name == "TodayCounter" && _lastCounterDay == DateTime.Today)
+                    TodayCounter.Read(xml);
             }
         }
 
@@ -291,10 +295,12 @@ namespace SydaDor
             xml.WriteAttributeString("avgIpm", AvgIpm.ToString());
             xml.WriteAttributeString("ipd", Ipd.ToString());
             xml.WriteAttributeString("ppd", ProcessesPerDay.ToString());
+            xml.WriteAttributeString("counterDay", _lastCounterDay.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
             Activities.Write(xml);
             if (Versions != null)
                 Versions.Write(xml);
             Counter.Write(xml, "Counter");
+            TodayCounter.Write(xml, "TodayCounter");
             xml.WriteEndElement();
         }
 
@@ -346,6 +352,12 @@ namespace SydaDor
                 current.ModificationDateTime = project.ModificationDateTime;
                 current.Owner = project.Owner;
                 current.ErrorMessage = project.ErrorMessage;
+                current.Ipm = project.Ipm;
+                current.AvgIpm = project.AvgIpm;
+                current.Ipd = project.Ipd;
+                current.ProcessesPerDay = project.ProcessesPerDay;
+                current.Counter = project.Counter;
+                current.TodayCounter = project.TodayCounter;
                 if (updateBatches)
                     current.Batches.Update(project.Batches, onDelete ?? (d => { }));
             }

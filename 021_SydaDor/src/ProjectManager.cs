@@ -108,7 +108,8 @@ namespace SydaDor
 
         public override string DisplayName => RepositoryPath;
 
-        public override IList Children => new object[] { ManagedProjects };
+        /// <summary>What the project manager's tree shows: dashboard, projects, groups, users, permissions, log.</summary>
+        public override IList Children => new object[] { Dashboard, ManagedProjects, Groups, Users, Permissions, Logs }.Where(c => c != null).ToList();
 
         /// <summary>Access control taken from a server: kept, never saved over.</summary>
         public void SetReadOnly()
