@@ -197,18 +197,6 @@ namespace SydaDor
             Dashboard.UpdateCounters();
         }
 
-        /// <summary>Rebuilds the dashboard's list of all batches from the projects.</summary>
-        public void UpdateAllBatches(ManagedProjectCollection managedProjects)
-        {
-            Dashboard.UpdateAllBatches(managedProjects);
-        }
-
-        /// <summary>Reads the batch counters again; true when one of them changed.</summary>
-        public bool UpdateCounters(ManagedProjectCollection managedProjects)
-        {
-            return Dashboard.UpdateCounters();
-        }
-
         #endregion
 
         /// <summary>Tries the repository database's connection and tells the user the outcome.</summary>
