@@ -11,9 +11,7 @@ using System.Windows.Threading;
 using RenvaVel;
 using IPSxCore;
 using IPSxCore.Expression;
-using IPSxCore.Internal;
 using DraneTia;
-using DraneTia.Operation;
 using SydaDor;
 using WPFLocalizeExtension.Engine;
 #endregion

@@ -2,7 +2,6 @@
 
 using System.Windows.Controls;
 
-using IPSxApi;
 using RenvaVel;
 using SydaDor;
 

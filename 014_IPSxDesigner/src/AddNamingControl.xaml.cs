@@ -322,6 +322,12 @@ namespace IPSxDesigner
         #region Event handling...
 
         //-------------------------------------------------------------------
+        /// <summary>The folder/file name boxes change what the preview shows.</summary>
+        private void OnCheckChanged(object sender, RoutedEventArgs e)
+        {
+            OnPropertyChanged("Expression");
+        }
+
         private void AddNamingControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // Visibility of the extra options depends on wizard options that may change between

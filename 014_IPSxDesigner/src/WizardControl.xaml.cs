@@ -15,6 +15,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Xml;
+using Expression = IPSxCore.Expression;
+using InputType = SydaDor.InputType;
+using Settings = IPSxCore.Settings;
 
 namespace IPSxDesigner
 {
@@ -519,7 +522,7 @@ namespace IPSxDesigner
                         // A result can yield both a patch page and a barcode page. Unlike patch
                         // codes, every barcode result gets its own page, and barcodes.Count gives
                         // its index among them.
-                        if (result.Type != default(IDRSNET.eBarcodeType)) 
+                        if (result.Type != default(IDRSNET.BarcodeType)) 
                         {
                             AdvancedBarcodeType type = AdvancedBarcodeTypes.Find(result.Type);
                             string symbol = type.Name;

@@ -1,0 +1,199 @@
+using System.Linq;
+using System.Windows.Controls;
+using IPSxCore;
+using IPSxCore.Expression;
+using RenvaVel;
+using SydaDor;
+using WPFLocalizeExtension.Engine;
+
+namespace IPSxDesigner
+{
+    /// <summary>
+    /// Format of a field by its base type: the format pattern (e.g. "dd/MM/yyyy", "0.00") and the
+    /// culture it is read and written in.
+    /// </summary>
+    public class FormatControl : DesignerPage
+    {
+        private readonly TextBox _format;
+        private readonly TextBox _culture;
+
+        public FormatControl(WizardControl wizard, string babl) : base(wizard)
+        {
+            _format = AddText(babl, _wizard.FieldDescriptor?.Format?.Expression);
+            _culture = AddText("Culture", _wizard.FieldDescriptor?.Culture?.Name);
+        }
+
+        public override bool Validate()
+        {
+            var field = _wizard.FieldDescriptor;
+            if (field == null) return true;
+            field.Format = string.IsNullOrEmpty(_format.Text) ? null : new StringExpression(_format.Text);
+            if (!string.IsNullOrEmpty(_culture.Text)) field.Culture = new Culture(_culture.Text);
+            return true;
+        }
+    }
+
+    public class FormatDateTimeControl : FormatControl { public FormatDateTimeControl(WizardControl wizard) : base(wizard, "WizardDateTimeFormat") { } }
+    public class FormatNumberControl : FormatControl { public FormatNumberControl(WizardControl wizard) : base(wizard, "WizardNumberFormat") { } }
+    public class FormatCurrencyControl : FormatControl { public FormatCurrencyControl(WizardControl wizard) : base(wizard, "WizardCurrencyFormat") { } }
+    public class FormatPercentageControl : FormatControl { public FormatPercentageControl(WizardControl wizard) : base(wizard, "WizardPercentageFormat") { } }
+
+    /// <summary>Name of the new zone; Next adds the zone's property pages.</summary>
+    public class AddZoneControl : DesignerPage
+    {
+        private readonly bool _create;
+        private readonly TextBox _name;
+
+        public AddZoneControl(WizardControl wizard, bool create) : base(wizard)
+        {
+            _create = create;
+            _name = AddText("Name", _wizard.Zone?.DisplayName);
+        }
+
+        public override bool Next()
+        {
+            if (_wizard.Zone != null && !string.IsNullOrWhiteSpace(_name.Text)) _wizard.Zone.DisplayName = _name.Text;
+            _wizard.AddZoneProperties(_create);
+            return true;
+        }
+    }
+
+    /// <summary>The zone's text-finder settings (the keyword or data expression it looks for).</summary>
+    public class TextFinderProperties : WizardPageControl
+    {
+        private readonly Zone _zone;
+
+        public TextFinderProperties(Zone zone)
+        {
+            _zone = zone;
+            Content = new TextBlock { Text = zone?.DisplayName };
+        }
+
+        public override bool IsValid() => _zone != null;
+    }
+
+    /// <summary>What to do with a zone found by the extraction: a separation or a condition.</summary>
+    public class ZoneOperationControl : DesignerPage
+    {
+        private readonly RadioButton _batch = new RadioButton { Content = Babl.GetString("WizardChoiceAddBatchSeparationBasedOnZone"), IsChecked = true };
+        private readonly RadioButton _document = new RadioButton { Content = Babl.GetString("WizardChoiceAddDocumentSeparationBasedOnZone") };
+        private readonly RadioButton _page = new RadioButton { Content = Babl.GetString("WizardAddPageTypeCondition") };
+
+        public ZoneOperationControl(WizardControl wizard) : base(wizard)
+        {
+            Panel.Children.Add(_batch);
+            Panel.Children.Add(_document);
+            Panel.Children.Add(_page);
+        }
+
+        public override bool Next()
+        {
+            if (_batch.IsChecked == true) _wizard.AddSeparationBasedOnExtractData(false);
+            else if (_document.IsChecked == true) { _wizard.Flow = WizardFlow.addDocumentSeparationBasedOnZone; _wizard.AddSeparationBasedOnExtractData(false); }
+            else _wizard.AddIdentificationBasedOnExtractData();
+            return true;
+        }
+    }
+
+    /// <summary>Base of the blob pages: the zone's blob settings as text.</summary>
+    public class BlobFilteringControl : DesignerPage
+    {
+        public BlobFilteringControl(WizardControl wizard) : base(wizard)
+        {
+            Panel.Children.Add(new TextBlock { Text = _wizard.Zone?.DisplayName });
+        }
+    }
+
+    public class BlobFormatControl : BlobFilteringControl
+    {
+        public BlobFormatControl(WizardControl wizard) : base(wizard) { }
+    }
+
+    /// <summary>
+    /// Batch (or document) separation for a new project: on a page type or on extracted data,
+    /// optionally deleting the separator page; adds the matching page.
+    /// </summary>
+    public class CreateProjectSeparationControl : DesignerPage
+    {
+        private readonly bool _batch;
+        private readonly RadioButton _none = new RadioButton { Content = Babl.GetString("None"), IsChecked = true };
+        private readonly RadioButton _pageType = new RadioButton { Content = Babl.GetString("WizardAddSeparationBasedOnPageType") };
+        private readonly RadioButton _extract = new RadioButton { Content = Babl.GetString("WizardAddSeparationBasedOnExtractData") };
+        private readonly CheckBox _delete;
+
+        public CreateProjectSeparationControl(WizardControl wizard, bool batch) : base(wizard)
+        {
+            _batch = batch;
+            Panel.Children.Add(_none);
+            Panel.Children.Add(_pageType);
+            Panel.Children.Add(_extract);
+            _delete = AddCheck("DeleteSeparator", false);
+        }
+
+        public override bool Next()
+        {
+            _wizard.Flow = _batch ? WizardFlow.createProject : WizardFlow.createProject;
+            if (_pageType.IsChecked == true) _wizard.AddSeparationBasedOnPageType(_delete.IsChecked == true);
+            else if (_extract.IsChecked == true) _wizard.AddSeparationBasedOnExtractData(_delete.IsChecked == true);
+            return true;
+        }
+    }
+
+    /// <summary>The separator page type of the separation; the separator is deleted when asked.</summary>
+    public class AddSeparationBasedOnPageTypeControl : SelectPageControl
+    {
+        public AddSeparationBasedOnPageTypeControl(WizardControl wizard, bool deleteSeparator) : base(wizard)
+        {
+            DeleteSeparator = deleteSeparator;
+        }
+
+        public bool DeleteSeparator { get; }
+    }
+
+    /// <summary>The zone whose value separates; the separator is deleted when asked.</summary>
+    public class AddSeparationBasedOnExtractDataControl : DesignerPage
+    {
+        public AddSeparationBasedOnExtractDataControl(WizardControl wizard, bool deleteSeparator) : base(wizard)
+        {
+            DeleteSeparator = deleteSeparator;
+            Panel.Children.Add(new TextBlock { Text = _wizard.Zone?.DisplayName });
+        }
+
+        public bool DeleteSeparator { get; }
+    }
+
+    /// <summary>Name and folder of the new project.</summary>
+    public class CreateProjectControl : DesignerPage
+    {
+        private readonly TextBox _name;
+
+        public CreateProjectControl(WizardControl wizard) : base(wizard)
+        {
+            _name = AddText("Name", _wizard.Project?.DisplayName);
+        }
+
+        public override bool IsValid() => !string.IsNullOrWhiteSpace(_name.Text);
+
+        public override bool Validate()
+        {
+            if (_wizard.Project != null) _wizard.Project.DisplayName = _name.Text;
+            return true;
+        }
+    }
+
+    /// <summary>The project's first output: its connector and that connector's pages.</summary>
+    public class CreateProjectOutputControl : AddOutputTypeDestinationControl
+    {
+        public CreateProjectOutputControl(WizardControl wizard) : base(wizard) { }
+    }
+
+    /// <summary>The image-processing settings of the project (operation stack) as a page.</summary>
+    public class ImageProcessingControl : DesignerPage
+    {
+        public ImageProcessingControl(WizardControl wizard, Settings settings) : base(wizard)
+        {
+            var control = (settings ?? PluginManager.CreateSettings("ImageProcessing"))?.CreateUserInterface(null);
+            if (control != null) Panel.Children.Add(control);
+        }
+    }
+}
