@@ -42,7 +42,7 @@ namespace NorbeTo
         /// </value>
         private static ManagedProject CurrentManagedProject =>
             SelectedData == null ? null : SelectedData as
-            ManagedProject ?? IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>(SelectedData);
+            ManagedProject ?? SydaDor.IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>(SelectedData);
         /// <summary>
         /// Gets the current service.
         /// </summary>
@@ -116,7 +116,7 @@ namespace NorbeTo
                         if (v is ManagedProject)
                             mp = v as ManagedProject;
                         else
-                            mp = IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>(v);
+                            mp = SydaDor.IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>(v);
                         
                         // The project that is open now (pmp) is offered for saving only when the
                         // selection leaves it. That means moving to an item outside any project,
@@ -211,7 +211,7 @@ namespace NorbeTo
                 return "OnProject#" + ((ManagedProject) v).Id;
             if (v is VersionCollection)
             {
-                var mp = IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>((VersionCollection) v);
+                var mp = SydaDor.IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>((VersionCollection) v);
                 // Collections have no Id of their own, so only the owning project Id follows "@".
                 // Without a project ancestor the suffix is dropped and the key is just
                 // "OnVersions".
@@ -219,27 +219,27 @@ namespace NorbeTo
             }
             if (v is SydaDor.Version)
             {
-                var mp = IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>((SydaDor.Version) v);
+                var mp = SydaDor.IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>((SydaDor.Version) v);
                 return "OnVersion#" + ((SydaDor.Version) v).Id + (mp != null ? "@" + mp.Id : "");
             }
             if (v is ActivityCollection)
             {
-                var mp = IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>((ActivityCollection) v);
+                var mp = SydaDor.IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>((ActivityCollection) v);
                 return "OnActivities" + (mp != null ? "@" + mp.Id : "");
             }
             if (v is Activity)
             {
-                var mp = IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>((Activity) v);
+                var mp = SydaDor.IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>((Activity) v);
                 return "OnActivity#" + ((Activity) v).Id + (mp != null ? "@" + mp.Id : "");
             }
             if (v is BatchCollection)
             {
-                var mp = IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>((BatchCollection) v);
+                var mp = SydaDor.IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>((BatchCollection) v);
                 return "OnBatches" + (mp != null ? "@" + mp.Id : "");
             }
             if (v is ManagedBatch)
             {
-                var mp = IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>((ManagedBatch) v);
+                var mp = SydaDor.IHierarchicalDataExtensions.FindAncestorOfType<ManagedProject>((ManagedBatch) v);
                 return "OnBatch#" + ((ManagedBatch) v).Id + (mp != null ? "@" + mp.Id : "");
             }
             if (v is UserCollection)

@@ -89,7 +89,7 @@ namespace NorbeTo
         {
             // Projects and DataContext are set before InitializeComponent, so the ItemsSource
             // binding finds the collection on first load.
-            Projects = ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration.AllProjects;
+            Projects = new ObservableCollection<ManagedProjectTO>(ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration.AllProjects);
             DataContext = this;
 
             InitializeComponent();
@@ -310,7 +310,7 @@ namespace NorbeTo
             // Snapshots are taken on the UI thread before the task starts; the background work
             // uses only these copies.
             var projects = Projects.ToArray();
-            var allInputTypes = InputType.AllInputTypes.ToArray();
+            var allInputTypes = SydaDor.InputType.AllInputTypes.ToArray();
 
             // The progress window's cancel action cancels the token that ImportProjects checks.
             IdrsProgressWindow.Show(
