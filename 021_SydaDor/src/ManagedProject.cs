@@ -454,6 +454,9 @@ namespace SydaDor
         [DataMember] public bool Locked { get; set; }
         [DataMember] public long LastMod { get; set; }
 
+        /// <summary>Free for the service to work on: not locked and not in service.</summary>
+        public bool Available => !Locked && Status != ActivityStatus.InService;
+
         /// <summary>
         /// Snapshots of the batches of one project folder of the repository ("Batches\&lt;project id&gt;").
         /// </summary>

@@ -94,6 +94,9 @@ namespace SydaDor
 
         public bool UseDb => !string.IsNullOrEmpty(ConnectionString);
 
+        /// <summary>The trace level of processes working for this repository (the service settings' level).</summary>
+        public LogLevel LogLevel => ManagedProjectServiceSettings.Settings.ServiceLogLevel;
+
         public ManagedProjectCollection ManagedProjects { get; private set; }
 
         public AccessControl AccessControl
