@@ -29,6 +29,10 @@ namespace IPSxCore
         {
         }
 
+        public PluginDescription(string category, string name, string description, int major) : this(category, name, description, major, 0)
+        {
+        }
+
         public PluginDescription(string category, string name, string niceName, string description, int major, int minor)
         {
             Category = category;

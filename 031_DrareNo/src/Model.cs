@@ -100,9 +100,9 @@ namespace DrareNo
         public bool Dependent { get; set; }
         public string Language { get; set; }
 
-        public bool IsRequired => Required;
-        public bool IsForbidden => Forbidden;
-        public bool IsUnique => Unique;
+        public bool IsRequired() => Required;
+        public bool IsForbidden() => Forbidden;
+        public bool IsUnique() => Unique;
 
         public override string ToString() => Name;
     }

@@ -14,6 +14,27 @@ namespace IPSxCore
         {
             return (int)CImage.GetPageCount(Idrs.Instance, Filename);
         }
+
+        /// <summary>Whether page (1-based) of a file of count pages is to be split out.</summary>
+        public bool IsPageAllowed(int count, int page)
+        {
+            return page >= 1 && page <= count;
+        }
+
+        /// <summary>Writes each allowed page of the file to prefix + page + ".tif" (pages from 1).</summary>
+        public void ConvertTIFF(int count, string prefix)
+        {
+            for (var page = 1; page <= count; page++)
+            {
+                if (!IsPageAllowed(count, page))
+                    continue;
+                using (var image = new CImage(Idrs.Instance))
+                {
+                    image.Load(Filename, (uint)(page - 1));
+                    image.Save(prefix + page + ".tif", FileFormat.TIFF);
+                }
+            }
+        }
     }
 }
 

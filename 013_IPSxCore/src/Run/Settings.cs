@@ -238,6 +238,13 @@ namespace IPSxCore
             return true;
         }
 
+        /// <summary>With modify false the change is told without marking the settings modified.</summary>
+        public void OnPropertyChanged(string propertyName, bool modify)
+        {
+            if (modify) OnPropertyChanged(propertyName);
+            else base.OnPropertyChanged(propertyName);
+        }
+
         public override void OnPropertyChanged(string propertyName)
         {
             base.OnPropertyChanged(propertyName);
