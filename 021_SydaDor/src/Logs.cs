@@ -56,6 +56,14 @@ namespace SydaDor
 
         public override void Update()
         {
+            // The automatic update calls this from its own thread; the list bound to the view
+            // takes its new entries on the UI thread.
+            var dispatcher = System.Windows.Application.Current?.Dispatcher;
+            if (dispatcher != null && !dispatcher.CheckAccess())
+            {
+                dispatcher.Invoke(Update);
+                return;
+            }
             if (!File.Exists(FilePath))
                 return;
             using (var stream = new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
