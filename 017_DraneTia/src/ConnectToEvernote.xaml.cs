@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 
 using IPSxCore;
-using IPSxApi;
 using RenvaVel;
 
 namespace DraneTia

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 
 using IPSxCore;
-using IPSxApi;
 using RenvaVel;
 
 using WPFLocalizeExtension.Engine;

@@ -12,7 +12,6 @@ using WPFLocalizeExtension.Engine;
 using Microsoft.Win32;
 
 using IPSxCore;
-using DraneTia.Input.LicenseManager;
 using SydaDor;
 using IPSxDesigner;
 using IPSxCore.Expression;
@@ -488,7 +487,7 @@ namespace DraneTia
         public string GetTargetName(string target)
         {
             if (target.StartsWith("DrareNo.", StringComparison.InvariantCultureIgnoreCase))
-                target = target.Substring(12);
+                target = target.Substring(8);
 
             if (target.EndsWith(".dll", StringComparison.InvariantCultureIgnoreCase))
                 target = target.Substring(0, target.Length - 4);

@@ -4,8 +4,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 using RenvaVel;
-using MiviRiaCore;
-using MiviRiaCore.Expression;
+using IPSxCore;
+using IPSxCore.Expression;
 using SydaDor;
 using WPFLocalizeExtension.Engine;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
-using MiviRiaCore;
-using MiviRiaCore.Expression;
+using IPSxCore;
+using IPSxCore.Expression;
 using SydaDor;
 
 namespace DraneTia
