@@ -19,6 +19,7 @@ using System.Windows.Threading;
 using IPSx.Api;
 using IPSxApi;
 using RenvaVel;
+using RenvaVel.Fields;
 using IPSxCore;
 using IPSxDesigner;
 using NorbeTo;

@@ -1,5 +1,6 @@
 using IPSx.Api;
 using RenvaVel;
+using RenvaVel.Fields;
 using IPSxCore;
 using IPSxCore.Exceptions;
 using IPSxDesigner;

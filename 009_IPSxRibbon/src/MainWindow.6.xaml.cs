@@ -1,6 +1,7 @@
 using IPSx.Api;
 using IPSxApi;
 using RenvaVel;
+using RenvaVel.Fields;
 using IPSxCore;
 using IPSxDesigner;
 using NorbeTo;

@@ -19,6 +19,7 @@ using IPSx;
 using IPSx.Api;
 using IPSxCore;
 using RenvaVel;
+using RenvaVel.Fields;
 using IPSxDesigner;
 using IPSxDesigner.Common;
 using IPSxDesigner.WebRibbonHelpers;

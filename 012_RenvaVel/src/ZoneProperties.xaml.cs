@@ -24,6 +24,18 @@ namespace RenvaVel
             Set(zone, create);
         }
 
+        /// <summary>Empty, as a panel of the main window; the zone is given later (Zone).</summary>
+        public ZoneProperties() : this(null, false)
+        {
+        }
+
+        /// <summary>The zone shown (an existing one: its value is shown too).</summary>
+        public Zone Zone
+        {
+            get => _zone;
+            set => Set(value, false);
+        }
+
         /// <summary>Points the page at another zone (create: the zone is being added).</summary>
         public void Set(Zone zone, bool create)
         {
