@@ -514,7 +514,7 @@ namespace IPSxConsole
 			bool result = false;
 			bool error = false;
 			string exceptionMessage = string.Empty;
-			Process proc = Process.GetCurrentProcess();
+			Process proc = System.Diagnostics.Process.GetCurrentProcess();
 			string logName = "IPSxConsole-" + proc.Id;
 			string logNameCopy = logName + ".s";
 			string logPath = Path.Combine(ManagedProjectServiceFacade.ProjectManagerService.LogDir, logName);
@@ -603,7 +603,7 @@ namespace IPSxConsole
 
 				// Private memory in MB at start; the loop compares against it, so with a 150 MB
 				// start a run leaving more than 300 MB ends the process so it can be restarted.
-				long initMemory = Process.GetCurrentProcess().PrivateMemorySize64 / (1024 * 1024);
+				long initMemory = System.Diagnostics.Process.GetCurrentProcess().PrivateMemorySize64 / (1024 * 1024);
 				managedProjectService.Log("Memory usage at start: " + initMemory + " MB.", project.DisplayName);
 				// The up signal tells other processes this worker is ready; it is written before
 				// events are enabled, so a deletion seen later means a stop request.
@@ -853,7 +853,7 @@ namespace IPSxConsole
 				Node.NodeEventHandler += OnNodeEvent;
 				managedProjectService = ManagedProjectServiceFacade.LocalService;
 				managedProjectService.GetClientId();
-				Process proc = Process.GetCurrentProcess();
+				Process proc = System.Diagnostics.Process.GetCurrentProcess();
 				ManagedProjectServiceFacade.ProjectManagerService.SetLogFile("IPSxConsole-" + proc.Id);
 				Project project = Load(projectId);
 				if (project == null)
@@ -1311,7 +1311,7 @@ namespace IPSxConsole
 			{
 				managedProjectService = ManagedProjectServiceFacade.LocalService;
 				managedProjectService.GetClientId();
-				Process proc = Process.GetCurrentProcess();
+				Process proc = System.Diagnostics.Process.GetCurrentProcess();
 				var currentLogFile = "IPSxConsole-" + proc.Id;
 				ManagedProjectServiceFacade.ProjectManagerService.SetLogFile(currentLogFile);
 				Project project = Load(projectId);
@@ -1455,7 +1455,7 @@ namespace IPSxConsole
 			{
 				managedProjectService = ManagedProjectServiceFacade.LocalService;
 				managedProjectService.GetClientId();
-				Process proc = Process.GetCurrentProcess();
+				Process proc = System.Diagnostics.Process.GetCurrentProcess();
 				var logFile = "IPSxConsole-" + proc.Id;
 				ManagedProjectServiceFacade.ProjectManagerService.SetLogFile(logFile);
 				Project project = Load(projectId);
