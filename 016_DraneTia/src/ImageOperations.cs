@@ -144,3 +144,292 @@ namespace DraneTia
         }
     }
 }
+
+namespace DraneTia
+{
+    using System.Drawing;
+    using IPSxCore.Expression;
+
+    public class StampFactory : PluginFactory
+    {
+        public StampFactory()
+        {
+            Instance = this;
+            Description = new PluginDescription("ImageProcessing", "Stamp", "Stamp", "", 1, 0);
+        }
+
+        internal static PluginFactory Instance { get; private set; }
+
+        public override Plugin CreateInstance(IService service) => new Stamp();
+
+        public override Settings CreateSettings() => new StampSettings();
+    }
+
+    /// <summary>
+    /// A text stamp (021 AddStamp: x, y, size, expression): the expression's value written at
+    /// (x, y) pixels, a negative value counting from the right or bottom edge, size in points.
+    /// </summary>
+    public class StampSettings : Settings
+    {
+        internal StampSettings() : base(StampFactory.Instance)
+        {
+        }
+
+        public int X { get; set; } = 10;
+
+        public int Y { get; set; } = 10;
+
+        public int Size { get; set; } = 8;
+
+        public StringExpression Expression { get; set; } = new StringExpression();
+
+        /// <summary>
+        /// The stamp of a demonstration licence.
+        /// </summary>
+        public bool Demo { get; set; }
+
+        public override object Clone()
+        {
+            var c = new StampSettings();
+            c.CopyBase(this);
+            c.X = X;
+            c.Y = Y;
+            c.Size = Size;
+            c.Expression = (StringExpression)Expression.Clone();
+            c.Demo = Demo;
+            return c;
+        }
+
+        public override void Refactor(string oldValue, string newValue)
+        {
+            base.Refactor(oldValue, newValue);
+            Expression.Refactor(oldValue, newValue);
+        }
+
+        public override void Write(XmlWriter xml)
+        {
+            xml.WriteAttributeString("x", X.ToString());
+            xml.WriteAttributeString("y", Y.ToString());
+            xml.WriteAttributeString("size", Size.ToString());
+            xml.WriteAttributeString("expression", Expression.Expression ?? string.Empty);
+            if (Demo)
+                xml.WriteAttributeString("demo", "1");
+        }
+
+        public override bool SetOption(string name, string value)
+        {
+            int number;
+            switch (name.ToLower())
+            {
+                case "x":
+                    if (!int.TryParse(value, out number))
+                        return false;
+                    X = number;
+                    return true;
+                case "y":
+                    if (!int.TryParse(value, out number))
+                        return false;
+                    Y = number;
+                    return true;
+                case "size":
+                    if (!int.TryParse(value, out number))
+                        return false;
+                    Size = number;
+                    return true;
+                case "expression":
+                    Expression = new StringExpression(value);
+                    return true;
+                case "demo":
+                    Demo = value == "1" || string.Equals(value, "true", System.StringComparison.InvariantCultureIgnoreCase);
+                    return true;
+            }
+            return base.SetOption(name, value);
+        }
+    }
+
+    internal class Stamp : Plugin
+    {
+        public override PluginFactory Factory => StampFactory.Instance;
+
+        public override IPluginContext Begin(Settings settings) => new IPluginContext(settings);
+
+        public override void Run(IPluginContext context)
+        {
+            var image = context.Stream.IdrsImage;
+            if (image == null)
+                return;
+            var settings = (StampSettings)context.Settings;
+            var text = settings.Demo ? "Demo" : settings.Expression.Evaluate(context.Stream.Global.Variables, false) as string;
+            if (string.IsNullOrEmpty(text))
+                return;
+
+            var resolution = image.Resolution > 0 ? image.Resolution : 200;
+            using (var font = new Font(FontFamily.GenericSansSerif, settings.Size * resolution / 72f, GraphicsUnit.Pixel))
+            {
+                Size size;
+                using (var measure = new Bitmap(1, 1))
+                using (var graphics = Graphics.FromImage(measure))
+                    size = graphics.MeasureString(text, font).ToSize();
+                using (var stamp = new Bitmap(System.Math.Max(1, size.Width), System.Math.Max(1, size.Height)))
+                {
+                    using (var graphics = Graphics.FromImage(stamp))
+                    {
+                        graphics.Clear(Color.White);
+                        graphics.DrawString(text, font, Brushes.Black, 0, 0);
+                    }
+                    context.Stream.IdrsImage = OperationStackBase.Stamp(image, stamp, settings.X, settings.Y);
+                }
+            }
+        }
+    }
+}
+
+namespace DraneTia
+{
+    using System.Drawing;
+    using System.Drawing.Imaging;
+    using System.Runtime.InteropServices;
+
+    public class LineRemovalFactory : PluginFactory
+    {
+        public LineRemovalFactory()
+        {
+            Instance = this;
+            Description = new PluginDescription("ImageProcessing", "LineRemoval", "Line removal", "", 1, 0);
+        }
+
+        internal static PluginFactory Instance { get; private set; }
+
+        public override Plugin CreateInstance(IService service) => new LineRemoval();
+
+        public override Settings CreateSettings() => new LineRemovalSettings();
+    }
+
+    /// <summary>
+    /// Removal of the vertical and/or horizontal lines (021 AddLineRemoval: Vertical, Horizontal).
+    /// </summary>
+    public class LineRemovalSettings : Settings
+    {
+        internal LineRemovalSettings() : base(LineRemovalFactory.Instance)
+        {
+        }
+
+        public bool Vertical { get; set; } = true;
+
+        public bool Horizontal { get; set; } = true;
+
+        public override object Clone()
+        {
+            var c = new LineRemovalSettings();
+            c.CopyBase(this);
+            c.Vertical = Vertical;
+            c.Horizontal = Horizontal;
+            return c;
+        }
+
+        public override void Write(XmlWriter xml)
+        {
+            xml.WriteAttributeString("vertical", Vertical.ToString());
+            xml.WriteAttributeString("horizontal", Horizontal.ToString());
+        }
+
+        public override bool SetOption(string name, string value)
+        {
+            bool flag;
+            switch (name.ToLower())
+            {
+                case "vertical":
+                    if (!bool.TryParse(value, out flag))
+                        return false;
+                    Vertical = flag;
+                    return true;
+                case "horizontal":
+                    if (!bool.TryParse(value, out flag))
+                        return false;
+                    Horizontal = flag;
+                    return true;
+            }
+            return base.SetOption(name, value);
+        }
+    }
+
+    /// <summary>
+    /// A dark run at least one inch long along a row (horizontal line) or a column (vertical line)
+    /// is a line: it is painted white.
+    /// </summary>
+    internal class LineRemoval : Plugin
+    {
+        public override PluginFactory Factory => LineRemovalFactory.Instance;
+
+        public override IPluginContext Begin(Settings settings) => new IPluginContext(settings);
+
+        public override void Run(IPluginContext context)
+        {
+            var image = context.Stream.IdrsImage;
+            if (image == null)
+                return;
+            var settings = (LineRemovalSettings)context.Settings;
+            var minimum = (int)(image.Resolution > 0 ? image.Resolution : 200);
+            var bpp = (int)image.BitsPerPixel;
+
+            using (var source = IPSxCore.Image.Convert(image))
+            using (var bitmap = new Bitmap(source.Width, source.Height, PixelFormat.Format24bppRgb))
+            {
+                bitmap.SetResolution(source.HorizontalResolution, source.VerticalResolution);
+                using (var graphics = Graphics.FromImage(bitmap))
+                    graphics.DrawImage(source, 0, 0, source.Width, source.Height);
+
+                var data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+                var pixels = new byte[data.Stride * data.Height];
+                Marshal.Copy(data.Scan0, pixels, 0, pixels.Length);
+                var width = data.Width;
+                var height = data.Height;
+                var dark = new bool[width * height];
+                for (var y = 0; y < height; y++)
+                    for (var x = 0; x < width; x++)
+                    {
+                        var i = y * data.Stride + x * 3;
+                        dark[y * width + x] = pixels[i] + pixels[i + 1] + pixels[i + 2] < 384;
+                    }
+
+                if (settings.Horizontal)
+                    for (var y = 0; y < height; y++)
+                        Clear(pixels, dark, minimum, x => y * width + x, x => y * data.Stride + x * 3, width);
+                if (settings.Vertical)
+                    for (var x = 0; x < width; x++)
+                        Clear(pixels, dark, minimum, y => y * width + x, y => y * data.Stride + x * 3, height);
+
+                Marshal.Copy(pixels, 0, data.Scan0, pixels.Length);
+                bitmap.UnlockBits(data);
+
+                var result = IPSxCore.Image.Create(bitmap, bpp);
+                result.Resolution = image.Resolution;
+                context.Stream.IdrsImage = result;
+            }
+        }
+
+        /// <summary>
+        /// Whitens the dark runs of one row or column that are at least minimum long.
+        /// </summary>
+        private static void Clear(byte[] pixels, bool[] dark, int minimum, System.Func<int, int> cell, System.Func<int, int> pixel, int length)
+        {
+            var start = -1;
+            for (var k = 0; k <= length; k++)
+            {
+                var isDark = k < length && dark[cell(k)];
+                if (isDark && start < 0)
+                    start = k;
+                if (!isDark && start >= 0)
+                {
+                    if (k - start >= minimum)
+                        for (var j = start; j < k; j++)
+                        {
+                            var i = pixel(j);
+                            pixels[i] = pixels[i + 1] = pixels[i + 2] = 255;
+                        }
+                    start = -1;
+                }
+            }
+        }
+    }
+}

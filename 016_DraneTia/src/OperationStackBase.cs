@@ -242,7 +242,7 @@ namespace DraneTia
         /// Draws the stamp at (x, y) pixels; a negative coordinate counts from the right or bottom
         /// edge. The result keeps the depth of the image.
         /// </summary>
-        private static CImage Stamp(CImage image, System.Drawing.Image stamp, int x, int y)
+        internal static CImage Stamp(CImage image, System.Drawing.Image stamp, int x, int y)
         {
             if (stamp == null)
             {
