@@ -61,7 +61,7 @@ namespace DraneTia
         {
             error = null;
             dispatcher.Invoke(Apply);
-            Settings.Connect(true);
+            Settings.Connect(false);
             DrareNo.ErrorMessage lastError = Settings.Config?.GetLastError();
             if (lastError != null && lastError.Code != DrareNo.ErrorCode.None && lastError.Level == DrareNo.ErrorLevel.Error)
                 error = Settings.GetErrorMessage(lastError);

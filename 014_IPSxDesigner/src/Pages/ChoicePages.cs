@@ -49,12 +49,14 @@ namespace IPSxDesigner
                     break;
                 case "addDocumentType":
                     _wizard.Flow = WizardFlow.addDocumentType;
-                    _wizard.InsertStep(new AddNamingControl(_wizard, WizardFlow.addDocumentNaming), "WizardAddDocumentNaming");
+                    _wizard.InsertStep(new AddDocumentTypeConditionControl(_wizard), "WizardAddDocumentTypeCondition");
+                    _wizard.InsertStep(new AddNamingControl(_wizard, WizardFlow.addDocumentType), "WizardAddDocumentNaming");
                     break;
                 case "addDocumentSeparationBasedOnZone": _wizard.Flow = WizardFlow.addDocumentSeparationBasedOnZone; break;
                 case "addBatchType":
                     _wizard.Flow = WizardFlow.addBatchType;
-                    _wizard.InsertStep(new AddNamingControl(_wizard, WizardFlow.addBatchNaming), "WizardAddBatchNaming");
+                    _wizard.InsertStep(new AddBatchTypeConditionControl(_wizard), "WizardAddBatchTypeCondition");
+                    _wizard.InsertStep(new AddNamingControl(_wizard, WizardFlow.addBatchType), "WizardAddBatchNaming");
                     break;
                 case "addBatchSeparationBasedOnZone": _wizard.Flow = WizardFlow.addBatchSeparationBasedOnZone; break;
                 case "addOutputType":

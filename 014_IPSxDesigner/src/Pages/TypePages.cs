@@ -213,7 +213,7 @@ namespace IPSxDesigner
         public AddOperationPageControl(WizardControl wizard, SettingsCollection operations) : base(wizard)
         {
             _operations = operations;
-            _list = AddList("WizardAddOperation", PluginManager.GetFactories("Operation").Concat(PluginManager.GetFactories("Indexing")).Concat(PluginManager.GetFactories("Sorting")).Select(f => f.Description.Name).ToList());
+            _list = AddList("WizardAddOperation", PluginManager.GetFactories("ImageProcessing").Concat(PluginManager.GetFactories("Indexing")).Concat(PluginManager.GetFactories("Sorting")).Select(f => f.Description.Name).ToList());
         }
 
         public override bool IsValid() => _list.SelectedItem != null;
