@@ -1,3 +1,7 @@
+// The window's files name FieldsetUI/FieldsetCommands (RenvaVel.Fields) and PDFConverter (008, Pdf)
+// without their namespaces.
+global using RenvaVel.Fields;
+global using Pdf;
 using System;
 using System.Globalization;
 using System.Windows;
@@ -22,8 +26,8 @@ namespace IPSxRibbon
                 UserSettings.Current.Language = Languages.GetAt(Math.Max(0, Languages.FindByCode(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)));
             Babl.Instance.Culture = UserSettings.Current.Language.Culture;
 
-            MainWindow.IsBundleVersion = false;
-            MainWindow.IsLimitedOnStart = false;
+            IPSxRibbon.MainWindow.IsBundleVersion = false;
+            IPSxRibbon.MainWindow.IsLimitedOnStart = false;
 
             new App { ShutdownMode = ShutdownMode.OnExplicitShutdown }.Run(new MainWindow());
         }

@@ -816,7 +816,7 @@ namespace IPSxRibbon
                 {
                     result = true;
                 }
-                else if (SelectedItem.Type >= NodeType.Batch)
+                else if (SelectedItem.Type >= ItemType.Batch)
                 {
                     result = true;
                 }
@@ -934,7 +934,7 @@ namespace IPSxRibbon
 
             var node = SelectedItem;
             e.CanExecute = !IsScanning && (processThread == null) && (node != null) && (!node.IsDeleted)
-                && ((node.Type != NodeType.Folder) || (!node.IsRoot) || node.HasChildren());
+                && ((node.Type != ItemType.Folder) || (!node.IsRoot) || node.HasChildren());
         }
         #endregion
 

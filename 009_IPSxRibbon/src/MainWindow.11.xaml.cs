@@ -19,7 +19,6 @@ using System.Windows.Threading;
 using IPSx.Api;
 using IPSxApi;
 using RenvaVel;
-using RenvaVel.Fields;
 using IPSxCore;
 using IPSxDesigner;
 using NorbeTo;

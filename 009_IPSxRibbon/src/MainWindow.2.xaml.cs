@@ -1,6 +1,5 @@
 using IPSx.Api;
 using RenvaVel;
-using RenvaVel.Fields;
 using IPSxCore;
 using IPSxCore.Exceptions;
 using IPSxDesigner;

@@ -1,7 +1,6 @@
 using IPSx.Api;
 using IPSxApi;
 using RenvaVel;
-using RenvaVel.Fields;
 using IPSxCore;
 using IPSxDesigner;
 using NorbeTo;

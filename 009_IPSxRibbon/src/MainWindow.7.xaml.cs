@@ -25,7 +25,6 @@ using Log = IPSxCore.Log;
 using TreeView = RenvaVel.TreeView;
 using Visibility = System.Windows.Visibility;
 using RenvaVel;
-using RenvaVel.Fields;
 using IPSxCore;
 using IPSxDesigner;
 using InputType = SydaDor.InputType;

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using RenvaVel;
-using RenvaVel.Fields;
 using IPSxCore;
 using IPSxDesigner;
 using Microsoft.Win32;

@@ -19,7 +19,6 @@ using IPSx;
 using IPSx.Api;
 using IPSxCore;
 using RenvaVel;
-using RenvaVel.Fields;
 using IPSxDesigner;
 using IPSxDesigner.Common;
 using IPSxDesigner.WebRibbonHelpers;

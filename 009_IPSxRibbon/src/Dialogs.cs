@@ -1,0 +1,314 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Threading;
+using IPSxCore;
+using RenvaVel;
+using SydaDor;
+using WPFLocalizeExtension.Engine;
+
+namespace IPSxRibbon
+{
+    /// <summary>The "getting started" box shown at start; its tick turns the box off.</summary>
+    public class GettingStarted : UserControl
+    {
+        private readonly CheckBox _dontShow = new CheckBox { Content = Babl.GetString("DontShowThisAgain"), Margin = new Thickness(4) };
+
+        public GettingStarted()
+        {
+            var panel = new StackPanel();
+            panel.Children.Add(new TextBlock { Text = Babl.GetString("GettingStartedText"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(4) });
+            panel.Children.Add(_dontShow);
+            Content = panel;
+        }
+
+        public bool DontShowThisAgain => _dontShow.IsChecked == true;
+    }
+
+    /// <summary>
+    /// The activation dialog of the licence loop: shows the licence runtime's last error; OK makes
+    /// the runtime read the licence again (the window's loop then checks it once more).
+    /// </summary>
+    public class ActivateControl : EditableControl
+    {
+        private readonly TextBlock _error = new TextBlock { TextWrapping = TextWrapping.Wrap, Margin = new Thickness(4), MaxWidth = 400 };
+
+        public ActivateControl()
+        {
+            var panel = new StackPanel();
+            panel.Children.Add(new TextBlock { Text = Babl.GetString("ActivationText"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(4), MaxWidth = 400 });
+            panel.Children.Add(_error);
+            Content = panel;
+        }
+
+        public string Error
+        {
+            get => _error.Text;
+            set => _error.Text = value;
+        }
+
+        public override void EndEdit()
+        {
+            Safenet2.Instance.ReInit();
+            Feature.ResetActiveFeatures();
+        }
+    }
+
+    /// <summary>Asks the name under which the current project is saved (Save as).</summary>
+    public class SaveAsControl : EditableControl
+    {
+        private readonly TextBox _name = new TextBox { Margin = new Thickness(4) };
+
+        public SaveAsControl(Project project)
+        {
+            _name.Text = project?.DisplayName;
+            var panel = new StackPanel();
+            panel.Children.Add(new TextBlock { Text = Babl.GetString("Name"), Margin = new Thickness(4) });
+            panel.Children.Add(_name);
+            Content = panel;
+        }
+
+        public string DisplayName => _name.Text?.Trim();
+
+        public override bool IsValid() => !string.IsNullOrEmpty(DisplayName) && DisplayName.IndexOfAny(Path.GetInvalidFileNameChars()) < 0;
+    }
+
+    /// <summary>
+    /// The pause between two scans of a paused (flatbed) scan: counts down, then scans again, unless
+    /// the user scans at once or finishes.
+    /// </summary>
+    public class CountDownControl : UserControl
+    {
+        public delegate void OnScan();
+
+        private const int Seconds = 10;
+        private static Window _window;
+        private readonly TextBlock _text = new TextBlock { Margin = new Thickness(8), FontSize = 16 };
+        private readonly DispatcherTimer _timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+        private OnScan _scan;
+        private int _left;
+
+        private CountDownControl()
+        {
+            var scanNow = new Button { Content = Babl.GetString("Scan"), Margin = new Thickness(4) };
+            scanNow.Click += (s, e) => ScanNow();
+            var finish = new Button { Content = Babl.GetString("Finish"), Margin = new Thickness(4) };
+            finish.Click += (s, e) => Finish();
+            var buttons = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
+            buttons.Children.Add(scanNow);
+            buttons.Children.Add(finish);
+            var panel = new StackPanel();
+            panel.Children.Add(_text);
+            panel.Children.Add(buttons);
+            Content = panel;
+            _timer.Tick += (s, e) =>
+            {
+                if (--_left <= 0)
+                    ScanNow();
+                else
+                    ShowLeft();
+            };
+        }
+
+        public static CountDownControl InitDialog(string title, Window owner)
+        {
+            var control = new CountDownControl();
+            _window = new Window { Title = title, Owner = owner, Content = control, SizeToContent = SizeToContent.WidthAndHeight, ResizeMode = ResizeMode.NoResize, WindowStartupLocation = WindowStartupLocation.CenterScreen, Topmost = true };
+            _window.Closing += (s, e) =>
+            {
+                // Closing only hides the box: it is shown again at the next pause.
+                e.Cancel = true;
+                control.Finish();
+            };
+            return control;
+        }
+
+        public void Init(InputScanSettings settings, OnScan scan)
+        {
+            _scan = scan;
+        }
+
+        public static void Show()
+        {
+            _window?.Show();
+        }
+
+        /// <summary>A scan runs: no count down meanwhile.</summary>
+        public void StartScanning()
+        {
+            _timer.Stop();
+            Dispatcher.Invoke(() => _text.Text = Babl.GetString("Scanning"));
+        }
+
+        /// <summary>The scan ended: the count down to the next one starts.</summary>
+        public void OnFinishScanning()
+        {
+            Dispatcher.Invoke(() =>
+            {
+                _left = Seconds;
+                ShowLeft();
+                _window?.Show();
+                _timer.Start();
+            });
+        }
+
+        private void ShowLeft() => _text.Text = string.Format("{0} {1}", Babl.GetString("NextScanIn"), _left);
+
+        private void ScanNow()
+        {
+            _timer.Stop();
+            _scan?.Invoke();
+        }
+
+        private void Finish()
+        {
+            _timer.Stop();
+            _window?.Hide();
+        }
+    }
+
+    /// <summary>Lists the current managed project's checked-in batches; OK checks out the chosen ones.</summary>
+    public class BatchCheckOutControl : EditableControl
+    {
+        private readonly ListBox _list = new ListBox { SelectionMode = SelectionMode.Extended, MinHeight = 200, MinWidth = 300 };
+
+        public BatchCheckOutControl()
+        {
+            var manager = ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration;
+            _list.ItemsSource = manager.ProjectBatches.Where(b => b.CheckedIn).ToList();
+            _list.DisplayMemberPath = "Name";
+            Content = _list;
+        }
+
+        public ManagedBatch[] SelectedBatches => _list.SelectedItems.OfType<ManagedBatch>().ToArray();
+
+        public override bool IsValid() => _list.SelectedItems.Count > 0;
+
+        public static void ShowDialog(Action<ManagedBatch[]> checkOut)
+        {
+            var control = new BatchCheckOutControl();
+            var dialog = new ContentDialog(control, Babl.GetString("CheckOut")) { Owner = Application.Current.MainWindow };
+            if (dialog.ShowDialog() == true)
+                checkOut(control.SelectedBatches);
+        }
+    }
+
+    /// <summary>
+    /// The dialog of a new batch or document: its name and,
+    /// for a batch, whether scanning starts once it is created.
+    /// </summary>
+    public class CreateFolderControl : EditableControl
+    {
+        private readonly Folder _folder;
+        private readonly TextBox _name = new TextBox { Margin = new Thickness(4), MinWidth = 250 };
+        private readonly CheckBox _startScan = new CheckBox { Content = Babl.GetString("StartScanAtCreation"), Margin = new Thickness(4) };
+
+        public static CreateFolderControl Current { get; private set; }
+
+        public CreateFolderControl(Folder folder, Node parent, VariableCollection variables)
+        {
+            _folder = folder;
+            _name.Text = folder.Name;
+            var panel = new StackPanel();
+            panel.Children.Add(_name);
+            if (folder.Node.Type == ItemType.Batch)
+                panel.Children.Add(_startScan);
+            Content = panel;
+        }
+
+        public bool IsStartScanAtCreationEnabled => _startScan.IsChecked == true;
+
+        public override bool IsValid() => !string.IsNullOrWhiteSpace(_name.Text);
+
+        public override void EndEdit() => _folder.Name = _name.Text.Trim();
+
+        public static bool? ShowDialog(Folder folder, string title, string description, Window owner,
+            WindowStartupLocation location, Node parent, VariableCollection variables)
+        {
+            Current = new CreateFolderControl(folder, parent, variables);
+            var dialog = new ContentDialog(Current, title ?? Babl.GetString("Create"))
+            {
+                Owner = owner ?? Application.Current.MainWindow,
+                WindowStartupLocation = location,
+                SizeToContent = SizeToContent.WidthAndHeight,
+                Description = description
+            };
+            return dialog.ShowDialog();
+        }
+    }
+
+    /// <summary>Shows an input type's settings panel in a dialog.</summary>
+    public static class InputTypeSettingsControl
+    {
+        public static bool? ShowDialog(Control userInterface, Window owner = null)
+        {
+            var dialog = new ContentDialog(userInterface, Babl.GetString("InputSettings"))
+            {
+                Owner = owner ?? Application.Current.MainWindow,
+                SizeToContent = SizeToContent.WidthAndHeight
+            };
+            return dialog.ShowDialog();
+        }
+    }
+
+    /// <summary>Converter of the ribbon groups' visibility; shows every group while the window starts.</summary>
+    public class GroupContentToVisibilityConverter : IValueConverter
+    {
+        public static bool IsStarting { get; set; }
+
+        public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            if (IsStarting)
+                return Visibility.Visible;
+            return value is System.Collections.IEnumerable items && items.Cast<object>().Any(i => !(i is UIElement e) || e.Visibility == Visibility.Visible)
+                ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture) => throw new NotSupportedException();
+    }
+
+    /// <summary>The application menu panes' hooks into the window (set by InitApplicationMenuPanes).</summary>
+    public static class ProjectPropertiesControl
+    {
+        public static Action RefreshPermCallback { get; set; }
+        public static Action StartDataUpdate { get; set; }
+        public static Action<bool> StopDataUpdate { get; set; }
+        public static Action<string> OnRename { get; set; }
+    }
+
+    public static class BatchesViewMainApp
+    {
+        public static Action<ManagedProjectTO> OpeningCallback { get; set; }
+        public static Action<ManagedBatch> OpenAndImportCallback { get; set; }
+        public static Func<ManagedBatch, bool> CanOpenAndImportCallback { get; set; }
+        public static Action<ManagedBatch> OnDeleteBatch { get; set; }
+        public static Action CloseCallBack { get; set; }
+    }
+
+    public static class BatchViewCustomItemMainApp
+    {
+        private static readonly List<Window> Windows = new List<Window>();
+
+        public static Action<ManagedBatch> OpenAndImportCallback { get; set; }
+        public static Func<ManagedBatch, bool> CanOpenAndImportCallback { get; set; }
+
+        /// <summary>Closes the batch detail windows that are open.</summary>
+        public static void CloseWindow()
+        {
+            foreach (var window in Windows.ToList())
+                window.Close();
+            Windows.Clear();
+        }
+    }
+
+    public static class LogSettingsControl
+    {
+        /// <summary>Exports the diagnostic data (logs, system information) from the log settings.</summary>
+        public static Action<Window> ExportDiag { get; set; }
+    }
+}
