@@ -17,13 +17,16 @@ namespace Next
 
         public static bool IsDragging => _adorner != null;
 
+        /// <summary>The element whose adorner layer shows the adorner (the main window's), else the adorned element's.</summary>
+        public static UIElement Layer { get; set; }
+
         /// <summary>Where the pointer was pressed.</summary>
         public static Point Position { get; set; }
 
         public static void ShowAdorner(DragDropAdorner adorner)
         {
             HideAdorner();
-            var layer = AdornerLayer.GetAdornerLayer(adorner.AdornedElement);
+            var layer = AdornerLayer.GetAdornerLayer(Layer ?? adorner.AdornedElement) ?? AdornerLayer.GetAdornerLayer(adorner.AdornedElement);
             if (layer == null) return;
             layer.Add(adorner);
             _adorner = adorner;
@@ -32,7 +35,7 @@ namespace Next
         public static void HideAdorner()
         {
             if (_adorner == null) return;
-            AdornerLayer.GetAdornerLayer(_adorner.AdornedElement)?.Remove(_adorner);
+            (VisualTreeHelper.GetParent(_adorner) as AdornerLayer)?.Remove(_adorner);
             _adorner = null;
         }
 

@@ -88,7 +88,7 @@ namespace IPSxDesigner
 
         public override bool Next()
         {
-            if (_batch.IsChecked == true) _wizard.AddSeparationBasedOnExtractData(false);
+            if (_batch.IsChecked == true) { _wizard.Flow = WizardFlow.addBatchSeparationBasedOnZone; _wizard.AddSeparationBasedOnExtractData(false); }
             else if (_document.IsChecked == true) { _wizard.Flow = WizardFlow.addDocumentSeparationBasedOnZone; _wizard.AddSeparationBasedOnExtractData(false); }
             else _wizard.AddIdentificationBasedOnExtractData();
             return true;
@@ -132,14 +132,17 @@ namespace IPSxDesigner
 
         public override bool Next()
         {
-            _wizard.Flow = _batch ? WizardFlow.createProject : WizardFlow.createProject;
+            _wizard.Options["batchSeparation"] = _batch.ToString();
             if (_pageType.IsChecked == true) _wizard.AddSeparationBasedOnPageType(_delete.IsChecked == true);
             else if (_extract.IsChecked == true) _wizard.AddSeparationBasedOnExtractData(_delete.IsChecked == true);
             return true;
         }
     }
 
-    /// <summary>The separator page type of the separation; the separator is deleted when asked.</summary>
+    /// <summary>
+    /// The separator page type: a page of that type starts a new batch (or document); the
+    /// separator is deleted when asked.
+    /// </summary>
     public class AddSeparationBasedOnPageTypeControl : SelectPageControl
     {
         public AddSeparationBasedOnPageTypeControl(WizardControl wizard, bool deleteSeparator) : base(wizard)
@@ -148,18 +151,41 @@ namespace IPSxDesigner
         }
 
         public bool DeleteSeparator { get; }
+
+        public override bool Validate()
+        {
+            if (List.SelectedItem is PageDefinition page)
+                _wizard.AddSeparation(SeparatesBatches(_wizard), "Page.Type == \"" + page.DisplayName + "\"", DeleteSeparator);
+            return true;
+        }
+
+        internal static bool SeparatesBatches(WizardControl wizard) =>
+            wizard.Flow == WizardFlow.addBatchSeparationBasedOnZone || wizard.Flow == WizardFlow.addBatchType || (wizard.Options != null && wizard.GetOptionAsBool("batchSeparation"));
     }
 
-    /// <summary>The zone whose value separates; the separator is deleted when asked.</summary>
+    /// <summary>
+    /// The zone whose value separates: a page where the zone reads something starts a new batch
+    /// (or document); the separator is deleted when asked.
+    /// </summary>
     public class AddSeparationBasedOnExtractDataControl : DesignerPage
     {
+        private readonly TextBox _zone;
+
         public AddSeparationBasedOnExtractDataControl(WizardControl wizard, bool deleteSeparator) : base(wizard)
         {
             DeleteSeparator = deleteSeparator;
-            Panel.Children.Add(new TextBlock { Text = _wizard.Zone?.DisplayName });
+            _zone = AddText("Zone", _wizard.Zone?.DisplayName);
         }
 
         public bool DeleteSeparator { get; }
+
+        public override bool IsValid() => !string.IsNullOrWhiteSpace(_zone.Text);
+
+        public override bool Validate()
+        {
+            _wizard.AddSeparation(AddSeparationBasedOnPageTypeControl.SeparatesBatches(_wizard), "!IsNullOrEmpty(Image." + _zone.Text + ")", DeleteSeparator);
+            return true;
+        }
     }
 
     /// <summary>Name and folder of the new project.</summary>
