@@ -511,17 +511,17 @@ namespace IPSxRibbon
                 case "BW":
                     ((FrameworkElement)ribbonMenuItem).Parent.SetCurrentValue(RibbonMenuButton.SmallImageSourceProperty, TryFindResource("MetroMonitorBWImage") as ImageSource);
                     ((FrameworkElement)ribbonMenuItem).Parent.SetCurrentValue(RibbonMenuButton.LargeImageSourceProperty, TryFindResource("MetroMonitorBWImage") as ImageSource);
-                    Page.DefaultDisplayImageType = ImageType.Binary | ImageType.Bin;
+                    IPSxCore.Page.DefaultDisplayImageType = ImageType.Binary | ImageType.Bin;
                     break;
                 case "GS":
                     ((FrameworkElement)ribbonMenuItem).Parent.SetCurrentValue(RibbonMenuButton.SmallImageSourceProperty, TryFindResource("MetroMonitorGSImage") as ImageSource);
                     ((FrameworkElement)ribbonMenuItem).Parent.SetCurrentValue(RibbonMenuButton.LargeImageSourceProperty, TryFindResource("MetroMonitorGSImage") as ImageSource);
-                    Page.DefaultDisplayImageType = ImageType.Grayscale | ImageType.Gray;
+                    IPSxCore.Page.DefaultDisplayImageType = ImageType.Grayscale | ImageType.Gray;
                     break;
                 default:
                     ((FrameworkElement)ribbonMenuItem).Parent.SetCurrentValue(RibbonMenuButton.SmallImageSourceProperty, TryFindResource("MetroMonitorColorImage") as ImageSource);
                     ((FrameworkElement)ribbonMenuItem).Parent.SetCurrentValue(RibbonMenuButton.LargeImageSourceProperty, TryFindResource("MetroMonitorColorImage") as ImageSource);
-                    Page.DefaultDisplayImageType = ImageType.Color | ImageType.RGB;
+                    IPSxCore.Page.DefaultDisplayImageType = ImageType.Color | ImageType.RGB;
                     break;
             }
             List.Refresh();

@@ -785,7 +785,7 @@ namespace IPSxRibbon
             scanThread = null;
             foreach (var node in _captureBatches)
             {
-                 ManagedBatch batch = this.GetManagedBatch(node);
+                 ManagedBatch batch = GetManagedBatch(node);
                  if (batch != null)
                  {
                      Activity currentActivity = batch.CurrentActivity;

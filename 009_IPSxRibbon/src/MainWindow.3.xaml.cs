@@ -479,13 +479,13 @@ namespace IPSxRibbon
             else if (cmdOptions.NewDocument)
                 OnCreate(ItemType.Document, true);
 
-            InputType inputType = Project.Current.InputType;
+            SydaDor.InputType inputType = Project.Current.InputType;
 
             if (!string.IsNullOrEmpty(cmdOptions.FromFolder))
             {
                 // The input type is swapped temporarily for a non-interactive file input. It reads
                 // the folder in last-modified order and deletes each file after it is read.
-                Project.Current.InputType = new InputType("InputFile", "IRIScanPro5InputFile", "IRIScanPro5InputFile");
+                Project.Current.InputType = new SydaDor.InputType("InputFile", "IRIScanPro5InputFile", "IRIScanPro5InputFile");
                 var settings = Project.Current.InputType.Settings as DraneTia.InputFileSettings;
                 settings.DeleteAfter = true;
                 settings.IsInteractive = false;
@@ -595,7 +595,7 @@ namespace IPSxRibbon
                     currentProject.Load(true);
                     currentProject.InputTypes.Clear();
 
-                    foreach (InputType type in project.InputTypes)
+                    foreach (SydaDor.InputType type in project.InputTypes)
                         currentProject.InputTypes.Add(type);
 
                     currentProject.InputType = project.InputType;

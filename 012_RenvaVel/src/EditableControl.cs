@@ -9,7 +9,7 @@ namespace RenvaVel
     /// editor is shown, asks IsValid/CanAccept before accepting and then calls EndEdit, or asks
     /// CanCancel and calls CancelEdit when the user cancels.
     /// </summary>
-    public class EditableControl : UserControl, INotifyPropertyChanged
+    public class EditableControl : UserControl, INotifyPropertyChanged, IEditableObject
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
