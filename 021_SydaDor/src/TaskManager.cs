@@ -125,7 +125,11 @@ namespace SydaDor
             return !File.Exists(GetStartSignal(projectId));
         }
 
-        /// <summary>Starts the project's capture worker if needed and asks it for a capture pass.</summary>
+        /// <summary>
+        /// Starts the project's capture worker if needed, else asks it for a capture pass. The
+        /// worker writes the up signal once it watches for start signals (a start signal written
+        /// before would not wake it), so a pass is asked for only then.
+        /// </summary>
         public bool Capture(Guid projectId)
         {
             var signalDir = GetSignalDir(projectId);
@@ -134,10 +138,12 @@ namespace SydaDor
             {
                 if (IsFull)
                     return false;
-                FileIO.Touch(GetUpSignal(projectId));
-                if (!Start("autocapture", projectId, CaptureActivity, Guid.Empty))
-                    return false;
+                FileIO.TryDelete(GetStartSignal(projectId));
+                FileIO.TryDelete(GetUpSignal(projectId));
+                return Start("autocapture", projectId, CaptureActivity, Guid.Empty);
             }
+            if (!File.Exists(GetUpSignal(projectId)))
+                return false;
             FileIO.Touch(GetStartSignal(projectId));
             return true;
         }
