@@ -236,7 +236,7 @@ namespace DraneTia
                 .Select(w => w.Trim().TrimStart('*').ToLowerInvariant()).ToList();
             var files = Directory.GetFiles(folder, "*", recurse ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly)
                 .Where(f => extensions.Contains(Path.GetExtension(f).ToLowerInvariant()))
-                .Where(f => included.Count == 0 || included.Any(i => Path.GetFullPath(Path.GetDirectoryName(f)).StartsWith(i, StringComparison.InvariantCultureIgnoreCase)));
+                .Where(f => included.Count == 0 || included.Any(i => (Path.GetFullPath(Path.GetDirectoryName(f)) + Path.DirectorySeparatorChar).StartsWith(i + Path.DirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase)));
 
             switch (sorting)
             {
