@@ -58,7 +58,10 @@ namespace IPSxDesigner
         }
     }
 
-    /// <summary>The zone's text-finder settings (the keyword or data expression it looks for).</summary>
+    /// <summary>
+    /// The zone's text-finder settings: the keyword expressions that locate the text and the data
+    /// expressions that read it, each editable in place.
+    /// </summary>
     public class TextFinderProperties : WizardPageControl
     {
         private readonly Zone _zone;
@@ -66,7 +69,22 @@ namespace IPSxDesigner
         public TextFinderProperties(Zone zone)
         {
             _zone = zone;
-            Content = new TextBlock { Text = zone?.DisplayName };
+            var panel = new StackPanel { Margin = new System.Windows.Thickness(4) };
+            var settings = zone?.TextFinderSettings;
+            if (settings != null)
+            {
+                AddList(panel, "TextFinderKeywords", settings.KeywordRegexs);
+                AddList(panel, "TextFinderData", settings.DataRegexs);
+            }
+            Content = panel;
+        }
+
+        private static void AddList(Panel panel, string babl, System.Collections.IEnumerable items)
+        {
+            panel.Children.Add(new TextBlock { Text = Babl.GetString(babl), Margin = new System.Windows.Thickness(0, 4, 0, 2) });
+            var box = new System.Windows.FrameworkElementFactory(typeof(TextBox));
+            box.SetBinding(TextBox.TextProperty, new System.Windows.Data.Binding("Regex") { Mode = System.Windows.Data.BindingMode.TwoWay, UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged });
+            panel.Children.Add(new ItemsControl { ItemsSource = items, ItemTemplate = new System.Windows.DataTemplate { VisualTree = box } });
         }
 
         public override bool IsValid() => _zone != null;
