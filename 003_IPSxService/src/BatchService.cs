@@ -799,7 +799,7 @@ namespace IPSxService
                                                     foreach (BatchSnapshot batchSnapshot in ((IEnumerable<BatchSnapshot>)batchSnapshots).Where<BatchSnapshot>((Func<BatchSnapshot, bool>)(b =>
                                                     {
                                                         if (b.Available && b.Activity != 2)
-                                                            return b.Status == ActivityStatus.Done;
+                                                            return b.Status == ActivityStatus.Completed;
                                                         return false;
                                                     })))
                                                     {
@@ -828,7 +828,7 @@ namespace IPSxService
                                                              // Validation picks the first available batch at
                                                              // activity 1 that is not yet done.
                                                              if (b.Available && b.Activity == 1)
-                                                                 return b.Status != ActivityStatus.Done;
+                                                                 return b.Status != ActivityStatus.Completed;
                                                              return false;
                                                          }))) != null && this.taskManager.CanValidate(pid, batchSnapshot.Id))
                                                         {
@@ -854,7 +854,7 @@ namespace IPSxService
                                                         if ((batchSnapshot = ((IEnumerable<BatchSnapshot>)batchSnapshots).FirstOrDefault<BatchSnapshot>((Func<BatchSnapshot, bool>)(b =>
                                                         {
                                                             if (b.Available && b.Activity == 2)
-                                                                return b.Status == ActivityStatus.Ready;
+                                                                return b.Status == ActivityStatus.Waiting;
                                                             return false;
                                                         }))) != null && this.taskManager.CanExport(pid, batchSnapshot.Id))
                                                         {
