@@ -34,7 +34,10 @@ namespace IPSxDesigner
             if (choice == null) return false;
             switch (choice.Name)
             {
-                case "addImage": _wizard.Flow = WizardFlow.addImage; break;
+                case "addImage":
+                    _wizard.Flow = WizardFlow.addImage;
+                    _wizard.InsertStep(new AddImageControl(_wizard), "WizardChoiceAddImage");
+                    break;
                 case "addOperation":
                     _wizard.Flow = WizardFlow.addCondition;
                     _wizard.InsertStep(new AddOperationPageControl(_wizard, (_wizard.Project ?? Project.Current)?.Operations), "WizardAddOperation");

@@ -181,25 +181,32 @@ namespace IPSxDesigner
         public override bool Validate() { if (List.SelectedItem is DocumentDefinition d) _wizard.DocumentDefinition = d; return true; }
     }
 
-    /// <summary>Where an operation goes: the page, batch or document type it runs for.</summary>
+    /// <summary>
+    /// Which pages the image operations run on: every page, or the pages of one page type (the
+    /// image-processing step then runs under that condition).
+    /// </summary>
     public class AddOperationTargetPageControl : DesignerPage
     {
-        private readonly RadioButton _page = new RadioButton { Content = WPFLocalizeExtension.Engine.Babl.GetString("Page"), IsChecked = true };
-        private readonly RadioButton _batch = new RadioButton { Content = WPFLocalizeExtension.Engine.Babl.GetString("Batch") };
-        private readonly RadioButton _document = new RadioButton { Content = WPFLocalizeExtension.Engine.Babl.GetString("Document") };
+        private readonly ListBox _list;
 
         public AddOperationTargetPageControl(WizardControl wizard) : base(wizard)
         {
-            Panel.Children.Add(_page);
-            Panel.Children.Add(_batch);
-            Panel.Children.Add(_document);
+            var targets = new System.Collections.Generic.List<object> { WPFLocalizeExtension.Engine.Babl.GetString("AllPages") };
+            var project = _wizard.Project ?? Project.Current;
+            if (project != null) targets.AddRange(project.Pages.Cast<object>());
+            _list = AddList("WizardAddOperationTarget", targets, targets[0]);
         }
 
-        public override bool Next()
+        public override bool IsValid() => _list.SelectedItem != null;
+
+        public override bool Validate()
         {
-            if (_page.IsChecked == true) _wizard.SelectPageType();
-            else if (_batch.IsChecked == true) _wizard.SelectBatchType();
-            else _wizard.SelectDocumentType();
+            var project = _wizard.Project ?? Project.Current;
+            var settings = _wizard.Settings ?? project?.Operations.OfType<DraneTia.OperationStackSettings>().FirstOrDefault();
+            if (settings == null) return true;
+            settings.Condition = _list.SelectedItem is PageDefinition page
+                ? new BooleanExpression("Page.Type == \"" + page.DisplayName + "\"")
+                : null;
             return true;
         }
     }
