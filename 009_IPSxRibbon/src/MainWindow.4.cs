@@ -21,9 +21,7 @@ using IPSxCore;
 using IPSxDesigner;
 using NorbeTo;
 using DraneTia;
-using DraneTia.Operation;
 using SydaDor;
-using BitmapManipulation;
 using WPFLocalizeExtension.Engine;
 using System.Reflection;
 

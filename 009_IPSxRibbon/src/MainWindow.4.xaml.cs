@@ -1,6 +1,5 @@
 using IPSx.Api;
 using RenvaVel;
-using RenvaVel.Dialogs;
 using RenvaVel.Fields;
 using IPSxCore;
 using IPSxDesigner;

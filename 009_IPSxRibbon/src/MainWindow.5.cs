@@ -22,7 +22,6 @@ using WPFLocalizeExtension.Engine;
 using System.Windows.Threading;
 using System.Windows.Shapes;
 using IPSx.Api;
-using IPSxApi;
 using System.Runtime.CompilerServices;
 using System.Security.Principal;
 using System.Reflection;
@@ -33,7 +32,6 @@ using TabControl = IPSxDesigner.TabControl;
 using TreeView = IPSxDesigner.TreeView;
 using IPSxRibbon.Classes;
 using static IPSxRibbon.Classes.Enumerations;
-using FlowMgt.Api;
 using Next;
 
 namespace IPSxRibbon {

@@ -1,7 +1,6 @@
 using RenvaVel;
 using IPSxDesigner;
 using NorbeTo;
-using DraneTia.Operation;
 using SydaDor;
 using System.Windows.Controls.Ribbon;
 using Microsoft.Win32;

@@ -1,11 +1,9 @@
 using IPSx.Api;
-using IPSxApi;
 using RenvaVel;
 using IPSxCore;
 using IPSxDesigner;
 using NorbeTo;
 using DraneTia;
-using IPSxRibbon.Properties;
 using SydaDor;
 using Microsoft.Win32;
 using System.Windows.Controls.Ribbon;

@@ -3,7 +3,6 @@ using NorbeTo.Dialog;
 using RenvaVel;
 using IPSxCore;
 using IPSxDesigner;
-using IPSxRibbon.Commands;
 using SydaDor;
 using Microsoft.Win32;
 using System.Windows.Controls.Ribbon;
