@@ -236,7 +236,14 @@ namespace IPSxDesigner
     {
         public ImageProcessingControl(WizardControl wizard, Settings settings) : base(wizard)
         {
-            var control = (settings ?? PluginManager.CreateSettings("ImageProcessing"))?.CreateUserInterface(null);
+            var project = _wizard.Project ?? Project.Current;
+            settings = settings ?? project?.Operations.OfType<DraneTia.OperationStackSettings>().FirstOrDefault();
+            if (settings == null && project != null)
+            {
+                settings = PluginManager.CreateSettings("ImageProcessing");
+                if (settings != null) settings.Parent = project.Operations;
+            }
+            var control = settings?.CreateUserInterface(null);
             if (control != null) Panel.Children.Add(control);
         }
     }
