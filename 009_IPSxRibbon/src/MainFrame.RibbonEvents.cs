@@ -18,7 +18,6 @@ using NorbeTo;
 using SydaDor;
 using Microsoft.Win32;
 using Window = System.Windows.Window;
-using TraceLevel = IPSxCore.TraceLevel;
 using System.Windows.Controls.Ribbon;
 using Babl = WPFLocalizeExtension.Engine;
 
@@ -342,12 +341,12 @@ namespace IPSxRibbon
                         Dispatcher.Invoke(() => EndExport(file, name));
                     }
 
-                    if (options.Log != LogType.None)
+                    if (options.Log != RenvaVel.LogType.None)
                     {
                         var name = SystemVariables.ApplicationName + " Logs - " + DateTime.Now.ToString("yyyyMMdd_HHmmss");
                         // Projects and logs produce separate archives, each with its own save
                         // prompt.
-                        var file = DoExportLogs(options.Log == LogType.Extended, token);
+                        var file = DoExportLogs(options.Log == RenvaVel.LogType.Extended, token);
                         Log.TraceInformation("OnExportProjects: log {0}", name);
                         Dispatcher.Invoke(() => EndExport(file, name));
                     }

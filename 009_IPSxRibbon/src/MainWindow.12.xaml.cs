@@ -17,7 +17,6 @@ using Page = IPSxCore.Page;
 using IPSxDesigner;
 using NorbeTo;
 using RenvaVel;
-using IPSxDesigner.DesignerObjects;
 using SydaDor;
 using System.Windows.Interop;
 using System.Windows.Documents.Serialization;

@@ -3,7 +3,6 @@ using RenvaVel;
 using RenvaVel.Fields;
 using IPSxCore;
 using IPSxDesigner;
-using NorbeTo.Commands;
 using SydaDor;
 using System.Windows.Controls.Ribbon;
 using System.Windows.Controls.Ribbon.Primitives;

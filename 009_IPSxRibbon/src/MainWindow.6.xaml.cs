@@ -149,7 +149,7 @@ namespace IPSxRibbon
 			return document?.Find(ItemType.Page);
 		}
 
-		void ShowImage(Node node, Node page)
+		void ShowImage(Node node, Node page = null)
 		{
 			if (IsScanning || IsInDesignMode)
 				return;

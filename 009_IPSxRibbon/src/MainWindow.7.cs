@@ -701,7 +701,7 @@ namespace IPSxRibbon
         public void Show(ImageType type)
         {
             IPSxCore.Page.DefaultDisplayImageType = type;
-            this.Next.ItemHelper.ImageType = type;
+            Next.ItemHelper.ImageType = type;
             this.List.Update();
             if (ImageView.IsVisible)
             {

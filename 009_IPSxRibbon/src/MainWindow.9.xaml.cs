@@ -1,5 +1,4 @@
 using IPSx.Api;
-using NorbeTo.Dialog;
 using RenvaVel;
 using IPSxCore;
 using IPSxDesigner;

@@ -37,5 +37,15 @@ namespace IPSxRibbon
         public void SetImage(Image image) => CurrentImage = image;
 
         public void ResetLastSelectedItem() => Tree.SelectedItems.Clear();
+
+        /// <summary>Lists the current image's operations again (after they changed).</summary>
+        public void ForceUpdate() => CurrentImage = _currentImage;
+
+        public void SelectItem(object item)
+        {
+            Tree.SelectedItems.Clear();
+            if (item is IHierarchicalData data)
+                Tree.SelectedItems.Add(data);
+        }
     }
 }

@@ -44,6 +44,7 @@ namespace IPSxRibbon
         public static readonly RoutedUICommand Rotate = RibbonCommand.Create("Rotate", typeof(ItemsCommands));
         public static readonly RoutedUICommand RotateLeft = RibbonCommand.Create("RotateLeft", typeof(ItemsCommands));
         public static readonly RoutedUICommand RotateRight = RibbonCommand.Create("RotateRight", typeof(ItemsCommands));
+        public static readonly RoutedUICommand Rotate180 = RibbonCommand.Create("Rotate180", typeof(ItemsCommands));
         public static readonly RoutedUICommand RotateAuto = RibbonCommand.Create("RotateAuto", typeof(ItemsCommands));
         public static readonly RoutedUICommand CancelCut = RibbonCommand.Create("CancelCut", typeof(ItemsCommands));
         public static readonly RoutedUICommand Export = RibbonCommand.Create("Export", typeof(ItemsCommands));

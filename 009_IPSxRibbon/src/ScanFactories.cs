@@ -1,0 +1,25 @@
+using IPSxCore;
+
+namespace IPSxRibbon
+{
+    /// <summary>
+    /// The TWAIN scanner plug-in (DraneTia.Input.Scan), a native plug-in library reached through
+    /// the C bridge; its settings are scanner settings. The window passes it its window messages.
+    /// </summary>
+    public class InputScanFactory : BridgeCFactory
+    {
+        public InputScanFactory(string dllName) : base(dllName)
+        {
+        }
+
+        public override Settings CreateSettings() => new InputScanSettings(this);
+    }
+
+    /// <summary>The ISIS scanner plug-in (DraneTia.Input.ScanIsis), as the TWAIN one.</summary>
+    public class InputScanIsisFactory : InputScanFactory
+    {
+        public InputScanIsisFactory(string dllName) : base(dllName)
+        {
+        }
+    }
+}
