@@ -15,7 +15,14 @@ namespace IPSxDesigner
     /// </summary>
     public class ListView : UserControl
     {
-        private readonly ListBox _list = new ListBox { SelectionMode = SelectionMode.Extended };
+        private readonly ItemList _list = new ItemList { SelectionMode = SelectionMode.Extended };
+
+        /// <summary>A list whose items are Next.ListItem.</summary>
+        private class ItemList : ListBox
+        {
+            protected override DependencyObject GetContainerForItemOverride() => new Next.ListItem();
+            protected override bool IsItemItsOwnContainerOverride(object item) => item is Next.ListItem;
+        }
         private readonly FrameworkElementFactory _panel = new FrameworkElementFactory(typeof(UniformGrid));
         private Item _root;
 
@@ -160,6 +167,14 @@ namespace IPSxDesigner
 
     /// <summary>The left pane's tabs (navigation and designer trees).</summary>
     public class TabControl : System.Windows.Controls.TabControl
+    {
+    }
+}
+
+namespace Next
+{
+    /// <summary>An item of the centre list (the list's counterpart of TreeItem).</summary>
+    public class ListItem : System.Windows.Controls.ListBoxItem
     {
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows;
+using System.Windows.Controls;
 using IPSxCore;
 using RenvaVel;
 using WPFLocalizeExtension.Engine;
@@ -88,6 +89,38 @@ namespace IPSxRibbon
                         UpdateManager.AskedVersion = newest.ToString();
                 }));
             }) { IsBackground = true, Name = "Update" }.Start();
+        }
+    }
+
+    /// <summary>
+    /// The "check for updates" box of the help menu: tells whether a newer version's package is
+    /// there; its button asks for it to be installed once the program is idle.
+    /// </summary>
+    public class UpdateSettings : UserControl
+    {
+        private readonly TextBlock _text = new TextBlock { Margin = new Thickness(4), TextWrapping = TextWrapping.Wrap };
+        private readonly Button _install = new Button { Content = Babl.GetString("Install"), Margin = new Thickness(4), Visibility = Visibility.Collapsed };
+        private Version _newest;
+
+        public UpdateSettings()
+        {
+            _install.Click += (s, e) =>
+            {
+                UpdateManager.AskedVersion = _newest.ToString();
+                _install.IsEnabled = false;
+            };
+            var panel = new StackPanel();
+            panel.Children.Add(_text);
+            panel.Children.Add(_install);
+            Content = panel;
+        }
+
+        public void CheckForUpdate()
+        {
+            _newest = UpdateManager.GetAvailableVersions().FirstOrDefault();
+            bool isNewer = _newest != null && _newest > SystemVariables.ApplicationVersion;
+            _text.Text = isNewer ? string.Format(Babl.GetString("UpdateAvailable"), _newest) : Babl.GetString("NoUpdate");
+            _install.Visibility = isNewer ? Visibility.Visible : Visibility.Collapsed;
         }
     }
 }
