@@ -72,6 +72,13 @@ namespace IPSxDesigner
 
         public void Refresh() => _list.Items.Refresh();
 
+        /// <summary>Scrolls the list to the item's node.</summary>
+        public void BringIntoView(Item item)
+        {
+            if (item != null)
+                _list.ScrollIntoView(item.Node);
+        }
+
         public void ClearSelection() => _list.UnselectAll();
 
         /// <summary>One cell more (-1, zoom out) or one less (+1, zoom in) a row and a column.</summary>

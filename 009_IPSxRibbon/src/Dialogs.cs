@@ -245,7 +245,7 @@ namespace IPSxRibbon
     /// <summary>Shows an input type's settings panel in a dialog.</summary>
     public static class InputTypeSettingsControl
     {
-        public static bool? ShowDialog(Control userInterface, Window owner = null)
+        public static bool? ShowDialog(FrameworkElement userInterface, Window owner = null)
         {
             var dialog = new ContentDialog(userInterface, Babl.GetString("InputSettings"))
             {

@@ -197,7 +197,7 @@ namespace IPSxRibbon
 			UndoManager.ClearImageChanges();
 		}
 
-		private void Show(Node node, bool open, bool syncNavigation = true, bool store = true, bool view = true)
+		private void Show(Node node, bool open = false, bool syncNavigation = true, bool store = true, bool view = true)
 		{
 			if (isRefreshing || node == null)
 				return;

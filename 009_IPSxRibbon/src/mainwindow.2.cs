@@ -716,7 +716,7 @@ namespace IPSxRibbon
                 MessageBox.Show(Babl.GetString("CannotLoad") + file);
         }
 
-        private void Process(DataFlow flow, bool isRescanning, string stream, List<Node> nodes = null)
+        private void Process(DataFlow flow, bool isRescanning, string stream = null, List<Node> nodes = null)
         {
 
 
