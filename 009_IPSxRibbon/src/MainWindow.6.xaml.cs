@@ -259,7 +259,7 @@ namespace IPSxRibbon
 				if (type == ItemType.Page)
 				{
 					currentPage = node;
-					currentImage = node.GetBestImage();
+					currentImage = node.GetBestImage()?.Node;
 				}
 				else if (type == ItemType.Image)
 				{

@@ -89,7 +89,7 @@ namespace IPSxCore
             if (xml != null)
                 this.Read(xml);
         }
-        public ImageDefinition(string path, ImageDefinitionCollection parent) : this((XmlReader)null, parent)
+        public ImageDefinition(string path, ImageDefinitionCollection parent = null) : this((XmlReader)null, parent)
         {
             if (path != null)
             {

@@ -309,7 +309,8 @@ namespace IPSxCore
                 SetKind(IndexingType);
             if (IndexingType != null)
                 Fields.Read(reader, IndexingType.Fields);
-            Validate(false);
+            if (Serialization != Serialization.Light)
+                Validate(false);
             return true;
         }
 

@@ -44,6 +44,12 @@ namespace IPSxCore
         public int VolumeTotal { get; set; }
         public DateTime? Expiry { get; set; }
 
+        /// <summary>Id of the feature on the key, as the licence runtime reports it (none here).</summary>
+        public string SafenetId { get; set; }
+
+        /// <summary>What is left of a volume feature, e.g. "120/500".</summary>
+        public string VolumeInfo => $"{VolumeLeft}/{VolumeTotal}";
+
         /// <summary>The features of the key, read once until ResetActiveFeatures.</summary>
         public static List<Feature> ActiveFeatures
         {

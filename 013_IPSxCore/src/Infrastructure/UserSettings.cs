@@ -56,6 +56,7 @@ namespace IPSxCore
         public bool ShowRulerInDesigner { get; set; }
         public bool ShowPanAndZoomInDesigner { get; set; }
         public bool MinimizedPanAndZoom { get; set; }
+        public bool AdvancedHighlight { get; set; }
         public bool ShowStatus { get; set; } = true;
         public bool ShowPath { get; set; } = true;
         public bool ShowGettingStarted { get; set; } = true;

@@ -26,7 +26,25 @@ namespace IPSxCore
         Zone,
         Field,
         Undefined = None,
-        Root = RootFolder
+        Root = RootFolder,
+        // Other names the desktop window gives the same kinds (no counters of their own).
+        Any = None,
+        Workspace = RootFolder,
+        Docbook = Folder,
+        Fileset = Batch,
+        ImageContainer = Batch,
+        Module = Document,
+        SubBatch = Document,
+        Sheet = Page,
+        Sequence = Page,
+        Zones = Page,
+        KELine = Image,
+        ImageRepresentation = Image,
+        Sample = Image,
+        ZoneCollection = Layout,
+        Scrap = RecycleBin,
+        File = Application,
+        DocumentZone = Zone
     }
 
     /// <summary>
@@ -49,7 +67,27 @@ namespace IPSxCore
         Unknown = None,
         BlackAndWhite = Bitonal,
         Grayscale = Gray8,
-        Color = Rgb24
+        Color = Rgb24,
+        Binary = Bitonal,
+        Bin = Bitonal,
+        BlackAndWhiteMask = Bitonal,
+        Gray = Gray8,
+        GrayscaleMask = Gray8,
+        RGB = Rgb24,
+        ColorMask = Rgb24,
+        // Output renderings a page may be displayed as (no pixel type).
+        Pdf = Indexed8 + 1,
+        OcrExchangeParagraph,
+        OcrMSReaderText
+    }
+
+    /// <summary>
+    /// How much of an item Storage reads (Item.Serialization).
+    /// </summary>
+    public enum Serialization
+    {
+        Full,
+        Light
     }
 
     /// <summary>
@@ -75,7 +113,9 @@ namespace IPSxCore
         Cyan = 0x400,
         Yellow = 0x500,
         Magenta = 0x600,
-        ToDelete = 0x700
+        ToDelete = 0x700,
+        // Colour the tag command starts with: none until the user picks one.
+        NodeSelected = None
     }
 
     /// <summary>

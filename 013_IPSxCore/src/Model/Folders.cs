@@ -225,6 +225,9 @@ namespace IPSxCore
 
         public Side Front => _front;
 
+        /// <summary>The page's image for a side (see Node.GetBestImage).</summary>
+        public Image GetBestImage(ImageSide side = ImageSide.Front) => Node.GetBestImage(side);
+
         public Side Rear => _rear;
 
         private Side GetSide(bool rear) => rear ? _rear : _front;

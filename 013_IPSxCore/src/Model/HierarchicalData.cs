@@ -25,6 +25,10 @@ namespace IPSxCore
         bool IsExpanded { get; set; }
         bool IsMovable { get; }
         bool IsRemovable { get; }
+        /// <summary>Whether selecting the element may add it to a multiple selection.</summary>
+        bool IsMultiSelectAllowed { get; set; }
+        /// <summary>Refreshes what the element shows (error state, children).</summary>
+        void Update();
     }
 
     /// <summary>
@@ -95,6 +99,8 @@ namespace IPSxCore
         public virtual ImageSource Icon => null;
 
         public virtual ImageSource WarningOverlay => null;
+
+        public bool IsMultiSelectAllowed { get; set; } = true;
 
         public virtual bool HasError
         {
@@ -237,6 +243,8 @@ namespace IPSxCore
         public virtual ImageSource Icon => null;
 
         public virtual ImageSource WarningOverlay => null;
+
+        public bool IsMultiSelectAllowed { get; set; } = true;
 
         public virtual bool HasError
         {

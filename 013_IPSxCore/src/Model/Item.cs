@@ -90,6 +90,17 @@ namespace IPSxCore
 
         public string ActivityStatusComment { get; set; }
 
+        /// <summary>
+        /// The item failed in its activity (a processing or export error is recorded on it).
+        /// </summary>
+        public bool HasError => ActivityStatus == ActivityStatus.OnError;
+
+        /// <summary>
+        /// How items are read from a store: Light reads the field values without validating them
+        /// (a cache of the image set is shown as it was left).
+        /// </summary>
+        public static Serialization Serialization { get; set; } = Serialization.Full;
+
         public virtual bool IsOriginal
         {
             get => false;

@@ -71,7 +71,7 @@ namespace IPSxCore
         /// <summary>
         /// The nearest parent of a type (the node itself excluded).
         /// </summary>
-        public Node GetParent(ItemType type) => GetRealAncestors().FirstOrDefault(n => n.Type == type);
+        public Node GetParent(ItemType type) => GetRealAncestors().Where(n => n != this).LastOrDefault(n => n.Type == type);
 
         /// <summary>
         /// Whether a node like <paramref name="child"/> may be put under this one: folders hold

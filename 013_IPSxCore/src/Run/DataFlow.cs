@@ -36,6 +36,13 @@ namespace IPSxCore
         public void AddDataFlow(DataFlow flow) => AddScanFlow(flow);
 
         /// <summary>
+        /// Path of the document the running flow is on, and the index of its current page.
+        /// </summary>
+        public string GetDocumentPath() => Context?.DocumentPath;
+
+        public int GetPage() => Context?.PageIndex ?? 0;
+
+        /// <summary>
         /// Puts other settings in the place of one of the flow's plug-ins, nested flows included.
         /// </summary>
         public bool Replace(Settings oldSettings, Settings newSettings)

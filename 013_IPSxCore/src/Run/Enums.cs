@@ -87,6 +87,8 @@ namespace IPSxCore
         FoldHorizontally,
         MergeAuto,
         MergeVertically,
-        MergeHorizontally
+        MergeHorizontally,
+        // Pages kept as scanned (the window's default before the input's own arrangement).
+        Portrait = Disabled
     }
 }

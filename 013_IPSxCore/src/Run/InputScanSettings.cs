@@ -84,6 +84,17 @@ namespace IPSxCore
             OnPropertyChanged(nameof(Scanners));
         }
 
+        /// <summary>
+        /// Reads the scanner list again, in the background or on the caller's thread.
+        /// </summary>
+        public void RefreshList(bool inBackground)
+        {
+            if (inBackground)
+                System.Threading.Tasks.Task.Run(() => RefreshListSynch());
+            else
+                RefreshListSynch();
+        }
+
         public void SetScanner(string name)
         {
             Scanner = _scanners.FirstOrDefault(s => s.Name == name) ?? new Scanner(name);
@@ -103,6 +114,16 @@ namespace IPSxCore
         /// Rear sides are dropped even when the scanner sends them.
         /// </summary>
         public bool ForceSimplex { get; set; }
+
+        /// <summary>
+        /// How scanned sides are split or merged into pages, and the bounds of the page size
+        /// (as the file input has them).
+        /// </summary>
+        public Arrangement Arrangement { get; set; }
+
+        public int MinSize { get; set; }
+
+        public int MaxSize { get; set; }
 
         /// <summary>
         /// Images the scanner gives for each side (e.g. colour and bitonal of one side).
@@ -148,6 +169,10 @@ namespace IPSxCore
             PrinterEnabled = ReadBool(xml, "printer", false);
             FrontStreams = ReadInt(xml, "frontStreams", 1);
             RearStreams = ReadInt(xml, "rearStreams", 1);
+            if (Enum.TryParse(xml.GetAttribute("arrangement"), true, out Arrangement arrangement))
+                Arrangement = arrangement;
+            MinSize = ReadInt(xml, "minSize", 0);
+            MaxSize = ReadInt(xml, "maxSize", 0);
             var printerString = xml.GetAttribute("printerString");
             PrinterString = new StringExpression(printerString ?? string.Empty);
             xml.Skip();
@@ -163,6 +188,9 @@ namespace IPSxCore
             xml.WriteAttributeString("printer", PrinterEnabled.ToString());
             xml.WriteAttributeString("frontStreams", FrontStreams.ToString(CultureInfo.InvariantCulture));
             xml.WriteAttributeString("rearStreams", RearStreams.ToString(CultureInfo.InvariantCulture));
+            xml.WriteAttributeString("arrangement", Arrangement.ToString());
+            xml.WriteAttributeString("minSize", MinSize.ToString(CultureInfo.InvariantCulture));
+            xml.WriteAttributeString("maxSize", MaxSize.ToString(CultureInfo.InvariantCulture));
             if (!string.IsNullOrEmpty(PrinterString?.Expression))
                 xml.WriteAttributeString("printerString", PrinterString.Expression);
         }
@@ -184,6 +212,9 @@ namespace IPSxCore
             copy.ForceSimplex = ForceSimplex;
             copy.FrontStreams = FrontStreams;
             copy.RearStreams = RearStreams;
+            copy.Arrangement = Arrangement;
+            copy.MinSize = MinSize;
+            copy.MaxSize = MaxSize;
             copy.PauseEnabled = PauseEnabled;
             copy.PrinterEnabled = PrinterEnabled;
             copy.PrinterString = PrinterString?.Clone() as StringExpression;

@@ -54,6 +54,8 @@ namespace IPSxCore
         /// <summary>The plug-in's view of these settings by name (a wizard page, an editor).</summary>
         public System.Windows.Controls.Control CreateUserInterface(object parameter = null) => Factory?.CreateUserInterface(this, parameter);
 
+        public System.Windows.Controls.Control GetUserInterface(object parameter) => CreateUserInterface(parameter);
+
         /// <summary>
         /// Name of the plug-in (its factory's name).
         /// </summary>
@@ -223,6 +225,8 @@ namespace IPSxCore
         private bool? _isValid;
 
         public bool Validate() => Validate(false, out _);
+
+        public bool Validate(bool interactive) => Validate(interactive, out _);
 
         /// <summary>
         /// Checks the settings; <paramref name="message"/> tells what is wrong.
