@@ -39,6 +39,9 @@ namespace RenvaVel
 
         public Color CustomColor { get; set; }
 
+        /// <summary>The colour chosen, as the brush regions are drawn with.</summary>
+        public SolidColorBrush RegionColor => new SolidColorBrush(Color);
+
         public void SetCustomColor()
         {
             _custom.Tag = CustomColor;

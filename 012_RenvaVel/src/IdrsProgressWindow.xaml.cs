@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 
@@ -26,11 +27,20 @@ namespace RenvaVel
             progress.IsIndeterminate = isIndeterminate;
 
             if (owner == null)
-                owner = Application.Current?.MainWindow;
+                owner = Listener as Window ?? Application.Current?.MainWindow;
             if (owner != null && owner != this && owner.IsVisible)
                 Owner = owner;
             else
                 WindowStartupLocation = WindowStartupLocation.CenterScreen;
+        }
+
+        /// <summary>Who follows the progress of the jobs; when a window, the progress shows over it.</summary>
+        public static IProgressListener Listener { get; set; }
+
+        /// <summary>Continuation of a job's task: closes the window when the task ends.</summary>
+        public static void OnFinished(Task task)
+        {
+            Close();
         }
 
         /// <summary>The window shown now, null when none is.</summary>

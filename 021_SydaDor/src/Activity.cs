@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
@@ -163,6 +164,12 @@ namespace SydaDor
                 return AuthorizedGroupRefs.Contains(Group.ServerGroup.Id);
             }
         }
+
+        /// <summary>
+        /// The batches of the owning managed project that are at this activity.
+        /// </summary>
+        public IEnumerable<ManagedBatch> ManagedBatches =>
+            (Parent?.Parent as ManagedProject)?.Batches.Where(b => b.CurrentActivity?.Id == Id) ?? Enumerable.Empty<ManagedBatch>();
 
         public bool IsAuthorizedFor(User user)
         {

@@ -124,6 +124,12 @@ namespace SydaDor
             xml.WriteEndElement();
         }
 
+        /// <summary>
+        /// The activity this client works in: the one selected, else the first manual activity the
+        /// current user is authorized for.
+        /// </summary>
+        public Activity Current => this.FirstOrDefault(a => a.IsSelected) ?? this.FirstOrDefault(a => a.IsManual && a.IsAuthorized);
+
         public Activity NextActivity(Activity current)
         {
             // Returns the item after the one whose Id matches; returns null for the last item, an

@@ -82,7 +82,7 @@ namespace SydaDor
         ContentState LoadManagedBatchState(ManagedBatch managedBatch);
         void UpdateManagedBatch(ManagedBatch managedBatch);
         void UpdateManagedBatch(ManagedBatch managedBatch, ActivityStatus status, Guid userId, string comment, string activity, bool sequenced);
-        void UpdateManagedBatch(ManagedBatch managedBatch, ActivityStatus status, Guid userId, string comment, bool nextActivity);
+        void UpdateManagedBatch(ManagedBatch managedBatch, ActivityStatus status, Guid userId, string comment, bool nextActivity = false);
         void UpdateManagedBatch(ManagedBatch managedBatch, int completionMax, int completionValue);
 
         void WriteCounter(ManagedProject project, string name, int counter);
@@ -138,6 +138,17 @@ namespace SydaDor
                 return;
             service.UpdateManagedBatch(batch, ActivityStatus.Discarded, ProjectManager.CurrentUser?.Id ?? Guid.Empty, string.Empty, false);
             service.TryUnlockBatch(projectId, batch, false);
+        }
+
+        /// <summary>
+        /// Checks the batch node in to the project and waits for the end; a failure is thrown, so
+        /// the caller removes node from the local tree only after a check-in that went through.
+        /// </summary>
+        public static void BatchCheckIn(this IManagedProjectService service, Guid projectId, Guid batchId, Node node)
+        {
+            var task = service.BatchCheckIn(service.GetManagedProject(projectId, false), node);
+            task.RunSynchronously();
+            task.GetAwaiter().GetResult();
         }
     }
 }

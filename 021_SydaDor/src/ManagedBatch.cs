@@ -1045,7 +1045,7 @@ namespace SydaDor
         }
 
         // XAMLized properties
-        static public void SetFilter (bool manualOnly, bool authorizedOnly, bool checkedInOnly)
+        static public void SetFilter (bool manualOnly = false, bool authorizedOnly = false, bool checkedInOnly = false)
         {
             filterAuthorizedOnly = authorizedOnly;
             filterManualOnly = manualOnly;

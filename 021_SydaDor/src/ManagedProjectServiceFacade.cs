@@ -599,7 +599,7 @@ namespace SydaDor
         /// With no batch the batch name, activity and status are logged as null. This overload
         /// reads the current ManagedProject's name.
         /// </summary>
-        public static void Log(string message, ManagedBatch batch)
+        public static void Log(string message, ManagedBatch batch = null)
         {
             var service = LocalService;
             if (service == null) return;
@@ -806,7 +806,7 @@ namespace SydaDor
             LocalService?.UpdateManagedBatch(managedBatch, status, userId, comment, nextActivity);
         }
 
-        public static void UpdateManagedBatch(ManagedBatch managedBatch, ActivityStatus status, Guid userId, string comment, string activity, bool sequenced)
+        public static void UpdateManagedBatch(ManagedBatch managedBatch, ActivityStatus status, Guid userId, string comment, string activity, bool sequenced = false)
         {
             if (ManagedProject == null) return;
             LocalService?.UpdateManagedBatch(managedBatch, status, userId, comment, activity, sequenced);

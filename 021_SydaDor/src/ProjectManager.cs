@@ -166,8 +166,26 @@ namespace SydaDor
                 .SelectMany(g => g.Permissions).Distinct().ToArray();
         }
 
-        /// <summary>The permissions of the signed-in user.</summary>
-        public List<string> CurrentPermissions => GetUserPermissions(CurrentUser);
+        private List<string> _currentPermissions;
+        private User _permissionsUser;
+
+        /// <summary>
+        /// The permissions of the signed-in user, kept until the user changes or null is set
+        /// (after the access rules changed).
+        /// </summary>
+        public List<string> CurrentPermissions
+        {
+            get
+            {
+                if (_currentPermissions == null || _permissionsUser != CurrentUser)
+                {
+                    _permissionsUser = CurrentUser;
+                    _currentPermissions = GetUserPermissions(CurrentUser);
+                }
+                return _currentPermissions;
+            }
+            set { _currentPermissions = value; }
+        }
 
         /// <summary>The activities of the project the signed-in user may do, as roles.</summary>
         public List<Role> GetRoles(Guid projectId)
@@ -303,6 +321,8 @@ namespace SydaDor
             var loaded = new ManagedProjectCollection();
             foreach (var file in Directory.GetFiles(ProjectsDir, "*.ipmx"))
             {
+                if (_isCancelled)
+                    return;
                 var project = ReadProject(file);
                 if (project != null)
                     project.Parent = loaded;
@@ -311,8 +331,20 @@ namespace SydaDor
             if (!loadBatches)
                 return;
             foreach (var project in ManagedProjects.ToArray())
+            {
+                if (_isCancelled)
+                    return;
                 LoadBatches(project);
+            }
         }
+
+        private volatile bool _isCancelled;
+
+        /// <summary>Lets the project list be read again after Cancel.</summary>
+        public void InitCancel() => _isCancelled = false;
+
+        /// <summary>Stops a reading of the project list in progress (LoadManagedProjects).</summary>
+        public void Cancel() => _isCancelled = true;
 
         /// <summary>Reads one project (and its batches) again into collection.</summary>
         public ManagedProject LoadProject(Guid projectId, ManagedProjectCollection collection)

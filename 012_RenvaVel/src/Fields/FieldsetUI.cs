@@ -107,6 +107,26 @@ namespace RenvaVel.Fields
 
         public bool HasDesignPermission { get; set; }
 
+        /// <summary>The field whose subfields the panel shows (a table), null for the node's own fields.</summary>
+        public Field Field { get; set; }
+
+        /// <summary>
+        /// Adds a field, edited in the field dialog, to the type of the shown node, then makes the
+        /// panel's rows again.
+        /// </summary>
+        public void CreateFieldCmd_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            var type = FieldsSource?.IndexingType;
+            if (type == null)
+                return;
+            var descriptor = new FieldDescriptor("Field");
+            if (FieldDialog.Edit(descriptor, true) != true)
+                return;
+            // The item makes its fields again when its type's descriptors change (shown node).
+            type.Fields.Add(descriptor);
+            Create();
+        }
+
         public Field FocusedField
         {
             get { return _focusedField; }

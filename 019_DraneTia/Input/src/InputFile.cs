@@ -92,6 +92,8 @@ namespace DraneTia
 
         public string ImageType { get; set; }
 
+        public bool Validate(bool interactive) => Validate(interactive, out _);
+
         public override bool Validate(bool interactive, out string message)
         {
             message = null;
