@@ -92,8 +92,6 @@ namespace DraneTia
 
         public string ImageType { get; set; }
 
-        public bool Validate(bool interactive) => Validate(interactive, out _);
-
         public override bool Validate(bool interactive, out string message)
         {
             message = null;
