@@ -72,7 +72,7 @@ namespace IPSxRibbon
             if (_node == null)
                 return;
             Children.Add(new TextBlock { Text = _node.Name, FontWeight = FontWeights.Bold });
-            Children.Add(new TextBlock { Text = _node.Type.ToString() });
+            Children.Add(new TextBlock { Text = _node.TypeName });
             Children.Add(new TextBlock { Text = string.Format("{0}: {1}", Babl.GetString("Pages"), _node.GetPageCount()) });
         }
     }
