@@ -338,7 +338,7 @@ namespace IPSxRibbon
                         if (discardChanges)
                         {
                             service.BatchCheckOut(managedBatch.ProjectRef.Id, managedBatch.Id,
-                                node);
+                                node).RunSynchronously();
                         }
                         else
                         {

@@ -185,7 +185,7 @@ namespace SydaDor
 
             foreach(var batch in batches)
             {
-                service.BatchCheckOut(project.Id, batch.Id, Node.Master);
+                service.BatchCheckOut(project.Id, batch.Id, Node.Master).RunSynchronously();
             }
 
             return true;
