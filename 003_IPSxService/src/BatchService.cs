@@ -826,9 +826,9 @@ namespace IPSxService
                                                         if ((batchSnapshot = ((IEnumerable<BatchSnapshot>)batchSnapshots).FirstOrDefault<BatchSnapshot>((Func<BatchSnapshot, bool>)(b =>
                                                          {
                                                              // Validation picks the first available batch at
-                                                             // activity 1 that is not yet done.
+                                                             // activity 1 that the worker takes: Waiting or Started.
                                                              if (b.Available && b.Activity == 1)
-                                                                 return b.Status != ActivityStatus.Completed;
+                                                                 return b.Status == ActivityStatus.Waiting || b.Status == ActivityStatus.Started;
                                                              return false;
                                                          }))) != null && this.taskManager.CanValidate(pid, batchSnapshot.Id))
                                                         {

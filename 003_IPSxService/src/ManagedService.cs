@@ -179,9 +179,10 @@ namespace IPSxService
             currentService.TryUnlockBatch(currentProject.Id, currentBatch, false);
         }
 
+        /// <summary>Puts the current (discarded) batch back to Waiting in its activity, the state the workers take.</summary>
         protected void DoSwitchDiscardedToReady()
         {
-            SwitchBatch(ActivityStatus.Ready, false);
+            SwitchBatch(ActivityStatus.Waiting, false);
         }
 
         /// <summary>Moves the current batch on to its next activity, waiting there.</summary>
