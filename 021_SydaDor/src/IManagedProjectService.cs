@@ -128,7 +128,7 @@ namespace SydaDor
     {
         /// <summary>
         /// Gives back a checked-out batch without its changes: the batch's current activity is
-        /// marked Discarded (the service later makes it Ready again) and its lock is released.
+        /// marked Discarded (the service later makes it Waiting again) and its lock is released.
         /// The caller removes node from the local tree.
         /// </summary>
         public static void DiscardBatch(this IManagedProjectService service, Guid projectId, Guid batchId, Node node)
