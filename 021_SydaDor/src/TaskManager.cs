@@ -29,9 +29,9 @@ namespace SydaDor
     }
 
     /// <summary>
-    /// Runs the service's work in IPSxConsole worker processes, at most Tasks at a time:
-    /// "-autocapture" (one long-lived capture worker a project, woken by a start signal file and
-    /// ended by deleting its up signal file), "-validate" and "-export" (one batch each).
+    /// Runs the service's work in IPSxConsole worker processes: "-autocapture" (one long-lived
+    /// capture worker a project, woken by a start signal file and ended by deleting its up signal
+    /// file), "-validate" and "-export" (one batch each, at most Tasks at a time).
     /// The arguments are "-&lt;job&gt; "&lt;AppName&gt;" "&lt;AppRootDir&gt;" &lt;project id&gt; [&lt;batch id&gt;]".
     /// </summary>
     public class TaskManager
@@ -44,7 +44,7 @@ namespace SydaDor
         private readonly List<ProjectTask> _tasks = new List<ProjectTask>();
         private ProcessPriorityClass _priority = ProcessPriorityClass.Normal;
 
-        /// <summary>How many workers may run at once.</summary>
+        /// <summary>How many workers besides the capture workers may run at once.</summary>
         public int Tasks { get; set; } = DefaultTasks;
 
         /// <summary>The program the workers run.</summary>
@@ -85,7 +85,7 @@ namespace SydaDor
             }
         }
 
-        public bool IsFull => Running.Length >= Tasks;
+        public bool IsFull => Running.Count(t => t.activity != CaptureActivity) >= Tasks;
 
         private ProjectTask Find(Guid projectId, int activity, Guid batchId)
         {
