@@ -169,7 +169,7 @@ namespace IPSxConsole
 			}
 			if (retryCount < 1)
 			{
-				File.WriteAllText(logFilePath + "_Win32Exception.log", error);
+				File.WriteAllText(logFilePath + "_Win32Exception.log", Failure = error);
 				return false;
 			}
 			// A marker file named after the remaining count shows a lookup that needed retries but
@@ -233,6 +233,7 @@ namespace IPSxConsole
 
 		private void SetProjectError(string error)
 		{
+			Failure = error;
 			IManagedProjectService managedProjectService = ManagedProjectServiceFacade.LocalService;
 
 			if (managedProjectService == null)
@@ -249,6 +250,9 @@ namespace IPSxConsole
 		}
 
 		private BatchComments _batchComments = new BatchComments();
+
+		/// <summary>The text of the job's failure, which Main writes to stderr when the job returns false.</summary>
+		public string Failure { get; private set; }
 
 
 		private void BatchLog(ManagedBatch batch)
@@ -302,6 +306,8 @@ namespace IPSxConsole
 					managedProjectService.Log("", Project.Current.DisplayName, batch.DisplayName, batch.CurrentActivityLocalizedName, batch.CurrentActivityStatusDisplayName);
 				}
 				var comments = _batchComments.ToString();
+				if (status == ActivityStatus.Error)
+					Failure = comments;
 				// Pending comments travel with the status update and are cleared only after it
 				// succeeds; on failure they stay and gain the error.
 				managedProjectService.UpdateManagedBatch(batch, status, ProjectManager.CurrentUser.Id, comments, nextActivity);
@@ -318,7 +324,7 @@ namespace IPSxConsole
 			if (error)
 			{
 				_batchComments.Add(Babl.GetString("ActivityUpdateError") + " (" + exceptionMessage + ")");
-				managedProjectService.Log(_batchComments.ToString(), Project.Current.DisplayName, batch.DisplayName, batch.CurrentActivityLocalizedName, batch.CurrentActivityStatusDisplayName);
+				managedProjectService.Log(Failure = _batchComments.ToString(), Project.Current.DisplayName, batch.DisplayName, batch.CurrentActivityLocalizedName, batch.CurrentActivityStatusDisplayName);
 				return false;
 			}
 			_batchComments.Clear();
@@ -1326,7 +1332,7 @@ namespace IPSxConsole
 
 				if (managedBatch == null)
 				{
-					managedProjectService.Log(Babl.GetString("NoBatchError"), project.DisplayName, batchIdStr);
+					managedProjectService.Log(Failure = Babl.GetString("NoBatchError"), project.DisplayName, batchIdStr);
 					return false;
 				}
 				Babl.Instance.Culture = managedBatch.BatchCulture;
@@ -1334,12 +1340,12 @@ namespace IPSxConsole
 				// by inline validation during capture can be validated again.
 				if (managedBatch.CurrentActivityStatus != ActivityStatus.Waiting && managedBatch.CurrentActivityStatus != ActivityStatus.Started)
 				{
-					managedProjectService.Log(Babl.GetString("BatchNotReady"), project.DisplayName, batchIdStr);
+					managedProjectService.Log(Failure = Babl.GetString("BatchNotReady"), project.DisplayName, batchIdStr);
 					return false;
 				}
 				if (!managedProjectService.TryLockBatch(managedBatch))
 				{
-					_batchComments.Add(Babl.GetString("LockBatchError"));
+					_batchComments.Add(Failure = Babl.GetString("LockBatchError"));
 					BatchLog(managedBatch);
 					return false;
 				}
@@ -1469,7 +1475,7 @@ namespace IPSxConsole
 				var managedBatch = managedProjectService.GetManagedBatch(projectId, batchId);
 				if (managedBatch == null)
 				{
-					managedProjectService.Log(Babl.GetString("NoBatchError"), project.DisplayName, batchIdStr);
+					managedProjectService.Log(Failure = Babl.GetString("NoBatchError"), project.DisplayName, batchIdStr);
 					return false;
 				}
 
@@ -1478,12 +1484,12 @@ namespace IPSxConsole
 				// Started.
 				if (managedBatch.CurrentActivityStatus != ActivityStatus.Waiting)
 				{
-					managedProjectService.Log(Babl.GetString("BatchNotReady"), project.DisplayName, batchIdStr);
+					managedProjectService.Log(Failure = Babl.GetString("BatchNotReady"), project.DisplayName, batchIdStr);
 					return false;
 				}
 				if (!managedProjectService.TryLockBatch(managedBatch))
 				{
-					_batchComments.Add(Babl.GetString("LockBatchError"));
+					_batchComments.Add(Failure = Babl.GetString("LockBatchError"));
 					BatchLog(managedBatch);
 					return false;
 				}

@@ -39,6 +39,8 @@ namespace IPSxConsole
 						Console.Error.WriteLine("Unknown job " + args[0]);
 						return 1;
 				}
+				if (!result)
+					Console.Error.WriteLine(string.IsNullOrEmpty(launcher.Failure) ? args[0] + " failed" : launcher.Failure);
 				return result ? 0 : 1;
 			}
 			catch (Exception ex)
