@@ -152,6 +152,7 @@ namespace DraneTia
 
 			foreach (var thread in read)
 				thread.Join();
+			FileIO.TryDelete(outputPath + ".counter");
 
 			_bqReadedFiles.CompleteAdding();
 			_bqReadedFiles.Dispose();

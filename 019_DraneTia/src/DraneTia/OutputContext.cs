@@ -348,6 +348,7 @@ namespace DraneTia
 						IdrsProgressWindow.Instance.Set(GetCounter(outputPath + ".counter"));
 
 				FileIO.TryDeleteDirectory(outputPath + ".Images", "*.*");
+				FileIO.TryDelete(outputPath + ".counter");
 
 				if (process.ExitCode != 0)
 				{
