@@ -5,6 +5,7 @@ global using Pdf;
 using System;
 using System.Globalization;
 using System.Windows;
+using System.Windows.Media.Imaging;
 using IPSxCore;
 using WPFLocalizeExtension.Engine;
 
@@ -29,7 +30,12 @@ namespace IPSxRibbon
             IPSxRibbon.MainWindow.IsBundleVersion = false;
             IPSxRibbon.MainWindow.IsLimitedOnStart = false;
 
-            new App { ShutdownMode = ShutdownMode.OnExplicitShutdown }.Run(new MainWindow());
+            var app = new App { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+            // The wizard (014) and the field editor (012) take their icons from the application's
+            // resources; both ship as blank placeholders in their own assemblies.
+            app.Resources["WizardImage"] = new BitmapImage(new Uri("pack://application:,,,/IPSxDesigner;component/src/Images/WizardImage.png"));
+            app.Resources["FieldsImage"] = new BitmapImage(new Uri("pack://application:,,,/RenvaVel;component/src/Images/FieldsImage.png"));
+            app.Run(new MainWindow());
         }
     }
 }

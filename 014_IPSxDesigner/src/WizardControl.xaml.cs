@@ -701,8 +701,8 @@ namespace IPSxDesigner
         public Project Project { get; set; }
 
         /// <summary>
-        /// The owner defaults to the main window. FindResource throws when "WizardImage" is
-        /// missing, while TryFindResource returns null and leaves the dialog without an icon.
+        /// The owner defaults to the main window. "WizardImage" is looked up in the application's
+        /// resources, where the desktop program's App puts it.
         /// </summary>
         private void CreateDialog(int width = 640, int height = 480, Window owner = null)
         {
