@@ -134,6 +134,7 @@ namespace RenvaVel
         /// <summary>Makes data the only selected item and shows it.</summary>
         public void SelectItem(IHierarchicalData data)
         {
+            ExpandItem(data?.Parent);
             SetSelection(data == null ? new List<IHierarchicalData>() : new List<IHierarchicalData> { data });
             _anchor = data;
             var container = FindContainer(this, data);
@@ -141,11 +142,20 @@ namespace RenvaVel
             container?.Focus();
         }
 
-        /// <summary>Opens the item's branch (014 wizard shows what it added).</summary>
+        /// <summary>
+        /// Opens the item's branch and the branches above it (014 wizard shows what it added).
+        /// The layout pass makes the children's containers, which the next look-up needs.
+        /// </summary>
         public void ExpandItem(IHierarchicalData data)
         {
+            if (data == null)
+                return;
+            ExpandItem(data.Parent);
             var container = FindContainer(this, data);
-            if (container != null) container.IsExpanded = true;
+            if (container == null)
+                return;
+            container.IsExpanded = true;
+            container.UpdateLayout();
         }
 
         /// <summary>Drops the item from the selection and from its parent.</summary>

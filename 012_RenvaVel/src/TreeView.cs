@@ -1,6 +1,8 @@
 using System.Collections;
 using System.Collections.ObjectModel;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using IPSxCore;
 
 namespace RenvaVel
@@ -15,6 +17,20 @@ namespace RenvaVel
 
         public TreeView()
         {
+            // Each item shows its icon and name, and its children below it (the template repeats
+            // for every level).
+            var panel = new FrameworkElementFactory(typeof(StackPanel));
+            panel.SetValue(StackPanel.OrientationProperty, System.Windows.Controls.Orientation.Horizontal);
+            var icon = new FrameworkElementFactory(typeof(System.Windows.Controls.Image));
+            icon.SetBinding(System.Windows.Controls.Image.SourceProperty, new Binding("Icon"));
+            icon.SetValue(WidthProperty, 16.0);
+            icon.SetValue(HeightProperty, 16.0);
+            icon.SetValue(MarginProperty, new Thickness(0, 0, 4, 0));
+            panel.AppendChild(icon);
+            var name = new FrameworkElementFactory(typeof(TextBlock));
+            name.SetBinding(TextBlock.TextProperty, new Binding("DisplayName"));
+            panel.AppendChild(name);
+            Tree.ItemTemplate = new HierarchicalDataTemplate { ItemsSource = new Binding("Children"), VisualTree = panel };
             Content = Tree;
         }
 
