@@ -260,6 +260,12 @@ namespace IPSxDesigner
         {
             Initialize();
             Flow = WizardFlow.zoneOperation;
+            // The separation choices go through GetBatchDefinition/GetDocumentDefinition, which
+            // read Project and fall back to the project's first type only without a definition of
+            // the wizard's own (Initialize makes new ones, which would be added as new types).
+            Project = Project.Current;
+            BatchDefinition = null;
+            DocumentDefinition = null;
             Zone = zone;
             ExtractSettings = extractSettings;
             AddPage(new ZoneOperationControl(this), "WizardZoneOperation");
