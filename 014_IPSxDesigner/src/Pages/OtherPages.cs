@@ -148,9 +148,14 @@ namespace IPSxDesigner
             _delete = AddCheck("DeleteSeparator", false);
         }
 
+        /// <summary>
+        /// "batchSeparation" tells the page added next which separation it is for; the naming page
+        /// reads the choice under "BatchSeparation" or "DocumentSeparation" ("Barcode": on a zone).
+        /// </summary>
         public override bool Next()
         {
             _wizard.Options["batchSeparation"] = _batch.ToString();
+            _wizard.Options[_batch ? "BatchSeparation" : "DocumentSeparation"] = _pageType.IsChecked == true ? "PageType" : _extract.IsChecked == true ? "Barcode" : "None";
             if (_pageType.IsChecked == true) _wizard.AddSeparationBasedOnPageType(_delete.IsChecked == true);
             else if (_extract.IsChecked == true) _wizard.AddSeparationBasedOnExtractData(_delete.IsChecked == true);
             return true;
@@ -163,9 +168,14 @@ namespace IPSxDesigner
     /// </summary>
     public class AddSeparationBasedOnPageTypeControl : SelectPageControl
     {
+        // Taken when the page is added: a later separation page changes the wizard's option
+        // before Validate runs at the finish.
+        private readonly bool _batch;
+
         public AddSeparationBasedOnPageTypeControl(WizardControl wizard, bool deleteSeparator) : base(wizard)
         {
             DeleteSeparator = deleteSeparator;
+            _batch = SeparatesBatches(wizard);
         }
 
         public bool DeleteSeparator { get; }
@@ -173,7 +183,7 @@ namespace IPSxDesigner
         public override bool Validate()
         {
             if (List.SelectedItem is PageDefinition page)
-                _wizard.AddSeparation(SeparatesBatches(_wizard), "Page.Type == \"" + page.DisplayName + "\"", DeleteSeparator);
+                _wizard.AddSeparation(_batch, "Page.Type == \"" + page.DisplayName + "\"", DeleteSeparator);
             return true;
         }
 
@@ -188,10 +198,12 @@ namespace IPSxDesigner
     public class AddSeparationBasedOnExtractDataControl : DesignerPage
     {
         private readonly TextBox _zone;
+        private readonly bool _batch;
 
         public AddSeparationBasedOnExtractDataControl(WizardControl wizard, bool deleteSeparator) : base(wizard)
         {
             DeleteSeparator = deleteSeparator;
+            _batch = AddSeparationBasedOnPageTypeControl.SeparatesBatches(wizard);
             _zone = AddText("Zone", _wizard.Zone?.DisplayName);
         }
 
@@ -201,7 +213,7 @@ namespace IPSxDesigner
 
         public override bool Validate()
         {
-            _wizard.AddSeparation(AddSeparationBasedOnPageTypeControl.SeparatesBatches(_wizard), "!IsNullOrEmpty(Image." + _zone.Text + ")", DeleteSeparator);
+            _wizard.AddSeparation(_batch, "!IsNullOrEmpty(Image." + _zone.Text + ")", DeleteSeparator);
             return true;
         }
     }
