@@ -36,6 +36,9 @@ namespace IPSxDesigner
                 if (delete != null)
                 {
                     delete.Condition = new BooleanExpression(condition);
+                    // The whole separator page, not only its image (as the project generator's
+                    // addDeletePage).
+                    delete.SetOption("page", "true");
                     delete.Parent = project.Operations;
                 }
             }
