@@ -165,19 +165,19 @@ namespace IPSxDesigner
 
     public class SelectPageControl : SelectDefinitionControl
     {
-        public SelectPageControl(WizardControl wizard) : base(wizard, "WizardSelectPage", Project.Current?.Pages) { }
+        public SelectPageControl(WizardControl wizard) : base(wizard, "WizardSelectPage", (wizard.Project ?? Project.Current)?.Pages) { }
         public override bool Validate() { if (List.SelectedItem is PageDefinition d) _wizard.PageDefinition = d; return true; }
     }
 
     public class SelectBatchControl : SelectDefinitionControl
     {
-        public SelectBatchControl(WizardControl wizard) : base(wizard, "WizardSelectBatch", Project.Current?.Batches) { }
+        public SelectBatchControl(WizardControl wizard) : base(wizard, "WizardSelectBatch", (wizard.Project ?? Project.Current)?.Batches) { }
         public override bool Validate() { if (List.SelectedItem is BatchDefinition d) _wizard.BatchDefinition = d; return true; }
     }
 
     public class SelectDocumentControl : SelectDefinitionControl
     {
-        public SelectDocumentControl(WizardControl wizard) : base(wizard, "WizardSelectDocument", Project.Current?.Documents) { }
+        public SelectDocumentControl(WizardControl wizard) : base(wizard, "WizardSelectDocument", (wizard.Project ?? Project.Current)?.Documents) { }
         public override bool Validate() { if (List.SelectedItem is DocumentDefinition d) _wizard.DocumentDefinition = d; return true; }
     }
 
