@@ -260,6 +260,12 @@ namespace IPSxDesigner
         {
             Initialize();
             Flow = WizardFlow.zoneOperation;
+            // The separation choices go through GetBatchDefinition/GetDocumentDefinition, which
+            // read Project and fall back to the project's first type only without a definition of
+            // the wizard's own (Initialize makes new ones, which would be added as new types).
+            Project = Project.Current;
+            BatchDefinition = null;
+            DocumentDefinition = null;
             Zone = zone;
             ExtractSettings = extractSettings;
             AddPage(new ZoneOperationControl(this), "WizardZoneOperation");
@@ -701,8 +707,8 @@ namespace IPSxDesigner
         public Project Project { get; set; }
 
         /// <summary>
-        /// The owner defaults to the main window. FindResource throws when "WizardImage" is
-        /// missing, while TryFindResource returns null and leaves the dialog without an icon.
+        /// The owner defaults to the main window. "WizardImage" is looked up in the application's
+        /// resources, where the desktop program's App puts it.
         /// </summary>
         private void CreateDialog(int width = 640, int height = 480, Window owner = null)
         {
