@@ -15,6 +15,10 @@ namespace FSXtractFSSetup
     {
         private const string FSRootname = "XtractFS";
         static char[] m_separators = new char[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
+        internal static readonly bool OnWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+        // Mono has no drive letters and no public documents folder (CommonDocuments is ""): there
+        // the user's documents folder holds XtractFS.
+        internal static readonly string Documents = OnWindows ? @"C:\Users\Public\Documents" : Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
 
         static int Main(string[] args)
         {
@@ -31,7 +35,7 @@ namespace FSXtractFSSetup
                 // 32-bit reader sees.
                 RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
                 RegistryKey regSubKey = baseKey.CreateSubKey(@"SOFTWARE\BRAROZO\IRISPowerscan 10");
-                regSubKey.SetValue("X4D", @"C:\Users\Public\Documents\XtractFS");
+                regSubKey.SetValue("X4D", Path.Combine(Documents, FSRootname));
                 regSubKey.Close();
             }
             catch (Exception ex3)
@@ -39,7 +43,7 @@ namespace FSXtractFSSetup
                 Trace.WriteLine(String.Format("Exception thrown on registry writing. Message = {0}", ex3.Message));
             }
 
-            string RootDir = @"C:\Users\Public\Documents";
+            string RootDir = Documents;
             // Exactly one argument selects the archive subfolder suffix; otherwise the unsuffixed
             // root is used.
             string DirArg = args.Length == 1 ? args[0] : "";
@@ -91,6 +95,8 @@ namespace FSXtractFSSetup
                                 if (mode != "0" || !isUnwanted(destfile, unwanted))
                                     if (!File.Exists(Path.Combine(RootDir, destfile)) || !isProtected(destfile, protect))
                                     {
+                                        // A folder need not have its own entry in the archive.
+                                        Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(RootDir, destfile)));
                                         using (FileStream outputStream = File.Open(Path.Combine(RootDir, destfile), FileMode.Create, FileAccess.Write))
                                         {
                                             int size = 2048;

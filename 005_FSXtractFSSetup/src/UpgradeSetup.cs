@@ -14,7 +14,8 @@ namespace FSXtractFSSetup
             {
                 Trace.WriteLine(String.Format("Begin ConfigureXtractFS"));
 
-                ServiceController[] scServices = ServiceController.GetServices();
+                // Mono has no Windows services and does not implement their list.
+                ServiceController[] scServices = Program.OnWindows ? ServiceController.GetServices() : new ServiceController[0];
 
                 ServiceController scIps = scServices.FirstOrDefault(s => s.ServiceName == "IPSxService");
                 if (scIps != null && scIps.Status == ServiceControllerStatus.Running)
@@ -74,9 +75,12 @@ namespace FSXtractFSSetup
             scIps.Start();
         }
 
+        // The folder the setup unpacks into (CommonDocuments is "" on Mono).
+        private static string XtractFSFolder => Path.Combine(Program.OnWindows ? Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) : Program.Documents, "XtractFS");
+
         private static void BackupXtractFS()
         {
-            string sSource = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + "\\XtractFS";
+            string sSource = XtractFSFolder;
             string sTarget = sSource + "_backup_" + DateTime.Now.ToString("yyyy-MM-dd_HHmm");
 
             if (Directory.Exists(sSource))
@@ -113,7 +117,7 @@ namespace FSXtractFSSetup
 
         private static void DeleteXtractFS()
         {
-            string sDelete = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + "\\XtractFS";
+            string sDelete = XtractFSFolder;
 
             if (Directory.Exists(sDelete))
             {
@@ -121,7 +125,7 @@ namespace FSXtractFSSetup
                 {
                     // Only a top-level entry named exactly "Logs" survives; everything else in the
                     // folder is removed, so the backup must run first.
-                    if (fileSystemEntry.Split(new char[1] {'\\'}).Last() != "Logs")
+                    if (Path.GetFileName(fileSystemEntry) != "Logs")
                     {
                         if (Directory.Exists(fileSystemEntry))
                             Directory.Delete(fileSystemEntry, true);
