@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
+using System.Linq;
 using System.Text;
 using Newtonsoft.Json;
 
@@ -89,7 +91,8 @@ namespace IPSxCore
 
     /// <summary>
     /// Runs a scan through the helper: one message from here lets it scan once and send the
-    /// result (an image, the end, or an error).
+    /// result (an image, the end, or an error). The helper also lists the scanners, reads their
+    /// capabilities and opens the scan plug-in's settings dialog.
     /// </summary>
     public class Scan32 : Plugin
     {
@@ -115,14 +118,27 @@ namespace IPSxCore
 
         public override IPluginContext Begin(Settings settings)
         {
+            var context = Start(settings, "scan", (settings as Scan32Settings)?.ScannerCode);
+            foreach (var message in WithOptions(settings))
+                Send(context.Pipe, message);
+            return context;
+        }
+
+        /// <summary>
+        /// Starts the helper for a method on a scanner and waits until it is on the pipe.
+        /// </summary>
+        private Context Start(Settings settings, string method, string scannerCode)
+        {
             var context = new Context(settings);
             var hash = Process.GetCurrentProcess().Id.ToString();
-            context.Pipe = new NamedPipeServerStream(_factory.PipePrefix + hash, PipeDirection.InOut, 1, PipeTransmissionMode.Message);
-            var scannerCode = (settings as Scan32Settings)?.ScannerCode ?? string.Empty;
+            // The buffers let each side write while the other is not reading (without them a
+            // write waits until it is read): the helper may answer an error and close while this
+            // side still sends.
+            context.Pipe = new NamedPipeServerStream(_factory.PipePrefix + hash, PipeDirection.InOut, 1, PipeTransmissionMode.Message, PipeOptions.None, 65536, 65536);
             var arguments = string.Join(" ", new[]
             {
                 Quote(SystemVariables.ApplicationName), Quote(SystemVariables.AppRootDir), Quote(SystemVariables.ProjectName),
-                _factory.SourceType, hash, "scan", Quote(SystemVariables.ScannerTimeout), Quote(scannerCode)
+                _factory.SourceType, hash, method, Quote(SystemVariables.ScannerTimeout), Quote(scannerCode)
             });
             context.Helper = Process.Start(new ProcessStartInfo(Path.Combine(SystemVariables.GetApplicationDir(), "IPSxScan.exe"), arguments)
             {
@@ -130,8 +146,75 @@ namespace IPSxCore
                 CreateNoWindow = true
             });
             context.Pipe.WaitForConnection();
-            Send(context.Pipe, new ScanSendContext { MsgType = MessageScanSendType.Settings });
             return context;
+        }
+
+        /// <summary>
+        /// The options the helper gives the scan plug-in (the sides and the streams of each), then
+        /// the Settings message that ends them.
+        /// </summary>
+        private static IEnumerable<ScanSendContext> WithOptions(Settings settings)
+        {
+            if (settings is Scan32Settings scan)
+            {
+                var options = new Dictionary<string, string>
+                {
+                    ["duplex"] = scan.Duplex.ToString(), ["forceSimplex"] = scan.ForceSimplex.ToString(),
+                    ["frontStreams"] = scan.FrontStreams.ToString(), ["rearStreams"] = scan.RearStreams.ToString()
+                };
+                foreach (var option in options)
+                    yield return new ScanSendContext { MsgType = MessageScanSendType.ScannerExtendedOption, OptionLabel = option.Key, OptionValue = option.Value };
+            }
+            yield return new ScanSendContext { MsgType = MessageScanSendType.Settings };
+        }
+
+        /// <summary>
+        /// One call of the helper's other methods: the messages, then one more that lets the
+        /// helper answer an error (as Run's Continue does in a scan), and its reply (null when it
+        /// closes without one); an error reply is thrown.
+        /// </summary>
+        private ScanShareContext Call(Settings settings, string method, string scannerCode, IEnumerable<ScanSendContext> messages)
+        {
+            var context = Start(settings, method, scannerCode);
+            try
+            {
+                foreach (var message in messages.Concat(new[] { new ScanSendContext { MsgType = MessageScanSendType.Continue } }))
+                    Send(context.Pipe, message);
+                var reply = Receive(context.Pipe);
+                if (reply?.MsgType == MessageScanType.ScanError)
+                    ThrowError(reply, scannerCode);
+                return reply;
+            }
+            finally
+            {
+                Free(context);
+            }
+        }
+
+        /// <summary>
+        /// The scanners of the helper's scan plug-in ("scannerlist").
+        /// </summary>
+        public IEnumerable<string> GetInstalledScanners()
+        {
+            return Call(null, "scannerlist", null, Enumerable.Empty<ScanSendContext>())?.ScannerList?.Select(s => s.Name);
+        }
+
+        /// <summary>
+        /// The current capabilities of a scanner under a profile ("capabilities").
+        /// </summary>
+        public ST_Capabilities GetCurrentCaps(string profile, string scanner)
+        {
+            return Call(null, "capabilities", scanner, new[] { new ScanSendContext { MsgType = MessageScanSendType.Capabilities, ProfilePath = profile } })?.Capabilities;
+        }
+
+        /// <summary>
+        /// Opens the scan plug-in's settings dialog in the helper, on the settings' scanner and
+        /// options ("configure"); the plug-in keeps what is chosen there.
+        /// </summary>
+        public override bool Configure(IntPtr window, Settings settings)
+        {
+            Call(settings, "configure", (settings as Scan32Settings)?.ScannerCode, WithOptions(settings));
+            return true;
         }
 
         private static string Quote(string value) => "\"" + (value ?? string.Empty) + "\"";
@@ -153,9 +236,7 @@ namespace IPSxCore
             if (reply.MsgType == MessageScanType.ScanError)
             {
                 context.Stream.Status = StreamContext.StatusStop;
-                if (reply.Exception != null)
-                    throw reply.Exception;
-                throw new ScannerException((context.Settings as Scan32Settings)?.ScannerCode ?? string.Empty, reply.Error, reply.ExtendedError);
+                ThrowError(reply, (context.Settings as Scan32Settings)?.ScannerCode);
             }
             context.Stream.SetScannedImage(reply.ImageFilePath, reply.ScanImageInfo, context.Settings as IInputScanSettings);
         }
@@ -177,10 +258,25 @@ namespace IPSxCore
             context.Helper = null;
         }
 
+        private static void ThrowError(ScanShareContext reply, string scannerCode)
+        {
+            if (reply.Exception != null)
+                throw reply.Exception;
+            throw new ScannerException(scannerCode ?? string.Empty, reply.Error, reply.ExtendedError);
+        }
+
         private static void Send(NamedPipeServerStream pipe, ScanSendContext message)
         {
             var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(message));
-            pipe.Write(bytes, 0, bytes.Length);
+            try
+            {
+                pipe.Write(bytes, 0, bytes.Length);
+            }
+            catch (IOException)
+            {
+                // The helper has answered (an error, or its method) and closed: that answer is
+                // still in the pipe for Receive.
+            }
         }
 
         private static ScanShareContext Receive(NamedPipeServerStream pipe)
