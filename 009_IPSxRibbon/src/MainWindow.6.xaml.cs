@@ -605,6 +605,8 @@ namespace IPSxRibbon
 				{
 					twainFactory = new InputScanFactory(twainPath);
 					PluginManager.AddFactory(twainFactory, twainPath, true);
+					PluginManager.AddFactory(new Scan32Factory("InputScan32"), null, true);
+					PluginManager.AddFactory(new Scan32Factory("InputScanIsis32"), null, true);
 				}
 			}
 			catch (Exception ex)
