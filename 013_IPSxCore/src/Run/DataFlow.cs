@@ -36,6 +36,19 @@ namespace IPSxCore
         public void AddDataFlow(DataFlow flow) => AddScanFlow(flow);
 
         /// <summary>
+        /// One pass of the nested flow on the page of the stream that runs it (StreamExecution),
+        /// and only when the flow's condition holds (an empty condition always does); the flow
+        /// that holds it drives the passes.
+        /// </summary>
+        public new void Run(StreamContext otherContext)
+        {
+            if (Context == null || Condition != null && !(bool)Condition.Evaluate(otherContext.Global.Variables, false))
+                return;
+            Context.CopyImage(otherContext);
+            RunOnce();
+        }
+
+        /// <summary>
         /// Path of the document the running flow is on, and the index of its current page.
         /// </summary>
         public string GetDocumentPath() => Context?.DocumentPath;
