@@ -581,8 +581,8 @@ namespace IPSxCore
         public override void WriteSettings(XmlWriter xml) => Write(xml);
 
         /// <summary>
-        /// Nested flows are written to their own settings files, not inline. Volatile children are
-        /// never persisted.
+        /// Nested flows write their plug-ins inline (ReadSettings finds plug-ins by guid anywhere
+        /// in the tree). Volatile children are never persisted.
         /// </summary>
         public override void Write(XmlWriter xml)
         {
@@ -591,11 +591,6 @@ namespace IPSxCore
                 if (child.IsVolatile)
                     continue;
 
-                if (child is ScanFlow childFlow)
-                {
-                    childFlow.SaveSettings(false);
-                    continue;
-                }
                 child.WriteSettings(xml);
             }
         }
@@ -693,9 +688,8 @@ namespace IPSxCore
                 FileIO.PrepareWrite(filePath);
                 output = XmlWriter.Create(filePath, XmlSettings);
                 output.WriteStartElement("Settings");
-                // In enabledOnly mode only direct, enabled, non-volatile children are written, and
-                // nested flows are written inline through WriteSettings instead of to their own
-                // files.
+                // In enabledOnly mode only direct, enabled, non-volatile children are written;
+                // nested flows are written inline through WriteSettings, as Write does.
                 if (enabledOnly)
                 {
                     foreach (var child in children)
