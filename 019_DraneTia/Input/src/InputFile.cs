@@ -71,6 +71,11 @@ namespace DraneTia
         /// </summary>
         public string IncludeFolderList { get; set; }
 
+        /// <summary>
+        /// Files (';'-separated) read instead of the folder's, e.g. those dropped on the program.
+        /// </summary>
+        public string IncludeFiles { get; set; }
+
         public SortMode Sorting { get; set; }
 
         public bool DeleteAfter { get; set; }
@@ -110,6 +115,7 @@ namespace DraneTia
             settings._filepath = new StringExpression(Filepath.Expression);
             settings.Recurse = Recurse;
             settings.IncludeFolderList = IncludeFolderList;
+            settings.IncludeFiles = IncludeFiles;
             settings.Sorting = Sorting;
             settings.DeleteAfter = DeleteAfter;
             settings.IsDuplex = IsDuplex;
@@ -136,6 +142,9 @@ namespace DraneTia
                     return true;
                 case "includefolderlist":
                     IncludeFolderList = value;
+                    return true;
+                case "includefiles":
+                    IncludeFiles = value;
                     return true;
                 case "sorting":
                     SortMode sorting;
@@ -200,6 +209,8 @@ namespace DraneTia
             xml.WriteAttributeString("recurse", Recurse.ToString());
             if (!string.IsNullOrEmpty(IncludeFolderList))
                 xml.WriteAttributeString("includeFolderList", IncludeFolderList);
+            if (!string.IsNullOrEmpty(IncludeFiles))
+                xml.WriteAttributeString("includeFiles", IncludeFiles);
             xml.WriteAttributeString("sorting", Sorting.ToString());
             xml.WriteAttributeString("deleteAfter", DeleteAfter.ToString());
             xml.WriteAttributeString("duplex", IsDuplex.ToString());
@@ -211,10 +222,13 @@ namespace DraneTia
         }
 
         /// <summary>
-        /// The image files of the folder the expression gives, in the order of Sorting.
+        /// The included files when there are any, else the image files of the folder the
+        /// expression gives, in the order of Sorting.
         /// </summary>
         public List<string> GetFiles(VariableCollection variables)
         {
+            if (!string.IsNullOrEmpty(IncludeFiles))
+                return IncludeFiles.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList();
             var folder = Filepath.Evaluate(variables, false) as string;
             return InputFolder.GetFiles(folder, Recurse, IncludeFolderList, Sorting, SystemVariables.InputImagesWildcard);
         }
