@@ -111,7 +111,7 @@ namespace DraneTia
         {
             xml.WriteAttributeString("Variable", this.VariableName);
 
-            // Value is written only when set; Read does not load it back.
+            // Value is written only when set.
             if (!string.IsNullOrEmpty(Value))
             {
                 xml.WriteAttributeString("Value", this.Value);
@@ -124,14 +124,15 @@ namespace DraneTia
         }
 
         /// <summary>
-        /// Only the Variable attribute and the Expression child are read; matching of the child
-        /// name ignores case.
+        /// Only the Variable and Value attributes and the Expression child are read; matching of
+        /// the child name ignores case.
         /// </summary>
         public override void Read(XmlReader xml)
         {
             var variableName = xml.GetAttribute("Variable");
 
             this.VariableName = variableName;
+            this.Value = xml.GetAttribute("Value");
 
             if (!xml.IsEmptyElement)
             {
