@@ -74,7 +74,8 @@ namespace IPSxCore
             Company = "I.R.I.S.";
             Icon = "IPSxLargeImage";
             ServiceName = "IPS12Service";
-            AppRootDir = "IPS12";
+            // The root the service sets (BatchService), so the desktop's repository is the service's.
+            AppRootDir = "VelvaNia File";
 
             ScaleFactorY = 1.0;
             ScaleFactorX = 1.0;

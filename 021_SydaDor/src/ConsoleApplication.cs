@@ -78,8 +78,9 @@ namespace SydaDor
 
                 ManagedProjectServiceFacade.SetManagedProject(managedProject);
 
-                string directory = SystemVariables.GetDataDir();
-                string path = Path.Combine(directory, "Projects", managedProject.Name, "project.ipsx");
+                // The repository's copy (Projects\<id>, as ExportToService uploads it) brought up
+                // to date in the data folder's Projects\<name>.
+                string path = Path.Combine(ManagedProjectServiceFacade.LocalService.DownloadProjectFiles(managedProject), "project.ipsx");
 
                 if(File.Exists(path))
                 {
