@@ -73,8 +73,9 @@ namespace IPSxCore
             ActivationMail = "activation@vendor.example";
             Company = "I.R.I.S.";
             Icon = "IPSxLargeImage";
-            ServiceName = "IPS12Service";
-            // The root the service sets (BatchService), so the desktop's repository is the service's.
+            // The service's name and root as it sets them (BatchService), so the desktop switches
+            // that service and its repository is the service's.
+            ServiceName = "VelvaNia File Service";
             AppRootDir = "VelvaNia File";
 
             ScaleFactorY = 1.0;
