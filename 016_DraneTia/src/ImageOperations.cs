@@ -433,3 +433,246 @@ namespace DraneTia
         }
     }
 }
+
+namespace DraneTia
+{
+    using System;
+
+    // The other image operations that the designer (014 AddImageOperationControl) and the project
+    // generation (021 Project) add by name. None has options or an editor of its own: each runs
+    // its imaging SDK operation on the stream's image.
+
+    public class ContrastBrightnessFactory : PluginFactory
+    {
+        public ContrastBrightnessFactory()
+        {
+            Description = new PluginDescription("ImageProcessing", "ContrastBrightness", "Contrast and brightness", "", 1, 0);
+        }
+
+        public override Plugin CreateInstance(IService service) => new ImageOperation(this, image =>
+        {
+            using (var operation = new CContrastBrightness(Idrs.Instance))
+                operation.Adjust(image);
+        });
+
+        public override Settings CreateSettings() => new ImageOperationSettings(this);
+    }
+
+    public class NegativeFactory : PluginFactory
+    {
+        public NegativeFactory()
+        {
+            Description = new PluginDescription("ImageProcessing", "Negative", "Negative", "", 1, 0);
+        }
+
+        public override Plugin CreateInstance(IService service) => new ImageOperation(this, image =>
+        {
+            using (var operation = new CNegative(Idrs.Instance))
+                operation.Negative(image);
+        });
+
+        public override Settings CreateSettings() => new ImageOperationSettings(this);
+    }
+
+    public class GreyscaleFactory : PluginFactory
+    {
+        public GreyscaleFactory()
+        {
+            Description = new PluginDescription("ImageProcessing", "Greyscale", "Greyscale", "", 1, 0);
+        }
+
+        public override Plugin CreateInstance(IService service) => new ImageOperation(this, image =>
+        {
+            using (var operation = new CGreyscale(Idrs.Instance))
+                operation.Greyscale(image);
+        });
+
+        public override Settings CreateSettings() => new ImageOperationSettings(this);
+    }
+
+    public class ColorDropFactory : PluginFactory
+    {
+        public ColorDropFactory()
+        {
+            Description = new PluginDescription("ImageProcessing", "ColorDrop", "Color dropout", "", 1, 0);
+        }
+
+        public override Plugin CreateInstance(IService service) => new ImageOperation(this, image =>
+        {
+            using (var operation = new CColorDrop(Idrs.Instance))
+                operation.ColorDrop(image);
+        });
+
+        public override Settings CreateSettings() => new ImageOperationSettings(this);
+    }
+
+    public class AutoRotateFactory : PluginFactory
+    {
+        public AutoRotateFactory()
+        {
+            Description = new PluginDescription("ImageProcessing", "AutoRotate", "Auto rotate", "", 1, 0);
+        }
+
+        public override Plugin CreateInstance(IService service) => new ImageOperation(this, image =>
+        {
+            using (var operation = new CAutoRotate(Idrs.Instance))
+                operation.AutoRotate(image);
+        });
+
+        public override Settings CreateSettings() => new ImageOperationSettings(this);
+    }
+
+    public class DeskewFactory : PluginFactory
+    {
+        public DeskewFactory()
+        {
+            Description = new PluginDescription("ImageProcessing", "Deskew", "Deskew", "", 1, 0);
+        }
+
+        public override Plugin CreateInstance(IService service) => new ImageOperation(this, image =>
+        {
+            using (var operation = new CDeskew(Idrs.Instance))
+                operation.Deskew(image);
+        });
+
+        public override Settings CreateSettings() => new ImageOperationSettings(this);
+    }
+
+    public class DespeckleFactory : PluginFactory
+    {
+        public DespeckleFactory()
+        {
+            Description = new PluginDescription("ImageProcessing", "Despeckle", "Despeckle", "", 1, 0);
+        }
+
+        public override Plugin CreateInstance(IService service) => new ImageOperation(this, image =>
+        {
+            using (var operation = new CDespeckle(Idrs.Instance))
+                operation.Despeckle(image);
+        });
+
+        public override Settings CreateSettings() => new ImageOperationSettings(this);
+    }
+
+    public class BlackBorderRemovalFactory : PluginFactory
+    {
+        public BlackBorderRemovalFactory()
+        {
+            Description = new PluginDescription("ImageProcessing", "BlackBorderRemoval", "Black border removal", "", 1, 0);
+        }
+
+        public override Plugin CreateInstance(IService service) => new ImageOperation(this, image =>
+        {
+            using (var operation = new CBlackBorderRemoval(Idrs.Instance))
+                operation.Remove(image);
+        });
+
+        public override Settings CreateSettings() => new ImageOperationSettings(this);
+    }
+
+    public class PunchHoleRemovalFactory : PluginFactory
+    {
+        public PunchHoleRemovalFactory()
+        {
+            Description = new PluginDescription("ImageProcessing", "PunchHoleRemoval", "Punch hole removal", "", 1, 0);
+        }
+
+        public override Plugin CreateInstance(IService service) => new ImageOperation(this, image =>
+        {
+            using (var operation = new CPunchHoleRemoval(Idrs.Instance))
+                operation.Remove(image);
+        });
+
+        public override Settings CreateSettings() => new ImageOperationSettings(this);
+    }
+
+    public class DitherRemovalFactory : PluginFactory
+    {
+        public DitherRemovalFactory()
+        {
+            Description = new PluginDescription("ImageProcessing", "DitherRemoval", "Dither removal", "", 1, 0);
+        }
+
+        public override Plugin CreateInstance(IService service) => new ImageOperation(this, image =>
+        {
+            using (var operation = new CDitherRemoval(Idrs.Instance))
+                operation.Remove(image);
+        });
+
+        public override Settings CreateSettings() => new ImageOperationSettings(this);
+    }
+
+    /// <summary>
+    /// Halves the width, height and resolution of the image.
+    /// </summary>
+    public class DownscaleFactory : PluginFactory
+    {
+        public DownscaleFactory()
+        {
+            Description = new PluginDescription("ImageProcessing", "Downscale", "Downscale", "", 1, 0);
+        }
+
+        public override Plugin CreateInstance(IService service) => new ImageOperation(this, image =>
+        {
+            using (var operation = new CResize(Idrs.Instance))
+                operation.Resize(image, 50);
+            image.Resolution /= 2;
+        });
+
+        public override Settings CreateSettings() => new ImageOperationSettings(this);
+    }
+
+    public class PerspectiveFactory : PluginFactory
+    {
+        public PerspectiveFactory()
+        {
+            Description = new PluginDescription("ImageProcessing", "Perspective", "Perspective", "", 1, 0);
+        }
+
+        public override Plugin CreateInstance(IService service) => new ImageOperation(this, image =>
+        {
+            using (var operation = new CPerspective(Idrs.Instance))
+                operation.Correct(image);
+        });
+
+        public override Settings CreateSettings() => new ImageOperationSettings(this);
+    }
+
+    /// <summary>
+    /// The settings of an operation without options: what every plug-in's settings have.
+    /// </summary>
+    public class ImageOperationSettings : Settings
+    {
+        internal ImageOperationSettings(PluginFactory factory) : base(factory)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Runs the factory's operation on the stream's image, in place.
+    /// </summary>
+    internal class ImageOperation : Plugin
+    {
+        private readonly PluginFactory _factory;
+        private readonly Action<CImage> _operation;
+
+        public ImageOperation(PluginFactory factory, Action<CImage> operation)
+        {
+            _factory = factory;
+            _operation = operation;
+        }
+
+        public override PluginFactory Factory => _factory;
+
+        public override IPluginContext Begin(Settings settings) => new IPluginContext(settings);
+
+        public override void Run(IPluginContext context)
+        {
+            var image = context.Stream.IdrsImage;
+            if (image == null)
+                return;
+            _operation(image);
+            context.Stream.IdrsImage = image;
+        }
+    }
+}

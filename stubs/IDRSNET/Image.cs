@@ -146,6 +146,29 @@ namespace IDRSNET
             }
         }
 
+        /// <summary>Sets pixel (x, y) to the colour, or to its grey level in a grey or black and white image.</summary>
+        internal void SetRgb(int x, int y, byte r, byte g, byte b)
+        {
+            var buffer = pixels.PixelsBuffer;
+            var stride = (int)ByteWidth;
+            var grey = (r * 299 + g * 587 + b * 114) / 1000;
+            switch (colorMode)
+            {
+                case ColorMode.BlackWhite_1:
+                    var mask = (byte)(0x80 >> (x & 7));
+                    if (grey < 128) buffer[y * stride + (x >> 3)] |= mask;
+                    else buffer[y * stride + (x >> 3)] &= (byte)~mask;
+                    break;
+                case ColorMode.GrayScale_8:
+                    buffer[y * stride + x] = (byte)grey;
+                    break;
+                default:
+                    var i = y * stride + 3 * x;
+                    buffer[i] = r; buffer[i + 1] = g; buffer[i + 2] = b;
+                    break;
+            }
+        }
+
         #endregion
 
         #region load / save
