@@ -1,5 +1,6 @@
 // Stand-in for the outside OCR/imaging SDK "IDRSNET": the file readers and writers behind CImage
-// (LibTiff.NET for TIFF, System.Drawing for JPEG/PNG/BMP/GIF, PDFsharp for a PDF's page count).
+// (LibTiff.NET for TIFF, System.Drawing for JPEG/PNG/BMP/GIF, PDFsharp for a PDF's page count and
+// page sizes).
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -42,6 +43,32 @@ namespace IDRSNET
             {
                 throw new CIDRSException(0x201, "Cannot open PDF " + path + ": " + e.Message, null, 0, e);
             }
+        }
+
+        /// <summary>
+        /// Loads page (from 0) as a blank white colour image of the page's size (as shown, after its
+        /// rotation) at 200 dpi: there is no renderer here to draw its content.
+        /// </summary>
+        internal static void Load(CImage image, string path, uint page, string password)
+        {
+            double width, height;
+            try
+            {
+                using (var doc = string.IsNullOrEmpty(password)
+                    ? PdfSharp.Pdf.IO.PdfReader.Open(path, PdfSharp.Pdf.IO.PdfDocumentOpenMode.ReadOnly)
+                    : PdfSharp.Pdf.IO.PdfReader.Open(path, password, PdfSharp.Pdf.IO.PdfDocumentOpenMode.ReadOnly))
+                {
+                    var p = doc.Pages[(int)page];
+                    var turned = p.Rotate % 180 != 0;
+                    width = turned ? p.Height.Point : p.Width.Point;
+                    height = turned ? p.Width.Point : p.Height.Point;
+                }
+            }
+            catch (Exception e)
+            {
+                throw new CIDRSException(0x201, "Cannot open page " + page + " of PDF " + path + ": " + e.Message, null, 0, e);
+            }
+            image.Create((uint)Math.Max(1, Math.Round(width * 200 / 72)), (uint)Math.Max(1, Math.Round(height * 200 / 72)), ColorMode.Color_24, 200);
         }
     }
 

@@ -3,7 +3,8 @@
 // 1 bpp rows padded to 4 bytes with a set bit meaning black, 8 bpp grey rows of Width bytes,
 // 24 bpp rows of 3 * Width bytes in R, G, B order. Files are read and written with
 // BitMiracle.LibTiff.NET (TIFF, all compressions, multipage) and System.Drawing (JPEG, PNG, BMP,
-// GIF). PDF pages are counted but not rendered: there is no PDF renderer here.
+// GIF). PDF pages are not rendered (there is no PDF renderer here): each loads as a blank white
+// page of its size at 200 dpi.
 using System;
 using System.IO;
 
@@ -180,18 +181,22 @@ namespace IDRSNET
 
         public void Load(string path, uint page)
         {
+            Load(path, page, null);
+        }
+
+        private void Load(string path, uint page, string password)
+        {
             if (!File.Exists(path))
                 throw new CIDRSException(2, "File not found: " + path);
             var kind = ImageFile.Detect(path);
-            if (kind == ImageFile.Kind.Pdf)
-                throw new CIDRSException(0x200, "PDF pages cannot be rendered by this engine: " + path);
-            if (kind == ImageFile.Kind.Tiff) TiffFile.Load(this, path, page);
+            if (kind == ImageFile.Kind.Pdf) PdfFile.Load(this, path, page, password);
+            else if (kind == ImageFile.Kind.Tiff) TiffFile.Load(this, path, page);
             else DrawingFile.Load(this, path, page);
         }
 
         public void Load(string path, CImageLoadOptionsPdf options)
         {
-            Load(path, options == null ? 0 : options.PageIndex);
+            Load(path, options == null ? 0 : options.PageIndex, options?.OpenPassword);
         }
 
         public void Save(string path, FileFormat format, CImageOptions options = null)
