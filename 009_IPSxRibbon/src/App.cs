@@ -6,13 +6,15 @@ using System;
 using System.Globalization;
 using System.Windows;
 using IPSxCore;
+using NorbeTo;
+using SydaDor;
 using WPFLocalizeExtension.Engine;
 
 namespace IPSxRibbon
 {
     /// <summary>
-    /// The desktop program: loads the system settings, sets the user's language and shows the
-    /// main window. The window makes closing it end the program once it has rendered
+    /// The desktop program: loads the system settings, sets the user's language, signs a user in
+    /// and shows the main window. The window makes closing it end the program once it has rendered
     /// (OnContentRendered), so until then only an explicit shutdown ends it.
     /// </summary>
     public class App : Application
@@ -29,7 +31,14 @@ namespace IPSxRibbon
             IPSxRibbon.MainWindow.IsBundleVersion = false;
             IPSxRibbon.MainWindow.IsLimitedOnStart = false;
 
-            new App { ShutdownMode = ShutdownMode.OnExplicitShutdown }.Run(new MainWindow());
+            var app = new App { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+            // The window reads the signed-in user. After "change user" (LoginAsked) the dialog is
+            // shown instead of the automatic sign-in; a cancelled sign-in ends the program.
+            ManagedProjectServiceFacade.AllowAutoLogon = !UserSettings.Current.LoginAsked;
+            UserSettings.Current.LoginAsked = false;
+            if (LoginDialog.Login() == null)
+                return;
+            app.Run(new MainWindow());
         }
     }
 }
