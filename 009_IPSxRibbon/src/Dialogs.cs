@@ -272,43 +272,236 @@ namespace IPSxRibbon
         public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture) => throw new NotSupportedException();
     }
 
-    /// <summary>The application menu panes' hooks into the window (set by InitApplicationMenuPanes).</summary>
-    public static class ProjectPropertiesControl
+    /// <summary>
+    /// The Info pane of the application menu: the open project's name, its managed project's
+    /// activities and counters (ProjectViewCustom) and the log settings. Apply saves them with
+    /// the data update stopped, renames the project when the name changed, and refreshes the
+    /// permissions, which follow the activities' groups. The hooks are set by the window
+    /// (InitApplicationMenuPanes).
+    /// </summary>
+    public class ProjectPropertiesControl : UserControl
     {
+        private readonly TextBox _name = new TextBox { Margin = new Thickness(4), MinWidth = 250, HorizontalAlignment = HorizontalAlignment.Left };
+        private readonly ContentControl _managed = new ContentControl { Margin = new Thickness(4) };
+        private readonly Button _apply = new Button { Content = Babl.GetString("Apply"), Margin = new Thickness(4), HorizontalAlignment = HorizontalAlignment.Left };
+
         public static Action RefreshPermCallback { get; set; }
         public static Action StartDataUpdate { get; set; }
         public static Action<bool> StopDataUpdate { get; set; }
         public static Action<string> OnRename { get; set; }
+
+        public ProjectPropertiesControl()
+        {
+            var panel = new StackPanel();
+            panel.Children.Add(new TextBlock { Text = Babl.GetString("Name"), Margin = new Thickness(4) });
+            panel.Children.Add(_name);
+            panel.Children.Add(_managed);
+            panel.Children.Add(_apply);
+            panel.Children.Add(new LogSettingsControl());
+            Content = panel;
+            _apply.Click += (s, e) => Apply();
+            // Each time the pane is shown it reads the project open then.
+            IsVisibleChanged += (s, e) =>
+            {
+                if (IsVisible)
+                    Load();
+            };
+        }
+
+        /// <summary>Changing the project needs the design permission; renaming it, the rename switch too.</summary>
+        public void UpdatePermissions()
+        {
+            _apply.IsEnabled = SecurityManager.HasPermissions("Design");
+            _name.IsEnabled = _apply.IsEnabled && SystemVariables.ShowRename;
+        }
+
+        private void Load()
+        {
+            var managedProject = ManagedProjectServiceFacade.ManagedProject;
+            _name.Text = Project.Current?.DisplayName;
+            var view = managedProject == null ? null : new NorbeTo.ProjectViewCustom(managedProject);
+            _managed.Content = view;
+            view?.BeginEdit();
+        }
+
+        private void Apply()
+        {
+            var managedProject = ManagedProjectServiceFacade.ManagedProject;
+            if (Project.Current == null || managedProject == null)
+                return;
+            StopDataUpdate(false);
+            try
+            {
+                (_managed.Content as EditableControl)?.EndEdit();
+            }
+            finally
+            {
+                StartDataUpdate();
+            }
+            // The window renames the managed project's files to the open project's new name.
+            var name = _name.Text?.Trim();
+            if (!string.IsNullOrEmpty(name) && name != Project.Current.DisplayName)
+            {
+                Project.Current.DisplayName = name;
+                OnRename(managedProject.Id.ToString());
+            }
+            RefreshPermCallback();
+        }
     }
 
-    public static class BatchesViewMainApp
+    /// <summary>
+    /// The Manage pane of the application menu: the managed projects, and the batches of the one
+    /// open (as the data update keeps them, read each time the pane is shown). Choosing another
+    /// project closes the open one and loads it; a batch is opened (checked out when needed),
+    /// deleted, or shown in its detail window (double click). The hooks are set by the window
+    /// (InitApplicationMenuPanes).
+    /// </summary>
+    public class BatchesViewMainApp : UserControl
     {
+        private readonly ComboBox _projects = new ComboBox { DisplayMemberPath = "Name", Margin = new Thickness(4), MinWidth = 250, HorizontalAlignment = HorizontalAlignment.Left };
+        private readonly ListView _batches = new ListView { SelectionMode = SelectionMode.Single, MinHeight = 200, Margin = new Thickness(4) };
+        private readonly Button _open = new Button { Content = Babl.GetString("Open"), Margin = new Thickness(4) };
+        private readonly Button _delete = new Button { Content = Babl.GetString("Delete"), Margin = new Thickness(4) };
+
         public static Action<ManagedProjectTO> OpeningCallback { get; set; }
         public static Action<ManagedBatch> OpenAndImportCallback { get; set; }
         public static Func<ManagedBatch, bool> CanOpenAndImportCallback { get; set; }
         public static Action<ManagedBatch> OnDeleteBatch { get; set; }
         public static Action CloseCallBack { get; set; }
+
+        public BatchesViewMainApp()
+        {
+            var view = new GridView();
+            view.Columns.Add(new GridViewColumn { Header = Babl.GetString("Name"), DisplayMemberBinding = new Binding("Name"), Width = 200 });
+            view.Columns.Add(new GridViewColumn { Header = Babl.GetString("Activity"), DisplayMemberBinding = new Binding("CurrentActivityLocalizedName"), Width = 150 });
+            view.Columns.Add(new GridViewColumn { Header = Babl.GetString("Status"), DisplayMemberBinding = new Binding("CurrentActivityStatusDisplayName"), Width = 150 });
+            _batches.View = view;
+            var buttons = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
+            buttons.Children.Add(_open);
+            buttons.Children.Add(_delete);
+            var panel = new DockPanel();
+            DockPanel.SetDock(_projects, Dock.Top);
+            DockPanel.SetDock(buttons, Dock.Top);
+            panel.Children.Add(_projects);
+            panel.Children.Add(buttons);
+            panel.Children.Add(_batches);
+            Content = panel;
+
+            _projects.SelectionChanged += (s, e) =>
+            {
+                var project = _projects.SelectedItem as ManagedProjectTO;
+                if (project == null || project.Id == ManagedProjectServiceFacade.ManagedProject?.Id)
+                    return;
+                CloseCallBack();
+                OpeningCallback(project);
+            };
+            _batches.SelectionChanged += (s, e) => UpdateButtons();
+            _batches.MouseDoubleClick += (s, e) =>
+            {
+                if (SelectedBatch != null)
+                    BatchViewCustomItemMainApp.Show(SelectedBatch);
+            };
+            _open.Click += (s, e) => OpenAndImportCallback(SelectedBatch);
+            _delete.Click += (s, e) =>
+            {
+                var batch = SelectedBatch;
+                OnDeleteBatch(batch);
+                _batches.ItemsSource = ((IEnumerable<ManagedBatch>)_batches.ItemsSource).Where(b => b != batch).ToList();
+            };
+            IsVisibleChanged += (s, e) =>
+            {
+                if (IsVisible)
+                    Load();
+            };
+        }
+
+        private ManagedBatch SelectedBatch => _batches.SelectedItem as ManagedBatch;
+
+        /// <summary>The lists as they stand (the data update fills the batches on its own thread, so a copy is shown).</summary>
+        private void Load()
+        {
+            var manager = ManagedProjectServiceFacade.ProjectManagerService?.CurrentConfiguration;
+            if (manager == null)
+                return;
+            var projects = manager.AllProjects.ToList();
+            _projects.ItemsSource = projects;
+            _projects.SelectedItem = projects.FirstOrDefault(p => p.Id == ManagedProjectServiceFacade.ManagedProject?.Id);
+            _batches.ItemsSource = manager.ProjectBatches.ToList();
+            UpdateButtons();
+        }
+
+        private void UpdateButtons()
+        {
+            _open.IsEnabled = CanOpenAndImportCallback(SelectedBatch);
+            _delete.IsEnabled = SelectedBatch != null;
+        }
     }
 
-    public static class BatchViewCustomItemMainApp
+    /// <summary>
+    /// The detail window of a managed batch (NorbeTo's BatchViewCustomItem) with the button that
+    /// opens it; CloseWindow closes the detail windows once a batch is opened.
+    /// </summary>
+    public class BatchViewCustomItemMainApp : UserControl
     {
         private static readonly List<Window> Windows = new List<Window>();
 
         public static Action<ManagedBatch> OpenAndImportCallback { get; set; }
         public static Func<ManagedBatch, bool> CanOpenAndImportCallback { get; set; }
 
-        /// <summary>Closes the batch detail windows that are open.</summary>
+        public BatchViewCustomItemMainApp(ManagedBatch batch)
+        {
+            var open = new Button { Content = Babl.GetString("Open"), Margin = new Thickness(8, 8, 8, 0), HorizontalAlignment = HorizontalAlignment.Left, IsEnabled = CanOpenAndImportCallback(batch) };
+            open.Click += (s, e) => OpenAndImportCallback(batch);
+            var panel = new DockPanel();
+            DockPanel.SetDock(open, Dock.Top);
+            panel.Children.Add(open);
+            panel.Children.Add(new NorbeTo.BatchViewCustomItem(batch));
+            Content = panel;
+        }
+
+        /// <summary>Shows the batch's detail window until it is closed.</summary>
+        public static void Show(ManagedBatch batch)
+        {
+            var window = new Window
+            {
+                Title = batch.Name,
+                Content = new BatchViewCustomItemMainApp(batch),
+                Owner = Application.Current.MainWindow,
+                Width = 640,
+                Height = 420,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner
+            };
+            window.Closed += (s, e) => Windows.Remove(window);
+            Windows.Add(window);
+            window.ShowDialog();
+        }
+
+        /// <summary>Closes the batch detail windows that are open (also from the opening task's thread).</summary>
         public static void CloseWindow()
         {
             foreach (var window in Windows.ToList())
-                window.Close();
+                window.Dispatcher.Invoke(() => window.Close());
             Windows.Clear();
         }
     }
 
-    public static class LogSettingsControl
+    /// <summary>The log settings: the trace level, and the export of the diagnostic data (ExportDiag, set by the window).</summary>
+    public class LogSettingsControl : UserControl
     {
         /// <summary>Exports the diagnostic data (logs, system information) from the log settings.</summary>
         public static Action<Window> ExportDiag { get; set; }
+
+        public LogSettingsControl()
+        {
+            var level = new ComboBox { ItemsSource = new[] { LogLevel.Error, LogLevel.Warning, LogLevel.Debug, LogLevel.Info, LogLevel.Document, LogLevel.Scanning }, SelectedItem = Log.LogLevel, Margin = new Thickness(4), MinWidth = 150 };
+            level.SelectionChanged += (s, e) => Log.LogLevel = (LogLevel)level.SelectedItem;
+            var export = new Button { Content = Babl.GetString("ExportDiagData"), Margin = new Thickness(4) };
+            export.Click += (s, e) => ExportDiag(Window.GetWindow(this));
+            var panel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
+            panel.Children.Add(new TextBlock { Text = Babl.GetString("Logging"), Margin = new Thickness(4), VerticalAlignment = VerticalAlignment.Center });
+            panel.Children.Add(level);
+            panel.Children.Add(export);
+            Content = panel;
+        }
     }
 }

@@ -65,6 +65,15 @@ namespace IPSxRibbon
             if (item == null)
                 return;
 
+            // On a closed menu, an item with a command leaves it to the command, which opens the
+            // menu and clicks the item again (Click); an item without one opens the menu itself.
+            if (!isFileMenuOpened)
+            {
+                if (item.Command != null)
+                    return;
+                OnOpenFileMenu(item, e);
+            }
+
             var appWin = item.Tag as string;
 
             //create project automatically if templates are not shown

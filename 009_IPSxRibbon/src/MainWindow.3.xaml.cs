@@ -696,7 +696,9 @@ namespace IPSxRibbon
             if (managedProject == null)
                 return;
 
-            var project = ProjectCollection.Instance.Find(managedProject.Name);
+            // The Info pane gives the open project its new name first, so that one is not found by
+            // the managed project's (old) name.
+            var project = ProjectCollection.Instance.Find(managedProject.Name) ?? (guid == ManagedProjectServiceFacade.ManagedProject?.Id ? Project.Current : null);
 
             if (project == null)
                 return;
