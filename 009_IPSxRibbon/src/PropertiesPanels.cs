@@ -62,6 +62,15 @@ namespace IPSxRibbon
         public void Initialize(DataSourceType dataSourceType) => Edited = dataSourceType;
     }
 
+    /// <summary>A page definition's properties: the one edited is the DataContext the window gives its host (pageProperties).</summary>
+    public class PageDefinitionPanel : PropertiesPanel
+    {
+        public PageDefinitionPanel()
+        {
+            DataContextChanged += (s, e) => Edited = e.NewValue as PageDefinition;
+        }
+    }
+
     /// <summary>A field descriptor's properties (DescriptorProperties.Descriptor is the one edited).</summary>
     public class FieldDescriptorPanel : UserControl
     {
