@@ -180,8 +180,16 @@ namespace IPSxDesigner
 
 namespace Next
 {
-    /// <summary>An item of the centre list (the list's counterpart of TreeItem).</summary>
+    /// <summary>
+    /// An item of the centre list (the list's counterpart of TreeItem): a click selects its node's
+    /// item and tells the views, as TreeItem does (a double click opens it).
+    /// </summary>
     public class ListItem : System.Windows.Controls.ListBoxItem
     {
+        protected override void OnMouseLeftButtonDown(System.Windows.Input.MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonDown(e);
+            ItemHelper.SelectItem(this, (DataContext as IPSxCore.Node)?.Item, e.ClickCount);
+        }
     }
 }
