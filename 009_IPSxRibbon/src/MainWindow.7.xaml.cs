@@ -232,6 +232,8 @@ namespace IPSxRibbon
             operationsTree.ImageViewer = ImageView;
 
             ItemHelper.SelectionChanged += OnSelectionChanged;
+            // Export all exports the children of the path bar's root.
+            ItemPath.Root = root;
 
             txtBUsername.Text = ProjectManager.CurrentUser.DisplayName;
 

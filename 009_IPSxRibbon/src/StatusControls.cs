@@ -78,8 +78,8 @@ namespace IPSxRibbon
     }
 
     /// <summary>
-    /// The path bar: one button per ancestor of the node shown, from the top folder (Root) down to
-    /// the node; a button selects its node.
+    /// The path bar: one button per ancestor of the node shown, from the top folder down to the
+    /// node; a button selects its node.
     /// </summary>
     public class ItemPathBar : StackPanel
     {
@@ -90,8 +90,8 @@ namespace IPSxRibbon
 
         public Node Node { get; private set; }
 
-        /// <summary>The top folder of the path (the node itself when it has no parent).</summary>
-        public Node Root { get; private set; }
+        /// <summary>The root of the window's tree (export all exports its children); set by the window.</summary>
+        public Node Root { get; set; }
 
         public void Set(Node node)
         {
@@ -103,14 +103,10 @@ namespace IPSxRibbon
         {
             Children.Clear();
             if (Node == null)
-            {
-                Root = null;
                 return;
-            }
             var path = new System.Collections.Generic.List<Node>();
             for (var n = Node; n != null && n != Node.Master; n = n.Parent)
                 path.Insert(0, n);
-            Root = path.FirstOrDefault() ?? Node;
             foreach (var n in path)
             {
                 var button = new Button { Content = n.Name, Margin = new Thickness(1, 0, 1, 0), Tag = n };
