@@ -435,11 +435,13 @@ namespace IPSxRibbon
 
         private void OnUndoHandler( Change change)
         {
-            // The list is refreshed only while visible.
+            // The list is refreshed only while visible; the image shown takes back its rotation.
             if(List.IsVisible)
             {
                 List.Update();
             }
+            if (ImageView.IsVisible && change is RotateChange)
+                ImageView.Refresh();
         }
 
         private void OnRedoHandler( Change change)
@@ -448,6 +450,8 @@ namespace IPSxRibbon
             {
                 List.Update();
             }
+            if (ImageView.IsVisible && change is RotateChange)
+                ImageView.Refresh();
         }
 
         private void RequestPropertiesAndMoreVisibility( FrameworkElement element, Visibility visibility)
