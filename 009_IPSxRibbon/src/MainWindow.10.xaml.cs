@@ -128,7 +128,10 @@ namespace IPSxRibbon
             CommandManager.RegisterClassCommandBinding(typeof(Window), new CommandBinding(ItemsCommands.Reorder, OnReorder, CanReorder));
             // Swap and sort are bound on this window only, unlike the surrounding item commands
             // that are registered for every Window.
-            CommandBindings.Add(new CommandBinding(ItemsCommands.SwapSides, OnSwap, CanSwap));
+            CommandBindings.Add(new CommandBinding(ItemsCommands.Swap, OnSwap, CanSwap));
+            CommandBindings.Add(new CommandBinding(ItemsCommands.SwapSides, OnSwapSides, CanSwapSides));
+            CommandBindings.Add(new CommandBinding(ItemsCommands.SwapPages, OnSwapPages, CanSwapPages));
+            CommandBindings.Add(new CommandBinding(ItemsCommands.SwapPagesAndSides, OnSwapPagesAndSides, CanSwapPagesAndSides));
             CommandBindings.Add(new CommandBinding(ItemsCommands.Sort, OnSort, CanSort));
             CommandManager.RegisterClassCommandBinding(typeof(Window), new CommandBinding(ItemsCommands.Delete, OnDelete, CanDelete));
             // Cancelling a cut is possible only while the clipboard holds something, as decided by

@@ -40,7 +40,10 @@ namespace IPSxRibbon
         public static readonly RoutedUICommand MergeNext = RibbonCommand.Create("MergeNext", typeof(ItemsCommands));
         public static readonly RoutedUICommand Reorder = RibbonCommand.Create("Reorder", typeof(ItemsCommands));
         public static readonly RoutedUICommand Sort = RibbonCommand.Create("Sort", typeof(ItemsCommands));
+        public static readonly RoutedUICommand Swap = RibbonCommand.Create("Swap", typeof(ItemsCommands));
         public static readonly RoutedUICommand SwapSides = RibbonCommand.Create("SwapSides", typeof(ItemsCommands));
+        public static readonly RoutedUICommand SwapPages = RibbonCommand.Create("SwapPages", typeof(ItemsCommands));
+        public static readonly RoutedUICommand SwapPagesAndSides = RibbonCommand.Create("SwapPagesAndSides", typeof(ItemsCommands));
         public static readonly RoutedUICommand Rotate = RibbonCommand.Create("Rotate", typeof(ItemsCommands));
         public static readonly RoutedUICommand RotateLeft = RibbonCommand.Create("RotateLeft", typeof(ItemsCommands));
         public static readonly RoutedUICommand RotateRight = RibbonCommand.Create("RotateRight", typeof(ItemsCommands));
