@@ -251,8 +251,8 @@ namespace IPSxRibbon
             CommandBindings.Add(new CommandBinding(Commands.CollapseAll.Command, OnCollapseAll));
             CommandBindings.Add(new CommandBinding(Commands.ShowVerify.Command, OnVerify, CanVerify));
             CommandBindings.Add(new CommandBinding(Commands.LaunchMasterData.Command, OnLaunchMasterData));
-            // There is no Executed handler, so this binding only decides whether the command is
-            // enabled. Executing it is left unhandled here and keeps routing.
+            // There is no Executed handler: the command only enables its menu item, whose
+            // sub-items (AvailableOutputs) set the destination (Output_Click).
             CommandBindings.Add(new CommandBinding(ExportCommands.SetDestination, null, CanSetDestination));
             CommandBindings.Add(new CommandBinding(ExportCommands.DestinationSettings, OnConfigureDestination, CanConfigureDestination));
             CommandBindings.Add(new CommandBinding(Commands.SwitchService.Command, OnSwitchService, CanSwitchService));

@@ -145,6 +145,16 @@ namespace IPSxRibbon
             Ribbon.Items.Refresh();
         }
 
+        private void PART_MaximizeWindowButton_Click(object sender, RoutedEventArgs e)
+        {
+            WindowState = WindowState.Maximized;
+        }
+
+        private void PART_RestoreWindowButton_Click(object sender, RoutedEventArgs e)
+        {
+            WindowState = WindowState.Normal;
+        }
+
         private void UncheckMenuItems()
         {
             foreach (MenuItem item in mnAppPrin.Items)
