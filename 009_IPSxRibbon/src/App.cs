@@ -7,13 +7,15 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using IPSxCore;
+using NorbeTo;
+using SydaDor;
 using WPFLocalizeExtension.Engine;
 
 namespace IPSxRibbon
 {
     /// <summary>
-    /// The desktop program: loads the system settings, sets the user's language and shows the
-    /// main window. The window makes closing it end the program once it has rendered
+    /// The desktop program: loads the system settings, sets the user's language, signs a user in
+    /// and shows the main window. The window makes closing it end the program once it has rendered
     /// (OnContentRendered), so until then only an explicit shutdown ends it.
     /// </summary>
     public class App : Application
@@ -35,6 +37,12 @@ namespace IPSxRibbon
             // resources; both ship as blank placeholders in their own assemblies.
             app.Resources["WizardImage"] = new BitmapImage(new Uri("pack://application:,,,/IPSxDesigner;component/src/Images/WizardImage.png"));
             app.Resources["FieldsImage"] = new BitmapImage(new Uri("pack://application:,,,/RenvaVel;component/src/Images/FieldsImage.png"));
+            // The window reads the signed-in user. After "change user" (LoginAsked) the dialog is
+            // shown instead of the automatic sign-in; a cancelled sign-in ends the program.
+            ManagedProjectServiceFacade.AllowAutoLogon = !UserSettings.Current.LoginAsked;
+            UserSettings.Current.LoginAsked = false;
+            if (LoginDialog.Login() == null)
+                return;
             app.Run(new MainWindow());
         }
     }

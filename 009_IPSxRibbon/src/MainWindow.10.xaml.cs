@@ -128,7 +128,10 @@ namespace IPSxRibbon
             CommandManager.RegisterClassCommandBinding(typeof(Window), new CommandBinding(ItemsCommands.Reorder, OnReorder, CanReorder));
             // Swap and sort are bound on this window only, unlike the surrounding item commands
             // that are registered for every Window.
-            CommandBindings.Add(new CommandBinding(ItemsCommands.SwapSides, OnSwap, CanSwap));
+            CommandBindings.Add(new CommandBinding(ItemsCommands.Swap, OnSwap, CanSwap));
+            CommandBindings.Add(new CommandBinding(ItemsCommands.SwapSides, OnSwapSides, CanSwapSides));
+            CommandBindings.Add(new CommandBinding(ItemsCommands.SwapPages, OnSwapPages, CanSwapPages));
+            CommandBindings.Add(new CommandBinding(ItemsCommands.SwapPagesAndSides, OnSwapPagesAndSides, CanSwapPagesAndSides));
             CommandBindings.Add(new CommandBinding(ItemsCommands.Sort, OnSort, CanSort));
             CommandManager.RegisterClassCommandBinding(typeof(Window), new CommandBinding(ItemsCommands.Delete, OnDelete, CanDelete));
             // Cancelling a cut is possible only while the clipboard holds something, as decided by
@@ -248,8 +251,8 @@ namespace IPSxRibbon
             CommandBindings.Add(new CommandBinding(Commands.CollapseAll.Command, OnCollapseAll));
             CommandBindings.Add(new CommandBinding(Commands.ShowVerify.Command, OnVerify, CanVerify));
             CommandBindings.Add(new CommandBinding(Commands.LaunchMasterData.Command, OnLaunchMasterData));
-            // There is no Executed handler, so this binding only decides whether the command is
-            // enabled. Executing it is left unhandled here and keeps routing.
+            // There is no Executed handler: the command only enables its menu item, whose
+            // sub-items (AvailableOutputs) set the destination (Output_Click).
             CommandBindings.Add(new CommandBinding(ExportCommands.SetDestination, null, CanSetDestination));
             CommandBindings.Add(new CommandBinding(ExportCommands.DestinationSettings, OnConfigureDestination, CanConfigureDestination));
             CommandBindings.Add(new CommandBinding(Commands.SwitchService.Command, OnSwitchService, CanSwitchService));
