@@ -300,12 +300,12 @@ namespace DrareNo.FileNet
 
         /// <summary>
         /// In transactional mode the pending batch is committed before the store list is rebuilt.
-        /// This assumes Init has created _batch.
+        /// Connect runs this before the first Init, when there is no batch yet.
         /// </summary>
         protected override void Reset()
         {
             if (_transactional)
-                _batch.UpdateBatch();
+                _batch?.UpdateBatch();
             _databases = new List<Database>();
         }
 
