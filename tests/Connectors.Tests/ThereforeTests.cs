@@ -6,6 +6,8 @@ using static Connectors.Tests.Helpers;
 
 namespace Connectors.Tests
 {
+    // The connector writes the client settings (HKCU) the stand-in reads: one such test at a time.
+    [Collection("Therefore client settings")]
     public class ThereforeTests
     {
         // Interactive runs let the connector put the job's server into the client settings.

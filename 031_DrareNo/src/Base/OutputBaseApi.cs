@@ -158,8 +158,14 @@ namespace DrareNo.Base
             try
             {
                 var target = _connection.Target;
+                var lastError = Config.LastError;
                 if (!target.Prepare())
+                {
+                    // The connector's own error, when it logged one, stands.
+                    if (Config.LastError != lastError && Config.LastError.Level == ErrorLevel.Error)
+                        return false;
                     throw new ICException(ErrorCode.InvalidConnection, "Invalid connection", $"{Config.Title}: cannot connect");
+                }
                 _evaluator.Variables["type"] = type ?? "";
                 if (signal != null)
                     _evaluator.Variables["signal"] = signal;
