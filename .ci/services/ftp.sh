@@ -5,6 +5,8 @@
 # server's root), so the home belongs to root and the tests write into /home/ftpuser/upload.
 # ProFTPD, not vsftpd: the connector tests a folder with NLST, which vsftpd answers for a missing name
 # with an empty list, ProFTPD with 450; and it takes a TLS data upload closed without close_notify.
+# FTP sessions start in binary mode: Mono's FtpWebRequest sends SIZE (the connector's document check)
+# without the TYPE I that .NET sends first, and ProFTPD refuses SIZE in ASCII mode.
 # /etc/ipsx-ci/ftpuser.ppk: an RSA key in PuTTY's format (version 2) that logs ftpuser in by SFTP;
 # SSH.NET 2020 signs with ssh-rsa (SHA-1), which sshd is told to accept.
 set -euo pipefail
@@ -24,7 +26,7 @@ cert=/etc/ipsx-ci/ftps.pem
 printf '%s\n' 'ServerType standalone' 'ModulePath /usr/lib/proftpd' 'LoadModule mod_tls.c' \
   'DefaultAddress 127.0.0.1' 'SocketBindTight on' 'Port 2121' 'UseIPv6 off' 'User nobody' 'Group nogroup' \
   'PidFile /run/ipsx-ci-proftpd.pid' 'ScoreboardFile /run/ipsx-ci-proftpd.scoreboard' 'WtmpLog off' \
-  'UseReverseDNS off' 'RequireValidShell off' 'Umask 022' 'AllowOverwrite on' \
+  'UseReverseDNS off' 'RequireValidShell off' 'Umask 022' 'AllowOverwrite on' 'DefaultTransferMode binary' \
   '<VirtualHost 127.0.0.1>' '  Port 2990' '  RequireValidShell off' '  Umask 022' '  AllowOverwrite on' \
   '  TLSEngine on' '  TLSRequired on' "  TLSRSACertificateFile $cert" "  TLSRSACertificateKeyFile $cert" \
   '  TLSOptions NoSessionReuseRequired' '</VirtualHost>' > /etc/ipsx-ci/proftpd.conf
