@@ -1172,12 +1172,9 @@ namespace DrareNo.CMIS
                 throw new ICException(ErrorCode.ErrCriticalError, "Internal error", "Provided ruleset is incompatible");
             }
 
-            if (ruleSet.Context.CurrentNode == null)
-            {
-                // The root folder id seeds the context when a ruleset starts, so TryToFind and
-                // createFolder always get a parent.
-                ruleSet.Context.CurrentNode = _root;
-            }
+            // The root folder id seeds the context for each object, so TryToFind and
+            // createFolder always get a parent and folders never nest across objects.
+            ruleSet.Context.CurrentNode = _root;
 
             foreach (var ruleBase in ruleSet.Rules)
             {
