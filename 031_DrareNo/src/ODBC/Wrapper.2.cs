@@ -274,10 +274,10 @@ namespace DrareNo.ODBC
             if(ruleSet == null)
                 throw new ICException(ErrorCode.INTERNAL_ERROR, "Internal error", "Provided ruleset is incompatible");
 
-            // The current node starts at the server value and is then replaced by each rule Path
-            // and each created folder. Later file and folder rules build on the last node set.
-            if (ruleSet.Context.CurrentNode == null)
-                ruleSet.Context.CurrentNode = _server;
+            // The current node starts at the server value for each object and is then replaced by
+            // each rule Path and each created folder. Later file and folder rules build on the
+            // last node set.
+            ruleSet.Context.CurrentNode = _server;
             
             foreach (RuleBase ruleBase in ruleSet.Rules)
             {
