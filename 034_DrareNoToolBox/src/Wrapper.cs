@@ -109,13 +109,13 @@ namespace DrareNo.ToolBox {
 				else if (type.ToLower ().Equals ("file")) {
 					return new StringBuilder ().Append ("0;")
 											   .Append ("1;")
-											   .Append ("2")
+											   .Append ("2;")
 											   .Append ("6").ToString ();
 				}
 				else if (type.ToLower ().Equals ("signal")) {
 					return new StringBuilder ().Append ("0;")
 											   .Append ("1;")
-											   .Append ("2")
+											   .Append ("2;")
 											   .Append ("6").ToString ();
 				}
 			}
@@ -326,7 +326,9 @@ namespace DrareNo.ToolBox {
 				} 
 				else if (rule.ObjectType.Equals ("connector")) {
 					try {
-						success = CallConnector (true, rule, evaluator, fields, null);
+						if (!CallConnector (true, rule, evaluator, fields, null)) {
+							success = false;
+						}
 					} catch (Exception e) {
 						Logger.TraceException (e);
 						success = false;
@@ -375,6 +377,11 @@ namespace DrareNo.ToolBox {
 					}
 					catch (Exception e) {
 						Logger.TraceException (e);
+						success = false;
+					}
+					// A failing chained connector fails the object: later rules would hide it
+					if (!success) {
+						return false;
 					}
 				}
 				else if (rule.ObjectType.Equals ("signal")) {
@@ -456,7 +463,7 @@ namespace DrareNo.ToolBox {
 
 		static void ExecuteCommandAsync (string command) {
 			var thread = new Thread (ExecuteCommandSync) {
-				IsBackground = true,
+				IsBackground = false,
 				Priority = ThreadPriority.AboveNormal
 			};
 			thread.Start (command);
@@ -680,7 +687,7 @@ namespace DrareNo.ToolBox {
 					// Ignore
 					if (rule.Overwrite == ConfigBase.OverWrite.Ignore) {
 						Config.Debug (String.Format ("File already exists: {0} -> Creation ignored", name));
-						return true;
+						continue;
 					}
 					// Rename
 					if (rule.Overwrite == ConfigBase.OverWrite.Rename) {
@@ -696,11 +703,11 @@ namespace DrareNo.ToolBox {
 				// Copy file
 				Config.Debug (String.Format ("Wrapper.CreateObject(): path == {0}", filename));
 				if (String.IsNullOrEmpty (_username) || String.IsNullOrEmpty (_password)) {
-					File.Copy (file, filename, rule.Overwrite == ConfigBase.OverWrite.Replace);
+					File.Copy (file, filename, rule.Overwrite == ConfigBase.OverWrite.Replace || rule.Overwrite == ConfigBase.OverWrite.Update);
 				}
 				else {
 					using (new NetworkConnection (Path.GetPathRoot (filename), _username, _password)) {
-						File.Copy (file, filename, rule.Overwrite == ConfigBase.OverWrite.Replace);
+						File.Copy (file, filename, rule.Overwrite == ConfigBase.OverWrite.Replace || rule.Overwrite == ConfigBase.OverWrite.Update);
 					}
 				}
 			}
@@ -778,7 +785,13 @@ namespace DrareNo.ToolBox {
 				string type = (string)evaluator.Variables ["type"];
 				string name = (string)evaluator.Variables ["name"];
 		
-				return !signal ? output.AddObject (type, name, files) : output.AddSignal (type, name);
+				if (!signal ? output.AddObject (type, name, files) : output.AddSignal (type, name)) {
+					return true;
+				}
+
+				// Keep the chained connector's error as this one's
+				var error = output.GetLastError ();
+				Config.Err (error.Code, error.Text, error.Message);
 			}
 
 			return false;
