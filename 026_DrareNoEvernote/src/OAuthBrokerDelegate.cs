@@ -28,7 +28,8 @@ namespace DrareNo.Evernote
             }
             catch (UnauthorizedAccessException e)
             {
-                throw new ICException(ErrorCode.OAuthError, "Authorization denied", e.Message, e);
+                // The application's key is refused before any user is asked: the connector's error.
+                throw new ICException(ErrorCode.OAuthError, "Invalid consumer key", e.Message, e);
             }
 
             // The sign-in page: nobody to sign in is a cancelled authorization.

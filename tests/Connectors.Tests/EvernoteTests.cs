@@ -67,7 +67,7 @@ namespace Connectors.Tests
 
             var output = Output("DrareNo.Evernote.dll", config);
             Assert.False(output.AddObject("Invoice", "Doc1", page));
-            Assert.Equal(ErrorCode.InvalidConnection, output.GetLastError().Code);
+            Assert.Equal("Invalid consumer key", output.GetLastError().Text);
             Assert.False(File.Exists(Path.Combine(dir, "token.txt")));
         }
     }
