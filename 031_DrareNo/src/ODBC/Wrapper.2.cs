@@ -79,9 +79,8 @@ namespace DrareNo.ODBC
             // The label is lower-cased so that the prefix and key checks are case-insensitive.
             label = label.ToLower();
 
-            // Returns, per object type, the overwrite modes as a semicolon list. For folders this
-            // is "0;1;2". For files the string is "0;1;26", because "2" and "6" are appended
-            // without a separator.
+            // Returns, per object type, the overwrite modes as a semicolon list: "0;1;2" for
+            // folders, "0;1;2;6" for files.
             if (label.StartsWith("overwrite."))
             {
                 var key = label.Substring(10);
@@ -93,7 +92,7 @@ namespace DrareNo.ODBC
                     return new StringBuilder().Append("0;").Append("1;").Append("2").ToString();
 
                 if (key.ToLower().Equals("fs:file"))
-                    return new StringBuilder().Append("0;").Append("1;").Append("2").Append("6").ToString();
+                    return new StringBuilder().Append("0;").Append("1;").Append("2;").Append("6").ToString();
             }
 
             return result;
