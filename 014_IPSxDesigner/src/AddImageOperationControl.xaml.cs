@@ -395,7 +395,7 @@ namespace IPSxDesigner
             if (_wizard.Settings == null)
             {
                 _wizard.Settings = settings;
-                if (Project.Current.Pages.Count < 2)
+                if (project.Pages.Count < 2)
                 {
                     if (_wizard.Settings.Parent != project.Operations)
                     {
@@ -403,7 +403,7 @@ namespace IPSxDesigner
                     }
                     if (_wizard.FromDesigner)
                     {
-                        DesignerHelper.ProjectTree.Tree.ExpandItem(Project.Current.Operations);
+                        DesignerHelper.ProjectTree.Tree.ExpandItem(project.Operations);
                         DesignerHelper.ProjectTree.Tree.SelectItem(_wizard.Settings);
                     }
                 }

@@ -230,17 +230,19 @@ namespace IPSxDesigner
             SetBaseName();
             List<Variable> variables = new List<Variable>();
 
-            if (Project.Current != null)
+            // The wizard's project (the new one while creating), else the open one.
+            var project = _wizard.Project ?? Project.Current;
+            if (project != null)
             {
                 // Batch and document type or naming flows list only variables from operations;
                 // other flows list every project variable.
                 if (_flow == WizardFlow.addBatchType || _flow == WizardFlow.addBatchNaming || _flow == WizardFlow.addDocumentType || _flow == WizardFlow.addDocumentNaming)
                 {
-                    variables = Project.Current.GetVariablesFromOperations();
+                    variables = project.GetVariablesFromOperations();
                 }
                 else
                 {
-                    variables = Project.Current.GetVariables();
+                    variables = project.GetVariables();
                 }
             }
             // The "none" entry is always first, which is why index 0 is selected below.
@@ -375,7 +377,7 @@ namespace IPSxDesigner
         //-------------------------------------------------------------------
         private void AddVariable(string name)
         {
-            Variable variable = Project.Current.FindVariable(name);
+            Variable variable = (_wizard.Project ?? Project.Current).FindVariable(name);
             if (variable != null)
             {
                 Variables.Add(new WizardControlNamingItem(variable));                
@@ -497,9 +499,8 @@ namespace IPSxDesigner
 
             bool onlyZone = !string.IsNullOrEmpty(key) && (BatchNaming || DocumentNaming);
 
-            // Project.Current is read without a null check, so a project must be open whenever
-            // this page shows or hides.
-            bool scanFromFiles = Project.Current.ScanFromFiles;
+            // The wizard's project (the new one while creating), else the open one.
+            bool scanFromFiles = (_wizard.Project ?? Project.Current).ScanFromFiles;
             ctlAddFileName.Visibility = Helper.GetVisibility(scanFromFiles && (BatchNaming || DocumentNaming), Visibility.Collapsed);
             ctlAddFolderName.Visibility = Helper.GetVisibility(scanFromFiles && (BatchNaming || DocumentNaming), Visibility.Collapsed);            
             ctlAddZone.Visibility = Helper.GetVisibility(onlyZone && separation == "Barcode", Visibility.Collapsed);

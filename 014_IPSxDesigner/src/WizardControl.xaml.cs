@@ -795,7 +795,13 @@ namespace IPSxDesigner
             Flow = WizardFlow.createProject;
             Project = project;
 
-            if (!Project.Current.WizardBased)
+            // The naming and separation pages go to the project's first batch and document types
+            // (a template's); Initialize's new ones become the types only of a project without any.
+            if (project.Batches.Count > 0)
+                BatchDefinition = project.Batches[0];
+            if (project.Documents.Count > 0)
+                DocumentDefinition = project.Documents[0];
+            if (!Project.WizardBased)
             {
                 if (Project.Operations != null)
                     Project.Operations.Clear();
