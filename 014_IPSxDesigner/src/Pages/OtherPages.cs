@@ -237,10 +237,21 @@ namespace IPSxDesigner
         }
     }
 
-    /// <summary>The project's first output: its connector and that connector's pages.</summary>
+    /// <summary>
+    /// The project's first output: its connector and that connector's pages. At the finish the
+    /// chosen destination goes to the wizard's output type, which joins the new project's outputs.
+    /// </summary>
     public class CreateProjectOutputControl : AddOutputTypeDestinationControl
     {
         public CreateProjectOutputControl(WizardControl wizard) : base(wizard) { }
+
+        public override bool Validate()
+        {
+            if (_wizard.OutputDestination == null || _wizard.Project == null) return false;
+            _wizard.OutputType.AddDestination(_wizard.OutputDestination);
+            if (_wizard.OutputType.Parent == null) _wizard.OutputType.Parent = _wizard.Project.OutputTypes;
+            return true;
+        }
     }
 
     /// <summary>The image-processing settings of the project (operation stack) as a page.</summary>

@@ -122,7 +122,8 @@ namespace IPSxDesigner
         {
             var destination = _list.SelectedItem as OutputDestination;
             if (destination == null) return false;
-            _wizard.AddOutputTypeDestination(new OutputDestination(destination), false, true);
+            // While creating a project its connector's field-mapping pages are left out.
+            _wizard.AddOutputTypeDestination(new OutputDestination(destination), _wizard.Flow == WizardFlow.createProject, true);
             return true;
         }
     }
