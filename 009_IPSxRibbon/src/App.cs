@@ -4,6 +4,7 @@ global using RenvaVel.Fields;
 global using Pdf;
 using System;
 using System.Globalization;
+using System.IO;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using IPSxCore;
@@ -24,6 +25,9 @@ namespace IPSxRibbon
         public static void Main(string[] args)
         {
             SystemVariables.Load();
+            // The default project templates of the installation: the Create pane lists those of
+            // the data folder, so they are copied there (a template already there is kept).
+            FileIO.CopyFiles(Path.Combine(SystemVariables.InstallDir, "Templates"), Path.Combine(SystemVariables.GetDataDir(), "Templates"), CopyFlags.AsDefault);
             // Without a saved language, the one of the system's UI culture (or the first one).
             if (UserSettings.Current.Language == null)
                 UserSettings.Current.Language = Languages.GetAt(Math.Max(0, Languages.FindByCode(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)));
