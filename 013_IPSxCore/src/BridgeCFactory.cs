@@ -293,8 +293,10 @@ namespace IPSxCore
 		internal BridgeCSettings (PluginFactory factory)
 			: base (factory)
 		{
-			BridgeCFactory bridge = (BridgeCFactory)factory;
-			ActualSettings = bridge.PluginCreateSettings ();
+			// The 32-bit scanner input's settings (Scan32Settings) have no native settings in
+			// this process: the scan helper keeps them.
+			if (factory is BridgeCFactory bridge)
+				ActualSettings = bridge.PluginCreateSettings ();
 		}
 
 		public override bool SetOption (string name, string value)
@@ -409,9 +411,7 @@ namespace IPSxCore
 				this.IsReading = false;
 			}
 
-			BridgeCFactory bridge = (BridgeCFactory)Factory;
-
-			if (bridge.PluginLoadSettings == null)
+			if (!(Factory is BridgeCFactory bridge) || bridge.PluginLoadSettings == null)
 				return;
 
 			// Settings are marked unmodified only when the plugin can load settings.
@@ -420,9 +420,7 @@ namespace IPSxCore
 
 		public bool SendOptionsToScanner()
 		{
-			BridgeCFactory bridge = (BridgeCFactory)Factory;
-
-			if (bridge.PluginLoadSettings == null)
+			if (!(Factory is BridgeCFactory bridge) || bridge.PluginLoadSettings == null)
 				return false;
 
 			// Builds a Settings/Plugin document holding this instance's GUID and plugin type so

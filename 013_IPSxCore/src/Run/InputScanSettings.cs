@@ -45,9 +45,9 @@ namespace IPSxCore
     }
 
     /// <summary>
-    /// Settings of a scanner input (native scan plug-in): the scanner, the sides, the streams
-    /// each side gives, and the imprinter. The native plug-in keeps its own settings; these are
-    /// the options the core adds (written beside them).
+    /// Settings of a scanner input (native scan plug-in, or the 32-bit scan helper's: Scan32Settings):
+    /// the scanner, the sides, the streams each side gives, and the imprinter. The native plug-in
+    /// keeps its own settings; these are the options the core adds (written beside them).
     /// </summary>
     public class InputScanSettings : BridgeCSettings, IInputScanSettings
     {
@@ -69,17 +69,19 @@ namespace IPSxCore
         public bool AsyncMode { get; set; } = true;
 
         /// <summary>
-        /// Asks the scan plug-in for its scanners, on the caller's thread; the selected one is
-        /// kept when it is still there, else the plug-in's selection.
+        /// Asks the scan plug-in (native, or the 32-bit scan helper) for its scanners, on the
+        /// caller's thread; the selected one is kept when it is still there, else the plug-in's
+        /// selection.
         /// </summary>
         public void RefreshListSynch()
         {
-            var plugin = PluginManager.GetPlugin(Factory) as BridgeC;
-            if (plugin == null)
+            var plugin = PluginManager.GetPlugin(Factory);
+            var bridge = plugin as BridgeC;
+            if (bridge == null && !(plugin is Scan32))
                 return;
-            var names = plugin.GetInstalledScanners() ?? Enumerable.Empty<string>();
+            var names = (bridge != null ? bridge.GetInstalledScanners() : ((Scan32)plugin).GetInstalledScanners()) ?? Enumerable.Empty<string>();
             _scanners = names.Where(n => !string.IsNullOrEmpty(n)).Select(n => new Scanner(n)).ToList();
-            var selected = Scanner?.Name ?? plugin.GetSelectedScanner();
+            var selected = Scanner?.Name ?? bridge?.GetSelectedScanner();
             Scanner = _scanners.FirstOrDefault(s => s.Name == selected) ?? _scanners.FirstOrDefault();
             OnPropertyChanged(nameof(Scanners));
         }
@@ -203,9 +205,10 @@ namespace IPSxCore
 
         public override object Clone()
         {
-            var copy = new InputScanSettings(Factory);
+            var copy = this is Scan32Settings ? new Scan32Settings(Factory) : new InputScanSettings(Factory);
             copy.CopyBase(this);
-            copy.CopyActualSettings(this);
+            if (!(this is Scan32Settings))
+                copy.CopyActualSettings(this);
             copy.Scanner = Scanner;
             copy._scanners = _scanners;
             copy.ScanningSide = ScanningSide;

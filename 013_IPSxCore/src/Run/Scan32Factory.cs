@@ -5,7 +5,10 @@ using System.IO;
 using System.IO.Pipes;
 using System.Linq;
 using System.Text;
+using System.Windows;
+using System.Windows.Controls;
 using Newtonsoft.Json;
+using WPFLocalizeExtension.Engine;
 
 namespace IPSxCore
 {
@@ -32,33 +35,26 @@ namespace IPSxCore
         public override Plugin CreateInstance(IService service) => new Scan32(this);
 
         public override Settings CreateSettings() => new Scan32Settings(this);
+
+        public override Control CreateUserInterface(Settings settings, object parameter = null) => new ScannerSettingsControl((InputScanSettings)settings);
     }
 
     /// <summary>
-    /// Settings of the 32-bit scanner input: the scanner and the options sent to the helper.
+    /// Settings of the 32-bit scanner input: the scanner input's settings (what the window reads
+    /// and lists scanners on), sent to the helper as options; the helper keeps the native ones.
     /// </summary>
-    public class Scan32Settings : Settings, IInputScanSettings
+    public class Scan32Settings : InputScanSettings
     {
         public Scan32Settings(PluginFactory factory) : base(factory)
         {
         }
-
-        public string ScannerCode { get; set; }
-        public bool Duplex { get; set; }
-        public bool ForceSimplex { get; set; }
-        public int FrontStreams { get; set; } = 1;
-        public int RearStreams { get; set; } = 1;
-        public string ScannerManufacturer { get; set; }
-        public string ScannerProductName { get; set; }
-        public string ScannerSerialNumber { get; set; }
-        public string ScannerMaximumResolution { get; set; }
 
         public override bool SetOption(string name, string value)
         {
             switch (name)
             {
                 case "scanner":
-                    ScannerCode = value;
+                    Scanner = new Scanner(value);
                     return true;
                 case "duplex":
                     Duplex = bool.TryParse(value, out var duplex) && duplex;
@@ -77,15 +73,38 @@ namespace IPSxCore
             }
         }
 
-        public override void Write(System.Xml.XmlWriter xml)
+        public override string GetOption(string name) => name == "duplex" ? Duplex.ToString() : base.GetOption(name);
+
+        /// <summary>
+        /// The options, as the scanner input reads them back (ReadLocal).
+        /// </summary>
+        public override void Write(System.Xml.XmlWriter xml) => WriteLocal(xml);
+    }
+
+    /// <summary>
+    /// The scanner input's panel in the window's scanner settings and scanner choice: the
+    /// scanner list (read when none was read yet) and the scan plug-in's own settings dialog.
+    /// </summary>
+    public class ScannerSettingsControl : UserControl
+    {
+        public ScannerSettingsControl(InputScanSettings settings)
         {
-            if (!string.IsNullOrEmpty(ScannerCode))
-                xml.WriteAttributeString("scanner", ScannerCode);
-            xml.WriteAttributeString("duplex", Duplex.ToString());
-            xml.WriteAttributeString("forceSimplex", ForceSimplex.ToString());
-            xml.WriteAttributeString("frontStreams", FrontStreams.ToString());
-            xml.WriteAttributeString("rearStreams", RearStreams.ToString());
-            base.Write(xml);
+            var scanners = new ComboBox { MinWidth = 250, Margin = new Thickness(4) };
+            scanners.SelectionChanged += (s, e) =>
+            {
+                if (scanners.SelectedItem is Scanner scanner && scanner != settings.Scanner)
+                    settings.SetScanner(scanner.Name);
+            };
+            var configure = new Button { Content = Babl.GetString("ScannerSettings"), Margin = new Thickness(4) };
+            configure.Click += (s, e) => PluginManager.GetPlugin(settings.Factory)?.Configure(Window.GetWindow(this), settings);
+            var panel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
+            panel.Children.Add(scanners);
+            panel.Children.Add(configure);
+            Content = panel;
+            if (!settings.Scanners.Any())
+                settings.RefreshList(false);
+            scanners.ItemsSource = settings.Scanners.ToList();
+            scanners.SelectedItem = settings.Scanner;
         }
     }
 
