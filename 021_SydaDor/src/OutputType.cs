@@ -20,6 +20,8 @@ namespace SydaDor
         private string name;
         private bool isSelected;
         public Settings Output;
+        private readonly ObservableCollection<object> _children = new ObservableCollection<object>();
+        public override System.Collections.IList Children => _children;
         public bool IsEnabled
         {
             get { return isEnabled; }

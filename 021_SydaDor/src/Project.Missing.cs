@@ -8,6 +8,11 @@ namespace SydaDor
     /// <summary>The members of Project that its halves call and none of them declares.</summary>
     public partial class Project
     {
+        private readonly System.Collections.ObjectModel.ObservableCollection<object> _children = new System.Collections.ObjectModel.ObservableCollection<object>();
+
+        /// <summary>The project's sections (fields, types, outputs...), which join it as their parent.</summary>
+        public override System.Collections.IList Children => _children;
+
         /// <summary>
         /// Writes the project file (FilePath), under another name or guid when given. With touch
         /// the modification date and user become now and the current user.

@@ -1,0 +1,58 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+
+namespace Model.Tests
+{
+    /// <summary>
+    /// Test-time only: Mono has no PresentationCore/PresentationFramework, which the model, flow and
+    /// repository classes reference. `../shared/wpf-standins/make.sh` generates stand-ins of both
+    /// from the built bin/ (each member throws, Application.Current is null); they are resolved
+    /// from there, so those classes run here. Call Use() before a test touches them.
+    /// </summary>
+    public static class WpfStandins
+    {
+        static readonly object gate = new object();
+        static string dir;
+
+        public static string Root { get; } = FindRoot();
+
+        static string FindRoot()
+        {
+            var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (d != null && !File.Exists(Path.Combine(d.FullName, "IPSx.sln")))
+                d = d.Parent;
+            return d?.FullName;
+        }
+
+        public static void Use()
+        {
+            lock (gate)
+            {
+                if (dir != null)
+                    return;
+                var stamp = File.GetLastWriteTimeUtc(Path.Combine(Root, "bin", "IPSxCore.dll")).Ticks;
+                var target = Path.Combine(Path.GetTempPath(), "ipsx-wpf-standins-" + stamp);
+                if (!File.Exists(Path.Combine(target, "PresentationFramework.dll")))
+                {
+                    var start = new ProcessStartInfo("bash", "\"" + Path.Combine(Root, "..", "shared", "wpf-standins", "make.sh") + "\" \"" + target + "\"")
+                    { WorkingDirectory = Root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+                    using (var p = Process.Start(start))
+                    {
+                        var output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+                        p.WaitForExit();
+                        if (p.ExitCode != 0)
+                            throw new InvalidOperationException("make.sh failed: " + output);
+                    }
+                }
+                AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+                {
+                    var name = new AssemblyName(e.Name).Name;
+                    return name == "PresentationCore" || name == "PresentationFramework" ? Assembly.LoadFrom(Path.Combine(target, name + ".dll")) : null;
+                };
+                dir = target;
+            }
+        }
+    }
+}
