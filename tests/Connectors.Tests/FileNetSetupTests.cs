@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using DrareNo.Base;
 using Xunit;
@@ -30,6 +31,37 @@ namespace Connectors.Tests
             ((Button)dlg.Controls.Find("ok", true).Single()).PerformClick();
             Assert.Contains("database=\"DocumentStore\"", File.ReadAllText(config));
             Assert.DoesNotContain("transactional", File.ReadAllText(config));
+        }
+
+        /// <summary>The value editor of the absent attribute opened (F2) and left empty, then OK.</summary>
+        [Fact]
+        public void SetupEditorLeftEmptyKeepsAttributeAbsent()
+        {
+            var dir = NewDir();
+            var config = Config(dir, "");
+            var api = new DrareNo.FileNet.OutputApi();
+            Assert.True(api.Initialize(config, "", ""), api.GetLastError().Message);
+            var dlg = new DlgSetup();
+            dlg.Init(api.Config);
+            dlg.Show();
+            var grid = (DataGridView)dlg.Controls.Find("grid", true).Single();
+            grid.Focus();
+            grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[1].Value == "transactional").Cells[2];
+            typeof(DataGridView).GetMethod("ProcessDataGridViewKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new KeyEventArgs(Keys.F2) });
+            Assert.True(grid.IsCurrentCellInEditMode);
+            var ok = (Button)dlg.Controls.Find("ok", true).Single();
+            ok.Focus();
+            ok.PerformClick();
+            Assert.DoesNotContain("transactional", File.ReadAllText(config));
+
+            var page = Path.Combine(dir, "page1.tif");
+            File.WriteAllText(page, "image");
+            var output = Output("DrareNo.FileNet.dll", config);
+            output.SetField("Batch.Name", "B1");
+            Assert.True(output.AddObject("Invoice", "Doc1", page), output.GetLastError().Message);
+            output.Release();
+            var browse = Browse("DrareNo.FileNet.dll", "server", "file://" + Path.Combine(dir, "domain"), "username", "scan", "password", "secret", "database", "DocumentStore", "showFiles", "true");
+            Assert.Equal("Doc1", browse.GetNodes(browse.GetNodes("/").Single(n => n.Name == "B1").Id).Single().Name);
         }
 
         [Fact]
