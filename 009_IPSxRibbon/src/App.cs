@@ -41,6 +41,11 @@ namespace IPSxRibbon
             // resources; both ship as blank placeholders in their own assemblies.
             app.Resources["WizardImage"] = new BitmapImage(new Uri("pack://application:,,,/IPSxDesigner;component/src/Images/WizardImage.png"));
             app.Resources["FieldsImage"] = new BitmapImage(new Uri("pack://application:,,,/RenvaVel;component/src/Images/FieldsImage.png"));
+            // The designer's project tree menu (MainWindow.SetProjectTreeMenu) takes its icons from
+            // the application's resources too; a blank placeholder of this assembly.
+            var blank = new BitmapImage(new Uri("pack://application:,,,/IPSxRibbon;component/src/Images/BlankImage.png"));
+            foreach (var key in new[] { "MetroAddImage", "MetroCutImage", "MetroCopyImage", "MetroPaste2013Image", "MetroDeleteImage" })
+                app.Resources[key] = blank;
             // The window reads the signed-in user. After "change user" (LoginAsked) the dialog is
             // shown instead of the automatic sign-in; a cancelled sign-in ends the program.
             ManagedProjectServiceFacade.AllowAutoLogon = !UserSettings.Current.LoginAsked;
