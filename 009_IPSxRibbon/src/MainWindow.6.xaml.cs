@@ -377,6 +377,8 @@ namespace IPSxRibbon
 
 		private void rbnSpeedo_Click(object sender, RoutedEventArgs e)
 		{
+			Speedo.AutoDisplay = rbnSpeed.IsChecked == true;
+			Speedo.Visibility = Speedo.AutoDisplay && !UserSettings.Current.HideSpeedo && _state != MainWindowState.Designer ? Visibility.Visible : Visibility.Hidden;
 			if (Project.Current != null)
 				Project.Current.ShowSpeedometer = Speedo.AutoDisplay;
 		}
