@@ -47,6 +47,38 @@ namespace IPSxRibbon
             }
         }
 
+        /// <summary>
+        /// The show-and-hide menus (one per mode): their items show or hide the path bar, the status
+        /// bar and the viewer's ruler and pan-and-zoom navigator (the item's Tag). Opening a menu
+        /// checks the items of those shown.
+        /// </summary>
+        private void ShowAndHide_DropDownOpened(object sender, System.EventArgs e)
+        {
+            foreach (RibbonMenuItem item in ((RibbonMenuButton)sender).Items)
+            {
+                switch ((string)item.Tag)
+                {
+                    case "PathBar": item.IsChecked = visibilityToBool(this.PathBar.Visibility); break;
+                    case "StatusBar": item.IsChecked = visibilityToBool(this.StatusBar.Visibility); break;
+                    case "Ruler": item.IsChecked = visibilityToBool(this.ImageViewer.Ruler); break;
+                    case "PanZoom": item.IsChecked = visibilityToBool(this.ImageViewer.NavigatorVisibility); break;
+                }
+            }
+        }
+
+        private void ShowAndHide_Click(object sender, RoutedEventArgs e)
+        {
+            var item = (RibbonMenuItem)sender;
+            var visibility = boolToVisibility(item.IsChecked);
+            switch ((string)item.Tag)
+            {
+                case "PathBar": this.PathBar.Visibility = visibility; break;
+                case "StatusBar": this.StatusBar.Visibility = visibility; break;
+                case "Ruler": this.ImageViewer.Ruler = visibility; break;
+                case "PanZoom": this.ImageViewer.NavigatorVisibility = visibility; break;
+            }
+        }
+
         private static bool visibilityToBool(Visibility visibility)
         {
             return visibility == Visibility.Visible;
