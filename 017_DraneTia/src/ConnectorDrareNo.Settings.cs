@@ -947,15 +947,20 @@ namespace DraneTia
             if (!String.IsNullOrEmpty(value) && Boolean.TryParse(value, out boolValue))
                 IsDisabled = boolValue;
 
-            value = xml.GetAttribute("ImageMode");
+            value = xml.GetAttribute("imageMode");
 
             if (!String.IsNullOrEmpty(value) && Boolean.TryParse(value, out boolValue))
                 ImageMode = boolValue;
 
-            value = xml.GetAttribute("EliminateCounterForSingleDocument");
+            value = xml.GetAttribute("eliminateCounterForSingleDocument");
 
             if (!String.IsNullOrEmpty(value) && Boolean.TryParse(value, out boolValue))
                 EliminateCounterForSingleDocument = boolValue;
+
+            value = xml.GetAttribute("overwriteExistingFiles");
+
+            if (!String.IsNullOrEmpty(value) && Boolean.TryParse(value, out boolValue))
+                OverwriteExistingFiles = boolValue;
 
             value = xml.GetAttribute("promptForSettings");
 
