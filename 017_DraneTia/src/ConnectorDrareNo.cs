@@ -158,6 +158,9 @@ namespace DraneTia
 
                     File.WriteAllText(makePath, settings.ConfigData, System.Text.Encoding.Unicode);
                 }
+                // With a configuration file, External mode hands its text to DrareNo.exe.
+                else if (settings.External)
+                    settings.ConfigData = File.ReadAllText(settings.GetConfigFile());
                 // The same path is used both to resolve the target and to initialize the output,
                 // so both see one configuration.
                 string path = string.IsNullOrEmpty(makePath) ? settings.GetConfigFile() : makePath;
