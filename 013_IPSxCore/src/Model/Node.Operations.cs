@@ -214,9 +214,14 @@ namespace IPSxCore
         }
 
         /// <summary>
-        /// Takes the node out of its parent.
+        /// Lets go of the parent that a node taken out of its children still names (a hard delete
+        /// keeps it for undo); a node its parent holds again (an undone delete) stays in place.
         /// </summary>
-        public void Detatch() => _parent?.Detatch(this);
+        public void Detatch()
+        {
+            if (_parent != null && !_parent.Children.Contains(this))
+                SetParent(null);
+        }
 
         /// <summary>
         /// Takes the node out of the tree; with <paramref name="deleteFiles"/> the files of its

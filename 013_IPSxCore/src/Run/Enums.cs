@@ -15,12 +15,13 @@ namespace IPSxCore
         Run,
         Closing,
         Delete,
-        VirtualDelete,
         ManagedDelete,
-        PhysicalDelete,
         SoftDeleting,
         SoftSoftDeleting,
-        DeleteMeta
+        DeleteMeta,
+        // Other names the desktop window gives the same deletes (it starts Delete/DeleteMeta and tests these).
+        PhysicalDelete = Delete,
+        VirtualDelete = DeleteMeta
     }
 
     /// <summary>
