@@ -853,6 +853,8 @@ namespace IPSxCore
         /// </summary>
         public void RunOnce()
         {
+            // Each pass reads one file: a file skipped as invalid on the last pass stops no other.
+            _context.Global.InvalidImageSkipped = false;
             _context.Run(children);
             _context.Invalidate();
         }

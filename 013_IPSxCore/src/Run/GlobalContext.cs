@@ -295,6 +295,10 @@ namespace IPSxCore
                 var folder = start.Type == ItemType.Page || start.Type == ItemType.Image ? start.GetFolder() : start.Item as Folder;
                 if (folder != null && folder.Type == ItemType.Document)
                     Document = folder;
+                // A batch without pages yet (a new one holds the document it was created with)
+                // fills its last document rather than starting another.
+                else if (folder != null && folder.Type == ItemType.Batch && folder.Node.HasChildren() && !folder.Node.HasPages())
+                    Document = folder.Node.Children.Last().Item as Folder;
                 if (start.Type == ItemType.Page)
                     Page = start.Item as Page;
             }
@@ -528,6 +532,7 @@ namespace IPSxCore
                         NewDocument();
                 }
                 var newPage = new Page(Document.Node.GetUniqueName("Page"));
+                newPage.Node.IsAttached = IsAttaching;
                 Place(Document.Node, newPage.Node);
                 Page = newPage;
                 if (_firstPageOfDocument == null)
