@@ -104,15 +104,16 @@ namespace DraneTia
                                 Stream.Global.Document.Add(last);
                             }
                         }
+                    }
 
-                        Stream.Global.Document.Add(page);
+                    // The page that starts a document lands in it, in simplex as in duplex.
+                    Stream.Global.Document.Add(page);
 
-                        if (Stream.Global.Document != null && Stream.Global.Document.Node != null && Stream.Global.Document.Node.Children != null)
-                        {
-                            // Page.Index is the 1-based position of this page in the current
-                            // document, e.g. 3 after the third page is added.
-                            Stream.Global.Variables["Page.Index"] = Stream.Global.Document.Node.Children.Count;
-                        }
+                    if (Stream.Global.Document != null && Stream.Global.Document.Node != null && Stream.Global.Document.Node.Children != null)
+                    {
+                        // Page.Index is the 1-based position of this page in the current
+                        // document, e.g. 3 after the third page is added.
+                        Stream.Global.Variables["Page.Index"] = Stream.Global.Document.Node.Children.Count;
                     }
                 }
 
