@@ -49,8 +49,8 @@ namespace IPSxRibbon {
       // released before the views refresh.
       ItemHelper.Locked = true;
       var parent = nodes.First();
-      // A selected page is split at its sheet, so the split acts on the level above pages.
-      if (parent.Type == ItemType.Page) {
+      // A selected image is split at its page (the model's Sheet), so the document splits there.
+      if (parent.Type == ItemType.KELine) {
         parent = parent.RealParent;
       }
       if (parent.Type == ItemType.Sheet) {
