@@ -151,6 +151,7 @@ namespace IPSxConsole
 			string error = "";
 			string logFilePath = Path.Combine(SystemVariables.TempDir, "Logs",
 				$"IPSxConsole.exec_{DateTime.Now:yyyyMMdd-HHmmss}");
+			Directory.CreateDirectory(Path.GetDirectoryName(logFilePath));
 			// Retries the localized string lookup up to 10 times, 500 ms apart, about 5 s in all,
 			// because it can throw Win32Exception at startup.
 			while (retryCount > 0)

@@ -812,7 +812,7 @@ namespace IPSxCore
         internal override bool ReadFields(BinaryReader reader)
         {
             if (!base.ReadFields(reader)) return false;
-            if (!IsCustomLink) UpdateExtension();
+            if (!IsCustomLink && !HasExtension) UpdateExtension();
             return true;
         }
 

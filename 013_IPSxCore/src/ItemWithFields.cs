@@ -46,33 +46,18 @@ namespace IPSxCore
                     }
                 case ItemType.Page:
                     {
-                        // A missing default type leaves IndexingType unset, and the getter then
-                        // supplies the collection default.
-                        if (TypesContext.DefaultPageType != null)
-                            IndexingType = TypesContext.DefaultPageType;
+                        // Without a project type the collection default (no fields) is taken, so
+                        // Fields is never null.
+                        IndexingType = IndexingTypeCollection.DefaultPageType;
                         break;
                     }
                 case ItemType.Document:
                     {
-                        if (stealth)
-                        {
-                            if (TypesContext.EmptyDocumentType != null)
-                                IndexingType = TypesContext.EmptyDocumentType;
-                        }
-                        else
-                            if (TypesContext.DefaultDocumentType != null)
-                            IndexingType = TypesContext.DefaultDocumentType;
+                        IndexingType = stealth ? IndexingTypeCollection.EmptyDocumentType : IndexingTypeCollection.DefaultDocumentType;
                         break;
                     }
                 case ItemType.Batch:
-                    if (stealth)
-                    {
-                        if (TypesContext.EmptyBatchType != null)
-                            IndexingType = TypesContext.EmptyBatchType;
-                    }
-                    else
-                        if (TypesContext.DefaultBatchType != null)
-                        IndexingType = TypesContext.DefaultBatchType;
+                    IndexingType = stealth ? IndexingTypeCollection.EmptyBatchType : IndexingTypeCollection.DefaultBatchType;
                     break;
                 default:
                     {

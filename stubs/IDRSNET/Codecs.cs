@@ -258,12 +258,14 @@ namespace IDRSNET
         }
     }
 
-    /// <summary>JPEG, PNG, BMP and GIF through System.Drawing.</summary>
+    /// <summary>JPEG, PNG, BMP and GIF through System.Drawing, read and written through managed
+    /// file streams (GDI+ takes no backslash path under MONO_IOMAP).</summary>
     internal static class DrawingFile
     {
         internal static void Load(CImage image, string path, uint page)
         {
-            using (var bitmap = new Bitmap(path))
+            using (var stream = File.OpenRead(path))
+            using (var bitmap = new Bitmap(stream))
             {
                 if (page > 0)
                 {
@@ -367,6 +369,7 @@ namespace IDRSNET
 
         internal static void Save(CImage image, string path, ImageFormat format, int jpegQuality)
         {
+            using (var stream = File.Create(path))
             using (var bitmap = ToBitmap(image))
             {
                 if (format == ImageFormat.Jpeg)
@@ -375,11 +378,11 @@ namespace IDRSNET
                     using (var parameters = new EncoderParameters(1))
                     {
                         parameters.Param[0] = new EncoderParameter(Encoder.Quality, (long)Math.Max(1, Math.Min(100, jpegQuality)));
-                        bitmap.Save(path, codec, parameters);
+                        bitmap.Save(stream, codec, parameters);
                     }
                 }
                 else
-                    bitmap.Save(path, format == ImageFormat.Png ? System.Drawing.Imaging.ImageFormat.Png : System.Drawing.Imaging.ImageFormat.Bmp);
+                    bitmap.Save(stream, format == ImageFormat.Png ? System.Drawing.Imaging.ImageFormat.Png : System.Drawing.Imaging.ImageFormat.Bmp);
             }
         }
     }

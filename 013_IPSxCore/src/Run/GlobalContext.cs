@@ -626,6 +626,7 @@ namespace IPSxCore
         public void AddOutputImage(string path)
         {
             _outputImages.Add(path);
+            Variables["OutImagePath"] = path;
             Summary?.AddFile(path, Image?.Guid.ToString());
         }
 

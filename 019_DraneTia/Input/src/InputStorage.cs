@@ -102,7 +102,10 @@ namespace DraneTia
                     return;
                 }
 
-                Stream.SetImage(_images.Dequeue(), true);
+                // The run index of the last image of the image's document, which IsLastImage reads.
+                var image = _images.Dequeue();
+                Stream.Global.ImageTotalCount = Stream.Global.ImageIndex + 1 + _images.TakeWhile(i => i.Node.GetFolder() == image.Node.GetFolder()).Count();
+                Stream.SetImage(image, true);
             }
 
             private IEnumerable<Image> GetImages(Node root)

@@ -333,7 +333,7 @@ namespace DraneTia
 
                 vars["Document.Name"] = doc.Name;
 
-                var batch = doc.Node.GetAncestor(IPSxCore.ItemType.Folder);
+                var batch = doc.Node.GetAncestor(IPSxCore.ItemType.Batch);
                 if (batch == null)
                     batch = lastBatch;
 

@@ -43,20 +43,26 @@ namespace DraneTia
       private OutputIndexingXmlSettings IndexSettings => (OutputIndexingXmlSettings)Settings;
 
       /// <summary>
-      /// Notes the current document; the file is written when the document (or, per batch, the
-      /// batch) is left, and at the end.
+      /// Notes the current document; the file is written at the document's last image (per
+      /// batch, when the batch is left), and at the end.
       /// </summary>
       public void Add()
       {
         var document = Stream.Global.Document;
-        if (document == null || _documents.Contains(document))
+        if (document == null)
           return;
 
-        if (IndexSettings.OneFilePerBatch ? _batch != null && _batch != Stream.Global.Batch : _documents.Count > 0)
-          Flush();
+        if (!_documents.Contains(document))
+        {
+          if (IndexSettings.OneFilePerBatch ? _batch != null && _batch != Stream.Global.Batch : _documents.Count > 0)
+            Flush();
 
-        _batch = Stream.Global.Batch;
-        _documents.Add(document);
+          _batch = Stream.Global.Batch;
+          _documents.Add(document);
+        }
+
+        if (!IndexSettings.OneFilePerBatch && Stream.Global.ImageTotalCount > 0 && Stream.IsLastImage())
+          Flush();
       }
 
       public void Flush()
