@@ -267,7 +267,9 @@ namespace IPSxCore
             ScanOperation operation, IInputScanSettings inputScanSettings = null)
         {
             Input = input;
-            Output = output;
+            // A run with neither input nor output (the console's -execute) puts its batches in
+            // the run's tree, as the desktop does.
+            Output = output ?? (input == null ? Node.Master : null);
             _insertPoint = insertPoint;
             IsRescanning = isRescanning;
             IsAttaching = isAttaching;
@@ -299,7 +301,7 @@ namespace IPSxCore
                     Page = start.Item as Page;
             }
             SetSystemVariables(inputScanSettings);
-            return output != null || input != null;
+            return Output != null || input != null;
         }
 
         /// <summary>
