@@ -245,6 +245,11 @@ namespace IPSxRibbon
             CommandBindings.Add(new CommandBinding(ExtractDataCommands.AddZoneToCurrent, OnAddZoneToCurrent, CanAddZoneToCurrent));
             CommandBindings.Add(new CommandBinding(ZoneCommands.ZoneWizard, zoneWizard_Executed, zoneWizard_CanExecute));
             CommandBindings.Add(new CommandBinding(NavigationCommands.ShortcutOperations, OnShortcutOperations_Click));
+            // The designer tree's right-click menu (SetProjectTreeMenu) gives these commands.
+            CommandBindings.Add(new CommandBinding(Commands.Cut.Command, OnCut, CanCut));
+            CommandBindings.Add(new CommandBinding(Commands.Copy.Command, OnCopy, CanCopy));
+            CommandBindings.Add(new CommandBinding(Commands.Paste.Command, OnPaste, CanPaste));
+            CommandBindings.Add(new CommandBinding(Commands.Erase.Command, OnDelete, CanDelete));
             CommandBindings.Add(new CommandBinding(Commands.Expand.Command, OnExpand));
             CommandBindings.Add(new CommandBinding(Commands.ExpandAll.Command, OnExpandAll));
             CommandBindings.Add(new CommandBinding(Commands.Collapse.Command, OnCollapse));

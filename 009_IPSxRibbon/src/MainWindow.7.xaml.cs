@@ -508,6 +508,8 @@ namespace IPSxRibbon
             return new MenuItem
                        {
                            DataContext = controlData,
+                           Header = controlData.Label,
+                           Command = controlData.Command,
                            Icon = new System.Windows.Controls.Image
                                       {
                                           Source = Application.Current.FindResource(image) as ImageSource,

@@ -242,15 +242,15 @@ namespace IPSxRibbon
 			// selection the user had. First() throws if nothing is selected.
 			var selectedItem = DesignerHelper.ProjectTree.Tree.SelectedItems.First();
 			// update project
-			var parent = DesignerHelper.Add(data);
+			var item = DesignerHelper.Add(data);
 			Project.Current.Refactor();
 
 			// add to undo manager
-            if (parent != null)
+            if (item != null)
             {
-                // An undo record is made only when Add returns a parent. A null parent leaves
-                // nothing to undo.
-                AddHierarchicalChange addChange = new AddHierarchicalChange(parent)
+                // An undo record is made only when Add returns the new item. Null leaves nothing
+                // to undo.
+                AddHierarchicalChange addChange = new AddHierarchicalChange(item)
                 {
                     SelectedItem = selectedItem
                 };
@@ -259,14 +259,14 @@ namespace IPSxRibbon
                 UndoManager.Add(addChange);
             }
 
-			// If the new parent is already the tree's selection, it is selected directly.
+			// If the new item is already the tree's selection, it is selected directly.
 			// Otherwise the helper moves the tree selection to it.
-			if(DesignerHelper.ProjectTree.Tree.SelectedItems.First() == parent)
-				Select(parent, true);
+			if(DesignerHelper.ProjectTree.Tree.SelectedItems.First() == item)
+				Select(item, true);
 			else
 			{
-				if(parent != null)
-					DesignerHelper.SelectItem(parent);
+				if(item != null)
+					DesignerHelper.SelectItem(item);
 			}
 			
 		}

@@ -710,7 +710,7 @@ namespace IPSxRibbon
             file = Path.ChangeExtension(file, ".config");
             if (!Path.IsPathRooted(file))
                 file = Project.GetConfigPath(file);
-            if (flow.LoadSettings(file))
+            if (flow.LoadSettings(file, true))
                 Process(flow, isRescanning, stream);
             else
                 MessageBox.Show(Babl.GetString("CannotLoad") + file);

@@ -182,12 +182,12 @@ namespace IPSxCore
         {
             // Uses the context culture when it is available and adds milliseconds to the time.
             // Without a context, it falls back to short local time and date strings.
-            if (Core.Context != null && Core.Context.GetCulture().Info != null)
+            if (Core.Context != null && Core.Context.GetCulture()?.Info != null)
                 variables[@"System.Now"] = DateTime.Now.ToString(FormatAddMilliseconds(Core.Context.GetCulture().Info.DateTimeFormat.LongTimePattern), Core.Context.GetCulture().Info);
             else
                 variables[@"System.Now"] = Now;
 
-            if (Core.Context != null && Core.Context.GetCulture().Info != null)
+            if (Core.Context != null && Core.Context.GetCulture()?.Info != null)
                 variables[@"System.Today"] = DateTime.Today.ToString(Core.Context.GetCulture().Info.DateTimeFormat.ShortDatePattern, Core.Context.GetCulture().Info);
             else
                 variables[@"System.Today"] = Today;

@@ -1,6 +1,8 @@
 using System.Linq;
 using IPSxCore;
 using RenvaVel;
+using SydaDor;
+using WPFLocalizeExtension.Engine;
 
 namespace IPSxDesigner
 {
@@ -23,19 +25,48 @@ namespace IPSxDesigner
         }
 
         /// <summary>
-        /// Adds the item under the selected item of the tree (or the selected item's parent when it
-        /// cannot hold it); returns the parent it went to, or null.
+        /// Adds a new item of the kind the selected collection holds (or, from an item, the kind of
+        /// the nearest collection above it that holds one) and returns it, or null.
         /// </summary>
         public static IHierarchicalData Add(IHierarchicalData data)
         {
-            if (ProjectTree == null || data == null) return null;
-            var parent = ProjectTree.SelectedItems.FirstOrDefault();
-            while (parent != null && parent.Children == null)
-                parent = parent.Parent;
-            if (parent == null) return null;
-            data.Parent = parent;
-            ProjectTree.Tree.ExpandItem(parent);
-            return parent;
+            if (data == null) return null;
+            for (var parent = data; parent != null; parent = parent.Parent)
+            {
+                var item = NewItem(parent);
+                if (item == null) continue;
+                ProjectTree?.Tree.ExpandItem(parent);
+                return item;
+            }
+            return null;
+        }
+
+        /// <summary>A new item joined to the collection, as the collection's kind makes one; null for others.</summary>
+        private static IHierarchicalData NewItem(IHierarchicalData collection)
+        {
+            switch (collection)
+            {
+                case BatchDefinitionCollection batches:
+                    return new BatchDefinition(null, batches);
+                case DocumentDefinitionCollection documents:
+                    return new DocumentDefinition(documents);
+                case PageDefinitionCollection pages:
+                    return new PageDefinition(null, pages);
+                case OutputTypeCollection outputs:
+                    return (IHierarchicalData)outputs.AddOutputType();
+                case ScriptTypeCollection scripts:
+                    var script = new ScriptType(scripts);
+                    script.GenerateName();
+                    return script;
+                case DataSourceTypeCollection sources:
+                    return new DataSourceType { DisplayName = Project.Current?.GetUniqueDataSourceName(), Parent = sources };
+                case ProjectParametersCollection parameters:
+                    var index = parameters.Count + 1;
+                    while (parameters.Any(p => p.DisplayName == Babl.GetString("Parameter") + index))
+                        index++;
+                    return new ProjectParameter(Babl.GetString("Parameter") + index, string.Empty, null, false, parameters);
+            }
+            return null;
         }
 
         /// <summary>Takes the item out of the tree and its parent.</summary>

@@ -132,7 +132,7 @@ namespace SydaDor
                     Condition = new BooleanExpression(xml.ReadString());
                     break;
                 case "Field":
-                    IndexingType.Fields.Add(new FieldDescriptor(xml, IndexingType.Fields));
+                    new FieldDescriptor(xml, IndexingType.Fields);
                     break;
                 case "Images":
                     Images.Read(xml);
@@ -172,7 +172,7 @@ namespace SydaDor
             if (other.Fields != null)
             {
                 foreach (FieldDescriptor field in other.Fields)
-                    Fields.Add(new FieldDescriptor(field, Fields));
+                    new FieldDescriptor(field, Fields);
             }
             Operations.Clear();
             if (other.Operations != null)

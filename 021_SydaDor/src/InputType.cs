@@ -115,7 +115,6 @@ namespace SydaDor
             if (Settings != null)
             {
                 xml.WriteStartElement("Plugin");
-                xml.WriteAttributeString("type", Plugin ?? string.Empty);
                 xml.WriteAttributeString("guid", Settings.Guid.ToString());
                 Settings.Write(xml);
                 xml.WriteEndElement();

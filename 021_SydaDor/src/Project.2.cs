@@ -442,6 +442,10 @@ namespace SydaDor
                     else if (xml.NodeType == XmlNodeType.Element && string.Equals(xml.Name, "Operations", StringComparison.InvariantCultureIgnoreCase))
                     {
                         Operations.Read(xml);
+                        // An empty section leaves the reader on it; moving past it keeps the loop
+                        // from reading it again.
+                        if (xml.IsEmptyElement)
+                            xml.Read();
 
                         // Image processing must stay at index 0, so it is added when missing and
                         // moved to the front. It is then forced frozen, enabled and unconditional,
@@ -476,6 +480,8 @@ namespace SydaDor
                         || string.Equals(xml.Name, "Pages", StringComparison.InvariantCultureIgnoreCase)))
                     {
                         Pages.Read(xml);
+                        if (xml.IsEmptyElement)
+                            xml.Read();
                     }
                     else if (xml.NodeType == XmlNodeType.Element
                         && (string.Equals(xml.Name, "DocumentDefinitions", StringComparison.InvariantCultureIgnoreCase)
@@ -494,6 +500,8 @@ namespace SydaDor
                     {
                         // InputType v8.3 forward
                         new InputType(xml, InputTypes);
+                        if (xml.IsEmptyElement)
+                            xml.Read();
                     }
                     else if (xml.NodeType == XmlNodeType.Element && string.Equals(xml.Name, "OutputTypes", StringComparison.InvariantCultureIgnoreCase))
                     {

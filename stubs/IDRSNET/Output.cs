@@ -195,7 +195,7 @@ namespace IDRSNET
             qf6 = 6, Good = 6,
             qf7 = 7, Excellent = 7,
             qf8 = 8, SuperQuality = 8,
-            qfHighStrong = 9,
+            qfHighStrong = 4,
         }
 
         public enum eCompressionLevel
@@ -205,7 +205,7 @@ namespace IDRSNET
             CompressionLevelNone = 5,
             NoHuge = 6,
             clGood = 7,
-            esCompNormal = 8,
+            esCompNormal = 1,
             esCompStrongSmooth = 9,
         }
 
