@@ -54,12 +54,6 @@ namespace IPSxDesigner
                     return new PageDefinition(null, pages);
                 case OutputTypeCollection outputs:
                     return (IHierarchicalData)outputs.AddOutputType();
-                case ScriptTypeCollection scripts:
-                    var script = new ScriptType(scripts);
-                    script.GenerateName();
-                    return script;
-                case DataSourceTypeCollection sources:
-                    return new DataSourceType { DisplayName = Project.Current?.GetUniqueDataSourceName(), Parent = sources };
                 case ProjectParametersCollection parameters:
                     var index = parameters.Count + 1;
                     while (parameters.Any(p => p.DisplayName == Babl.GetString("Parameter") + index))

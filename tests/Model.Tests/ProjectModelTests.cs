@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml;
+using IPSxCore;
+using IPSxCore.Expression;
+using SydaDor;
+using Xunit;
+
+namespace Model.Tests
+{
+    /// <summary>
+    /// The desktop's jobs on a project: create from the Default template, save and reopen, and the
+    /// designer's Add, through the model's own classes.
+    /// </summary>
+    public class ProjectModelTests : IDisposable
+    {
+        static readonly object gate = new object();
+        readonly string dir = Path.Combine(Path.GetTempPath(), "ipsx-pm-" + Guid.NewGuid().ToString("N"));
+
+        public ProjectModelTests()
+        {
+            WpfStandins.Use();
+            lock (gate)
+                Start();
+        }
+
+        static bool started;
+
+        static void Start()
+        {
+            if (started)
+                return;
+            SystemVariables.AppRootDir = "VelvaNia File tests-pm";
+            SystemVariables.Load();
+            Manager.CheckIdrsDlls();
+            Manager.Start(true, Modules.All, false);
+            started = true;
+        }
+
+        public void Dispose()
+        {
+            Project.Current = null;
+            if (Directory.Exists(dir))
+                Directory.Delete(dir, true);
+        }
+
+        /// <summary>As the desktop's Create does: the template loaded, then a new project from it.</summary>
+        Project CreateFromTemplate(string name)
+        {
+            var template = new Project((ProjectCollection)null, true) { FilePath = Path.Combine(WpfStandins.Root, "009_IPSxRibbon", "Templates", "Default", "project.ipsx") };
+            template.Load(true);
+            var project = new Project((ProjectCollection)null, true);
+            project.LoadFrom(template.FilePath);
+            project.DisplayName = name;
+            project.FilePath = Path.Combine(dir, name, "project.ipsx");
+            return project;
+        }
+
+        static Project Reopen(string path)
+        {
+            Project project = null;
+            Exception error = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    project = new Project((ProjectCollection)null, true) { FilePath = path };
+                    project.Load(true);
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+            });
+            thread.Start();
+            Assert.True(thread.Join(20000), "reopening the project did not end");
+            if (error != null)
+                throw new InvalidOperationException(error.ToString());
+            return project;
+        }
+
+        [Fact]
+        public void SavedProjectReopensWithEachFieldOnce()
+        {
+            var project = CreateFromTemplate("P1");
+            Project.Current = project;
+            var document = (DocumentDefinition)IPSxDesigner.DesignerHelper.Add(project.Documents);
+            document.IndexingType.Fields.Add(new FieldDescriptor("Amount"));
+            document.IndexingType.Fields.Add(new FieldDescriptor("Total") { Formula = new StringExpression("Amount") });
+            project.Save(null, null, false);
+
+            var first = Reopen(project.FilePath);
+            first.Save(null, null, false);
+            var second = Reopen(project.FilePath);
+
+            var reopened = second.Documents.Single(d => d.DisplayName == document.DisplayName);
+            Assert.Equal(new[] { "Amount", "Total" }, reopened.IndexingType.Fields.Select(f => f.Name));
+            Assert.Equal(2, ((DocumentDefinition)reopened.Clone()).IndexingType.Fields.Count);
+        }
+
+        [Fact]
+        public void DesignerAddMakesAnItemOfTheSelectedCollectionsKind()
+        {
+            var project = CreateFromTemplate("P2");
+            Project.Current = project;
+            var count = project.Batches.Count;
+
+            var added = IPSxDesigner.DesignerHelper.Add(project.Batches);
+            var sibling = IPSxDesigner.DesignerHelper.Add(added);
+
+            Assert.IsType<BatchDefinition>(added);
+            Assert.IsType<BatchDefinition>(sibling);
+            Assert.Same(project.Batches, sibling.Parent);
+            Assert.Equal(count + 2, project.Batches.Count);
+            Assert.IsType<OutputType>(IPSxDesigner.DesignerHelper.Add(project.OutputTypes));
+        }
+
+        /// <summary>Settings that name their own type on the Plugin element, as the connector's do.</summary>
+        class TypedSettings : Settings
+        {
+            public TypedSettings() : base(null) { }
+
+            public override void Write(XmlWriter xml) => xml.WriteAttributeString("type", "object");
+        }
+
+        [Fact]
+        public void InputTypeLeavesTheTypeAttributeToItsSettings()
+        {
+            var input = new InputType("ConnectorDrareNo", "Connector", "Connector") { Settings = new TypedSettings() };
+            var text = new StringWriter();
+            using (var xml = XmlWriter.Create(text))
+                input.Write(xml);
+
+            var element = new XmlDocument();
+            element.LoadXml(text.ToString());
+            Assert.Equal("object", ((XmlElement)element.DocumentElement.FirstChild).GetAttribute("type"));
+        }
+    }
+}
