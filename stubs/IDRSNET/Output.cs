@@ -201,12 +201,13 @@ namespace IDRSNET
         public enum eCompressionLevel
         {
             Ihqc1 = 0, Ihqc2a = 1, Ihqc2b = 2, Ihqc3 = 3,
-            eCompressionLevelNoJBig2 = 4,
+            // The levels the settings store are rows of 019's CompressionLevelEx table (0-3).
+            eCompressionLevelNoJBig2 = 0,
             CompressionLevelNone = 5,
-            NoHuge = 6,
-            clGood = 7,
+            NoHuge = 2,
+            clGood = 1,
             esCompNormal = 1,
-            esCompStrongSmooth = 9,
+            esCompStrongSmooth = 3,
         }
 
         public enum eSegmentationMode { smAuto = 0, Color = 0, BitonalAndColor = 1, DualStream = 2 }

@@ -137,5 +137,23 @@ namespace Model.Tests
             element.LoadXml(text.ToString());
             Assert.Equal("object", ((XmlElement)element.DocumentElement.FirstChild).GetAttribute("type"));
         }
+    
+        /// <summary>The compression levels the PDF and XPS outputs give their iHQC settings are saved and copied.</summary>
+        [Fact]
+        public void IhqcLevelsTheOutputsSetAreSaved()
+        {
+            var settings = new DraneTia.OutputIhqcSettings(DraneTia.IhqcType.Pdf);
+            foreach (var level in new[] { settings.CompressionLevel, IDRSNET.CIhqcParameters.eCompressionLevel.esCompStrongSmooth, IDRSNET.CIhqcParameters.eCompressionLevel.clGood, IDRSNET.CIhqcParameters.eCompressionLevel.eCompressionLevelNoJBig2 })
+            {
+                settings.CompressionLevel = level;
+                var text = new StringWriter();
+                using (var xml = XmlWriter.Create(text))
+                {
+                    xml.WriteStartElement("Ihqc");
+                    ((DraneTia.OutputIhqcSettings)settings.Clone()).Write(xml);
+                }
+                Assert.Contains("compressionLevel=", text.ToString());
+            }
+        }
     }
 }
