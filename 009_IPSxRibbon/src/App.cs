@@ -28,6 +28,9 @@ namespace IPSxRibbon
             // The default project templates of the installation: the Create pane lists those of
             // the data folder, so they are copied there (a template already there is kept).
             FileIO.CopyFiles(Path.Combine(SystemVariables.InstallDir, "Templates"), Path.Combine(SystemVariables.GetDataDir(), "Templates"), CopyFlags.AsDefault);
+            // The first run's install (bundled data, the local repository with its user guest),
+            // before the sign-in's local service opens that repository.
+            Manager.Install();
             // Without a saved language, the one of the system's UI culture (or the first one).
             if (UserSettings.Current.Language == null)
                 UserSettings.Current.Language = Languages.GetAt(Math.Max(0, Languages.FindByCode(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)));

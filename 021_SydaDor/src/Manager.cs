@@ -172,6 +172,8 @@ namespace SydaDor {
 		public static void Start(bool isPrefetching = true, Modules modules = Modules.All, bool logging = true) {
 			DataFlow.InitializeDefaultXmlSettings();
 			PluginManager.Folder = SystemVariables.GetApplicationDir();
+			// The output formats and destinations shipped beside the programs (a file already there is kept).
+			FileIO.CopyFiles(Path.Combine(SystemVariables.InstallDir, "Settings"), SystemVariables.CommonSettingsDir, CopyFlags.AsDefault);
 			if(isPrefetching) {
 				PluginManager.LoadAll();
 			}
