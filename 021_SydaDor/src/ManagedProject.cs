@@ -138,7 +138,7 @@ namespace SydaDor
             }
         }
 
-        public override System.Collections.IList Children => new object[] { Activities, Batches };
+        public override System.Collections.IList Children => new List<object> { Activities, Batches };
 
         public Activity Capture => Activities?.GetActivity("Capture");
         public Activity Validation => Activities?.GetActivity("Validation");

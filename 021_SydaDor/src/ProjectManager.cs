@@ -112,7 +112,7 @@ namespace SydaDor
         public override string DisplayName => RepositoryPath;
 
         /// <summary>What the project manager's tree shows: dashboard, projects, groups, users, permissions, log.</summary>
-        public override IList Children => new object[] { Dashboard, ManagedProjects, Groups, Users, Permissions, Logs }.Where(c => c != null).ToList();
+        public override IList Children => new object[] { _dashboard, ManagedProjects, Groups, Users, Permissions, Logs }.Where(c => c != null).ToList();
 
         /// <summary>Access control taken from a server: kept, never saved over.</summary>
         public void SetReadOnly()

@@ -1688,7 +1688,7 @@ namespace SydaDor
 
             string name = username;
             string domain = "";
-            if (username.Contains('\\'))
+            if (username != null && username.Contains('\\'))
             {
                 var texts = username.Split('\\');
                 name = texts[1];
