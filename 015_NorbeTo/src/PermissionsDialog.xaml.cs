@@ -42,7 +42,8 @@ namespace NorbeTo
             }
             else
             {
-                _permissions.Add(new Permission(NameBox.Text.Trim(), DescriptionBox.Text, _permissions));
+                // The constructor attaches it to the permissions.
+                new Permission(NameBox.Text.Trim(), DescriptionBox.Text, _permissions);
             }
             ProjectManagerHelper.SaveConfiguration();
         }
