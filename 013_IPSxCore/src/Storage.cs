@@ -570,6 +570,9 @@ namespace IPSxCore
                 Stream streamData = File.OpenRead(dataImport);
                 readerIndex = new BinaryReader(streamIndex);
                 readerData = new BinaryReader(streamData);
+                // The version of both files, written first by Export (as RootFolder.Open reads it).
+                readerIndex.ReadUInt32();
+                readerData.ReadUInt32();
                 Node.ReadScanningContexts(readerIndex);
                 // The imported subtree is appended after the existing children, so this position
                 // is where it is removed again on failure.
