@@ -33,10 +33,22 @@ namespace Model.Tests
                 if (dir != null)
                     return;
                 var stamp = File.GetLastWriteTimeUtc(Path.Combine(Root, "bin", "IPSxCore.dll")).Ticks;
-                var target = Path.Combine(Path.GetTempPath(), "ipsx-wpf-standins-" + stamp);
+                var target = Path.Combine(Path.GetTempPath(), "ipsx-wpf-standins-values-" + stamp);
                 if (!File.Exists(Path.Combine(target, "PresentationFramework.dll")))
                 {
-                    var start = new ProcessStartInfo("bash", "\"" + Path.Combine(Root, "..", "shared", "wpf-standins", "make.sh") + "\" \"" + target + "\"")
+                    // A copy of make.sh and gen.cs whose value factories (Color.FromRgb, which a
+                    // User's fields call) give the default value instead of throwing.
+                    var shared = Path.Combine(Root, "..", "shared", "wpf-standins");
+                    var gen = Path.Combine(target, "gen");
+                    Directory.CreateDirectory(gen);
+                    File.Copy(Path.Combine(shared, "make.sh"), Path.Combine(gen, "make.sh"), true);
+                    File.WriteAllText(Path.Combine(gen, "gen.cs"), File.ReadAllText(Path.Combine(shared, "gen.cs")).Replace(
+                        "            else if (!md.IsAbstract)\n",
+                        "            else if (!md.IsAbstract && i.VT && !mr.HasThis && !isCtor && md.ReturnType.FullName == td.FullName)\n" +
+                        "            { var v = new VariableDefinition(td); md.Body.Variables.Add(v); md.Body.InitLocals = true;\n" +
+                        "              var il = md.Body.GetILProcessor(); il.Emit(OpCodes.Ldloc, v); il.Emit(OpCodes.Ret); }\n" +
+                        "            else if (!md.IsAbstract)\n"));
+                    var start = new ProcessStartInfo("bash", "\"" + Path.Combine(gen, "make.sh") + "\" \"" + target + "\"")
                     { WorkingDirectory = Root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
                     using (var p = Process.Start(start))
                     {

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using IPSxCore;
+using NorbeTo;
+using SydaDor;
+using Xunit;
+
+namespace Model.Tests
+{
+    /// <summary>
+    /// A fresh install (empty data and repository folders) started as the desktop's App.Main does:
+    /// the first-run install, then LoginDialog.Login()'s automatic sign-in.
+    /// </summary>
+    public class FreshInstall : IDisposable
+    {
+        public bool? Login;
+
+        public FreshInstall()
+        {
+            WpfStandins.Use();
+            Start();
+        }
+
+        void Start()
+        {
+            SystemVariables.AppRootDir = "VelvaNia File firstrun-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            SystemVariables.Load();
+            Manager.Install();
+            ManagedProjectServiceFacade.AllowAutoLogon = true;
+            Login = LoginDialog.Login();
+            // The main window's start (plug-ins of bin/, as the programs find them beside them).
+            Manager.Start(false, Modules.All, false);
+            PluginManager.Folder = Path.Combine(WpfStandins.Root, "bin");
+            PluginManager.LoadAll();
+        }
+
+        public void Dispose()
+        {
+            foreach (var dir in new[] { SystemVariables.GetDataDir(), SystemVariables.DefaultRepositoryPath })
+                if (Directory.Exists(dir))
+                    Directory.Delete(dir, true);
+        }
+    }
+
+    public class FirstRunTests : IClassFixture<FreshInstall>
+    {
+        readonly FreshInstall install;
+
+        public FirstRunTests(FreshInstall install)
+        {
+            this.install = install;
+        }
+
+        static ProjectManager Configuration => ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration;
+
+        [Fact]
+        public void GuestSignsInAutomatically()
+        {
+            Assert.True(install.Login);
+            Assert.Equal("guest", ProjectManager.CurrentUser.Name);
+            Assert.Contains("Administrate", Configuration.GetUserPermissions(ProjectManager.CurrentUser));
+        }
+
+        [Fact]
+        public void AddedUserSignsInAndWrongPasswordIsRefused()
+        {
+            var group = Configuration.AddGroup("Scanners", "", new ObservableCollection<Guid>());
+            // As PermissionsDialog.EndEdit adds one.
+            new Permission("Scan", "", Configuration.Permissions);
+            var user = Configuration.AddUser("alice", "", UserStatus.Active, new ObservableCollection<Guid> { Group.SupervisorsId, group.Id });
+            // As ChangePasswordDialog.EndEdit sets it.
+            user.Password = Crypto.HashPwd("secret");
+            ProjectManagerHelper.SaveConfiguration();
+
+            var saved = AccessControl.Load(ProjectManager.LocalRepositoryPath);
+            Assert.Single(saved.Permissions.ToArray(), p => p.Name == "Scan");
+            Assert.Single(saved.Groups.ToArray(), g => g.Name == "Scanners");
+            var service = ManagedProjectServiceFacade.LocalService;
+            Assert.ThrowsAny<Exception>(() => service.Login("alice", "wrong"));
+            Assert.True(service.Login("alice", "secret"));
+            Assert.Equal("alice", ProjectManager.CurrentUser.Name);
+            Assert.True(service.Login("guest", ""));
+        }
+
+        [Fact]
+        public void PublishedProjectIsListed()
+        {
+            // As the desktop's Create from a template; the template has a culture, which saving needs.
+            var template = Path.Combine(SystemVariables.GetDataDir(), "Templates", "Cultured", "project.ipsx");
+            Directory.CreateDirectory(Path.GetDirectoryName(template));
+            File.WriteAllText(template, "<Project safe=\"true\" version=\"7\" culture=\"en-US\" />");
+            new Project((ProjectCollection)null, true) { FilePath = template }.Load(true);
+            var project = new Project(ProjectCollection.Instance, true);
+            project.LoadFrom(template);
+            project.DisplayName = "First";
+            project.FilePath = Path.Combine(SystemVariables.GetProjectDir(), "First", "project.ipsx");
+            project.Save(null, null, false);
+
+            var managed = ManagedProjectServiceFacade.ExportToService(project);
+
+            Assert.Contains(ManagedProjectServiceFacade.LocalService.GetManagedProjectTable(), p => p.Id == managed.Id);
+            Assert.Contains(managed.Activities, managed.Children.Cast<object>());
+        }
+
+        [Fact]
+        public void RepositoryTreeHoldsOneDashboard()
+        {
+            var dashboard = Configuration.Dashboard;
+            Assert.Same(dashboard, Configuration.Dashboard);
+            Assert.Contains(dashboard, Configuration.Children.Cast<object>());
+        }
+
+        [Fact]
+        public void ExportedBatchImportsWithItsPages()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "firstrun-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var batch = new RootFolder("source").Node.Add(new Folder("B1", ItemType.Batch), false);
+                batch.Add(new Page("p1"), false);
+                batch.Add(new Page("p2"), false);
+                Storage.Export(batch, Path.Combine(dir, "batch.ipsx"), true);
+
+                var target = new RootFolder("target").Node;
+                Storage.Import(target, Path.Combine(dir, "batch.ipsx"), HardwareMode.InPlace);
+
+                Assert.Equal(2, target.Find(batch.Id).ChildCount);
+            }
+            finally
+            {
+                if (Directory.Exists(dir))
+                    Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void OutputFormatsAndDestinationsAreListed()
+        {
+            Assert.Contains(OutputFormat.AllFormats, f => f.Id == "pdf" && f.Settings != null);
+            Assert.Contains(OutputFormat.AllFormats, f => f.Id == "xps");
+            Assert.Contains(OutputDestination.AllDestinations, d => d.Id == "folder" && d.Settings != null);
+        }
+    }
+}
