@@ -19,27 +19,17 @@ namespace Model.Tests
 
         public ConnectorDestinationTests()
         {
-            WpfStandins.Use();
+            WpfStandins.Start();
+            // No project is open: the batches made here belong to no managed project.
+            Core.Context = null;
             Directory.CreateDirectory(temp);
             // The connector reads its external mode from HKLM; Mono keeps that store where this says.
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(temp, "registry"));
-            Load();
-        }
-
-        // Apart from the constructor, so SystemVariables is compiled after Use() resolves the stand-ins.
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        static void Load()
-        {
-            SystemVariables.AppRootDir = "VelvaNia File ConnectorDestinationTests";
-            SystemVariables.Load();
         }
 
         public void Dispose()
         {
             Directory.Delete(temp, true);
-            var data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "VelvaNia File ConnectorDestinationTests");
-            if (Directory.Exists(data))
-                Directory.Delete(data, true);
         }
 
         static ConnectorDrareNoSettings Read(string xml)

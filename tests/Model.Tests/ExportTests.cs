@@ -17,7 +17,8 @@ namespace Model.Tests
 
         public ExportTests()
         {
-            WpfStandins.Use();
+            WpfStandins.Start();
+            Core.Context = null;
             Directory.CreateDirectory(_dir);
         }
 

@@ -13,35 +13,9 @@ namespace Model.Tests
     /// A fresh install (empty data and repository folders) started as the desktop's App.Main does:
     /// the first-run install, then LoginDialog.Login()'s automatic sign-in.
     /// </summary>
-    public class FreshInstall : IDisposable
+    public class FreshInstall
     {
-        public bool? Login;
-
-        public FreshInstall()
-        {
-            WpfStandins.Use();
-            Start();
-        }
-
-        void Start()
-        {
-            SystemVariables.AppRootDir = "VelvaNia File firstrun-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            SystemVariables.Load();
-            Manager.Install();
-            ManagedProjectServiceFacade.AllowAutoLogon = true;
-            Login = LoginDialog.Login();
-            // The main window's start (plug-ins of bin/, as the programs find them beside them).
-            Manager.Start(false, Modules.All, false);
-            PluginManager.Folder = Path.Combine(WpfStandins.Root, "bin");
-            PluginManager.LoadAll();
-        }
-
-        public void Dispose()
-        {
-            foreach (var dir in new[] { SystemVariables.GetDataDir(), SystemVariables.DefaultRepositoryPath })
-                if (Directory.Exists(dir))
-                    Directory.Delete(dir, true);
-        }
+        public bool? Login = WpfStandins.Start();
     }
 
     public class FirstRunTests : IClassFixture<FreshInstall>

@@ -16,30 +16,12 @@ namespace Model.Tests
     /// </summary>
     public class PageEditTests : IDisposable
     {
-        static readonly object gate = new object();
-        static bool started;
         readonly string dir = Path.Combine(Path.GetTempPath(), "PageEditTests-" + Guid.NewGuid().ToString("N"));
 
         public PageEditTests()
         {
-            WpfStandins.Use();
-            Start();
-        }
-
-        // Apart from the constructor, so the stand-ins resolve before SystemVariables loads.
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        static void Start()
-        {
-            lock (gate)
-            {
-                if (started)
-                    return;
-                SystemVariables.AppRootDir = "VelvaNia File PageEditTests";
-                SystemVariables.Load();
-                Manager.CheckIdrsDlls();
-                Manager.Start(true, Modules.All, false);
-                started = true;
-            }
+            WpfStandins.Start();
+            Core.Context = null;
         }
 
         public void Dispose()

@@ -16,32 +16,14 @@ namespace Model.Tests
     /// </summary>
     public class ProjectModelTests : IDisposable
     {
-        static readonly object gate = new object();
         readonly string dir = Path.Combine(Path.GetTempPath(), "ipsx-pm-" + Guid.NewGuid().ToString("N"));
 
-        public ProjectModelTests()
-        {
-            WpfStandins.Use();
-            lock (gate)
-                Start();
-        }
-
-        static bool started;
-
-        static void Start()
-        {
-            if (started)
-                return;
-            SystemVariables.AppRootDir = "VelvaNia File tests-pm";
-            SystemVariables.Load();
-            Manager.CheckIdrsDlls();
-            Manager.Start(true, Modules.All, false);
-            started = true;
-        }
+        public ProjectModelTests() => WpfStandins.Start();
 
         public void Dispose()
         {
             Project.Current = null;
+            Core.Context = null;
             if (Directory.Exists(dir))
                 Directory.Delete(dir, true);
         }

@@ -69,5 +69,37 @@ namespace Model.Tests
                 dir = target;
             }
         }
+
+        static bool? login;
+
+        /// <summary>
+        /// The program's start, once for the whole test run (the model's settings, contexts and the
+        /// repository's service are static), as the desktop's App.Main makes it on a fresh install:
+        /// settings, first-run install, automatic sign-in, plug-ins. Gives whether it signed in.
+        /// </summary>
+        public static bool? Start()
+        {
+            Use();
+            lock (gate)
+                return login ?? (login = StartProgram());
+        }
+
+        // Apart from Start, so the stand-ins resolve before SystemVariables is compiled.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        static bool StartProgram()
+        {
+            // A fresh install: the test run's own data and repository folders, emptied first.
+            IPSxCore.SystemVariables.AppRootDir = "VelvaNia File tests";
+            foreach (var data in new[] { IPSxCore.SystemVariables.GetDataDir(), IPSxCore.SystemVariables.AppSettingsDir })
+                if (Directory.Exists(data))
+                    Directory.Delete(data, true);
+            IPSxCore.SystemVariables.Load();
+            SydaDor.Manager.Install();
+            SydaDor.ManagedProjectServiceFacade.AllowAutoLogon = true;
+            var signedIn = NorbeTo.LoginDialog.Login() == true;
+            SydaDor.Manager.CheckIdrsDlls();
+            SydaDor.Manager.Start(true, SydaDor.Modules.All, false);
+            return signedIn;
+        }
     }
 }
