@@ -80,6 +80,30 @@ namespace Model.Tests
         }
 
         [Fact]
+        public void NewBatchesWithoutANamingRuleKeepTheirNames()
+        {
+            // OnCreate on a project without batch types (the Default template): Folder.Create, FinalizeCreation.
+            Project.Current = new Project((ProjectCollection)null, true);
+            try
+            {
+                var root = new RootFolder(".").Node;
+                var names = Enumerable.Range(0, 2).ToList().Select(i =>
+                {
+                    var node = Folder.Create(root, ItemType.Batch).Node;
+                    Project.Current.FinalizeCreation(node);
+                    root.Add(node);
+                    return node.Name;
+                });
+                Assert.Equal("Batch 1,Batch 2", string.Join(",", names.ToList()));
+            }
+            finally
+            {
+                Project.Current = null;
+                Core.Context = null;
+            }
+        }
+
+        [Fact]
         public void PerPageSeparationInSimplexGivesOnePagePerDocument()
         {
             var batch = NewBatch();
