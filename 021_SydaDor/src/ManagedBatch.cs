@@ -703,7 +703,8 @@ namespace SydaDor
                                     new SecurityIdentifier(WellKnownSidType.WorldSid, null);
                                 fSec.AddAccessRule(new FileSystemAccessRule(
                                                        everyone, FileSystemRights.FullControl, AccessControlType.Allow));
-                                File.SetAccessControl(path, fSec);
+                                // Windows ACLs only: Mono has none to set.
+                                try { File.SetAccessControl(path, fSec); } catch (PlatformNotSupportedException) { }
 
                                 // a caller may need the actual last modified (as the local file system records it for us)
                                 LastMod = File.GetLastWriteTimeUtc(path).ToFileTimeUtc ();

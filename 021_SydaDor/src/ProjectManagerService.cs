@@ -527,7 +527,8 @@ namespace SydaDor
                 FileSecurity security = new FileSecurity();
                 SecurityIdentifier everyone = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
                 security.AddAccessRule(new FileSystemAccessRule(everyone, FileSystemRights.FullControl, AccessControlType.Allow));
-                File.SetAccessControl(path, security);
+                // Windows ACLs only: Mono has none to set.
+                try { File.SetAccessControl(path, security); } catch (PlatformNotSupportedException) { }
             }
             finally
             {
