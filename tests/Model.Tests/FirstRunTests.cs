@@ -79,6 +79,56 @@ namespace Model.Tests
         }
 
         [Fact]
+        public void ManagedBatchIsCheckedInCheckedOutWithItsPagesAndDiscarded()
+        {
+            // The desktop's Create from the Default template, ExportToService, then LoadManagedProject and OnFinishLoading.
+            var template = Path.Combine(WpfStandins.Root, "009_IPSxRibbon", "Templates", "Default", "project.ipsx");
+            new Project((ProjectCollection)null, true) { FilePath = template }.Load(true);
+            var project = new Project(ProjectCollection.Instance, true);
+            project.LoadFrom(template);
+            project.DisplayName = "Managed";
+            project.FilePath = Path.Combine(SystemVariables.GetProjectDir(), "Managed", "project.ipsx");
+            project.Save(null, null, false);
+            var managed = ManagedProjectServiceFacade.ExportToService(project);
+            Assert.True(ManagedProjectServiceFacade.OpenProject(managed.Id, managed.Name));
+            try
+            {
+                var load = ManagedProjectServiceFacade.LoadProject();
+                load.RunSynchronously();
+                ManagedProjectServiceFacade.EndLoadProject();
+                Project.Current = load.Result;
+                Project.Current.Load(true);
+
+                // As the capture: a new batch (its managed batch is created) with two page images.
+                var batch = GlobalContext.Instance.NewBatch(null, null, true);
+                for (int i = 0; i < 2; i++)
+                {
+                    var file = Path.Combine(SystemVariables.GetDataDir(), "page" + i + ".png");
+                    using (var bitmap = new System.Drawing.Bitmap(20, 30))
+                        bitmap.Save(file);
+                    GlobalContext.Instance.NewImage(file, ImageType.None, false, i, null);
+                }
+
+                // DoCheckIn, DoCheckOut and DoDiscard.
+                IManagedProjectService service = ManagedProjectServiceFacade.LocalService;
+                service.BatchCheckIn(managed.Id, batch.Guid, batch.Node);
+                batch.Node.Remove();
+                Assert.True(service.TryLockBatch(service.GetManagedBatch(managed.Id, batch.Guid)));
+                service.BatchCheckOut(managed.Id, batch.Guid, Node.Master).RunSynchronously();
+                var node = Node.Master.Find(batch.Guid);
+                Assert.Equal(2, node.Descendants().Count(n => n.Type == ItemType.Page));
+                service.DiscardBatch(managed.Id, batch.Guid, node);
+                node.Remove();
+                Assert.Equal(ActivityStatus.Discarded, service.GetManagedBatch(managed.Id, batch.Guid).CurrentActivityStatus);
+                Assert.True(service.CanLockBatch(batch.Guid));
+            }
+            finally
+            {
+                ManagedProjectServiceFacade.CloseProject();
+            }
+        }
+
+        [Fact]
         public void RepositoryTreeHoldsOneDashboard()
         {
             var dashboard = Configuration.Dashboard;
