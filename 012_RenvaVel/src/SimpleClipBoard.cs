@@ -111,7 +111,7 @@ namespace RenvaVel
             return null;
         }
 
-        /// <summary>Whether the list takes the item: its element type (from the collection's generic base) fits.</summary>
+        /// <summary>Whether the list takes the item: its element type (from the collection's generic base) fits; a list of mere objects (a node's own parts) takes none.</summary>
         private static bool Holds(System.Collections.IList children, IHierarchicalData item)
         {
             if (children == null)
@@ -119,9 +119,9 @@ namespace RenvaVel
             for (var type = children.GetType(); type != null; type = type.BaseType)
             {
                 if (type.IsGenericType)
-                    return type.GetGenericArguments()[0].IsInstanceOfType(item);
+                    return type.GetGenericArguments()[0] != typeof(object) && type.GetGenericArguments()[0].IsInstanceOfType(item);
             }
-            return true;
+            return false;
         }
     }
 }

@@ -137,5 +137,22 @@ namespace Model.Tests
                 Assert.Contains("compressionLevel=", text.ToString());
             }
         }
+
+        /// <summary>As the tree's Copy, Paste and Delete do with a document type selected: the copy goes beside it.</summary>
+        [Fact]
+        public void DocumentTypeCopiedPastedAndDeleted()
+        {
+            var project = CreateFromTemplate("P3");
+            Project.Current = project;
+            var document = IPSxDesigner.DesignerHelper.Add(project.Documents);
+            var clipboard = RenvaVel.SimpleClipBoard.Instance;
+            clipboard.ClippedItem = document;
+            clipboard.Copy(null, null);
+            clipboard.Paste(null, null);
+
+            Assert.Equal(2, project.Documents.Count);
+            new RemoveHierarchicalChange(project.Documents.Last());
+            Assert.Same(document, project.Documents.Single());
+        }
     }
 }
