@@ -531,8 +531,10 @@ namespace SydaDor
                 return;
             switch (node.Item.Type)
             {
-                // Folder.Create has advanced the counters already: the name reads the new count.
+                // The batch counter is incremented before it is read, so the generated name
+                // reflects the new count.
                 case ItemType.Batch:
+                    IncrementCounter(ItemType.Batch, indexingType.Name);
                     GetCounters(ItemType.Batch, ref variables);
                     // Fixed names are kept; otherwise the generated name is applied and also
                     // stored as Batch.Name for later expressions.
@@ -548,6 +550,7 @@ namespace SydaDor
                         ManagedProjectServiceFacade.UpdateManagedProjectBatch(node, setIsCreating.Invoke);
                     break;
                 case ItemType.Document:
+                    IncrementCounter(ItemType.Document, indexingType.Name);
                     break;
             }
             Log.Stop(timer);

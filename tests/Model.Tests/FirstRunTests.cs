@@ -99,8 +99,14 @@ namespace Model.Tests
                 Project.Current = load.Result;
                 Project.Current.Load(true);
 
-                // As the capture: a new batch (its managed batch is created) with two page images.
+                // The desktop's OnCreate (Folder.Create, then FinalizeCreation) and the capture's
+                // new batch (its managed batch is created) each advance the batch counter once.
+                var counter = Project.Current.BatchCounterValue;
+                var variables = new VariableCollection(GlobalContext.Instance.Variables);
+                Project.Current.FinalizeCreation(Folder.Create(Node.Master, ItemType.Batch, ref variables).Node);
                 var batch = GlobalContext.Instance.NewBatch(null, null, true);
+                Assert.Equal(counter + 2, Project.Current.BatchCounterValue);
+                // As the capture: two page images.
                 for (int i = 0; i < 2; i++)
                 {
                     var file = Path.Combine(SystemVariables.GetDataDir(), "page" + i + ".png");

@@ -47,7 +47,8 @@ namespace IPSxCore
 
         /// <summary>
         /// A new folder, batch or document named by the project's naming rule for the type (the
-        /// counters are advanced); without a rule, a free name under <paramref name="parent"/>.
+        /// counters read as the creation will advance them; FinalizeCreation or the run advances
+        /// them); without a rule, a free name under <paramref name="parent"/>.
         /// The folder is not added to the parent.
         /// </summary>
         public static Folder Create(Node parent, ItemType type, bool stealth = false)
@@ -75,8 +76,6 @@ namespace IPSxCore
             }
             if (string.IsNullOrEmpty(name))
                 folder.Name = parent != null ? parent.GetUniqueName(TypeNames[(int)type]) : TypeNames[(int)type];
-            if (!stealth)
-                Core.Context?.IncrementCounter(type, folder.Kind);
             return folder;
         }
 

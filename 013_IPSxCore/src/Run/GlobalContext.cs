@@ -463,6 +463,10 @@ namespace IPSxCore
             var batch = (Batch)Folder.Create(parent, ItemType.Batch, ref variables, parent.Stealth);
             if (kind != null)
                 batch.SetKind(kind);
+            // The run's batches advance the counters that their name read (the desktop's
+            // FinalizeCreation does it for those it creates).
+            if (!batch.Node.Stealth)
+                Core.Context?.IncrementCounter(ItemType.Batch, batch.Kind);
             if (!string.IsNullOrEmpty(name))
                 batch.Node.Rename(name, true, true);
             else if (rename && Core.Context != null)
@@ -497,6 +501,8 @@ namespace IPSxCore
             var document = (Document)Folder.Create(Batch.Node, ItemType.Document, ref variables, Batch.Node.Stealth);
             if (kind != null)
                 document.SetKind(kind);
+            if (!document.Node.Stealth)
+                Core.Context?.IncrementCounter(ItemType.Document, document.Kind);
             if (rename && Core.Context != null)
             {
                 var text = Core.Context.GetName(ItemType.Document, Variables, document.Kind);
