@@ -59,27 +59,7 @@ namespace Model.Tests
         }
 
         [Fact]
-        public void PublishedProjectIsListed()
-        {
-            // As the desktop's Create from a template; the template has a culture, which saving needs.
-            var template = Path.Combine(SystemVariables.GetDataDir(), "Templates", "Cultured", "project.ipsx");
-            Directory.CreateDirectory(Path.GetDirectoryName(template));
-            File.WriteAllText(template, "<Project safe=\"true\" version=\"7\" culture=\"en-US\" />");
-            new Project((ProjectCollection)null, true) { FilePath = template }.Load(true);
-            var project = new Project(ProjectCollection.Instance, true);
-            project.LoadFrom(template);
-            project.DisplayName = "First";
-            project.FilePath = Path.Combine(SystemVariables.GetProjectDir(), "First", "project.ipsx");
-            project.Save(null, null, false);
-
-            var managed = ManagedProjectServiceFacade.ExportToService(project);
-
-            Assert.Contains(ManagedProjectServiceFacade.LocalService.GetManagedProjectTable(), p => p.Id == managed.Id);
-            Assert.Contains(managed.Activities, managed.Children.Cast<object>());
-        }
-
-        [Fact]
-        public void ManagedBatchIsCheckedInCheckedOutWithItsPagesAndDiscarded()
+        public void PublishedProjectIsListedAndItsBatchCheckedInCheckedOutAndDiscarded()
         {
             // The desktop's Create from the Default template, ExportToService, then LoadManagedProject and OnFinishLoading.
             var template = Path.Combine(WpfStandins.Root, "009_IPSxRibbon", "Templates", "Default", "project.ipsx");
@@ -90,6 +70,8 @@ namespace Model.Tests
             project.FilePath = Path.Combine(SystemVariables.GetProjectDir(), "Managed", "project.ipsx");
             project.Save(null, null, false);
             var managed = ManagedProjectServiceFacade.ExportToService(project);
+            Assert.Contains(ManagedProjectServiceFacade.LocalService.GetManagedProjectTable(), p => p.Id == managed.Id);
+            Assert.Contains(managed.Activities, managed.Children.Cast<object>());
             Assert.True(ManagedProjectServiceFacade.OpenProject(managed.Id, managed.Name));
             try
             {
