@@ -163,10 +163,9 @@ namespace BelviLin
           foreach (var col in Headers)
           {
             // Values are mapped by header name against the file's header line, so the column order
-            // can differ from the file. Config columns missing from the file are skipped, which
-            // makes that row shorter.
+            // can differ from the file. Config columns missing from the file take their default.
             int index = row.IndexOf(col.Name);
-            if (index >= 0) inrow.Add(new DataValue(values[index]));
+            inrow.Add(new DataValue(index >= 0 ? values[index] : col.DefaultValue));
           }
           Rows.Add(inrow);
           // A new list is needed because ReadRow fills the list passed in.

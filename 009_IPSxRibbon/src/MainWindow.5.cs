@@ -293,11 +293,11 @@ namespace IPSxRibbon {
         return;
       }
       var node = SelectedItem;
-      // A sheet selection is reordered within its parent, which must be a folder.
+      // A sheet selection is reordered within its parent, which must be a document.
       if (node.Type == ItemType.Sheet) {
         node = SelectedItem.Parent;
       }
-      if (node == null || node.Type != ItemType.Folder) {
+      if (node == null || node.Type != ItemType.Document) {
         return;
       }
       int pageCount = node.GetPageCount();

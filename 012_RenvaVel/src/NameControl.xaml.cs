@@ -44,7 +44,12 @@ namespace RenvaVel
         public void ForceSave()
         {
             if (_object != null && !HasError && _object.DisplayName != txtName.Text)
+            {
+                // A field is found, and its variable made, by its Name.
+                if (_object is FieldDescriptor field)
+                    field.Name = txtName.Text;
                 _object.DisplayName = txtName.Text;
+            }
         }
 
         private void OnTextChanged(object sender, TextChangedEventArgs e)

@@ -265,9 +265,11 @@ namespace IPSxCore {
 
 		/// <summary>
 		/// If the node has a different parent, it is inserted into the target parent; otherwise it
-		/// is only moved within its current parent. A negative index leaves the node in place.
+		/// is only moved within its current parent. A negative index leaves the node in place; no
+		/// parent (a node added by the change) takes it out.
 		/// </summary>
 		private void Set(Node parent, int index) {
+			if (parent == null) { Node.Remove(); return; }
 			if (parent != null) {
 				var currentParent = Node.RealParent;
 				if (parent != currentParent) {

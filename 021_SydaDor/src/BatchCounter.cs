@@ -31,7 +31,7 @@ namespace SydaDor
         /// </summary>
         public void Append(BatchCounter other)
         {
-            foreach (var batchStatusEntry in (BatchStatus[])Enum.GetValues(typeof(BatchStatus)))
+            foreach (var batchStatusEntry in ((BatchStatus[])Enum.GetValues(typeof(BatchStatus))).Distinct())
                 this[batchStatusEntry] += other[batchStatusEntry];
         }
 

@@ -44,7 +44,8 @@ namespace SydaDor
         Processed,
         Error,
         Warning,
-        Done,
+        // The service counts a finished batch as Done, the dashboard shows it as Processed.
+        Done = Processed,
     }
 
 

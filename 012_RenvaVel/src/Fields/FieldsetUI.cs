@@ -119,11 +119,14 @@ namespace RenvaVel.Fields
             var type = FieldsSource?.IndexingType;
             if (type == null)
                 return;
-            var descriptor = new FieldDescriptor("Field");
+            // Among the type's fields while the dialog runs, so its name check sees the others.
+            var descriptor = new FieldDescriptor("Field", type.Fields);
             if (FieldDialog.Edit(descriptor, true) != true)
+            {
+                type.Fields.Remove(descriptor);
                 return;
+            }
             // The item makes its fields again when its type's descriptors change (shown node).
-            type.Fields.Add(descriptor);
             Create();
         }
 

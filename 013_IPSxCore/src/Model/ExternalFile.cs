@@ -152,6 +152,18 @@ namespace IPSxCore
         public virtual string GetDefaultExtension() => link.Extension;
 
         /// <summary>
+        /// A copy of the item with its own copy of the file (a custom link names the same file).
+        /// </summary>
+        public override object Clone()
+        {
+            var copy = (ExternalFile)base.Clone();
+            var path = PathOnDisk;
+            if (!IsCustomLink && File.Exists(path))
+                FileIO.CopyFile(path, copy.PathOnDisk, CopyFlags.Update);
+            return copy;
+        }
+
+        /// <summary>
         /// Reads the content from the file; false when there is none.
         /// </summary>
         public virtual bool LoadExternal() => HasPath && File.Exists(Link);
