@@ -90,7 +90,7 @@ namespace IPSxCore
                 throw new UserException(Babl.GetString("InvalidFileFormat"));
 
             // Copy the image to inner folder
-            string to = $@"{SystemVariables.SamplesDirectory}\{Guid.NewGuid()}{Path.GetExtension(path)}";
+            string to = Path.Combine(SystemVariables.SamplesDirectory, $"{Guid.NewGuid()}{Path.GetExtension(path)}");
             // File.Copy throws if the target exists or the source cannot be read, and no
             // ImageDefinition is created in that case.
             File.Copy(path, to);

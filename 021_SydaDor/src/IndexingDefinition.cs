@@ -71,16 +71,8 @@ namespace SydaDor
             set { _operations = value; OnPropertyChanged("Operations"); }
         }
 
-        /// <summary>The images the designer shows for this definition: its own samples, else the project's.</summary>
-        public ImageDefinitionCollection CurrentImages
-        {
-            get
-            {
-                if (Images != null && Images.Count > 0)
-                    return Images;
-                return this.GetProject()?.Images ?? Images;
-            }
-        }
+        /// <summary>The samples of this definition (the designer shows and adds to them).</summary>
+        public ImageDefinitionCollection CurrentImages => Images;
 
         public ImageDefinition CurrentImage
         {
