@@ -1,6 +1,6 @@
 // Stand-in for the outside OCR/imaging SDK "IDRSNET": the file readers and writers behind CImage
-// (LibTiff.NET for TIFF, System.Drawing for JPEG/PNG/BMP/GIF, PDFsharp for a PDF's page count and
-// page sizes).
+// (LibTiff.NET for TIFF, System.Drawing for JPEG/PNG/BMP/GIF, PDFsharp for a PDF's page count,
+// poppler's pdftoppm for its pages).
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -46,29 +46,26 @@ namespace IDRSNET
         }
 
         /// <summary>
-        /// Loads page (from 0) as a blank white colour image of the page's size (as shown, after its
-        /// rotation) at 200 dpi: there is no renderer here to draw its content.
+        /// Loads page (from 0) as poppler's pdftoppm renders it (as shown, after its rotation,
+        /// annotations drawn or hidden) in colour at 200 dpi.
         /// </summary>
-        internal static void Load(CImage image, string path, uint page, string password)
+        internal static void Load(CImage image, string path, uint page, string password, bool annotations)
         {
-            double width, height;
+            var png = Path.GetTempFileName();
             try
             {
-                using (var doc = string.IsNullOrEmpty(password)
-                    ? PdfSharp.Pdf.IO.PdfReader.Open(path, PdfSharp.Pdf.IO.PdfDocumentOpenMode.ReadOnly)
-                    : PdfSharp.Pdf.IO.PdfReader.Open(path, password, PdfSharp.Pdf.IO.PdfDocumentOpenMode.ReadOnly))
-                {
-                    var p = doc.Pages[(int)page];
-                    var turned = p.Rotate % 180 != 0;
-                    width = turned ? p.Height.Point : p.Width.Point;
-                    height = turned ? p.Width.Point : p.Height.Point;
-                }
+                string error;
+                if (Tool.Run("pdftoppm", string.Format("-f {0} -l {0} -r 200 -png -singlefile{1}{2} \"{3}\" \"{4}\"", page + 1,
+                    annotations ? "" : " -hide-annotations", string.IsNullOrEmpty(password) ? "" : " -upw \"" + password + "\"", path, png), out error) == null)
+                    throw new CIDRSException(0x201, "Cannot open page " + page + " of PDF " + path + ": " + error);
+                DrawingFile.Load(image, png + ".png", 0);
+                image.Resolution = 200;
             }
-            catch (Exception e)
+            finally
             {
-                throw new CIDRSException(0x201, "Cannot open page " + page + " of PDF " + path + ": " + e.Message, null, 0, e);
+                File.Delete(png);
+                File.Delete(png + ".png");
             }
-            image.Create((uint)Math.Max(1, Math.Round(width * 200 / 72)), (uint)Math.Max(1, Math.Round(height * 200 / 72)), ColorMode.Color_24, 200);
         }
     }
 
@@ -380,6 +377,11 @@ namespace IDRSNET
                         parameters.Param[0] = new EncoderParameter(Encoder.Quality, (long)Math.Max(1, Math.Min(100, jpegQuality)));
                         bitmap.Save(stream, codec, parameters);
                     }
+                    // Mono's encoder leaves the JFIF density at 1:1 without unit: the resolution goes there.
+                    var head = new byte[13];
+                    stream.Position = 0;
+                    if (image.Resolution > 0 && stream.Read(head, 0, 13) == 13 && head[6] == 'J' && head[7] == 'F' && head[8] == 'I' && head[9] == 'F')
+                        stream.Write(new byte[] { 1, (byte)(image.Resolution >> 8), (byte)image.Resolution, (byte)(image.Resolution >> 8), (byte)image.Resolution }, 0, 5);
                 }
                 else
                     bitmap.Save(stream, format == ImageFormat.Png ? System.Drawing.Imaging.ImageFormat.Png : System.Drawing.Imaging.ImageFormat.Bmp);

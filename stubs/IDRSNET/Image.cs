@@ -3,8 +3,7 @@
 // 1 bpp rows padded to 4 bytes with a set bit meaning black, 8 bpp grey rows of Width bytes,
 // 24 bpp rows of 3 * Width bytes in R, G, B order. Files are read and written with
 // BitMiracle.LibTiff.NET (TIFF, all compressions, multipage) and System.Drawing (JPEG, PNG, BMP,
-// GIF). PDF pages are not rendered (there is no PDF renderer here): each loads as a blank white
-// page of its size at 200 dpi.
+// GIF). PDF pages are rendered by poppler's pdftoppm at 200 dpi.
 using System;
 using System.IO;
 
@@ -181,22 +180,22 @@ namespace IDRSNET
 
         public void Load(string path, uint page)
         {
-            Load(path, page, null);
+            Load(path, page, null, true);
         }
 
-        private void Load(string path, uint page, string password)
+        private void Load(string path, uint page, string password, bool annotations)
         {
             if (!File.Exists(path))
                 throw new CIDRSException(2, "File not found: " + path);
             var kind = ImageFile.Detect(path);
-            if (kind == ImageFile.Kind.Pdf) PdfFile.Load(this, path, page, password);
+            if (kind == ImageFile.Kind.Pdf) PdfFile.Load(this, path, page, password, annotations);
             else if (kind == ImageFile.Kind.Tiff) TiffFile.Load(this, path, page);
             else DrawingFile.Load(this, path, page);
         }
 
         public void Load(string path, CImageLoadOptionsPdf options)
         {
-            Load(path, options == null ? 0 : options.PageIndex, options?.OpenPassword);
+            Load(path, options == null ? 0 : options.PageIndex, options?.OpenPassword, options == null || options.RenderAnnotations);
         }
 
         public void Save(string path, FileFormat format, CImageOptions options = null)

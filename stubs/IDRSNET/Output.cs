@@ -1,7 +1,7 @@
 // Stand-in for the outside OCR/imaging SDK "IDRSNET": document output (PDF, XPS, RTF, DOCX)
-// parameters as plain data, and the document writer. With no recognized text here, the writer
-// puts each page image on a page of its own: PDF with PDFsharp, DOCX with DocumentFormat.OpenXml,
-// RTF as text; XPS (a WPF format) is refused.
+// parameters as plain data, and the document writer. The writer puts each page image on a page of
+// its own: PDF with PDFsharp (with the recognised words as invisible text), XPS with
+// System.IO.Packaging, DOCX with DocumentFormat.OpenXml, RTF as text.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -299,6 +299,8 @@ namespace IDRSNET
         {
             if (parameters is CPdfOutputParameters)
                 PdfOutput.Write(path, (CPdfOutputParameters)parameters, pages);
+            else if (parameters is CXpsOutputParameters)
+                XpsOutput.Write(path, pages);
             else if (parameters is CRtfOutputParameters)
                 WordOutput.WriteRtf(path, pages);
             else if (parameters is CDocxOutputParameters)

@@ -1,6 +1,6 @@
 // Stand-in for the outside OCR/imaging SDK "IDRSNET": recognition contexts and parameters, page
-// recognition and barcodes. There is no text recognition engine here, so recognition finds no
-// text; barcodes on the page are read with ZXing.Net.
+// recognition and barcodes. Text is recognised by Debian's tesseract (Tesseract.cs); barcodes on
+// the page are read with ZXing.Net.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -68,8 +68,9 @@ namespace IDRSNET
     }
 
     /// <summary>
-    /// Analyses a page: the text zones stay empty (no text engine); the barcodes of the page image
-    /// are read with ZXing.Net into PageContent.Metadata.Barcodes.
+    /// Analyses a page: its text (the whole page, or the zones of zonal parameters, in the
+    /// languages of their contexts) is read by tesseract into text zones of one section; the
+    /// barcodes of the page image are read with ZXing.Net into PageContent.Metadata.Barcodes.
     /// </summary>
     public class CPageRecognition : CTextRecognition
     {
@@ -82,6 +83,14 @@ namespace IDRSNET
             var image = page.SourceImage ?? page.WorkImage;
             if (image == null || image.IsEmpty) return;
             page.PageContent.Metadata.Barcodes.AddRange(CBarcode.Read(image, null));
+            var section = new CPageSection();
+            var zonal = OcrParams as COcrZonalParams;
+            if (zonal != null)
+                foreach (var setting in zonal.ZonalSettings)
+                    Tesseract.Read(page.WorkImage, setting.Zone, setting.Context, section);
+            else
+                Tesseract.Read(page.WorkImage, null, (OcrParams as COcrPageParams)?.Context, section);
+            page.PageContent.Sections.Add(section);
         }
     }
 

@@ -40,12 +40,13 @@ namespace Model.Tests
                 if (!File.Exists(Path.Combine(target, "PresentationFramework.dll")))
                 {
                     // A copy of make.sh and gen.cs whose value factories (Color.FromRgb, which a
-                    // User's fields call) give the default value instead of throwing.
+                    // User's fields call) give the default value instead of throwing, and whose
+                    // Int32Collection is a list (WpfValues).
                     var shared = Path.Combine(Root, "..", "shared", "wpf-standins");
                     var gen = Path.Combine(target, "gen");
                     Directory.CreateDirectory(gen);
                     File.Copy(Path.Combine(shared, "make.sh"), Path.Combine(gen, "make.sh"), true);
-                    File.WriteAllText(Path.Combine(gen, "gen.cs"), File.ReadAllText(Path.Combine(shared, "gen.cs")).Replace(
+                    File.WriteAllText(Path.Combine(gen, "gen.cs"), WpfValues.Patch(File.ReadAllText(Path.Combine(shared, "gen.cs"))).Replace(
                         "            else if (!md.IsAbstract)\n",
                         "            else if (!md.IsAbstract && i.VT && !mr.HasThis && !isCtor && md.ReturnType.FullName == td.FullName)\n" +
                         "            { var v = new VariableDefinition(td); md.Body.Variables.Add(v); md.Body.InitLocals = true;\n" +

@@ -18,7 +18,7 @@ namespace Programs.Tests
         public void Dispose() => Directory.Delete(_dir, true);
 
         // /c:print writes each page through Process (load page i, save it as JPEG); the imaging
-        // stand-in gives each page as a blank image of its size at 200 dpi. Process is called
+        // stand-in renders each page (here blank) at its size at 200 dpi. Process is called
         // directly: the converter's constructor reads the WPF-bound settings Mono cannot load.
         [Fact]
         public void PrintWritesEachPageAsAnImageOfItsSize()
