@@ -13,6 +13,8 @@ namespace IPSxRibbon
         }
 
         public override Settings CreateSettings() => new InputScanSettings(this);
+
+        public override System.Windows.Controls.Control CreateUserInterface(Settings settings, object parameter = null) => new ScannerSettingsControl((InputScanSettings)settings);
     }
 
     /// <summary>The ISIS scanner plug-in (DraneTia.Input.ScanIsis), as the TWAIN one.</summary>

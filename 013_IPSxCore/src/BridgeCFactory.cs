@@ -362,6 +362,9 @@ namespace IPSxCore
 
 		public override void Write (XmlWriter xml)
 		{
+			// The options ReadLocal reads back, as attributes of the Plugin element.
+			WriteLocal (xml);
+
 			BridgeCFactory bridge = (BridgeCFactory)Factory;
 
 			if (bridge.PluginSaveSettings == null)

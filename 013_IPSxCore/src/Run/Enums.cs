@@ -37,16 +37,17 @@ namespace IPSxCore
     }
 
     /// <summary>
-    /// Error state reported by a scanner plug-in.
+    /// Error state reported by a scanner plug-in: the plug-in's codes, which index ScannerException's
+    /// messages (the codes without a member here, e.g. 5 "Time out", are reported as they come).
     /// </summary>
     public enum ScannerError
     {
         None,
-        Unknown,
-        NotInitialized,
-        NotConnected,
-        ConnectionLost,
-        UserCancel
+        Unknown = 2,
+        NotInitialized = 9,
+        NotConnected = 12,
+        ConnectionLost = 27,
+        UserCancel = 1
     }
 
     /// <summary>
