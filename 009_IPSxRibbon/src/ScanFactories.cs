@@ -14,7 +14,10 @@ namespace IPSxRibbon
 
         public override Settings CreateSettings() => new InputScanSettings(this);
 
-        public override System.Windows.Controls.Control CreateUserInterface(Settings settings, object parameter = null) => new ScannerSettingsControl((InputScanSettings)settings);
+        // The wizard's scanner page (ScannerOptionsMiniControl) takes the panel as a wizard page.
+        public override System.Windows.Controls.Control CreateUserInterface(Settings settings, object parameter = null) => "ScannerOptionsMiniControl".Equals(parameter)
+            ? new RenvaVel.WizardPageControl { Content = new ScannerSettingsControl((InputScanSettings)settings) }
+            : new ScannerSettingsControl((InputScanSettings)settings);
     }
 
     /// <summary>The ISIS scanner plug-in (DraneTia.Input.ScanIsis), as the TWAIN one.</summary>
