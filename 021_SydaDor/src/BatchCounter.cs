@@ -18,6 +18,11 @@ namespace SydaDor
         }
 
         /// <summary>
+        /// Sets the count: the data-contract reader adds each status the constructor already holds.
+        /// </summary>
+        public new void Add(BatchStatus key, int value) => this[key] = value;
+
+        /// <summary>
         /// Copy indexes every status in other, so other must hold all keys or a
         /// KeyNotFoundException follows.
         /// </summary>

@@ -5,6 +5,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Windows.Media;
 
 namespace IPSxCore
@@ -47,7 +48,9 @@ namespace IPSxCore
 
     /// <summary>
     /// Leaf or node of the project tree without children of its own unless a subclass gives some.
+    /// A data contract, so the repository's subclasses (all by reference) can be sent.
     /// </summary>
+    [DataContract(IsReference = true)]
     public abstract class HierarchicalData : IHierarchicalData
     {
         private IHierarchicalData _parent;
