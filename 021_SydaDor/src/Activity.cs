@@ -166,10 +166,11 @@ namespace SydaDor
         }
 
         /// <summary>
-        /// The batches of the owning managed project that are at this activity.
+        /// The batches of the owning managed project that the current user holds (checked out to
+        /// them), whichever activity they have reached: the desktop checks in and discards those.
         /// </summary>
         public IEnumerable<ManagedBatch> ManagedBatches =>
-            (Parent?.Parent as ManagedProject)?.Batches.Where(b => b.CurrentActivity?.Id == Id) ?? Enumerable.Empty<ManagedBatch>();
+            (Parent?.Parent as ManagedProject)?.Batches.Where(b => b.Owner != null && b.Owner.Id == ProjectManager.CurrentUser?.Id) ?? Enumerable.Empty<ManagedBatch>();
 
         public bool IsAuthorizedFor(User user)
         {

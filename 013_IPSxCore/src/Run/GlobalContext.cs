@@ -379,11 +379,13 @@ namespace IPSxCore
                 Variables["Document.Name"] = Document.Name;
                 Variables["Document.Type"] = Document.Kind;
                 Variables["Document.GUID"] = Document.Guid;
+                Variables["Document.IsExported"] = Document.Node.IsExported;
             }
             if (Batch != null)
             {
                 Variables["Batch.Name"] = Batch.Name;
                 Variables["Batch.Type"] = Batch.Kind;
+                Variables["Batch.IsExported"] = Batch.Node.IsExported;
             }
             Variables["Document.Count"] = DocumentCount;
         }
@@ -547,6 +549,10 @@ namespace IPSxCore
                     _firstPageOfDocument = newPage;
                 PageIndex++;
                 PageCount++;
+                // The capture's summary counts its pages (OnFinishScanning processes when it has some).
+                Summary?.AddScannedPage();
+                if (Summary != null)
+                    Summary.PageCount++;
                 Variables["Page.Index"] = PageIndex;
             }
             Image image;
@@ -576,6 +582,7 @@ namespace IPSxCore
             Deleted = false;
             ImageIndex++;
             ImageCount++;
+            Summary?.AddScannedImage();
             Variables["Image.Index"] = ImageIndex;
             return image;
         }
@@ -608,6 +615,7 @@ namespace IPSxCore
             {
                 Page = page;
                 PageIndex++;
+                Summary?.AddProcessedPage();
             }
             var folder = image.Node.GetFolder();
             if (folder != null && folder.Type != ItemType.Batch && folder != Document)
@@ -641,6 +649,8 @@ namespace IPSxCore
             _outputImages.Add(path);
             Variables["OutImagePath"] = path;
             Summary?.AddFile(path, Image?.Guid.ToString());
+            Summary?.AddSavedPage();
+            SetExported();
         }
 
         public void AddOutputDocument(string path)
@@ -649,6 +659,19 @@ namespace IPSxCore
             if (Document != null)
                 Document.OutputPath = path;
             Summary?.AddFile(path, Document?.Guid.ToString());
+            SetExported();
+        }
+
+        /// <summary>
+        /// What the export writes marks its document and batch exported (a failed destination and
+        /// ResetExport clear the flags); "Document.IsExported" and "Batch.IsExported" read them.
+        /// </summary>
+        private void SetExported()
+        {
+            if (Document != null)
+                Variables["Document.IsExported"] = Document.Node.IsExported = true;
+            if (Batch != null)
+                Variables["Batch.IsExported"] = Batch.Node.IsExported = true;
         }
 
         public IEnumerable<string> OutputDocuments => _outputDocuments;
