@@ -927,7 +927,8 @@ namespace IPSxCore
         /// <summary>
         /// Writes the image to filepath either through ImageData (the slow path) or through the
         /// iDRS writer (the fast path). A format of -1 is inferred from the extension; unknown
-        /// extensions keep -1 and then fall through to the JPEG or TIFF branch below by bit depth.
+        /// extensions keep -1 and then fall through to the JPEG or TIFF branch below by bit depth
+        /// (a .tif name always to TIFF).
         /// </summary>
         protected bool SaveExternal(string filepath, int format, uint param, uint quality, long resolutionX, long resolutionY, bool fast = true)
         {
@@ -989,15 +990,17 @@ namespace IPSxCore
                 io.PngSaveOptions = new CImageSaveOptionsPng() { CompressionLevel = CompressionLevel.Best };
                 idFormat = ImageFormat.Png;
             }
-            else if (format == JpegFormat || bpp > 1)
+            else if (format == JpegFormat || bpp > 1 && extension != ".tif" && extension != ".tiff")
             {
                 io.JpegSaveOptions = new CImageSaveOptionsJpeg() { CompressionQuality = ((byte)quality).ToCompressionQuality() };
                 idFormat = ImageFormat.Jpeg;
             }
             else
             {
-                // Bitonal TIFF output uses Fax4 compression and colour output uses LZW.
-                io.TiffSaveOptions = new CImageSaveOptionsTiff(false) { ColorCompression = TiffCompression.Lzw, BitonalCompression = TiffCompression.Fax4 };
+                // The compression the caller chose (param) for the page's depth; without one,
+                // bitonal pages use Fax4 and colour pages LZW.
+                var chosen = (TiffCompression)param;
+                io.TiffSaveOptions = new CImageSaveOptionsTiff(false) { ColorCompression = param != 0 ? chosen : TiffCompression.Lzw, BitonalCompression = param != 0 ? chosen : TiffCompression.Fax4, JpegQuality = ((byte)quality).ToCompressionQuality() };
                 idFormat = ImageFormat.Tiff;
             }
 

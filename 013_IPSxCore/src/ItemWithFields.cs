@@ -182,7 +182,7 @@ namespace IPSxCore
                     SetKind(IndexingTypeCollection.DefaultDocumentType);
             }
             else
-                SetKind(IndexingTypeCollection.Get(name, Type));
+                SetKind(IndexingTypeCollection.Get(name, Type) ?? throw new UserException("Unknown type " + name));
         }
 
         protected void OnFieldsDefinitionChanged(object sender, NotifyCollectionChangedEventArgs e)

@@ -979,6 +979,11 @@ namespace IPSxCore
                         xml.Read();
                         this.UnrecognizedCharacter = xml.Value;
                         }
+                    else if (name.Equals("recognitionEnvironment", StringComparison.InvariantCultureIgnoreCase))
+                        {
+                        // Write keeps it in an element; ReadString leaves the reader on its end.
+                        this.RecognitionEnvironment = xml.ReadString();
+                        }
                     else
                         {
                         // For any other element the reader moves onto its attributes, which are

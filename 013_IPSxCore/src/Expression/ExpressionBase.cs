@@ -561,6 +561,19 @@ namespace IPSxCore.Expression
                             Expect(")");
                             return inner;
                         }
+                        // The function form of the conditional: ?(condition, then, else).
+                        if (Is("?"))
+                        {
+                            _position++;
+                            Expect("(");
+                            var condition = ParseTernary();
+                            Expect(",");
+                            var whenTrue = ParseTernary();
+                            Expect(",");
+                            var whenFalse = ParseTernary();
+                            Expect(")");
+                            return new Node(Operators.Ternary, condition, whenTrue, whenFalse);
+                        }
                         throw new FormatException(token.Kind == TokenKind.End ? "Unexpected end of expression" : "Unexpected '" + token.Text + "' at " + token.Start);
                 }
             }

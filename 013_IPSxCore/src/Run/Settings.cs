@@ -386,7 +386,8 @@ namespace IPSxCore
 
         /// <summary>
         /// Reads the settings from the Plugin element the reader is on: every attribute goes
-        /// through SetOption, a Condition element sets the condition.
+        /// through SetOption, a Condition element sets the condition, any other child element
+        /// goes through SetOption with its text.
         /// </summary>
         public virtual void Read(XmlReader xml)
         {
@@ -406,8 +407,13 @@ namespace IPSxCore
                     var depth = xml.Depth;
                     while (xml.Read() && xml.Depth > depth)
                     {
-                        if (xml.NodeType == XmlNodeType.Element && xml.Name.Equals("Condition", StringComparison.InvariantCultureIgnoreCase))
-                            Condition = new BooleanExpression(xml.ReadElementContentAsString());
+                        // ReadString leaves the reader on the element's end, so the next child is not skipped.
+                        if (xml.NodeType != XmlNodeType.Element || xml.Depth != depth + 1)
+                            continue;
+                        if (xml.Name.Equals("Condition", StringComparison.InvariantCultureIgnoreCase))
+                            Condition = new BooleanExpression(xml.ReadString());
+                        else
+                            SetOption(xml.Name, xml.ReadString());
                     }
                 }
                 EndReading();
