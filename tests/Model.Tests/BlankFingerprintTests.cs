@@ -24,11 +24,6 @@ namespace Model.Tests
             WpfStandins.Start();
             Core.Context = null;
             Directory.CreateDirectory(dir);
-            // The runner loads shadow copies of the assemblies; Mono looks for the native
-            // fingerprint stand-in beside IPSxCore's copy.
-            var copy = Path.Combine(Path.GetDirectoryName(typeof(XFingerPrint).Assembly.Location), "IPSxFingerprint.dll");
-            if (!File.Exists(copy))
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IPSxFingerprint.dll"), copy);
         }
 
         public void Dispose()

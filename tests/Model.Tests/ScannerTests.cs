@@ -23,10 +23,8 @@ namespace Model.Tests
         {
             // As the window's OnLoaded registers the plug-in found beside the programs (in bin/; not in
             // the tests' folder, where the start's PluginManager.LoadAll would load it before its
-            // kernel32 is there). Mono looks for [DllImport("kernel32")] beside the calling
-            // assembly, which xunit runs from a shadow copy.
+            // kernel32 is there).
             var bin = Path.Combine(WpfStandins.Root, "bin");
-            File.Copy(Path.Combine(bin, "libkernel32.so"), Path.Combine(Path.GetDirectoryName(typeof(BridgeCFactory).Assembly.Location), "libkernel32.so"), true);
             var twainPath = Path.Combine(bin, "DraneTia.Input.Scan" + SystemVariables.DllND);
             PluginManager.AddFactory(new IPSxRibbon.InputScanFactory(twainPath), twainPath, true);
             return true;

@@ -68,6 +68,13 @@ namespace Model.Tests
                     return name == "PresentationCore" || name == "PresentationFramework" ? Assembly.LoadFrom(Path.Combine(target, name + ".dll")) : null;
                 };
                 dir = target;
+                // Mono looks for a [DllImport] library beside the calling assembly, which xunit runs
+                // from a shadow copy: the native stand-ins that the build puts into bin/ go beside
+                // IPSxCore's copy before anything calls them (a failed look-up is kept).
+                var core = Path.GetDirectoryName(Assembly.Load("IPSxCore").Location);
+                foreach (var native in new[] { "IPSxFingerprint.dll", "IPSxImaging.dll", "libkernel32.so" })
+                    if (File.Exists(Path.Combine(Root, "bin", native)))
+                        File.Copy(Path.Combine(Root, "bin", native), Path.Combine(core, native), true);
             }
         }
 
