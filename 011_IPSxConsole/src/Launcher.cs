@@ -1202,6 +1202,8 @@ namespace IPSxConsole
 			PluginManager.LoadAll();
 			GlobalContext.AutoCreateBatch = true;
 			GlobalContext.AutoCreateDocument = false;
+			// The jobs start in a scan session of their own: Load clears its files, Capture stops it.
+			Node.NewScanningContext();
 		}
 
 		private Node getBatch()

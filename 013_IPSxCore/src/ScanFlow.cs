@@ -931,6 +931,8 @@ namespace IPSxCore
                 {
                     exception = e;
                 }
+                if (_context.IsRoot)
+                    _context.Global.End();
             }
 
             if (exception != null)

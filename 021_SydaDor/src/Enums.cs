@@ -32,8 +32,8 @@ namespace SydaDor
     [DataContract(Name = "ExecutionMode")]
     public enum ExecutionMode
     {
-        [EnumMember] Manual,
         [EnumMember] Auto,
+        [EnumMember] Manual,
     }
 
     /// <summary>The batch states the dashboard and the service count per project.</summary>

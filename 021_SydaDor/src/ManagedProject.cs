@@ -213,10 +213,10 @@ namespace SydaDor
             OnPropertyChanged("ModificationDateTime");
         }
 
-        /// <summary>Takes the modification date of project, so that its saved file counts as current.</summary>
+        /// <summary>Takes the modification date of project, so that its saved file counts as current; without one, now.</summary>
         public void Touch(Project project)
         {
-            ModificationDateTime = project.ModificationDateTime;
+            ModificationDateTime = project?.ModificationDateTime ?? DateTime.UtcNow;
             OnPropertyChanged("ModificationDateTime");
         }
 

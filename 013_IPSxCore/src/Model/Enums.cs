@@ -18,8 +18,8 @@ namespace IPSxCore
         Image,
         Layout,
         RecycleBin,
-        XFolder,
-        Application,
+        // 10 (XFolder) is the batch's other name below; its storage counter stays unused.
+        Application = 11,
         Project,
         Group,
         Table,
@@ -32,6 +32,7 @@ namespace IPSxCore
         Workspace = RootFolder,
         Docbook = Folder,
         Fileset = Batch,
+        XFolder = Batch,
         ImageContainer = Batch,
         Module = Document,
         SubBatch = Document,

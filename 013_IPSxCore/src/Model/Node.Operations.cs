@@ -86,7 +86,6 @@ namespace IPSxCore
             {
                 case ItemType.RootFolder:
                 case ItemType.Folder:
-                case ItemType.XFolder:
                     return child.Type == ItemType.Folder || child.Type == ItemType.Batch;
                 case ItemType.Batch:
                     return child.Type == ItemType.Document || child.Type == ItemType.Page || child.Type == ItemType.Divider;

@@ -458,20 +458,24 @@ namespace IPSxCore
             var parent = Output ?? Node.Master;
             if (parent.Type == ItemType.Batch || parent.Type == ItemType.Document)
                 parent = parent.RealParent ?? parent;
+            // The batch before ends here (the console's capture releases it, per-batch counters reset).
+            if (Batch != null)
+                SendEvent("closePreviousBatch", Batch);
             ClearBatchVariables();
             var variables = Variables;
             var batch = (Batch)Folder.Create(parent, ItemType.Batch, ref variables, parent.Stealth);
             if (kind != null)
                 batch.SetKind(kind);
-            // The run's batches advance the counters that their name read (the desktop's
-            // FinalizeCreation does it for those it creates).
+            // The run's batches advance the counters and are named with the count they took, as
+            // the desktop's FinalizeCreation does for those it creates.
             if (!batch.Node.Stealth)
                 Core.Context?.IncrementCounter(ItemType.Batch, batch.Kind);
+            Core.Context?.GetCounters(ItemType.Batch, ref variables);
             if (!string.IsNullOrEmpty(name))
                 batch.Node.Rename(name, true, true);
-            else if (rename && Core.Context != null)
+            else if (Core.Context != null)
             {
-                var text = Core.Context.GetName(ItemType.Batch, Variables, batch.Kind);
+                var text = Core.Context.GetName(ItemType.Batch, Variables, rename ? batch.Kind : null);
                 if (!string.IsNullOrEmpty(text))
                     batch.Node.Rename(text, true, true);
             }
@@ -503,9 +507,10 @@ namespace IPSxCore
                 document.SetKind(kind);
             if (!document.Node.Stealth)
                 Core.Context?.IncrementCounter(ItemType.Document, document.Kind);
-            if (rename && Core.Context != null)
+            Core.Context?.GetCounters(ItemType.Document, ref variables);
+            if (Core.Context != null)
             {
-                var text = Core.Context.GetName(ItemType.Document, Variables, document.Kind);
+                var text = Core.Context.GetName(ItemType.Document, Variables, rename ? document.Kind : null);
                 if (!string.IsNullOrEmpty(text))
                     document.Node.Rename(text, true, true);
             }
@@ -518,6 +523,19 @@ namespace IPSxCore
             Variables["Document.GUID"] = document.Guid;
             Variables["Document.Index"] = DocumentCount;
             return DocumentCount;
+        }
+
+        /// <summary>
+        /// The run ended: an export that did not fail (its failures reset IsExporting) has
+        /// exported what it read; the batch ends with the run (the console's capture releases it).
+        /// </summary>
+        public void End()
+        {
+            if (IsExporting)
+                foreach (var node in (Input ?? Output)?.Descendants() ?? Enumerable.Empty<Node>())
+                    node.IsExported = true;
+            if (Batch != null)
+                SendEvent("closeBatch", Batch);
         }
 
         /// <summary>
