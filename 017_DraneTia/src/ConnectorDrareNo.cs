@@ -113,6 +113,10 @@ namespace DraneTia
             /// before the next remote node is downloaded.
             /// </summary>
             private readonly List<string> _queue = new List<string>();
+            /// <summary>
+            /// The document Push last queued, so End does not send it a second time.
+            /// </summary>
+            private Folder _pushed;
 
             /// <summary>
             /// Empty names mean "nothing open", which is how Run decides whether an End signal must
@@ -459,7 +463,7 @@ namespace DraneTia
                 try
                 {
                     var document = GetCurrentDocument();
-                    if (document == null)
+                    if (document == null || document == _pushed)
                         return;
 
                     string path;
@@ -550,6 +554,7 @@ namespace DraneTia
                     // Push keeps only one file, replacing any earlier entries.
                     _parameters.Clear();
                     _parameters.Add(new Parameter(filename, path));
+                    _pushed = document;
                 }
                 catch (Exception ex)
                 {

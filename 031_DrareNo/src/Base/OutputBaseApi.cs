@@ -152,7 +152,9 @@ namespace DrareNo.Base
         {
             if (!_initialized)
             {
-                Config.Err(ErrorCode.InvalidConfiguration, "Not initialized", $"{Config.Title}: Initialize was not called or failed");
+                // The error Initialize recorded (the connector's own refusal), when there is one, stands.
+                if (Config.LastError.Level != ErrorLevel.Error)
+                    Config.Err(ErrorCode.InvalidConfiguration, "Not initialized", $"{Config.Title}: Initialize was not called or failed");
                 return false;
             }
             try
