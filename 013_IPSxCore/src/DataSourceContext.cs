@@ -36,5 +36,32 @@ namespace IPSxCore
             _providers.Clear();
             DataSources.Clear();
         }
+
+        /// <summary>
+        /// The values of the list registered as name, as its settings give them; null when no
+        /// settings giving values are registered under name.
+        /// </summary>
+        public IEnumerable<string> GetValues(string name)
+        {
+            return name != null && _providers.TryGetValue(name, out var provider) ? (provider as IDataSourceProvider)?.GetValuesProvider(name) : null;
+        }
+    }
+
+    /// <summary>Settings that give value lists (data sources) to index fields.</summary>
+    public interface IDataSourceProvider
+    {
+        /// <summary>Registers the lists it gives in DataSourceContext.</summary>
+        bool RegisterDataSources();
+
+        IDataSourceValuesProvider GetValuesProvider(string parameter);
+
+        /// <summary>The values of the list the parameter names.</summary>
+        object GetValues(string parameter);
+    }
+
+    /// <summary>The values of one list.</summary>
+    public interface IDataSourceValuesProvider : IEnumerable<string>
+    {
+        int Count { get; }
     }
 }

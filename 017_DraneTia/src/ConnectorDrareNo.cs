@@ -267,7 +267,12 @@ namespace DraneTia
                     // These targets address folders by id rather than by path.
                     if (settings.Target.Equals("drareno.box.dll", StringComparison.InvariantCultureIgnoreCase) ||
                         settings.Target.Equals("drareno.skydrive.dll", StringComparison.InvariantCultureIgnoreCase) ||
-                        settings.Target.Equals("drareno.googledocs.dll", StringComparison.InvariantCultureIgnoreCase))
+                        settings.Target.Equals("drareno.googledocs.dll", StringComparison.InvariantCultureIgnoreCase) ||
+                        settings.Target.Equals("drareno.cmis.dll", StringComparison.InvariantCultureIgnoreCase) ||
+                        settings.Target.Equals("drareno.mfiles.dll", StringComparison.InvariantCultureIgnoreCase) ||
+                        settings.Target.Equals("drareno.evernote.dll", StringComparison.InvariantCultureIgnoreCase) ||
+                        settings.Target.Equals("drareno.torrovan.dll", StringComparison.InvariantCultureIgnoreCase) ||
+                        settings.Target.Equals("drareno.lanvalio.dll", StringComparison.InvariantCultureIgnoreCase))
                         node = settings.FolderId;
                     _nodes = new List<DrareNo.Node>();
                     settings.Config.SetParameter("showFiles", "true");
@@ -355,8 +360,8 @@ namespace DraneTia
                                 if (!_tiffConverter.IsPageAllowed(count, page))
                                     continue;
                                 var temp2 = $"{temp}_tiff_page{page}.tif";
-                                // Each page file is created up front so its name is reserved and
-                                // _queue keeps page order before the converter fills it.
+                                // Each page name is checked up front (the probe leaves no file) and
+                                // _queue keeps page order before the converter writes it.
                                 if (!FileIO.TryWrite(temp2, CopyFlags.ReplaceExisting | CopyFlags.AccessShared, 5))
                                 {
                                     throw new FormatException(Babl.GetString("CannotGenerateTemporary") + " " + temp2);

@@ -351,12 +351,15 @@ namespace DrareNo.FileNet
             var transfer = list[0] as FileNetCore.IContentTransfer;
             if (transfer == null)
                 return true;
-            // The stream is read to the end and the bytes are dropped; target is not written.
-            using (var stream = transfer.AccessContentStream()) {
+            // The content is written to target.
+            using (var stream = transfer.AccessContentStream())
+            using (var file = File.Create(target)) {
                 var buffer = new byte[4096];
                 var length = stream.Read(buffer, 0, buffer.Length);
-                while (length > 0)
+                while (length > 0) {
+                    file.Write(buffer, 0, length);
                     length = stream.Read(buffer, 0, buffer.Length);
+                }
             }
 
             return true;

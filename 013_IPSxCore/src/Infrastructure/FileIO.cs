@@ -212,7 +212,10 @@ namespace IPSxCore
             }
         }
 
-        /// <summary>Tries to prepare path for writing, up to retries more times.</summary>
+        /// <summary>
+        /// Tries to prepare path for writing, up to retries more times. Only a probe: unless
+        /// appending, no file is left at path for the writer that follows.
+        /// </summary>
         public static bool TryWrite(string path, CopyFlags flags, int retries)
         {
             for (int i = 0; ; i++)
@@ -222,6 +225,8 @@ namespace IPSxCore
                     PrepareWrite(path, flags, 0);
                     using (new FileStream(path, (flags & CopyFlags.AppendToFile) != 0 ? FileMode.OpenOrCreate : FileMode.Create,
                         FileAccess.Write, (flags & CopyFlags.Share) != 0 ? FileShare.ReadWrite : FileShare.None)) { }
+                    if ((flags & CopyFlags.AppendToFile) == 0)
+                        File.Delete(path);
                     return true;
                 }
                 catch (Exception)
