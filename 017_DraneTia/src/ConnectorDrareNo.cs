@@ -113,6 +113,10 @@ namespace DraneTia
             /// before the next remote node is downloaded.
             /// </summary>
             private readonly List<string> _queue = new List<string>();
+            /// <summary>
+            /// The document Push last queued, so End does not send it a second time.
+            /// </summary>
+            private Folder _pushed;
 
             /// <summary>
             /// Empty names mean "nothing open", which is how Run decides whether an End signal must
@@ -263,7 +267,12 @@ namespace DraneTia
                     // These targets address folders by id rather than by path.
                     if (settings.Target.Equals("drareno.box.dll", StringComparison.InvariantCultureIgnoreCase) ||
                         settings.Target.Equals("drareno.skydrive.dll", StringComparison.InvariantCultureIgnoreCase) ||
-                        settings.Target.Equals("drareno.googledocs.dll", StringComparison.InvariantCultureIgnoreCase))
+                        settings.Target.Equals("drareno.googledocs.dll", StringComparison.InvariantCultureIgnoreCase) ||
+                        settings.Target.Equals("drareno.cmis.dll", StringComparison.InvariantCultureIgnoreCase) ||
+                        settings.Target.Equals("drareno.mfiles.dll", StringComparison.InvariantCultureIgnoreCase) ||
+                        settings.Target.Equals("drareno.evernote.dll", StringComparison.InvariantCultureIgnoreCase) ||
+                        settings.Target.Equals("drareno.torrovan.dll", StringComparison.InvariantCultureIgnoreCase) ||
+                        settings.Target.Equals("drareno.lanvalio.dll", StringComparison.InvariantCultureIgnoreCase))
                         node = settings.FolderId;
                     _nodes = new List<DrareNo.Node>();
                     settings.Config.SetParameter("showFiles", "true");
@@ -351,8 +360,8 @@ namespace DraneTia
                                 if (!_tiffConverter.IsPageAllowed(count, page))
                                     continue;
                                 var temp2 = $"{temp}_tiff_page{page}.tif";
-                                // Each page file is created up front so its name is reserved and
-                                // _queue keeps page order before the converter fills it.
+                                // Each page name is checked up front (the probe leaves no file) and
+                                // _queue keeps page order before the converter writes it.
                                 if (!FileIO.TryWrite(temp2, CopyFlags.ReplaceExisting | CopyFlags.AccessShared, 5))
                                 {
                                     throw new FormatException(Babl.GetString("CannotGenerateTemporary") + " " + temp2);
@@ -459,7 +468,7 @@ namespace DraneTia
                 try
                 {
                     var document = GetCurrentDocument();
-                    if (document == null)
+                    if (document == null || document == _pushed)
                         return;
 
                     string path;
@@ -550,6 +559,7 @@ namespace DraneTia
                     // Push keeps only one file, replacing any earlier entries.
                     _parameters.Clear();
                     _parameters.Add(new Parameter(filename, path));
+                    _pushed = document;
                 }
                 catch (Exception ex)
                 {
