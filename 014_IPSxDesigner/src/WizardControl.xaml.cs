@@ -1226,8 +1226,16 @@ namespace IPSxDesigner
         /// </summary>
         private void AddSeparationBasedOnZone(Zone zone, IndexingDefinition parent, bool addField = true)
         {
+            AddSeparationBasedOnZone(Project ?? Project.Current, zone, parent, addField);
+        }
 
-            var project = Project ?? Project.Current;
+        /// <summary>
+        /// The zone joins the project's ExtractData operation (made, with a Binarize image
+        /// operation, when missing) and its value separates the parent's items; also the
+        /// auto-learning barcode and patch-code pages.
+        /// </summary>
+        public static void AddSeparationBasedOnZone(Project project, Zone zone, IndexingDefinition parent, bool addField = true)
+        {
             if (project == null) return;
             OperationStackSettings imageProcessing = project.Operations.OfType<OperationStackSettings>().FirstOrDefault();
 

@@ -233,12 +233,16 @@ namespace IPSxCore
         }
 
         /// <summary>
-        /// The page was read: what lies in the zone is taken from it.
+        /// The page was read: what lies in the zone is taken from it. A zone the page has nothing
+        /// in stays unread (no value).
         /// </summary>
         public void RefreshStatusDuringRead(CPage page)
         {
+            ClearValue();
             _page = page;
-            _isRead = page != null;
+            if (page != null)
+                GetValue(Variables);
+            _isRead = DetectedRect != null;
             RefreshStatus();
         }
 

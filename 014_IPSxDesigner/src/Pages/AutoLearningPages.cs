@@ -23,7 +23,8 @@ namespace IPSxDesigner
 
     /// <summary>
     /// Base of the auto-learning pages: a question and a check box; when checked, Validate adds
-    /// the operation the page is about to the project.
+    /// the operation the page is about to the project (the barcode and patch-code pages: a zone
+    /// at what was found and the separation on it).
     /// </summary>
     public abstract class AutoLearningControl : RenvaVel.WizardPageControl
     {
@@ -45,6 +46,15 @@ namespace IPSxDesigner
             var project = SydaDor.Project.Current;
             if (project == null) return true;
             project.Operations.IsEnabled = true;
+            Add(project);
+            return true;
+        }
+
+        /// <summary>
+        /// Adds the operation to the project, or enables the one it has.
+        /// </summary>
+        protected virtual void Add(SydaDor.Project project)
+        {
             if (project.Operations.FirstOrDefault(s => s.Name == Operation) is Settings existing)
                 existing.IsEnabled = true;
             else
@@ -52,7 +62,17 @@ namespace IPSxDesigner
                 var settings = PluginManager.CreateSettings(Operation);
                 if (settings != null) settings.Parent = project.Operations;
             }
-            return true;
+        }
+
+        /// <summary>
+        /// A zone of the given kind at the detected rectangle (1/100 inch) separates the project's
+        /// documents, as the wizard's separation based on a zone makes it.
+        /// </summary>
+        protected static void AddSeparation(SydaDor.Project project, string kind, IpsRect rect, BcrSettings bcrSettings)
+        {
+            IdrsZone.ZoneNames.TryParse(kind, out var type);
+            var zone = new Zone { Type = type, BoundingRect = rect, BcrSettings = bcrSettings, IsTemporary = true };
+            WizardControl.AddSeparationBasedOnZone(project, zone, project.Documents.FirstOrDefault() ?? new SydaDor.DocumentDefinition(project.Documents));
         }
     }
 
@@ -99,6 +119,7 @@ namespace IPSxDesigner
         public int Index { get; }
         public IpsRect Rect { get; }
         protected override string Operation => "ExtractData";
+        protected override void Add(SydaDor.Project project) => AddSeparation(project, "Patch", Rect, new BcrSettings { Patch = (IdrsPatch.Patch)Code });
     }
 
     public class AutoLearningBarcodeControl : AutoLearningControl
@@ -116,5 +137,6 @@ namespace IPSxDesigner
         public int Index { get; }
         public IpsRect Rect { get; }
         protected override string Operation => "ExtractData";
+        protected override void Add(SydaDor.Project project) => AddSeparation(project, "BarCode", Rect, new BcrSettings(Type));
     }
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Xml;
+using IDRSNET;
+using IdrsRect;
 using IPSxCore;
 using IPSxCore.Expression;
 using IPSxDesigner;
@@ -40,13 +42,25 @@ namespace DraneTia
     }
 
     /// <summary>
-    /// The zones to read, written as a zones element inside the Plugin element.
+    /// The zones to read, written as a zones element inside the Plugin element. AutoLearning (the
+    /// auto-learning flow's option) lists the barcodes of each page in the summary instead.
     /// </summary>
     public class ExtractDataSettings : ExtractSettings
     {
         internal ExtractDataSettings()
             : base(ExtractDataFactory.Instance)
         {
+        }
+
+        public bool AutoLearning { get; set; }
+
+        public override bool SetOption(string name, string value)
+        {
+            bool autoLearning;
+            if (name.ToLower() != "autolearning" || !bool.TryParse(value, out autoLearning))
+                return base.SetOption(name, value);
+            AutoLearning = autoLearning;
+            return true;
         }
 
         public override void Read(XmlReader xml)
@@ -86,6 +100,8 @@ namespace DraneTia
 
         public override void Write(XmlWriter xml)
         {
+            if (AutoLearning)
+                xml.WriteAttributeString("autoLearning", true.ToString());
             Zones.Write(xml);
             base.Write(xml);
         }
@@ -103,10 +119,54 @@ namespace DraneTia
             return new IPluginContext(settings);
         }
 
+        /// <summary>
+        /// The engine reads the page, then each zone takes what lies in it before the zones'
+        /// values are published; in auto-learning the page's barcodes go to the summary instead.
+        /// </summary>
         public override void Run(IPluginContext context)
         {
             var image = context.Stream.IpsxImage;
-            ZoneCollection.ReadData(context.Stream.Global.Variables, context.Settings.Zones, image);
+            using (var page = new CPage(context.Stream.IdrsImage))
+            {
+                new CPageRecognition(Idrs.Instance).RecognizePage(page);
+                if (((ExtractDataSettings)context.Settings).AutoLearning)
+                {
+                    AddBarCodes(context, page);
+                    return;
+                }
+                foreach (var zone in context.Settings.Zones)
+                    zone.RefreshStatusDuringRead(page);
+                ZoneCollection.ReadData(context.Stream.Global.Variables, context.Settings.Zones, image);
+            }
+        }
+
+        /// <summary>
+        /// Each barcode of the page joins the page's summary: its type (a patch code as its
+        /// negated patch) and its rectangle in 1/100 inch, as a zone holds it.
+        /// </summary>
+        private static void AddBarCodes(IPluginContext context, CPage page)
+        {
+            var index = context.Stream.ImageIndex - 1;
+            if (index < 0)
+                return;
+            var pages = context.Stream.Global.Summary.Pages;
+            if (index > pages.Count - 1)
+                pages.Add(new Summary.PageSummary());
+            var summary = pages[Math.Min(index, pages.Count - 1)];
+            foreach (var barcode in page.PageContent.Metadata.Barcodes)
+            {
+                IdrsPatch.Patch patch;
+                if (barcode.BarcodeType != BarcodeType.BARCODE_TYPE_PATCHCODE || !Enum.TryParse(barcode.Value, out patch))
+                    patch = IdrsPatch.Patch.Type_None;
+                var rect = barcode.BoundingBox.ToIps();
+                rect.ConvertToCentiInch((int)page.Resolution);
+                summary.BarCodes.Add(new Summary.BarCodeSummary
+                {
+                    Type = patch == IdrsPatch.Patch.Type_None ? barcode.BarcodeType : default(BarcodeType),
+                    Patch = -(int)patch,
+                    BoundingRect = rect,
+                });
+            }
         }
     }
 }
