@@ -157,6 +157,15 @@ namespace IDRSNET
                 var points = result.ResultPoints ?? new ResultPoint[0];
                 var box = points.Length == 0 ? new CIDRSRect() : new CIDRSRect(
                     (int)points.Min(p => p.Y), (int)points.Min(p => p.X), (int)Math.Ceiling(points.Max(p => p.Y)), (int)Math.Ceiling(points.Max(p => p.X)));
+                // A 1D code is found on one row: its box spans the rows that show the same bars.
+                int row = box.Top;
+                Func<int, int, bool> dark = (x, y) => rgb[3 * (y * w + x)] + rgb[3 * (y * w + x) + 1] + rgb[3 * (y * w + x) + 2] < 384;
+                Func<int, bool> sameBars = y => y >= 0 && y < h && Enumerable.Range(box.Left, box.Right - box.Left).Count(x => dark(x, y) == dark(x, row)) * 10 >= (box.Right - box.Left) * 9;
+                if (points.Length > 0 && box.Top == box.Bottom && box.Right > box.Left)
+                {
+                    while (sameBars(box.Bottom + 1)) box.Bottom++;
+                    while (sameBars(box.Top - 1)) box.Top--;
+                }
                 object orientation = null;
                 result.ResultMetadata?.TryGetValue(ResultMetadataType.ORIENTATION, out orientation);
                 BarcodeType type;
