@@ -28,11 +28,6 @@ namespace Model.Tests
         {
             WpfStandins.Start();
             Core.Context = null;
-            // The flow's generation reaches the fingerprint stand-in (UpdateDataContext): Mono looks
-            // for it beside the runner's shadow copy of IPSxCore, and keeps a failed look-up.
-            var copy = Path.Combine(Path.GetDirectoryName(typeof(XFingerPrint).Assembly.Location), "IPSxFingerprint.dll");
-            if (!File.Exists(copy))
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IPSxFingerprint.dll"), copy);
         }
 
         public void Dispose()
