@@ -35,7 +35,7 @@ namespace Model.Tests
         }
 
         /// <summary>A new project reading as many page images.</summary>
-        Project NewProject(int pages)
+        internal static Project NewProject(string dir, int pages)
         {
             // As the desktop's Create: a new project from the Default template.
             var template = new Project((ProjectCollection)null, true) { FilePath = Path.Combine(WpfStandins.Root, "009_IPSxRibbon", "Templates", "Default", "project.ipsx") };
@@ -61,10 +61,10 @@ namespace Model.Tests
         }
 
         /// <summary>Every other page is a separator page.</summary>
-        const string Separator = "Image.Index % 2 == 1";
+        internal const string Separator = "Image.Index % 2 == 1";
 
         /// <summary>A document type started by the separator pages.</summary>
-        static DocumentDefinition Invoice(Project project)
+        internal static DocumentDefinition Invoice(Project project)
         {
             var invoice = (DocumentDefinition)IPSxDesigner.DesignerHelper.Add(project.Documents);
             invoice.DisplayName = "Invoice";
@@ -76,7 +76,7 @@ namespace Model.Tests
         /// Published and opened as a managed project (Project.Save, Project.Load), its flow made by
         /// GenerateDataFlow and run as IPSxConsole's Capture runs it; gives the captured batches.
         /// </summary>
-        static Node[] Capture(Project project)
+        internal static Node[] Capture(Project project)
         {
             project.Save(null, null, false);
             var managed = ManagedProjectServiceFacade.ExportToService(project);
@@ -109,7 +109,7 @@ namespace Model.Tests
         [Fact]
         public void NamingStepWithoutATypeNamesTheDocuments()
         {
-            var project = NewProject(4);
+            var project = NewProject(dir, 4);
             var invoice = Invoice(project);
             var counter = (SetCounterSettings)invoice.Operations.AddPlugin("SetCounter");
             counter.VariableName = "DocNo";
@@ -126,7 +126,7 @@ namespace Model.Tests
         [Fact]
         public void DeleteFirstPageDropsTheSeparatorPages()
         {
-            var project = NewProject(4);
+            var project = NewProject(dir, 4);
             Invoice(project).DeleteFirstPage = true;
 
             var batch = Capture(project).Single();
@@ -136,7 +136,7 @@ namespace Model.Tests
         [Fact]
         public void StampBarcodeTextSurvivesTheLoadAndIsDrawn()
         {
-            var project = NewProject(1);
+            var project = NewProject(dir, 1);
             var stack = (OperationStackSettings)project.Operations.AddPlugin("ImageProcessing");
             var barcode = (StampBarcodeSettings)stack.Stack.Add("StampBarcode", true).Settings;
             barcode.Value = new StringExpression("\"PAGE\" + Image.Index");
@@ -151,7 +151,7 @@ namespace Model.Tests
         public void ZoneRecognitionEnvironmentSurvivesSaveAndReload()
         {
             // As the designer's zone wizard and the zone's OCR editor do.
-            var project = NewProject(1);
+            var project = NewProject(dir, 1);
             var extract = (IPSxDesigner.ExtractSettings)PluginManager.CreateSettings("ExtractData");
             extract.Parent = project.Operations;
             var zone = new Zone { Parent = extract.Zones };

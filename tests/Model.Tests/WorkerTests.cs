@@ -42,7 +42,7 @@ namespace Model.Tests
         /// The desktop's Create from the Default template with a folder input of 3 images and a
         /// folder output, published with ExportToService.
         /// </summary>
-        ManagedProject Publish(string name, Action<Project> edit = null)
+        internal static ManagedProject Publish(string dir, string name, Action<Project> edit = null)
         {
             var input = Directory.CreateDirectory(Path.Combine(dir, "in")).FullName;
             for (int i = 0; i < 3; i++)
@@ -54,6 +54,9 @@ namespace Model.Tests
             project.LoadFrom(template);
             project.DisplayName = name + Guid.NewGuid().ToString("N");
             project.FilePath = Path.Combine(SystemVariables.GetProjectDir(), project.DisplayName, "project.ipsx");
+            // A project that saved no input shares the one Folders input (InputType.AllInputTypes):
+            // a file list an earlier test gave it would be read instead of the folder.
+            ((InputFileSettings)project.InputType.Settings).IncludeFiles = null;
             ((InputFileSettings)project.InputType.Settings).Filepath = new StringExpression("\"" + input + "\"");
             var output = (OutputType)project.OutputTypes.AddOutputType();
             output.Format = output.Formats.First(f => f.Id == "xml");
@@ -64,7 +67,7 @@ namespace Model.Tests
         }
 
         /// <summary>As the Manage pane's ProjectViewCustom.SaveProject gives every activity to the service group.</summary>
-        static void GiveToService(ManagedProject managed)
+        internal static void GiveToService(ManagedProject managed)
         {
             var copies = managed.Activities.Select(a => new Activity(null, a) { AuthorizedGroup = Group.ServiceGroupId }).ToArray();
             for (int i = 0; i < copies.Length; i++)
@@ -103,18 +106,17 @@ namespace Model.Tests
         [Fact]
         public void AutoCaptureEndsAtTheLicenceRefusal_AnUnknownProjectAtItsLoadError()
         {
-            var managed = Publish("Refused");
+            var managed = Publish(dir, "Refused");
             Assert.Equal("1 " + string.Format(Babl.GetString("NoValidLicense0"), Babl.GetString("ActivityCapture")), Worker("autocapture", managed.Id).Trim());
             Assert.Equal("1 " + Babl.GetString("LoadingProjectError"), Worker("autocapture", Guid.NewGuid()).Trim());
         }
 
-        [Fact]
-        public void CapturePassChecksInItsBatch_ValidateAndExportAdvanceIt()
+        /// <summary>
+        /// -autocapture behind its licence check: its scan session and project load, then one
+        /// pass of its loop (the node and run events reach the worker).
+        /// </summary>
+        internal static void CapturePass(ManagedProject managed)
         {
-            var managed = Publish("Unattended");
-            GiveToService(managed);
-            // -autocapture behind its licence check: its scan session and project load, then one
-            // pass of its loop (the node and run events reach the worker).
             var launcher = Activator.CreateInstance(System.Type.GetType("IPSxConsole.Launcher, IPSxConsole", true), true);
             Node.NewScanningContext();
             var project = (Project)Call(launcher, "Load", managed.Id);
@@ -134,6 +136,14 @@ namespace Model.Tests
             }
             Call(launcher, "ReleaseBatch", launcher.GetType().GetField("_closingBatch", Members).GetValue(launcher));
             Node.StopScanningContext(session);
+        }
+
+        [Fact]
+        public void CapturePassChecksInItsBatch_ValidateAndExportAdvanceIt()
+        {
+            var managed = Publish(dir, "Unattended");
+            GiveToService(managed);
+            CapturePass(managed);
 
             var batch = Service.GetBatchSnapshots(managed.Id).Single();
             Assert.Equal(3, Node.Master.Find(batch.Id).Descendants().Count(n => n.Type == ItemType.Page));
@@ -155,7 +165,7 @@ namespace Model.Tests
         [Fact]
         public void ActivitiesGivenToTheServiceReadBackAutoAndItsLoopStartsTheirWorker()
         {
-            var managed = Publish("Service");
+            var managed = Publish(dir, "Service");
             GiveToService(managed);
             var read = ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration.LoadProject(managed.Id, new ManagedProjectCollection());
             Assert.True(read.Capture.IsAutomatic);
@@ -191,7 +201,7 @@ namespace Model.Tests
         [Fact]
         public void CapturedBatchesAndDocumentsTakeTheCountsOfTheirCounters()
         {
-            var managed = Publish("Naming", project =>
+            var managed = Publish(dir, "Naming", project =>
             {
                 // As the naming pages build the rules.
                 Project.Current = project;

@@ -443,7 +443,7 @@ namespace IPSxCore
             parent.Insert(index, node);
         }
 
-        public bool IsNewBatchRequired() => Batch == null || Batch.Node.HasPages();
+        public bool IsNewBatchRequired() => Batch == null || Batch.Pages.Any(p => p != Page);
 
         public bool IsNewDocumentRequired() => Document == null || Document.Node.Children.Any(n => n.Type == ItemType.Page && n.Item != Page);
 
@@ -481,12 +481,18 @@ namespace IPSxCore
                 if (!string.IsNullOrEmpty(text))
                     batch.Node.Rename(text, true, true);
             }
-            Place(parent, batch.Node);
             Batch = batch;
             Document = null;
-            Page = null;
             Variables["Batch.Name"] = batch.Name;
             Variables["Batch.GUID"] = batch.Guid;
+            // The page that starts the batch lands in it (its first document) before the batch is
+            // placed, so the batch before ends, and the console's capture releases it, without it.
+            if (Page != null)
+            {
+                NewDocument();
+                Document.Add(Page);
+            }
+            Place(parent, batch.Node);
             if (!batch.Node.Stealth)
                 Core.Context?.UpdateBatch(batch.Guid, batch.Name, false);
             return batch;
