@@ -46,6 +46,15 @@ namespace IPSxCore {
 		readonly HashSet<string> _directories= new HashSet<string>();
 		public List<PageSummary> Pages= new List<PageSummary>();
 
+		/// <summary>
+		/// The summary of the page at index (0-based); the missing ones up to it are appended.
+		/// </summary>
+		public PageSummary GetPage(int index) {
+			while (Pages.Count <= index)
+				Pages.Add(new PageSummary());
+			return Pages[index];
+		}
+
 		public Summary() {
 			Files= new List<SummaryFile>();
 			Reset();

@@ -68,13 +68,10 @@ namespace DraneTia
             var image = context.Stream.IdrsImage;
             if (!((AnalyzeSettings)context.Settings).AutoLearning || index < 0 || image == null)
                 return;
-            var pages = context.Stream.Global.Summary.Pages;
-            if (index > pages.Count - 1)
-                pages.Add(new Summary.PageSummary());
             var turned = image.Clone();
             using (var autoRotate = new CAutoRotate(Idrs.Instance))
                 autoRotate.AutoRotate(turned);
-            pages[System.Math.Min(index, pages.Count - 1)].Angle = new[] { 0, 90, 180, 270 }.FirstOrDefault(angle =>
+            context.Stream.Global.Summary.GetPage(index).Angle = new[] { 0, 90, 180, 270 }.FirstOrDefault(angle =>
             {
                 var rotated = image.Clone();
                 using (var rotate = new CRotate(Idrs.Instance))

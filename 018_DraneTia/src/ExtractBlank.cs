@@ -90,10 +90,7 @@ namespace DraneTia
             var index = stream.ImageIndex - 1;
             if (index < 0)
                 return;
-            var pages = stream.Global.Summary.Pages;
-            while (pages.Count <= index)
-                pages.Add(new Summary.PageSummary());
-            pages[index].IsBlank = blank;
+            stream.Global.Summary.GetPage(index).IsBlank = blank;
         }
 
         static bool IsBlank(IDRSNET.CImage source)

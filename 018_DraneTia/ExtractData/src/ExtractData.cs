@@ -149,10 +149,7 @@ namespace DraneTia
             var index = context.Stream.ImageIndex - 1;
             if (index < 0)
                 return;
-            var pages = context.Stream.Global.Summary.Pages;
-            if (index > pages.Count - 1)
-                pages.Add(new Summary.PageSummary());
-            var summary = pages[Math.Min(index, pages.Count - 1)];
+            var summary = context.Stream.Global.Summary.GetPage(index);
             foreach (var barcode in page.PageContent.Metadata.Barcodes)
             {
                 IdrsPatch.Patch patch;
