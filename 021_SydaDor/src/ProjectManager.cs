@@ -476,6 +476,8 @@ namespace SydaDor
                             new ManagedBatch(ConnectionString, reader, read, project);
                     }
                 }
+                foreach (var batch in read.LockedToArray())
+                    batch.Owner = ReadOwner(project.Id, batch.Id);
                 project.Batches.Update(read, b => { });
                 return;
             }
@@ -501,7 +503,7 @@ namespace SydaDor
             try
             {
                 ManagedBatch batch = null;
-                MutexHelper.DoAction(@"Global\" + batchId.ToString().ToLower(), () => batch = project.Batches.ReadBatch(file, batchId, project));
+                MutexHelper.DoAction(@"Global\" + batchId.ToString().ToLower(), () => { batch = project.Batches.ReadBatch(file, batchId, project); if (batch != null) batch.Owner = ReadOwner(project.Id, batchId); });
                 batch?.ReadContentState(this);
                 return batch;
             }
@@ -510,6 +512,14 @@ namespace SydaDor
                 Log.TraceException(ex, "LoadBatch " + file);
                 return null;
             }
+        }
+
+        /// <summary>The user the batch's lock names as its holder (LockDirectory writes the holder's token, its user id); null when none holds it.</summary>
+        private User ReadOwner(Guid projectId, Guid batchId)
+        {
+            var lockData = new LockData();
+            lockData.Read(Path.Combine(GetBatchesDir(projectId), batchId + ".lock"), this);
+            return lockData.IsOwned ? FindUser(lockData.Owner) : null;
         }
 
         public void SaveManagedBatchState(ManagedBatch batch)

@@ -75,6 +75,14 @@ namespace Model.Tests
             return node;
         }
 
+        // The desktop's update (MainWindow.AutoUpdate): its updater reads the project again, then the batches come from the service.
+        static void ReadBatchesAgain()
+        {
+            var updater = new ManagedProjectLocalService().ProjectManagerService.CurrentConfiguration;
+            updater.LoadProject(ManagedProjectServiceFacade.ManagedProject.Id, updater.ManagedProjects);
+            ManagedProjectServiceFacade.ManagedProject.UpdateBatchesFromService();
+        }
+
         [Fact]
         public void CaptureOfTwoFilesCountsItsPages()
         {
@@ -91,7 +99,8 @@ namespace Model.Tests
             var project = ManagedProjectServiceFacade.ManagedProject;
             IManagedProjectService service = ManagedProjectServiceFacade.LocalService;
 
-            // DoCheckIn: the batch is found, uploaded and taken off the desktop.
+            // DoCheckIn after the desktop's update: the batch is found, uploaded and taken off the desktop.
+            ReadBatchesAgain();
             var found = project.Activities.Current.ManagedBatches.Single(b => b.Id == node.Id);
             service.BatchCheckIn(found.ProjectRef.Id, found.Id, node);
             node.Remove();
@@ -100,6 +109,7 @@ namespace Model.Tests
             service.BatchCheckOut(project.Id, batch.Id, Node.Master).RunSynchronously();
             node = Node.Master.Find(batch.Id);
             Assert.Equal(2, node.Descendants().Count(n => n.Type == ItemType.Page));
+            ReadBatchesAgain();
             found = project.Activities.Current.ManagedBatches.Single(b => b.Id == node.Id);
             service.DiscardBatch(found.ProjectRef.Id, found.Id, node);
             node.Remove();
