@@ -1736,6 +1736,7 @@ namespace IPSxConsole
 				batchNode.TraceImage("ReleaseBatch " + batchNode.Name);
 				batch.Name = batchNode.Name;
 				batch.Description = "Batch created by " + Environment.MachineName;
+				batch.ImageCount = batchNode.CountExternalFiles();
 				ActivityStatus activityStatus = ActivityStatus.Completed;
 				// A batch with no images is still checked in, but with Error status and a scanning
 				// comment; only a batch with images counts towards _imageScanned.

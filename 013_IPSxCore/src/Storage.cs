@@ -554,7 +554,7 @@ namespace IPSxCore
                 if (hwMode == HardwareMode.CopyOnly || hwMode == HardwareMode.CopyDelete)
                 {
                     GetFiles(importDirectory, fileList, exts);
-                    FileIO.CopyFiles(fileList, destDirectory, CopyFlags.Update, null, 5);
+                    FileIO.CopyFiles(fileList, importDirectory, destDirectory, CopyFlags.Update, null, 5);
                     if (hwMode == HardwareMode.CopyDelete)
                     {
                         File.Copy(indexImport, indexTempImport);

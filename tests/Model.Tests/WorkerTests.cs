@@ -141,14 +141,21 @@ namespace Model.Tests
         [Fact]
         public void CapturePassChecksInItsBatch_ValidateAndExportAdvanceIt()
         {
-            var managed = Publish(dir, "Unattended");
+            var managed = Publish(dir, "Unattended", project =>
+            {
+                // A TIFF a page, each named by its page.
+                var output = (OutputType)project.OutputTypes.Last();
+                output.Format = OutputFormat.AllFormats.First(f => f.Id == "tif");
+                output.Filename = new StringExpression("Document.Name + \"_\" + Image.Index");
+            });
             GiveToService(managed);
             CapturePass(managed);
 
             var batch = Service.GetBatchSnapshots(managed.Id).Single();
             Assert.Equal(3, Node.Master.Find(batch.Id).Descendants().Count(n => n.Type == ItemType.Page));
-            Assert.Equal("Capture Completed False", batch.ActivityName + " " + batch.Status + " " + batch.Locked);
-            // The service moves a completed batch on; its workers validate and export it.
+            Assert.Equal("Capture Completed False 3", batch.ActivityName + " " + batch.Status + " " + batch.Locked + " " + batch.Count);
+            // The service moves a completed batch on; its workers validate and export it, each in a process
+            // of its own, which finds the images only where the check-out put them.
             foreach (var (job, activity) in new[] { ("validate", "Validation"), ("export", "Exportation") })
             {
                 var managedBatch = Service.GetManagedBatch(managed.Id, batch.Id);
@@ -159,7 +166,7 @@ namespace Model.Tests
                 batch = Service.GetBatchSnapshots(managed.Id).Single();
                 Assert.Equal(activity + " Completed False", batch.ActivityName + " " + batch.Status + " " + batch.Locked);
             }
-            Assert.NotEmpty(Directory.GetFiles(Path.Combine(dir, "out"), "*", SearchOption.AllDirectories));
+            Assert.Equal(3, Directory.GetFiles(Path.Combine(dir, "out"), "*.tif", SearchOption.AllDirectories).Length);
         }
 
         [Fact]

@@ -322,12 +322,12 @@ namespace IPSxCore
             }
         }
 
-        /// <summary>Copies the listed files into one folder.</summary>
-        public static void CopyFiles(IEnumerable<string> files, string targetDir, CopyFlags flags, string[] overwriteFiles, int retries)
+        /// <summary>Copies the listed files of sourceDir into targetDir, each keeping its folder under sourceDir.</summary>
+        public static void CopyFiles(IEnumerable<string> files, string sourceDir, string targetDir, CopyFlags flags, string[] overwriteFiles, int retries)
         {
             Directory.CreateDirectory(targetDir);
             foreach (var file in files)
-                CopyFile(file, Path.Combine(targetDir, Path.GetFileName(file)), flags, overwriteFiles, retries);
+                CopyFile(file, Path.Combine(targetDir, file.Substring(sourceDir.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length + 1)), flags, overwriteFiles, retries);
         }
 
         /// <summary>Extracts a zip archive into targetDir, file by file as CopyFile would copy them.</summary>
