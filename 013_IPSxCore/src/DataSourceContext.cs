@@ -38,12 +38,13 @@ namespace IPSxCore
         }
 
         /// <summary>
-        /// The values of the list registered as name, as its settings give them; null when no
-        /// settings giving values are registered under name.
+        /// The values of the list registered as name, as its settings' GetValues gives them (a
+        /// data source's labels of its label:key rows); null when no settings giving values are
+        /// registered under name.
         /// </summary>
         public IEnumerable<string> GetValues(string name)
         {
-            return name != null && _providers.TryGetValue(name, out var provider) ? (provider as IDataSourceProvider)?.GetValuesProvider(name) : null;
+            return name != null && _providers.TryGetValue(name, out var provider) ? (provider as IDataSourceProvider)?.GetValues(name) as IEnumerable<string> : null;
         }
     }
 

@@ -12,7 +12,7 @@ namespace Model.Tests
     /// Capture from a connector folder and a field's value list from a data source. Mono's
     /// WindowsBase lacks Dispatcher.Invoke(Action), which the connector settings' Connect calls,
     /// so Connect does not compile here: the capture's PDF split is run as the connector's
-    /// Download runs it, and the value list from settings that give one.
+    /// Download runs it, and the data source's settings are connected by Connect's steps.
     /// </summary>
     public class ConnectorInputTests : IDisposable
     {
@@ -74,28 +74,25 @@ namespace Model.Tests
             Assert.Equal(2, pages.Count(p => FileIO.Wait(p, 15000) && new FileInfo(p).Length > 0));
         }
 
-        /// <summary>Settings giving a value list, as the connector's and the data source's do.</summary>
-        class ValueList : Settings, IDataSourceProvider
-        {
-            public ValueList() : base(null) { }
-
-            public bool RegisterDataSources()
-            {
-                DataSourceContext.Instance.Register("Cities", this);
-                return true;
-            }
-
-            public IDataSourceValuesProvider GetValuesProvider(string parameter) => new DataSourceValuesProvider { "Lyon", "Nantes" };
-
-            public object GetValues(string parameter) => null;
-        }
-
         [Fact]
         public void FieldSetToADataSourceOffersItsValues()
         {
-            new ValueList().RegisterDataSources();
+            // The data source of the M-Files stand-in's Customers (101), its rows "Acme:<id>"; connected
+            // by Connect's steps (Connect calls Dispatcher.Invoke(Action)): the vault listed, then logged in to.
+            var source = (DataSourceDrareNoSettings)new DataSourceDrareNoFactory().CreateSettings();
+            source.Name = "Suppliers";
+            source.Target = "DrareNo.MFiles.dll";
+            source.DataSource = new DataSource("101", "Customers");
+            source.Config = new DrareNo.Api.Config();
+            source.Config.SetParameter("baseDirectory", Path.Combine(WpfStandins.Root, "bin"));
+            source.Config.Load(source.Target);
+            source.Config.SetParameter("server", dir);
+            source.Config.Connect();
+            source.Config.SetParameter("database", source.Config.GetDatabases().Single().Id);
+            typeof(ConnectorDrareNoSettings).GetProperty("Connected").SetValue(source, source.Config.Connect());
+            source.RegisterDataSources();
 
-            Assert.Equal(new[] { "Lyon", "Nantes" }, new FieldDescriptor("City") { ValuesProviderParameter = "Cities" }.GetValues().Select(v => v.Value));
+            Assert.Equal(new[] { "Acme" }, new FieldDescriptor("Supplier") { ValuesProviderParameter = "Suppliers" }.GetValues().Select(v => v.Value));
             // A parameter naming no source gives its own lines.
             Assert.Equal(new[] { "a", "b" }, new FieldDescriptor("Code") { ValuesProviderParameter = "a=1;b" }.GetValues().Select(v => v.Key));
         }
