@@ -96,5 +96,22 @@ namespace Model.Tests
             // A parameter naming no source gives its own lines.
             Assert.Equal(new[] { "a", "b" }, new FieldDescriptor("Code") { ValuesProviderParameter = "a=1;b" }.GetValues().Select(v => v.Key));
         }
+
+        [Fact]
+        public void DataSourceSurvivesSaveAndReload()
+        {
+            // As the data-source wizard leaves the project: its settings in a DataSourceType.
+            var project = PluginSettingsTests.NewProject(dir, 1);
+            var source = (DataSourceDrareNoSettings)new DataSourceDrareNoFactory().CreateSettings();
+            source.Target = "DrareNo.MFiles.dll";
+            source.DataSource = new DataSource("101", "Customers");
+            project.DataSourceTypes.Add(new SydaDor.DataSourceType { Settings = source, DisplayName = "Suppliers" });
+            project.Save(null, null, false);
+
+            var reloaded = new SydaDor.Project((SydaDor.ProjectCollection)null, true) { FilePath = project.FilePath };
+            reloaded.Load(true);
+            var read = (DataSourceDrareNoSettings)reloaded.DataSourceTypes.Single().Settings;
+            Assert.Equal(new[] { "Suppliers", "DrareNo.MFiles.dll", "101" }, new[] { read.Name, read.Target, read.DataSource.Id });
+        }
     }
 }

@@ -435,12 +435,14 @@ namespace IPSxCore
         }
 
         /// <summary>
-        /// Writes the Plugin element of the configuration file: the Guid, then the options.
+        /// Writes the Plugin element of the configuration file: the Guid, the factory (read by a
+        /// data source's load), then the options.
         /// </summary>
         public virtual void WriteSettings(XmlWriter xml)
         {
             xml.WriteStartElement("Plugin");
             xml.WriteAttributeString("guid", Guid.ToString());
+            xml.WriteAttributeString("pluginType", Factory?.Name ?? string.Empty);
             Write(xml);
             xml.WriteEndElement();
             IsModified = false;
