@@ -880,14 +880,14 @@ namespace IPSxService
 
 		/// <summary>
 		/// An in-process batch whose activity this client is not authorised for is handed back to
-		/// the server. Otherwise only an approved, non-empty batch may be uploaded, and not if it
+		/// the server. Otherwise only a completed, non-empty batch may be uploaded, and not if it
 		/// is in export, or in validation on an invoice project.
 		/// </summary>
 		private bool CanUploadBatch(ManagedProject project, SyncBatchSnapshot synSnapshot)
 		{
 			if (synSnapshot.Status == ActivityStatus.InProcess && !synSnapshot.Activity.IsAuthorized && !synSnapshot.Activity.IsAuthorizedFor(Client)) return true;
 
-			if (synSnapshot.Status != ActivityStatus.Approved) return false;
+			if (synSnapshot.Status != ActivityStatus.Completed) return false;
 
 			if (synSnapshot.Activity.IsValidation && project.Invoice) return false;
 
@@ -898,12 +898,12 @@ namespace IPSxService
 		}
 
 		/// <summary>
-		/// Approved batches are never requested. Rejected batches are requested only when the
+		/// Completed batches are never requested. Rejected batches are requested only when the
 		/// server user is authorised for the activity.
 		/// </summary>
 		private bool CanRequestBatch(SyncBatchSnapshot syncSnapshot)
 		{
-			if (syncSnapshot.Status == ActivityStatus.Approved) return false;
+			if (syncSnapshot.Status == ActivityStatus.Completed) return false;
 
 			if (syncSnapshot.Status == ActivityStatus.Rejected) return syncSnapshot.Activity.IsAuthorizedFor(User.ServerUser);
 
@@ -928,8 +928,8 @@ namespace IPSxService
 				var pair = localPairList.GetOne(t => t.ServerComplete && CanRequestBatch(t), true);
 				if (pair != null) RequestBatch(project, pair.Id);
 
-				// Local-only batches get a server copy unless they are approved in export.
-				pair = localPairList.GetOne(t => t.ServiceComplete && (!t.Activity.IsExportation || t.Status != ActivityStatus.Approved), true);
+				// Local-only batches get a server copy unless they are completed in export.
+				pair = localPairList.GetOne(t => t.ServiceComplete && (!t.Activity.IsExportation || t.Status != ActivityStatus.Completed), true);
 				if (pair != null) CreateServerBatch(project.Id, pair.Id);
 
 				pair = localPairList.GetOne(t => t.ServiceNotComplete, true);

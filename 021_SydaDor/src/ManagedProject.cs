@@ -52,12 +52,8 @@ namespace SydaDor
             Parent = parent;
         }
 
-        [DataMember]
-        public override Guid Id
-        {
-            get { return base.Id; }
-            set { base.Id = value; }
-        }
+        [DataMember(Name = "Id")]
+        private byte[] IdBytes { get { return Id.ToByteArray(); } set { Id = new Guid(value); } }
 
         [DataMember]
         public string Name

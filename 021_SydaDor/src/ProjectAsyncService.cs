@@ -146,10 +146,14 @@ namespace SydaDor
             return GetLocalProjectDir(managedProject);
         }
 
-        /// <summary>Brings the project's folder here up to date with the repository; returns the folder.</summary>
+        /// <summary>
+        /// Brings the project's folder here up to date with the repository; returns the folder.
+        /// From a server (the service's sync) the folder is the local repository's, as
+        /// DownloadBatchSync's batches, where the local service reads it.
+        /// </summary>
         public string DownloadProjectFiles(ManagedProject managedProject, CancellationToken cancellationToken)
         {
-            var localDir = GetLocalProjectDir(managedProject);
+            var localDir = _configuration.IsRemote ? Path.Combine(ProjectManager.LocalRepositoryPath, GetRemoteProjectDir(managedProject.Id)) : GetLocalProjectDir(managedProject);
             DownloadDirectory(GetRemoteProjectDir(managedProject.Id), localDir, cancellationToken);
             return localDir;
         }
@@ -237,7 +241,8 @@ namespace SydaDor
 
         /// <summary>
         /// Exports the batch node, sends its files to the repository, records size, image count
-        /// and a complete content, and releases the batch. The result is the batch's repository folder.
+        /// and a complete content (on the project's batch the caller holds, which its later status
+        /// updates write again), and releases the batch. The result is the batch's repository folder.
         /// </summary>
         public Task<string> BatchCheckInAsync(ManagedProject managedProject, Node batchNode, CancellationToken cancellationToken)
         {
@@ -248,7 +253,7 @@ namespace SydaDor
                 Storage.Export(batchNode, Path.Combine(localDir, "batch"), true);
                 var remoteDir = GetRemoteBatchDir(managedProject.Id, batchId);
                 UploadDirectory(localDir, remoteDir, cancellationToken);
-                var batch = _http.GetManagedBatch(Token, managedProject.Id, batchId);
+                var batch = managedProject.Batches.ToArray().FirstOrDefault(b => b.Id == batchId) ?? _http.GetManagedBatch(Token, managedProject.Id, batchId);
                 if (batch != null)
                 {
                     var files = Directory.GetFiles(localDir, "*", SearchOption.AllDirectories);

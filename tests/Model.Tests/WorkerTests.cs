@@ -42,7 +42,7 @@ namespace Model.Tests
         /// The desktop's Create from the Default template with a folder input of 3 images and a
         /// folder output, published with ExportToService.
         /// </summary>
-        internal static ManagedProject Publish(string dir, string name, Action<Project> edit = null)
+        internal static ManagedProject Publish(string dir, string name, Action<Project> edit = null, Func<Project, ManagedProject> export = null)
         {
             var input = Directory.CreateDirectory(Path.Combine(dir, "in")).FullName;
             for (int i = 0; i < 3; i++)
@@ -63,7 +63,7 @@ namespace Model.Tests
             ((ConnectorCopyFileSettings)output.Destinations.Single().Settings).Filepath = new StringExpression("\"" + Path.Combine(dir, "out") + "\"");
             edit?.Invoke(project);
             project.Save(null, null, false);
-            return ManagedProjectServiceFacade.ExportToService(project);
+            return (export ?? (p => ManagedProjectServiceFacade.ExportToService(p)))(project);
         }
 
         /// <summary>As the Manage pane's ProjectViewCustom.SaveProject gives every activity to the service group.</summary>
