@@ -241,8 +241,7 @@ namespace SydaDor
 
         /// <summary>
         /// Exports the batch node, sends its files to the repository, records size, image count
-        /// and a complete content (on the project's batch the caller holds, which its later status
-        /// updates write again), and releases the batch. The result is the batch's repository folder.
+        /// and a complete content, and releases the batch. The result is the batch's repository folder.
         /// </summary>
         public Task<string> BatchCheckInAsync(ManagedProject managedProject, Node batchNode, CancellationToken cancellationToken)
         {
@@ -253,7 +252,7 @@ namespace SydaDor
                 Storage.Export(batchNode, Path.Combine(localDir, "batch"), true);
                 var remoteDir = GetRemoteBatchDir(managedProject.Id, batchId);
                 UploadDirectory(localDir, remoteDir, cancellationToken);
-                var batch = managedProject.Batches.ToArray().FirstOrDefault(b => b.Id == batchId) ?? _http.GetManagedBatch(Token, managedProject.Id, batchId);
+                var batch = _http.GetManagedBatch(Token, managedProject.Id, batchId);
                 if (batch != null)
                 {
                     var files = Directory.GetFiles(localDir, "*", SearchOption.AllDirectories);
