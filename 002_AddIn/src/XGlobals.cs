@@ -45,7 +45,7 @@ internal sealed class XGlobals
                 // Only fields whose rule selects the regex rule, or that have no RulesType at all,
                 // are reformatted. The character checked sits two places before the first comma of
                 // Rule_Data. Both sides of the non-short-circuit "|" are always evaluated.
-                if ((Strings.Mid(Node.Attribute["RulesType"], checked(-2 + Strings.InStr(Node.Attribute["Rule_Data"], ",", CompareMethod.Binary)), 1) ?? "") == "R" | Strings.Trim((Node.Attribute["RulesType"] ?? "").ToString()).Length == 0)
+                if ((Strings.InStr(Node.Attribute["Rule_Data"], ",", CompareMethod.Binary) > 2 && (Strings.Mid(Node.Attribute["RulesType"], checked(-2 + Strings.InStr(Node.Attribute["Rule_Data"], ",", CompareMethod.Binary)), 1) ?? "") == "R") | Strings.Trim((Node.Attribute["RulesType"] ?? "").ToString()).Length == 0)
                 {
                     // nur Regex-Chars ersetzen, falls in diesem Feld die Regex Rule angezogen ist (der 2. Char in der 2. Spalte ist ein 'R' und nicht bloß Whitespaces in der 1. Spalte
 
@@ -93,7 +93,7 @@ internal sealed class XGlobals
                         {
                             strText = Strings.Left(strText, 3) + '0' + Conversions.ToString(Strings.Mid(strText, 4, 1)) + '0' + Conversions.ToString(Strings.Mid(strText, 5, 1));
                         }
-                        else if ((strValue.Length == checked(strText.Length - 1)) | (strValue.Length == checked(strText.Length - 2) & Strings.Mid(strValue, 6, 1) + Strings.Mid(strValue, 7, 1) == "19" | Strings.Mid(strValue, 6, 1) + Strings.Mid(strValue, 7, 1) == "20"))
+                        else if ((strValue.Length == checked(strText.Length - 1)) | (strValue.Length == checked(strText.Length - 2) & (Strings.Mid(strValue, 6, 1) + Strings.Mid(strValue, 7, 1) == "19" | Strings.Mid(strValue, 6, 1) + Strings.Mid(strValue, 7, 1) == "20")))
                         {
                             strText = "0" + strText;
                         }
