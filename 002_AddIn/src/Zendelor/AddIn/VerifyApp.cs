@@ -176,9 +176,9 @@ namespace Zendelor.AddIn
             foreach (System.Globalization.CultureInfo aCulture_loopVariable in System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.SpecificCultures))
             {
                 aCulture = aCulture_loopVariable;
-                // Each LCID must appear only once among the specific cultures, because
-                // Dictionary.Add throws on a repeated key.
-                LCIDMap.Add(aCulture.LCID, aCulture.TwoLetterISOLanguageName.ToUpper());
+                // Several specific cultures can share one LCID; only the first one is kept.
+                if (!LCIDMap.ContainsKey(aCulture.LCID))
+                    LCIDMap.Add(aCulture.LCID, aCulture.TwoLetterISOLanguageName.ToUpper());
             }
 
             // Stays "EN" when the component's LanguageID is not a known specific culture.
