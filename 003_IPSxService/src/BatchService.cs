@@ -250,13 +250,20 @@ namespace IPSxService
             {
                 if (flag2)
                 {
-                    ProjectManager currentConfiguration1 = ManagedProjectServiceFacade.RemoteService.ProjectManagerService.CurrentConfiguration;
-                    currentConfiguration1.AccessControl.Update(this.referenceAccessControl, true);
-                    if (!Directory.Exists(path))
-                        Directory.CreateDirectory(path);
-                    currentConfiguration1.SaveGroups(path);
-                    currentConfiguration1.SavePermissions(path);
-                    currentConfiguration1.SaveUsers(path);
+                    try
+                    {
+                        ProjectManager currentConfiguration1 = ManagedProjectServiceFacade.RemoteService.ProjectManagerService.CurrentConfiguration;
+                        currentConfiguration1.AccessControl.Update(this.referenceAccessControl, true);
+                        if (!Directory.Exists(path))
+                            Directory.CreateDirectory(path);
+                        currentConfiguration1.SaveGroups(path);
+                        currentConfiguration1.SavePermissions(path);
+                        currentConfiguration1.SaveUsers(path);
+                    }
+                    catch (Exception ex)
+                    {
+                        this.Log("Connection error", ex.Message);
+                    }
                 }
                 currentConfiguration.AccessControl.Update(this.referenceAccessControl, false);
             }
