@@ -31,6 +31,7 @@ namespace IPSxService
 
 		public SynchronizeToServer(ProjectManagerRemoteService server, ManagedProjectLocalService service)
 		{
+			_firstTimeSet = new HashSet<Guid>();
 			Server = server;
 			Service = service;
 		}
@@ -593,47 +594,57 @@ namespace IPSxService
 				return;
 			}
 
-			// Once the upload succeeds, the server batch becomes DownloadRequested, with a full
-			// metadata update only if something differs. The local copy is then deleted.
-			if (serverBatch.BatchActivityStatus != serviceBatch.BatchActivityStatus
-				|| serverBatch.Name != serviceBatch.Name || 
-				serverBatch.Size != serviceBatch.Size || 
-				serverBatch.ImageCount != serviceBatch.ImageCount)
+			try
 			{
-				serverBatch.ContentState = ContentState.DownloadRequested;
-				serverBatch.HistoryLog = serviceBatch.HistoryLog;
-				serverBatch.Name = serviceBatch.Name;
-				serverBatch.Size = serviceBatch.Size;
-				serverBatch.ImageCount = serviceBatch.ImageCount;
+				// Once the upload succeeds, the server batch becomes DownloadRequested, with a full
+				// metadata update only if something differs. The local copy is then deleted.
+				if (serverBatch.BatchActivityStatus != serviceBatch.BatchActivityStatus
+					|| serverBatch.Name != serviceBatch.Name || 
+					serverBatch.Size != serviceBatch.Size || 
+					serverBatch.ImageCount != serviceBatch.ImageCount)
+				{
+					serverBatch.ContentState = ContentState.DownloadRequested;
+					serverBatch.HistoryLog = serviceBatch.HistoryLog;
+					serverBatch.Name = serviceBatch.Name;
+					serverBatch.Size = serviceBatch.Size;
+					serverBatch.ImageCount = serviceBatch.ImageCount;
 
-				Log.TraceInformation($"{serviceBatch.Name}: size {serverBatch.Size} Bytes - {serverBatch.ImageCount} images");
+					Log.TraceInformation($"{serviceBatch.Name}: size {serverBatch.Size} Bytes - {serverBatch.ImageCount} images");
 
-				Server.UpdateManagedBatch(serverBatch, serviceBatch.CurrentActivityStatus, ProjectManager.CurrentUser.Id, "Status", false);
+					Server.UpdateManagedBatch(serverBatch, serviceBatch.CurrentActivityStatus, ProjectManager.CurrentUser.Id, "Status", false);
+				}
+				else
+				{
+					serverBatch.ContentState = ContentState.DownloadRequested;
+					Server.SaveManagedBatchState(serverBatch);
+				}
+
+				// If the local delete fails, the batch is marked DownloadRequestedFailed so a later
+				// pass retries it.
+				if (!Delete(Service, serviceBatch.Id))
+				{
+					Log.TraceInformation($"{serviceBatch.Name}: unable to delete service batch.");
+
+					serviceBatch.ContentState = ContentState.DownloadRequestedFailed;
+					Service.SaveManagedBatchState(serviceBatch);
+					Service.TryUnlockBatch(projectId, serviceBatch, true);
+				}
+
+				_updated = true;
+
+				Log.TraceInformation($"{serviceBatch.Name}: uploaded.");
 			}
-			else
+			catch
 			{
-				serverBatch.ContentState = ContentState.DownloadRequested;
-				Server.SaveManagedBatchState(serverBatch);
-			}
-
-			// If the local delete fails, the batch is marked DownloadRequestedFailed so a later
-			// pass retries it.
-			if (!Delete(Service, serviceBatch.Id))
-			{
-				Log.TraceInformation($"{serviceBatch.Name}: unable to delete service batch.");
-
-				serviceBatch.ContentState = ContentState.DownloadRequestedFailed;
-				Service.SaveManagedBatchState(serviceBatch);
 				Service.TryUnlockBatch(projectId, serviceBatch, true);
+				throw;
 			}
+			finally
+			{
+				Server.TryUnlockBatch(projectId, serverBatch, true);
 
-			Server.TryUnlockBatch(projectId, serverBatch, true);
-
-			_updated = true;
-
-			Log.TraceInformation($"{serviceBatch.Name}: uploaded.");
-
-			_backgroundActivityCounter.SetOff();
+				_backgroundActivityCounter.SetOff();
+			}
 		}
 
 		/// <summary>
