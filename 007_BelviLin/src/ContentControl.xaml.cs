@@ -104,7 +104,7 @@ namespace BelviLin
           // On a cut paste the source row leaves Rows before the insert, which can shift the
           // insertion point when the source lay above it.
           if (_cutting) DataFile.Instance.Rows.Remove(srcItem);
-          DataFile.Instance.Rows.Insert(index + selectedCount, copyItem);
+          DataFile.Instance.Rows.Insert(Math.Min(index + selectedCount, DataFile.Instance.Rows.Count), copyItem);
           list.SelectedItems.Add(copyItem);
           list.ScrollIntoView(copyItem);
         }
@@ -309,6 +309,7 @@ namespace BelviLin
         OnPropertyChanged("ZoomScale");
         // With no selection, the middle row becomes selected so the zoom keeps a reference point
         // in view. This indexing requires at least one item.
+        if (list.Items.Count == 0 || list.Columns.Count == 0) return;
         object selectedItem = (list.SelectedItem != null) ? list.SelectedItem : list.Items[list.Items.Count / 2];
         list.SelectedItem = selectedItem;
         var selectedCell = list.CurrentCell;
@@ -432,7 +433,7 @@ namespace BelviLin
         {
           // The cells presenter exists only after the row is laid out, so the row is scrolled into
           // view before the second lookup.
-          grid.ScrollIntoView(row, grid.Columns[column]);
+          grid.ScrollIntoView(row.Item, grid.Columns[column]);
           presenter = GetVisualChild<DataGridCellsPresenter>(row);
         }
 
