@@ -125,12 +125,11 @@ namespace BelviLin
         {
             ComboBox box = sender as ComboBox;
             int column = (int)box.Tag;
-            if (!Validate(column, box.Text))
+            if (!Validate(column, box.SelectedValue == null ? box.Text : box.SelectedValue.ToString()))
                 box.Background = Application.Current.Windows[0].FindResource("InvalidValue") as SolidColorBrush;
             else
                 box.Background = (SolidColorBrush)Brushes.Transparent;
-            // The stored value comes from the selected item, while validation above used the box
-            // text.
+            // The stored value comes from the selected item, as does the value validated above.
             _values[column] = box.SelectedValue.ToString();
         }
 
