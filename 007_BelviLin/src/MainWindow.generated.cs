@@ -52,6 +52,8 @@ namespace BelviLin {
         
         private string _lastTag = "Info";
         
+        private bool _saveCancelled = false;
+        
         private void OnLoaded(object sender, RoutedEventArgs e) {
             var source = HwndSource.FromHwnd(WindowHandle);
             source.AddHook(WindowProc);
@@ -406,7 +408,10 @@ namespace BelviLin {
                 dlg.Filter = "Comma delimited|*.csv";
 
                 if (dlg.ShowDialog(this) != true)
+                {
+                    _saveCancelled = true;
                     return;
+                }
 
                 filePath = dlg.FileName;
 
@@ -495,7 +500,10 @@ namespace BelviLin {
 
             if (result == eMessageBoxResult.Yes)
             {
+                _saveCancelled = false;
                 SaveDataFile();
+                if (_saveCancelled)
+                    return false;
             }
             else
             {
