@@ -173,6 +173,7 @@ namespace Pdf {
           if (Process(input, password, i - 1, tmpInput, resolution, quality, annotations)) {
             // Rendering into a .tmp name and then moving it means a .jpg appears only once it is
             // complete, so a watcher never reads a half-written page.
+            if (File.Exists(outputInput)) File.Delete(outputInput);
             File.Move(tmpInput, outputInput);
           } else throw new Exception("Corrupted PDF");
         }
