@@ -117,7 +117,11 @@ namespace Pdf {
             Directory.CreateDirectory(directory);
             
           // Convert
-          converter.Convert(input, output, password, resolution, quality, threadIndex, threadCount, annotations);
+          if (!converter.Convert(input, output, password, resolution, quality, threadIndex, threadCount, annotations)) {
+            Console.WriteLine("conversion of " + input + " failed");
+            Service.FinalizeIdrs();
+            return 3;
+          }
         }
 
       } catch (CIDRSException idrsException) {
@@ -136,8 +140,7 @@ namespace Pdf {
       
       //Finalize the service
       Service.FinalizeIdrs();
-      // Returns 0 even when Convert reported a failure; errors then appear only in the trace
-      // output.
+      // Returns 0 only when Convert reported success; a failure returns exit code 3 above.
       return 0;
     }
   }
