@@ -678,8 +678,14 @@ namespace IPSxRibbon
                 // Almacenar los logs del aplicativo
                 //===================================================
                 Log.StopTracing();
-                StoreFiles(Log.LogDir, "Application", zipper, token);
-                Log.StartTracing();
+                try
+                {
+                    StoreFiles(Log.LogDir, "Application", zipper, token);
+                }
+                finally
+                {
+                    Log.StartTracing();
+                }
 
                 if (extended)
                 {
