@@ -84,7 +84,7 @@ namespace IPSxRibbon
                     },
                 (object o, CanExecuteRoutedEventArgs e) =>
                     {
-                        e.CanExecute = CanCreate(ItemType.Project);
+                        e.CanExecute = CanCreate(ItemType.Fileset);
                     }));
             CommandManager.RegisterClassCommandBinding(typeof(Window), new CommandBinding(ItemsCommands.CreateBatch,
                 (object o, ExecutedRoutedEventArgs e) =>
