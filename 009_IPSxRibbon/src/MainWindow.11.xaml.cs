@@ -773,8 +773,12 @@ namespace IPSxRibbon
                 if (Project.Current == null)
                     return;
 
-                Project.Current.Parameters.GetParameter("SkipWebVerify").Value = value ? "Yes" : "No";
-                Project.Current.Parameters.GetParameter("ExportXtractErrors").Value = value ? "Yes" : "No";
+                ProjectParameter skipParameter = Project.Current.Parameters.GetParameter("SkipWebVerify");
+                if (skipParameter != null)
+                    skipParameter.Value = value ? "Yes" : "No";
+                ProjectParameter errorsParameter = Project.Current.Parameters.GetParameter("ExportXtractErrors");
+                if (errorsParameter != null)
+                    errorsParameter.Value = value ? "Yes" : "No";
 
                 Project.Current.Parameters.Update();
                 OnPropertyChanged("SkipVerify");
