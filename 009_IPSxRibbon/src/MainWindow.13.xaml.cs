@@ -192,11 +192,14 @@ namespace IPSxRibbon
                     // Moves 0 to 5 units per step; about one step every 8 ms.
                     left += random.Next(0, 6);
 
-                    if (left >= MainWindow.Instance.ActualWidth)
+                    MainWindow.Instance.Dispatcher.Invoke(() =>
                     {
-                        MainWindow.Instance.StopAnim();
-                        MainWindow.Instance.HideExtra();
-                    }
+                        if (left >= MainWindow.Instance.ActualWidth)
+                        {
+                            MainWindow.Instance.StopAnim();
+                            MainWindow.Instance.HideExtra();
+                        }
+                    });
                     System.Threading.Thread.Sleep(8);
                 }
             }
