@@ -484,8 +484,6 @@ namespace IPSxRibbon
 
 		private void ProcessPrinting(Node root, bool showPreview)
 		{
-			isPrinting = true;
-
 			var flow = new DataFlow("Printing Flow", false);
 
 			var factory = PluginManager.GetFactory("InputStorage");
@@ -543,6 +541,7 @@ namespace IPSxRibbon
 
 			// Run state is reset before the worker starts, because the worker and
 			// OnFinishProcessing read these fields.
+			isPrinting = true;
 			hasError = false;
 			isStopping = false;
 			AbortEvent.Reset();
@@ -822,6 +821,7 @@ namespace IPSxRibbon
 			Node parent;
 			int index;
 			if (!GetInsertPoint(ref type, out parent, out index)) {
+				isCreating = false;
 				return;
 			}
 
