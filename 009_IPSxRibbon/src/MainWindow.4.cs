@@ -196,7 +196,7 @@ namespace IPSxRibbon
             }
           }
         }
-        else
+        else if (multiple == 1)
         {
           // A single output is deleted non-silently, so it gets its own confirmation.
           DesignerDelete(outputsToDelete[0]);
@@ -964,7 +964,7 @@ namespace IPSxRibbon
         }
 
         // General case
-        SimpleClipBoard.Instance.CanCopy(sender, e);
+        SimpleClipBoard.Instance.CanCut(sender, e);
       }
       else
       {
