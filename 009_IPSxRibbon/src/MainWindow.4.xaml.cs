@@ -133,7 +133,10 @@ namespace IPSxRibbon
                 var definition = focused.FindAncestorOfType<IndexingDefinition>();
                 GoToDesignerImage(definition, index);
                 // Only this branch also points the image viewer at the new current image.
-                ImageViewer.Instance.Set(definition.CurrentImage.Image.Node, null, false, true);
+                if (definition != null)
+                {
+                    ImageViewer.Instance.Set(definition.CurrentImage.Image.Node, null, false, true);
+                }
             }
         }
 
