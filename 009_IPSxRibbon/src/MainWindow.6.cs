@@ -58,7 +58,10 @@ namespace IPSxRibbon
             if (focused == null)
                 firstFocus = Tree;
             else if (focused.Equals(ImageView) || FindAncestor<ImageViewer>(focused) != null || focused.Equals(List) || FindAncestor<IPSxDesigner.ListView>(focused) != null)
+            {
                 RenvaVel.NavigationCommands.NextField.Execute(null);
+                return;
+            }
             else if (FindAncestor<System.Windows.Controls.ScrollViewer>(focused, "grdFields") != null || FindAncestor<System.Windows.Controls.ScrollViewer>(focused, "expOperations") != null || FindAncestor<System.Windows.Controls.ScrollViewer>(focused, "expProperties") != null)
                 firstFocus = Tree;
             else if (focused.Equals(Tree) || FindAncestor<IPSxDesigner.TreeView>(focused, "Tree") != null)
