@@ -148,8 +148,7 @@ namespace IPSxRibbon
             this.ImageView.IsReady(sender, e);
             if (!e.CanExecute) return;
 
-            if (this.IsScanning || this.IsExporting) return;
-            e.CanExecute = true;
+            e.CanExecute = !(this.IsScanning || this.IsExporting);
         }
     }
 }
