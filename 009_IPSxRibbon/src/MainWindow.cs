@@ -520,6 +520,10 @@ namespace IPSxRibbon
 			}
 			if (!UserSettings.Current.EnablePreviewInDesigner)
 			{
+				base.Dispatcher.Invoke(delegate
+				{
+					OnFinishPreview(settings, sample);
+				});
 				return stream;
 			}
 			try
