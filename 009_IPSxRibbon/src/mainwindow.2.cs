@@ -533,12 +533,13 @@ namespace IPSxRibbon
                     isAssignedValidator = nextActivity.IsAutomatic || !nextActivity.IsAuthorized;
                 }
 
-                if (batch.IsInvalid || (batch.HasChildren() && batch.Children.Any(child => child.IsInvalid)))
+                bool isThisBatchInvalid = batch.IsInvalid || (batch.HasChildren() && batch.Children.Any(child => child.IsInvalid));
+                if (isThisBatchInvalid)
                 {
                     isInvalidBatch = true;
                 }
 
-                if (isAssignedValidator && isInvalidBatch)
+                if (isAssignedValidator && isThisBatchInvalid)
                 {
                     // In strict mode the warning has only OK, so doExport stays false and the
                     // batch is left out.
