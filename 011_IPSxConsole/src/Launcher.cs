@@ -96,7 +96,7 @@ namespace IPSxConsole
 								bool.TryParse(value, out saveOldXmlFormat);
 							}
 						}
-						if (reader.Name.Equals("File", StringComparison.InvariantCultureIgnoreCase))
+						while (reader.NodeType == XmlNodeType.Element && reader.Name.Equals("File", StringComparison.InvariantCultureIgnoreCase))
 						{
 							filenames.Add(reader.ReadElementContentAsString());
 						}
@@ -443,6 +443,7 @@ namespace IPSxConsole
 					_batchComments.Add(Babl.GetString("UnlockBatchError"));
 					UpdateActivity(_currentManagedBatch, ActivityStatus.Error);
 				}
+				_backgroundActivityCounter.SetOff();
 			}
 		}
 
@@ -664,6 +665,7 @@ namespace IPSxConsole
 
 					var restart = false;
 
+					proc.Refresh();
 					long processMemory = proc.PrivateMemorySize64 / (1024 * 1024);
 					if (processMemory > 2 * initMemory)
 					{
@@ -1058,8 +1060,8 @@ namespace IPSxConsole
 			// block, whatever the result.
 			_backgroundActivityCounter.Init(SystemVariables.ActivitySemaphore);
 			_backgroundActivityCounter.SetOn();
-
-
+			try
+			{
 				Project project = Project.Current;
 				project.GenerateDataFlowForExportation(Path.GetDirectoryName(Project.Current.FilePath), true);
 				if (project.Errors.Count > 0)
@@ -1141,11 +1143,14 @@ namespace IPSxConsole
 						result = Delete(batch);
 						batchDeleted = result;
 					}
-					_backgroundActivityCounter.SetOff();
 				}
 				project.WriteCounters();
-
-			return result;
+				return result;
+			}
+			finally
+			{
+				_backgroundActivityCounter.SetOff();
+			}
 		}
 
 		private void GlobalInit()
@@ -1388,6 +1393,7 @@ namespace IPSxConsole
 					if (!CheckIn(managedBatch))
 					{
 						UpdateActivity(managedBatch, ActivityStatus.Error);
+						managedProjectService.TryUnlockBatch(managedBatch, false);
 						return false;
 					}
 				}
@@ -1527,6 +1533,7 @@ namespace IPSxConsole
 					if (!CheckIn(managedBatch))
 					{
 						UpdateActivity(managedBatch, ActivityStatus.Error);
+						managedProjectService.TryUnlockBatch(managedBatch, false);
 						return false;
 					}
 					if (!UpdateActivity(managedBatch, activityStatus))

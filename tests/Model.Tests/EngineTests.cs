@@ -77,6 +77,20 @@ namespace Model.Tests
         }
 
         [Fact]
+        public void ReadTakesFileElementsWrittenSideBySide()
+        {
+            var first = Print("c.png", RotateFlipType.RotateNoneFlipNone, "Invoice");
+            var second = Print("d.png", RotateFlipType.RotateNoneFlipNone, "Delivery");
+            var config = Path.Combine(dir, "side.xml");
+            File.WriteAllText(config, $"<Read><Config primaryLanguage=\"0\" /><File>{first}</File><File>{second}</File></Read>");
+            var launcher = Assembly.LoadFrom(Path.Combine(WpfStandins.Root, "bin", "IPSxConsole.exe")).GetType("IPSxConsole.Launcher");
+            Assert.True((bool)launcher.GetMethod("Read").Invoke(Activator.CreateInstance(launcher, true), new object[] { config }));
+
+            Assert.True(File.Exists(first + ".xml"));
+            Assert.True(File.Exists(second + ".xml"));
+        }
+
+        [Fact]
         public void ZoneFoundOnThePageReadsTheTitlePrintedInIt()
         {
             var page = new CPage(new CImage(Idrs.Instance, Print("t.png", RotateFlipType.RotateNoneFlipNone, "Annual Report", "page body text")));
