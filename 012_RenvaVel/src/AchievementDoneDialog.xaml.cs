@@ -45,6 +45,7 @@ namespace RenvaVel
                 DispatcherPriority.Input,
                 delegate { Close(); },
                 Dispatcher.CurrentDispatcher);
+            Closed += delegate { DisposeTimer(); };
         }
 
         private void OnClose(object sender, RoutedEventArgs e)
