@@ -252,10 +252,10 @@ namespace RenvaVel
             // so both cases return without scrolling.
             if (scale == 0) return;
 
-            // Canvas position is converted back to content units. At scale 0.132, a point at 66
-            // scrolls to 500.
-            var v = position.Y / scale;
-            var h = position.X / scale;
+            // Canvas position, less the letterbox offset, is converted back to content units. At
+            // scale 0.132 and yOffset 66, a point at 132 scrolls to 500.
+            var v = (position.Y - yOffset) / scale;
+            var h = (position.X - xOffset) / scale;
 
             if (v.IsNaN() || h.IsNaN()) return;
 
