@@ -103,7 +103,7 @@ namespace RenvaVel
 
             try
             {
-                localMutex = Mutex.OpenExisting(name);
+                localMutex = Mutex.OpenExisting("Global\\" + name);
 
                 var uri = "ipc://" + name + "/SingleInstanceProxy";
 
