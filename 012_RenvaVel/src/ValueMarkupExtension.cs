@@ -52,7 +52,7 @@ namespace RenvaVel
             if (prop is DependencyProperty)
             {
                 DependencyProperty depProp = prop as DependencyProperty;
-                DependencyObject depObj = target as DependencyObject;
+                DependencyObject depObj = target.TargetObject as DependencyObject;
 
                 if (depObj.CheckAccess())
                     depObj.SetValue(depProp, value);
@@ -62,7 +62,7 @@ namespace RenvaVel
             else
             {
                 PropertyInfo member = prop as PropertyInfo;
-                member.SetValue(target, value, null);
+                member.SetValue(target.TargetObject, value, null);
             }
         }
         /// <summary>
