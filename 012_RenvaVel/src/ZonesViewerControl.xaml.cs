@@ -53,8 +53,8 @@ namespace RenvaVel
         }
 
         /// <summary>
-        /// Filled only once the control has loaded; before that every slot is null and
-        /// UpdateRectangle would fail on a redraw.
+        /// Filled when the control loads, or earlier by the first UpdateRectangle if a redraw
+        /// comes first.
         /// </summary>
         internal readonly ShapeProperties[] shapeProperties = new ShapeProperties[Prop.Count];
 
@@ -198,7 +198,7 @@ namespace RenvaVel
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            SetDefaultDrawingAttributes();
+            if (shapeProperties[Prop.Text] == null) SetDefaultDrawingAttributes();
             Loaded -= OnLoaded;
         }
 
@@ -478,6 +478,7 @@ namespace RenvaVel
             var scaled = GetRectFromIdrs(idrs);
             SetLocation(r, scaled.Location);
 
+            if (shapeProperties[Prop.Text] == null) SetDefaultDrawingAttributes();
             ShapeProperties prop = shapeProperties[Prop.Text];
             r.Width = scaled.Width;
             r.Height = scaled.Height;
