@@ -46,7 +46,7 @@ namespace IPSxCore {
 		private bool _partialDetection = false;
 		private int _minLength = DefaultMinLength;
 
-		private int _maxLength;
+		private int _maxLength = 1000000;
 
 		private int _minHeight = 0;
 		private int _maxHeight = 0;
@@ -81,14 +81,15 @@ namespace IPSxCore {
 			return (int)Types[0].Id ^ (int)PatchLocation;
 		}
 		/// <summary>
-		/// Type lists match when every type on the left appears on the right with the same Id and
-		/// Engine; the check runs one way only and ignores duplicates. Threshold is not compared.
+		/// Type lists match when every type on either side appears on the other with the same Id and
+		/// Engine; the check ignores duplicates. Threshold is not compared.
 		/// </summary>
 		public static bool Equals(BcrSettings left, BcrSettings right) {
 			return left == right
 				   || !ReferenceEquals(left, null)
 				   && !ReferenceEquals(right, null)
 				   && left.Types.TrueForAll(l => right.Types.Any(r => r.Id == l.Id && r.Engine == l.Engine))
+				   && right.Types.TrueForAll(r => left.Types.Any(l => l.Id == r.Id && l.Engine == r.Engine))
 				   && left.IsDetectingOrientation == right.IsDetectingOrientation
 				   && left._patch == right._patch
 				   && left._patchLocation == right._patchLocation
@@ -417,7 +418,7 @@ namespace IPSxCore {
 				ctx = new CBarcodeContext();
 
 			ctx.MinimumPixelsHeight = (uint)MinHeight;
-			ctx.MinimumPixelsHeight = (uint)MaxHeight;
+			ctx.MaximumPixelsHeight = (uint)MaxHeight;
 
 			// Length limits reach the context only when the advanced settings differ from their
 			// defaults, so the default length range leaves the engine's own limits in place.
@@ -587,8 +588,8 @@ namespace IPSxCore {
 			Directions = 0x0f;
 			PartialDetection = false;
 
-			MinLength = 0;
-			MaxLength = 0;
+			MinLength = DefaultMinLength;
+			MaxLength = 1000000;
 			MinHeight = 0;
 			MaxHeight = 0;
 			SlantedDetection = false;

@@ -192,6 +192,7 @@ namespace IDRSNET
 
         public List<BarcodeType> Types { get; } = new List<BarcodeType>();
         public uint MinimumPixelsHeight { get; set; }
+        public uint MaximumPixelsHeight { get; set; }
         public uint MinimumSymbolsLength { get; set; }
         public uint MaximumSymbolsLength { get; set; }
         public void Dispose() { }
