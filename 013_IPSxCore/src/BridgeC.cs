@@ -499,9 +499,9 @@ namespace IPSxCore
                 isRunning = true;
             }
 
-            // readyEvent is auto-reset, so this claims it until Free sets it again. Every
-            // exception thrown below before Free leaves it held, and later synchronous calls
-            // block.
+            // readyEvent is auto-reset, so this claims it until Free sets it again. An
+            // exception thrown below before Free must release it first, or later synchronous
+            // calls block.
             readyEvent.WaitOne(); // Block async calls
 
             BridgeC.Context context = new BridgeC.Context(settings);
@@ -538,6 +538,8 @@ namespace IPSxCore
                 if (scanSettings.PrinterString.HasError)
                 {
                     string errorMsg = string.Format(Babl.GetString("InvalidExpression0"), scanSettings.PrinterString);
+                    isRunning = false;
+                    readyEvent.Set();
                     throw new UserException(errorMsg);
                 }
 
@@ -558,6 +560,8 @@ namespace IPSxCore
                     if (!b)
                     {
                         var errorMsg = string.Format(Babl.GetString("ErrorOptionValue"), "PrinterString", printerString);
+                        isRunning = false;
+                        readyEvent.Set();
                         throw new UserException(errorMsg);
                     }
                 }
@@ -1035,7 +1039,7 @@ namespace IPSxCore
 
             // The key joins the profile file name and the scanner name. A null profile gives just
             // the scanner. Example: profile "C:\p\a.xml", scanner "S1" gives "a.xml\S1".
-            string cacheKey = Path.Combine(Path.GetFileName(profile), scanner);
+            string cacheKey = Path.Combine(Path.GetFileName(profile) ?? "", scanner);
             // Only the "all" capabilities are cached, and refresh bypasses the cache. Current
             // capabilities always query the plugin.
             if (all && !refresh && capabilitiesCache.TryGetValue(cacheKey, out scannerCapabilities))
@@ -1169,6 +1173,12 @@ namespace IPSxCore
 
             // This uses the default scheduler and not the STA one.
             task.Start();
+            task.ContinueWith(t =>
+            {
+                Log.TraceException(t.Exception);
+                _pollsScannerButtons = false;
+                _stopPollingScannerButtons = false;
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
     }
 }

@@ -165,6 +165,21 @@ namespace Model.Tests
         }
 
         [Fact]
+        public void AnInvalidPrinterExpressionLeavesTheScannerFreeForTheNextScan()
+        {
+            Feeder("Feeder", 1);
+            var project = NewProject("Feeder");
+            var settings = (InputScanSettings)project.InputType.Settings;
+            settings.PrinterEnabled = true;
+            settings.PrinterString = new IPSxCore.Expression.StringExpression("(");
+            Assert.NotNull(Record.Exception(() => Execute(Compile(project))));
+            settings.PrinterEnabled = false;
+            var scan = Task.Run(() => Execute(Compile(project)));
+            Assert.True(scan.Wait(10000));
+            Assert.Equal("1", Images(scan.Result));
+        }
+
+        [Fact]
         public void ScannerSideAndStreamsSurviveSaveAndReload()
         {
             var project = NewProject("Feeder", ScanningSide.Duplex);
