@@ -356,9 +356,9 @@ namespace IPSxCore {
 		public override void Undo() {
 			var page= _node.Target as Node;
 			if (page == null) return;
-			if (page.Type == ItemType.Batch) Core.Context.DeleteBatch(page.Item.Guid);
+			if (page.Type == ItemType.Batch) if (!page.IsLocked || !page.IsCheckedIn) Core.Context.DeleteBatch(page.Item.Guid);
 			var parent= page.RealParent;
-			parent.IsDeleted = _isPage; 
+			if (page.Type == ItemType.Image) parent.IsDeleted = _isPage; 
 			Process(page, true);
 		}
 
