@@ -85,6 +85,8 @@ namespace IPSxCore
             else
             {
                 var decryptedPwd = DecryptOld(pwd);
+                if (decryptedPwd == null && pwd != "")
+                    return pwd;
                 migrated = true;
                 return HashPwd(decryptedPwd);
             }
@@ -197,7 +199,7 @@ namespace IPSxCore
         {
             try
             {
-                return (input.StartsWith("hash:")) ? Encoding.UTF8.GetString(Decrypt(Convert.FromBase64String(input.Substring(5)), Seed)) : DecryptOld(input);
+                return (input.StartsWith("hash:")) ? Encoding.UTF8.GetString(Decrypt(Convert.FromBase64String(input.Substring(5)), Seed)) : DecryptOld(input) ?? "";
             }
             catch (Exception)
             {
@@ -216,7 +218,7 @@ namespace IPSxCore
             {
             }
 
-            return "";
+            return null;
         }
         private static byte[] Decrypt(byte[] input, string seed)
         {

@@ -54,5 +54,15 @@ namespace Core.Tests
             Assert.True(Crypto.CheckUserPwd("s3cret!", hash));
             Assert.False(Crypto.CheckUserPwd("S3cret!", hash));
         }
+
+        [Fact]
+        public void AnUndecodableStoredPasswordIsNotMigratedToAnEmptyOne()
+        {
+            bool migrated = true;
+            string stored = Crypto.MigratePwd("not a stored password", ref migrated);
+
+            Assert.False(migrated);
+            Assert.False(Crypto.CheckUserPwd("", stored));
+        }
     }
 }
