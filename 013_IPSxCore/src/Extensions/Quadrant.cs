@@ -69,7 +69,7 @@ namespace IPSxCore.Extensions
             if (degree < 0) degree += 360;
 
             // The int AreClose comparison is strict, so smallDegree 1 accepts only exact angles.
-            if (Values.AreClose(degree, 0, smallDegree)) result = 0;
+            if (Values.AreClose(degree, 0, smallDegree) || Values.AreClose(degree, 360, smallDegree)) result = 0;
             else if (Values.AreClose(degree, 90, smallDegree)) result = 1;
             else if (Values.AreClose(degree, 180, smallDegree)) result = 2;
             else if (Values.AreClose(degree, 270, smallDegree)) result = 3;
@@ -86,7 +86,7 @@ namespace IPSxCore.Extensions
             degree = Math.IEEERemainder(degree, 360);
             if (degree < 0) degree += 360;
 
-            if (Values.AreClose(degree, 0, smallDegree)) result = 0;
+            if (Values.AreClose(degree, 0, smallDegree) || Values.AreClose(degree, 360, smallDegree)) result = 0;
             else if (Values.AreClose(degree, 90, smallDegree)) result = 1;
             else if (Values.AreClose(degree, 180, smallDegree)) result = 2;
             else if (Values.AreClose(degree, 270, smallDegree)) result = 3;
