@@ -204,13 +204,13 @@ namespace IPSxCore.Extensions
             if (string.IsNullOrEmpty(text))
                 return string.Empty;
 
-            // The cut also drops the character before '\n', which in CRLF text is the '\r'. For
+            // A '\r' just before the '\n' is dropped too. For
             // example, "a\r\nb" gives "a".
             int breakAt = text.IndexOf('\n');
             if (breakAt == 0)
                 return "";
             else
-                return breakAt > 0 ? text.Substring(0, (breakAt - 1)) : text;
+                return breakAt > 0 ? text.Substring(0, text[breakAt - 1] == '\r' ? (breakAt - 1) : breakAt) : text;
         }
 
         /// <summary>
@@ -381,12 +381,11 @@ namespace IPSxCore.Extensions
                 if (Char.IsControl(value, cur))
                 {
                     n = cur - start;
+                    // The builder is created at the first control character. A string without
+                    // any control characters is returned as the same instance.
+                    if (sb == null)
+                        sb = new StringBuilder(length);
                     if (n > 0) {
-                        // The builder is created only at the first control character that follows
-                        // kept text. A string without any control characters is returned as the
-                        // same instance.
-                        if (sb == null)
-                            sb = new StringBuilder(length);
                         sb.Append(value, start, n);
                     }
 
