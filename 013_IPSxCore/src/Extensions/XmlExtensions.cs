@@ -163,9 +163,8 @@ namespace IPSxCore.Extensions
 
         public static void WriteElementString(this XmlWriter xml, string element, double value)
         {
-            // "F" uses two decimals in this culture, so 2.5 becomes "2.50" and finer precision is
-            // lost on round trip.
-            xml.WriteElementString(element, value.ToString("F", Xml.Culture));
+            // "R" writes the shortest text that parses back to the same value.
+            xml.WriteElementString(element, value.ToString("R", Xml.Culture));
         }
 
         public static void WriteElementString(this XmlWriter xml, string element, System.Windows.Point value)
@@ -184,7 +183,7 @@ namespace IPSxCore.Extensions
             if (double.NaN.Equals(value))
                 xml.WriteAttributeString(localName, "Auto");
             else
-                xml.WriteAttributeString(localName, value.ToString("F", Xml.Culture));
+                xml.WriteAttributeString(localName, value.ToString("R", Xml.Culture));
         }
 
         /// <summary>
