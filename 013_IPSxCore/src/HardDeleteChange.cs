@@ -29,6 +29,7 @@ namespace IPSxCore
 
 		private Node _node;
 		private readonly int _index;
+		private readonly int _nodeIndex;
 		private List<Node> _images;
 		public Node Output { get; set; }
 
@@ -43,12 +44,15 @@ namespace IPSxCore
 			this.Description = node.Name;
 			if (node.RealParent == null)
 				return;
-			_index = node.Index;
+			_index = _nodeIndex = node.Index;
 			// Images on the node's side are captured. If there are any, the parent is what gets
 			// deleted along with them.
 			_images = node.RealParent.Enumerate(node.Side).ToList();
 			if (_images.Count > 0)
+			{
 				_node = node.RealParent;
+				_nodeIndex = _node.Index;
+			}
 		}
 
 		public void Dispose()
@@ -99,8 +103,8 @@ namespace IPSxCore
 		{
 			if (node.RealParent?.Children == null || node.RealParent.Children.Contains(node))
 				return;
-			// Every restore uses the one index saved at construction.
-			node.RealParent.Children.Insert(_index, node);
+			// Each restore uses an index saved at construction.
+			node.RealParent.Children.Insert(node == _node ? _nodeIndex : _index, node);
 			node.IsDeleted = false;
 			NodeSelection.Add(node, false);
 			this.Restored?.Invoke(this, new ContainerEventArgs(node));

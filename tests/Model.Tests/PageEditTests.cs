@@ -133,6 +133,18 @@ namespace Model.Tests
         }
 
         [Fact]
+        public void UndoOfAnImagesDeletePutsItsPageBackInPlace()
+        {
+            var batch = NewBatch();
+            Scan(batch, false, false, Files("a.png", "b.png", "c.png"));
+            var pages = batch.Children[0].Children.ToArray();
+            var change = new HardDeleteChange(pages[2].Children[0], null);
+            change.Redo();
+            change.Undo();
+            Assert.Equal(pages, batch.Children[0].Children);
+        }
+
+        [Fact]
         public void DeleteDocumentRemovesOnlyItsImages_UndoRedoAndAnEditKeepIt()
         {
             Assert.Equal(ScanOperation.PhysicalDelete, ScanOperation.Delete);
