@@ -175,11 +175,13 @@ namespace IdrsImage
                     colorMode = ColorMode.Color_24;
                     imageSize = 3 * ((int)width) * ((int)height);
                     break;
-                // Other pixel formats give a zero-length buffer and the default colour mode.
+                // Other pixel formats are first converted to 24-bit RGB.
                 default:
-                    imageSize = 0;
-                    colorMode = default(ColorMode);
-                    break;
+                    using (var converted = image.Clone(new System.Drawing.Rectangle(0, 0, image.Width, image.Height), System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+                    {
+                        converted.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+                        return converted.ToCImage();
+                    }
             }
 
             var destBuffer = new byte[imageSize];
