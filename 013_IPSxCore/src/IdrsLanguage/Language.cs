@@ -284,7 +284,7 @@ namespace IdrsLanguage
       switch (cultureInfo.Name)
       {
         case "be-BY": return (int)IDRSNET.Language.Byelorussian;
-        case "de-CH": return 132;
+        case "de-CH": return 133;
         case "lb-LU": return (int)IDRSNET.Language.Luxemburgh;
         case "zh-CN": return (int)IDRSNET.Language.SimplifiedChinese;
         case "zh-SG": return (int)IDRSNET.Language.SimplifiedChinese;
