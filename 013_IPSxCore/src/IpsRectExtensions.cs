@@ -273,10 +273,10 @@ namespace IPSxCore
             switch (angle)
             {
                 case 90:
-                    rect.Bottom = height - clone.Left;
+                    rect.Bottom = width - clone.Left;
                     rect.Left = clone.Top;
                     rect.Right = clone.Bottom;
-                    rect.Top = height - clone.Right;
+                    rect.Top = width - clone.Right;
                     break;
                 case 180:
                     rect.Bottom = height - clone.Top;
@@ -286,8 +286,8 @@ namespace IPSxCore
                     break;
                 case 270:
                     rect.Bottom = clone.Right;
-                    rect.Left = width - clone.Bottom;
-                    rect.Right = width - clone.Top;
+                    rect.Left = height - clone.Bottom;
+                    rect.Right = height - clone.Top;
                     rect.Top = clone.Left;
                     break;
                 // Any angle that is not a multiple of 90 ends here.

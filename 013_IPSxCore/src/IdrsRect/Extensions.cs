@@ -310,10 +310,10 @@ namespace IdrsRect
       {
         // height and width are the page size before rotation.
         case 90:
-          rect.Bottom = height - clone.Left;
+          rect.Bottom = width - clone.Left;
           rect.Left = clone.Top;
           rect.Right =  clone.Bottom;
-          rect.Top = height - clone.Right;
+          rect.Top = width - clone.Right;
           break;
         case 180:
           rect.Bottom = height  - clone.Top;
@@ -323,8 +323,8 @@ namespace IdrsRect
           break;
         case 270:
           rect.Bottom =  clone.Right;
-          rect.Left = width - clone.Bottom;
-          rect.Right = width - clone.Top;
+          rect.Left = height - clone.Bottom;
+          rect.Right = height - clone.Top;
           rect.Top = clone.Left;
           break;
         default:
