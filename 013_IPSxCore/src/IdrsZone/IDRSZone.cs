@@ -101,7 +101,7 @@ namespace IdrsZone
                                         if (textElement.Style != null && textElement.Style.Underlined)
                                             blob.Underlined = true;
                                         blob.Background = string.Format("#{0:X2}{1:X2}{2:X2}", textElement.Style.BackgroundColor.Red, textElement.Style.BackgroundColor.Green, textElement.Style.BackgroundColor.Blue);
-                                        blob.Foreground = string.Format("#{0:X2}{1:X2}{2:X2}", textElement.Style.BackgroundColor.Red, textElement.Style.BackgroundColor.Green, textElement.Style.BackgroundColor.Blue);
+                                        blob.Foreground = string.Format("#{0:X2}{1:X2}{2:X2}", textElement.Style.ForegroundColor.Red, textElement.Style.ForegroundColor.Green, textElement.Style.ForegroundColor.Blue);
                                         if (textElement.Style.FontStyle != null)
                                         {
                                             blob.Font = textElement.Style.FontStyle.PageFont.FontFamilyName;
