@@ -142,11 +142,9 @@ namespace IPSxCore
             {
                 try
                 {
-                    var fs = new FileStream(path, FileMode.Open, FileAccess.Read);
-                    var img = System.Drawing.Image.FromStream(fs, false, false);
-                    bpp = System.Drawing.Image.GetPixelFormatSize(img.PixelFormat);
-                    fs.Flush();
-                    fs.Close();
+                    using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read))
+                    using (var img = System.Drawing.Image.FromStream(fs, false, false))
+                        bpp = System.Drawing.Image.GetPixelFormatSize(img.PixelFormat);
                     break;
                 }
                 catch
@@ -333,10 +331,13 @@ namespace IPSxCore
             {
                 try
                 {
-                    var fs = new FileStream(PathOnDisk, FileMode.Open, FileAccess.Read);
-                    Update(System.Drawing.Image.FromStream(fs, false, false));
-                    fs.Flush();
-                    fs.Close();
+                    using (var fs = new FileStream(PathOnDisk, FileMode.Open, FileAccess.Read))
+                    {
+                        using (var img = System.Drawing.Image.FromStream(fs, false, false))
+                            Update(img);
+                        fs.Flush();
+                        fs.Close();
+                    }
                     return;
                 }
                 catch (Exception ex)
@@ -533,11 +534,12 @@ namespace IPSxCore
         public static int ColorDetection(string path, int depth, double start, double end, double minValue, double minSaturation)
         {
             string tempPath = System.IO.Path.Combine(FileIO.GetTempPath(), System.Guid.NewGuid().ToString());
+            Bitmap image = null;
             try
             {
                 File.Copy(path, tempPath);
 
-                var image = new Bitmap(tempPath);
+                image = new Bitmap(tempPath);
                 var px = depth > 1 ? depth : 2;
                 // The step is at least 1, so images smaller than px still have every pixel sampled
                 // instead of looping forever.
@@ -567,6 +569,7 @@ namespace IPSxCore
             }
             finally
             {
+                image?.Dispose();
                 FileIO.TryDelete(tempPath);
             }
         }
@@ -579,11 +582,12 @@ namespace IPSxCore
         public static System.Windows.Media.Color AutoDetectBackground(string path, int depth = 100, int sensitivity = 1)
         {
             string tempPath = System.IO.Path.Combine(FileIO.GetTempPath(), System.Guid.NewGuid().ToString());
+            Bitmap image = null;
             try
             {
                 File.Copy(path, tempPath);
 
-                var image = new Bitmap(tempPath);
+                image = new Bitmap(tempPath);
 
                 // Sensitivity groups channel values into buckets: with sensitivity 4 there are 256
                 // / 4 + 1 = 65 buckets and value 255 lands in bucket 63. Sensitivity 0 throws on
@@ -630,6 +634,7 @@ namespace IPSxCore
             }
             finally
             {
+                image?.Dispose();
                 FileIO.TryDelete(tempPath);
             }
         }
@@ -1024,7 +1029,7 @@ namespace IPSxCore
 
         /// <summary>
         /// Clamps the rectangle to the image bounds before extracting it; the cropped image
-        /// replaces the field without the old one being disposed here.
+        /// replaces the field and the old one is disposed here.
         /// </summary>
         public void Crop(IpsRect rect)
         {
@@ -1038,6 +1043,7 @@ namespace IPSxCore
                         IdrsImage.Height < rect.Bottom ? (int)IdrsImage.Height : rect.Bottom,
                         IdrsImage.Width < rect.Right ? (int)IdrsImage.Width : rect.Right);
                 oper.ExtractArea(img, rect.ToIdrs(), IdrsImage);
+                idrsImage?.Dispose();
                 idrsImage = img;
             }
         }
@@ -1053,7 +1059,7 @@ namespace IPSxCore
             var b = Convert(IdrsImage);
             var colorStr = new BrushConverter().ConvertToString(brush);
             var color = new ColorConverter().ConvertFromString(colorStr);
-            if (color == null) return;
+            if (color == null) { b.Dispose(); return; }
             using (var graphics = Graphics.FromImage(b))
             {
                 graphics.SmoothingMode = SmoothingMode.AntiAlias;
@@ -1061,11 +1067,14 @@ namespace IPSxCore
                 graphics.PixelOffsetMode = PixelOffsetMode.HighQuality;
 
                 var rectF = new RectangleF(new System.Drawing.PointF(rect.Left, rect.Top), new SizeF(rect.GetWidth(), rect.GetHeight()));
-                var br = new System.Drawing.SolidBrush((System.Drawing.Color)color);
-                graphics.FillRectangle(br, rectF);
+                using (var br = new System.Drawing.SolidBrush((System.Drawing.Color)color))
+                    graphics.FillRectangle(br, rectF);
             }
 
+            var old = this.idrsImage;
             this.idrsImage = Create(b, bpp);
+            b.Dispose();
+            old?.Dispose();
         }
 
         /// <summary>
@@ -1133,7 +1142,7 @@ namespace IPSxCore
             BinaryReader binary = null;
             try
             {
-                binary = new BinaryReader(File.Open(imagePath, FileMode.Open));
+                binary = new BinaryReader(File.Open(imagePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                 var byte_4 = binary.ReadBytes(4);
 
                 // Only the two TIFF byte-order headers are accepted; anything else returns with
@@ -1174,22 +1183,24 @@ namespace IPSxCore
                         yResolutionBuffer = valueBuffer;
                 }
 
-                // The 4 bytes at the stored offset replace the offset and are divided by the
-                // count. With a count of 1 and a value of 300 the result is 300; integer division
-                // drops any remainder.
+                // The 4-byte numerator at the stored offset replaces the offset and is divided by
+                // the 4-byte denominator after it. With 300 over 1 the result is 300; integer
+                // division drops any remainder.
                 if (xResolutionBuffer[0] > 0 & xResolutionBuffer[1] > 0)
                 {
                     binary.BaseStream.Seek(xResolutionBuffer[1], SeekOrigin.Begin);
                     xResolutionBuffer[1] = GetValue(binary.ReadBytes(4), littleEndian);
-                    // When the count exceeds the value read, integer division gives 0, which
+                    var xDenominator = GetValue(binary.ReadBytes(4), littleEndian);
+                    // When the denominator exceeds the value read, integer division gives 0, which
                     // callers see the same as a missing tag.
-                    resolutionX = xResolutionBuffer[1] / xResolutionBuffer[0];
+                    resolutionX = xDenominator > 0 ? xResolutionBuffer[1] / xDenominator : 0;
                 }
                 if (yResolutionBuffer[0] > 0 & yResolutionBuffer[1] > 0)
                 {
                     binary.BaseStream.Seek(yResolutionBuffer[1], SeekOrigin.Begin);
                     yResolutionBuffer[1] = GetValue(binary.ReadBytes(4), littleEndian);
-                    resolutionY = yResolutionBuffer[1] / yResolutionBuffer[0];
+                    var yDenominator = GetValue(binary.ReadBytes(4), littleEndian);
+                    resolutionY = yDenominator > 0 ? yResolutionBuffer[1] / yDenominator : 0;
                 }
             }
             catch (Exception ex)
@@ -1243,7 +1254,8 @@ namespace IPSxCore
                     var fs = new FileStream(path, FileMode.Open, FileAccess.Read);
                     if (update || Width < 1 || Height < 1 || Resolution < 1)
                     {
-                        Update(System.Drawing.Image.FromStream(fs, false, false));
+                        using (var img = System.Drawing.Image.FromStream(fs, false, false))
+                            Update(img);
                         fs.Seek(0, SeekOrigin.Begin);
                     }
 
