@@ -27,10 +27,10 @@ namespace IPSxCore
         private void SetHasError(bool value)
         {
             _hasError = value;
-            // The error state is pushed to the owning collection, so the last image to change
-            // decides the collection's flag.
+            // The error state is pushed to the owning collection, which stays flagged while any
+            // member image is in error.
             if (this.Parent is ImageDefinitionCollection parent)
-                parent.HasError = value;
+                parent.HasError = value || parent.Children.OfType<ImageDefinition>().Any(i => i.HasError);
             OnPropertyChanged("HasError");
             OnPropertyChanged("WarningOverlay");
             OnPropertyChanged("ShortDescription");
@@ -364,8 +364,12 @@ namespace IPSxCore
             // replaces the current path.
             _pathOnDisk = Image.Load(path, Path.Combine(SystemVariables.ProjectDirectory, "samples"), Rotation.Rotate0, 0);
             DisplayName = Path.GetFileName(path);
-            // The cached previews are not cleared here, so the notification returns the existing
-            // thumbnails if they were already made.
+            // The cached image and previews are cleared so they are made again from the new file.
+            _image = null;
+            _thumbnail = null;
+            _smallThumbnail = null;
+            OnPropertyChanged("ShortDescription");
+            OnPropertyChanged("DisplaySize");
             OnPropertyChanged("Thumbnail");
             OnPropertyChanged("SmallThumbnail");
         }
