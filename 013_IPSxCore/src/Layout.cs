@@ -154,8 +154,9 @@ namespace IPSxCore
             catch (Exception e)
             {
                 Log.TraceException(e);
+                return false;
             }
-            // Returns true even when saving threw; only a missing page returns false.
+            // Returns true only when the page was saved; a missing page or a failed save returns false.
             return true;
         }
     }
