@@ -60,8 +60,9 @@ namespace IPSxCore
         /// </remarks>
         public Plugin GetInstance(IService service = null)
         {
-            // The service argument is ignored; this returns the instance cached by the manager,
-            // creating it on first use.
+            // With a service, a new child plugin is created; otherwise this returns the instance
+            // cached by the manager, creating it on first use.
+            if (service != null) return CreateInstance(service);
             return PluginManager.GetPlugin(this);
         }
 
