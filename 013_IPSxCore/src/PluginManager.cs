@@ -293,8 +293,10 @@ namespace IPSxCore
                             PluginFactory factory = (PluginFactory)Activator.CreateInstance(type);
                             PluginManager.AddFactory(factory, path);
 
-                            // Create
-                            instance = CreatePlugin(factory);
+                            // Create, or reuse the cached instance when another factory was kept
+                            var kept = Factories[factory.Description.Name];
+                            if (kept == factory || !Plugins.TryGetValue(kept.Description.Name, out instance))
+                                instance = CreatePlugin(kept);
                         }
                         catch (Exception ex)
                         {
