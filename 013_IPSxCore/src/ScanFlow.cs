@@ -271,6 +271,7 @@ namespace IPSxCore
                                     String desc = null;
                                     String iconString = null;
                                     Guid guid = Guid.Empty;
+                                    var isEmpty = xml.IsEmptyElement;
 
                                     if (xml.MoveToAttribute("desc"))
                                         desc = xml.Value;
@@ -341,7 +342,7 @@ namespace IPSxCore
 
                                     // Only a new child recurses. For this flow, the outer loop
                                     // continues over the same reader.
-                                    if (scanFlow != this)
+                                    if (scanFlow != this && !isEmpty)
                                         scanFlow.ReadDefinition(xml, root, level + 1);
                                 }
                                 break;
