@@ -226,11 +226,14 @@ namespace IPSxCore
 
             stream.WriteLine();
             stream.WriteLine("  STATISTICS");
-            // Statistics is not null-checked here.
-            stream.WriteLine("    Folders = {0}", Statistics.Folders);
-            stream.WriteLine("    Documents = {0}", Statistics.Documents);
-            stream.WriteLine("    Pages = {0}", Statistics.Pages);
-            stream.WriteLine("    Images = {0}", Statistics.Images);
+            // Statistics may be null for version 1 data or a null flag, so the counts are skipped then.
+            if (Statistics != null)
+            {
+                stream.WriteLine("    Folders = {0}", Statistics.Folders);
+                stream.WriteLine("    Documents = {0}", Statistics.Documents);
+                stream.WriteLine("    Pages = {0}", Statistics.Pages);
+                stream.WriteLine("    Images = {0}", Statistics.Images);
+            }
 
             stream.WriteLine();
         }
@@ -261,10 +264,13 @@ namespace IPSxCore
             xml.WriteAttributeString("End", End.ToShortDateString());
             xml.WriteAttributeString("Duration", Duration.ToString());
 
-            xml.WriteAttributeString("Folders", Statistics.Folders.ToString());
-            xml.WriteAttributeString("Documents", Statistics.Documents.ToString());
-            xml.WriteAttributeString("Pages", Statistics.Pages.ToString());
-            xml.WriteAttributeString("Images", Statistics.Images.ToString());
+            if (Statistics != null)
+            {
+                xml.WriteAttributeString("Folders", Statistics.Folders.ToString());
+                xml.WriteAttributeString("Documents", Statistics.Documents.ToString());
+                xml.WriteAttributeString("Pages", Statistics.Pages.ToString());
+                xml.WriteAttributeString("Images", Statistics.Images.ToString());
+            }
 
             xml.WriteEndElement();
         }
