@@ -23,7 +23,6 @@ namespace IPSxCore
 			if (this.Item == null)
 				return;
 
-			this.Item.Free();
 			this.Item = null;
 		}
 
