@@ -194,11 +194,14 @@ namespace IPSxCore
 
                     string path = script.FullPath;
 
-                    // Missing files are skipped without consuming an index, so indexes match
-                    // positions in the sources array, not in the scripts list, once a file is
-                    // skipped.
+                    // Missing files still take an (empty) source and an index, so indexes and
+                    // the compiler's file numbers match positions in the scripts list.
                     if(string.IsNullOrEmpty(path) || !File.Exists(path))
+                    {
+                        sources.Add(string.Empty);
+                        index++;
                         continue;
+                    }
 
                     string sourceCode = PrepareSourceCode(script, path, cp, index);
                     sources.Add(sourceCode);
@@ -220,8 +223,10 @@ namespace IPSxCore
 
                 SetAssembly(scripts, cr.CompiledAssembly);
             }
-            catch(Exception)
+            catch(Exception ex)
             {
+                foreach(ScriptType s in scripts)
+                    s.ErrorMessage = ex.Message;
             }
             finally
             {
