@@ -35,6 +35,7 @@ public class Selection : INotifyPropertyChanged
         _currentPage = null;
         _currentZone = null;
         _currentImage = null;
+        _currentImageDefinition = null;
         _currentSettings = null;
         _currentTemporaryZone = null;
     }
