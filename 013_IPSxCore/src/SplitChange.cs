@@ -90,6 +90,8 @@ namespace IPSxCore
 		{
 			// Variables are cleared before each split, so a redo starts from the same state as the
 			// first split.
+			if (this.original == null)
+				return;
 			GlobalContext.Instance.ClearVariables();
 			if (this.original.Type == ItemType.Page)
 				SplitPages();
@@ -101,6 +103,8 @@ namespace IPSxCore
 		{
 			// Children go back to the end of the original parent in their current order, which
 			// keeps their relative sequence.
+			if (this.newParent == null)
+				return;
 			while (this.newParent.Children.Count > 0)
 				this.originalParent.Add(this.newParent.Children.First());
 			if (this.newParent.Item.Type == ItemType.Batch)
