@@ -584,10 +584,10 @@ namespace IPSxCore
                 count = Node.ContextCount - count;
                 string newDirectory = (hwMode == HardwareMode.InPlace) ? importDirectory : destDirectory;
 
-                for (int i = 0; i < count; i++)
+                for (int i = Node.ContextCount - count; i < Node.ContextCount; i++)
                 {
-                    // Takes contexts from index 0 up to count, which is only the newly read set
-                    // because the list is cleared at each read.
+                    // Takes the last count contexts, which are the newly read set appended at the
+                    // end of the list.
                     ScanningContext scanningContext = Node.GetContext(i);
                     if (hwMode == HardwareMode.PlainMove)
                     {
@@ -610,6 +610,7 @@ namespace IPSxCore
 
                 if (hwMode == HardwareMode.PlainMove)
                 {
+                    move = true; // restore whatever has been moved if a step below fails
                     foreach (string path in fileList)
                     {
                         string pathTo = path.Replace(importDirectory, destDirectory);
@@ -619,8 +620,8 @@ namespace IPSxCore
                     File.Move(indexImport, indexTempImport);
                     File.Move(dataImport, dataTempImport);
                     Directory.Delete(importDirectory, true);
-                    // Once the source is deleted, the flag is set so a later failure in this block
-                    // will try to restore the files.
+                    // The flag was set before the first move, so a failure in this block will try
+                    // to restore the files.
                     move = true; // act as if it had succeeded
                 }
 
@@ -666,7 +667,8 @@ namespace IPSxCore
                             foreach (string path in fileList)
                             {
                                 string pathTo = path.Replace(importDirectory, destDirectory);
-                                Directory.Move(pathTo, path);
+                                if (Directory.Exists(pathTo))
+                                    Directory.Move(pathTo, path);
                             }
                         }
                        
