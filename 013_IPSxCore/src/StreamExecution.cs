@@ -209,9 +209,10 @@ namespace IPSxCore {
 					else {
 						if (j >= capacity)
 							break;
-						plugins[j].Free(PluginContexts[j]);
+						var slot = j++;
+						plugins[slot].Free(PluginContexts[slot]);
 						// Each slot is nulled as soon as it is freed.
-						PluginContexts[j++] = null;
+						PluginContexts[slot] = null;
 					}
 				} catch (System.Exception e) {
 					Log.TraceException(e, "  " + Babl.GetString("Plugin") + " " + setting.Factory.Name + ". " + Babl.GetString("Free"));
