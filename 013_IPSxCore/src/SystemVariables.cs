@@ -11,6 +11,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Security.Principal;
 using System.Timers;
 using System.Windows.Media;
@@ -267,8 +268,10 @@ namespace IPSxCore
             // default in place rather than the value from an earlier Load.
             SetDefault();
             var depth = xml.Depth;
+            bool advanced;
             do
             {
+                advanced = false;
                 if (xml.NodeType != XmlNodeType.Element)
                     continue;
 
@@ -277,11 +280,14 @@ namespace IPSxCore
                     continue;
 
                 // A start element has an empty Value, so the text comes from ReadElementString.
-                // That call also moves the reader past the element, and the loop's own Read then
-                // moves one node further.
+                // That call also moves the reader past the element, so the loop's own Read is
+                // then skipped.
                 var elementValue = xml.Value;
                 if (string.IsNullOrEmpty(elementValue))
+                {
                     elementValue = xml.ReadElementString();
+                    advanced = true;
+                }
 
                 // Element names are matched against the field names without regard to case, so
                 // "stationId" written by Write comes back here. Renaming a field changes the XML
@@ -318,7 +324,11 @@ namespace IPSxCore
                     // present.
                     dataDir = elementValue;
                 }
-            } while (xml.Read() && xml.Depth > depth);
+                else if (string.Equals(elementKey, "jobsDir", StringComparison.InvariantCultureIgnoreCase))
+                    jobsDir = elementValue;
+                else if (string.Equals(elementKey, "scannerName", StringComparison.InvariantCultureIgnoreCase))
+                    ScannerName = elementValue;
+            } while ((advanced || xml.Read()) && xml.Depth > depth);
         }
 
         /// <summary>
@@ -838,7 +848,7 @@ namespace IPSxCore
             set => stationName = value;
         }
 
-        public static int StationId { get; set; }
+        public static int StationId { get => stationId; set => stationId = value; }
 
         #endregion
 
@@ -885,13 +895,39 @@ namespace IPSxCore
                     if (processRequester.Length > 0)
                     {
                         if (processRequester[0] != null)
-                            userName = processRequester[0].StartInfo.EnvironmentVariables[@"username"];
+                            userName = GetProcessUserName(processRequester[0]);
                     }
                 }
                 catch
                 {
                 }
                 return userName;
+            }
+        }
+
+        private const uint TokenQuery = 0x0008;
+
+        [DllImport("advapi32.dll", SetLastError = true)]
+        private static extern bool OpenProcessToken(IntPtr processHandle, uint desiredAccess, out IntPtr tokenHandle);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        private static extern bool CloseHandle(IntPtr handle);
+
+        private static string GetProcessUserName(Process process)
+        {
+            if (!OpenProcessToken(process.Handle, TokenQuery, out IntPtr token))
+                return string.Empty;
+            try
+            {
+                using (var identity = new WindowsIdentity(token))
+                {
+                    var name = identity.Name;
+                    return name.Substring(name.LastIndexOf('\\') + 1);
+                }
+            }
+            finally
+            {
+                CloseHandle(token);
             }
         }
 
