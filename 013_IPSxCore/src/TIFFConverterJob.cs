@@ -79,10 +79,16 @@ namespace IPSxCore
                     if (!copied)//probably old compression (ccitt oldjpeg...), use other method
                         SafeCopy(input, pageFilename + ".tmp");
 
+                    if (!File.Exists(pageFilename + ".tmp"))
+                    {
+                        File.WriteAllText(pageFilename, WPFLocalizeExtension.Engine.Babl.GetString("InvalidFile"));
+                        continue;
+                    }
+
                     // Pixels that are not square get their stored X and Y rationals rewritten in
                     // the finished temp file, after the writer has been disposed and the file is
                     // complete on disk.
-                    if (resolutionX[0].ToInt() != resolutionY[0].ToInt())//non square pixel P8-425
+                    if (resolutionX != null && resolutionY != null && resolutionX[0].ToInt() != resolutionY[0].ToInt())//non square pixel P8-425
                         FixResolution(pageFilename + ".tmp", resolutionX[0].ToInt(), resolutionY[0].ToInt());//for some reason I cant fix in copyier as it's loosing the storage offsets definitions
 
                     File.Copy(pageFilename + ".tmp", pageFilename, true);
@@ -97,6 +103,8 @@ namespace IPSxCore
 
         private static void SafeCopy(Tiff source, string to)
         {
+            if (File.Exists(to))
+                File.Delete(to);
             if (source == null)
                 return;
 
@@ -159,9 +167,10 @@ namespace IPSxCore
                 System.Runtime.InteropServices.Marshal.Copy(bytes, 0, bitmapData.Scan0, bytes.Length);
                 b.UnlockBits(bitmapData);
 
-                b.SetResolution(resolutionX[0].ToInt(), resolutionY[0].ToInt());
+                if (resolutionX != null && resolutionY != null)
+                    b.SetResolution(resolutionX[0].ToInt(), resolutionY[0].ToInt());
 
-                b.Save(to);
+                b.Save(to, ImageFormat.Tiff);
             }
             Console.WriteLine("Timer:" + ((long)(DateTime.Now - now).TotalMilliseconds).ToString());
 

@@ -61,7 +61,26 @@ namespace Core.Tests
             Assert.True(File.Exists(output + "1.tif"));
         }
 
-        private static void WriteBilevelTiff(string path, (int Width, int Height)[] pages)
+        // A page without resolution tags is split too, not the end of the job.
+        [Fact]
+        public void PageWithoutResolutionIsSplit()
+        {
+            string input = Path.Combine(_dir, "nores.tif");
+            WriteBilevelTiff(input, new[] { (64, 32) }, false);
+            string output = Path.Combine(_dir, "page");
+
+            var jobType = typeof(ZipHelper).Assembly.GetType("IPSxCore.TIFFConverterJob");
+            object job = Activator.CreateInstance(jobType, true);
+            jobType.GetProperty("InputFilename").SetValue(job, input);
+            jobType.GetProperty("OutputFilename").SetValue(job, output);
+            jobType.GetProperty("PageList").SetValue(job, new List<int> { 1 });
+            jobType.GetMethod("Convert").Invoke(job, null);
+
+            using (var page = Tiff.Open(output + "1.tif", "r"))
+                Assert.Equal(64, page.GetField(TiffTag.IMAGEWIDTH)[0].ToInt());
+        }
+
+        private static void WriteBilevelTiff(string path, (int Width, int Height)[] pages, bool resolution = true)
         {
             using (var tiff = Tiff.Open(path, "w"))
             {
@@ -73,9 +92,12 @@ namespace Core.Tests
                     tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
                     tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISWHITE);
                     tiff.SetField(TiffTag.COMPRESSION, Compression.CCITTFAX4);
-                    tiff.SetField(TiffTag.XRESOLUTION, 200.0);
-                    tiff.SetField(TiffTag.YRESOLUTION, 200.0);
-                    tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
+                    if (resolution)
+                    {
+                        tiff.SetField(TiffTag.XRESOLUTION, 200.0);
+                        tiff.SetField(TiffTag.YRESOLUTION, 200.0);
+                        tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
+                    }
                     tiff.SetField(TiffTag.ROWSPERSTRIP, height);
                     tiff.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
                     var row = new byte[(width + 7) / 8];
