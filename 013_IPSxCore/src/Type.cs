@@ -71,7 +71,7 @@ namespace IPSxCore
                 double doubleValue;
 
                 System.IConvertible conv = value as System.IConvertible;
-                if ( conv != null )
+                if ( conv != null && !( value is string ) )
                     result = (conv.ToDouble( System.Threading.Thread.CurrentThread.CurrentCulture ) == 0.0);
 
                 else if ( int.TryParse( value.ToString( ), out integerValue ) )
@@ -182,7 +182,7 @@ namespace IPSxCore
 
         public override int GetHashCode( )
         {
-            return base.GetHashCode( );
+            return Name.GetHashCode( );
         }
 
         public void Read( XmlReader xml )
