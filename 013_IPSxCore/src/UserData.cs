@@ -70,11 +70,13 @@ namespace IPSxCore
             int exportedPagesStats = -1;
             bool enableGamification = false;
             int depth = xml.Depth;
+            bool contentRead;
             // Begins on the current node, normally the UserData element, and stops at the first
             // node back at its depth or at the end of input. Elements may come in any order,
             // unknown elements are ignored and names match regardless of case.
             do
             {
+                contentRead = xml.NodeType == XmlNodeType.Element;
                 if (xml.NodeType == XmlNodeType.Element)
                 {
                     if (xml.Name.Equals("ScannedPages", StringComparison.InvariantCultureIgnoreCase))
@@ -101,9 +103,11 @@ namespace IPSxCore
                             }
                         }
                     }
+                    else
+                        contentRead = false;
                 }
             }
-            while (xml.Read() && xml.Depth > depth);
+            while ((contentRead || xml.Read()) && xml.Depth > depth);
             // These setters award every milestone the counts reach. EnableGamification is still
             // false on the fresh instance here, so restoring counts never triggers the callback;
             // it has to stay set last.
