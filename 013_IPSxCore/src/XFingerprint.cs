@@ -73,6 +73,8 @@ namespace IPSxCore
         /// </summary>
         void Train(string key, string imagePath)
         {
+            if (!Path.IsPathRooted(imagePath))
+                imagePath = Path.Combine(SystemVariables.SamplesDirectory, imagePath);
             if (!File.Exists(imagePath))
                 return;
             IDRSNET.CImageIO iio = new IDRSNET.CImageIO(Idrs.Instance);
@@ -216,6 +218,8 @@ namespace IPSxCore
             var buffer = imgSrc.ImagePixels.PixelsBuffer;
             if (buffer == null || buffer.Length == 0)
             {
+                if (!ReferenceEquals(imgSrc, source))
+                    imgSrc.Dispose();
                 Log.TraceError("Unable to get the image buffer");
                 return 0;
             }
@@ -223,6 +227,8 @@ namespace IPSxCore
             {
                 Timer tm = Log.Start("FingerPrint.Create");
                 fnIPSxFingerprintClassifyCreateFingerprintFromArray(_ipsxFingerprIntPtr, buffer, buffer.Length, (int)imgSrc.Width, (int)imgSrc.Height, (int)imgSrc.Resolution, (int)imgSrc.Resolution);
+                if (!ReferenceEquals(imgSrc, source))
+                    imgSrc.Dispose();
                 Log.Stop(tm);
 
                 tm = Log.Start("FingerPrint.Match");
