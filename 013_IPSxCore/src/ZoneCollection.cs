@@ -163,7 +163,7 @@ namespace IPSxCore
       get { return isAnalyzeAborted; }
       set
       {
-        isAnalyzing = false;
+        IsAnalyzing = false;
         if (value == isAnalyzeAborted)
           return;
         isAnalyzeAborted = value;
