@@ -360,12 +360,12 @@ namespace IPSxCore.Zones
                 // elements dispatch.
                 if (xml.NodeType == XmlNodeType.Element)
                 {
-                    if (name.Equals("Regexs"))
+                    if (name.Equals("Regexs") && !xml.IsEmptyElement)
                     {
                         ReadRegex(xml);
                     }
 
-                    if (name.Equals("Positions"))
+                    if (name.Equals("Positions") && !xml.IsEmptyElement)
                     {
                         ReadPositions(xml);
                     }
@@ -430,7 +430,7 @@ namespace IPSxCore.Zones
                 case TextFinderPosition.Above:
                     return $"({Blob}({Keyword}.Top) > {Blob}.Bottom)";
                 case TextFinderPosition.AboveLeft:
-                    return $"({Blob}({Keyword}.Top) > {Blob}.Bottom && {Blob}({Keyword}.Left) < {Blob}.Left)";
+                    return $"({Blob}({Keyword}.Top) > {Blob}.Bottom && {Blob}.Left < {Blob}({Keyword}.Left))";
                 case TextFinderPosition.AboveAllignedLeft:
                     return $"({Blob}({Keyword}.Top) > {Blob}.Bottom && Abs({Blob}({Keyword}.Left) - {Blob}.Left) <= {placementForLine})";
                 case TextFinderPosition.AboveAllignedRight:
@@ -502,7 +502,7 @@ namespace IPSxCore.Zones
                     var data3 = data5 ? Blob : $"{Blob}({Keyword})";
                     baseCondition = AddCondition(baseCondition,
                         $"MatchRegex({data3},\"{(data5 ? data : keyword)}{keyRegex.Regex}{(data5 ? data1 : keyword1)}\")",
-                        regexs.FirstOrDefault() == keyRegex ? "" : "||");
+                        baseCondition.EndsWith("(") ? "" : "||");
                 }
             }
 
