@@ -78,7 +78,7 @@ namespace IPSxDesigner
 
             // Preselecting the first zone lets IsValid pass at once whenever the project has at
             // least one variable.
-            if (Zones.Count > 0)
+            if (Zones != null && Zones.Count > 0)
             {
                 lstZones.SelectedIndex = 0;
             }
@@ -237,8 +237,8 @@ namespace IPSxDesigner
                         expression = "Equals(" + expression + ",\"" + StringValue + "\", true)";
                     }
 
-                    // "!=" is produced by negating the whole expression in either branch above.
-                    if (selectedOperator.Code.Equals("!="))
+                    // "!=" is produced by negating the Equals call; with match case on, the operator code already carries it.
+                    if (!cbxMatchCase.IsChecked.Value && selectedOperator.Code.Equals("!="))
                     {
                         expression = "!" + expression;
                     }
