@@ -559,6 +559,7 @@ namespace IPSxDesigner
 		private void SelectRange()
 		{
 			_inRange = null;
+			if (_from == null) _from = _last;
 			// Suppresses OnSelectionChanged while the selection is rebuilt here.
 			_selection = true;
 			ClearSelection();
@@ -601,7 +602,8 @@ namespace IPSxDesigner
 		private void OnSelectionChanged(Item item)
 		{
 			if (_selection) return;
-			if (item == null || !item.IsSelected) return;
+			if (item == null) return;
+			if (!item.IsSelected && !Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.RightCtrl)) return;
 
 			BringIntoView(item);
 
@@ -985,7 +987,7 @@ namespace IPSxDesigner
 			var top = Math.Floor((position.Y + ctlScroll.Value) / 35);
 
 			var hit = new List<Item>();
-			foreach (Node node in Root.Node.Children) GetRange(node.Item, top, top, ref hit);
+			if (Root != null) foreach (Node node in Root.Node.Children) GetRange(node.Item, top, top, ref hit);
 			var target = hit.Count > 0 ? hit[0].Node : null;
 
 			// Clicking another row ends a rename. If the row being renamed is on the canvas, focus

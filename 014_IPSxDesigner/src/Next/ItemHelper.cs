@@ -67,11 +67,11 @@ namespace Next
 
         public static void OnHidePopup(object sender, Item item) => HidePopup?.Invoke(sender, new ItemEventArgs(item));
 
-        /// <summary>Selects the item and tells every view, as a click with the given count.</summary>
-        public static void SelectItem(object sender, Item item, int clickCount)
+        /// <summary>Selects the item (unselects it with select false) and tells every view, as a click with the given count.</summary>
+        public static void SelectItem(object sender, Item item, int clickCount, bool select = true)
         {
             if (item == null) return;
-            item.IsSelected = true;
+            item.IsSelected = select;
             SelectionChanged?.Invoke(sender, new SelectionChangedEvent(new[] { item }, clickCount));
         }
 

@@ -63,7 +63,9 @@ namespace Next
         private void OnClick(object sender, MouseButtonEventArgs e)
         {
             if (Item == null) return;
-            ItemHelper.SelectItem(this, Item, e.ClickCount);
+            // A Ctrl-click on a selected row unselects it.
+            var ctrl = Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl);
+            ItemHelper.SelectItem(this, Item, e.ClickCount, !(ctrl && NodeSelection.Nodes.Contains(Item.Node)));
         }
 
         #region IRawElementProviderSimple
