@@ -286,20 +286,20 @@ namespace IPSxDesigner
                 // Initialize(flow) calls Initialize again, so everything set up to this point is
                 // replaced.
                 Initialize(WizardFlow.addOutputTypeNaming);
-                Naming = OutputType.Filename.Clone() as StringExpression;
                 OutputType = (wizardObject as OutputType);
+                Naming = OutputType.Filename.Clone() as StringExpression;
             }
             else if (type.Equals("BatchNaming", StringComparison.InvariantCultureIgnoreCase) && wizardObject is BatchDefinition)
             {
                 Initialize(WizardFlow.addBatchNaming);
-                Naming = BatchDefinition.IndexingType.Naming.Clone() as StringExpression;
                 BatchDefinition = (wizardObject as BatchDefinition);
+                Naming = BatchDefinition.IndexingType.Naming.Clone() as StringExpression;
             }
             else if (type.Equals("DocumentNaming", StringComparison.InvariantCultureIgnoreCase) && wizardObject is DocumentDefinition)
             {
                 Initialize(WizardFlow.addDocumentNaming);
-                Naming = DocumentDefinition.IndexingType.Naming.Clone() as StringExpression;
                 DocumentDefinition = (wizardObject as DocumentDefinition);
+                Naming = DocumentDefinition.IndexingType.Naming.Clone() as StringExpression;
             }
             else if (type.Equals("PageTypeCondition", StringComparison.InvariantCultureIgnoreCase))
             {
@@ -1581,6 +1581,9 @@ namespace IPSxDesigner
             }
             else
             {
+                var host = (_zoneProperties as FrameworkElement)?.Parent as ContentControl;
+                if (host != null)
+                    host.Content = null;
                 _zoneProperties.Set(Zone, create);
             }
             InsertPage(_zoneProperties, "WizardAddZoneProperties");
