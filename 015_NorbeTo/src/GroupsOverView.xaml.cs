@@ -387,7 +387,7 @@ namespace NorbeTo
 
             // Ascending shows the down arrow and descending the up arrow; None has both hidden.
             bool isAscending = (direction == SortDirection.Ascending);
-            arrowUp.Visibility = isAscending ? Visibility.Hidden : Visibility.Visible;
+            arrowUp.Visibility = (direction == SortDirection.Descending) ? Visibility.Visible : Visibility.Hidden;
             arrowDown.Visibility = isAscending ? Visibility.Visible : Visibility.Hidden;
 
             this.lastHeaderClicked = columnHeader;
