@@ -123,8 +123,11 @@ namespace NorbeTo
                         // or to a different project. Moving inside the same project never prompts.
                         if (pmp != null)
                         {
-                            if (mp == null || pmp.Id != mp.Id)
-                                SaveCurrentManagedProject();
+                            if ((mp == null || pmp.Id != mp.Id) && !SaveCurrentManagedProject())
+                            {
+                                SelectCurrentData();
+                                return;
+                            }
                         }
 
                         if (mp != null)
@@ -327,10 +330,10 @@ namespace NorbeTo
             switch (item)
             {
                 case "OnActivities":
-                    // FindProject is expected to return the project for a stored Id. Its
-                    // Activities collection is read without a null check.
+                    // FindProject returns null when the stored project no longer exists, and
+                    // nothing is selected then.
                     if (parentId != Guid.Empty)
-                        SelectData(Configuration.FindProject(parentId).Activities);
+                        SelectData(Configuration.FindProject(parentId)?.Activities);
                     break;
                 case "OnActivity":
                     if (parentId != Guid.Empty && id != Guid.Empty)
@@ -338,7 +341,7 @@ namespace NorbeTo
                     break;
                 case "OnBatches":
                     if (parentId != Guid.Empty)
-                        SelectData(Configuration.FindProject(parentId).Batches);
+                        SelectData(Configuration.FindProject(parentId)?.Batches);
                     break;
                 case "OnGroup":
                     if (id != Guid.Empty)
@@ -370,7 +373,7 @@ namespace NorbeTo
                     break;
                 case "OnVersions":
                     if (parentId != Guid.Empty)
-                        SelectData(Configuration.FindProject(parentId).Versions);
+                        SelectData(Configuration.FindProject(parentId)?.Versions);
                     break;
                 case "OnDashboard":
                     SelectData(Configuration.Dashboard);
@@ -670,7 +673,7 @@ namespace NorbeTo
             // Starting is allowed when at least one listed service cannot stop at the moment; the
             // controller treats stopped services that way. Refresh gets the current state first,
             // since controllers cache their status.
-            foreach (ServiceController controller in ServiceList)
+            foreach (ServiceController controller in ServiceList ?? new ServiceController[0])
             {
                 if (controller != null)
                 {
@@ -691,7 +694,7 @@ namespace NorbeTo
             int i = 0;
             // Stopping is allowed when at least one listed service can stop. Both checks can be
             // true at once when the list mixes running and stopped services.
-            foreach (ServiceController controller in ServiceList)
+            foreach (ServiceController controller in ServiceList ?? new ServiceController[0])
             {
                 if (controller != null)
                 {
@@ -1132,10 +1135,13 @@ namespace NorbeTo
             {
                 ManagedProjectServiceFacade.CancelBatchDelete();
             },null, 100, true, false);
-            // The progress window is already showing when locking fails. The exception is thrown
-            // with the window still open.
+            // The progress window is already showing when locking fails. It is closed before the
+            // exception is thrown.
             if (!ManagedProjectServiceFacade.TryLockBatch(managedBatch))
+            {
+                IdrsProgressWindow.Close();
                 throw new Exception(string.Format(Babl.GetString("UnableLockBatch"), managedBatch.DisplayName));
+            }
             task.Start(); 
         }
         /// <summary>
@@ -1856,9 +1862,8 @@ namespace NorbeTo
         {
             BitmapImage currentIcon = null;
             User user = SelectedData as User;
-            // Matching needs a rooted IconPath that equals the icon's local path exactly. Names
-            // stored without a folder, as SetUserIcon writes them, never match here, and the
-            // method returns null.
+            // IconPath resolves the name SetUserIcon stores to the icon file's rooted path
+            // (SystemVariables.FindUserCustomIcon), which equals the icon's local path.
             if ((user != null) && (user.IconPath != null) && Path.IsPathRooted(user.IconPath))
             {
                 foreach (BitmapImage icon in userIcons)
