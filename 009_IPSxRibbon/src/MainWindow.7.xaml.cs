@@ -309,7 +309,7 @@ namespace IPSxRibbon
             }
 
             IInputElement inputElement = InputHitTest(info.DropPosition);
-            if (inputElement.GetType().IsSubclassOf(typeof(FrameworkElement)))
+            if (inputElement != null && inputElement.GetType().IsSubclassOf(typeof(FrameworkElement)))
             {
                 var droppedTarget = inputElement as FrameworkElement;
                 if (droppedTarget.DataContext is IHierarchicalData)

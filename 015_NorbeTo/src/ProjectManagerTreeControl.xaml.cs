@@ -136,7 +136,7 @@ namespace NorbeTo
             }
 
             IInputElement item = InputHitTest(info.DropPosition);
-            if (item.GetType().IsSubclassOf(typeof(FrameworkElement)))
+            if (item != null && item.GetType().IsSubclassOf(typeof(FrameworkElement)))
             {
                 FrameworkElement fe = item as FrameworkElement;
                 if (fe.DataContext is IHierarchicalData)
