@@ -746,9 +746,10 @@ namespace IPSxRibbon
         }
 
         /// <summary>
-        /// Reports a faulted task on the UI thread. If any inner exception is a
-        /// TaskCanceledException, nothing is reported at all. The first UserException, found either
-        /// directly or wrapped one level deep, is rethrown on its own. Otherwise the whole
+        /// Reports a faulted task on the UI thread. If any inner exception is an
+        /// OperationCanceledException (as a token's cancel throws), nothing is reported at all. The
+        /// first UserException, found either directly or wrapped one level deep, is rethrown on its
+        /// own. Otherwise the whole
         /// AggregateException is rethrown.
         /// </summary>
         private void EndTask(Task t)
@@ -760,7 +761,7 @@ namespace IPSxRibbon
             {
                 foreach (Exception ex in t.Exception.InnerExceptions)
                 {
-                    if (ex is TaskCanceledException)
+                    if (ex is OperationCanceledException)
                         return;
 
                     Exception userException = null;

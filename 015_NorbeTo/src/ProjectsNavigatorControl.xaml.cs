@@ -350,7 +350,7 @@ namespace NorbeTo
 
                     if (t.Exception.InnerExceptions != null && t.Exception.InnerExceptions.Count > 0)
                         foreach (var ex in t.Exception.InnerExceptions)
-                            if (ex is TaskCanceledException)
+                            if (ex is OperationCanceledException)
                                 return;
 
                     // Throwing inside Dispatcher.Invoke makes the failure surface on the UI thread
@@ -418,6 +418,9 @@ namespace NorbeTo
                             importedProjectsNames.Add(targetName);
                             oldName = newName;
                         }
+
+                        if (parts[1].Length == 0)
+                            continue;
 
                         string projectDir = Path.Combine(projectsDir, targetName);
                         string entryPath = Path.Combine(projectDir, parts[1]);
@@ -1012,7 +1015,7 @@ namespace NorbeTo
                 return;
             }
 
-            if (SelectedProject == null)
+            if (SelectedProject != LocalProjectsList.SelectedItem)
             {
                 SelectedProject = (ManagedProjectTO)LocalProjectsList.SelectedItem;
             }
