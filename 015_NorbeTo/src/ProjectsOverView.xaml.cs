@@ -203,11 +203,15 @@ namespace NorbeTo
             if (columnHeader.Column.HeaderTemplate != null)
             {
               ContentPresenter contentPresenter     = Utilities.FindVisualChild<ContentPresenter>(columnHeader); 
-              Path             arrowUp              = (Path)columnHeader.Column.HeaderTemplate.FindName( "ArrowUp" , contentPresenter );
-              Path             arrowDown            = (Path)columnHeader.Column.HeaderTemplate.FindName( "ArrowDown" , contentPresenter );
+              Path             arrowUp              = contentPresenter != null ? (Path)columnHeader.Column.HeaderTemplate.FindName( "ArrowUp" , contentPresenter ) : null;
+              Path             arrowDown            = contentPresenter != null ? (Path)columnHeader.Column.HeaderTemplate.FindName( "ArrowDown" , contentPresenter ) : null;
               
 
-              if (direction == SortDirection.Ascending)
+              if (arrowUp == null || arrowDown == null)
+              {
+                  // The header has no arrows to update.
+              }
+              else if (direction == SortDirection.Ascending)
               {
                   // In Ascending the down arrow is shown and the up arrow hidden; in Descending it
                   // is the other way round.
@@ -303,7 +307,7 @@ namespace NorbeTo
                             // FindName needs the header's ContentPresenter as template parent; if
                             // the presenter has not been generated the button lookup returns null
                             // and is skipped.
-                            Button filterButton = (Button)gvHeader.Column.HeaderTemplate.FindName("FilterButton", columnContentPresenter);
+                            Button filterButton = gvHeader.Column.HeaderTemplate != null && columnContentPresenter != null ? (Button)gvHeader.Column.HeaderTemplate.FindName("FilterButton", columnContentPresenter) : null;
 
                             if (filterButton != null)
                             {
