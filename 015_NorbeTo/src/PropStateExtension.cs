@@ -252,6 +252,7 @@ namespace NorbeTo
             // A missing or blank uid leaves UId null; Write then writes the uid attribute with
             // that null value.
             if (!string.IsNullOrWhiteSpace(value)) UId = value;
+            if (xml.IsEmptyElement) return;
 
             int depth = xml.Depth;
             do
