@@ -49,7 +49,7 @@ namespace DraneTia
             }
             set
             {
-                if (_settings != null)
+                if (value != null)
                 {
 
                     // Inserting each sample at index 0 reverses this order, so the list ends up
@@ -63,7 +63,7 @@ namespace DraneTia
                         new ExpressionSample(Babl.GetString("VariableImageIsGrayscale"),"Image.IsGrayscale"),
                     };
 
-                    Condition.WizardObject = _settings;
+                    Condition.WizardObject = value;
                     Condition.Samples = null;
                     Condition.Samples = ExpressionExtension.AddExpressions(Condition.Samples, false, true);
 
@@ -72,8 +72,11 @@ namespace DraneTia
                         Condition.Samples.Insert(0, sample);
                     }
 
-                    Condition.Expression = _settings.Condition;
+                    Condition.Expression = value.Condition;
+                }
 
+                if (_settings != null)
+                {
                     // Handlers come off the outgoing stack so it no longer schedules refreshes for
                     // this control.
                     _settings.Stack.PropertyChanged -= StackPropertyChanged;
@@ -323,13 +326,16 @@ namespace DraneTia
             // current stack order.
             Elements.Children.Clear();
 
-            foreach (StackElement element in Settings.Stack.Elements)
+            if (Settings != null)
             {
-                var udc = new OperationStackElement { Element = element };
-                udc.ElementChanged += ElementChanged;
+                foreach (StackElement element in Settings.Stack.Elements)
+                {
+                    var udc = new OperationStackElement { Element = element };
+                    udc.ElementChanged += ElementChanged;
 
-                Elements.Children.Add(udc);
-                udc.Update();
+                    Elements.Children.Add(udc);
+                    udc.Update();
+                }
             }
             UpdateControls();
         }
