@@ -119,7 +119,7 @@ namespace DraneTia
             c.TextPositionAsInteger = TextPositionAsInteger;
 
             c._type = _type;
-            c._value = _value;
+            c._value = new StringExpression { Expression = _value.Expression };
             return c;
         }
 
