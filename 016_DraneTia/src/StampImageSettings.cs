@@ -57,7 +57,8 @@ namespace DraneTia
             try
             {
                 stream = File.Open(GetImagePath(image), FileMode.Open, FileAccess.Read, FileShare.Read);
-                _image = new Bitmap(stream);
+                using (var loaded = new Bitmap(stream))
+                    _image = new Bitmap(loaded);
             }
             catch (Exception ex)
             {
