@@ -939,6 +939,7 @@ namespace DraneTia
                                     // exit code takes its error text from the error file, or "send
                                     // fail" when that file is empty.
                                     using var process = Process.Start(info);
+                                    process.StandardOutput.ReadToEnd();
                                     // wait for termination
                                     process.WaitForExit();
                                     if (process.ExitCode != 0)
