@@ -71,6 +71,8 @@ namespace DraneTia
 				path = path.Substring(index + 1);
 			}
 
+			if (parent.Children == null)
+				return;
 			foreach (TreeViewItemModel child in parent.Children)
 			{
 				if (child.Name == name)
