@@ -141,7 +141,7 @@ namespace DraneTia
                     }
                 }
 
-                if (updateDocumentType != null)
+                if (!string.IsNullOrEmpty(updateDocumentType))
                 {
                     if (separationSettings.BatchSeparation == true)
                     {
@@ -185,7 +185,7 @@ namespace DraneTia
 
                         // Kind is assigned even when the counters were not touched.
                         document.Kind = updateDocumentType;
-                        Stream.Global.Variables["Doc.Type"] = updateDocumentType;
+                        Stream.Global.Variables["Document.Type"] = updateDocumentType;
                     }
                 }
             }
