@@ -94,7 +94,7 @@ namespace DraneTia
 
                 // "today" is a date for daily and yearly, a batch Guid for per-batch; for Never it
                 // stays null, so no reset happens.
-                if (today != null && today != settings.Stamp)
+                if (today != null && (today != settings.Stamp || settings.Reset == 3))
                 {
                     if (settings.Reset == 2 || settings.Reset == 1)
                     {
@@ -109,7 +109,12 @@ namespace DraneTia
                         if (DateTime.Now.Date >= stampDate.Date)
                         {
                             settings.Value = 0;
-                            stampDate = stampDate.AddYears((DateTime.Now.Year - stampDate.Year) + 1);
+                            stampDate = stampDate.AddYears(DateTime.Now.Year - stampDate.Year);
+                            if (stampDate.Date <= DateTime.Now.Date)
+                            {
+                                stampDate = stampDate.AddYears(1);
+                            }
+
                             settings.Stamp = stampDate.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                         }
                     }
