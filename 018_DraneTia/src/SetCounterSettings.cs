@@ -188,7 +188,11 @@ namespace DraneTia
                     value = 0;
                     // Moves the stamp to next year's date: a stamp of 03/01/2020 read on
                     // 05/10/2024 becomes 03/01/2025.
-                    stampDate = stampDate.AddYears((DateTime.Now.Year - stampDate.Year) + 1);
+                    stampDate = stampDate.AddYears(DateTime.Now.Year - stampDate.Year);
+                    if (stampDate.Date <= DateTime.Now.Date)
+                    {
+                        stampDate = stampDate.AddYears(1);
+                    }
                     this.Stamp = stampDate.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                 }
             }

@@ -1,8 +1,10 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using BitMiracle.LibTiff.Classic;
 using DraneTia;
 using IPSxCore;
@@ -121,6 +123,21 @@ namespace Model.Tests
 
             var batch = Capture(project).Single();
             Assert.Equal("Invoice-1 Invoice-2", string.Join(" ", batch.Children.Select(d => d.Name)));
+        }
+
+        [Fact]
+        public void YearlyCounterPastItsDateLastYearResetsNextOnThatDateThisYear()
+        {
+            // Saved with tomorrow's date a year ago as its next reset date, then loaded today.
+            var counter = (SetCounterSettings)PluginManager.CreateSettings("SetCounter");
+            var stamp = DateTime.Today.AddDays(1).AddYears(-1).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+            using (var xml = XmlReader.Create(new StringReader("<Plugin type=\"SetCounter\" reset=\"3\" stamp=\"" + stamp + "\" />")))
+            {
+                xml.MoveToContent();
+                counter.Read(xml);
+            }
+            var next = DateTime.ParseExact(counter.Stamp, "MM/dd/yyyy", CultureInfo.InvariantCulture);
+            Assert.InRange(next, DateTime.Today.AddDays(1), DateTime.Today.AddYears(1));
         }
 
         [Fact]
