@@ -138,8 +138,10 @@ namespace DraneTia
                 int depth = xml.Depth;
                 // Reads only the children of the current element and stops at its end tag, leaving
                 // the reader on the next node.
-                while (xml.Read() && xml.Depth > depth)
+                var advanced = false;
+                while ((advanced || xml.Read()) && xml.Depth > depth)
                 {
+                    advanced = false;
                     if (xml.NodeType != XmlNodeType.Element)
                     {
                         continue;
@@ -149,11 +151,13 @@ namespace DraneTia
                     {
                         value = xml.ReadElementContentAsString();
                         Condition = new BooleanExpression(value);
+                        advanced = true;
                     }
                     else if (xml.Name.Equals("Expression", StringComparison.InvariantCultureIgnoreCase))
                     {
                         value = xml.ReadElementContentAsString();
                         Expression = new StringExpression(value);
+                        advanced = true;
                     }
                 }
             }
