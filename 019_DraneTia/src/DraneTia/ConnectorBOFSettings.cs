@@ -339,7 +339,7 @@ namespace DraneTia
                 }
             }
 
-            Encoding = unicode ? Encoding.Unicode : Encoding.ASCII;
+            Encoding = unicode ? Encoding.Unicode : Encoding.Default;
             Description = Encoding.GetString(sb);
 
             return true;
@@ -377,12 +377,12 @@ namespace DraneTia
         }
 
         /// <summary>
-        /// Appends two zero bytes. That is one UTF-16 terminator, or two single-byte terminators in
-        /// ASCII mode.
+        /// Appends one terminator: two zero bytes in UTF-16, or one zero byte in single-byte
+        /// mode.
         /// </summary>
         public void Append(ref byte[] target)
         {
-            Append(ref target, new byte[2]);
+            Append(ref target, new byte[Encoding is UnicodeEncoding ? 2 : 1]);
         }
 
         /// <summary>
@@ -517,7 +517,10 @@ namespace DraneTia
         {
             FileIO.WritePrivateProfileString("Install", "Program", Root, ProgIni);
 
-            Load();
+            if (!Load())
+            {
+                throw new InvalidOperationException("Cannot load output format " + Target);
+            }
             GetHWnd();
 
             Output.PMAPPOPEN appOpen = new Output.PMAPPOPEN
@@ -615,12 +618,15 @@ namespace DraneTia
             try
             {
                 // The buffer size is the marshalled size of str, so str must be a formatted
-                // struct. The buffer is not freed after the call.
+                // struct. The buffer is freed after the call.
                 IntPtr param = Marshal.AllocHGlobal(Marshal.SizeOf(str));
                 
-                Marshal.StructureToPtr(str, param, true);
+                Marshal.StructureToPtr(str, param, false);
 
                 int result = _outputFormatProcess(message, param);
+
+                Marshal.DestroyStructure(param, str.GetType());
+                Marshal.FreeHGlobal(param);
 
                 // Any positive result counts as success; zero or a negative value counts as
                 // failure.
