@@ -1083,7 +1083,7 @@ namespace DraneTia
                                 // The tallest column decides how far index_dst moves. Rows from
                                 // the next source sheet then start below all rows written for this
                                 // one.
-                                max_row_src = Math.Max(max_row_src, rangesrc.RowCount - 1);
+                                max_row_src = Math.Max(max_row_src, rangesrc.RowCount);
                             }
 
                             index_dst = max_row_src + index_dst;
