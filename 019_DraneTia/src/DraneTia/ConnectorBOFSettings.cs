@@ -203,13 +203,17 @@ namespace DraneTia
             if (!xml.IsEmptyElement)
             {
                 int depth = xml.Depth;
+                bool positioned = false;
 
                 // Reads only the descendants of this element and stops at its end tag.
-                while (xml.Read() && (xml.Depth > depth))
+                while ((positioned || xml.Read()) && (xml.Depth > depth))
                 {
+                    positioned = false;
                     if ((xml.NodeType == XmlNodeType.Element) && xml.Name.Equals("Filepath", StringComparison.InvariantCultureIgnoreCase))
                     {
+                        // ReadElementContentAsString moves past the element, so no other Read follows.
                         Filepath = new StringExpression(xml.ReadElementContentAsString());
+                        positioned = true;
                     }
                 }
             }

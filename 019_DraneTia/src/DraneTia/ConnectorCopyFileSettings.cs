@@ -363,21 +363,25 @@ namespace DraneTia
             if (!xml.IsEmptyElement)
             {
                 int depth = xml.Depth;
+                bool positioned = false;
                 // Stops at the first node that is not deeper than the start element, so only this
                 // element's children are consumed and the reader ends on its end tag.
-                while (xml.Read() && xml.Depth > depth)
+                while ((positioned || xml.Read()) && xml.Depth > depth)
                 {
+                    positioned = false;
                     if (xml.NodeType == XmlNodeType.Element)
                     {
                         if (xml.Name.Equals("Filepath", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            // ReadElementContentAsString moves past the element, so the next Read
-                            // continues with the following sibling.
+                            // ReadElementContentAsString moves past the element, so the loop
+                            // continues with the following sibling without another Read.
                             filepath = new StringExpression(xml.ReadElementContentAsString());
+                            positioned = true;
                         }
                         else if (xml.Name.Equals("Signal", StringComparison.InvariantCultureIgnoreCase))
                         {
                             signal = new StringExpression(xml.ReadElementContentAsString());
+                            positioned = true;
                         }
                     }
                 }
