@@ -36,8 +36,7 @@ namespace DraneTia
         #endregion
         #region Properties
         /// <summary>
-        /// Read-only: only SetOption("output") assigns it, and Clone does not copy it in its
-        /// initializer.
+        /// Read-only: only SetOption("output") assigns it, and Clone copies it.
         /// </summary>
         public string Output
         {
@@ -118,7 +117,8 @@ namespace DraneTia
                 JpegQuality = this.JpegQuality,
                 TiffColorCompression = this.TiffColorCompression,
                 TiffBlackAndWhiteCompression = this.TiffBlackAndWhiteCompression,
-                MultipageTiff = this.MultipageTiff
+                MultipageTiff = this.MultipageTiff,
+                _output = this._output
             };
 
             that.CopyBase(this);

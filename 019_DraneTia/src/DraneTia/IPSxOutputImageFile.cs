@@ -140,7 +140,8 @@ namespace DraneTia
                 Format = this.Format,
                 JpegQuality = this.JpegQuality,
                 TiffColorCompression = this.TiffColorCompression,
-                TiffBlackAndWhiteCompression = this.TiffBlackAndWhiteCompression
+                TiffBlackAndWhiteCompression = this.TiffBlackAndWhiteCompression,
+                Output = this.Output
             };
 
             that.CopyBase(this);

@@ -145,6 +145,7 @@ namespace DraneTia
 			settings.OutputImageSettings = (OutputImageSettings)this.OutputImageSettings.Clone();
 			settings.RtfOutputParameters = this.RtfOutputParameters;
 			settings.Layout = this.Layout;
+			settings.Output = this.Output;
 			settings.CopyBase(this);
 			return settings;
 		}

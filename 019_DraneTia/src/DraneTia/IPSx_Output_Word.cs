@@ -135,6 +135,7 @@ namespace DraneTia
 			settings.OutputImageSettings = (OutputImageSettings)this.OutputImageSettings.Clone();
 			settings.WordOutputParameters = this.WordOutputParameters;
 			settings.layout = this.Layout;
+			settings.Output = this.Output;
 			settings.CopyBase(this);
 			return settings;
 		}

@@ -269,7 +269,8 @@ namespace DraneTia
 				, J2kCompressionMode = J2kCompressionMode
 				, J2kCompressionValue = J2kCompressionValue
 				, pdfOutputParameters = pdfOutputParameters
-				, PdfTypeEx = PdfTypeEx,
+				, PdfTypeEx = PdfTypeEx
+				, Output = Output,
 			};
 
 			outputPdf.CopyBase(this);

@@ -108,6 +108,7 @@ namespace DraneTia
         xpsOutputParameters = xpsOutputParameters,
         CreateBookmark = CreateBookmark,
         XpsType = XpsType,
+        output = output,
       };
       xps.CopyBase(this);
       return xps;
