@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Threading;
 using System.Windows;
@@ -526,10 +527,23 @@ namespace DraneTia
 			_bqFiles.CompleteAdding();
 
 			Thread save = null;
+			Exception saveError = null;
 
 			if (_isPageQueue)
 			{
-				save = new Thread(() => Format(outputTemp, settings.GetOutputParameters()))
+				save = new Thread(() =>
+				{
+					try
+					{
+						Format(outputTemp, settings.GetOutputParameters());
+					}
+					catch (Exception e)
+					{
+						saveError = e;
+						// Pages still queued are taken, so adding to a full queue never waits.
+						while (_outputDocumentPageBlockingQueue.PopFront() != null) { }
+					}
+				})
 				{
 					Name = "Save",
 					Priority = ThreadPriority.Normal
@@ -551,8 +565,8 @@ namespace DraneTia
 			{
 				var fileIndex = 0;
 				// Pages finish out of order; each is marked done and then handed on strictly in
-				// file order. A 30-second wait with nothing read also ends the loop.
-				while (_bqReadedFiles.TryTake(out var item,30000))
+				// file order. The loop ends once adding is complete and every page is taken.
+				while (_bqReadedFiles.TryTake(out var item, Timeout.Infinite))
 				{
 					_pageStates[item.index].processed = true;
 
@@ -564,7 +578,8 @@ namespace DraneTia
 								_pageStates[fileIndex].path);
 						if (_isPageQueue)
 						{
-							_outputDocumentPageBlockingQueue.AddPage(outputDocumentPage);
+							if (saveError == null)
+								_outputDocumentPageBlockingQueue.AddPage(outputDocumentPage);
 						}
 						else
 						{
@@ -592,6 +607,8 @@ namespace DraneTia
 				// wait for that join.
 				_outputDocumentPageBlockingQueue.Close();
 				save?.Join();
+				if (saveError != null)
+					ExceptionDispatchInfo.Capture(saveError).Throw();
 			}
 			else
 			{
