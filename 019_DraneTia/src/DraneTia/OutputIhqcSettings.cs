@@ -486,7 +486,7 @@ namespace DraneTia
       var s = new System.Text.StringBuilder(1024);
       using (var xw = XmlWriter.Create(s))
       {
-        xw.WriteStartElement(Name);
+        xw.WriteStartElement(Name + "Copy");
         other.Write(xw);
         xw.WriteEndElement();
         xw.Close();
