@@ -204,6 +204,7 @@ namespace DraneTia
       using (var xr = XmlReader.Create(new System.IO.StringReader(s.ToString())))
       {
         xr.MoveToContent();
+        xr.Read();
         Read(xr);
         xr.Close();
       }
