@@ -289,12 +289,17 @@ namespace DraneTia
       {
         var start = xml.Depth;
 
-        while (xml.Read() && xml.Depth > start)
+        xml.Read();
+        while (!xml.EOF && xml.Depth > start)
         {
           if (xml.NodeType == XmlNodeType.Element)
           {
             // A child with an unknown name is ignored, since SetOption then changes nothing.
             SetOption(xml.Name, xml.ReadElementContentAsString());
+          }
+          else
+          {
+            xml.Read();
           }
         }
       }
@@ -305,9 +310,7 @@ namespace DraneTia
       var s = new System.Text.StringBuilder(1024);
       using (var xw = XmlWriter.Create(s))
       {
-        xw.WriteStartElement(Name);
         other.Write(xw);
-        xw.WriteEndElement();
         xw.Close();
       }
       using (var xr = XmlReader.Create(new System.IO.StringReader(s.ToString())))
