@@ -44,10 +44,9 @@ namespace DraneTia
 				outputPdfSettings.PdfOutputParameters.SetMetadata(IDRSNET.eMetadataType.Keywords, outputPdfSettings.OutputMetaDatasSettings.Keywords);
 				outputPdfSettings.PdfOutputParameters.SetMetadata(IDRSNET.eMetadataType.Creator, outputPdfSettings.OutputMetaDatasSettings.Creator);
 				outputPdfSettings.PdfOutputParameters.SetMetadata(IDRSNET.eMetadataType.Producer, outputPdfSettings.OutputMetaDatasSettings.Producer);
-				// The Company value is written to the Comments field, and the Comment value
-				// written below it goes to the same field, so only the later value stays if the
-				// second write replaces the first.
-				outputPdfSettings.PdfOutputParameters.SetMetadata(IDRSNET.eMetadataType.Comments, outputPdfSettings.OutputMetaDatasSettings.Company);
+				// The Company value is written to its own field, apart from the Comment value
+				// written below it.
+				outputPdfSettings.PdfOutputParameters.SetMetadata(IDRSNET.eMetadataType.Company, outputPdfSettings.OutputMetaDatasSettings.Company);
 				outputPdfSettings.PdfOutputParameters.SetMetadata(IDRSNET.eMetadataType.Manager, outputPdfSettings.OutputMetaDatasSettings.Manager);
 				outputPdfSettings.PdfOutputParameters.SetMetadata(IDRSNET.eMetadataType.Category, outputPdfSettings.OutputMetaDatasSettings.Category);
 				outputPdfSettings.PdfOutputParameters.SetMetadata(IDRSNET.eMetadataType.Comments, outputPdfSettings.OutputMetaDatasSettings.Comment);
