@@ -213,5 +213,28 @@ namespace Model.Tests
             }).ToArray();
             Assert.Equal(new[] { Compression.PACKBITS, Compression.LZW }, written);
         }
+
+        [Fact]
+        public void PdfHeaderFooterFileSurvivesSaveAndReload()
+        {
+            // As the PDF editor leaves it: header/footer on, with its file.
+            var settings = (OutputPdfSettings)PluginManager.CreateSettings("OutputPdf");
+            settings.UseHeaderFooter = true;
+            settings.BookHeadFootFilePath = Path.Combine(dir, "headfoot.xml");
+            var text = new StringWriter();
+            using (var xml = System.Xml.XmlWriter.Create(text))
+            {
+                xml.WriteStartElement("Plugin");
+                settings.Write(xml);
+            }
+
+            var reloaded = (OutputPdfSettings)PluginManager.CreateSettings("OutputPdf");
+            using (var xml = System.Xml.XmlReader.Create(new StringReader(text.ToString())))
+            {
+                xml.MoveToContent();
+                reloaded.Read(xml);
+            }
+            Assert.Equal(settings.BookHeadFootFilePath, reloaded.BookHeadFootFilePath);
+        }
     }
 }

@@ -336,8 +336,10 @@ namespace DraneTia
 				case "type":
 					if (!string.IsNullOrEmpty(value))
 					{
-						PdfTypeEx = PdfTypeEx.All.FirstOrDefault(x => 
+						var typeEx = PdfTypeEx.All.FirstOrDefault(x => 
 										x.Code.Equals(value, StringComparison.InvariantCultureIgnoreCase));
+						if (typeEx != null)
+							PdfTypeEx = typeEx;
 					}
 					break;
 
@@ -578,6 +580,10 @@ namespace DraneTia
 			if (!String.IsNullOrEmpty(value) && Boolean.TryParse(value, out var useHeaderFooter))
 				UseHeaderFooter = useHeaderFooter;
 
+			value = xml.GetAttribute("bookHeadFootFilePath", StringComparison.InvariantCultureIgnoreCase);
+			if (!String.IsNullOrEmpty(value))
+				BookHeadFootFilePath = value;
+
 			value = xml.GetAttribute("useJpeg2000", StringComparison.InvariantCultureIgnoreCase);
 			if (!String.IsNullOrEmpty(value) && Boolean.TryParse(value, out var useJpeg2000))
 				UseJpeg2000 = useJpeg2000;
@@ -695,7 +701,7 @@ namespace DraneTia
 			// the version later changes away from PDF/A.
 			if (PdfA)
 			{
-				SetUseJpeg2000Filter(false);
+				SetUseJpeg2000Filter(true, false);
 			}
 
 			pdfOutputParameters = new CPdfOutputParameters(PdfTypeEx.Type, Version)
@@ -936,7 +942,7 @@ namespace DraneTia
 				file.WriteLine("<PAGE num=\"0\">");
 				file.WriteLine("<BOOKMARKS>");
 				file.WriteLine("<R x=\"0\" y=\"0\" w=\"0\" h=\"0\"/>");
-				file.WriteLine("<TEXT>" + docName + "</TEXT>");
+				file.WriteLine("<TEXT>" + System.Security.SecurityElement.Escape(docName) + "</TEXT>");
 				file.WriteLine("</BOOKMARKS>");
 				file.WriteLine("</PAGE>");
 				file.WriteLine("</DOCUMENT>");
