@@ -27,7 +27,7 @@ namespace DraneTia
     [Flags]
     internal enum UseSettings
     {
-        setAddImageAsPageBackground = 0,
+        setAddImageAsPageBackground = 4,
         setColumnMode = 1,
         setPreferredDocumentSize = 2
     }
