@@ -140,7 +140,7 @@ namespace DraneTia
       var sb = new StringBuilder(1024);
       using (var xts = XmlWriter.Create(sb))
       {
-        xts.WriteStartElement(Name);
+        xts.WriteStartElement("Root");
         other.Write(xts);
         xts.WriteEndElement();
         xts.Close();
