@@ -405,8 +405,8 @@ namespace IdrsProcessing
             }
 
             // JPEG 2000 is offered only for non-archival versions other than 1.4. For the Text
-            // type it is offered only when graphics are not included.
-            ctlJPEG2000Compression.IsEnabled = !IsPdfa() && Version != "1.4" && ((Type != "Text") || (!IncludeGraphics));
+            // type it is offered only when graphics are included.
+            ctlJPEG2000Compression.IsEnabled = !IsPdfa() && Version != "1.4" && ((Type != "Text") || (IncludeGraphics));
 
             ctlIncludeGraphics.IsEnabled = Type == "Text";
             ctlRetainColorText.IsEnabled = Type == "Text";
