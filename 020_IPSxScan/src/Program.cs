@@ -41,6 +41,7 @@ namespace IPSxScan
 
             //Load Scan PlugIn
             PluginManager.Folder = SystemVariables.GetApplicationDir();
+            bool messagePending = !method.Equals("scannerlist");
             try
             {
             PluginFactory factory = null;
@@ -98,6 +99,7 @@ namespace IPSxScan
                         // Capabilities are only read when the request is a Capabilities message.
                         // Any other request gets a reply with null Capabilities.
                         ScanSendContext receivedContext = ProcessSingleReceivedMessage(namedPipeClient);
+                        messagePending = false;
                         ST_Capabilities capabilities = null;
                         if (receivedContext.MsgType == MessageScanSendType.Capabilities)
                         {
@@ -150,6 +152,7 @@ namespace IPSxScan
                                 scanShareContext = plugin.RunScan(plugCtx);
 
                                 ScanSendContext ipsExeMessage = ProcessSingleReceivedMessage(namedPipeClient);
+                                messagePending = false;
                                 if (ipsExeMessage.MsgType == MessageScanSendType.Abort)
                                 {
                                     if (ipsExeMessage.Aborted)
@@ -159,6 +162,7 @@ namespace IPSxScan
                                 }
 
                                 SendToIPS(namedPipeClient, scanShareContext);
+                                messagePending = true;
                             } while (scanShareContext.Status != StreamContext.StatusStop);
 
                             // End is called before Free, and both run only after the loop has seen
@@ -176,16 +180,22 @@ namespace IPSxScan
             }
             catch (ScannerException ex)
             {
-                // Before sending the error, one pending message from the application is consumed
+                // Before sending the error, any pending message from the application is consumed
                 // so that the application's next read receives the error reply.
-                ProcessSingleReceivedMessage(namedPipeClient);
+                if (messagePending)
+                {
+                    ProcessSingleReceivedMessage(namedPipeClient);
+                }
 
                 ScanShareContext scanShare = new ScanShareContext() { Error = ex.Code, ExtendedError = ex.Extended, MsgType = MessageScanType.ScanError };
                 SendToIPS(namedPipeClient, scanShare);
             }
             catch (Exception ex)
             {
-                ProcessSingleReceivedMessage(namedPipeClient);
+                if (messagePending)
+                {
+                    ProcessSingleReceivedMessage(namedPipeClient);
+                }
 
                 ScanShareContext scanShare = new ScanShareContext() { Exception = ex, MsgType = MessageScanType.ScanError };
                 SendToIPS(namedPipeClient, scanShare);
