@@ -124,7 +124,7 @@ namespace SydaDor
             // A cached batch is reused only when the file's last write time equals its stored
             // value.
             var lastMod = File.GetLastWriteTimeUtc(batchFile).ToFileTimeUtc();
-            var batchCache = this.FirstOrDefault(m => m.Id == batchId);
+            var batchCache = this.LockedToArray().FirstOrDefault(m => m.Id == batchId);
             if (batchCache != null && batchCache.LastMod == lastMod)
             {
                 return batchCache;
@@ -154,11 +154,12 @@ namespace SydaDor
             {
                 lock (_lock)
                 {
-                    // The stale cached entry is detached before the fresh one joins, so only one
-                    // batch with this id stays attached.
-                    if (batchCache != null)
+                    // The entry currently attached with this id is detached before the fresh one
+                    // joins, so only one batch with this id stays attached.
+                    var attached = this.FirstOrDefault(m => m.Id == batchId);
+                    if (attached != null)
                     {
-                        batchCache.Parent = null;
+                        attached.Parent = null;
                     }
                     readBatch.Parent = this;
                     readBatch.SetProjectRef(project);
