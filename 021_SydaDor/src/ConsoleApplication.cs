@@ -214,9 +214,9 @@ namespace SydaDor
             var files = Directory.GetFiles(watch);
             foreach(string item in files)
             {
-                // Retries until the file is gone, ignoring errors, so a file that stays locked
-                // keeps this loop running.
-                while(File.Exists(item))
+                // Tries once to delete the file, ignoring errors, so a file that stays locked
+                // is left in place.
+                if(File.Exists(item))
                 {
                     try
                     {
@@ -241,8 +241,12 @@ namespace SydaDor
             foreach(var entry in zip.ReadCentralDir())
             {
                 // The first path segment of each entry names the project folder. An entry without
-                // '/' gives values with a single element, so values[1] throws.
+                // '/' has no project folder and is skipped.
                 var values = entry.FilenameInZip.Split(new[] { '/' }, 2);
+                if(values.Length < 2)
+                {
+                    continue;
+                }
                 string current = values[0];
                 if(current != prefix)
                 {
@@ -268,8 +272,11 @@ namespace SydaDor
                 zip.ExtractFile(entry, target);
             }
 
-            // Only the project of the last folder seen in the archive is exported to the service.
-            ManagedProjectServiceFacade.ExportToService(ProjectCollection.Instance.Load(Path.Combine(root, "project.ipsx"), true, true));
+            // The project of each folder seen in the archive is exported to the service.
+            foreach(string name in names.Distinct())
+            {
+                ManagedProjectServiceFacade.ExportToService(ProjectCollection.Instance.Load(Path.Combine(repository, name, "project.ipsx"), true, true));
+            }
 
             GetManagedProjects();
         }
