@@ -116,12 +116,14 @@ namespace SydaDor
                 if (xml.NodeType == XmlNodeType.Element && 0 == string.Compare(xml.Name, "Plugin", StringComparison.OrdinalIgnoreCase))
                 {
                     var plugFactory = PluginManager.GetFactory(xml.GetAttribute("pluginType"));
-                    // If the plugin type is unknown, Settings keeps its previous value. If there
-                    // was none, the Read call below fails on null.
+                    // If the plugin type is unknown, the element is skipped and Settings keeps
+                    // its previous value.
                     if (plugFactory != null)
+                    {
                         Settings = plugFactory.CreateSettings();
-                    Settings.Read(xml);
-                    Settings.Friend = this;
+                        Settings.Read(xml);
+                        Settings.Friend = this;
+                    }
 
                     xml.Read();
                     continue;
@@ -131,8 +133,8 @@ namespace SydaDor
                     xml.Read();
             }
 
-            // There must be a Plugin element by this point, otherwise Settings is still null.
-            Settings.SetOption("Name", DisplayName);
+            // Without a known Plugin element Settings may still be null here.
+            Settings?.SetOption("Name", DisplayName);
         }
 
         public void Write(XmlWriter xml)
