@@ -105,9 +105,18 @@ namespace SydaDor
                     {
                         if ((inputType.Settings as HierarchicalData).HasError)
                         {
-                            // A removed item that had an error still sets the flag, which is only
-                            // recomputed on a later HasError change.
-                            SetHasError(true);
+                            // A removed item that had an error recomputes the flag from the
+                            // remaining items.
+                            bool anyError = false;
+                            foreach (var item in this)
+                            {
+                                if (item.Settings != null && (item.Settings as HierarchicalData).HasError)
+                                {
+                                    anyError = true;
+                                    break;
+                                }
+                            }
+                            SetHasError(anyError);
                         }
                         (inputType.Settings as HierarchicalData).PropertyChanged -= Settings_PropertyChanged;
                     }
