@@ -108,10 +108,9 @@ namespace SydaDor
             {
                 // A batch is unavailable while in service, or while its activity is
                 // service-authorized and not in error. Otherwise it is available only when nobody
-                // owns it. This throws if the history is empty, because CurrentActivity is then
-                // null.
+                // owns it. A batch with no current activity is judged by its owner alone.
                 if (CurrentActivityStatus == ActivityStatus.InService  ||
-                   (CurrentActivity.IsServiceAuthorized && !IsOnError))
+                   (CurrentActivity != null && CurrentActivity.IsServiceAuthorized && !IsOnError))
                     return false;
                 else
                     return (Owner == null);
@@ -727,9 +726,10 @@ namespace SydaDor
                     conn.Open ();
 
                     OdbcCommand cmd = conn.CreateCommand ();
+                    cmd.Transaction = conn.BeginTransaction ();
 
                     // The batch row is deleted and then reinserted rather than updated, so the row
-                    // is absent between these two statements. There is no transaction around them.
+                    // is absent between these two statements. They run in one transaction.
                     cmd.CommandText = "delete from batches where guid=?";
                     cmd.Parameters.Add ("@guid", OdbcType.Char, 36).Value = Id.ToString ();
                     cmd.ExecuteNonQuery ();
@@ -743,10 +743,10 @@ namespace SydaDor
                     cmd.CommandText = "select count(*) from logs where batch_guid=?";
                     cmd.Parameters.Add ("@batch_guid", OdbcType.Char, 36).Value = Id.ToString ();
                     object count = cmd.ExecuteScalar ();
-                    // Some ODBC drivers return count(*) as a type other than long. In that case
-                    // this cast throws InvalidCastException.
+                    // Some ODBC drivers return count(*) as a type other than long, so it is
+                    // converted.
                     if (count != null)
-                        writtenCount = (long)count;
+                        writtenCount = Convert.ToInt64 (count);
                     if (logCount > writtenCount)
                     {
                         for (long i = writtenCount; i < logCount; ++i)
@@ -775,6 +775,7 @@ namespace SydaDor
                     cmd.Parameters.Add ("@description", OdbcType.VarChar, 1000).Value = Description;
                     cmd.Parameters.Add ("@autocheckout", OdbcType.Char, 1).Value = AutoCheckout ? 'T' : 'F';
                     cmd.ExecuteNonQuery ();
+                    cmd.Transaction.Commit ();
                 }
             }
         }
@@ -872,6 +873,9 @@ namespace SydaDor
             // When no culture is known, this passes null and the attribute is omitted, which Read
             // then treats as absent.
             xml.WriteAttributeString ("batchCulture", _batchCulture);
+
+            if (Description != null)
+                xml.WriteElementString ("Description", Description);
 
             xml.WriteStartElement ("HistoryLog");
             foreach (HistoryLogEntry entry in HistoryLog)
@@ -1061,11 +1065,11 @@ namespace SydaDor
         {
             get
             {
-                // This throws when the batch has no current activity.
-                if (filterManualOnly && CurrentActivity.IsAutomatic)
+                // A batch with no current activity is not filtered by activity.
+                if (filterManualOnly && CurrentActivity != null && CurrentActivity.IsAutomatic)
                     return true;
 
-                if (filterAuthorizedOnly && !CurrentActivity.IsAuthorized)
+                if (filterAuthorizedOnly && CurrentActivity != null && !CurrentActivity.IsAuthorized)
                     return true;
 
                 if (filterCheckedInOnly && ! CheckedIn)
