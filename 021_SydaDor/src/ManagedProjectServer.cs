@@ -145,9 +145,9 @@ namespace SydaDor
             {
                 addr = name;
             }
-            // Returning early below leaves Host null, so CheckAvailability then fails with
-            // InvalidHostNameError.
-            _host = null;
+            // Returning early below leaves Host null unless a numeric address was given, so
+            // CheckAvailability then fails with InvalidHostNameError.
+            _host = addr;
             
             if (string.IsNullOrWhiteSpace(_name))
                 return;
