@@ -215,13 +215,12 @@ namespace SydaDor
 
             // ServiceRemote is open?
             bool isRemoteOpen = false;
+            ManagedProjectRemoteService service = null;
 
             try
             {
                 if (enable)
                 {
-                    ManagedProjectRemoteService service = null;
-
                     ManagedProjectServer server = ss.CurrentServer;
                     result = (server != null);
                     if (result) server.Init();
@@ -266,12 +265,14 @@ namespace SydaDor
                 result = false;
             }
 
-            // After a failure the current RemoteService is closed, removed from Services and
-            // cleared. If none is set there is nothing to undo.
-            if (result || RemoteService==null) return;
+            // After a failure a newly opened service is closed, and the current RemoteService is
+            // removed from Services and cleared. If none is set there is nothing more to undo.
+            if (result) return;
 
             if (isRemoteOpen)
-                RemoteService.Close(false);
+                service?.Close(false);
+
+            if (RemoteService==null) return;
 
             if (Services.Contains(RemoteService))
                 Services.Remove(RemoteService);
@@ -288,6 +289,7 @@ namespace SydaDor
             ManagedProjectServiceSettings ss = ManagedProjectServiceSettings.Settings;
 
             ManagedProjectRemoteService service = null;
+            bool isRemoteOpen = false;
 
             ManagedProjectServer server = ss.CurrentServer;
             bool result = (server != null);
@@ -299,7 +301,7 @@ namespace SydaDor
                 if (result) result = server.Available;
 
                 if (result) service = new ProjectManagerRemoteService(server);
-                if (result) result = service.Open();
+                if (result) result = isRemoteOpen = service.Open();
                 if (result) result = service.Login(ss.CurrentServerUsername, ss.CurrentServerPassword, true);
                 
                 if (result)
@@ -310,6 +312,10 @@ namespace SydaDor
                 IPSxCore.Log.TraceException(ex, "CheckRemoteService");
                 result = false;
             }
+
+            // A service opened whose login failed is closed again.
+            if (!result && isRemoteOpen)
+                service.Close(false);
 
             return result;
         }
@@ -724,14 +730,20 @@ namespace SydaDor
 
             // These tasks are run synchronously in order: create, end create, then upload. Each
             // must come back unstarted.
-            service.CreateManagedProject(managedProject).RunSynchronously();
-            service.EndCreateManagedProject();
+            try
+            {
+                service.CreateManagedProject(managedProject).RunSynchronously();
+                service.EndCreateManagedProject();
 
-            service.PutProject(managedProject, project, createNew).RunSynchronously();
+                service.PutProject(managedProject, project, createNew).RunSynchronously();
 
-            // Runs before the unlock, while the exclusive lock is still held.
-            service.GetProjectError(managedProject.Id, true);
-            service.TryUnlockProject(managedProject, false);
+                // Runs before the unlock, while the exclusive lock is still held.
+                service.GetProjectError(managedProject.Id, true);
+            }
+            finally
+            {
+                service.TryUnlockProject(managedProject, false);
+            }
 
             // Keeps the open project's name in step when it is the same project that was exported.
             if (ManagedProject != null && ManagedProject.Id == managedProject.Id)
