@@ -153,7 +153,7 @@ namespace SydaDor {
 		}
 
 		public static void CheckIdrsDlls() {
-			if(HasIdrsResources()) {
+			if(HasIdrsDll()) {
 				IdrsDllsAvailable.Set();
 			}
 		}
