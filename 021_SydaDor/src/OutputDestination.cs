@@ -240,6 +240,8 @@ namespace SydaDor
                                             string val = xml.ReadElementContentAsString();
                                             options.Add(key, val);
                                         }
+                                        else
+                                            xml.Read();
                                     }
                                     else
                                         xml.Read();
@@ -250,7 +252,7 @@ namespace SydaDor
 
                             // create a settings object for this destination and set the options
                             Settings settings = null;
-                            if (!string.IsNullOrEmpty(plugin))
+                            if (!string.IsNullOrEmpty(plugin) && PluginManager.GetFactory(plugin) != null)
                             {
                                 settings = PluginManager.GetFactory(plugin).CreateSettings();
                             
@@ -261,10 +263,10 @@ namespace SydaDor
                                 }                            
                             }
 
-                            if (!string.IsNullOrEmpty(name))
+                            if (!string.IsNullOrEmpty(name) && settings != null)
                                 settings.DisplayName = name;
 
-                            if (!string.IsNullOrEmpty(icon))
+                            if (!string.IsNullOrEmpty(icon) && settings != null)
                                 settings.IconString = icon;
 
                             destination.Settings = settings;
@@ -291,10 +293,10 @@ namespace SydaDor
                                                    !featureType.Equals("IPS_10X_FTP"));
                             }
                             // force BOF (Flatbed) destination off if it is not IPScan
-                            if(destination.Id.Equals("BOF") && SystemVariables.ApplicationName != "IRISPowerscan 11")
+                            if("BOF".Equals(destination.Id) && SystemVariables.ApplicationName != "IRISPowerscan 11")
                                 useDestination = false;
-                            // add the destination to the collection
-                            if (useDestination)
+                            // add the destination to the collection; one whose plugin is not registered is left out
+                            if (useDestination && (settings != null || string.IsNullOrEmpty(plugin)))
                                 _allDestinations.Add(destination);
                         }
                         else
