@@ -175,6 +175,8 @@ namespace SydaDor
                                             // read so far.
                                             keyValues.Add(v, s);
                                         }
+                                        else
+                                            xml.Read();
                                     }
                                     else
                                         xml.Read();
