@@ -336,6 +336,9 @@ namespace SydaDor
             if (!string.IsNullOrEmpty(outputFormat))
             {
                 Format = Formats.FirstOrDefault(f => f.Id.Equals(outputFormat));
+                foreach (OutputDestination destination in Destinations)
+                    if (destination.Settings != null)
+                        destination.Settings.SetOption("FormatId", Format.Id);
             }
             if (_filename == null)
             {
