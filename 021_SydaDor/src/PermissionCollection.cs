@@ -92,14 +92,20 @@ namespace SydaDor
         {
             // Depth of the Permissions element. Reading continues while nodes are nested under it.
             int depth = xml.Depth;
+            bool advance;
             do
             {
+                advance = true;
                 if (xml.NodeType == XmlNodeType.Element)
                 {
                     if (xml.Name.Equals("Permission", StringComparison.InvariantCultureIgnoreCase))
+                    {
+                        // The Permission read leaves the reader on the node that follows it.
                         new Permission(xml, this);
+                        advance = false;
+                    }
                 }
-            } while (xml.Read() && (xml.Depth > depth));
+            } while ((advance ? xml.Read() : !xml.EOF) && (xml.Depth > depth));
         }
 
         internal void Write(XmlWriter xml)

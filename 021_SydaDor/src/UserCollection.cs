@@ -128,19 +128,23 @@ namespace SydaDor
         public void Read(XmlReader xml)
         {
             var myDepth = xml.Depth;
+            bool advance;
             do
             {
+                advance = true;
                 if (xml.NodeType == XmlNodeType.Element)
                 {
                     if (xml.Name.Equals("User", StringComparison.InvariantCultureIgnoreCase))
                     {
                         // The User constructor attaches itself through its parent, so the new
-                        // object is not added here.
+                        // object is not added here. Its read leaves the reader on the node that
+                        // follows it.
                         var user = new User(xml, this);
+                        advance = false;
                     }
                 }
             }
-            while (xml.Read() && xml.Depth > myDepth);
+            while ((advance ? xml.Read() : !xml.EOF) && xml.Depth > myDepth);
         }
 
         public void Write(XmlWriter xml)
