@@ -428,6 +428,10 @@ namespace SydaDor
                         {
                             Options[key] = xml.ReadElementContentAsString();
                         }
+                        else
+                        {
+                            xml.Skip();
+                        }
                     }
                     else if (xml.NodeType == XmlNodeType.Element
                             && string.Equals(xml.Name, "Description", StringComparison.InvariantCultureIgnoreCase))
@@ -912,10 +916,7 @@ namespace SydaDor
 
             SystemVariables.ExportValueNotKey = Parameters.FindParameter("ExportValueNotKey", "Yes");
 
-            if (!Parameters.FindParameter("DateVariablesAsString"))
-            {
-                SystemVariables.DateVariablesAsString = Parameters.FindParameter("DateVariablesAsString", "Yes");
-            }
+            SystemVariables.DateVariablesAsString = Parameters.FindParameter("DateVariablesAsString", "Yes");
             // Add check to remove these two parameters only when exporting to xtract.
             if (SystemVariables.AssemblyName == "IPSxForXtract")
             {
@@ -984,9 +985,11 @@ namespace SydaDor
                     Upgrade |= b.Images.Cleanup(s1);
                 }
 
-                // AddRange runs even when b.Images is null, which the check above guards against
-                // only for Cleanup.
-                imageList.AddRange(b.Images);
+                // AddRange runs only when b.Images is not null, as Cleanup does.
+                if (b.Images != null)
+                {
+                    imageList.AddRange(b.Images);
+                }
             }
 
             // With batches hidden, the batch collection is detached from the tree. A
@@ -1018,7 +1021,10 @@ namespace SydaDor
                     Upgrade |= d.Images.Cleanup(s1);
                 }
 
-                imageList.AddRange(d.Images);
+                if (d.Images != null)
+                {
+                    imageList.AddRange(d.Images);
+                }
             }
 
             // The same replacement as for batches applies to documents when they are hidden.
