@@ -642,7 +642,7 @@ namespace SydaDor
                         if (activity.AuthorizedGroup != Group.SupervisorsId)
                             activity.AuthorizedGroup = Group.SupervisorsId;
                     }
-                    if (InputType.Name != "InputFile" && InputType.Name != "InputScan")
+                    if (InputType != null && InputType.Name != "InputFile" && InputType.Name != "InputScan")
                         InputType = null;
                 }
                 // The batch and document field definitions are renamed to fixed display names
