@@ -82,7 +82,7 @@ namespace SydaDor
             }
             Parent = parent;
             Version = 7;
-            Guid = new Guid();
+            Guid = System.Guid.NewGuid();
             CreationDateTime = DateTime.UtcNow;
             ModificationDateTime = DateTime.UtcNow;
             Properties = new ProjectProperties(this);
@@ -841,9 +841,10 @@ namespace SydaDor
             OperationStackSettings os = operationStackSettings as OperationStackSettings;
             if (os == null)
             {
-                // When the caller passes no stack, a new ImageProcessing stack is created. Here
-                // the ref parameter is not reassigned, so the caller's variable keeps its value.
+                // When the caller passes no stack, a new ImageProcessing stack is created and
+                // handed back through the ref parameter.
                 os = PluginManager.GetFactory("ImageProcessing").CreateSettings() as OperationStackSettings;
+                operationStackSettings = os;
             }
             if (os == null)
             {

@@ -99,6 +99,16 @@ namespace Model.Tests
             Assert.IsType<OutputType>(IPSxDesigner.DesignerHelper.Add(project.OutputTypes));
         }
 
+        /// <summary>Each project the desktop's Create makes has an identity of its own.</summary>
+        [Fact]
+        public void NewProjectsGetTheirOwnGuid()
+        {
+            var first = CreateFromTemplate("P4");
+            var second = CreateFromTemplate("P5");
+            Assert.NotEqual(Guid.Empty, first.Guid);
+            Assert.NotEqual(first.Guid, second.Guid);
+        }
+
         /// <summary>Settings that name their own type on the Plugin element, as the connector's do.</summary>
         class TypedSettings : Settings
         {
