@@ -550,6 +550,7 @@ namespace SydaDor
         /// </summary>
         private void GetZonesFromOperations(ref List<Zone> zones, SettingsCollection operations)
         {
+            if (operations == null) return;
             foreach (Settings settings in operations)
             {
                 if (settings.Zones != null)
