@@ -457,6 +457,8 @@ namespace SydaDor
                     return;
 
                 _culture = value;
+                if (_culture == null)
+                    return;
 
                 // Setting Culture does not touch the global parsing culture; only assigning
                 // Current does that.
