@@ -473,7 +473,9 @@ namespace SydaDor
         #region MTOM
         public IAsyncResult BeginDownload(DownloadParameters parameters, AsyncCallback callback, object state)
         {
-            return Task<DownloadData>.Factory.StartNew(() => Download(parameters)).ContinueWith((t) => callback.Invoke(t));
+            var task = Task<DownloadData>.Factory.StartNew(s => Download(parameters), state);
+            task.ContinueWith((t) => callback.Invoke(t));
+            return task;
         }
 
         public DownloadData Download(DownloadParameters parameters)
@@ -934,7 +936,12 @@ namespace SydaDor
                 {
                     try
                     {
-                        locked = m.WaitOne(timeout, false) && n.WaitOne(timeout, false);
+                        locked = m.WaitOne(timeout, false);
+                        if (locked && !n.WaitOne(timeout, false))
+                        {
+                            m.ReleaseMutex();
+                            locked = false;
+                        }
                         if (!locked)
                             throw new System.TimeoutException(Babl.GetString("TimeoutMutexError"));
                     }
@@ -1110,7 +1117,12 @@ namespace SydaDor
                 {
                     try
                     {
-                        locked = m.WaitOne(timeout, false) && n.WaitOne(timeout, false);
+                        locked = m.WaitOne(timeout, false);
+                        if (locked && !n.WaitOne(timeout, false))
+                        {
+                            m.ReleaseMutex();
+                            locked = false;
+                        }
                         if (!locked)
                             throw new System.TimeoutException(Babl.GetString("TimeoutMutexError"));
                     }
@@ -1130,6 +1142,7 @@ namespace SydaDor
                         }
                         if (!FileIO.TryDeleteDirectory(path, "*.*"))
                             throw new FaultException(Babl.GetString("DeleteDirError") + path);
+                        project.Parent = null;
                     }
                 }
                 finally
@@ -1789,7 +1802,7 @@ namespace SydaDor
         {
             try
             {
-                Guid? newToken = Login(username, "", "", interactive);
+                Guid? newToken = Login(username, password, "", interactive);
                 return !newToken.Equals(Guid.Empty);
             }
             catch (Exception ex)
