@@ -123,6 +123,7 @@ namespace SydaDor
             }
             // The list is always replaced, so items read earlier are discarded, not merged.
             parametersList = new ObservableCollection<string>();
+            bool isEmpty = xml.IsEmptyElement;
             do
             {
                 if (xml.NodeType == XmlNodeType.Element && xml.Name.Equals("ParamItem", StringComparison.InvariantCultureIgnoreCase))
@@ -131,7 +132,7 @@ namespace SydaDor
                     // then steps past it.
                     parametersList.Add(xml.ReadString());
                 }
-            } while (xml.Read() && xml.Depth > startDepth);
+            } while (!isEmpty && xml.Read() && xml.Depth > startDepth);
             if (parent != null)
             {
                 Parent = parent;
