@@ -801,7 +801,7 @@ namespace SydaDor
             if (customColor != other.CustomColor)
                 customColor = other.CustomColor;
 
-            IconPath = other.IconPath;
+            IconPath = other.icon;
 
             memberships = other.Memberships != null ? new ObservableCollection<Guid>(other.Memberships) : new ObservableCollection<Guid>();
         }
