@@ -264,6 +264,7 @@ namespace SydaDor
                 if (xml.Name.Equals("Comment", StringComparison.InvariantCultureIgnoreCase))
                 {
                     Comment = xml.ReadElementContentAsString();
+                    if (xml.Depth <= depth) break;
                 }
 
             } while (xml.Read() && xml.Depth > depth);
