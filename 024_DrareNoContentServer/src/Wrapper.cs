@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.Security;
 using System.Text;
 using DrareNo.ContentServer.AuthRef;
 using DrareNo.ContentServer.DmRef;
@@ -207,8 +208,8 @@ namespace DrareNo.ContentServer
                     value += string.Format(" proxyBypass=\"{0}\"", ProxyBypass);
                 if(!string.IsNullOrEmpty(ProxyBypassList))
                     value += string.Format(" proxyBypassList=\"{0}\"", ProxyBypassList);
-                value += string.Format(" server=\"{0}\"", _server);
-                value += string.Format(" username=\"{0}\"", _username);
+                value += string.Format(" server=\"{0}\"", SecurityElement.Escape(_server));
+                value += string.Format(" username=\"{0}\"", SecurityElement.Escape(_username));
                 value += string.Format(" password=\"{0}\">", password);
                 value += "<ruleset name=\"(Default)\">";
 
@@ -216,15 +217,15 @@ namespace DrareNo.ContentServer
                 // validation happened based on this tag
                 value += "<rule";
                 if (!string.IsNullOrEmpty(Node))
-                    value += string.Format(" path=\"{0}\"", Node);
+                    value += string.Format(" path=\"{0}\"", SecurityElement.Escape(Node));
 
                 // A name equal to the default "name" is left out, so the default applies when the
                 // configuration is read back.
                 if (!ObjectName.Equals("name", StringComparison.InvariantCultureIgnoreCase))
-                    value += string.Format(" name=\"{0}\"", ObjectName);
+                    value += string.Format(" name=\"{0}\"", SecurityElement.Escape(ObjectName));
 
                 if (!string.IsNullOrEmpty(ObjectType))
-                    value += string.Format(" type=\"{0}\"", ObjectType);
+                    value += string.Format(" type=\"{0}\"", SecurityElement.Escape(ObjectType));
 
                 if (!string.IsNullOrEmpty(Overwrite))
                     value += string.Format(" overwrite=\"{0}\"", Overwrite);
@@ -1222,10 +1223,10 @@ namespace DrareNo.ContentServer
                             {
                                 case "stringvalue":
                                     var stringAttribute = (StringValue)attributeValue;
-                                    if (stringAttribute.Values == null)
+                                    if (stringAttribute.Values == null || stringAttribute.Values.Length != values.Length)
                                     {
-                                        // A Values array is allocated only when none exists, sized
-                                        // to the number of values given.
+                                        // A Values array is allocated when none exists or its size
+                                        // differs, sized to the number of values given.
                                         stringAttribute.Values = new String[values.Length];
                                     }
                                     var stringValue = value;
@@ -1240,7 +1241,7 @@ namespace DrareNo.ContentServer
                                     break;
                                 case "booleanvalue":
                                     var boolAttribute = (BooleanValue)attributeValue;
-                                    if (boolAttribute.Values == null)
+                                    if (boolAttribute.Values == null || boolAttribute.Values.Length != values.Length)
                                     {
                                         boolAttribute.Values = new bool?[values.Length];
                                     }
@@ -1258,7 +1259,7 @@ namespace DrareNo.ContentServer
                                     break;
                                 case "integervalue":
                                     var intAttribute = (IntegerValue)attributeValue;
-                                    if (intAttribute.Values == null)
+                                    if (intAttribute.Values == null || intAttribute.Values.Length != values.Length)
                                     {
                                         intAttribute.Values = new int?[values.Length];
                                     }
@@ -1274,15 +1275,15 @@ namespace DrareNo.ContentServer
                                     break;
                                 case "realvalue":
                                     var realAttribute = (RealValue)attributeValue;
-                                    if (realAttribute.Values == null)
+                                    if (realAttribute.Values == null || realAttribute.Values.Length != values.Length)
                                     {
                                         realAttribute.Values = new double?[values.Length];
                                     }
 
-                                    float floatValue;
-                                    if (float.TryParse(value, out floatValue))
+                                    double floatValue;
+                                    if (double.TryParse(value, out floatValue))
                                     {
-                                        // note: cast to double since soap element limitation
+                                        // note: stored as double since soap element limitation
                                         realAttribute.Values[j] = floatValue;
                                     }
                                     else
@@ -1292,13 +1293,12 @@ namespace DrareNo.ContentServer
                                     break;
                                 case "datevalue":
                                     var dateAttribute = (DateValue)attributeValue;
-                                    if (dateAttribute.Values == null)
+                                    if (dateAttribute.Values == null || dateAttribute.Values.Length != values.Length)
                                     {
                                         dateAttribute.Values = new DateTime?[values.Length];
                                     }
-                                    // The full unsplit text is converted here, not the individual
-                                    // part.
-                                    dateAttribute.Values[j] = Tools.CreateDateTime(s);
+                                    // Each individual part is converted on its own.
+                                    dateAttribute.Values[j] = Tools.CreateDateTime(value);
                                     break;
                                 default:
                                     throw new Exception(String.Format("Attribute type is not supported: {0}", fieldType));
