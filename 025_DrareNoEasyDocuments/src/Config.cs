@@ -140,6 +140,12 @@ namespace DrareNo.EasyDocuments
                 Password = connection.Password;
                 Language = connection.Language;
                 Target = new Wrapper(config);
+                foreach (var attr in ConnectionAttrs)
+                {
+                    var value = attr == "password" ? Password : GetAttribute(attr);
+                    if (!string.IsNullOrEmpty(value))
+                        Target.SetParameter(attr, value);
+                }
             }
 
             #endregion
