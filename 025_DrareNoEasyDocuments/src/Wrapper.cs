@@ -14,10 +14,10 @@ namespace DrareNo.EasyDocuments
         }
 
         /// <summary>
-        /// Static, so every Wrapper instance shares one service client, and Connect on any instance
-        /// replaces it for all of them.
+        /// Each Wrapper instance has its own service client, and Connect on an instance
+        /// replaces only that instance's client.
         /// </summary>
-        private static DOCUMENTS _doc = new DOCUMENTS();
+        private DOCUMENTS _doc = new DOCUMENTS();
 
         private string _server = "";
         private string _username = "";
