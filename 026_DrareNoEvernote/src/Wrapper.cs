@@ -236,12 +236,13 @@ namespace DrareNo.Evernote
             // Connect Broker and test validity
             try
             {
-                // When the token comes from a string, Init is not called, so Logged is not set by
-                // this path and the notebook cache stays empty.
-                if (OauthString != null)
+                // When the token comes from a string, Init is called after a successful connect,
+                // as on the path branch, so Logged is set and the notebook cache is filled.
+                if (!string.IsNullOrEmpty(OauthString))
                 {
                     Config.Debug("Initializing OAuthBroker from string", null);
                     Connected = OAuthBroker.Connect(OauthString);
+                    if (Connected) Logged = Init();
                 }
                 else
                 {

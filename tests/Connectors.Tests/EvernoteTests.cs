@@ -56,6 +56,21 @@ namespace Connectors.Tests
             Assert.Equal("pdf", File.ReadAllText(target));
         }
 
+        /// <summary>
+        /// A token kept as a string (oauthString) connects, as one kept in oauthPath does.
+        /// </summary>
+        [Fact]
+        public void ConnectsWithTokenString()
+        {
+            Service();
+            var token = Path.Combine(NewDir(), "token.txt");
+            var first = Browse("DrareNo.Evernote.dll", "oauthPath", token, "oauthUser", "scanner", "oauthAppKey", "key", "oauthAppSecret", "secret");
+            Assert.True(first.Connect(), first.GetLastError().Message);
+
+            var browse = Browse("DrareNo.Evernote.dll", "oauthString", File.ReadAllText(token));
+            Assert.True(browse.Connect(), browse.GetLastError().Message);
+        }
+
         [Fact]
         public void UnregisteredApplicationIsDenied()
         {
