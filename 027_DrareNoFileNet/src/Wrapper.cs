@@ -201,6 +201,7 @@ namespace DrareNo.FileNet
                 // Disconnect runs first so a new session never mixes with objects from the
                 // previous one.
                 Disconnect();
+                Logged = false;
 
                 if (string.IsNullOrEmpty(_server))
                     throw new ICException(ErrorCode.SystemError, "Invalid configuration", "Invalid server");
@@ -238,9 +239,10 @@ namespace DrareNo.FileNet
                 }
             }
 
-            // Logged takes the result of Init. Init either returns true or throws, so a store that
-            // cannot be found surfaces as InvalidDatabase, not as false.
-            return (Connected && !string.IsNullOrEmpty(_database)) ? (Logged = Init()) : Connected;
+            // Logged takes the result of Init, which runs only when not already logged in. Init
+            // either returns true or throws, so a store that cannot be found surfaces as
+            // InvalidDatabase, not as false.
+            return (Connected && !string.IsNullOrEmpty(_database)) ? (Logged = Logged || Init()) : Connected;
         }
 
         /// <summary>
@@ -378,6 +380,7 @@ namespace DrareNo.FileNet
             if (node.Type.Equals("Folder")) {
                 var folder = GetFolderFromId(id);
                 folder.Delete();
+                folder.Save(FileNetConstants.RefreshMode.REFRESH);
             } else {
                 var doc = GetDocumentFromId(id);
                 doc.Delete();
