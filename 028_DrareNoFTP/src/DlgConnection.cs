@@ -91,11 +91,12 @@ namespace DrareNo.FTP
             ctlPassword.Text = connection.Password;
             ctlKey.Text = connection.KeyPath;
             // Stored certificate keys have the form "serial:issuer@subject". The box shows the
-            // part after the first '@' minus its first three characters. For example,
+            // part after the first "@CN=", or the whole key when there is none. For example,
             // "0A1B:CN=Ca@CN=Client" shows as "Client". Tag keeps the full key for saving.
-            if(!string.IsNullOrEmpty(connection.CertificatePath) && connection.CertificatePath.ToUpper().Contains("@CN=")) {
+            if(!string.IsNullOrEmpty(connection.CertificatePath)) {
                 ctlCertificate.Tag = connection.CertificatePath;
-                ctlCertificate.Text = connection.CertificatePath.Split('@')[1].Substring(3);
+                int cnIndex = connection.CertificatePath.ToUpper().IndexOf("@CN=");
+                ctlCertificate.Text = cnIndex >= 0 ? connection.CertificatePath.Substring(cnIndex + 4) : connection.CertificatePath;
             }            
             chkDisableStrictHostKeyVerification.Checked = connection.DisableStrictHostKeyVerification;
 
@@ -268,12 +269,17 @@ namespace DrareNo.FTP
             // Fields are copied back only after a successful connection. Otherwise the dialog
             // stays open with the log shown.
             if(_connection.IsReady()) {
+                int port = 0;
+                if(!string.IsNullOrEmpty(ctlPort.Text) && !int.TryParse(ctlPort.Text, out port)) {
+                    MessageBox.Show(this, "The port must be a number.", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return;
+                }
                 _connection.Name        = ctlName.Text;
                 _connection.Protocol    = (Protocol)cbxType.SelectedIndex;
                 _connection.Host        = ctlHost.Text;
                 // An empty port is saved as 0, which Init shows as an empty box. Non-numeric text
-                // makes Convert.ToInt32 throw FormatException.
-                _connection.Port        = string.IsNullOrEmpty(ctlPort.Text) ? 0 : Convert.ToInt32(ctlPort.Text);
+                // was rejected above before anything was copied.
+                _connection.Port        = port;
                 _connection.HostKeyFingerprint = ctlFingerprint.Text;
                 _connection.Username    = ctlUsername.Text;
                 if (rbtPassword.Checked)

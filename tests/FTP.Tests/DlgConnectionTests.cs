@@ -54,5 +54,23 @@ namespace FTP.Tests
             Assert.Equal(AuthenticationMode.Password, connection.AuthenticationMode);
             Assert.True(connection.DisableStrictHostKeyVerification);
         }
+
+        /// <summary>
+        /// A stored certificate whose subject does not begin with CN= survives OK unchanged.
+        /// </summary>
+        [DisplayFact]
+        public void OkKeepsStoredCertificate()
+        {
+            const string key = "0A1B:CN=Ca@E=user@example.com, CN=Client";
+            var config = new Config();
+            var connection = new Config.Connection(config) { Name = "sftp", Protocol = ConnectionType.Sftp, Host = "127.0.0.1", Port = 2222, Username = "ftpuser", Password = "ftppass", DisableStrictHostKeyVerification = true, CertificatePath = key };
+            var dlg = new DlgConnection();
+            dlg.Init(config, connection);
+            dlg.Show();
+            Control<Button>(dlg, "btnConnect").PerformClick();
+            Control<Button>(dlg, "btnOk").PerformClick();
+            Assert.Equal(DialogResult.OK, dlg.DialogResult);
+            Assert.Equal(key, connection.CertificatePath);
+        }
     }
 }
