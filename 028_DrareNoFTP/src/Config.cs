@@ -221,7 +221,7 @@ namespace DrareNo.FTP
                     HostKeyFingerprint = value ?? "";
                 else if (label.Equals(Metadata.Config.Connection.Attribute.DisableStrictHostKeyVerification, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    DisableStrictHostKeyVerification = !string.IsNullOrEmpty(value);
+                    DisableStrictHostKeyVerification = !string.IsNullOrEmpty(value) && !bool.FalseString.Equals(value.Trim(), StringComparison.InvariantCultureIgnoreCase) && value.Trim() != "0";
                     value = DisableStrictHostKeyVerification ? value : null;
                 }
                 else if (label.Equals(Metadata.Config.Connection.Attribute.Username, StringComparison.InvariantCultureIgnoreCase))

@@ -159,9 +159,11 @@ namespace DrareNo.FTP
 
             if (label.Equals(Metadata.Config.Connection.Attribute.DisableStrictHostKeyVerification, StringComparison.InvariantCultureIgnoreCase))
             {
-                // The flag is set by the attribute's presence, not its text: any non-null value,
-                // even "false", disables strict checking.
-                var disableStrictHostKeyVerification = value != null;
+                // The flag is set by the attribute's presence, unless its text means false
+                // ("false" or "0"), which keeps strict checking on.
+                var disableStrictHostKeyVerification = value != null
+                    && !bool.FalseString.Equals(value.Trim(), StringComparison.InvariantCultureIgnoreCase)
+                    && value.Trim() != "0";
                 if (disableStrictHostKeyVerification != _disableStrictHostKeyVerification)
                 {
                     Connected = Logged = false;
