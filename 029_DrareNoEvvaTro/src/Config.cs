@@ -102,6 +102,10 @@ namespace DrareNo.EvvaTro
             {
                 Server = connection.Server;
                 Target = new Wrapper(config);
+                if (!String.IsNullOrEmpty(Server))
+                {
+                    Target.SetParameter("server", Server);
+                }
             }
 
             public override RuleSetBase CreateRuleSet()
