@@ -1041,6 +1041,10 @@ namespace DrareNo.MFiles
                                     sDomain = _username.Substring(0, p);
                                     sUser = _username.Substring(p + 1); 
                                 }
+                                else
+                                {
+                                    sUser = _username ?? "";
+                                }
                                 _cx = _mfserver.Connect(MFAuthType.MFAuthTypeSpecificWindowsUser,
                                                          sUser, _password, sDomain,
                                                          _protocol, _server, _port,
