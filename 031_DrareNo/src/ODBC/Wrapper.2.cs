@@ -839,7 +839,7 @@ namespace DrareNo.ODBC
                 var rdr = cmd.ExecuteReader();
                 // Without a journal row for DBK no document number can be assigned, so the booking
                 // stops before anything is written.
-                if (!rdr.HasRows)
+                if (!rdr.Read())
                 {
                     UnlockBob50();
                     throw new ICException(ErrorCode.INTERNAL_ERROR, "Internal error",  "SELECT FROM AC_DBK.DAT fail");
@@ -881,7 +881,7 @@ namespace DrareNo.ODBC
                 cmd.Parameters.AddWithValue("?", tDocType);
                 var rdr = cmd.ExecuteReader();
                 int value = 0;
-                if (rdr.HasRows)
+                if (rdr.Read())
                 {
                     // Remembers whether the period row exists, because that decides later between
                     // an UPDATE and an INSERT on AC_DBKHIS.
