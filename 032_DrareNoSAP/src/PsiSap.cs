@@ -39,6 +39,12 @@ namespace DrareNo.SAP
 
             public ConnectionType Type { get; private set; }
 
+            public string LogsysFrom { get; private set; }
+
+            public string DokarEx { get; private set; }
+
+            public string Mode { get; private set; }
+
             #endregion
 
             #region CONSTRUCTOR
@@ -180,15 +186,15 @@ namespace DrareNo.SAP
                         else if (String.Equals(key, "SAPROUTER", StringComparison.InvariantCultureIgnoreCase) || String.Equals(key, "SAPROUTER", StringComparison.InvariantCultureIgnoreCase))
                             config.Add("SAPROUTER", value);
                         else if (String.Equals(key, "TRACE", StringComparison.InvariantCultureIgnoreCase) || String.Equals(key, "TRACE", StringComparison.InvariantCultureIgnoreCase))
-                            config.Add("TRACE", Boolean.Parse(value).ToString());
+                            config.Add("TRACE", Boolean.Parse(value) ? "1" : "0");
                         else if (String.Equals(key, "ABAP_DEBUG", StringComparison.InvariantCultureIgnoreCase) || String.Equals(key, "ABAP_DEBUG", StringComparison.InvariantCultureIgnoreCase))
-                            config.Add("ABAP_DEBUG", Boolean.Parse(value).ToString());
+                            config.Add("ABAP_DEBUG", Boolean.Parse(value) ? "1" : "0");
                         else if (key.Equals(PsiSap.LogsysFromUriParam))
-                            PsiSap._logsysFrom = value;
+                            config.LogsysFrom = value;
                         else if (key.Equals(PsiSap.DokarExUriParam))
-                            PsiSap._dokarEx = value;
+                            config.DokarEx = value;
                         else if (key.Equals(PsiSap.ModeUriParam))
-                            PsiSap._mode = value;
+                            config.Mode = value;
                         else
                         {
                             throw new ICException(ErrorCode.InvalidUrl, "Invalid URL", String.Format("Malformed connection URI. Invalid option \"{0}\" for connection type: \"{1}\"", key, config.GetType()));
@@ -300,12 +306,12 @@ namespace DrareNo.SAP
         #region MEMBERS
 
         /// <summary>
-        /// These fields are static and are set while a URI is parsed. Every PsiSap instance in the
-        /// process therefore uses the values from the most recently parsed URI.
+        /// These fields are set from the URI parsed by Connect. Each PsiSap instance uses the
+        /// values from its own most recently parsed URI.
         /// </summary>
-        private static string _logsysFrom;
-        private static string _dokarEx;
-        private static string _mode;
+        private string _logsysFrom;
+        private string _dokarEx;
+        private string _mode;
         private RfcDestination _rfcDestination;
 
         #endregion
@@ -333,6 +339,9 @@ namespace DrareNo.SAP
             {
                 config.Debug(String.Format("Parse and validate connection URI '{0}'", server));
                 rfcConfig = SapConnectionConfig.ParseAndValidate(server);
+                this._logsysFrom = rfcConfig.LogsysFrom;
+                this._dokarEx = rfcConfig.DokarEx;
+                this._mode = rfcConfig.Mode;
             }
             catch (Exception e)
             {
