@@ -539,6 +539,7 @@ namespace DrareNo.Therefore
             {
                 // An http or https address selects the XML web service transport, and anything
                 // else is treated as a DCOM server name. Exactly one of the two is enabled.
+                _usingRegistry = true;
                 if (_server.StartsWith("http://") || _server.StartsWith("https://"))
                 {
                     _xmlEnabled = 1;
@@ -706,6 +707,7 @@ namespace DrareNo.Therefore
             //collect all ancestor folders of all case definitions and categories
             Therefore.API.TheFolderList theCachedFolders = new Therefore.API.TheFolderList();
             // ReSharper disable once PossibleNullReferenceException
+            if (this._theCaseDefinitions != null)
             foreach (Therefore.API.TheFolderItem theCaseDefinition in this._theCaseDefinitions)
             {
                 Therefore.API.TheFolder theCaseDefinitionFolder = this._theFolders.Find(theCaseDefinition.FolderNo);
