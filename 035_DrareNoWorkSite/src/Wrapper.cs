@@ -1958,7 +1958,7 @@ namespace DrareNo.WorkSite
         var o = _myDms.GetObjectByID(id) as IManObject;
         if(o is IManFolder folder)
         {
-          if (_searchType == "Folder" || _searchType=="Tab")
+          if (_searchType == "Folder")
           {
             Logger.TraceVerbose("DrareNo.WorkSite.Wrapper.SearchNodes:: searching Sub Folders");
             SearchFolders(folder, ref nodes);
@@ -2234,7 +2234,7 @@ namespace DrareNo.WorkSite
         
         var node = new Node
         {
-          Id = folder.ObjectID,
+          Id = child.ObjectID,
           Name = child.Name,
           Type = "Folder",
           Path = GetPath(child.ObjectID)
@@ -2284,11 +2284,11 @@ namespace DrareNo.WorkSite
       folders.Sort(new FolderSorter());
       foreach (IManFolder child in folders)
       {
-        if (child.ObjectType.ObjectType != imObjectType.imTypeDocumentFolder) continue;
+        if (child.ObjectType.ObjectType != imObjectType.imTypeTab) continue;
 
         var node = new Node
         {
-          Id = folder.ObjectID,
+          Id = child.ObjectID,
           Name = child.Name,
           Type = "Tab",
           Path = GetPath(child.ObjectID)
