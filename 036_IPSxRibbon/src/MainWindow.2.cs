@@ -142,7 +142,7 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 		// Validation and field input stay off until OnFinishProcessing turns them back on.
 		IPSxCore.Field.IsIgnoringValidation = true;
 		FieldsetUI.IsInputDisabled = true;
-		Node node2 = node.GetAncestor(IPSxCore.ItemType.Batch);
+		Node node2 = ((node.Type == IPSxCore.ItemType.Batch) ? node : node.GetAncestor(IPSxCore.ItemType.Batch));
 		Node originalBatch = null;
 		// With a sorting step, the rescan works on a copy: a new batch under a temporary root
 		// adopts the children of the real batch, which is kept as originalBatch for the flow to
@@ -615,9 +615,6 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 
 	private void ProcessPrinting(Node root, bool showPreview)
 	{
-		// isPrinting is set before any early return below and stays set until OnFinishProcessing
-		// clears it.
-		isPrinting = true;
 		DataFlow dataFlow = new DataFlow("Printing Flow");
 		PluginFactory factory = IPSxCore.PluginManager.GetFactory("InputStorage");
 		if (factory == null)
@@ -683,6 +680,9 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 		settings2.SetOption("ShowPreview", showPreview.ToString());
 		settings2.SetOption("PrintScaling", UserSettings.Current.PrintScaling.ToString());
 		dataFlow.AddPlugin(settings2);
+		// isPrinting is set only once printing goes ahead and stays set until OnFinishProcessing
+		// clears it.
+		isPrinting = true;
 		hasError = false;
 		isStopping = false;
 		AbortEvent.Reset();
