@@ -516,6 +516,11 @@ namespace IPSxRibbon
 			stream.IdrsImage = sample.Image.IdrsImage;
 			if (settings.Parent == null)
 			{
+				base.Dispatcher.Invoke(delegate
+				{
+					base.Cursor = Cursors.Arrow;
+					HideModalProgress();
+				});
 				return null;
 			}
 			if (!UserSettings.Current.EnablePreviewInDesigner)

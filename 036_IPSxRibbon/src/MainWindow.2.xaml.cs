@@ -261,7 +261,7 @@ namespace IPSxRibbon
                 {
                     // A new preview runs only when the settings differ from those of the previous
                     // selection. Otherwise the existing preview is simply made visible again.
-                    if (settings != selectedZoneContainerOld.FindAncestorOfType<Settings>())
+                    if (selectedZoneContainerOld == null || settings != selectedZoneContainerOld.FindAncestorOfType<Settings>())
                     {
                         RefreshSettings(settings);
                     }
@@ -651,11 +651,13 @@ namespace IPSxRibbon
 
             if (settings.Parent == null)
             {
+                Dispatcher.Invoke(() => { Cursor = Cursors.Arrow; HideModalProgress(); });
                 return null;
             }
 
             if (!UserSettings.Current.EnablePreviewInDesigner)
             {
+                Dispatcher.Invoke(() => OnFinishPreview(settings, sample));
                 return this.stream;
             }
 
