@@ -509,7 +509,7 @@ namespace IPSxRibbon
                             this.DesignerDelete(outputType, true);
                     }
                 }
-                else
+                else if (1 == selectionCount)
                     this.DesignerDelete(outputTypes[0]);
 
                 if (isDrareNo)
