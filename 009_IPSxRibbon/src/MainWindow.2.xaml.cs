@@ -797,7 +797,7 @@ namespace IPSxRibbon
                      {
                          batch.ImageCount = node.CountExternalFiles();
                          ManagedProjectServiceFacade.UpdateManagedBatch(batch, ActivityStatus.Forwarded, ProjectManager.CurrentUser.Id, Engine.Babl.GetString("Finish"), false);
-                         if (nextActivity.IsManual && nextActivity.IsAuthorized)
+                         if (nextActivity != null && nextActivity.IsManual && nextActivity.IsAuthorized)
                          {
                              ManagedProjectServiceFacade.UpdateManagedBatch(batch, ActivityStatus.Reserved, ProjectManager.CurrentUser.Id, "", true);
                          }

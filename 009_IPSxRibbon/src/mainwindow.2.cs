@@ -568,14 +568,15 @@ namespace IPSxRibbon
             // CheckIn Batch
             if (nodesToCheckIn.Count > 0)
             {
+                isInvalidBatch = false;
                 if (nodesToCheckIn.Any(node => node.IsInvalid || (node.HasChildren() && node.Children.Any(child => child.IsInvalid))))
                 {
                     isInvalidBatch = true;
                 }
 
-                // This flag also carries over from the loop above, so one invalid batch there
-                // brings up this prompt too. Returning here also skips DoCheckIn below for the
-                // batches already confirmed.
+                // Only the batches exported here decide this prompt; those of the loop above were
+                // asked about each. Returning here also skips DoCheckIn below for the batches
+                // already confirmed.
                 if (isInvalidBatch)
                 {
                     if (SystemVariables.StrictIndexValidation)

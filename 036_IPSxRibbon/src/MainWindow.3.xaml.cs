@@ -96,7 +96,7 @@ namespace IPSxRibbon
                         ManagedProjectServiceFacade.UpdateManagedBatch(managedBatch, ActivityStatus.EnumActivityStatusFinished, ProjectManager.CurrentUser.Id, Babl.GetString("Finish"), silentUpdate: false);
                         // A manual, authorized next step is also set to NotStarted, with a silent
                         // update, so it becomes available to pick up.
-                        if (nextActivity.IsManual && nextActivity.IsAuthorized)
+                        if (nextActivity != null && nextActivity.IsManual && nextActivity.IsAuthorized)
                         {
                             ManagedProjectServiceFacade.UpdateManagedBatch(managedBatch, ActivityStatus.EnumActivityStatusNotStarted, ProjectManager.CurrentUser.Id, "", silentUpdate: true);
                         }
@@ -806,10 +806,7 @@ namespace IPSxRibbon
                     needToCheckIn = activityReference.IsAutomatic || !activityReference.IsAuthorized;
                 }
 
-                if (node.IsInvalid || (node.HasChildren() && node.Children.Any(child => child.IsInvalid)))
-                {
-                    invalid = true;
-                }
+                invalid = node.IsInvalid || (node.HasChildren() && node.Children.Any(child => child.IsInvalid));
 
                 // Invalid documents are refused outright under strict index validation. Otherwise
                 // each batch needs a Yes before it is queued.
@@ -837,6 +834,7 @@ namespace IPSxRibbon
             }
             if (exportation.Count > 0)
             {
+                invalid = false;
                 if (exportation.Any(node => node.IsInvalid || (node.HasChildren() && node.Children.Any(child => child.IsInvalid))))
                 {
                     invalid = true;
