@@ -122,6 +122,12 @@ namespace IPSxRibbon
             if (ManagedProjectServiceSettings.Settings.UseRemoteServer && project.ShareProject)
             {
                 DesignPermission = false;
+                Dispatcher.Invoke(() =>
+                {
+                    Fields0.HasDesignPermission = false;
+                    Fields1.HasDesignPermission = false;
+                    Fields2.HasDesignPermission = false;
+                });
             }
 
             // Starts true and is ANDed with each manual validation and each export activity. One

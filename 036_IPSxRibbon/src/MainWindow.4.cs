@@ -444,8 +444,14 @@ namespace IPSxRibbon
             if( ManagedProjectServiceSettings.Settings.UseRemoteServer && project.ShareProject )
             {
                 // This runs after the Fields panes already received DesignPermission above, so
-                // those panes keep the earlier value.
+                // those panes are updated again here.
                 DesignPermission = false;
+                Dispatcher.Invoke(() =>
+                {
+                    Fields0.HasDesignPermission = false;
+                    Fields1.HasDesignPermission = false;
+                    Fields2.HasDesignPermission = false;
+                });
             }
 
             // ProcessPermission starts true here. Each manual validation activity and each export
