@@ -308,17 +308,17 @@ namespace
         }
 
         /// <summary>
-        /// image must be non-null. The file is copied under the same name into the temp folder, and
-        /// that copy becomes the clipped item. Returns false, with nothing clipped, when the file
-        /// does not exist.
+        /// image must be non-null. The file is copied under the same name into a folder of its own
+        /// under the temp folder, and that copy becomes the clipped item. Returns false, with
+        /// nothing clipped, when the file does not exist.
         /// </summary>
         private bool CopyImage(object sender, ExecutedRoutedEventArgs e, Image image, bool clear = true)
         {
             string path = image.PathOnDisk;
             if (!File.Exists(path)) return false;
-            string filename = Path.GetFileName(path);
-            FileIO.CopyFile(path, Path.Combine(FileIO.GetTempPath(), filename), CopyFlags.CreateAndKeepDirectory);
-            ImageDefinition imageDef = new ImageDefinition(Path.Combine(FileIO.GetTempPath(), filename));
+            string filename = Path.Combine(FileIO.GetTempPath(), Guid.NewGuid().ToString("N"), Path.GetFileName(path));
+            FileIO.CopyFile(path, filename, CopyFlags.CreateAndKeepDirectory);
+            ImageDefinition imageDef = new ImageDefinition(filename);
             SimpleClipBoard.Instance.ClippedItem = imageDef;
             // clear is passed on. Loops pass false after emptying the clipped list themselves.
             SimpleClipBoard.Instance.Copy(sender, e, clear);

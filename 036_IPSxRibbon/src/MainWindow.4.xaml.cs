@@ -323,12 +323,14 @@ namespace IPSxRibbon {
       if (!System.IO.File.Exists(pathOnDisk))
         return false;
       string fileName = System.IO.Path.GetFileName(pathOnDisk);
-      // The temp copy keeps only the file name, so two images with the same name overwrite each
-      // other there.
-      IPSxCore.FileIO.CopyFile(pathOnDisk, System.IO.Path.Combine(IPSxCore.FileIO.GetTempPath(), fileName), IPSxCore.CopyFlags.Overwrite, (System.Collections.Generic.IEnumerable<string>)null, 5);
+      // The temp copy keeps the file name inside a folder of its own, so images with the same name
+      // stay apart there.
+      string tempFolder = System.IO.Path.Combine(IPSxCore.FileIO.GetTempPath(), System.Guid.NewGuid().ToString("N"));
+      System.IO.Directory.CreateDirectory(tempFolder);
+      IPSxCore.FileIO.CopyFile(pathOnDisk, System.IO.Path.Combine(tempFolder, fileName), IPSxCore.CopyFlags.Overwrite, (System.Collections.Generic.IEnumerable<string>)null, 5);
       // The definition points at the temp copy with no parent collection, so paste does not depend
       // on the source file.
-      IPSxCore.ImageDefinition imageDefinition = new IPSxCore.ImageDefinition(System.IO.Path.Combine(IPSxCore.FileIO.GetTempPath(), fileName), (IPSxCore.ImageDefinitionCollection)null);
+      IPSxCore.ImageDefinition imageDefinition = new IPSxCore.ImageDefinition(System.IO.Path.Combine(tempFolder, fileName), (IPSxCore.ImageDefinitionCollection)null);
       SydaDor.SimpleClipBoard.Instance.ClippedItem = (IPSxCore.IHierarchicalData)imageDefinition;
       SydaDor.SimpleClipBoard.Instance.Copy(sender, e, clear);
       return true;
