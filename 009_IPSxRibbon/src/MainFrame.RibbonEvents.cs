@@ -388,10 +388,10 @@ namespace IPSxRibbon
                 },
             };
 
-            process.Start();
-
-            // Configure the process's exit event handler
+            // Configure the process's exit event handler, before the start so a quick exit is not missed
             process.Exited += delegate { tcs.TrySetResult(process.ExitCode == 0); };
+
+            process.Start();
 
             // When the CancellationToken is set kill the process and mark the Task as cancelled
             token.Register(() =>

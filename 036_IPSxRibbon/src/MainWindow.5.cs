@@ -158,9 +158,9 @@ namespace IPSxRibbon
                 LoadProject();
                 UpdateProject(project);
                 // Scripts that are not yet validated trigger a trust question only once per
-                // managed project Id; later loads reuse the stored answer. descriptor must not be
-                // null here or the Id lookup throws.
-                if (!Project.Current.ScriptsValidated())
+                // managed project Id; later loads reuse the stored answer. Without a descriptor
+                // there is no Id, so the question is skipped.
+                if (!Project.Current.ScriptsValidated() && descriptor != null)
                 {
                     bool isOk;
                     if (!Project.Current.ScriptAnswered(descriptor.Id.ToString()))
@@ -566,8 +566,8 @@ namespace IPSxRibbon
 
         private static bool GetExeOutput(string fileName, string arguments, string workingDir, CancellationToken token)
         {
-            // The process is started before Exited is subscribed; EnableRaisingEvents still raises
-            // Exited for a process that finishes in between, so the result is set either way.
+            // Exited is subscribed before the process is started, so a process that finishes
+            // quickly still sets the result.
             var tcs = new TaskCompletionSource<bool>();
 
             var process = new Process
@@ -583,12 +583,12 @@ namespace IPSxRibbon
                             WorkingDirectory = workingDir         
                         }
             };
-            process.Start();
-
             process.Exited += (sender, args) =>
             {
                 tcs.TrySetResult(process.ExitCode == 0);
             };
+
+            process.Start();
 
             // On cancellation the child is killed and the result forced to false; TrySetResult
             // makes the race with Exited harmless, because whichever fires first wins.
@@ -888,11 +888,16 @@ namespace IPSxRibbon
                 Log.StopTracing();
 
                 // If StoreFiles throws here (cancellation or an IO error turned into
-                // UserException), StartTracing below is skipped and tracing remains stopped.
-                StoreFiles(Log.LogDir, "Application", zipOut, token);
-
-                // Resume writing in logs
-                Log.StartTracing();
+                // UserException), StartTracing below still runs in the finally block.
+                try
+                {
+                    StoreFiles(Log.LogDir, "Application", zipOut, token);
+                }
+                finally
+                {
+                    // Resume writing in logs
+                    Log.StartTracing();
+                }
 
                 if (extended)
                 {
