@@ -106,6 +106,8 @@ namespace IPSxRibbon
         {
             foreach (var node in NodeSelection.Nodes)
             {
+                if (node.Children == null)
+                    continue;
                 foreach (var child in node.Children)
                     child.IsChecked = child.ImageType == type;
             }
