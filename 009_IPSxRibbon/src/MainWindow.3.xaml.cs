@@ -167,6 +167,8 @@ namespace IPSxRibbon
                         // still saves the cache and restores the UI.
                         if (getProjectTask.Result == null)
                         {
+                            if (checkoutBatch)
+                                service.TryUnlockBatch(batch);
                             MenuOpenProjects(true);
                             return;
                         }
@@ -181,7 +183,10 @@ namespace IPSxRibbon
                         batchNode = BatchCheckOut(service, batch);
 
                         if (batchNode == null)
+                        {
+                            service.TryUnlockBatch(batch);
                             return;
+                        }
                     }
                 }
                 catch (Exception)
@@ -553,10 +558,9 @@ namespace IPSxRibbon
             {
             }
 
-            await getProjectTask;
-
             try
             {
+                await getProjectTask;
                 await tContinued2;
             }
             catch (Exception)

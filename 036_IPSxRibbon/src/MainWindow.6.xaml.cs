@@ -396,6 +396,10 @@ namespace IPSxRibbon
 						ManagedProjectServiceFacade.EndLoadProject();
 						if (loadTask.Result == null)
 						{
+							if (checkoutBatch)
+							{
+								localService.TryUnlockBatch(batch, false);
+							}
 							MenuOpenProjects(true);
 							return;
 						}
@@ -410,6 +414,7 @@ namespace IPSxRibbon
 						batchNode = BatchCheckOut(localService, batch);
 						if (batchNode == null)
 						{
+							localService.TryUnlockBatch(batch, false);
 							return;
 						}
 					}
@@ -624,6 +629,7 @@ namespace IPSxRibbon
 							local.TryUnlockBatch(item.Item1.GetBatch());
 						}
 					}
+					throw;
 				}
 				finally
 				{
@@ -677,6 +683,7 @@ namespace IPSxRibbon
 							local.TryUnlockBatch(item.Item1.GetBatch());
 						}
 					}
+					throw;
 				}
 				finally
 				{
@@ -805,9 +812,9 @@ namespace IPSxRibbon
 			catch (Exception)
 			{
 			}
-			await getProjectTask;
 			try
 			{
+				await getProjectTask;
 				await tContinued2;
 			}
 			catch (Exception)
