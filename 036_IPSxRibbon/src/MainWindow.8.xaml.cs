@@ -345,6 +345,7 @@ namespace IPSxRibbon
 
 			if (this.IsScanning || this.IsExporting)
 			{
+				e.CanExecute = false;
 				return;
 			}
 
