@@ -157,10 +157,13 @@ namespace IPSxRibbon
 
                     // Reaching the right edge stops and hides the animation; the loop ends only
                     // once _isRunning turns false.
-                    if (x >= MainWindow.Instance.ActualWidth)
+                    if (x >= MainWindow.Instance.Dispatcher.Invoke(() => MainWindow.Instance.ActualWidth))
                     {
-                        MainWindow.Instance.StopAnim();
-                        MainWindow.Instance.HideExtra();
+                        MainWindow.Instance.Dispatcher.Invoke(() =>
+                        {
+                            MainWindow.Instance.StopAnim();
+                            MainWindow.Instance.HideExtra();
+                        });
                     }
                     Thread.Sleep(8);
                 }
