@@ -334,9 +334,26 @@ namespace IPSxRibbon
 
 				var definition = item.FindAncestorOfType<IndexingDefinition>();
 
+				if (definition == null)
+				{
+					var project = Project.Current;
+					if (project != null)
+					{
+						if (index < 0)
+						{
+							project.CurrentImage = project.Images.Last();
+						}
+						else if (index < project.Images.Count)
+						{
+							project.CurrentImage = project.Images[index];
+						}
+					}
+					return;
+				}
+
 				GoToDesignerImage(definition, index);
 
-				// Throws if the item has no indexing definition or no current image.
+				// Throws if the definition has no current image.
 				ImageViewer.Instance.Set(definition.CurrentImage.Image.Node, null, false, true);
 			}
 		}
