@@ -661,10 +661,10 @@ namespace IPSxRibbon
             // catch below absorbs.
             var tContinued = saveTask.ContinueWith((t) => { EndTask(t); return t; }, TaskContinuationOptions.AttachedToParent | TaskContinuationOptions.NotOnRanToCompletion | TaskContinuationOptions.NotOnCanceled);
             saveTask.Start();
-            await saveTask;
 
             try
             {
+                await saveTask;
                 await tContinued;
             }
             catch (Exception)
@@ -721,8 +721,14 @@ namespace IPSxRibbon
             project.Rename(name, isCurrentProject);
             UndoManager.Clear();
             StopDataUpdate(false);
-            ManagedProjectServiceFacade.ExportToService(project, managedProject);
-            StartDataUpdate();
+            try
+            {
+                ManagedProjectServiceFacade.ExportToService(project, managedProject);
+            }
+            finally
+            {
+                StartDataUpdate();
+            }
             // The last project setting follows the new name.
             UserSettings.Current.LastProject = name;
         }

@@ -92,11 +92,11 @@ namespace IPSxRibbon
 			// Start the save task
 			t.Start();
 
-			// Awaiting a faulted task rethrows here inside an async void method, so the exception
-			// reaches the dispatcher as well as EndTask.
-			await t;
 			try
 			{
+				// Awaiting a faulted task rethrows here; the catch below absorbs it, so only
+				// EndTask reports the exception.
+				await t;
 				// When the save succeeds the continuation is cancelled, and awaiting it throws;
 				// the empty catch absorbs that.
 				await tContinued;
@@ -163,9 +163,14 @@ namespace IPSxRibbon
 			// through.
 			StopDataUpdate(false);
 
-			ManagedProjectServiceFacade.ExportToService(project, managedProject);
-
-			StartDataUpdate();
+			try
+			{
+				ManagedProjectServiceFacade.ExportToService(project, managedProject);
+			}
+			finally
+			{
+				StartDataUpdate();
+			}
 
 			UserSettings.Current.LastProject = name;
 		}
