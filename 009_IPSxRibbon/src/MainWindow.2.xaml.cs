@@ -229,15 +229,16 @@ namespace IPSxRibbon
 
             Log.TraceInformation("PostEvent "+eventName);
 
-            if (Event == null)
-                return;
-            try
+            if (Event != null)
             {
-                Event(appEvent);
-            }
-            catch (Exception ex)
-            {
-                appEvent.Exception = ex;
+                try
+                {
+                    Event(appEvent);
+                }
+                catch (Exception ex)
+                {
+                    appEvent.Exception = ex;
+                }
             }
 
             if (appEvent.IsHandled)
@@ -630,9 +631,26 @@ namespace IPSxRibbon
                 bool freeing = context.IsFreeing;
                 try
                 {
-                    // A failed Prepare returns without End, WriteCounters or freeing this flow.
+                    // A failed Prepare ends the flow, writes the counters, frees the flow and saves
+                    // the tree before returning.
                     if (!flow.Prepare(input, context.Output, context.InsertPoint, context.IsRescanning, context.IsAttaching, context.Operation))
+                    {
+                        try
+                        {
+                            flow.End();
+                        }
+                        catch (Exception exp)
+                        {
+                            Log.TraceException(exp);
+                        }
+                        SydaDor.Project.Current.WriteCounters();
+                        if (freeing)
+                            Free(flow);
+                        else
+                            FreeContext(flow);
+                        Storage.Save(root, SydaDor.Project.Current.Cache);
                         return;
+                    }
 
                     flow.Context.Global.ResetExportFlag = GlobalContext.Instance.ResetExportFlag;
                     flow.Context.Global.ResetFeatureUsage();

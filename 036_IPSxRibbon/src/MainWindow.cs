@@ -460,9 +460,10 @@ namespace IPSxRibbon
 
                 try
                 {
-                    // A failed Prepare returns without calling End or releasing the flow.
+                    // A failed Prepare ends and releases the flow before returning.
                     if (!flow.Prepare(input, context.Output, context.InsertPoint, context.IsRescanning, context.IsAttaching, context.Operation))
                     {
+                        EndAndRelease(flow, context.IsFreeing);
                         return;
                     }
 
@@ -676,6 +677,9 @@ namespace IPSxRibbon
                 {
                     if (!flow.Prepare(input, context.Output, context.InsertPoint, context.IsRescanning, context.IsAttaching, context.Operation))
                     {
+                        EndAndRelease(flow, context.IsFreeing);
+                        Project.Current.WriteCounters();
+                        Storage.Save(this.root, Project.Current.Cache);
                         return;
                     }
 
@@ -844,6 +848,27 @@ namespace IPSxRibbon
 
             // The tree is saved once after all inputs; an early return skips this save.
             Storage.Save(this.root, Project.Current.Cache);
+        }
+
+        private static void EndAndRelease(IFlow flow, bool isFreeing)
+        {
+            try
+            {
+                flow.End();
+            }
+            catch (Exception ex)
+            {
+                Log.TraceException(ex);
+            }
+
+            if (isFreeing)
+            {
+                Free(flow);
+            }
+            else
+            {
+                FreeContext(flow);
+            }
         }
 
         private void Send(Dispatcher dispatcher, Exception ex)
@@ -1015,18 +1040,16 @@ namespace IPSxRibbon
             Log.TraceInformation("PostEvent " + name);
 
             var e = Event;
-            if (e == null)
+            if (e != null)
             {
-                return;
-            }
-
-            try
-            {
-                e(appEvent);
-            }
-            catch (Exception ex)
-            {
-                appEvent.Exception = ex;
+                try
+                {
+                    e(appEvent);
+                }
+                catch (Exception ex)
+                {
+                    appEvent.Exception = ex;
+                }
             }
 
             if (appEvent.IsHandled)
