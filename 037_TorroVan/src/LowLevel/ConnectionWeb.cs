@@ -960,13 +960,16 @@ namespace TorroVan.LowLevel
                     } else {
                         logger.Debug($"A web exception occured during calling Rest API.\nStatus code: {statusCode}.\nNo error returned by the server.");
                     }
-                    // Any status code other than these two is turned into an exception here, so
-                    // only these reach the retry logic.
+                    // Any status code other than these two, or 403 on an SSO connection, is turned
+                    // into an exception here, so only these reach the retry logic.
                     switch (statusCode) {
                         case ((int)HttpStatusCode.RequestTimeout):
                         case ((int)HttpStatusCode.ServiceUnavailable):
                             break;
                         default:
+                            if (statusCode == (int)HttpStatusCode.Forbidden && SSO) {
+                                break;
+                            }
                             if (serverError != null) {
                                 throw new TorroVanRestApiException(statusCode, serverError);
                             } else {
@@ -979,8 +982,7 @@ namespace TorroVan.LowLevel
                     }
                 }
 
-                // This branch is reached only for a 403 status, and a 403 is already rethrown by
-                // the switch above, so it never runs as the code stands.
+                // This branch is reached only for a 403 status on an SSO connection.
                 if (we.Response != null && statusCode == (int)HttpStatusCode.Forbidden && SSO) {
                     string urlSite = informations.Server.EndsWith("/") ? informations.Server.Remove(informations.Server.Length - 1, 1) : informations.Server;
                     Ticket t = SSOTools.GetTicketInformation(string.Format("{0}/idx/{1}/{2}/api/url/ticket/create.dcw", urlSite, this.informations.DataBase, this.informations.Language));
@@ -1201,22 +1203,20 @@ namespace TorroVan.LowLevel
                     var uploadMetadataValue = this.ComputeUploadMetadataHeaderValue(binaryData);
                     request.Headers.Add("Upload-Metadata", string.IsNullOrWhiteSpace(uploadMetadataValue) ? "Create 1" : uploadMetadataValue);
                 }
-                using (var s = request.GetRequestStream()) {
-                    s.Write(chunk, 0, nbRead);
-                }
-                offset += nbRead;
                 // A short read means the end of the data, so the total length is announced here.
                 // When the size was known in advance, it must match the number of bytes actually
                 // sent.
                 if (nbRead < LARGE_UPLOAD_CHUNK_SIZE) {
-                    if (binaryData.SizeKnown && offset != binaryData.GetSize()) {
+                    if (binaryData.SizeKnown && offset + nbRead != binaryData.GetSize()) {
                         throw new IOException("Issue with uploaded file size");
                     }
-                    // This header is added after the body has been written through
-                    // GetRequestStream, so it relies on the request accepting headers at that
-                    // point.
-                    request.Headers.Add("Upload-Length", offset.ToString());
+                    // This header is added before the body is written through GetRequestStream.
+                    request.Headers.Add("Upload-Length", (offset + nbRead).ToString());
                 }
+                using (var s = request.GetRequestStream()) {
+                    s.Write(chunk, 0, nbRead);
+                }
+                offset += nbRead;
 
                 // A fresh dictionary is used for each chunk because LoadHeadersFromResponse calls
                 // Add, which throws on a key that is already present.
