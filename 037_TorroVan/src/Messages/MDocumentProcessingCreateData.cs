@@ -45,6 +45,8 @@ namespace TorroVan.Messages
             Job = toCopy.Job != null ? (MCode)System.Activator.CreateInstance(toCopy.Job.GetType(), new object[] { toCopy.Job }) : null;
             // The JRaw reference is shared with the source, not re-parsed.
             Variables = toCopy.Variables;
+            // The BinaryData reference is shared with the source.
+            Binary = toCopy.Binary;
         }
 
         public virtual void Initialize()
