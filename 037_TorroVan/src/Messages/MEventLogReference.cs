@@ -4,6 +4,7 @@ using TorroVan.Types;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace TorroVan.Messages
 {
@@ -51,8 +52,8 @@ namespace TorroVan.Messages
         {
             // The Id is cloned through its runtime type when present.
             Id = toCopy.Id != null ? (MCode)System.Activator.CreateInstance(toCopy.Id.GetType(), new object[] { toCopy.Id }) : null;
-            // A new list is created, but it holds the same MLocalizedString instances.
-            Labels = new List<MLocalizedString>(toCopy.Labels);
+            // A new list is created, holding copies of the MLocalizedString instances.
+            Labels = toCopy.Labels != null ? toCopy.Labels.Select(l => l != null ? (MLocalizedString)System.Activator.CreateInstance(l.GetType(), new object[] { l }) : null).ToList() : null;
         }
 
         public virtual void Initialize()
