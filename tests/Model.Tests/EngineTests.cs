@@ -61,6 +61,13 @@ namespace Model.Tests
                 .SelectMany(l => l.Words).Select(w => string.Concat(w.TextElements.Select(e => e.TextValue))));
         }
 
+        /// <summary>IPSxConsole -read &lt;config&gt;, as its Main runs it.</summary>
+        static bool RunRead(string config)
+        {
+            var launcher = Assembly.LoadFrom(Path.Combine(WpfStandins.Root, "bin", "IPSxConsole.exe")).GetType("IPSxConsole.Launcher");
+            return (bool)launcher.GetMethod("Read").Invoke(Activator.CreateInstance(launcher, true), new object[] { config });
+        }
+
         [Fact]
         public void ReadWritesThePrintedWordsOfEachImage()
         {
@@ -68,9 +75,7 @@ namespace Model.Tests
             var second = Print("b.png", RotateFlipType.RotateNoneFlipNone, "Delivery note");
             var config = Path.Combine(dir, "read.xml");
             File.WriteAllText(config, $"<Read>\n<Config primaryLanguage=\"0\" />\n<File>{first}</File>\n<File>{second}</File>\n</Read>");
-            // IPSxConsole -read <config>, as its Main runs it.
-            var launcher = Assembly.LoadFrom(Path.Combine(WpfStandins.Root, "bin", "IPSxConsole.exe")).GetType("IPSxConsole.Launcher");
-            Assert.True((bool)launcher.GetMethod("Read").Invoke(Activator.CreateInstance(launcher, true), new object[] { config }));
+            Assert.True(RunRead(config));
 
             Assert.Contains("<word>Invoice</word>", File.ReadAllText(first + ".xml"));
             Assert.Contains("<word>note</word>", File.ReadAllText(second + ".xml"));
@@ -83,8 +88,7 @@ namespace Model.Tests
             var second = Print("d.png", RotateFlipType.RotateNoneFlipNone, "Delivery");
             var config = Path.Combine(dir, "side.xml");
             File.WriteAllText(config, $"<Read><Config primaryLanguage=\"0\" /><File>{first}</File><File>{second}</File></Read>");
-            var launcher = Assembly.LoadFrom(Path.Combine(WpfStandins.Root, "bin", "IPSxConsole.exe")).GetType("IPSxConsole.Launcher");
-            Assert.True((bool)launcher.GetMethod("Read").Invoke(Activator.CreateInstance(launcher, true), new object[] { config }));
+            Assert.True(RunRead(config));
 
             Assert.True(File.Exists(first + ".xml"));
             Assert.True(File.Exists(second + ".xml"));
