@@ -29,9 +29,9 @@ namespace TorroVan.Services.API
         /// <returns>whether the task has been completed or not</returns>
         public static MBool Vote(MCode taskId_, MWFTaskVote data_, MBool answer_, MBool isanonymous_, TorroVan.LowLevel.Connection connection_)
         {
-            // Sends a GET that carries only the task code in the path. The reply tells whether the
-            // task was completed.
-            return connection_.SendGet<MBool>("/database/code({database})/wfntvote/code({taskId})/vote", new string[] { "taskId" }, new TorroVan.LowLevel.IMessage[] { taskId_ }, new string[] { }, new TorroVan.LowLevel.IMessage[] { });
+            // Sends a GET that carries the task code in the path and the vote, answer and anonymity
+            // flag as parameters. The reply tells whether the task was completed.
+            return connection_.SendGet<MBool>("/database/code({database})/wfntvote/code({taskId})/vote", new string[] { "taskId" }, new TorroVan.LowLevel.IMessage[] { taskId_ }, new string[] { "data", "answer", "isanonymous" }, new TorroVan.LowLevel.IMessage[] { data_, answer_, isanonymous_ });
         }
     }
 }
