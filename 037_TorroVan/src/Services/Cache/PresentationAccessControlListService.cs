@@ -121,12 +121,13 @@ namespace TorroVan.Services.Cache
       
       /// <summary>
       /// Both the per-code entry and the full list are cleared before the change, so the next read
-      /// fetches fresh data. The instance cache is not cleared here.
+      /// fetches fresh data. The per-code instance entry is cleared as well.
       /// </summary>
       public void Update(TorroVan.Messages.MCode tmpthisinstance, TorroVan.Messages.MAccessControlListData tmpparamdata)
       {
          this.cache.Remove(tmpthisinstance);
          this.cacheFull.Remove(String.Empty);
+         this.cacheInstance.Remove(tmpthisinstance);
          this.accessControlListService.Update(tmpthisinstance, tmpparamdata);
       }
       
@@ -134,6 +135,7 @@ namespace TorroVan.Services.Cache
       {
          this.cache.Remove(tmpthisinstance);
          this.cacheFull.Remove(String.Empty);
+         this.cacheInstance.Remove(tmpthisinstance);
          this.accessControlListService.Desactivate(tmpthisinstance);
       }
       
@@ -141,6 +143,7 @@ namespace TorroVan.Services.Cache
       {
          this.cache.Remove(tmpthisinstance);
          this.cacheFull.Remove(String.Empty);
+         this.cacheInstance.Remove(tmpthisinstance);
          this.accessControlListService.Reactivate(tmpthisinstance);
       }
       
@@ -148,6 +151,7 @@ namespace TorroVan.Services.Cache
       {
          this.cache.Remove(tmpthisinstance);
          this.cacheFull.Remove(String.Empty);
+         this.cacheInstance.Remove(tmpthisinstance);
          this.accessControlListService.Delete(tmpthisinstance);
       }
    }
