@@ -79,32 +79,33 @@ namespace TorroVan.Services.Cache
          this.authorityListService.Delete(tmpthisinstance);
       }
       
-      /// <summary>
-      /// The cache is not cleared here or by PartialUpdate or the entry methods, so Load can return
-      /// info cached before these changes.
-      /// </summary>
       public void Update(TorroVan.Messages.MCode tmpthisinstance, TorroVan.Messages.MAuthorityListData data)
       {
+         this.cache.Remove(tmpthisinstance);
          this.authorityListService.Update(tmpthisinstance, data);
       }
       
       public void PartialUpdate(TorroVan.Messages.MCode tmpthisinstance, TorroVan.Messages.MAuthorityListPartialUpdateData partialData)
       {
+         this.cache.Remove(tmpthisinstance);
          this.authorityListService.PartialUpdate(tmpthisinstance, partialData);
       }
       
       public TorroVan.Messages.MCode AddEntry(TorroVan.Messages.MCode tmpthisinstance, TorroVan.Messages.MAuthorityListEntryData entry)
       {
+         this.cache.Remove(tmpthisinstance);
          return this.authorityListService.AddEntry(tmpthisinstance, entry);
       }
       
       public void UpdateEntry(TorroVan.Messages.MCode tmpthisinstance, TorroVan.Messages.MCode alentry, TorroVan.Messages.MAuthorityListEntryData entry)
       {
+         this.cache.Remove(tmpthisinstance);
          this.authorityListService.UpdateEntry(tmpthisinstance, alentry, entry);
       }
       
       public void DeleteEntry(TorroVan.Messages.MCode tmpthisinstance, TorroVan.Messages.MCode entry)
       {
+         this.cache.Remove(tmpthisinstance);
          this.authorityListService.DeleteEntry(tmpthisinstance, entry);
       }
    }
