@@ -18,7 +18,9 @@ namespace TorroVan.Services.Cache {
 		}
 
 		public MCode Create(MIndexModelCreateData definition_) {
-			return indexModelService.Create(definition_);
+			MCode result = indexModelService.Create(definition_);
+			allModels = null;
+			return result;
 		}
 
 		public MIndexModelInfo Load(MCode indexmodel_) {

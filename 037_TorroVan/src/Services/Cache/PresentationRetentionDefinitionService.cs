@@ -68,7 +68,9 @@ namespace TorroVan.Services.Cache
         /// </remarks>
         public MCode Create(MRetentionDefinitionCreateData tmpparamdefinition)
         {
-            return this.retentionDefinitionService.Create(tmpparamdefinition);
+            MCode result = this.retentionDefinitionService.Create(tmpparamdefinition);
+            this.cacheFull.Remove(string.Empty);
+            return result;
         }
         
 
@@ -128,8 +130,9 @@ namespace TorroVan.Services.Cache
         public void Update(MCode tmpthisinstance, MRetentionDefinitionUpdateData tmpparamdefinition)
         {
             this.retentionDefinitionService.Update(tmpthisinstance, tmpparamdefinition);
-            // Only the per-code entry is dropped here. The full-list cache is left untouched.
+            // The per-code entry and the full-list cache are both dropped here.
             this.cache.Remove(tmpthisinstance);
+            this.cacheFull.Remove(string.Empty);
         }
         
         /// <remarks>
@@ -138,9 +141,10 @@ namespace TorroVan.Services.Cache
         public void Desactivate(MCode tmpthisinstance)
         {
             this.retentionDefinitionService.Desactivate(tmpthisinstance);
-            // Disabling, re-enabling and deleting each drop the per-code entry after the back-end
-            // call returns.
+            // Disabling, re-enabling and deleting each drop the per-code entry and the full list
+            // after the back-end call returns.
             this.cache.Remove(tmpthisinstance);
+            this.cacheFull.Remove(string.Empty);
         }
         
         /// <remarks>
@@ -150,6 +154,7 @@ namespace TorroVan.Services.Cache
         {
             this.retentionDefinitionService.Reactivate(tmpthisinstance);
             this.cache.Remove(tmpthisinstance);
+            this.cacheFull.Remove(string.Empty);
         }
         
         /// <remarks>
@@ -159,6 +164,7 @@ namespace TorroVan.Services.Cache
         {
             this.retentionDefinitionService.Delete(tmpthisinstance);
             this.cache.Remove(tmpthisinstance);
+            this.cacheFull.Remove(string.Empty);
         }
     }
 }
