@@ -103,9 +103,10 @@ namespace TorroVan.Services.Cache
         /// </remarks>
         public void Update(MCode tmpthisinstance, MChunkData chunkData)
         {
-            // Update passes straight through. Unlike the disable, re-enable and delete calls, it
-            // does not touch the cache.
+            // Like the disable, re-enable and delete calls, Update drops the entry after the
+            // back-end call returns.
             this.spaceService.Update(tmpthisinstance, chunkData);
+            this.cache.Remove(tmpthisinstance);
         }
         
         
