@@ -65,6 +65,7 @@ namespace TorroVan.Services.Cache {
 
 		public void ActivateReadOnly(MCode thisInstance) {
 			storageEnginesService.ActivateReadOnly(thisInstance);
+			cache.Remove(thisInstance);
 		}
 
 		public MEngineConfiguration LoadConfiguration(MCode thisInstance) {

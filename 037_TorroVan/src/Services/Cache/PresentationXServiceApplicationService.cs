@@ -288,12 +288,9 @@ namespace TorroVan.Services.Cache
             this.xServiceApplicationService.UploadMasterDataTableFromFile(tmpthisinstance, xsamasterdatatable_, fileToUpload_);
         }
 
-        /// <summary>
-        /// Triggering compilation leaves the caches untouched, so cached info loaded before the
-        /// trigger stays in use.
-        /// </summary>
         public MBool TriggerMasterDataCompilation(MCode tmpthisinstance)
         {
+            this.ClearCaches();
             return this.xServiceApplicationService.TriggerMasterDataCompilation(tmpthisinstance);
         }
 
