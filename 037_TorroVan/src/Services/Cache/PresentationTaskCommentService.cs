@@ -44,10 +44,12 @@ namespace TorroVan.Services.Cache {
 
 		void ITaskCommentService.Update(MCode thisInstance, MTaskCommentData data) {
 			taskCommentService.Update(thisInstance, data);
+			cache.Remove(thisInstance);
 		}
 
 		void ITaskCommentService.Delete(MCode thisInstance) {
 			taskCommentService.Delete(thisInstance);
+			cache.Remove(thisInstance);
 		}
 	}
 }
