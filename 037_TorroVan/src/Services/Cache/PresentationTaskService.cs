@@ -117,6 +117,7 @@ namespace TorroVan.Services.Cache {
 
 		public void Unassign(MCode thisInstance, MTaskData data) {
 			taskService.Unassign(thisInstance, data);
+			cache.Remove(thisInstance);
 		}
 
 		/// <summary>
@@ -129,6 +130,7 @@ namespace TorroVan.Services.Cache {
 
 		public void Transfer(MCode thisInstance, MTaskMoveData data) {
 			taskService.Transfer(thisInstance, data);
+			cache.Remove(thisInstance);
 		}
 
 		public MCode GetTransferBasketForReject(MCode taskCode) {
