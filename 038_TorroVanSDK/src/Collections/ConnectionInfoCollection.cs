@@ -261,6 +261,8 @@ namespace TorroVan.SDK.Collections
 			// alreadyMut reports whether this thread already held the mutex, for example when Save
 			// runs inside Load; in that case the outer caller keeps ownership and releases it.
 			MutexExtension.CustomAllocateMutex(ConnectionInfoCollection.configFileMutex, out alreadyMut);
+			try
+			{
 			if ( !Directory.Exists(Path.GetDirectoryName(this.FileName)) )
 			{
 				Directory.CreateDirectory(Path.GetDirectoryName(this.FileName));
@@ -275,8 +277,12 @@ namespace TorroVan.SDK.Collections
 			xs.Serialize(writer, this._Values);
 			writer.Flush();
 			writer.Close();
-			if ( !alreadyMut )
-				MutexExtension.CustomReleaseMutex(ConnectionInfoCollection.configFileMutex);
+			}
+			finally
+			{
+				if ( !alreadyMut )
+					MutexExtension.CustomReleaseMutex(ConnectionInfoCollection.configFileMutex);
+			}
 		}
 
 		/// <summary>
@@ -296,6 +302,8 @@ namespace TorroVan.SDK.Collections
 			// Held across migration, cleanup and the final read so that no other process can write
 			// the file in between.
 			MutexExtension.CustomAllocateMutex(ConnectionInfoCollection.configFileMutex, out alreadyMut);
+			try
+			{
 			// 
 			// Define a standard location to store the XML configuration file
 			// Copy data from old configurations file
@@ -313,6 +321,7 @@ namespace TorroVan.SDK.Collections
 						string readToEnd = reader.ReadToEnd();
 						// The old content is copied verbatim and is converted by the cleanup pass
 						// below.
+						Directory.CreateDirectory(Path.GetDirectoryName(result.FileName));
 						File.WriteAllText(result.FileName, readToEnd);
 						reader.Close();
 						stream2.Close();
@@ -427,16 +436,20 @@ namespace TorroVan.SDK.Collections
 				reader.Dispose();
 				stream.Dispose();
 
-				// The final list is reread from the file; if deserialising fails it can be null,
-				// which later members do not handle.
-				result._Values = SerializationHelper.DeserializeStringToObject<List<ConnectionInfo>>(resultstring);
+				// The final list is reread from the file; if deserialising fails an empty list is
+				// used instead.
+				result._Values = SerializationHelper.DeserializeStringToObject<List<ConnectionInfo>>(resultstring) ?? new List<ConnectionInfo>();
 			}
 			else
 			{
 				result._Values = new List<ConnectionInfo>();
 			}
-			if ( !alreadyMut )
-				MutexExtension.CustomReleaseMutex(ConnectionInfoCollection.configFileMutex);
+			}
+			finally
+			{
+				if ( !alreadyMut )
+					MutexExtension.CustomReleaseMutex(ConnectionInfoCollection.configFileMutex);
+			}
 			return result;
 		}
 
