@@ -132,6 +132,8 @@ namespace TorroVan.SDK
         public static Server GetServer(string server, string database)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return null;
             int i = config.servers.Server.FindIndex(delegate (Server s)
                     {
                         return s.Name == server && s.Database == database;
@@ -149,6 +151,8 @@ namespace TorroVan.SDK
         public static string getLastPath(string username, string srvname, string dbname)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return string.Empty;
             if (config.lastSave != null)
             {
                 UserPath user = config.lastSave.Userpath.Find(delegate(UserPath u)
@@ -178,6 +182,8 @@ namespace TorroVan.SDK
         public static void setLastPath(string username, string srvname, string dbname, string path)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return;
             List<UserPath> users = config.lastSave.Userpath;
             int i = config.lastSave.Userpath.FindIndex(delegate (UserPath u) 
                                                {
@@ -209,6 +215,8 @@ namespace TorroVan.SDK
         public static string getLastObject(string username, string srvname, string dbname)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return "";
             if (config.lastSave != null)
             {
                 UserPath user = config.lastSave.Userpath.Find(delegate(UserPath u)
@@ -236,6 +244,8 @@ namespace TorroVan.SDK
         public static void setLastObject(string username, string srvname, string dbname, string obj)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return;
             List<UserPath> users = config.lastSave.Userpath;
 
             int i = config.lastSave.Userpath.FindIndex(delegate(UserPath u)
@@ -265,6 +275,8 @@ namespace TorroVan.SDK
         public static void DeleteServer(string name, string db)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return;
 
             // Servers saved with a null database have no database attribute in the file, so they
             // read back as null. An empty argument is mapped to null so that it matches those
@@ -272,7 +284,9 @@ namespace TorroVan.SDK
             if (db.Equals(string.Empty))
                 db = null;
 
-            config.servers.Server.RemoveAt(config.servers.Server.FindIndex(delegate(Server s) { return s.Name == name && s.Database == db; }));
+            int i = config.servers.Server.FindIndex(delegate(Server s) { return s.Name == name && s.Database == db; });
+            if (i >= 0)
+                config.servers.Server.RemoveAt(i);
             Write(config);
         }
 
@@ -283,6 +297,8 @@ namespace TorroVan.SDK
         public static void UpdateServer(string oldname, string olddb, bool oldsso, string name, string database, bool sso)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return;
             List<Server> servers = config.servers.Server;
 
             // Same empty-to-null mapping as in DeleteServer, so an entry stored without a database
@@ -313,6 +329,8 @@ namespace TorroVan.SDK
         public static void AddServer(string name, string database, bool sso)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return;
             List<Server> servers = config.servers.Server;
 
             int i = config.servers.Server.FindIndex(delegate(Server s) { return s.Name == name && s.Database == database; });
@@ -332,6 +350,8 @@ namespace TorroVan.SDK
         public static void DeleteAllServer()
         {
             Configuration73 config = Read();
+            if (config == null)
+                return;
             List<Server> servers = config.servers.Server;
             servers.Clear();
             config.servers.Server = servers;
@@ -345,6 +365,8 @@ namespace TorroVan.SDK
         public static User GetLastUserInfo()
         {
             Configuration73 config = Read();
+            if (config == null)
+                return new User();
             string lastLogin = config.connection.Users.LastLogin;
 
             List<User> users = config.connection.Users.User;
@@ -366,6 +388,8 @@ namespace TorroVan.SDK
         public static string GetLastServer(string user)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return string.Empty;
 
             foreach (User u in config.connection.Users.User)
             {
@@ -383,6 +407,8 @@ namespace TorroVan.SDK
         public static string GetLastDB(string user)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return string.Empty;
 
             foreach (User u in config.connection.Users.User)
             {
@@ -401,6 +427,8 @@ namespace TorroVan.SDK
         public static void SaveLastConnection(string user, string server, string DB, string langue)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return;
             config.connection.Users.LastLogin = user;
 
             foreach (User u in config.connection.Users.User)
@@ -447,6 +475,8 @@ namespace TorroVan.SDK
             // with every action set to 'a'. Only one value is then changed, and the file is always
             // rewritten even when no server matches.
             Configuration73 config = Read();
+            if (config == null)
+                return;
             int i = config.servers.Server.FindIndex(delegate(Server s) 
             {
                 return s.Name == server.Name && s.Database == server.Database; 
@@ -467,6 +497,8 @@ namespace TorroVan.SDK
         public static void UpdateDefaultActionAttach(Enum73Standard standard, Server server)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return;
             int i = config.servers.Server.FindIndex(delegate(Server s) 
             {
                 return s.Name == server.Name && s.Database == server.Database; 
@@ -486,6 +518,8 @@ namespace TorroVan.SDK
         public static void UpdateDefaultActionAttachIndex(Enum73Standard standard, Server server)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return;
             int i = config.servers.Server.FindIndex(delegate(Server s) 
             {
                 return s.Name == server.Name && s.Database == server.Database; 
@@ -505,6 +539,8 @@ namespace TorroVan.SDK
         public static void UpdateDefaultActionFormat(Enum73MailFormatMessage message, Server server)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return;
             int i = config.servers.Server.FindIndex(delegate(Server s) 
             {
                 return s.Name == server.Name && s.Database == server.Database; 
@@ -524,6 +560,8 @@ namespace TorroVan.SDK
         public static void UpdateDefaultActionReserve(Enum73Standard standard, Server server)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return;
             int i = config.servers.Server.FindIndex(delegate(Server s) 
             {
                 return s.Name == server.Name && s.Database == server.Database; 
@@ -543,6 +581,8 @@ namespace TorroVan.SDK
         public static void UpdateDefaultActionUnreserve(Enum73Standard standard, Server server)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return;
             int i = config.servers.Server.FindIndex(delegate(Server s) 
             {
                 return s.Name == server.Name && s.Database == server.Database; 
@@ -561,6 +601,8 @@ namespace TorroVan.SDK
         public static DefaultActions GetConfiguration(Server server)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return null;
             int i = config.servers.Server.FindIndex(delegate(Server s) 
                         {
                             return s.Name == server.Name && s.Database == server.Database; 
@@ -581,6 +623,8 @@ namespace TorroVan.SDK
         public static void UpdateDefaultAction(DefaultActions action, Server server)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return;
             int i = config.servers.Server.FindIndex(delegate(Server s) 
                         {
                             return s.Name == server.Name && s.Database == server.Database; 
@@ -599,6 +643,8 @@ namespace TorroVan.SDK
         public static bool isLocalConfig(Server server)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return false;
             int i = config.servers.Server.FindIndex(delegate(Server s) 
             {
                 return s.Name == server.Name && s.Database == server.Database; 
@@ -614,6 +660,8 @@ namespace TorroVan.SDK
         public static void setLocalConfig(bool p, Server server)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return;
             int i = config.servers.Server.FindIndex(delegate(Server s) 
             {
                 return s.Name == server.Name && s.Database == server.Database;
@@ -629,6 +677,8 @@ namespace TorroVan.SDK
         public static DateTime GetImagesDate(string db)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return new DateTime(2000, 1, 1);
             foreach (Database database in config.lastAccess.Database)
             {
                 if (database.Name == db)
@@ -646,6 +696,8 @@ namespace TorroVan.SDK
         public static void TouchImagesDate(string db)
         {
             Configuration73 config = Read();
+            if (config == null)
+                return;
             foreach (Database database in config.lastAccess.Database)
             {
                 if (database.Name == db)
@@ -665,7 +717,7 @@ namespace TorroVan.SDK
         /// </summary>
         public static List<string> getDB(string serverName)
         {
-            List<Server> servers = Read().servers.Server;
+            List<Server> servers = Read()?.servers.Server;
             List<string> db = new List<string>();
             if (servers != null)
             {
