@@ -736,9 +736,15 @@ namespace TorroVan.SDK
         {
 
 
+            string serverUrl = this.Session.Database.Server.Url.ToString();
+            if (!serverUrl.EndsWith("/"))
+            {
+                serverUrl += "/";
+            }
+
             //publish ticket
             return "{%SRV%}idx/{%DBN%}/{%DBL%}/ticket.dcw?u={%USR%}&t={%TCK%}&n={%URL%}"
-                .Replace("{%SRV%}", this.Session.Database.Server.Url.ToString())
+                .Replace("{%SRV%}", serverUrl)
                 .Replace("{%DBN%}", this.Session.Database.Name)
                 .Replace("{%DBL%}", this.Session.Database.Language.Code)
                 .Replace("{%USR%}", userName)
@@ -766,8 +772,8 @@ namespace TorroVan.SDK
             // The ID, factory and session are shared with the origin rather than copied, and
             // assigning them disconnects any factory this context held.
             this.ID = Origin.ID;
-            this.ServiceFactory = Origin.ServiceFactory;
             this.Session = Origin.Session;
+            this.ServiceFactory = Origin.ServiceFactory;
         }
 
         /// <summary>
@@ -1266,6 +1272,10 @@ namespace TorroVan.SDK
                         // setter rewrites that same file to record ApplicationName as a connected
                         // application; doing it first would find no file and record nothing.
                         Context.IsLogicallyConnected = context.ServiceFactory != null ? context.ServiceFactory.IsConnected : false;
+                    }
+                    else
+                    {
+                        Context.isLogicallyConnected = context.ServiceFactory != null ? context.ServiceFactory.IsConnected : false;
                     }
 
                     OnContextCreated(new ContextCreatedEventArgs(context));
