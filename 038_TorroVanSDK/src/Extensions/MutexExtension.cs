@@ -8,16 +8,20 @@ namespace TorroVan.SDK.Extensions
 	{
 		/// <summary>
 		/// Tracks the owner thread of each mutex so a thread can re-enter without waiting again.
-		/// This dictionary has no lock, so callers must not touch it from several threads at once.
+		/// All access to this dictionary goes through mutexOwnersLock.
 		/// </summary>
 		private static readonly Dictionary<Mutex, int> mutexOwners = new Dictionary<Mutex, int>();
+		private static readonly object mutexOwnersLock = new object();
 
 		public static bool CustomOwnMutex(this Thread t, Mutex m)
 		{
 			int value = -1;
-			if (!mutexOwners.TryGetValue(m, out value))
+			lock (mutexOwnersLock)
 			{
-				return false;
+				if (!mutexOwners.TryGetValue(m, out value))
+				{
+					return false;
+				}
 			}
 
 			return value == t.ManagedThreadId;
@@ -47,7 +51,10 @@ namespace TorroVan.SDK.Extensions
 			{
 				// Abandoned mutexes are just weird. We can still use it
 			}
-			mutexOwners.Add(m, Thread.CurrentThread.ManagedThreadId);
+			lock (mutexOwnersLock)
+			{
+				mutexOwners[m] = Thread.CurrentThread.ManagedThreadId;
+			}
 			return true;
 		}
 
@@ -80,7 +87,10 @@ namespace TorroVan.SDK.Extensions
 			{
 				// Abandoned mutexes are just weird. We can still use it
 			}
-			mutexOwners.Add(m, Thread.CurrentThread.ManagedThreadId);
+			lock (mutexOwnersLock)
+			{
+				mutexOwners[m] = Thread.CurrentThread.ManagedThreadId;
+			}
 			return true;
 		}
 
@@ -102,7 +112,10 @@ namespace TorroVan.SDK.Extensions
 			}
 			try
 			{
-				mutexOwners.Remove(m);
+				lock (mutexOwnersLock)
+				{
+					mutexOwners.Remove(m);
+				}
 				m.ReleaseMutex();
 			}
 			catch (ApplicationException)
