@@ -80,10 +80,10 @@ namespace TorroVan.SDK.Extensions
 		{
 			try
 			{
-				// Takes the segment just before "/dcobject/". The sample returns "database", not
-				// "fr".
-				string dcObjectTrunc = uri.ToString().Substring(0, uri.ToString().LastIndexOf("/dcobject/"));
-				string language = dcObjectTrunc.Substring(dcObjectTrunc.LastIndexOf('/') + 1);
+				// Takes the segment just after "/dcobject/". The sample returns "fr". The string
+				// needs a '/' after the language.
+				string dcObjectTrunc = uri.ToString().Substring(uri.ToString().LastIndexOf("/dcobject/")).Substring(10);
+				string language = dcObjectTrunc.Substring(0, dcObjectTrunc.IndexOf('/'));
 
 				return language;
 			}
