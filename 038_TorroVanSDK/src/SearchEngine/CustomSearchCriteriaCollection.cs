@@ -111,8 +111,8 @@ namespace TorroVan.SDK.SearchEngine
                 MDCObjectSearchFilterOnField filter = new MDCObjectSearchFilterOnField();
 
                 filter.Field = new MCode(sc.FieldName);
-                // This mapping has no case for GreaterOrEqualTo or SmallerOrEqualTo, so those fall
-                // to equality here, and EqualToOneOfValues maps to AT_LEAST_ONE_IN_LIST rather
+                // This mapping sends GreaterOrEqualTo and SmallerOrEqualTo as one-sided ranges,
+                // and EqualToOneOfValues maps to AT_LEAST_ONE_IN_LIST rather
                 // than IN_LIST as in ToSearchFilterGroup.
                 switch (sc.Operator)
                 {
@@ -124,6 +124,12 @@ namespace TorroVan.SDK.SearchEngine
                         break;
                     case OperatorType.IncludedBetweenTwoValues:
                         filter.Operator = MDCObjectSearchFilterOnField.OPERATOR_INSIDE_RANGE;
+                        break;
+                    case OperatorType.GreaterOrEqualTo:
+                        filter.Operator = MDCObjectSearchFilterOnField.OPERATOR_GREATER_OR_EQUALS;
+                        break;
+                    case OperatorType.SmallerOrEqualTo:
+                        filter.Operator = MDCObjectSearchFilterOnField.OPERATOR_LOWER_OR_EQUALS;
                         break;
                     case OperatorType.EqualToOneOfValues:
                         filter.Operator = MDCObjectSearchFilterOnField.OPERATOR_AT_LEAST_ONE_IN_LIST;
@@ -174,8 +180,8 @@ namespace TorroVan.SDK.SearchEngine
                 MDCObjectSearchFilterOnField filterC = new MDCObjectSearchFilterOnField();
 
                 filterC.Field = new MCode(sc.FieldName);
-                // Unlike ToFilterList, this mapping supports the two one-sided range operators and
-                // sends EqualToOneOfValues as IN_LIST; any other operator becomes equality.
+                // Like ToFilterList, this mapping supports the two one-sided range operators; unlike it,
+                // it sends EqualToOneOfValues as IN_LIST; any other operator becomes equality.
                 switch (sc.Operator)
                 {
                     case OperatorType.EqualTo:
