@@ -23,7 +23,7 @@ namespace TorroVan.SDK.SearchEngine.Linq
 			// Find the call to Where() and get the lambda expression predicate.
 			InnermostWhereFinder whereFinder = new InnermostWhereFinder();
 			MethodCallExpression whereExpression = whereFinder.GetInnermostWhere(MyExpression);
-			LambdaExpression lambdaExpression = (LambdaExpression)((UnaryExpression)whereExpression.Arguments[1]).Operand;
+			LambdaExpression lambdaExpression = whereExpression == null ? null : (LambdaExpression)((UnaryExpression)whereExpression.Arguments[1]).Operand;
 			return null;
 		}
 
