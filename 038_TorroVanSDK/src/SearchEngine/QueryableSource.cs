@@ -130,9 +130,9 @@ namespace TorroVan.SDK.SearchEngine
             {
                 if (SearchOptions.GetSize == true)
                 {
-                    // This passes 0 as maxAmount, so the count limit is 1 and totalResults can
-                    // only come back as 0 or 1.
-                    totalResults = GetFullTextSearchSize(searchCriteria, SearchOptions.LanguageResult, 0);
+                    // This passes the largest maxAmount that keeps the count limit within int, so
+                    // totalResults is not capped by a small limit.
+                    totalResults = GetFullTextSearchSize(searchCriteria, SearchOptions.LanguageResult, int.MaxValue - 1);
                 }
 
 
