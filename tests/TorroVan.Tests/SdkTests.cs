@@ -3,12 +3,16 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using TorroVan.LowLevel;
 using TorroVan.Messages;
 using TorroVan.SDK;
 using TorroVan.SDK.Collections;
+using TorroVan.SDK.Extensions;
 using TorroVan.SDK.SearchEngine;
 using TorroVan.SDK.Tools;
+using TorroVan.Services;
+using TorroVan.Services.Cache;
 using Xunit;
 
 namespace TorroVan.Tests
@@ -100,6 +104,42 @@ namespace TorroVan.Tests
         }
 
         [Fact]
+        public void Login_without_storing_the_context_still_counts_as_logically_connected()
+        {
+            Login("alice");
+
+            Assert.True(Context.IsLogicallyConnected);
+        }
+
+        [Fact]
+        public void Copied_context_shares_the_connection_of_its_origin()
+        {
+            Context origin = Login("alice");
+            var copy = new Context();
+
+            copy.CopyFrom(origin);
+
+            Assert.Same(origin.ServiceFactory, copy.ServiceFactory);
+            Assert.True(origin.ServiceFactory.IsConnected);
+        }
+
+        [Fact]
+        public void A_saved_connections_file_that_cannot_be_read_loads_as_an_empty_list()
+        {
+            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TorroVan\\configuration.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "not a list of connections");
+            try
+            {
+                Assert.Equal(0, ConnectionInfoCollection.Load(KeyGen.GetKeyValue()).Count);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void Login_of_a_read_only_user_gives_a_read_only_context()
         {
             Assert.True(Login("reader").IsConnectedAsReadonlyUser);
@@ -158,6 +198,55 @@ namespace TorroVan.Tests
 
             Assert.Equal("invoice-3003.txt", Path.GetFileName(file));
             Assert.Equal("Stapler, red.", File.ReadAllText(file));
+        }
+    }
+
+    public class SdkToolTests
+    {
+        /// <summary>
+        /// Gives a new comment object on every load, so a cached one can be told from a fresh one.
+        /// </summary>
+        private class CommentBackEnd : ITaskCommentService
+        {
+            public MCode Create(MTaskCommentData comment_) { return null; }
+            public MInteger Count(MTaskCommentSearchCriteria criteria_) { return null; }
+            public IList<MTaskCommentInfo> Search(MTaskCommentSearchCriteria criteria_) { return null; }
+            public MTaskCommentInfo Load(MCode taskcomment_) { return new MTaskCommentInfo(); }
+            public void Update(MCode tmpthisinstance, MTaskCommentData data_) { }
+            public void Delete(MCode tmpthisinstance) { }
+        }
+
+        [Fact]
+        public void A_cached_comment_is_loaded_again_after_an_update_or_a_delete()
+        {
+            ITaskCommentService comments = new PresentationTaskCommentService(new CommentBackEnd());
+            MTaskCommentInfo first = comments.Load(new MCode("C1"));
+            Assert.Same(first, comments.Load(new MCode("C1")));
+
+            comments.Update(new MCode("C1"), new MTaskCommentData());
+            MTaskCommentInfo updated = comments.Load(new MCode("C1"));
+            comments.Delete(new MCode("C1"));
+
+            Assert.NotSame(first, updated);
+            Assert.NotSame(updated, comments.Load(new MCode("C1")));
+        }
+
+        [Fact]
+        public void A_mutex_left_by_an_ended_thread_can_be_taken_and_released_again()
+        {
+            var mutex = new Mutex();
+            var owner = new Thread(() => mutex.CustomAllocateMutex());
+            owner.Start();
+            owner.Join();
+
+            Assert.True(mutex.CustomAllocateMutex());
+            Assert.True(mutex.CustomReleaseMutex());
+        }
+
+        [Fact]
+        public void The_language_of_an_object_uri_is_the_segment_after_dcobject()
+        {
+            Assert.Equal("fr", new Uri("torrovan://127.0.0.1:8080/server/idx/database/dcobject/fr/").DatabaseLanguage());
         }
     }
 }
