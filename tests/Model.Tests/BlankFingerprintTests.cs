@@ -12,7 +12,7 @@ using Xunit;
 namespace Model.Tests
 {
     /// <summary>
-    /// Blank pages and page fingerprints (issue 44): a capture deleting blank pages, the designer's
+    /// Blank pages and page fingerprints: a capture deleting blank pages, the designer's
     /// fingerprints of the page types' samples, and a capture matching a page to them.
     /// </summary>
     public class BlankFingerprintTests : IDisposable

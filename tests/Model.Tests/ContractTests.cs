@@ -16,9 +16,9 @@ using Xunit;
 namespace Model.Tests
 {
     /// <summary>
-    /// The repository types the project server's contract carries (issue 41), through the
+    /// The repository types the project server's contract carries, through the
     /// serializer WCF makes for the operation that returns them; the service's sync with a
-    /// server reached through them (issue 52).
+    /// server reached through them.
     /// </summary>
     public class ContractTests
     {
@@ -120,7 +120,7 @@ namespace Model.Tests
         }
 
         /// <summary>
-        /// Issue 52: the service's sync pass (SynchronizeToServer as BatchService's update thread
+        /// The service's sync pass (SynchronizeToServer as BatchService's update thread
         /// runs it) against a server holding two shared projects, the desktop opening one, and a
         /// batch the service's worker captures in it.
         /// </summary>

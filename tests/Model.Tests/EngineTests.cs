@@ -15,7 +15,7 @@ using Xunit;
 namespace Model.Tests
 {
     /// <summary>
-    /// The jobs that rest on the OCR engine (issue 46), through the program's own callers: the
+    /// The jobs that rest on the OCR engine, through the program's own callers: the
     /// console's -read, a zone the analysis finds, a PDF captured from a folder, the AutoRotate
     /// image operation, the XPS and searchable PDF outputs as IPSxConsole -exec runs them.
     /// </summary>

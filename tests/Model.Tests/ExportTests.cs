@@ -8,7 +8,7 @@ using Image = IPSxCore.Image;
 namespace Model.Tests
 {
     /// <summary>
-    /// Capture, reload and export of batches (issue 31): the model's own calls that the desktop's
+    /// Capture, reload and export of batches: the model's own calls that the desktop's
     /// scan and export and the console's -execute make.
     /// </summary>
     public class ExportTests : IDisposable

@@ -11,7 +11,7 @@ using Xunit;
 namespace Model.Tests
 {
     /// <summary>
-    /// Capture from a scanner (issue 43): the desktop's Scan of a project whose input is the Scanner,
+    /// Capture from a scanner: the desktop's Scan of a project whose input is the Scanner,
     /// on the scanner plug-in's stand-in (bin/DraneTia.Input.Scan.dll: its scanners are the folders
     /// under SCANNER_STANDIN_ROOT, each feeding its TIFF files), registered as the window's OnLoaded does.
     /// </summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace Model.Tests
 {
     /// <summary>
-    /// Managed batches at Validation (issue 48), through the desktop's own calls on a published
+    /// Managed batches at Validation, through the desktop's own calls on a published
     /// project: a capture from files, check-in, check-out and discard, an export and its pass.
     /// </summary>
     public class ValidationTests : IClassFixture<FreshInstall>, IDisposable

@@ -16,7 +16,7 @@ using ZXing.Common;
 namespace Model.Tests
 {
     /// <summary>
-    /// Zones in a capture and auto-learning (issue 45): projects as the wizard leaves them, saved and
+    /// Zones in a capture and auto-learning: projects as the wizard leaves them, saved and
     /// loaded, their flow generated and run as the console worker's loop does, on four pages with
     /// Code 128 barcodes INV-001 on page 1 and INV-002 on page 3 (page 2 lies upside down).
     /// </summary>
