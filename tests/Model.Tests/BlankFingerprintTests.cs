@@ -51,7 +51,7 @@ namespace Model.Tests
         /// <summary>A project made from the Default template, saved and opened as the desktop does.</summary>
         static Project OpenNewProject(string name)
         {
-            var template = Path.Combine(WpfStandins.Root, "009_IPSxRibbon", "Templates", "Default", "project.ipsx");
+            var template = Path.Combine(WpfStandins.Root, "IPSxRibbon", "Templates", "Default", "project.ipsx");
             new Project((ProjectCollection)null, true) { FilePath = template }.Load(true);
             var project = new Project((ProjectCollection)null, true);
             project.LoadFrom(template);

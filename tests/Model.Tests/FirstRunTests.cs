@@ -62,7 +62,7 @@ namespace Model.Tests
         public void PublishedProjectIsListedAndItsBatchCheckedInCheckedOutAndDiscarded()
         {
             // The desktop's Create from the Default template, ExportToService, then LoadManagedProject and OnFinishLoading.
-            var template = Path.Combine(WpfStandins.Root, "009_IPSxRibbon", "Templates", "Default", "project.ipsx");
+            var template = Path.Combine(WpfStandins.Root, "IPSxRibbon", "Templates", "Default", "project.ipsx");
             new Project((ProjectCollection)null, true) { FilePath = template }.Load(true);
             var project = new Project(ProjectCollection.Instance, true);
             project.LoadFrom(template);

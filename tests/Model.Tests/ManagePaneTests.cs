@@ -52,7 +52,7 @@ namespace Model.Tests
 
         IndexingType NewDocumentType(out Project project)
         {
-            var template = Path.Combine(WpfStandins.Root, "009_IPSxRibbon", "Templates", "Default", "project.ipsx");
+            var template = Path.Combine(WpfStandins.Root, "IPSxRibbon", "Templates", "Default", "project.ipsx");
             new Project((ProjectCollection)null, true) { FilePath = template }.Load(true);
             project = new Project((ProjectCollection)null, true);
             project.LoadFrom(template);

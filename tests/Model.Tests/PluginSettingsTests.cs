@@ -40,7 +40,7 @@ namespace Model.Tests
         internal static Project NewProject(string dir, int pages)
         {
             // As the desktop's Create: a new project from the Default template.
-            var template = new Project((ProjectCollection)null, true) { FilePath = Path.Combine(WpfStandins.Root, "009_IPSxRibbon", "Templates", "Default", "project.ipsx") };
+            var template = new Project((ProjectCollection)null, true) { FilePath = Path.Combine(WpfStandins.Root, "IPSxRibbon", "Templates", "Default", "project.ipsx") };
             template.Load(true);
             var project = new Project(ProjectCollection.Instance, true);
             project.LoadFrom(template.FilePath);

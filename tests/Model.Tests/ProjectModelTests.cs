@@ -31,7 +31,7 @@ namespace Model.Tests
         /// <summary>As the desktop's Create does: the template loaded, then a new project from it.</summary>
         Project CreateFromTemplate(string name)
         {
-            var template = new Project((ProjectCollection)null, true) { FilePath = Path.Combine(WpfStandins.Root, "009_IPSxRibbon", "Templates", "Default", "project.ipsx") };
+            var template = new Project((ProjectCollection)null, true) { FilePath = Path.Combine(WpfStandins.Root, "IPSxRibbon", "Templates", "Default", "project.ipsx") };
             template.Load(true);
             var project = new Project((ProjectCollection)null, true);
             project.LoadFrom(template.FilePath);

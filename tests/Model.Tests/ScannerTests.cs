@@ -68,7 +68,7 @@ namespace Model.Tests
         /// <summary>A project made from the Default template with the Scanner input on a scanner, as the wizard and the scanner panel set it, saved.</summary>
         Project NewProject(string scanner, ScanningSide side = ScanningSide.Simplex)
         {
-            var template = new Project((ProjectCollection)null, true) { FilePath = Path.Combine(WpfStandins.Root, "009_IPSxRibbon", "Templates", "Default", "project.ipsx") };
+            var template = new Project((ProjectCollection)null, true) { FilePath = Path.Combine(WpfStandins.Root, "IPSxRibbon", "Templates", "Default", "project.ipsx") };
             template.Load(true);
             var project = new Project((ProjectCollection)null, true);
             project.LoadFrom(template.FilePath);

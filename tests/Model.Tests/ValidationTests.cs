@@ -20,7 +20,7 @@ namespace Model.Tests
         // The desktop's Create from the Default template, ExportToService, then LoadManagedProject.
         public ValidationTests()
         {
-            var template = Path.Combine(WpfStandins.Root, "009_IPSxRibbon", "Templates", "Default", "project.ipsx");
+            var template = Path.Combine(WpfStandins.Root, "IPSxRibbon", "Templates", "Default", "project.ipsx");
             new Project((ProjectCollection)null, true) { FilePath = template }.Load(true);
             var project = new Project(ProjectCollection.Instance, true);
             project.LoadFrom(template);
@@ -155,7 +155,7 @@ namespace Model.Tests
         [Fact]
         public void SummaryViewBindsTheSummarysCounts()
         {
-            var xaml = File.ReadAllText(Path.Combine(WpfStandins.Root, "036_IPSxRibbon", "src", "SummaryControl.xaml"));
+            var xaml = File.ReadAllText(Path.Combine(WpfStandins.Root, "IPSxRibbon", "src", "SummaryControl.xaml"));
             var paths = Regex.Matches(xaml, @"\{Binding Summary\.(\w+)\}").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
             Assert.Contains("SavedPages", paths);
             Assert.All(paths, p => Assert.NotNull(typeof(Summary).GetProperty(p)));

@@ -48,7 +48,7 @@ namespace Model.Tests
             for (int i = 0; i < 3; i++)
                 using (var bitmap = new System.Drawing.Bitmap(20, 30))
                     bitmap.Save(Path.Combine(input, "page" + i + ".png"));
-            var template = Path.Combine(WpfStandins.Root, "009_IPSxRibbon", "Templates", "Default", "project.ipsx");
+            var template = Path.Combine(WpfStandins.Root, "IPSxRibbon", "Templates", "Default", "project.ipsx");
             new Project((ProjectCollection)null, true) { FilePath = template }.Load(true);
             var project = new Project(ProjectCollection.Instance, true);
             project.LoadFrom(template);

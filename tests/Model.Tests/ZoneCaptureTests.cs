@@ -68,7 +68,7 @@ namespace Model.Tests
         /// <summary>A new project reading the pages, saved and published; Load gives it back as the worker loads it.</summary>
         Project NewProject(Action<Project> design)
         {
-            var template = new Project((ProjectCollection)null, true) { FilePath = Path.Combine(WpfStandins.Root, "009_IPSxRibbon", "Templates", "Default", "project.ipsx") };
+            var template = new Project((ProjectCollection)null, true) { FilePath = Path.Combine(WpfStandins.Root, "IPSxRibbon", "Templates", "Default", "project.ipsx") };
             template.Load(true);
             var project = new Project((ProjectCollection)null, true);
             project.LoadFrom(template.FilePath);
