@@ -420,12 +420,9 @@ namespace DrareNo.ActaNova
                     System.Net.ServicePointManager.Expect100Continue = false;
                     
                     System.ServiceModel.Channels.Binding binding = stub._mySoapClient.Endpoint.Binding;
-                    System.ServiceModel.Channels.Binding endpointBinding = stub._mySoapClient.Endpoint.Binding;
                     // All four binding timeouts end up equal to the timeout derived in Connect,
                     // replacing the fixed values from GetBasicHttpBinding.
-                    var receiveTimeout = stub._mySoapClient.Endpoint.Binding.CloseTimeout = stub._mySoapClient.Endpoint.Binding.ReceiveTimeout = timeout;
-                    var timeSpan = endpointBinding.OpenTimeout = receiveTimeout;
-                    binding.SendTimeout = timeSpan;
+                    binding.SendTimeout = binding.OpenTimeout = binding.CloseTimeout = binding.ReceiveTimeout = timeout;
 
                     var authenticated = false;
                     // Auth mode "0" requires Windows sign-in, "2" tries it and falls back to form
@@ -548,9 +545,8 @@ namespace DrareNo.ActaNova
 
                     string barcode = null;
                     string description = null;
-                    foreach (var _field in rule.Fields)
+                    foreach (var field in rule.Fields)
                     {
-                        var field = (Field) _field;
                         string value = null;
 
                         // A field whose expression fails is logged and treated as null rather than
