@@ -652,10 +652,10 @@ namespace DrareNo.CMIS
             var objectNode = GetNode(id);
 
             var properties = new cmisPropertiesType();
-            var properties1 = new cmisProperty[2];
-            properties1[0] = CreatePropertyFromClass(typeof(cmisPropertyId), "cmis:objectTypeId", type);
-            properties1[1] = CreatePropertyFromClass(typeof(cmisPropertyString), "cmis:name", name);
-            properties.Items = properties1;
+            var propertyArray = new cmisProperty[2];
+            propertyArray[0] = CreatePropertyFromClass(typeof(cmisPropertyId), "cmis:objectTypeId", type);
+            propertyArray[1] = CreatePropertyFromClass(typeof(cmisPropertyString), "cmis:name", name);
+            properties.Items = propertyArray;
 
             var content = Tools.ReadContentFromFile(path);
 
@@ -1283,20 +1283,19 @@ namespace DrareNo.CMIS
             
             var properties = new cmisPropertiesType();
 
-            var properties1 = new List<cmisProperty>();
-            properties1.Add(CreatePropertyFromClass(typeof(cmisPropertyId), "cmis:objectTypeId", objectClass));
-            properties1.Add(CreatePropertyFromClass(typeof(cmisPropertyString), "cmis:name", objectName));
+            var propertyList = new List<cmisProperty>();
+            propertyList.Add(CreatePropertyFromClass(typeof(cmisPropertyId), "cmis:objectTypeId", objectClass));
+            propertyList.Add(CreatePropertyFromClass(typeof(cmisPropertyString), "cmis:name", objectName));
 
-            var properties2 = properties1;
-            CreateIndexCard(rule, evaluator, fields, ref properties2);
+            CreateIndexCard(rule, evaluator, fields, ref propertyList);
             
-            Config.Debug($"Properties.Count={properties2.Count}");
-            var properties3 = new cmisProperty[properties2.Count];
-            for (var i = 0; i < properties2.Count; i++)
+            Config.Debug($"Properties.Count={propertyList.Count}");
+            var propertyArray = new cmisProperty[propertyList.Count];
+            for (var i = 0; i < propertyList.Count; i++)
             {
-                properties3[i] = properties2[i];
+                propertyArray[i] = propertyList[i];
             }
-            properties.Items = properties3;
+            properties.Items = propertyArray;
 
             var extension = new cmisExtensionType();
 
@@ -1574,20 +1573,19 @@ namespace DrareNo.CMIS
             var properties = new cmisPropertiesType();
 
             var objectClass = string.IsNullOrEmpty(rule.ObjectClass) ? rule.ObjectType : rule.ObjectClass;
-            var properties1 = new List<cmisProperty>();
-            properties1.Add(CreatePropertyFromClass(typeof(cmisPropertyId), "cmis:objectTypeId", objectClass));
-            properties1.Add(CreatePropertyFromClass(typeof(cmisPropertyString), "cmis:name", objectName));
+            var propertyList = new List<cmisProperty>();
+            propertyList.Add(CreatePropertyFromClass(typeof(cmisPropertyId), "cmis:objectTypeId", objectClass));
+            propertyList.Add(CreatePropertyFromClass(typeof(cmisPropertyString), "cmis:name", objectName));
 
-            var properties2 = properties1;
-            CreateIndexCard(rule, evaluator, fields, ref properties2);
+            CreateIndexCard(rule, evaluator, fields, ref propertyList);
             
-            Config.Debug($"Properties.Count={properties2.Count}");
-            var properties3 = new cmisProperty[properties2.Count];
-            for (var i = 0; i < properties2.Count; i++)
+            Config.Debug($"Properties.Count={propertyList.Count}");
+            var propertyArray = new cmisProperty[propertyList.Count];
+            for (var i = 0; i < propertyList.Count; i++)
             {
-                properties3[i] = properties2[i];
+                propertyArray[i] = propertyList[i];
             }
-            properties.Items = properties3;
+            properties.Items = propertyArray;
 
             var content = Tools.ReadContentFromFile(path);
 
@@ -1680,16 +1678,16 @@ namespace DrareNo.CMIS
             {
                 var properties = new cmisPropertiesType();
 
-                var properties1 = new List<cmisProperty>();
-                UpdateIndexCard(rule, evaluator, fields, ref properties1);
+                var propertyList = new List<cmisProperty>();
+                UpdateIndexCard(rule, evaluator, fields, ref propertyList);
 
-                Config.Debug($"Properties.Count={properties1.Count}");
-                var properties2 = new cmisProperty[properties1.Count];
-                for (var i = 0; i < properties1.Count; i++)
+                Config.Debug($"Properties.Count={propertyList.Count}");
+                var propertyArray = new cmisProperty[propertyList.Count];
+                for (var i = 0; i < propertyList.Count; i++)
                 {
-                    properties2[i] = properties1[i];
+                    propertyArray[i] = propertyList[i];
                 }
-                properties.Items = properties2;
+                properties.Items = propertyArray;
 
                 var content = Tools.ReadContentFromFile(path);
 
