@@ -146,12 +146,12 @@ namespace DrareNo.ContentServer
             label = label.ToLower();
             if (label.StartsWith("overwrite."))
             {
-                var label2 = label.Substring(10);
-                if (String.IsNullOrEmpty(label2))
+                var wrapperType = label.Substring(10);
+                if (String.IsNullOrEmpty(wrapperType))
                     return value;
 
                 // Folders accept codes 0 to 3.
-                if (label2.ToLower().Equals("folder"))
+                if (wrapperType.ToLower().Equals("folder"))
                 {
                     return new StringBuilder()
                         .Append("0;")
@@ -162,7 +162,7 @@ namespace DrareNo.ContentServer
                 }
 
                 // Documents accept codes 0 to 4, one more than folders.
-                if (label2.ToLower().Equals("document"))
+                if (wrapperType.ToLower().Equals("document"))
                 {
                     return new StringBuilder()
                         .Append("0;")
@@ -420,7 +420,7 @@ namespace DrareNo.ContentServer
             if (!Prepare())
                 return fields;
 
-            var ht = new SortedList();
+            var categoryIds = new SortedList();
             var attributeGroups = new List<AttributeGroupDefinition>();
 
             if (String.IsNullOrEmpty(id))
@@ -453,9 +453,9 @@ namespace DrareNo.ContentServer
                     foreach (var attributeGroup in metadata.AttributeGroups)
                     {
                         // Group keys contain dots. The part before the first dot is used as the
-                        // key of ht.
+                        // key of categoryIds.
                         var keys = attributeGroup.Key.Split('.');
-                        ht.Add(keys[0], keys[0]);
+                        categoryIds.Add(keys[0], keys[0]);
                         attributeGroups.Add(_fDocManService.GetAttributeGroupDefinition(ref _fDocManAuth, attributeGroup.Type, attributeGroup.Key));
                     }
                 }
@@ -549,10 +549,10 @@ namespace DrareNo.ContentServer
             if (!Prepare())
                 return list;
 
-            var temp = id.Split('.');
-            var catId = temp[0];
+            var idParts = id.Split('.');
+            var catId = idParts[0];
 
-            var attId = temp[1];
+            var attId = idParts[1];
 
             // from the id, return the metadata to configure
             int nodeId;
@@ -609,7 +609,7 @@ namespace DrareNo.ContentServer
 
             // The files are collected into a list once, because each document rule enumerates them
             // again.
-            var fs = files as IList<string> ?? files.ToList();
+            var fileList = files as IList<string> ?? files.ToList();
 
             // verify type
             var ruleSet = ruleSetBase as Config.RuleSet;
@@ -629,7 +629,7 @@ namespace DrareNo.ContentServer
                 }
                 else
                 {
-                    CreateDocument(ruleSet, rule, evaluator, fields, fs);
+                    CreateDocument(ruleSet, rule, evaluator, fields, fileList);
                 }
             }
 
@@ -681,10 +681,10 @@ namespace DrareNo.ContentServer
                 {
                     // create a context to the new version within the repository, pass the name of the file as the source of
                     // the file content
-                    string uRL;
+                    string contextUrl;
                     try
                     {
-                        uRL = _fDocManService.CreateDocumentContext(ref _fDocManAuth, ruleSet.Context.CurrentNode.ID, fileType, comment, false, metaData);
+                        contextUrl = _fDocManService.CreateDocumentContext(ref _fDocManAuth, ruleSet.Context.CurrentNode.ID, fileType, comment, false, metaData);
                         // The comment has already been stored with the new document, so it is
                         // cleared to keep UpdateNode from sending it again.
                         comment = "";
@@ -708,7 +708,7 @@ namespace DrareNo.ContentServer
                         {
                             // The upload returns the new node id as text. If it does not parse,
                             // resultId stays 0 and the lookup below is made for node 0.
-                            long.TryParse(_fCsService.UploadContent(ref _fCsAuth, uRL, fileAtts, fStream), out resultId);
+                            long.TryParse(_fCsService.UploadContent(ref _fCsAuth, contextUrl, fileAtts, fStream), out resultId);
                             // The counter counts only new documents, and the "counter" variable
                             // reads it for the next evaluation.
                             rule.Counter++;
@@ -726,13 +726,13 @@ namespace DrareNo.ContentServer
                 else if (rule.Overwrite == ConfigBase.OverWrite.New)
                 {
                     // get the new version context, similar to above cycle
-                    string uRL;
+                    string contextUrl;
                     try
                     {
                         // Here resultId is the existing item's id, so the comment and nickname
                         // below go to that item.
                         resultId = reference.ID;
-                        uRL = _fDocManService.AddVersionContext(ref _fDocManAuth, (int)resultId, metaData);
+                        contextUrl = _fDocManService.AddVersionContext(ref _fDocManAuth, (int)resultId, metaData);
                     }
                     catch (Exception ex)
                     {
@@ -751,7 +751,7 @@ namespace DrareNo.ContentServer
                     {
                         try
                         {
-                            _fCsService.UploadContent(ref _fCsAuth, uRL, fileAtts, fStream);
+                            _fCsService.UploadContent(ref _fCsAuth, contextUrl, fileAtts, fStream);
                         }
                         catch (Exception ex)
                         {
@@ -1110,8 +1110,8 @@ namespace DrareNo.ContentServer
                         continue;
 
                     var names = field.Label.Split('.');
-                    var ag = names[0];    // Category Id
-                    var attr = names[2];     // actual attribute Id
+                    var categoryId = names[0];    // Category Id
+                    var attributeId = names[2];     // actual attribute Id
 
                     // retrieve the existing metadata of the category (during the process, it's possible
                     // that the same category be reused several times)
@@ -1120,7 +1120,7 @@ namespace DrareNo.ContentServer
                     {
                         // The non-generic SortedList returns null for a missing key, so a first
                         // use of a category falls through to the lookup below.
-                        currentAttributeGroup = (DmRef.AttributeGroup)groups[ag];
+                        currentAttributeGroup = (DmRef.AttributeGroup)groups[categoryId];
                     }
                     catch (Exception ex)
                     {
@@ -1140,7 +1140,7 @@ namespace DrareNo.ContentServer
 
                         // retrieve the version number of the category
                         int nodeId;
-                        int.TryParse(ag, out nodeId);
+                        int.TryParse(categoryId, out nodeId);
                         var categoryNode = _fDocManService.GetNode(ref _fDocManAuth, nodeId);
                         // The template key is "categoryId.versionNumber". For example, category
                         // 5000 at version 2 gives "5000.2".
@@ -1149,15 +1149,15 @@ namespace DrareNo.ContentServer
                         // check through all existing categories the ones already present on the item
                         if (parentMetadata.AttributeGroups != null)
                         {
-                            foreach (var ag2Item in parentMetadata.AttributeGroups)
+                            foreach (var parentGroup in parentMetadata.AttributeGroups)
                             {
-                                var aggrKeys = ag2Item.Key.Split('.');
+                                var aggrKeys = parentGroup.Key.Split('.');
                                 // Categories are matched by id only. A version mismatch is
                                 // reported as a warning, and the attached version is still used.
                                 if (aggrKeys[0] == categoryNode.ID.ToString())
                                 {
                                     // category already exists at the top list of metadata bound to the item
-                                    existingAttributeGroup = ag2Item;
+                                    existingAttributeGroup = parentGroup;
 
                                     if (aggrKeys[1] != categoryNode.VersionInfo.VersionNum.ToString())
                                     {
@@ -1182,7 +1182,7 @@ namespace DrareNo.ContentServer
                         }
                         
                         // change the current Attribute Group ID
-                        groups.Add(ag, existingAttributeGroup);
+                        groups.Add(categoryId, existingAttributeGroup);
                         currentAttributeGroup = existingAttributeGroup;
                     }
                     
@@ -1190,17 +1190,17 @@ namespace DrareNo.ContentServer
                     {
                         // Attribute value keys are "groupKey.attributeId". Only the first matching
                         // value is filled, because of the break below.
-                        if (attributeValue.Key != string.Format("{0}.{1}", currentAttributeGroup.Key, attr))
+                        if (attributeValue.Key != string.Format("{0}.{1}", currentAttributeGroup.Key, attributeId))
                             continue;
 
                         // convert the field to a list of values:
                         var fieldType = attributeValue.GetType().Name;
 
                         // evaluate the expressions...
-                        string s = null;
+                        string fieldValue = null;
                         try
                         {
-                            s = evaluator.Evaluate(field.Value, fields);
+                            fieldValue = evaluator.Evaluate(field.Value, fields);
                         }
                         catch (Exception ex)
                         {
@@ -1209,13 +1209,13 @@ namespace DrareNo.ContentServer
                         
                         // treat evaluator errors as no result: we do not want to treat empty string as a 
                         // value to inject
-                        if (s == null)
+                        if (fieldValue == null)
                         {
                             continue;
                         }
 
                         // accept multiple input values
-                        var values = s.Split(';');
+                        var values = fieldValue.Split(';');
                         var j = 0;
                         foreach (var value in values)
                         {
@@ -1245,16 +1245,16 @@ namespace DrareNo.ContentServer
                                     {
                                         boolAttribute.Values = new bool?[values.Length];
                                     }
-                                    bool flag;
-                                    if (Boolean.TryParse(value, out flag))
+                                    bool boolValue;
+                                    if (Boolean.TryParse(value, out boolValue))
                                     {
-                                        boolAttribute.Values[j] = flag;
+                                        boolAttribute.Values[j] = boolValue;
                                     }
                                     else
                                     {
                                         // One bad part rejects the whole field, and the message
                                         // shows the full unsplit text.
-                                        throw new Exception(String.Format("Invalid boolean property value: {0}", s));
+                                        throw new Exception(String.Format("Invalid boolean property value: {0}", fieldValue));
                                     }
                                     break;
                                 case "integervalue":
@@ -1270,7 +1270,7 @@ namespace DrareNo.ContentServer
                                     }
                                     else
                                     {
-                                        throw new Exception(String.Format("Invalid integer property value: {0}", s));
+                                        throw new Exception(String.Format("Invalid integer property value: {0}", fieldValue));
                                     }
                                     break;
                                 case "realvalue":
@@ -1288,7 +1288,7 @@ namespace DrareNo.ContentServer
                                     }
                                     else
                                     {
-                                        throw new Exception(String.Format("Invalid real property value: {0}", s));
+                                        throw new Exception(String.Format("Invalid real property value: {0}", fieldValue));
                                     }
                                     break;
                                 case "datevalue":
