@@ -528,11 +528,9 @@ namespace DrareNo.ContentServer
             }
 
             // this part is not mandatory, but it's good to return comment and nickname as well
-            var f = new IndexField { Id = "comment", Name = "Comment", Type = "String", Required = false, Multiple = false };
-            fields.Add(f);
+            fields.Add(new IndexField { Id = "comment", Name = "Comment", Type = "String", Required = false, Multiple = false });
 
-            f = new IndexField { Id = "nickname", Name = "Nickname", Type = "String", Required = false, Multiple = false };
-            fields.Add(f);
+            fields.Add(new IndexField { Id = "nickname", Name = "Nickname", Type = "String", Required = false, Multiple = false });
 
             return fields;
         }
@@ -1050,9 +1048,7 @@ namespace DrareNo.ContentServer
         // search a node by its name in the current context
         public DmRef.Node Find(DmRef.Node root, string name)
         {
-            DmRef.Node node = null;
-            node = _fDocManService.GetNodeByName(ref _fDocManAuth, root.ID, name);
-            return node;
+            return _fDocManService.GetNodeByName(ref _fDocManAuth, root.ID, name);
         }
 
         /// <summary>
