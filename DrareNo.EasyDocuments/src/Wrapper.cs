@@ -268,7 +268,7 @@ namespace DrareNo.EasyDocuments
             // The file list is materialized once, so the enumerable is not re-enumerated for every
             // rule.
             var filesList = files as IList<string> ?? files.ToList();
-            var ruleSet = (object) ruleSetBase as RuleSet;
+            var ruleSet = ruleSetBase as RuleSet;
             if (ruleSet == null)
             {
                 throw new ICException(ErrorCode.InternalError, "Internal error", "Provided ruleset is incompatible");
@@ -276,7 +276,7 @@ namespace DrareNo.EasyDocuments
 
             foreach (var ruleBase in ruleSet.Rules)
             {
-                var rule = (Rule) (object) ruleBase;
+                var rule = (Rule) ruleBase;
                 // Every file is uploaded once for each rule. The trace check in CreateObject skips
                 // pairs that were already sent.
                 foreach (var filesFile in filesList)

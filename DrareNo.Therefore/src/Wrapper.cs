@@ -1794,7 +1794,7 @@ namespace DrareNo.Therefore
         {
             Logger.TraceVerbose("Therefore.Wrapper.AddObject::");
             IList<string> tfiles = files as IList<string> ?? files.ToList();
-            Config.RuleSet ruleset = (object)ruleSetBase as Config.RuleSet;
+            Config.RuleSet ruleset = ruleSetBase as Config.RuleSet;
             if (ruleset == null)
                 throw new ICException(ErrorCode.InternalError, "Internal error", "Provided ruleset is incompatible");
             // Rules are tried in order. The first rule that archives a document ends the call, and
@@ -1802,7 +1802,7 @@ namespace DrareNo.Therefore
             foreach (var rulesetRule in ruleset.Rules)
             {
                 // ReSharper disable once PossibleInvalidCastException
-                Config.Rule rule = (Config.Rule)(object)rulesetRule;
+                Config.Rule rule = (Config.Rule)rulesetRule;
                 Logger.TraceVerbose("Therefore.Wrapper.AddObject::creating document");
                 int docId;
                 if (CreateDocument(rule, evaluator, fields, tfiles, out docId))
