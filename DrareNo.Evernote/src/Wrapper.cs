@@ -29,7 +29,7 @@ namespace DrareNo.Evernote
 
         private List<Node> _nodes;
 
-        private string _userId;
+        private string _shardId;
 
         private OAuthBrokerDelegateBase _oauthBrokerDelegate;
 
@@ -160,17 +160,17 @@ namespace DrareNo.Evernote
                 // List nodes
                 _nodes = new List<Node>();
 
-                var notes = _noteStore.listNotebooks(OAuthBroker.GetAccessCode());
-                foreach (var note in notes)
+                var notebooks = _noteStore.listNotebooks(OAuthBroker.GetAccessCode());
+                foreach (var notebook in notebooks)
                 {
-                    var node = new Node { Id = note.Guid, Name = note.Name, Type = "Folder" };
+                    var node = new Node { Id = notebook.Guid, Name = notebook.Name, Type = "Folder" };
                     _nodes.Add(node);
                 }
 
                 // _userStore may still be null here, in which case the shard id is fetched later
                 // when a document is shared.
                 var user = _userStore?.getUser(OAuthBroker.GetAccessCode());
-                if (user != null) _userId = user.ShardId;
+                if (user != null) _shardId = user.ShardId;
             }
             catch (EDAMUserException ex)
             {
@@ -272,7 +272,7 @@ namespace DrareNo.Evernote
         /// </summary>
         protected override void Reset()
         {
-            _userId = null;
+            _shardId = null;
             if (_nodes == null) return;
             _nodes.Clear();
             _nodes = null;
@@ -309,10 +309,10 @@ namespace DrareNo.Evernote
                 if (nodeFolder != null && "Folder".Equals(nodeFolder.Type))
                 {
                     var filter = new NoteFilter { NotebookGuid = nodeFolder.Id };
-                    var result1 = _noteStore.findNotes(OAuthBroker.GetAccessCode(), filter, 0, 65535);
-                    if (result1 != null)
+                    var foundNotes = _noteStore.findNotes(OAuthBroker.GetAccessCode(), filter, 0, 65535);
+                    if (foundNotes != null)
                     {
-                        foreach (var note in result1.Notes)
+                        foreach (var note in foundNotes.Notes)
                         {
                             var node = new Node { Id = note.Guid, Name = note.Title, Type = "Document" };
                             result.Add(node);
@@ -638,15 +638,15 @@ namespace DrareNo.Evernote
             var shareKey = _noteStore.shareNote(OAuthBroker.GetAccessCode(), createdNote.Guid);
             // The shard id is looked up lazily here because Init only sets it when _userStore
             // already exists, and Reset clears it on every reconnect.
-            if (_userId == null)
+            if (_shardId == null)
             {
                 var user = _userStore.getUser(OAuthBroker.GetAccessCode());
-                _userId = user?.ShardId;
+                _shardId = user?.ShardId;
             }
 
             // store path to file (if record is valid)
-            if (_userId != null && !string.IsNullOrEmpty(shareKey))
-                Config.SaveTrace(0, 0, $"{EdamBaseUrl}/shard/{_userId}/sh/{createdNote.Guid}/{shareKey}");
+            if (_shardId != null && !string.IsNullOrEmpty(shareKey))
+                Config.SaveTrace(0, 0, $"{EdamBaseUrl}/shard/{_shardId}/sh/{createdNote.Guid}/{shareKey}");
 
             return true;
         }
