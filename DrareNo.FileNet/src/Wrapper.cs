@@ -229,12 +229,12 @@ namespace DrareNo.FileNet
                     // swallowed, so Connected stays false and the method returns false.
                     if (e.Message != null && e.Message.Equals("The user is not authenticated."))
                         throw new ICException(ErrorCode.AccessDenied, "Invalid credentials", e);
-                    var i = e.InnerException;
-                    if (i is UriFormatException)
+                    var innerException = e.InnerException;
+                    if (innerException is UriFormatException)
                         throw new ICException(ErrorCode.InvalidAddress, "Invalid URL", e);
-                    var w = i as WebException;
-                    var r = w?.Response as HttpWebResponse;
-                    if (r != null && r.StatusCode == HttpStatusCode.NotFound)
+                    var webException = innerException as WebException;
+                    var response = webException?.Response as HttpWebResponse;
+                    if (response != null && response.StatusCode == HttpStatusCode.NotFound)
                         throw new ICException(ErrorCode.ResourceUnavailable, "Unavailable server", e);
                 }
             }
@@ -881,15 +881,15 @@ namespace DrareNo.FileNet
                                         if (child.IsSystemGenerated != null)
                                             if (!(bool)child.IsSystemGenerated)
                                                 if (child.DataType != FileNetConstants.TypeID.OBJECT)
-                                                    foreach (var d in rule.Fields)
-                                                        if (d.Label.Equals(child.SymbolicName)) {
+                                                    foreach (var ruleField in rule.Fields)
+                                                        if (ruleField.Label.Equals(child.SymbolicName)) {
                                                             string value;
                                                             try {
-                                                                value = evaluator.Evaluate(d.Value, fields);
+                                                                value = evaluator.Evaluate(ruleField.Value, fields);
                                                             }
                                                             catch (Exception e) {
                                                                 Config.Warn(ErrorCode.InvalidExpression,
-                                                                    $@"Invalid expression '{d.Value}'", e);
+                                                                    $@"Invalid expression '{ruleField.Value}'", e);
                                                                 value = null;
                                                             }
                                                             if (value != null) {
@@ -907,47 +907,47 @@ namespace DrareNo.FileNet
                                                                                 .CreateList();
                                                                             foreach (var v in values)
                                                                                 integerlist.Add(Convert.ToInt32(v));
-                                                                            objectToCreate.Properties[d.Label] = integerlist;
+                                                                            objectToCreate.Properties[ruleField.Label] = integerlist;
                                                                             break;
                                                                         case FileNetConstants.TypeID.DATE:
                                                                             var datetimelist = FileNetCore.Factory.DateTimeList
                                                                                 .CreateList();
                                                                             foreach (var v in values)
                                                                                 datetimelist.Add(Tools.CreateDateTime(v));
-                                                                            objectToCreate.Properties[d.Label] = datetimelist;
+                                                                            objectToCreate.Properties[ruleField.Label] = datetimelist;
                                                                             break;
                                                                         case FileNetConstants.TypeID.DOUBLE:
                                                                             var float64list = FileNetCore.Factory.Float64List
                                                                                 .CreateList();
                                                                             foreach (var v in values)
                                                                                 float64list.Add(Tools.CreateFloat(v, NumberStyles.Currency));
-                                                                            objectToCreate.Properties[d.Label] = float64list;
+                                                                            objectToCreate.Properties[ruleField.Label] = float64list;
                                                                             break;
                                                                         case FileNetConstants.TypeID.BOOLEAN:
                                                                             var booleanlist = FileNetCore.Factory.BooleanList
                                                                                 .CreateList();
                                                                             foreach (var v in values)
                                                                                 booleanlist.Add(Tools.CreateLogical(v));
-                                                                            objectToCreate.Properties[d.Label] = booleanlist;
+                                                                            objectToCreate.Properties[ruleField.Label] = booleanlist;
                                                                             break;
                                                                         case FileNetConstants.TypeID.GUID:
                                                                             var guidlist = FileNetCore.Factory.IdList.CreateList();
                                                                             foreach (var v in values)
                                                                                 guidlist.Add(Tools.CreateGuid(v));
-                                                                            objectToCreate.Properties[d.Label] = guidlist;
+                                                                            objectToCreate.Properties[ruleField.Label] = guidlist;
                                                                             break;
                                                                         case FileNetConstants.TypeID.BINARY:
                                                                         case FileNetConstants.TypeID.STRING:
                                                                             var stringlist = FileNetCore.Factory.StringList.CreateList();
                                                                             foreach (var v in values)
                                                                                 stringlist.Add(v);
-                                                                            objectToCreate.Properties[d.Label] = stringlist;
+                                                                            objectToCreate.Properties[ruleField.Label] = stringlist;
                                                                             break;
                                                                         default:
                                                                             var defaultlist = FileNetCore.Factory.StringList.CreateList();
                                                                             foreach (var v in values)
                                                                                 defaultlist.Add(v);
-                                                                            objectToCreate.Properties[d.Label] = defaultlist;
+                                                                            objectToCreate.Properties[ruleField.Label] = defaultlist;
                                                                             break;
                                                                     }
                                                                 }
@@ -956,31 +956,31 @@ namespace DrareNo.FileNet
                                                                         case FileNetConstants.TypeID.OBJECT:
                                                                             break;
                                                                         case FileNetConstants.TypeID.LONG:
-                                                                            objectToCreate.Properties[d.Label] = Convert.ToInt32(value);
+                                                                            objectToCreate.Properties[ruleField.Label] = Convert.ToInt32(value);
                                                                             break;
                                                                         case FileNetConstants.TypeID.DATE:
-                                                                            objectToCreate.Properties[d.Label] = Tools.CreateDateTime(value);
+                                                                            objectToCreate.Properties[ruleField.Label] = Tools.CreateDateTime(value);
                                                                             break;
                                                                         case FileNetConstants.TypeID.DOUBLE:
                                                                             // Values are parsed with NumberStyles.Currency, so
                                                                             // currency symbols and thousands separators are
                                                                             // accepted.
-                                                                            objectToCreate.Properties[d.Label] =
+                                                                            objectToCreate.Properties[ruleField.Label] =
                                                                                 Tools.CreateDouble(value, NumberStyles.Currency);
                                                                             break;
                                                                         case FileNetConstants.TypeID.BOOLEAN:
-                                                                            objectToCreate.Properties[d.Label] = Tools.CreateLogical(value);
+                                                                            objectToCreate.Properties[ruleField.Label] = Tools.CreateLogical(value);
                                                                             break;
                                                                         case FileNetConstants.TypeID.GUID:
-                                                                            objectToCreate.Properties[d.Label] =
+                                                                            objectToCreate.Properties[ruleField.Label] =
                                                                                 new FileNetUtil.Id(Tools.CreateGuid(value));
                                                                             break;
                                                                         case FileNetConstants.TypeID.BINARY:
                                                                         case FileNetConstants.TypeID.STRING:
-                                                                            objectToCreate.Properties[d.Label] = value;
+                                                                            objectToCreate.Properties[ruleField.Label] = value;
                                                                             break;
                                                                         default:
-                                                                            objectToCreate.Properties[d.Label] = value;
+                                                                            objectToCreate.Properties[ruleField.Label] = value;
                                                                             break;
                                                                     }
                                                                 // Stops at the first rule field that matches this
