@@ -196,9 +196,9 @@ namespace DrareNo.FTP
                 //Self signed certificate
                 if (chain != null)
                 {
-                    foreach (X509ChainStatus t in chain.ChainStatus)
+                    foreach (X509ChainStatus chainStatus in chain.ChainStatus)
                     {
-                        if ((certificate.Subject == certificate.Issuer && t.Status == X509ChainStatusFlags.UntrustedRoot) || (t.Status == X509ChainStatusFlags.NoError))
+                        if ((certificate.Subject == certificate.Issuer && chainStatus.Status == X509ChainStatusFlags.UntrustedRoot) || (chainStatus.Status == X509ChainStatusFlags.NoError))
                             continue;
 
                         return false;
@@ -388,12 +388,12 @@ namespace DrareNo.FTP
                 if (!string.IsNullOrEmpty(hostKeyFingerprint))
                 {
                     _hostKeyFingerprint = new byte[16];
-                    string[] arr = hostKeyFingerprint.Split(':');
-                    if (arr.Length == 16)
+                    string[] fingerprintParts = hostKeyFingerprint.Split(':');
+                    if (fingerprintParts.Length == 16)
                     {
                         for (int i = 0; i < 16; i++)
                         {
-                            _hostKeyFingerprint[i] = Convert.ToByte(arr[i], 16);
+                            _hostKeyFingerprint[i] = Convert.ToByte(fingerprintParts[i], 16);
                         }
                     }
                 }
@@ -417,17 +417,17 @@ namespace DrareNo.FTP
             {
                 if (_hostKeyFingerprint != null)
                 {
-                    bool eq = true;
-                    byte[] a = e.FingerPrint;
+                    bool fingerprintMatches = true;
+                    byte[] receivedFingerprint = e.FingerPrint;
                     for (int i = 0; i < 16; i++)
                     {
-                        if (a[i] != _hostKeyFingerprint[i])
+                        if (receivedFingerprint[i] != _hostKeyFingerprint[i])
                         {
-                            eq = false;
+                            fingerprintMatches = false;
                             break;
                         }
                     }
-                    e.CanTrust = eq;
+                    e.CanTrust = fingerprintMatches;
                 }
             }
         }
@@ -474,9 +474,9 @@ namespace DrareNo.FTP
         {
             try
             {
-                PrivateKey k = certificate.ExportPrivateKey();
+                PrivateKey privateKey = certificate.ExportPrivateKey();
 
-                if (string.IsNullOrEmpty(k.GetRsaPem()))
+                if (string.IsNullOrEmpty(privateKey.GetRsaPem()))
                 {
                     throw new ICException(ErrorCode.InternalError, "Internal error", "Unable to get private key from certificate");
                 }
@@ -487,7 +487,7 @@ namespace DrareNo.FTP
                     using (MemoryStream memoryStream = new MemoryStream())
                     {
                         StreamWriter sw = new StreamWriter(memoryStream);
-                        sw.Write(k.GetRsaPem());
+                        sw.Write(privateKey.GetRsaPem());
                         sw.Flush();
                         memoryStream.Position = 0;
                         keyFile = new PrivateKeyFile(memoryStream);
@@ -719,9 +719,9 @@ namespace DrareNo.FTP
                 const string patternLinux = @"^(?<dir>[\-ld])(?<permission>[\-rwx]{9})\s+(?<filecode>\d+)\s+(?<owner>\w+)\s+(?<group>\w+)\s+(?<size>\d+)\s+(?<month>\w{3})\s+(?<day>\d{1,2})\s+(?<timeyear>[\d:]{4,5})\s+(?<filename>(.*))$";
                 Regex regex = new Regex(patternLinux);
 
-                foreach (string line1 in fileList)
+                foreach (string listingLine in fileList)
                 {
-                    Match match = regex.Match(line1);
+                    Match match = regex.Match(listingLine);
                     string directory = match.Groups["dir"].ToString();
                     string fileName = match.Groups["filename"].ToString();
                     if (directory == "d")

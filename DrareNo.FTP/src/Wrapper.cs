@@ -465,9 +465,9 @@ namespace DrareNo.FTP
 
             // Rules run in order. A folder rule moves CurrentNode, so later folder and document
             // rules are created inside it.
-            foreach (var r in ruleSet.Rules)
+            foreach (var ruleBase in ruleSet.Rules)
             {
-                var rule = (Config.Rule) r;
+                var rule = (Config.Rule) ruleBase;
 
                 if (rule.ObjectType.Equals("folder", StringComparison.InvariantCultureIgnoreCase))
                 {
