@@ -387,20 +387,20 @@ namespace DrareNo.FTP
             System.Security.Cryptography.X509Certificates.X509Store store = new System.Security.Cryptography.X509Certificates.X509Store("MY", System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser);
 
             store.Open(System.Security.Cryptography.X509Certificates.OpenFlags.OpenExistingOnly);
-            System.Security.Cryptography.X509Certificates.X509Certificate2Collection fcollection = (System.Security.Cryptography.X509Certificates.X509Certificate2Collection)store.Certificates;
+            System.Security.Cryptography.X509Certificates.X509Certificate2Collection storeCertificates = store.Certificates;
             // Keeps only certificates valid at the current time. The false argument skips chain
             // validation.
-            System.Security.Cryptography.X509Certificates.X509Certificate2Collection fcollection1 = (System.Security.Cryptography.X509Certificates.X509Certificate2Collection)fcollection.Find(System.Security.Cryptography.X509Certificates.X509FindType.FindByTimeValid, DateTime.Now, false);
+            System.Security.Cryptography.X509Certificates.X509Certificate2Collection validCertificates = storeCertificates.Find(System.Security.Cryptography.X509Certificates.X509FindType.FindByTimeValid, DateTime.Now, false);
             // Narrows the list to certificates whose extended key usage includes client
             // authentication, as needed for logging in with a certificate.
-            System.Security.Cryptography.X509Certificates.X509Certificate2Collection fcollection2 = (System.Security.Cryptography.X509Certificates.X509Certificate2Collection)fcollection1.Find(System.Security.Cryptography.X509Certificates.X509FindType.FindByApplicationPolicy, "1.3.6.1.5.5.7.3.2", false);
+            System.Security.Cryptography.X509Certificates.X509Certificate2Collection clientCertificates = validCertificates.Find(System.Security.Cryptography.X509Certificates.X509FindType.FindByApplicationPolicy, "1.3.6.1.5.5.7.3.2", false);
 
-            System.Security.Cryptography.X509Certificates.X509Certificate2Collection scollection = System.Security.Cryptography.X509Certificates.X509Certificate2UI.SelectFromCollection(
-                                                                                                        fcollection2,
+            System.Security.Cryptography.X509Certificates.X509Certificate2Collection selectedCertificates = System.Security.Cryptography.X509Certificates.X509Certificate2UI.SelectFromCollection(
+                                                                                                        clientCertificates,
                                                                                                         "Certificate Select",
                                                                                                         "Select a certificate from the following list",
                                                                                                  System.Security.Cryptography.X509Certificates.X509SelectionFlag.SingleSelection);
-            foreach (System.Security.Cryptography.X509Certificates.X509Certificate2 x509 in scollection) {
+            foreach (System.Security.Cryptography.X509Certificates.X509Certificate2 x509 in selectedCertificates) {
                 try {
                     // This key format is what Init parses back by splitting on '@'. The subject,
                     // minus its first three characters (for example "CN="), becomes the displayed
