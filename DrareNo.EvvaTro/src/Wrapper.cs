@@ -166,7 +166,7 @@ namespace DrareNo.EvvaTro
         {
             // StreamWriter replaces any para.dat already in the folder.
             var path = Path.Combine(GetPath(batch), "para.dat");
-            var evt = batch ? _btcType : _docType;
+            var type = batch ? _btcType : _docType;
 
             using (var writer = new StreamWriter(path))
             {
@@ -175,9 +175,9 @@ namespace DrareNo.EvvaTro
                     // Only fields prefixed by the current batch or document type are written,
                     // without the prefix. With type "Invoice", "Invoice.Number" becomes
                     // <Number>...</Number>, while "Invoice.Type" is skipped.
-                    if (key.StartsWith(String.Format(@"{0}.", evt)))
+                    if (key.StartsWith(String.Format(@"{0}.", type)))
                     {
-                        var label = key.Substring(evt.Length + 1);
+                        var label = key.Substring(type.Length + 1);
                         var value = fields[key];
 
                         if (!label.Equals("type", StringComparison.InvariantCultureIgnoreCase))
