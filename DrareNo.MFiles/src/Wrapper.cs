@@ -339,11 +339,9 @@ namespace DrareNo.MFiles
                         // Every other property is just converted and added.
                         if (mfPropertyDef.ID == iNamePropertyDef)
                         {
-                            PropertyDef iPropertyDef = mfPropertyDef;
                             // Compute the object specific value for the input value
                             object sNewValue = GetObjectValue(cachedIndexFields, mfPropertyDef.DataType,
                                                                      field.Label, sValue);
-                            object sValue1 = sNewValue;
 
                             // Search for object with same name and object type
                             SearchConditions conditions = new SearchConditions();
@@ -357,15 +355,15 @@ namespace DrareNo.MFiles
 
                             condition = new SearchCondition();
                             condition.ConditionType = MFConditionType.MFConditionTypeEqual;
-                            condition.Expression.DataPropertyValuePropertyDef = iPropertyDef.ID;
+                            condition.Expression.DataPropertyValuePropertyDef = mfPropertyDef.ID;
                             SearchCondition scPropertyValue = condition;
-                            if (sValue1 != null )
+                            if (sNewValue != null )
                             {
-                                scPropertyValue.TypedValue.SetValue(iPropertyDef.DataType, sValue1);
+                                scPropertyValue.TypedValue.SetValue(mfPropertyDef.DataType, sNewValue);
                             }
                             else
                             {
-                                scPropertyValue.TypedValue.SetValueToNULL(iPropertyDef.DataType);
+                                scPropertyValue.TypedValue.SetValueToNULL(mfPropertyDef.DataType);
                             }
                             conditions.Add(1, scPropertyValue);
 
@@ -421,15 +419,15 @@ namespace DrareNo.MFiles
 
                                             condition = new SearchCondition();
                                             condition.ConditionType = MFConditionType.MFConditionTypeEqual;
-                                            condition.Expression.DataPropertyValuePropertyDef = iPropertyDef.ID;
+                                            condition.Expression.DataPropertyValuePropertyDef = mfPropertyDef.ID;
                                             scPropertyValue = condition;
                                             if (sNewValue != null)
                                             {
-                                                scPropertyValue.TypedValue.SetValue(iPropertyDef.DataType, sNewValue);
+                                                scPropertyValue.TypedValue.SetValue(mfPropertyDef.DataType, sNewValue);
                                             }
                                             else
                                             {
-                                                scPropertyValue.TypedValue.SetValueToNULL(iPropertyDef.DataType);
+                                                scPropertyValue.TypedValue.SetValueToNULL(mfPropertyDef.DataType);
                                             }
                                             conditions.Add(1, scPropertyValue);
 
