@@ -139,7 +139,7 @@ namespace DrareNo.SAP
 						continue; // Skip
 					}
 					string docType = key.Substring(0, pos);
-					if (((Base.Config)Config).Types.FirstOrDefault(t => t.Name == docType) == null)
+					if (Config.Types.FirstOrDefault(t => t.Name == docType) == null)
 					{
 						continue; // Skip
 					}
@@ -165,7 +165,7 @@ namespace DrareNo.SAP
 							continue; // Skip
 						}
 						string docType = key.Substring(0, pos);
-						if (((Base.Config)Config).Types.FirstOrDefault(t => t.Name == docType) == null)
+						if (Config.Types.FirstOrDefault(t => t.Name == docType) == null)
 						{
 							continue; // Skip
 						}

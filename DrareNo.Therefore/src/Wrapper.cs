@@ -2092,7 +2092,7 @@ namespace DrareNo.Therefore
             // The client's connection settings are swapped only for interactive runs that use the
             // registry. The three registry methods share this guard, so backup, update and restore
             // always pair up.
-            if (this._usingRegistry && ((Base.Config)Config).IsInteractive)
+            if (this._usingRegistry && Config.IsInteractive)
             { 
                 this._regTenantCu = null;
                 this._regDcomEnabledCu = -1;
@@ -2147,7 +2147,7 @@ namespace DrareNo.Therefore
         /// update connection settings
         private void UpdateRegistrySettings()
         {
-            if (this._usingRegistry && ((Base.Config)Config).IsInteractive)
+            if (this._usingRegistry && Config.IsInteractive)
             {
                 try
                 {
@@ -2236,7 +2236,7 @@ namespace DrareNo.Therefore
         {
             // A user value is put back only when the key still holds what UpdateRegistrySettings
             // wrote. If the value was changed in the meantime, that change is left as it is.
-            if (this._usingRegistry && ((Base.Config)Config).IsInteractive)
+            if (this._usingRegistry && Config.IsInteractive)
             {
                 RegistryKey userKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Therefore\\Client");
                 // ReSharper disable once PossibleNullReferenceException

@@ -758,10 +758,10 @@ namespace DrareNo.ToolBox {
 
 			// Build output
 			var output = new Output ();
-			if (!String.IsNullOrEmpty (((DrareNo.Base.Config)Config).BaseDirectory)) {
-				((DrareNo.Api.Core)output).SetParameter ("baseDirectory", ((DrareNo.Base.Config)Config).BaseDirectory);
+			if (!String.IsNullOrEmpty (Config.BaseDirectory)) {
+				output.SetParameter ("baseDirectory", Config.BaseDirectory);
 			}
-			((DrareNo.Api.Core)output).Load (dll);
+			output.Load (dll);
 			output.Initialize (path, "", "");
 		
 			// Save to cache
