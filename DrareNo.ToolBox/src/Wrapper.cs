@@ -187,8 +187,6 @@ namespace DrareNo.ToolBox {
 			// Disconnect before (in case we were not!)
 			Disconnect ();
 			
-			bool connected;
-
 			// Try to connect to local or mounted drive (and fallback to network)
 			try {
 				// UNC?
@@ -199,7 +197,7 @@ namespace DrareNo.ToolBox {
 						using (new NetworkConnection (_server, _username, _password)) {
 							// Check
 							if (Directory.Exists (_server)) {
-								return connected = Connected = Logged = true;
+								return Connected = Logged = true;
 							}
 							throw new ICException (ErrorCode.IO_INVALID_URL, "Invalid URL", "Directory doesn't exist");
 						}
@@ -208,28 +206,28 @@ namespace DrareNo.ToolBox {
 					// Default credentials
 					using (new NetworkConnection (_server, CredentialCache.DefaultCredentials)) {
 						if (Directory.Exists (_server)) {
-							return connected = Connected = Logged = true;
+							return Connected = Logged = true;
 						}
 					}
 
 					// Default network credentials
 					using (new NetworkConnection (_server, CredentialCache.DefaultNetworkCredentials)) {
 						if (Directory.Exists(_server)) {
-							return connected = Connected = Logged = true;
+							return Connected = Logged = true;
 						}
 						throw new ICException (ErrorCode.IO_INVALID_URL, "Invalid URL", "Directory doesn't exist");
 					}
 				}
 				// Local
 				if (Directory.Exists (_server)) {
-					return connected = Connected = Logged = true;
+					return Connected = Logged = true;
 				}
 
 				throw new ICException (ErrorCode.IO_INVALID_URL, "Invalid URL", "Directory doesn't exist");
 			}
 			catch (UriFormatException) {
 				if (Directory.Exists (_server)) {
-					return connected = Connected = Logged = true;
+					return Connected = Logged = true;
 				}
 				throw;
 			}
