@@ -1194,8 +1194,8 @@ namespace DrareNo.Therefore
             if (!base.Prepare()) return indexFields;
             // The label may be a list id "objectType/fieldNo". Only the part after the first '/'
             // is used as the field number.
-            int i = label.IndexOf('/');
-            if (i > -1) label = label.Substring(i + 1);
+            int slashIndex = label.IndexOf('/');
+            if (slashIndex > -1) label = label.Substring(slashIndex + 1);
             int theFieldId = Convert.ToInt32(label);
             int theCatId, theCaseDefId;
             if(TryGetTheCategoryId(objectType, out theCatId) || TryGetTheCaseDefCategoryId(objectType, out theCatId, out theCaseDefId))
