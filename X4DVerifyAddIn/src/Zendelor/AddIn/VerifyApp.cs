@@ -165,7 +165,7 @@ namespace Zendelor.AddIn
             string sCulture;
             int k;
             DNode dColumns, dCol;
-            string[] i;
+            string[] row;
 			
 			
             // Row 0 holds the language codes. Each later row holds the column key, one caption per
@@ -191,13 +191,13 @@ namespace Zendelor.AddIn
             if ((Operators.CompareString(sCulture, "EN", false) == 0) && (this.Component.LanguageID == 0x40A)) 
                 sCulture = LCIDMap[0xC0A] ;
 
-            i = ValueTable[0];
+            row = ValueTable[0];
 
             // The last header entry sits in the width column and is not a language code, so it is
             // excluded from the search.
-            for (k = 1; k <= (i.Length - 2); k++)
+            for (k = 1; k <= (row.Length - 2); k++)
             {
-                if ((Operators.CompareString(i[k], sCulture, false)) == 0)
+                if ((Operators.CompareString(row[k], sCulture, false)) == 0)
                 {
                     DisplayIndex = k;
                     break;
@@ -209,13 +209,13 @@ namespace Zendelor.AddIn
             for (k = 1; k <= (ValueTable.GetLength(0) - 1); k++)
             {
                 dCol = dColumns.CreateChild("COLUMN");
-                i = ValueTable[k];
-                dCol.Attribute["Name"] = i[0];
-                dCol.Attribute["Display_Name"] = i[DisplayIndex];
+                row = ValueTable[k];
+                dCol.Attribute["Name"] = row[0];
+                dCol.Attribute["Display_Name"] = row[DisplayIndex];
                 // The width is taken from the last element of the row, e.g. 140 for BatchId.
-                dCol.SetValueInt(Conversions.ToInteger(i[(i.GetLength(0) - 1)]));
+                dCol.SetValueInt(Conversions.ToInteger(row[(row.GetLength(0) - 1)]));
                 // Only the BatchId column is marked as the sort column.
-                if (Operators.CompareString(i[0], "BatchId", false) == 0)
+                if (Operators.CompareString(row[0], "BatchId", false) == 0)
                     dCol.Attribute["Sort"] = "1";
             }
         }
