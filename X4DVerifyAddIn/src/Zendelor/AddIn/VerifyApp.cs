@@ -160,7 +160,6 @@ namespace Zendelor.AddIn
             // column.
             int DisplayIndex = 2;
             string[][] ValueTable;
-            System.Globalization.CultureInfo aCulture;
             Dictionary <int, string> LCIDMap;
             string sCulture;
             int k;
@@ -173,9 +172,8 @@ namespace Zendelor.AddIn
             // header row.
             ValueTable = new string[][]{new string[] {"Name", "DE", "EN", "FR", "NL", "IT", "ES", "PT", "HU", Conversions.ToString(0)}, new string[] {"BatchId", "Stapel", "Batch", "Lot", "Batch", "Batch", "Lote", "Lote", "Köteg", Conversions.ToString(140)}, new string[] {"BirthDate", "Scandatum", "Scan date", "Date numérisation", "Scan datum", "Data di acquisizione", "Fecha de exploración", "Data de digitalização", "Beolvasás dátuma", Conversions.ToString(140)}, new string[] {"LastCheck", "Letzt Überprüfung", "Last check", "Dernière vérification", "Laatste controle", "Ultima verifica", "Última comprobación", "Last check", "Legutóbbi ellenőrzés", Conversions.ToString(140)}};
             LCIDMap = new Dictionary <int, string>();
-            foreach (System.Globalization.CultureInfo aCulture_loopVariable in System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.SpecificCultures))
+            foreach (System.Globalization.CultureInfo aCulture in System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.SpecificCultures))
             {
-                aCulture = aCulture_loopVariable;
                 // Several specific cultures can share one LCID; only the first one is kept.
                 if (!LCIDMap.ContainsKey(aCulture.LCID))
                     LCIDMap.Add(aCulture.LCID, aCulture.TwoLetterISOLanguageName.ToUpper());
