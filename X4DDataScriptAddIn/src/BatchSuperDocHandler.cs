@@ -12,7 +12,7 @@ namespace Zendelor.AddIn
     /// </summary>
     public override void OnJobEnter()
     {
-      string s;
+      string propertyValue;
 
       XGlobals.SPAP = IRIS.X4D.SPAP.Context_AccPay.GetInstance(this.App, this.ObjectFactory);
       XGlobals.App = this.App;
@@ -22,60 +22,60 @@ namespace Zendelor.AddIn
       XGlobals.SPAP.SPAP_DefaultFieldMapping = 1; // Y-Variante
 
       // Read Entry from SuperDoc
-      s = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "UseMasterData");
+      propertyValue = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "UseMasterData");
       // Only an exact "N" turns on databaseless mode; an empty or missing property keeps master
       // data in use.
-      XGlobals.SPAP.SetConfigValueBoolean("Context:Databaseless", (StrComp(s, "N", CompareMethod.Binary) == 0));
-      s = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "TaxAmount3");
+      XGlobals.SPAP.SetConfigValueBoolean("Context:Databaseless", (StrComp(propertyValue, "N", CompareMethod.Binary) == 0));
+      propertyValue = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "TaxAmount3");
       // NetAmount3 is enabled only on an exact "Y"; any other value, including empty, disables it.
-      if (StrComp(s, "Y", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_NetAmount3", true);
+      if (StrComp(propertyValue, "Y", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_NetAmount3", true);
       else XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_NetAmount3", false);
       // The ValueOfGoods property alone drives ValueOfGoods, Discount and the three ExtraCharges
       // fields; only "N" disables all five.
-      s = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "ValueOfGoods");
-      if (StrComp(s, "N", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_ValueOfGoods", false);
+      propertyValue = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "ValueOfGoods");
+      if (StrComp(propertyValue, "N", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_ValueOfGoods", false);
       else XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_ValueOfGoods", true);
-      if (StrComp(s, "N", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_Discount", false);
+      if (StrComp(propertyValue, "N", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_Discount", false);
       else XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_Discount", true);
-      if (StrComp(s, "N", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_ExtraCharges1", false);
+      if (StrComp(propertyValue, "N", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_ExtraCharges1", false);
       else XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_ExtraCharges1", true);
-      if (StrComp(s, "N", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_ExtraCharges2", false);
+      if (StrComp(propertyValue, "N", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_ExtraCharges2", false);
       else XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_ExtraCharges2", true);
-      if (StrComp(s, "N", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_ExtraCharges3", false);
+      if (StrComp(propertyValue, "N", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_ExtraCharges3", false);
       else XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_ExtraCharges3", true);
 
-      s = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "DocumentType");
-      if (StrComp(s, "N", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_DocumentType", false);
+      propertyValue = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "DocumentType");
+      if (StrComp(propertyValue, "N", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_DocumentType", false);
       else XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_DocumentType", true);
 
-      s = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "OrderNumberKeywordSearch");
+      propertyValue = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "OrderNumberKeywordSearch");
       // "Y" selects search mode 0 and anything else mode 1, so an unset property gives mode 1.
-      if (StrComp(s, "Y", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueInteger("Context:OrderNumberSearchMode", 0);
+      if (StrComp(propertyValue, "Y", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueInteger("Context:OrderNumberSearchMode", 0);
       else XGlobals.SPAP.SetConfigValueInteger("Context:OrderNumberSearchMode", 1);
 
-      s = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "AutoValidateInvoiceNumber");
+      propertyValue = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "AutoValidateInvoiceNumber");
       // The setting is inverted: "Y" sets clearing to false, and an unset property leaves clearing
       // on.
-      if (StrComp(s, "Y", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("InvoiceNumber_activated_clearing", false);
+      if (StrComp(propertyValue, "Y", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("InvoiceNumber_activated_clearing", false);
       else XGlobals.SPAP.SetConfigValueBoolean("InvoiceNumber_activated_clearing", true);
-      s = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "AutoValidateDocumentType");
+      propertyValue = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "AutoValidateDocumentType");
       // Also inverted: "Y" sets the flag to false, and anything else sets it to true.
-      if (StrComp(s, "Y", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Approve_DocType_IfNoOrderReference", false);
+      if (StrComp(propertyValue, "Y", CompareMethod.Binary) == 0) XGlobals.SPAP.SetConfigValueBoolean("Approve_DocType_IfNoOrderReference", false);
       else XGlobals.SPAP.SetConfigValueBoolean("Approve_DocType_IfNoOrderReference", true);
-      s = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "CreditorAcceptLeadingZeros");
-      XGlobals.SPAP.SetConfigValueBoolean("Creditor_Accept_Leading_Zeros", (StrComp(s, "Y", CompareMethod.Binary) == 0));
-      s = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "Search1");
-      XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_Search1", (StrComp(s, "Y", CompareMethod.Binary) == 0));
-      s = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "Search2");
-      XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_Search2", (StrComp(s, "Y", CompareMethod.Binary) == 0));
+      propertyValue = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "CreditorAcceptLeadingZeros");
+      XGlobals.SPAP.SetConfigValueBoolean("Creditor_Accept_Leading_Zeros", (StrComp(propertyValue, "Y", CompareMethod.Binary) == 0));
+      propertyValue = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "Search1");
+      XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_Search1", (StrComp(propertyValue, "Y", CompareMethod.Binary) == 0));
+      propertyValue = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "Search2");
+      XGlobals.SPAP.SetConfigValueBoolean("Fields:Enable_Search2", (StrComp(propertyValue, "Y", CompareMethod.Binary) == 0));
 
       // Config values must be set before this call; values set afterwards are not covered by its
       // check and allocation.
       XGlobals.SPAP.OnJobEnter_CheckConfigAndAllocate();
 
-      s = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "UserLanguage");
+      propertyValue = GetSuperDocProperty(this.App.CurrentJob.SuperDoc, "UserLanguage");
       // An empty string is passed through when UserLanguage is not set.
-      XGlobals.SPAP.XBooster.SetLanguage(s);
+      XGlobals.SPAP.XBooster.SetLanguage(propertyValue);
 
       // Events are subscribed on every job entry through +=, so each entry adds another
       // subscription to the shared context.
@@ -138,11 +138,11 @@ namespace Zendelor.AddIn
         dgraph = this.ObjectFactory.CreateDGraph();
         bData = (byte[])sdDoc.UserProperty["UnregisteredProperties"];
         dgraph.LoadFromBuffer(bData);
-        foreach (Zendelor.AddIn.LibDGraph2.DNode tmp in dgraph.Root.Children)
+        foreach (Zendelor.AddIn.LibDGraph2.DNode node in dgraph.Root.Children)
         {
           // Non-string nodes are skipped even when their name matches.
-          if (tmp.DataTypeEnum == Zendelor.AddIn.LibDGraph2.EDatatypes.string_)
-            if (StrComp(tmp.Type, PropertyName, CompareMethod.Text) == 0) return tmp.GetValueString();
+          if (node.DataTypeEnum == Zendelor.AddIn.LibDGraph2.EDatatypes.string_)
+            if (StrComp(node.Type, PropertyName, CompareMethod.Text) == 0) return node.GetValueString();
         }
       }
       return string.Empty;
