@@ -41,7 +41,7 @@ namespace ImfForInvoices.BootstrapperApplication
             this.Engine.CloseSplashScreen();
 
             // Find running instances of the main product.
-            System.Diagnostics.Process[] _ieProcess = System.Diagnostics.Process.GetProcessesByName("VelvaNia File");
+            System.Diagnostics.Process[] mainProductProcesses = System.Diagnostics.Process.GetProcessesByName("VelvaNia File");
 
             // The dispatcher is captured on this thread before the model and window exist, because
             // Dispatcher.Run below pumps messages for this thread only.
@@ -62,7 +62,7 @@ namespace ImfForInvoices.BootstrapperApplication
             // then continues.
             try
             {
-                foreach (System.Diagnostics.Process p in _ieProcess)
+                foreach (System.Diagnostics.Process p in mainProductProcesses)
                 {
                     if (p != null)
                     {
