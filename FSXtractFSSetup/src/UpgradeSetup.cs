@@ -60,19 +60,19 @@ namespace FSXtractFSSetup
         }
 
 
-        static private void stopIPSxServices(ServiceController scIps)
+        static private void stopIPSxServices(ServiceController service)
         {
-            if (scIps.Status == ServiceControllerStatus.Running)
+            if (service.Status == ServiceControllerStatus.Running)
             {
-                   scIps.Stop();
+                   service.Stop();
                    // Waits without a timeout, so a service that never stops blocks setup.
-                   scIps.WaitForStatus(ServiceControllerStatus.Stopped);
+                   service.WaitForStatus(ServiceControllerStatus.Stopped);
             }
         }
 
-        static private void startServices(ServiceController scIps)
+        static private void startServices(ServiceController service)
         {
-            scIps.Start();
+            service.Start();
         }
 
         // The folder the setup unpacks into (CommonDocuments is "" on Mono).
