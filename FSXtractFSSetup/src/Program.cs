@@ -38,9 +38,9 @@ namespace FSXtractFSSetup
                 regSubKey.SetValue("X4D", Path.Combine(Documents, FSRootname));
                 regSubKey.Close();
             }
-            catch (Exception ex3)
+            catch (Exception ex)
             {
-                Trace.WriteLine(String.Format("Exception thrown on registry writing. Message = {0}", ex3.Message));
+                Trace.WriteLine(String.Format("Exception thrown on registry writing. Message = {0}", ex.Message));
             }
 
             string RootDir = Documents;
