@@ -164,17 +164,17 @@ namespace Pdf {
         // Start conversion
         for (int i = start; i <= end; i += delta) {
           // Create in temporary file
-          string tmpInput = output.Replace("%d.jpg", i + ".tmp");
+          string tmpOutput = output.Replace("%d.jpg", i + ".tmp");
           // The output pattern must contain "%d.jpg"; without it both names equal the pattern and
           // every page writes the same file.
-          string outputInput = output.Replace("%d.jpg", i + ".jpg");
+          string pageOutput = output.Replace("%d.jpg", i + ".jpg");
           
           // Process the file
-          if (Process(input, password, i - 1, tmpInput, resolution, quality, annotations)) {
+          if (Process(input, password, i - 1, tmpOutput, resolution, quality, annotations)) {
             // Rendering into a .tmp name and then moving it means a .jpg appears only once it is
             // complete, so a watcher never reads a half-written page.
-            if (File.Exists(outputInput)) File.Delete(outputInput);
-            File.Move(tmpInput, outputInput);
+            if (File.Exists(pageOutput)) File.Delete(pageOutput);
+            File.Move(tmpOutput, pageOutput);
           } else throw new Exception("Corrupted PDF");
         }
         // Pages are one-based, so a page count of 0 renders nothing and still returns true.
