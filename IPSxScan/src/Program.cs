@@ -115,7 +115,7 @@ namespace IPSxScan
                     if (method.Equals("scan") || method.Equals("configure")) 
                     {
                         ScanSendContext receivedContext = null;
-                        Dictionary<string, string> scanOpctions = new Dictionary<string, string>();
+                        Dictionary<string, string> scanOptions = new Dictionary<string, string>();
                         // Extended options are collected until a Settings message arrives. A
                         // repeated OptionLabel makes Dictionary.Add throw, which ends up in the
                         // generic error reply.
@@ -124,13 +124,13 @@ namespace IPSxScan
                             receivedContext = ProcessSingleReceivedMessage(namedPipeClient);
                             if (receivedContext.MsgType == MessageScanSendType.ScannerExtendedOption)
                             {
-                                scanOpctions.Add(receivedContext.OptionLabel, receivedContext.OptionValue);
+                                scanOptions.Add(receivedContext.OptionLabel, receivedContext.OptionValue);
 
                             }
                         } while(receivedContext != null && receivedContext.MsgType != MessageScanSendType.Settings);
                         
                         settings.PrinterSettingsSet = true;
-                        settings.PrinterSettingsDictionary = scanOpctions;
+                        settings.PrinterSettingsDictionary = scanOptions;
 
                         if (method.Equals("configure"))
                         {
