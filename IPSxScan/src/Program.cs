@@ -222,7 +222,7 @@ namespace IPSxScan
         /// deserializes it as a ScanSendContext. The pipe must be in Message read mode for
         /// IsMessageComplete to mark message boundaries.
         /// </summary>
-        private static ScanSendContext ProcessSingleReceivedMessage(NamedPipeClientStream namedPipeServer)
+        private static ScanSendContext ProcessSingleReceivedMessage(NamedPipeClientStream namedPipeClient)
         {
             StringBuilder messageBuilder = new StringBuilder();
             string messageChunk = string.Empty;
@@ -233,14 +233,14 @@ namespace IPSxScan
                 // The byte count returned by Read is ignored. Trailing bytes past it stay zero
                 // because the buffer is replaced after each chunk, and TrimEnd('\0') then drops
                 // them.
-                namedPipeServer.Read(messageBuffer, 0, messageBuffer.Length);
+                namedPipeClient.Read(messageBuffer, 0, messageBuffer.Length);
                 messageChunk = Encoding.UTF8.GetString(messageBuffer);
                 messageBuilder.Append(messageChunk.TrimEnd('\0'));
                 // A fresh zeroed buffer keeps a short later chunk from carrying bytes left over
                 // from the previous one.
                 messageBuffer = new byte[messageBuffer.Length];
             }
-            while (!namedPipeServer.IsMessageComplete);
+            while (!namedPipeClient.IsMessageComplete);
 
             return JsonConvert.DeserializeObject<ScanSendContext>(messageBuilder.ToString());
         }
