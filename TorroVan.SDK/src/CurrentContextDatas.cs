@@ -112,10 +112,9 @@ namespace TorroVan.SDK
             // skipped and a null array changes nothing.
             set
             {
-                var l = value;
-                if (l!=null)
+                if (value!=null)
                 {
-                    foreach (var val in l)
+                    foreach (var val in value)
                         AddConnectedApplication(val);
                 }
             }
