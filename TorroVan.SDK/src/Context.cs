@@ -332,15 +332,15 @@ namespace TorroVan.SDK
                     {
                         // The new Context gets a fresh ID from KeyGen rather than the ID of the
                         // process that stored the file.
-                        Context c = new Context();
+                        Context storedContext = new Context();
 
                         // A stored context is loaded only while at least one application is
                         // recorded as connected, so a file left behind after every application has
                         // logged out does not revive a session. When loading fails, _current stays
                         // null and the next read tries again.
-                        if (GetConnectedApp().Any() && c.LoadFromIsolatedStorage())
+                        if (GetConnectedApp().Any() && storedContext.LoadFromIsolatedStorage())
                         {
-                            _current = c;
+                            _current = storedContext;
                         }
                     }
                     return _current;
@@ -459,25 +459,25 @@ namespace TorroVan.SDK
         {
             get
             {
-                string tempString = string.Empty;
-                string tempString2 = string.Empty;
+                string serverUrl = string.Empty;
+                string separator = string.Empty;
 
                 if (string.IsNullOrEmpty(this._urlToBinaryContent))
                 {
-                    tempString = this.Session.Database.Server.Url.ToString();
+                    serverUrl = this.Session.Database.Server.Url.ToString();
 
                     // A slash is added only when the server URL lacks one, so that "idx" is always
                     // separated from the path.
-                    if (!tempString.EndsWith("/"))
+                    if (!serverUrl.EndsWith("/"))
                     {
-                        tempString2 = "/";
+                        separator = "/";
                     }
 
                     const string UrlToBinaryContentwithoutTokenConst = "{%SRV%}idx/{%DBN%}/{%DBL%}/api/url/dcobject/download.dcw?obid={%OID%}";
 
                     this._urlToBinaryContent = UrlToBinaryContentwithoutTokenConst;
 
-                    this._urlToBinaryContent = this._urlToBinaryContent.Replace("{%SRV%}", tempString + tempString2);
+                    this._urlToBinaryContent = this._urlToBinaryContent.Replace("{%SRV%}", serverUrl + separator);
                     this._urlToBinaryContent = this._urlToBinaryContent.Replace("{%DBN%}", this.Session.Database.Name);
                     this._urlToBinaryContent = this._urlToBinaryContent.Replace("{%DBL%}", this.Session.Database.Language.Code);
 
@@ -801,14 +801,14 @@ namespace TorroVan.SDK
         public bool CheckCurrentConnection(string server, string database)
         {
 
-            string urlToken = this.Session.Database.Server.Url.ToString();
+            string serverUrl = this.Session.Database.Server.Url.ToString();
 
             if (this.ServiceFactory != null && this.ServiceFactory.IsConnected)
             {
                 // The server address matches either exactly or with a trailing slash added,
                 // because the stored server URL may end with one. The session is read before the
                 // factory check, so a context without a session throws here.
-                if (urlToken.Equals(server) || urlToken.Equals(server.Insert(server.Length, "/")))
+                if (serverUrl.Equals(server) || serverUrl.Equals(server.Insert(server.Length, "/")))
                 {
                     if (database.Equals(this.Session.Database.Name))
                     {
