@@ -593,7 +593,7 @@ namespace TorroVan.SDK
                 }
                 catch (Exception)
                 {
-                    return 20;
+                    return CONSTS.DEFAULT_PAGE_SIZE;
                 }
             }
         }
