@@ -657,7 +657,7 @@ namespace TorroVan.SDK
         /// Sets the local-config flag for a known server. The file is rewritten even when no server
         /// matches.
         /// </summary>
-        public static void setLocalConfig(bool p, Server server)
+        public static void setLocalConfig(bool localConfig, Server server)
         {
             Configuration73 config = Read();
             if (config == null)
@@ -666,7 +666,7 @@ namespace TorroVan.SDK
             {
                 return s.Name == server.Name && s.Database == server.Database;
             });
-            if (i >= 0) config.servers.Server[i].LocalConfig = p;
+            if (i >= 0) config.servers.Server[i].LocalConfig = localConfig;
             Write(config);
         }
 
@@ -742,10 +742,10 @@ namespace TorroVan.SDK
             // File.CreateText truncates the file before serialization. An exception thrown while
             // serializing can therefore leave the file partly written.
             XmlSerializer xmls = new XmlSerializer(config.GetType());
-            StreamWriter sreader = File.CreateText(configFile);
-            xmls.Serialize(sreader, config);
-            sreader.Flush();
-            sreader.Close();
+            StreamWriter swriter = File.CreateText(configFile);
+            xmls.Serialize(swriter, config);
+            swriter.Flush();
+            swriter.Close();
         }
 
         /// <summary>
