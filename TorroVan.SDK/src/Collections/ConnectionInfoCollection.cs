@@ -316,17 +316,17 @@ namespace TorroVan.SDK.Collections
 				{
 					if ( !File.Exists(result.FileName) )
 					{
-						Stream stream2 = iso.OpenFile(result.Old74FileName);
-						StreamReader reader = new StreamReader(stream2);
-						string readToEnd = reader.ReadToEnd();
+						Stream oldFileStream = iso.OpenFile(result.Old74FileName);
+						StreamReader reader = new StreamReader(oldFileStream);
+						string oldContent = reader.ReadToEnd();
 						// The old content is copied verbatim and is converted by the cleanup pass
 						// below.
 						Directory.CreateDirectory(Path.GetDirectoryName(result.FileName));
-						File.WriteAllText(result.FileName, readToEnd);
+						File.WriteAllText(result.FileName, oldContent);
 						reader.Close();
-						stream2.Close();
+						oldFileStream.Close();
 						reader.Dispose();
-						stream2.Dispose();
+						oldFileStream.Dispose();
 					}
 					// 
 					// Rename old file
@@ -375,17 +375,17 @@ namespace TorroVan.SDK.Collections
 			{
 				IList<ConnectionInfo> listOfConnectionInfo = new List<ConnectionInfo>();
 
-				var stream1 = File.Open(result.FileName, FileMode.Open);
-				var reader = new StreamReader(stream1);
+				var configFileStream = File.Open(result.FileName, FileMode.Open);
+				var reader = new StreamReader(configFileStream);
 				resultstring = reader.ReadToEnd();
 				//
 				// replace <SSO>true</SSO> with <Mode>Spnego</Mode> and
 				//         <SSO>false</SSO> with <Mode>Normal</Mode>
 				resultstring = resultstring.Replace("<SSO>true</SSO>", "<Mode>Spnego</Mode>").Replace("<SSO>false</SSO>", "<Mode>Normal</Mode>");
 				reader.Close();
-				stream1.Close();
+				configFileStream.Close();
 				reader.Dispose();
-				stream1.Dispose();
+				configFileStream.Dispose();
 
 				// deserialization
 				listOfConnectionInfo = SerializationHelper.DeserializeStringToObject<List<ConnectionInfo>>(resultstring);
@@ -397,7 +397,7 @@ namespace TorroVan.SDK.Collections
 				}
 				else if ( listOfConnectionInfo.Count > 0 )
 				{
-					IList<ConnectionInfo> coll02 = new List<ConnectionInfo>();
+					IList<ConnectionInfo> cleanedConnections = new List<ConnectionInfo>();
 
 					foreach ( ConnectionInfo connex in listOfConnectionInfo )
 					{
@@ -410,16 +410,16 @@ namespace TorroVan.SDK.Collections
 								&& Uri.IsWellFormedUriString(server, UriKind.Absolute) && !string.IsNullOrEmpty(connex.DatabaseName) )
 							{
 								connex.ServerUrl = new Uri(server).ToString();
-								coll02.Add(connex);
+								cleanedConnections.Add(connex);
 							}
 						}
 						else if ( Uri.IsWellFormedUriString(connex.ServerUrl, UriKind.Absolute) && !string.IsNullOrEmpty(connex.DatabaseName) )
 						{
 							connex.ServerUrl = new Uri(connex.ServerUrl).ToString();
-							coll02.Add(connex);
+							cleanedConnections.Add(connex);
 						}
 					}
-					result._Values = coll02;
+					result._Values = cleanedConnections;
 					// The cleaned list is written back before it is read again below, so the file
 					// on disk always matches what is returned.
 					result.Save();
