@@ -20,7 +20,7 @@ namespace TorroVan.SDK.Tools
         /// </summary>
         MDCObjectPosition position;
         MDCObjectBaseProperties baseProperties = null;
-        MBinaryContentCreateData binaryContentCreateDate = null;
+        MBinaryContentCreateData binaryContentCreateData = null;
         MDCObjectSecurityData securityData = null;
         MIndexCard indexCard = null;
         MDCObjectRetentionData retentionData = null;
@@ -484,9 +484,9 @@ namespace TorroVan.SDK.Tools
                 versionCreateData.Language = versionLanguage;
             }
 
-            if (binaryContentCreateDate != null)
+            if (binaryContentCreateData != null)
             {
-                versionCreateData.Data = binaryContentCreateDate;
+                versionCreateData.Data = binaryContentCreateData;
             }
 
             if (versionBase != null)
@@ -508,9 +508,9 @@ namespace TorroVan.SDK.Tools
             versionUpdateData.WorkInProgress = versionInProgress;
             // Update requests carry only barcode, progress and content. Original flag, type,
             // language and base version are not sent here.
-            if (binaryContentCreateDate != null)
+            if (binaryContentCreateData != null)
             {
-                versionUpdateData.Data = binaryContentCreateDate;
+                versionUpdateData.Data = binaryContentCreateData;
             }
 
             return versionUpdateData;
@@ -523,7 +523,7 @@ namespace TorroVan.SDK.Tools
         public MDCObjectCreateData buildCreateData()
         {
             MDCObjectCreateData dcUpdateData = new MDCObjectCreateData();
-            if (binaryContentCreateDate != null)
+            if (binaryContentCreateData != null)
             {
                 // A version is sent with a create request only when content was supplied.
                 dcUpdateData.BinaryContent = buildVersionCreateData();
@@ -604,12 +604,12 @@ namespace TorroVan.SDK.Tools
         {
             // A null code gives a null MCode, so optional references such as role group or user
             // stay unset.
-            MCode retorno = null;
+            MCode result = null;
             if (code != null)
             {
-                retorno = new MCode(code);
+                result = new MCode(code);
             }
-            return retorno;
+            return result;
         }
 
         /// <summary>
@@ -672,11 +672,11 @@ namespace TorroVan.SDK.Tools
 
         private MBinaryContentCreateData getBinaryContentCreateData()
         {
-            if (binaryContentCreateDate == null)
+            if (binaryContentCreateData == null)
             {
-                binaryContentCreateDate = new MBinaryContentCreateData();
+                binaryContentCreateData = new MBinaryContentCreateData();
             }
-            return binaryContentCreateDate;
+            return binaryContentCreateData;
         }
 
         private MDCObjectSecurityData getSecurityData()
