@@ -94,7 +94,7 @@ namespace TorroVan.SDK.Tools
             // Both the native key and the 32-bit Wow6432Node view are opened, so the setting is
             // found whichever registry view the install wrote to.
             RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\TorroVan", false);
-            RegistryKey key2 = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\TorroVan", false);
+            RegistryKey wow6432Key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\TorroVan", false);
             object value = null;
             if (key != null)
             {
@@ -102,9 +102,9 @@ namespace TorroVan.SDK.Tools
             }
             // The native key wins whenever it holds a Mode value. The 32-bit view is read only
             // when the native key has none.
-            if (value == null && key2 != null)
+            if (value == null && wow6432Key != null)
             {
-                value = key2.GetValue("Mode");
+                value = wow6432Key.GetValue("Mode");
             }
             ServerMode mode = ServerMode.TORROVAN;
             // Parsing ignores case, so "pulse" gives PULSE. A numeric string such as "1" also
