@@ -116,13 +116,9 @@ namespace TorroVan.SDK
                     return string.Empty;
                 }
 
-                string DecryptString;
-
                 try
                 {
-                    DecryptString = EncryptionHelper.DecryptStringUsingECB(_password,KeyGen.GetEncriptionKeyValue(), true);
-
-                    return DecryptString;
+                    return EncryptionHelper.DecryptStringUsingECB(_password,KeyGen.GetEncriptionKeyValue(), true);
                 }
                 catch (FormatException ex)
                 {
