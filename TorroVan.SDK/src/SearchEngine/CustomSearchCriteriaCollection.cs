@@ -93,17 +93,17 @@ namespace TorroVan.SDK.SearchEngine
             // The result is a flat list, so whatever reads it decides how the object-type filter
             // and the field filters combine.
             List<MDCObjectSearchFilterBase> result = new List<MDCObjectSearchFilterBase>();
-            MDCObjectSearchFilterOnField filter1 = new MDCObjectSearchFilterOnField();
-            // filter1 gets no Operator of its own here, unlike the matching filter in
+            MDCObjectSearchFilterOnField typeCodeFilter = new MDCObjectSearchFilterOnField();
+            // typeCodeFilter gets no Operator of its own here, unlike the matching filter in
             // ToSearchFilterGroup, which sets OPERATOR_EQUALS.
-            filter1.Field = ReservedObjects.RESERVED_OBJECTTYPE_FIELD_CODE;
+            typeCodeFilter.Field = ReservedObjects.RESERVED_OBJECTTYPE_FIELD_CODE;
             // Values is used here before any null check, while the loop below guards it; a null
             // IndexModelName is added as is.
-            filter1.Values.Add(this.IndexModelName);
+            typeCodeFilter.Values.Add(this.IndexModelName);
 
             MDCObjectSearchFilterOnObjectType filterOuter = new MDCObjectSearchFilterOnObjectType();
 
-            filterOuter.Filters.Add(filter1);
+            filterOuter.Filters.Add(typeCodeFilter);
             result.Add(filterOuter);
 
             foreach (CustomSearchCriteria sc in this)
