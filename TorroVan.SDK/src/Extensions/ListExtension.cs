@@ -72,11 +72,11 @@ namespace TorroVan.SDK.Extensions
 
 				foreach (MDCObjectSearchFilterBase filter in parentSfg.Filters) olo.Filters.Add(filter);
 
-				MDCObjectSearchFilterOnLinkedObject olo2 = GetParentCriterias(cscc.IndexModelName, Criterias);
+				MDCObjectSearchFilterOnLinkedObject grandparentCriterias = GetParentCriterias(cscc.IndexModelName, Criterias);
 
 				// The grandparent link is also inserted at position 1, so the parent group needs
 				// at least one filter.
-				if (olo2 != null) olo.Filters.Insert(1, olo2);
+				if (grandparentCriterias != null) olo.Filters.Insert(1, grandparentCriterias);
 				
 			}
 
