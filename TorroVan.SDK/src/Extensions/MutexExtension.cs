@@ -15,16 +15,16 @@ namespace TorroVan.SDK.Extensions
 
 		public static bool CustomOwnMutex(this Thread t, Mutex m)
 		{
-			int value = -1;
+			int ownerThreadId = -1;
 			lock (mutexOwnersLock)
 			{
-				if (!mutexOwners.TryGetValue(m, out value))
+				if (!mutexOwners.TryGetValue(m, out ownerThreadId))
 				{
 					return false;
 				}
 			}
 
-			return value == t.ManagedThreadId;
+			return ownerThreadId == t.ManagedThreadId;
 		}
 
 		/// <summary>
