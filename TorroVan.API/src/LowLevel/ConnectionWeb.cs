@@ -889,15 +889,15 @@ namespace TorroVan.LowLevel
         /// <param name="outputStream">The request stream</param>
         private void SendMultipartFormData(string boundary, PostMultiPartItem[] multiParts, Stream outputStream)
         {
-            // Despite its name, this flag becomes true after the first part and adds a separator
-            // before each later part.
-            bool first = false;
+            // This flag becomes true after the first part and adds a separator before each later
+            // part.
+            bool partWritten = false;
             foreach (PostMultiPartItem multipart in multiParts) {
                 multipart.Boundary = boundary;
-                if (first) {
+                if (partWritten) {
                     outputStream.Write(this.Encoding.GetBytes("\r\n"), 0, this.Encoding.GetByteCount("\r\n"));
                 }
-                first = true;
+                partWritten = true;
                 string multipartHeader = multipart.SerializeHeaders();
                 outputStream.Write(this.Encoding.GetBytes(multipartHeader), 0, this.Encoding.GetByteCount(multipartHeader));
                 this.CopyStreamToStream(multipart.Content, outputStream);
@@ -985,8 +985,8 @@ namespace TorroVan.LowLevel
                 // This branch is reached only for a 403 status on an SSO connection.
                 if (we.Response != null && statusCode == (int)HttpStatusCode.Forbidden && SSO) {
                     string urlSite = informations.Server.EndsWith("/") ? informations.Server.Remove(informations.Server.Length - 1, 1) : informations.Server;
-                    Ticket t = SSOTools.GetTicketInformation(string.Format("{0}/idx/{1}/{2}/api/url/ticket/create.dcw", urlSite, this.informations.DataBase, this.informations.Language));
-                    if (t == null) {
+                    Ticket ticket = SSOTools.GetTicketInformation(string.Format("{0}/idx/{1}/{2}/api/url/ticket/create.dcw", urlSite, this.informations.DataBase, this.informations.Language));
+                    if (ticket == null) {
                         var reTryEvtArgs = new WebConnectionErrorEventArgs(we, invalidCertificate);
                         OnCallError(reTryEvtArgs);
                         if (reTryEvtArgs.Retry) {
@@ -1006,7 +1006,7 @@ namespace TorroVan.LowLevel
                             }
                         }
                     } else {
-                        sessionInformation.setTicket(t.value);
+                        sessionInformation.setTicket(ticket.value);
                         onRetry();
                         return;
                     }
