@@ -150,7 +150,7 @@ namespace TorroVan.LowLevel
 
             SessionInformation s = (SessionInformation)o;
 
-            bool databaseVersion = true;
+            bool sameDatabase = true;
             if (this.databaseInfo == null && s.databaseInfo != null)
             {
                 return false;
@@ -161,10 +161,10 @@ namespace TorroVan.LowLevel
             }
             if (this.databaseInfo != null && s.databaseInfo != null)
             {
-                databaseVersion = databaseInfo.Code.Equals(s.databaseInfo.Code);
+                sameDatabase = databaseInfo.Code.Equals(s.databaseInfo.Code);
             }
 
-            return databaseVersion
+            return sameDatabase
                 && this.EqualsString(this.login, s.login)
                 && this.EqualsString(this.passwordRSA, s.passwordRSA)
                 && this.EqualsString(this.onBehalfOf, s.onBehalfOf)
