@@ -64,9 +64,9 @@ namespace TorroVan.LowLevel
             }
             JToken token = JToken.Parse(SerializeObject(value));
             string text;
-            var obj = token as JObject;
-            if (obj != null && obj.Count == 1 && obj.Properties().First().Value is JValue) {
-                var single = (JValue)obj.Properties().First().Value;
+            var jsonObject = token as JObject;
+            if (jsonObject != null && jsonObject.Count == 1 && jsonObject.Properties().First().Value is JValue) {
+                var single = (JValue)jsonObject.Properties().First().Value;
                 text = single.Type == JTokenType.String ? (string)single.Value : single.ToString(Formatting.None);
             } else if (token is JValue) {
                 text = ((JValue)token).Type == JTokenType.String ? (string)((JValue)token).Value : token.ToString(Formatting.None);
