@@ -9,7 +9,6 @@ using System.Security.Principal;
 using System.Text;
 using System.Text.RegularExpressions;
 using Chilkat;
-using DrareNo.Dart;
 using DrareNo.General;
 using Renci.SshNet;
 using Renci.SshNet.Common;
