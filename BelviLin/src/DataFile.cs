@@ -38,10 +38,9 @@ namespace BelviLin
       get
       {
         // Looks only at the folder of the running executable for the companion program.
-        string pc = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
-        string[] fileEntries = System.IO.Directory.GetFiles(pc);
-        bool flag = Array.Exists<string>(fileEntries, p => Path.GetFileName(p) == "VelvaNia File.exe");
-        return flag;
+        string exeFolder = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+        string[] fileEntries = System.IO.Directory.GetFiles(exeFolder);
+        return Array.Exists<string>(fileEntries, p => Path.GetFileName(p) == "VelvaNia File.exe");
       }
     }
 
@@ -111,8 +110,7 @@ namespace BelviLin
       var header = Headers[column];
       if (header.Rule == null) return true;
       _variables["Field"] = value;
-      var result = (bool)header.Rule.Evaluate(_variables, false);
-      return result;
+      return (bool)header.Rule.Evaluate(_variables, false);
     }
 
     public void Validate(int row, int column)
@@ -267,8 +265,8 @@ namespace BelviLin
       string footprint = "";
       foreach (var row in Rows)
       {
-        foreach (var smth in row)
-          footprint += smth.Data + ";";
+        foreach (var cell in row)
+          footprint += cell.Data + ";";
       }
       return footprint;
     }
