@@ -116,7 +116,7 @@ namespace BelviLin
             if (!Validate(column, box.Text))
                 box.Background = Application.Current.Windows[0].FindResource("InvalidValue") as SolidColorBrush;
             else
-                box.Background = (SolidColorBrush)Brushes.Transparent;
+                box.Background = Brushes.Transparent;
             // The value is stored even when invalid, so an invalid value can still be saved.
             _values[column] = box.Text;
         }
@@ -128,7 +128,7 @@ namespace BelviLin
             if (!Validate(column, box.SelectedValue == null ? box.Text : box.SelectedValue.ToString()))
                 box.Background = Application.Current.Windows[0].FindResource("InvalidValue") as SolidColorBrush;
             else
-                box.Background = (SolidColorBrush)Brushes.Transparent;
+                box.Background = Brushes.Transparent;
             // The stored value comes from the selected item, as does the value validated above.
             _values[column] = box.SelectedValue.ToString();
         }
