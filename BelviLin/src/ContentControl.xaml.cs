@@ -33,8 +33,8 @@ namespace BelviLin
     {
       // Commits any pending grid edit before the dialog changes Rows, so a half-edited cell is not
       // lost or applied to the wrong row.
-      bool editingStarted = list.CommitEdit();
-      Console.WriteLine("list.CommitEdit() " + editingStarted.ToString());
+      bool editCommitted = list.CommitEdit();
+      Console.WriteLine("list.CommitEdit() " + editCommitted.ToString());
       bool? dialogResult = EditRowControl.ShowDialog(DataFile.Instance);
       if (dialogResult.HasValue && dialogResult.Value)
       {
