@@ -130,11 +130,11 @@ namespace BelviLin {
 
             var factor = DipHelper.GetSystemDpiFactor();
 
-            _minSize.cx = (int)(MinWidth * factor.X).ToInt();
-            _minSize.cy = (int)(MinHeight * factor.Y).ToInt();
+            _minSize.cx = (MinWidth * factor.X).ToInt();
+            _minSize.cy = (MinHeight * factor.Y).ToInt();
 
-            _maxSize.cx = (int)(MaxWidth * factor.X).ToInt();
-            _maxSize.cy = (int)(MaxHeight * factor.Y).ToInt();
+            _maxSize.cx = (MaxWidth * factor.X).ToInt();
+            _maxSize.cy = (MaxHeight * factor.Y).ToInt();
 
             SetLocation();
             InitManager();
@@ -192,7 +192,7 @@ namespace BelviLin {
             // This is required to not lose the user changes, in the currernt active cell
             string errOldValue = "";
             bool errInEditMode = false;
-            DataValue errTmp = null;
+            DataValue editedValue = null;
             System.Windows.Controls.DataGridCell editedCell = null;
             if (ctlContent.list != null)
             {
@@ -207,16 +207,16 @@ namespace BelviLin {
                         // Column index
                         int colIndex = DataFile.Instance.Headers.FindIndex(c => c.Name == editedCell.Column.Header.ToString());
 
-                        errTmp = ((List<DataValue>)editedCell.DataContext)[colIndex];
+                        editedValue = ((List<DataValue>)editedCell.DataContext)[colIndex];
                         if (editedCell.Content is System.Windows.Controls.TextBox)
                         {
-                            errOldValue = errTmp.Data;
-                            errTmp.Data = (editedCell.Content as System.Windows.Controls.TextBox).Text;
+                            errOldValue = editedValue.Data;
+                            editedValue.Data = (editedCell.Content as System.Windows.Controls.TextBox).Text;
                         }
                         if (editedCell.Content is System.Windows.Controls.ComboBox)
                         {
-                            errOldValue = errTmp.Data;
-                            errTmp.Data = (editedCell.Content as System.Windows.Controls.ComboBox).Text;
+                            errOldValue = editedValue.Data;
+                            editedValue.Data = (editedCell.Content as System.Windows.Controls.ComboBox).Text;
                         }
                     }
                 }
@@ -232,13 +232,13 @@ namespace BelviLin {
                     if (editedCell.Content is System.Windows.Controls.TextBox)
                     {
                         string newV = (editedCell.Content as System.Windows.Controls.TextBox).Text;
-                        errTmp.Data = errOldValue;
+                        editedValue.Data = errOldValue;
                         (editedCell.Content as System.Windows.Controls.TextBox).Text = newV;
                     }
                     if (editedCell.Content is System.Windows.Controls.ComboBox)
                     {
                         string newV = (editedCell.Content as System.Windows.Controls.ComboBox).Text;
-                        errTmp.Data = errOldValue;
+                        editedValue.Data = errOldValue;
                         (editedCell.Content as System.Windows.Controls.ComboBox).Text = newV;
                     }
                 }
@@ -425,12 +425,13 @@ namespace BelviLin {
         }
 
         private void SetTitle() {
-            string s = "untitled";
-            string f = DataFile.Instance.CSVDataFilePath;
-            if (f != null)
-                s = System.IO.Path.GetFileNameWithoutExtension(f);
+            string name = "untitled";
+            string path = DataFile.Instance.CSVDataFilePath;
+            if (path != null)
+                name = System.IO.Path.GetFileNameWithoutExtension(path);
 
-            Title = s + " - " + SystemVariables.ApplicationName;
+            Title = name + " - " + SystemVariables.ApplicationName;
+
         }
 
         private void SetFileMenuCommandBindings() {
