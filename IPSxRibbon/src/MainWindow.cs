@@ -157,19 +157,19 @@ namespace IPSxRibbon
 					// An empty collection shows the nearest page, batch or document image, else
 					// the project's, else nothing.
 					PageDefinition pageDefinition = settingsCollection.FindAncestorOfType<PageDefinition>();
-					BatchDefinition batchDefinition2 = settingsCollection.FindAncestorOfType<BatchDefinition>();
-					DocumentDefinition documentDefinition2 = settingsCollection.FindAncestorOfType<DocumentDefinition>();
+					BatchDefinition batchDefinition = settingsCollection.FindAncestorOfType<BatchDefinition>();
+					DocumentDefinition documentDefinition = settingsCollection.FindAncestorOfType<DocumentDefinition>();
 					if (pageDefinition != null)
 					{
 						ImageView.Set(pageDefinition.CurrentImage.Image.Node, null, false, true);
 					}
-					else if (batchDefinition2 != null)
+					else if (batchDefinition != null)
 					{
-						ImageView.Set(batchDefinition2.CurrentImage.Image.Node, null, false, true);
+						ImageView.Set(batchDefinition.CurrentImage.Image.Node, null, false, true);
 					}
-					else if (documentDefinition2 != null)
+					else if (documentDefinition != null)
 					{
-						ImageView.Set(documentDefinition2.CurrentImage.Image.Node, null, false, true);
+						ImageView.Set(documentDefinition.CurrentImage.Image.Node, null, false, true);
 					}
 					else
 					{
@@ -191,7 +191,7 @@ namespace IPSxRibbon
 			}
 			else if (item is Settings)
 			{
-				IHierarchicalData hierarchicalData = lastSelectedItem;
+				IHierarchicalData previousItem = lastSelectedItem;
 				if (lastSelectedItem != null && lastSelectedItem is Zone && (lastSelectedItem as Zone).FindAncestorOfType<Settings>() == item)
 				{
 					ImageViewer.Instance.CurrentZone = null;
@@ -201,7 +201,7 @@ namespace IPSxRibbon
 				// Settings directly under Outputs get no preview and no operation panel.
 				if (!settings.Parent.DisplayName.Equals("Outputs", StringComparison.InvariantCultureIgnoreCase))
 				{
-					if (settings != hierarchicalData.FindAncestorOfType<Settings>())
+					if (settings != previousItem.FindAncestorOfType<Settings>())
 					{
 						RefreshSettings(settings);
 					}
@@ -254,9 +254,9 @@ namespace IPSxRibbon
 					if (item.Parent != null)
 					{
 						Select(item.Parent.Parent);
-						Settings settings2 = item.FindAncestorOfType<Settings>();
-						settings2.IsSelected = false;
-						settings2.IsExpanded = true;
+						Settings settings = item.FindAncestorOfType<Settings>();
+						settings.IsSelected = false;
+						settings.IsExpanded = true;
 					}
 				}
 				ImageViewer.Instance.CurrentZone = (item as Zone);
@@ -638,10 +638,10 @@ namespace IPSxRibbon
 				Show(ImageView, collapseAll: false);
 				if (ImageViewer.Instance.Zones != null)
 				{
-					Zone zone2 = ImageViewer.Instance.Zones.FirstOrDefault((Zone z) => z.IsSelected);
-					if (zone2 != null)
+					Zone selectedZone = ImageViewer.Instance.Zones.FirstOrDefault((Zone z) => z.IsSelected);
+					if (selectedZone != null)
 					{
-						ImageViewer.Instance.CurrentZone = zone2;
+						ImageViewer.Instance.CurrentZone = selectedZone;
 					}
 				}
 				ImageViewer.Instance.Tool = ((ImageViewer.Instance.Zones != null) ? Tool.ZoneTool : Tool.ArrowTool);
@@ -721,9 +721,9 @@ namespace IPSxRibbon
 			if (element is FrameworkElement)
 			{
 				EditableControl editableControl = null;
-				foreach (object children in LogicalTreeHelper.GetChildren(element as FrameworkElement))
+				foreach (object child in LogicalTreeHelper.GetChildren(element as FrameworkElement))
 				{
-					if ((editableControl = GetEditableControl(children)) != null)
+					if ((editableControl = GetEditableControl(child)) != null)
 					{
 						return editableControl;
 					}
