@@ -250,11 +250,11 @@ namespace IPSxRibbon
 
                 try
                 {
-                    int num = 0;
+                    int done = 0;
                     int count = orderedBatches.Length;
                     // With a single batch the progress range is reset to 0. With several it is set
                     // to the batch count.
-                    IdrsProgressWindow.Instance.Reset(count > 1 ? (double)count : 0);
+                    IdrsProgressWindow.Instance.Reset(count > 1 ? count : 0);
 
                     foreach (ManagedBatch batch in orderedBatches)
                     {
@@ -268,12 +268,12 @@ namespace IPSxRibbon
                         if (batch.CurrentActivityStatus == ActivityStatus.InProgress && batch.CurrentActivity.IsValidation)
                             service.UpdateManagedBatch(batch, ActivityStatus.Cancelled, ProjectManager.CurrentUser.Id, Babl.GetString("UserCancelled"));
 
-                        IdrsProgressWindow.Instance.Set(num++);
+                        IdrsProgressWindow.Instance.Set(done++);
                         IdrsProgressWindow.Instance.SetMessage(batch.DisplayName);
                         batchNode = BatchCheckOut(service, batch);
                     }
 
-                    IdrsProgressWindow.Instance.Set(num);
+                    IdrsProgressWindow.Instance.Set(done);
                 }
                 catch (Exception)
                 {
@@ -320,9 +320,9 @@ namespace IPSxRibbon
 
                 try
                 {
-                    int num = 0;
+                    int done = 0;
                     int count = orderedItems.Length;
-                    IdrsProgressWindow.Instance.Reset(count > 1 ? (double)count : 0);
+                    IdrsProgressWindow.Instance.Reset(count > 1 ? count : 0);
 
                     foreach (var item in orderedItems)
                     {
@@ -336,7 +336,7 @@ namespace IPSxRibbon
                         // not counted in the progress, and their node is not removed.
                         if (managedBatch == null)
                             continue;
-                        IdrsProgressWindow.Instance.Set(num++);
+                        IdrsProgressWindow.Instance.Set(done++);
                         IdrsProgressWindow.Instance.SetMessage(managedBatch.DisplayName);
                         // Discarding changes re-downloads the service copy into the node instead
                         // of uploading the local one.
@@ -356,7 +356,7 @@ namespace IPSxRibbon
                         node.Remove();
                     }
 
-                    IdrsProgressWindow.Instance.Set(num);
+                    IdrsProgressWindow.Instance.Set(done);
 
                 }
                 catch (Exception)
@@ -394,9 +394,9 @@ namespace IPSxRibbon
 
                 try
                 {
-                    int num = 0;
+                    int done = 0;
                     int count = orderedItems.Length;
-                    IdrsProgressWindow.Instance.Reset(count > 1 ? (double)count : 0);
+                    IdrsProgressWindow.Instance.Reset(count > 1 ? count : 0);
 
                     foreach (var item in orderedItems)
                     {
@@ -412,12 +412,12 @@ namespace IPSxRibbon
                         // updates progress first.
                         service.DiscardBatch(managedBatch.ProjectRef.Id, managedBatch.Id, node);
 
-                        IdrsProgressWindow.Instance.Set(num++);
+                        IdrsProgressWindow.Instance.Set(done++);
                         IdrsProgressWindow.Instance.SetMessage(managedBatch.DisplayName);
                         node.Remove();
                     }
 
-                    IdrsProgressWindow.Instance.Set(num);
+                    IdrsProgressWindow.Instance.Set(done);
                 }
                 catch (Exception)
                 {
@@ -540,7 +540,7 @@ namespace IPSxRibbon
             }, TaskContinuationOptions.AttachedToParent | TaskContinuationOptions.NotOnFaulted | TaskContinuationOptions.NotOnCanceled);
 
 
-            var tContinued2 = getProjectTask.ContinueWith((t) =>
+            var tFaulted = getProjectTask.ContinueWith((t) =>
             {
                 EndTask(t);
                 IsLoadingProject = false;
@@ -561,7 +561,7 @@ namespace IPSxRibbon
             try
             {
                 await getProjectTask;
-                await tContinued2;
+                await tFaulted;
             }
             catch (Exception)
             {
@@ -638,15 +638,15 @@ namespace IPSxRibbon
                 try
                 {
                     StopDataUpdate(true);
-                    var managedProject2 = ManagedProjectServiceFacade.ExportToService(project, managedProject);
+                    var exportedProject = ManagedProjectServiceFacade.ExportToService(project, managedProject);
 
                     if (deleteReload)
                         OnDeleteProject(project.DisplayName, true);
 
                     // The reload uses the id and name returned by the export, not the ones passed
                     // in.
-                    if (deleteReload && managedProject2 != null)
-                        LoadManagedProject(managedProject2.Id, managedProject2.Name);
+                    if (deleteReload && exportedProject != null)
+                        LoadManagedProject(exportedProject.Id, exportedProject.Name);
                 }
                 finally
                 {
@@ -743,12 +743,12 @@ namespace IPSxRibbon
             // The first folder name that does not exist is used. For example, if "Demo" and
             // "Demo1" exist, the copy goes to "Demo2".
             string destinationFolder = System.IO.Path.Combine(System.IO.Path.Combine(SystemVariables.GetDataDir(), "Projects"), name);
-            int num = 1;
+            int suffix = 1;
 
             while (Directory.Exists(destinationFolder))
             {
                 destinationFolder =
-                    System.IO.Path.Combine(System.IO.Path.Combine(SystemVariables.GetDataDir(), "Projects"), name + num++);
+                    System.IO.Path.Combine(System.IO.Path.Combine(SystemVariables.GetDataDir(), "Projects"), name + suffix++);
             }
 
             CloneDirectory(path, destinationFolder);
@@ -850,11 +850,11 @@ namespace IPSxRibbon
         {
             get
             {
-                int num = historyIndex;
+                int index = historyIndex;
 
-                while (--num >= 0)
+                while (--index >= 0)
                 {
-                    var node = _history[num].Target as Node;
+                    var node = _history[index].Target as Node;
 
                     if (node != null)
                         yield return node;
@@ -867,16 +867,16 @@ namespace IPSxRibbon
             get
             {
                 int count = _history.Count;
-                int num = historyIndex + 1;
+                int index = historyIndex + 1;
 
-                while (num < count)
+                while (index < count)
                 {
-                    var node = _history[num].Target as Node;
+                    var node = _history[index].Target as Node;
 
                     if (node != null)
                         yield return node;
 
-                    ++num;
+                    ++index;
                 }
             }
         }
