@@ -217,17 +217,17 @@ namespace IPSxRibbon
                         {
                             foreach (System.Type type in types)
                             {
-                                object obj = Activator.CreateInstance(type);
+                                object pluginObject = Activator.CreateInstance(type);
                                 // Keyed by full type name, so the Initialize and Execute lookups
                                 // below expect a class named exactly VerifyLeak.VerifyLeak.
-                                PluginObjects.Add(obj.GetType().FullName, obj);
-                                List<MethodInfo> methods = obj.GetType().GetMethods().Where(m => itfMembers.Contains(m.Name)).ToList();
+                                PluginObjects.Add(pluginObject.GetType().FullName, pluginObject);
+                                List<MethodInfo> methods = pluginObject.GetType().GetMethods().Where(m => itfMembers.Contains(m.Name)).ToList();
 
-                                PluginMethods.Add(obj.GetType().FullName, new Dictionary<string, MethodInfo>());
+                                PluginMethods.Add(pluginObject.GetType().FullName, new Dictionary<string, MethodInfo>());
 
                                 foreach (MethodInfo method in methods)
                                 {
-                                    PluginMethods[obj.GetType().FullName].Add(method.Name, method);
+                                    PluginMethods[pluginObject.GetType().FullName].Add(method.Name, method);
                                 }
                             }
                         }
