@@ -361,14 +361,14 @@ namespace IPSxRibbon
             // options are copied into cmdOptions so that the load can carry them forward.
             if (!string.IsNullOrEmpty(options.ProjectName) && !options.ProjectName.Equals(SydaDor.Project.Current.Properties.Name, StringComparison.CurrentCultureIgnoreCase))
             {
-                int test = 0;
+                int waitCount = 0;
                 SaveProject(SydaDor.Project.Current);
                 // This waits at most about 5 seconds (500 × 10 ms) and then closes the project
                 // anyway.
-                while (this.isScanConfiguring && test < 500)
+                while (this.isScanConfiguring && waitCount < 500)
                 {
                     Thread.Sleep(10);
-                    test++;
+                    waitCount++;
                 }
                 CloseProject(true);
                 // The name match is exact and case-sensitive, unlike the case-insensitive check
@@ -773,10 +773,10 @@ namespace IPSxRibbon
             _flow.GlobalContext?.GenerateReport(SydaDor.Project.Current.Path + "\\scanning.html");
             if (SydaDor.Project.Current.ResetVariables)
             {
-                foreach (string d in GlobalContext.Instance.Variables.Keys.ToList())
+                foreach (string key in GlobalContext.Instance.Variables.Keys.ToList())
                 {
-                    if (d.StartsWith("Image.") || d.StartsWith("Document.GUID"))
-                        GlobalContext.Instance.Variables.Remove(d);
+                    if (key.StartsWith("Image.") || key.StartsWith("Document.GUID"))
+                        GlobalContext.Instance.Variables.Remove(key);
                 }
             }
             else
@@ -787,9 +787,9 @@ namespace IPSxRibbon
             // This removes per-image variables of the form "Image.<name>.Image". Length greater
             // than 11 requires a non-empty middle part; "Image." plus ".Image" is exactly 12
             // characters.
-            foreach (string d in GlobalContext.Instance.Variables.Keys.Where(x => x.StartsWith("Image.") && x.EndsWith(".Image") && x.Length > 11).ToList())
+            foreach (string key in GlobalContext.Instance.Variables.Keys.Where(x => x.StartsWith("Image.") && x.EndsWith(".Image") && x.Length > 11).ToList())
             {
-                GlobalContext.Instance.Variables.Remove(d);
+                GlobalContext.Instance.Variables.Remove(key);
             }
             this.Tree.Update();
             this.List.Update();
