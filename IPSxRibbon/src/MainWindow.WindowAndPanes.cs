@@ -712,10 +712,10 @@ namespace IPSxRibbon
             var update = new UpdateSettings();
             update.CheckForUpdate();
 
-            var m = new CMessageBox(eMessageBoxButton.OK, eMessageBoxImage.Update, "", Babl.GetString("Update"),
+            var messageBox = new CMessageBox(eMessageBoxButton.OK, eMessageBoxImage.Update, "", Babl.GetString("Update"),
                 eMessageBoxResult.OK, Application.Current.MainWindow, null, null, update, null, false);
 
-            m.ShowDialog();
+            messageBox.ShowDialog();
         }
 
         private void ShowUpgrade(object sender, RoutedEventArgs e)
@@ -852,8 +852,8 @@ namespace IPSxRibbon
             {
                 if (outputType.IsEnabled)
                 {
-                    var d = new WizardControl(outputType.Destinations[0], false);
-                    bool? result = d.ShowDialog(640, 540, null);
+                    var wizard = new WizardControl(outputType.Destinations[0], false);
+                    bool? result = wizard.ShowDialog(640, 540, null);
 
                     if (result == true)
                         SaveProject(Project.Current);
