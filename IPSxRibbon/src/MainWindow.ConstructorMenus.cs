@@ -319,28 +319,28 @@ namespace IPSxRibbon
                     // the cross-type rules below.
                     if (((IHierarchicalData)info.CurrentObject).Parent.Equals(target.Parent))
                     {
-                        IHierarchicalData p = target.Parent;
+                        IHierarchicalData parent = target.Parent;
 
                         // The parent is reassigned only when the dragged item and the target have
                         // the same runtime type.
                         if (info.CurrentObject.GetType().Equals((target).GetType()))
                         {
-                            currentItem.Parent = p;
+                            currentItem.Parent = parent;
                         }
 
                         // The target's index is taken before the dragged item is removed, so the
                         // result depends on direction. In [A, B, C], dropping A on C gives index 2
                         // and then [B, C, A], so the item lands after the target. Dropping C on A
                         // gives index 0 and then [C, A, B], so it lands before.
-                        int index = p.Children.IndexOf(target);
+                        int index = parent.Children.IndexOf(target);
                         // If the target is not found, the item moves to the front.
                         if (index < 0)
                         {
                             index = 0;
                         }
                         // Remove before Insert, so the item appears only once in the collection.
-                        p.Children.Remove((HierarchicalData)info.CurrentObject);
-                        p.Children.Insert(index, (HierarchicalData)info.CurrentObject);
+                        parent.Children.Remove((HierarchicalData)info.CurrentObject);
+                        parent.Children.Insert(index, (HierarchicalData)info.CurrentObject);
 
                         DesignerHelper.SelectItem(((IHierarchicalData)info.CurrentObject));
 
