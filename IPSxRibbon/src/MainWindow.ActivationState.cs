@@ -652,19 +652,19 @@ namespace IPSxRibbon
             Properties.Visibility = boolToVisibility(showProperties);
             if (properties != null)
                 Properties.Content = properties;
-            bool zone0 = Fields0.FieldsSource?.Fields != null;
-            bool zone1 = Fields1.FieldsSource?.Fields != null;
+            bool isFieldsZone0Visible = Fields0.FieldsSource?.Fields != null;
+            bool isFieldsZone1Visible = Fields1.FieldsSource?.Fields != null;
             // Zone 2 needs at least one field, while zones 0 and 1 need only a non-null field
             // list.
             bool isFieldsZone2Visible = Fields2.FieldsSource != null && Fields2.FieldsSource.Fields != null &&
                                         Fields2.FieldsSource.Fields.Any();
             bool areFieldsVisible = _state == MainWindowState.Navigator &&
-                                    (zone0 || zone1 || isFieldsZone2Visible);
+                                    (isFieldsZone0Visible || isFieldsZone1Visible || isFieldsZone2Visible);
             if (!SystemVariables.FieldsPanelRefresh && GlobalContext.Instance.IsScanning)
             { 
                 areFieldsVisible = false;
-                zone0 = false;
-                zone1 = false;
+                isFieldsZone0Visible = false;
+                isFieldsZone1Visible = false;
                 isFieldsZone2Visible = false;
             }
 
@@ -677,8 +677,8 @@ namespace IPSxRibbon
                 }
             }
 
-            Helper.SetVisibility(zone0, Fields0);
-            Helper.SetVisibility(zone1, Fields1);
+            Helper.SetVisibility(isFieldsZone0Visible, Fields0);
+            Helper.SetVisibility(isFieldsZone1Visible, Fields1);
             Helper.SetVisibility(isFieldsZone2Visible, Fields2);
 
             btnFields.Visibility = boolToVisibility(areFieldsVisible && isFieldsVisible);
@@ -692,14 +692,14 @@ namespace IPSxRibbon
                 Fields2.FocusedItem = null;
             }
 
-            if (zone1 == false)
+            if (isFieldsZone1Visible == false)
             {
                 Fields1.Set(null);
                 Fields1.Create();
                 Fields1.FocusedItem = null;
             }
 
-            if (zone0 == false)
+            if (isFieldsZone0Visible == false)
             {
                 Fields0.Set(null);
                 Fields0.Create();
