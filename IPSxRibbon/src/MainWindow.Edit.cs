@@ -211,10 +211,10 @@ namespace
                 {
                     disableUsingTree = true;
                     IHierarchicalData data = DesignerHelper.ProjectTree.SelectedItems.First();
-                    ImageDefinition imageDef1 = data.GetCurrentImage();
-                    if (imageDef1 != null)
+                    ImageDefinition imageDef = data.GetCurrentImage();
+                    if (imageDef != null)
                     {
-                        CopyImage(sender, e, imageDef1.Image);
+                        CopyImage(sender, e, imageDef.Image);
                     }
                     disableUsingTree = false;
                     return;
@@ -230,9 +230,9 @@ namespace
                         disableUsingTree = true;
                         ClearClipboard();
                         SimpleClipBoard.Instance.ClearClippedList();
-                        foreach (ImageDefinition imageDef3 in SampleListControl.CurrentListView.SelectedItems)
+                        foreach (ImageDefinition imageDef in SampleListControl.CurrentListView.SelectedItems)
                         {
-                            if (imageDef3 != null) CopyImage(sender, e, imageDef3.Image, false);
+                            if (imageDef != null) CopyImage(sender, e, imageDef.Image, false);
                         }
                         disableUsingTree = false;
                         SimpleClipBoard.Instance.ClippedItem = DesignerHelper.ProjectTree.SelectedItems.First();
@@ -450,7 +450,7 @@ namespace
             // is refreshed and its selection cleared.
             if (_treeHasFocus)
             {
-                foreach (Node node2 in _clipboard) node2.IsSelected = false;
+                foreach (Node clipped in _clipboard) clipped.IsSelected = false;
             }
             else
             {
