@@ -47,7 +47,7 @@ namespace IPSxRibbon
         /// Cycles keyboard focus between the tree, the image or list view and the field panels, but
         /// only in navigation mode; other modes leave focus untouched.
         /// </summary>
-        private void OnSwitchTab(object sender1, ExecutedRoutedEventArgs executedRoutedEventArgs)
+        private void OnSwitchTab(object sender, ExecutedRoutedEventArgs e)
         {
             if (!IsInNavigationMode)
                 return;
