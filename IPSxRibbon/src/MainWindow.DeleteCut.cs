@@ -212,14 +212,14 @@ namespace IPSxRibbon
       {
         var settings = data as Settings;
         var name = settings != null ? settings.LocalizedName : data.DisplayName;
-        var usefp = false;
+        var usesFingerPrint = false;
         var image = itemToDelete as ImageDefinition;
         // Deleting a sample image of a page with fingerprinting enabled requires the project
         // fingerprint to be reset afterwards.
         if (image != null && (itemToDelete.Parent != null && itemToDelete.Parent.Parent != null))
         {
           var page = itemToDelete.Parent.Parent as PageDefinition;
-          usefp = page != null && page.EnableFingerPrint;
+          usesFingerPrint = page != null && page.EnableFingerPrint;
         }
 
         // Set before the confirmation, so it must be reset on the cancel path as well.
@@ -258,7 +258,7 @@ namespace IPSxRibbon
           foreach (var selection in DesignerHelper.ProjectTree.Tree.SelectedItems.ToArray())
           {
             var page = selection as PageDefinition;
-            usefp |= page != null && page.EnableFingerPrint;
+            usesFingerPrint |= page != null && page.EnableFingerPrint;
             // The old index is captured before removal. Remove uses it to choose the neighbour to
             // select, and redo gets it back through change.Index.
             var index = selection.Parent.Children.IndexOf(selection);
@@ -288,7 +288,7 @@ namespace IPSxRibbon
         }
 
         isDeleting = false;
-        if (Project.Current != null & usefp)
+        if (Project.Current != null & usesFingerPrint)
         {
           Project.Current.ResetFingerPrint();
         }
