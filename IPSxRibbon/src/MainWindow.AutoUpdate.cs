@@ -58,7 +58,7 @@ namespace IPSxRibbon {
         Show(parent, false, false, false, true);
       }
       else if (parent.Type == ItemType.Folder) {
-        // #30416 need to set the delayed flag to avoid the multiple expand
+        // Need to set the delayed flag to avoid the multiple expand
         // when the split is applied
         ObservableCollectionEx2<Node>.IsDelayed = true;
         UndoManager.Add(new SplitChange(parent, null));
