@@ -638,11 +638,11 @@ namespace IPSxRibbon
 			// Recolors the first drawing of the icon resource before it is assigned as the window
 			// icon.
 			var groupDrawer = TryFindResource(SystemVariables.Icon) as DrawingGroup;
-			var gd = groupDrawer?.Children.FirstOrDefault();
-			var d = gd as GeometryDrawing;
-			if (d != null)
+			var drawing = groupDrawer?.Children.FirstOrDefault() as GeometryDrawing;
+			if (drawing != null)
 			{
-				d.Brush = TryFindResource("PrimaryColorBrush") as Brush;
+				drawing.Brush = TryFindResource("PrimaryColorBrush") as Brush;
+
 			}
 
 			Icon = TryFindResource(SystemVariables.Icon) as ImageSource;
