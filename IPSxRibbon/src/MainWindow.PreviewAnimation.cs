@@ -172,11 +172,11 @@ namespace IPSxRibbon
             public void Stop()
             {
                 this._isRunning = false;
-                var paneld = (this.Image?.Parent as Panel);
-                if (paneld == null)
+                var panel = (this.Image?.Parent as Panel);
+                if (panel == null)
                     return;
-                paneld.Children.Remove(this.Image);
-                paneld.IsHitTestVisible = false;
+                panel.Children.Remove(this.Image);
+                panel.IsHitTestVisible = false;
             }
 
             public void ThreadLoop()
