@@ -39,12 +39,12 @@ namespace IPSxRibbon
 
             Inputs = _flow.EnumerateAllInCategory("Input").ToList();
 
-            var cc = new CompositeCollection(6);
-            cc.Add(new CollectionContainer());
+            var scanModes = new CompositeCollection(6);
+            scanModes.Add(new CollectionContainer());
 
             if (IsBundleVersion)
             {
-                cc.Add(new RibbonMenuItem
+                scanModes.Add(new RibbonMenuItem
                 {
                     ImageSource = TryFindResource("MetroSettingsImage") as System.Windows.Media.ImageSource,
                     Header = Babl.Babl.GetString("Settings"),
@@ -56,7 +56,7 @@ namespace IPSxRibbon
 
             if (SystemVariables.ShowInsertBefore)
             {
-                cc.Add(new RibbonMenuItem
+                scanModes.Add(new RibbonMenuItem
                 {
                     Header = Babl.Babl.GetString("InsertBefore"),
                     Command = ScannerCommands.InsertBefore,
@@ -66,7 +66,7 @@ namespace IPSxRibbon
 
             if (SystemVariables.ShowInsertAfter)
             {
-                cc.Add(new RibbonMenuItem
+                scanModes.Add(new RibbonMenuItem
                 {
                     Header = Babl.Babl.GetString("InsertAfter"),
                     Command = ScannerCommands.InsertAfter,
@@ -76,7 +76,7 @@ namespace IPSxRibbon
 
             if (SystemVariables.ShowAttach)
             {
-                cc.Add(new RibbonMenuItem
+                scanModes.Add(new RibbonMenuItem
                 {
                     Header = Babl.Babl.GetString("Attach"),
                     Command = ScannerCommands.Attach,
@@ -84,7 +84,7 @@ namespace IPSxRibbon
                 });
             }
 
-            AvailableScanModes = cc;
+            AvailableScanModes = scanModes;
 
             MenuItemSaveProject.IsEnabled = true;
 
@@ -140,12 +140,12 @@ namespace IPSxRibbon
             if (result != true) return;
 
             Project.Current.DisplayName = control.DisplayName;
-            var mp = ManagedProjectServiceFacade.ManagedProject;
-            if (mp != null)
+            var managedProject = ManagedProjectServiceFacade.ManagedProject;
+            if (managedProject != null)
             {
                 // The managed project's activities are copied onto the local project before it is
                 // saved under the new name.
-                Project.Current.Activities = mp.Activities.Clone(null);
+                Project.Current.Activities = managedProject.Activities.Clone(null);
             }
             Project.Current.WriteCountersLocal();
             Project.Current.SaveAs(CloneProject(control.DisplayName) + @"\project.ipsx");
@@ -153,8 +153,8 @@ namespace IPSxRibbon
 
             // The saved copy is registered with the service as a new managed project and then
             // loaded by its id.
-            mp = ManagedProjectServiceFacade.ExportToService(Project.Current);
-            OnLoadingProject(mp.Id, Project.Current.DisplayName);
+            managedProject = ManagedProjectServiceFacade.ExportToService(Project.Current);
+            OnLoadingProject(managedProject.Id, Project.Current.DisplayName);
         }
 
         #endregion
