@@ -74,17 +74,17 @@ namespace IPSxRibbon
                 OnOpenFileMenu(item, e);
             }
 
-            var appWin = item.Tag as string;
+            var tag = item.Tag as string;
 
             //create project automatically if templates are not shown
-            if (appWin == "Create" && !SystemVariables.ShowTemplates)
+            if (tag == "Create" && !SystemVariables.ShowTemplates)
             {
                 item.IsChecked = false;
                 OnCreateProjectFrom(Path.Combine(SystemVariables.UserDataDir, "Templates", "Default"));
                 return;
             }
 
-            if (appWin == "Login")
+            if (tag == "Login")
             {
                 item.IsChecked = false;
                 return;
@@ -92,35 +92,35 @@ namespace IPSxRibbon
 
             // "SaveAs" shows no pane of its own, so the current pane and its title are left as
             // they are.
-            if (appWin != "SaveAs")
+            if (tag != "SaveAs")
             {
                 // Passing false hides the panes without moving focus back to the image view,
                 // because a new pane is about to be shown.
                 HidePanes(false);
-                PaneTitle.Text = Babl.GetString(appWin);
+                PaneTitle.Text = Babl.GetString(tag);
             }
 
-            switch (appWin)
+            switch (tag)
             {
                 case "Info":
                     PaneInfo.Visibility = Visibility.Visible;
-                    lastTag = appWin;
+                    lastTag = tag;
                     break;
                 case "Create":
                     PaneTemplates.Visibility = Visibility.Visible;
-                    lastTag = appWin;
+                    lastTag = tag;
                     break;
                 case "Open":
                     SetProjectNavigatorMode();
                     PaneProjects.Visibility = Visibility.Visible;
-                    lastTag = appWin;
+                    lastTag = tag;
                     break;
                 case "SaveAs":
                     item.IsChecked = false;
                     break;
                 case "Manage":
                     BatchesPane.Visibility = Visibility.Visible;
-                    lastTag = appWin;
+                    lastTag = tag;
                     break;
                 case "PrintPreview":
                     break;
@@ -130,7 +130,7 @@ namespace IPSxRibbon
 
             // UncheckMenuItems clears every backstage group before the clicked item is checked, so
             // at most one item shows as selected.
-            if (appWin != "SaveAs")
+            if (tag != "SaveAs")
             {
                 UncheckMenuItems();
                 item.IsChecked = true;
