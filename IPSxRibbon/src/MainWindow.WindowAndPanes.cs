@@ -524,18 +524,18 @@ namespace IPSxRibbon
             switch (ribbonMenuItem.Tag.ToString())
             {
                 case "BW":
-                    ((FrameworkElement)ribbonMenuItem).Parent.SetCurrentValue(RibbonMenuButton.SmallImageSourceProperty, TryFindResource("MetroMonitorBWImage") as ImageSource);
-                    ((FrameworkElement)ribbonMenuItem).Parent.SetCurrentValue(RibbonMenuButton.LargeImageSourceProperty, TryFindResource("MetroMonitorBWImage") as ImageSource);
+                    ribbonMenuItem.Parent.SetCurrentValue(RibbonMenuButton.SmallImageSourceProperty, TryFindResource("MetroMonitorBWImage") as ImageSource);
+                    ribbonMenuItem.Parent.SetCurrentValue(RibbonMenuButton.LargeImageSourceProperty, TryFindResource("MetroMonitorBWImage") as ImageSource);
                     IPSxCore.Page.DefaultDisplayImageType = ImageType.Binary | ImageType.Bin;
                     break;
                 case "GS":
-                    ((FrameworkElement)ribbonMenuItem).Parent.SetCurrentValue(RibbonMenuButton.SmallImageSourceProperty, TryFindResource("MetroMonitorGSImage") as ImageSource);
-                    ((FrameworkElement)ribbonMenuItem).Parent.SetCurrentValue(RibbonMenuButton.LargeImageSourceProperty, TryFindResource("MetroMonitorGSImage") as ImageSource);
+                    ribbonMenuItem.Parent.SetCurrentValue(RibbonMenuButton.SmallImageSourceProperty, TryFindResource("MetroMonitorGSImage") as ImageSource);
+                    ribbonMenuItem.Parent.SetCurrentValue(RibbonMenuButton.LargeImageSourceProperty, TryFindResource("MetroMonitorGSImage") as ImageSource);
                     IPSxCore.Page.DefaultDisplayImageType = ImageType.Grayscale | ImageType.Gray;
                     break;
                 default:
-                    ((FrameworkElement)ribbonMenuItem).Parent.SetCurrentValue(RibbonMenuButton.SmallImageSourceProperty, TryFindResource("MetroMonitorColorImage") as ImageSource);
-                    ((FrameworkElement)ribbonMenuItem).Parent.SetCurrentValue(RibbonMenuButton.LargeImageSourceProperty, TryFindResource("MetroMonitorColorImage") as ImageSource);
+                    ribbonMenuItem.Parent.SetCurrentValue(RibbonMenuButton.SmallImageSourceProperty, TryFindResource("MetroMonitorColorImage") as ImageSource);
+                    ribbonMenuItem.Parent.SetCurrentValue(RibbonMenuButton.LargeImageSourceProperty, TryFindResource("MetroMonitorColorImage") as ImageSource);
                     IPSxCore.Page.DefaultDisplayImageType = ImageType.Color | ImageType.RGB;
                     break;
             }
