@@ -65,34 +65,34 @@ namespace IPSxRibbon
                     if (ipsxField.Value == null)
                         continue;
 
-                    Field field2 = itemWithFields.Fields.FirstOrDefault(
+                    Field batchField = itemWithFields.Fields.FirstOrDefault(
                         (Field f) => string.Equals(f.Name, ipsxField.Label, StringComparison.InvariantCultureIgnoreCase));
 
-                    if (field2 != null)
+                    if (batchField != null)
                     {
-                        if (ipsxField.Value is DateTime && (field2.Descriptor.Type.BaseType == BaseType.Datetime ||
-                            field2.Descriptor.Type.BaseType == BaseType.Date ||
-                            field2.Descriptor.Type.BaseType == BaseType.Time))
+                        if (ipsxField.Value is DateTime && (batchField.Descriptor.Type.BaseType == BaseType.Datetime ||
+                            batchField.Descriptor.Type.BaseType == BaseType.Date ||
+                            batchField.Descriptor.Type.BaseType == BaseType.Time))
                         {
                             // Dates and numbers are formatted with the field's own culture, not
                             // the thread's. For example, 1234.5 in a culture that uses a comma as
                             // decimal separator becomes "1234,5".
-                            field2.Value = ((DateTime)ipsxField.Value).ToString(field2.Descriptor.Culture.Info);
+                            batchField.Value = ((DateTime)ipsxField.Value).ToString(batchField.Descriptor.Culture.Info);
                         }
                         else if (ipsxField.Value is double && (
-                            field2.Descriptor.Type.BaseType == BaseType.Decimal ||
-                            field2.Descriptor.Type.BaseType == BaseType.Money ||
-                            field2.Descriptor.Type.BaseType == BaseType.Percent ||
-                            field2.Descriptor.Type.BaseType == BaseType.Integer ||
-                            field2.Descriptor.Type.BaseType == BaseType.Integer64))
+                            batchField.Descriptor.Type.BaseType == BaseType.Decimal ||
+                            batchField.Descriptor.Type.BaseType == BaseType.Money ||
+                            batchField.Descriptor.Type.BaseType == BaseType.Percent ||
+                            batchField.Descriptor.Type.BaseType == BaseType.Integer ||
+                            batchField.Descriptor.Type.BaseType == BaseType.Integer64))
                         {
-                            field2.Value = ((double)ipsxField.Value).ToString(field2.Descriptor.Culture.Info);
+                            batchField.Value = ((double)ipsxField.Value).ToString(batchField.Descriptor.Culture.Info);
                         }
                         else
                         {
                             // Any other pairing of value type and field type falls back to
                             // ToString() with the current culture.
-                            field2.Value = ipsxField.Value.ToString();
+                            batchField.Value = ipsxField.Value.ToString();
                         }
                     }
                 }
