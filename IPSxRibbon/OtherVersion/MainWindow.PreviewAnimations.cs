@@ -107,14 +107,14 @@ namespace IPSxRibbon
 
         private static readonly int[] SpeedMeterSize = new int[] { 100, 150, 200, 300, 400 };
 
-        public class MyTartealdjoteHandle
+        public class MyZombieHandle
         {
             private const int ZombieHeight = 253;
 
             public FrameworkElement Image { get; }
             private bool _isRunning = true;
 
-            public MyTartealdjoteHandle(FrameworkElement img)
+            public MyZombieHandle(FrameworkElement img)
             {
                 Image = img;
                 int h = (int)RenvaVel.Helper.GetOwner(Image).ActualHeight / 2;

@@ -260,7 +260,7 @@ namespace IPSxRibbon
             btn.Click += OnZombieClick;
             MainAdornerLayer.IsHitTestVisible = true;
 
-            _anim = new MyTartealdjoteHandle(btn);
+            _anim = new MyZombieHandle(btn);
 
             var info = Application.GetResourceStream(new Uri("Images/visor.cur", UriKind.Relative));
             // Without the cursor resource the animation still runs, but the default cursor is

@@ -145,7 +145,7 @@ namespace IPSxRibbon
         /// Moves an element left to right across its owner on a separate thread until Stop is
         /// called or it passes the window's right edge.
         /// </summary>
-        public class MyTartealdjoteHandle
+        public class MyZombieHandle
         {
             public FrameworkElement Image { get; }
             private bool _isRunning = true;
@@ -154,7 +154,7 @@ namespace IPSxRibbon
             /// </summary>
             private const int ZombieHeight = 253;
 
-            public MyTartealdjoteHandle(FrameworkElement img)
+            public MyZombieHandle(FrameworkElement img)
             {
                 this.Image = img;
                 // Half of the owner's height; with an owner 800 high, half is 400 and the top

@@ -194,7 +194,7 @@ namespace IPSxRibbon
 		private bool disableUsingTree;
 		private string lastTag;
 		private bool isFileMenuOpened;
-		private MainWindow.MyTartealdjoteHandle _anim;
+		private MainWindow.MyZombieHandle _anim;
 		private System.Timers.Timer _timer;
 		private MediaElement _shot;
 		#endregion
