@@ -62,7 +62,7 @@ namespace IPSxCore
                 idrsPage = null;
                 // Clearing the page also clears the node's formatting flag (0x08000000) and the
                 // dirty state, so a dropped page is never saved.
-                Node.SetBoolean(0x08000000u, false);
+                Node.SetBoolean(Node.FormattingFlag, false);
                 IsDirty = false;
             }
         }
@@ -99,7 +99,7 @@ namespace IPSxCore
         public void Set(CPage idrsPage, bool hasFormatting)
         {
             IdrsPage = idrsPage;
-            Node.SetBoolean(0x08000000u, hasFormatting);
+            Node.SetBoolean(Node.FormattingFlag, hasFormatting);
         }
 
         public override bool LoadExternal()
