@@ -324,14 +324,14 @@ namespace IPSxCore
 
         var zonePrefix = prefix + name;
 
-        var h = new List<string>();
+        var keysToRemove = new List<string>();
         // Matching keys are gathered first because removing while enumerating would break the
         // enumeration. Keys ending in ".LastValue" survive the reset.
         foreach (var variable in variables.Where(variable => variable.Key.StartsWith(zonePrefix)))
           if (!variable.Key.EndsWith(".LastValue"))
-            h.Add(variable.Key);
+            keysToRemove.Add(variable.Key);
 
-        foreach (var item in h)
+        foreach (var item in keysToRemove)
           variables.Remove(item);
 
         // A zone without a value still publishes its key as null, plus its defined rectangle under
@@ -346,7 +346,6 @@ namespace IPSxCore
         }
 
         zos++;
-        var f = zonePrefix;
         var rect = zone.BoundingRect;
         if (zone.IsAnywhere && image != null)
         {
@@ -355,7 +354,7 @@ namespace IPSxCore
           // becomes 200.
           rect.MulDiv(100, image.Resolution);
         }
-        variables.AddRectangle(f, rect);
+        variables.AddRectangle(zonePrefix, rect);
 
         // Any value read still pending is cancelled before this zone's value is read.
         Zone.TryCancelGetValue();
@@ -401,7 +400,7 @@ namespace IPSxCore
             if (bcrSettings != null)
             {
               IdrsPatch.Patch patch = bcrSettings.Patch;
-              bool flag = true;
+              bool patchMatches = true;
               if (patch != 0)
               {
                 // With orientation detection on, a patch 3 read as T (and 1 as 6, and the reverse)
@@ -416,23 +415,23 @@ namespace IPSxCore
                   detectedPatch = patch;
                   orientation += 180;
                 }
-                flag = detectedPatch == patch;
+                patchMatches = detectedPatch == patch;
               }
               // A wrong patch publishes only ".patchDetected" and skips the value, type,
               // orientation and confidence variables of this zone.
-              if (!flag)
+              if (!patchMatches)
               {
-                variables[f + ".patchDetected"] = detectedPatch;
+                variables[zonePrefix + ".patchDetected"] = detectedPatch;
                 continue;
               }
-              variables[f + ".patchOk"] = detectedPatch;
+              variables[zonePrefix + ".patchOk"] = detectedPatch;
             }
           }
           else if (!zone.BcrSettings.IsMatching(zone.DetectedBarcode))
             continue;
 
-          variables[f + ".type"] = zone.DetectedBarcode;
-          variables[f + ".orientation"] = orientation;
+          variables[zonePrefix + ".type"] = zone.DetectedBarcode;
+          variables[zonePrefix + ".orientation"] = orientation;
 
           // Only the first barcode or patch zone sets the page orientation. For example, a
           // detected orientation of 90 gives 270.
@@ -442,9 +441,9 @@ namespace IPSxCore
 
         variables.Add(zone.Variables);
 
-        variables[f] = value;
-        variables[f + ".Image"] = image;
-        variables[f + ".Confidence"] = zone.Confidence;
+        variables[zonePrefix] = value;
+        variables[zonePrefix + ".Image"] = image;
+        variables[zonePrefix + ".Confidence"] = zone.Confidence;
 
         if (confidence > zone.Confidence)
           confidence = zone.Confidence;
@@ -631,7 +630,7 @@ namespace IPSxCore
           return null;
 
         var width = (int)page.Width;
-        var heights = (int)page.Height;
+        var height = (int)page.Height;
         var resolution = (int)page.Resolution;
 
         var k = 0;
@@ -671,7 +670,7 @@ namespace IPSxCore
           result[k++] = zone;
           
           // if it has (almost) same size as full image, set as anywhere
-          if (zone.BoundingRect.AreClose(width, heights, 10))
+          if (zone.BoundingRect.AreClose(width, height, 10))
               zone.IsAnywhere = true;
         }
 
@@ -698,7 +697,7 @@ namespace IPSxCore
           result[k++] = zone;
 
           // if it has (almost) same size as full image, set as anywhere
-          if (zone.BoundingRect.AreClose(width, heights, 10))
+          if (zone.BoundingRect.AreClose(width, height, 10))
             zone.IsAnywhere = true;
         }
 
@@ -782,9 +781,9 @@ namespace IPSxCore
         parent = this;
 
       var attr = xml.GetAttribute("isSystem");
-      bool flag;
-      if (bool.TryParse(attr, out flag))
-        IsSystem = flag;
+      bool parsedIsSystem;
+      if (bool.TryParse(attr, out parsedIsSystem))
+        IsSystem = parsedIsSystem;
 
       FileResolution = 0;
       var version = 0;
@@ -799,9 +798,9 @@ namespace IPSxCore
           attr = xml.GetAttribute("resolution");
           if (attr != null)
           {
-            int num;
-            if (int.TryParse(attr, out num))
-              FileResolution = num;
+            int resolution;
+            if (int.TryParse(attr, out resolution))
+              FileResolution = resolution;
           }
         }
         if (FileResolution == 0)
