@@ -363,8 +363,8 @@ namespace IPSxCore
 				{
 					foreach (var item in collection)
 					{
-						if (item is NodeChange item1)
-							Reporting.LogData(new UndoRedoNodeData(item, ActivityId.Undo, item1.Node));
+						if (item is NodeChange nodeChange)
+							Reporting.LogData(new UndoRedoNodeData(item, ActivityId.Undo, nodeChange.Node));
 						else
 							Reporting.LogData(new UndoRedoData(item, ActivityId.Undo));
 					}
@@ -412,8 +412,8 @@ namespace IPSxCore
 				{
 					foreach (var item in collection)
 					{
-						if (item is NodeChange item1)
-							Reporting.LogData(new UndoRedoNodeData(item, ActivityId.Redo, item1.Node));
+						if (item is NodeChange nodeChange)
+							Reporting.LogData(new UndoRedoNodeData(item, ActivityId.Redo, nodeChange.Node));
 						else
 							Reporting.LogData(new UndoRedoData(item, ActivityId.Redo));
 					}
