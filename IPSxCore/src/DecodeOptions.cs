@@ -81,12 +81,12 @@ namespace IPSxCore
 			}
 			set
 			{
-				int num = (int)flags;
+				int bits = (int)flags;
 				// Clears the low two bits (-4 is ~3), then ORs in the new rotation, so the other
 				// flag bits are kept.
-				num = (num & -4);
-				num |= (int)value;
-				flags = (DecodeFlags)num;
+				bits = (bits & -4);
+				bits |= (int)value;
+				flags = (DecodeFlags)bits;
 			}
 		}
 		#region Getters and Setters
