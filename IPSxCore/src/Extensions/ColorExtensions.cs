@@ -12,9 +12,9 @@ namespace IPSxCore.Extensions
         /// </summary>
         public static Color GetSecondaryColor(this Color color, float correctionFactor)
         {
-            float red = (float)color.R;
-            float green = (float)color.G;
-            float blue = (float)color.B;
+            float red = color.R;
+            float green = color.G;
+            float blue = color.B;
 
             if (correctionFactor < 0)
             {
