@@ -145,12 +145,12 @@ namespace IPSxCore {
 			// A child stream that produced an image gives it to the root if the root has none. The
 			// root's IsImporting is switched off only for that call and is always restored.
 			if (!IsRoot && !Root.HasImage && HasImage) {
-                var temp = Root.IsImporting;
+                var wasImporting = Root.IsImporting;
 				try {
 					Root.IsImporting = false;
 					Root.SetImage(ImagePath, HasIdrsImage ? IdrsImage : null, Global.Rear, true);
 				} finally {
-					Root.IsImporting = temp;
+					Root.IsImporting = wasImporting;
 				}
 			}
 		}
