@@ -477,9 +477,9 @@ namespace IPSxCore
                 batch.Node.Rename(name, true, true);
             else if (Core.Context != null)
             {
-                var text = Core.Context.GetName(ItemType.Batch, Variables, rename ? batch.Kind : null);
-                if (!string.IsNullOrEmpty(text))
-                    batch.Node.Rename(text, true, true);
+                var batchName = Core.Context.GetName(ItemType.Batch, Variables, rename ? batch.Kind : null);
+                if (!string.IsNullOrEmpty(batchName))
+                    batch.Node.Rename(batchName, true, true);
             }
             Batch = batch;
             Document = null;
@@ -518,9 +518,9 @@ namespace IPSxCore
             Core.Context?.GetCounters(ItemType.Document, ref variables);
             if (Core.Context != null)
             {
-                var text = Core.Context.GetName(ItemType.Document, Variables, rename ? document.Kind : null);
-                if (!string.IsNullOrEmpty(text))
-                    document.Node.Rename(text, true, true);
+                var documentName = Core.Context.GetName(ItemType.Document, Variables, rename ? document.Kind : null);
+                if (!string.IsNullOrEmpty(documentName))
+                    document.Node.Rename(documentName, true, true);
             }
             Place(Batch.Node, document.Node);
             Document = document;
