@@ -320,12 +320,12 @@ namespace IPSxCore.Extensions
             if ((options & TruncateOptions.FirstLine) != 0)
             {
                 // '\r' is searched first, and '\n' only if no '\r' exists.
-                int o = value.IndexOf('\r');
-                if (o < 0)
-                    o = value.IndexOf('\n');
+                int lineBreak = value.IndexOf('\r');
+                if (lineBreak < 0)
+                    lineBreak = value.IndexOf('\n');
 
-                if (o >= 0 && o < maxLength)
-                    end = o;
+                if (lineBreak >= 0 && lineBreak < maxLength)
+                    end = lineBreak;
             }
 
             // Truncate to beginning of the word?
