@@ -578,36 +578,36 @@ namespace IPSxCore
                 }
             set
                 {
-                int v;
+                int depth;
                 // Each enum value is stored as the lowest number of its band, so reading
                 // IdrsWorkdepth back returns the same value that was set. Values outside the enum
                 // fall to Max.
                 switch (value)
                     {
                     case IDRSNET.Workdepth.WorkDepth_Typed: // i.e. minimal
-                        v = 0;
+                        depth = 0;
                         break;
 
                     case IDRSNET.Workdepth.WorkDepth_Fast:
-                        v = 10;
+                        depth = 10;
                         break;
 
                     case IDRSNET.Workdepth.WorkDepth_Normal:
-                        v = 20;
+                        depth = 20;
                         break;
 
                     case IDRSNET.Workdepth.WorkDepth_Careful:
-                        v = 60;
+                        depth = 60;
                         break;
 
                     default:
                     case IDRSNET.Workdepth.WorkDepth_Max:
-                        v = 100;
+                        depth = 100;
                         break;
                     }
                 // The public property is assigned rather than the field so that change
                 // notification still fires.
-                WorkDepth = v;
+                WorkDepth = depth;
                 }
             }
         /// <summary>
