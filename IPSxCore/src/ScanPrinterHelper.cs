@@ -78,8 +78,7 @@ namespace IPSxCore
 
             for (int i = 0; i < GetCount(); i++)
             {
-                string text = names[i];
-                if (name.Equals(text, StringComparison.InvariantCultureIgnoreCase))
+                if (name.Equals(names[i], StringComparison.InvariantCultureIgnoreCase))
                 {
                     value = (ScanPrinter)i;
                     return true;

@@ -89,8 +89,7 @@ namespace IPSxCore
 
             for (int i = 0; i < GetCount(); i++)
             {
-                string text = names[i];
-                if (name.Equals(text, StringComparison.InvariantCultureIgnoreCase))
+                if (name.Equals(names[i], StringComparison.InvariantCultureIgnoreCase))
                 {
                     value = (ScanningSide)i;
                     return true;
