@@ -1056,11 +1056,11 @@ namespace IPSxCore
         public void Fill(IpsRect rect, Brush brush)
         {
             var bpp = (int)IdrsImage.BitsPerPixel;
-            var b = Convert(IdrsImage);
+            var bitmap = Convert(IdrsImage);
             var colorStr = new BrushConverter().ConvertToString(brush);
             var color = new ColorConverter().ConvertFromString(colorStr);
-            if (color == null) { b.Dispose(); return; }
-            using (var graphics = Graphics.FromImage(b))
+            if (color == null) { bitmap.Dispose(); return; }
+            using (var graphics = Graphics.FromImage(bitmap))
             {
                 graphics.SmoothingMode = SmoothingMode.AntiAlias;
                 graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -1072,8 +1072,8 @@ namespace IPSxCore
             }
 
             var old = this.idrsImage;
-            this.idrsImage = Create(b, bpp);
-            b.Dispose();
+            this.idrsImage = Create(bitmap, bpp);
+            bitmap.Dispose();
             old?.Dispose();
         }
 
@@ -1086,11 +1086,11 @@ namespace IPSxCore
             var img = bitmap.ToCImage();
             if (bpp == 1)
             {
-                var img2 = new CImage(Idrs.Instance);
+                var binarized = new CImage(Idrs.Instance);
                 using (var cb = new CBinarize(Idrs.Instance) { BinarizationType = BinarizationType.Utbn })
-                    img2 = cb.Binarize(img);
+                    binarized = cb.Binarize(img);
                 img.Dispose();
-                return img2;
+                return binarized;
             }
 
             if (bpp == 8)
