@@ -214,22 +214,22 @@ namespace IPSxCore
                 var matchPath = match.GetType().Assembly.Location;
 
                 // If it's a DLL or not
-                bool res;
+                bool isNewer;
 
                 // Last one in Factories is older, replace it, or Same version but file is newer
                 if (description.Version == matchDescription.Version && !string.IsNullOrWhiteSpace(path))
                 {
                     // Overwrite only if same version, but DLL is more recente
-                    res = File.GetLastWriteTimeUtc(path) > File.GetLastWriteTimeUtc(matchPath);
+                    isNewer = File.GetLastWriteTimeUtc(path) > File.GetLastWriteTimeUtc(matchPath);
                 }
                 else
                 {
                     // Check versions
-                    res = description.Version >= matchDescription.Version;
+                    isNewer = description.Version >= matchDescription.Version;
                 }
 
                 // Replace with newest version
-                if (res || force)
+                if (isNewer || force)
                 {
                     // force replaces the factory even when it is older.
                     Factories[description.Name] = factory;
