@@ -554,10 +554,10 @@ namespace IPSxCore
                     if (printerString == null) printerString = "";
                     // PrinterExpression is sent only if PrinterString was accepted. A refusal of
                     // either one raises the same error naming PrinterString.
-                    bool b = pluginSetOption(scanSettings.ActualSettings, "PrinterString", printerString);
-                    if (b)
-                        b = pluginSetOption(scanSettings.ActualSettings, "PrinterExpression", scanSettings.PrinterString.Expression);
-                    if (!b)
+                    bool accepted = pluginSetOption(scanSettings.ActualSettings, "PrinterString", printerString);
+                    if (accepted)
+                        accepted = pluginSetOption(scanSettings.ActualSettings, "PrinterExpression", scanSettings.PrinterString.Expression);
+                    if (!accepted)
                     {
                         var errorMsg = string.Format(Babl.GetString("ErrorOptionValue"), "PrinterString", printerString);
                         isRunning = false;
