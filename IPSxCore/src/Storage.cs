@@ -713,19 +713,19 @@ namespace IPSxCore
         {
             // Root is replaced even if the index file is missing and the load then throws.
             Root = root;
-            string suffix = Path.ChangeExtension(path, ".idx");
-            string suffix2 = Path.ChangeExtension(path, ".dat");
-            if (!File.Exists(suffix))
+            string indexPath = Path.ChangeExtension(path, ".idx");
+            string dataPath = Path.ChangeExtension(path, ".dat");
+            if (!File.Exists(indexPath))
                 throw new FileNotFoundException("Loading storage " + path);
 
             Stream streamIndex = null;
             Stream streamData = null;
             try
             {
-                streamIndex = File.OpenRead(suffix);
+                streamIndex = File.OpenRead(indexPath);
                 // The data file is optional; without it only the index is read.
-                if (File.Exists(suffix2))
-                    streamData = File.OpenRead(suffix2);
+                if (File.Exists(dataPath))
+                    streamData = File.OpenRead(dataPath);
 
                 Read(root, streamIndex, streamData, isImporting);
             }
@@ -745,16 +745,16 @@ namespace IPSxCore
         /// <param name="path">File path</param>
         public static void Save(Node root, string path)
         {
-            string path2 = Path.ChangeExtension(path, ".idx");
+            string indexPath = Path.ChangeExtension(path, ".idx");
             // Only the index file is checked for writability; the data file is created without
             // that check.
-            if (!FileIO.TryWrite(path2, false, true))
+            if (!FileIO.TryWrite(indexPath, false, true))
                 throw new Exception("Unable to save index file.");
 
-            string path3 = Path.ChangeExtension(path, ".dat");
-            using (Stream streamIndex = File.Create(path2))
+            string dataPath = Path.ChangeExtension(path, ".dat");
+            using (Stream streamIndex = File.Create(indexPath))
             {
-                using (Stream streamData = File.Create(path3))
+                using (Stream streamData = File.Create(dataPath))
                 {
                     Write(root, streamIndex, streamData);
                 }
