@@ -1143,18 +1143,18 @@ namespace IPSxCore
             try
             {
                 binary = new BinaryReader(File.Open(imagePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
-                var byte_4 = binary.ReadBytes(4);
+                var header = binary.ReadBytes(4);
 
                 // Only the two TIFF byte-order headers are accepted; anything else returns with
                 // both resolutions left at 0.
-                var isLittleEndian = (byte_4[0] == 0x49 & byte_4[1] == 0x49 & byte_4[2] == 0x2A & byte_4[3] == 0x00);
-                var isBigEndian = (byte_4[0] == 0x4D & byte_4[1] == 0x4D & byte_4[2] == 0x00 & byte_4[3] == 0x2A);
+                var isLittleEndian = (header[0] == 0x49 & header[1] == 0x49 & header[2] == 0x2A & header[3] == 0x00);
+                var isBigEndian = (header[0] == 0x4D & header[1] == 0x4D & header[2] == 0x00 & header[3] == 0x2A);
                 if (!isLittleEndian && !isBigEndian) return;
 
                 // The byte order is taken from the first header byte: a file whose first two bytes
                 // are 0x4D 0x4D makes this true and one whose first two bytes are 0x49 0x49 makes
                 // it false. GetValue reads a buffer from its last byte when this is true.
-                bool littleEndian = byte_4[0] == 0x4D;
+                bool littleEndian = header[0] == 0x4D;
 
                 long[] xResolutionBuffer = new long[2] { 0, 0 };
                 long[] yResolutionBuffer = new long [2]{ 0, 0 }; ;
