@@ -151,10 +151,10 @@ namespace IPSxCore
                 }
                 for (int row = 0; row < b.Height; ++row)
                 {
-                    int start2 = start;
+                    int pixel = start;
                     for (int col = 0; col < b.Width; ++col)
                     {
-                        int value = raster[start2++];
+                        int value = raster[pixel++];
                         // The packed raster value is taken apart from bit 16 down to bit 0 and
                         // written in that order, filling the three bytes of each 24bpp pixel.
                         bytes[index++] = (byte)((value >> 16) & 0xff);
