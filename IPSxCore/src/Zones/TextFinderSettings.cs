@@ -474,34 +474,34 @@ namespace IPSxCore.Zones
                 return baseCondition;
             if (!string.IsNullOrEmpty(baseCondition)) baseCondition += " && ";
             baseCondition += "(";
-            var data = "";
-            var data1 = "";
-            var keyword = "";
-            var keyword1 = "";
+            var dataPrefix = "";
+            var dataSuffix = "";
+            var keywordPrefix = "";
+            var keywordSuffix = "";
             // Whole-word mode wraps the pattern in ^ and $, so the regex must match the whole blob
             // text rather than part of it.
             if (IsDataWholeWordOnly)
             {
-                data = "^";
-                data1 = "$";
+                dataPrefix = "^";
+                dataSuffix = "$";
             }
             if (IsKeywordWholeWordOnly)
             {
-                keyword = "^";
-                keyword1 = "$";
+                keywordPrefix = "^";
+                keywordSuffix = "$";
             }
 
             // A reference comparison picks the target and anchors. Data and ending lists test Blob
             // with data anchors; the keyword list tests Blob(Keyword) with keyword anchors.
-            var data5 = regexs == DataRegexs || regexs == EndingKeywordRegexs;
+            var isDataList = regexs == DataRegexs || regexs == EndingKeywordRegexs;
 
             foreach (var keyRegex in regexs)
             {
                 if (!string.IsNullOrEmpty(keyRegex.Regex))
                 {
-                    var data3 = data5 ? Blob : $"{Blob}({Keyword})";
+                    var target = isDataList ? Blob : $"{Blob}({Keyword})";
                     baseCondition = AddCondition(baseCondition,
-                        $"MatchRegex({data3},\"{(data5 ? data : keyword)}{keyRegex.Regex}{(data5 ? data1 : keyword1)}\")",
+                        $"MatchRegex({target},\"{(isDataList ? dataPrefix : keywordPrefix)}{keyRegex.Regex}{(isDataList ? dataSuffix : keywordSuffix)}\")",
                         baseCondition.EndsWith("(") ? "" : "||");
                 }
             }
