@@ -1108,17 +1108,17 @@ namespace IPSxCore
 
         /// <summary>
         /// Combines the bytes of buffer into one number, weighting each byte by 256 per step. With
-        /// littleEndian true the walk starts at the last byte, so {0x01, 0x02} gives 0x02 + 0x01 *
+        /// bigEndian true the walk starts at the last byte, so {0x01, 0x02} gives 0x02 + 0x01 *
         /// 256 = 258; with false it starts at the first byte, giving 0x01 + 0x02 * 256 = 513. An
         /// empty buffer gives 0.
         /// </summary>
-        private static long GetValue(byte[] buffer, bool littleEndian)
+        private static long GetValue(byte[] buffer, bool bigEndian)
         {
             var length = buffer.Length;
             long returnValue = 0;
             long multi = 1;
-            int direction = littleEndian ? -1 : 1;
-            int startIndex = littleEndian ? length - 1 : 0;
+            int direction = bigEndian ? -1 : 1;
+            int startIndex = bigEndian ? length - 1 : 0;
             while (length > 0)
             {
                 returnValue = returnValue + buffer[startIndex] * multi;
@@ -1154,27 +1154,27 @@ namespace IPSxCore
                 // The byte order is taken from the first header byte: a file whose first two bytes
                 // are 0x4D 0x4D makes this true and one whose first two bytes are 0x49 0x49 makes
                 // it false. GetValue reads a buffer from its last byte when this is true.
-                bool littleEndian = header[0] == 0x4D;
+                bool bigEndian = header[0] == 0x4D;
 
                 long[] xResolutionBuffer = new long[2] { 0, 0 };
                 long[] yResolutionBuffer = new long [2]{ 0, 0 }; ;
                 // The 4 bytes after the header are the offset of the first directory, counted from
                 // the start of the file.
-                long startOffset = GetValue(binary.ReadBytes(4), littleEndian);
+                long startOffset = GetValue(binary.ReadBytes(4), bigEndian);
                 binary.BaseStream.Seek(startOffset, SeekOrigin.Begin);
                 // Each directory entry is 12 bytes: a 2-byte tag, a 2-byte type, a 4-byte count
                 // and a 4-byte value or offset. The loop reads them in exactly that order, so the
                 // reads must stay in step.
-                long dePairCount = GetValue(binary.ReadBytes(2), littleEndian);
+                long dePairCount = GetValue(binary.ReadBytes(2), bigEndian);
                 for (var i = 0; i < dePairCount; i++)
                 {
                     long[] tagIdBuffer = new long[2];
                     long[] valueBuffer = new long [2];
-                    tagIdBuffer[0] = GetValue(binary.ReadBytes(2), littleEndian);
-                    tagIdBuffer[1] = GetValue(binary.ReadBytes(2), littleEndian);
+                    tagIdBuffer[0] = GetValue(binary.ReadBytes(2), bigEndian);
+                    tagIdBuffer[1] = GetValue(binary.ReadBytes(2), bigEndian);
 
-                    valueBuffer[0] = GetValue(binary.ReadBytes(4), littleEndian);
-                    valueBuffer[1] = GetValue(binary.ReadBytes(4), littleEndian);
+                    valueBuffer[0] = GetValue(binary.ReadBytes(4), bigEndian);
+                    valueBuffer[1] = GetValue(binary.ReadBytes(4), bigEndian);
 
                     // 0x011A
                     if (tagIdBuffer[0] == 282 & tagIdBuffer[1] == 5)
@@ -1189,8 +1189,8 @@ namespace IPSxCore
                 if (xResolutionBuffer[0] > 0 & xResolutionBuffer[1] > 0)
                 {
                     binary.BaseStream.Seek(xResolutionBuffer[1], SeekOrigin.Begin);
-                    xResolutionBuffer[1] = GetValue(binary.ReadBytes(4), littleEndian);
-                    var xDenominator = GetValue(binary.ReadBytes(4), littleEndian);
+                    xResolutionBuffer[1] = GetValue(binary.ReadBytes(4), bigEndian);
+                    var xDenominator = GetValue(binary.ReadBytes(4), bigEndian);
                     // When the denominator exceeds the value read, integer division gives 0, which
                     // callers see the same as a missing tag.
                     resolutionX = xDenominator > 0 ? xResolutionBuffer[1] / xDenominator : 0;
@@ -1198,8 +1198,8 @@ namespace IPSxCore
                 if (yResolutionBuffer[0] > 0 & yResolutionBuffer[1] > 0)
                 {
                     binary.BaseStream.Seek(yResolutionBuffer[1], SeekOrigin.Begin);
-                    yResolutionBuffer[1] = GetValue(binary.ReadBytes(4), littleEndian);
-                    var yDenominator = GetValue(binary.ReadBytes(4), littleEndian);
+                    yResolutionBuffer[1] = GetValue(binary.ReadBytes(4), bigEndian);
+                    var yDenominator = GetValue(binary.ReadBytes(4), bigEndian);
                     resolutionY = yDenominator > 0 ? yResolutionBuffer[1] / yDenominator : 0;
                 }
             }

@@ -178,16 +178,16 @@ namespace IPSxCore
 
 
         /// <summary>
-        /// With littleEndian true the last byte is the lowest, e.g. {0x01,0x02} gives 258; with
+        /// With bigEndian true the last byte is the lowest, e.g. {0x01,0x02} gives 258; with
         /// false the first byte is the lowest and gives 513.
         /// </summary>
-        private static long GetValue(byte[] buffer, bool littleEndian)
+        private static long GetValue(byte[] buffer, bool bigEndian)
         {
             int length = buffer.Length;
             long result = 0;
             long pow = 1;
-            int increment = littleEndian ? -1 : 1;
-            int index = littleEndian ? (length - 1) : 0;
+            int increment = bigEndian ? -1 : 1;
+            int index = bigEndian ? (length - 1) : 0;
             while (length > 0)
             {
                 result += buffer[index] * pow;
@@ -207,22 +207,22 @@ namespace IPSxCore
 
 
         /// <summary>
-        /// Builds an 8-byte RATIONAL of resolution over 1. For 300 with littleEndian true the bytes
+        /// Builds an 8-byte RATIONAL of resolution over 1. For 300 with bigEndian true the bytes
         /// are 00 00 01 2C 00 00 00 01.
         /// </summary>
-        private static byte[] GetResolution(int resolution, bool littleEndian)
+        private static byte[] GetResolution(int resolution, bool bigEndian)
         {
             byte[] res = new byte[8];
 
             //int one set
-            res[littleEndian ? 3 : 0] = (byte)(resolution & 0xff);
-            res[littleEndian ? 2 : 1] = (byte)((resolution & 0xff00) >> 8);
-            res[littleEndian ? 1 : 2] = (byte)((resolution & 0xff0000) >> 16);
-            res[littleEndian ? 0 : 3] = (byte)((resolution & 0xff000000L) >> 24);
+            res[bigEndian ? 3 : 0] = (byte)(resolution & 0xff);
+            res[bigEndian ? 2 : 1] = (byte)((resolution & 0xff00) >> 8);
+            res[bigEndian ? 1 : 2] = (byte)((resolution & 0xff0000) >> 16);
+            res[bigEndian ? 0 : 3] = (byte)((resolution & 0xff000000L) >> 24);
 
             //const 1 set
-            res[4] = (byte)(littleEndian ? 0 : 1);
-            res[7] = (byte)(littleEndian ? 1 : 0);
+            res[4] = (byte)(bigEndian ? 0 : 1);
+            res[7] = (byte)(bigEndian ? 1 : 0);
 
             return res;
         }
@@ -237,7 +237,7 @@ namespace IPSxCore
                     return;
                 // The flag is true for the "MM" header and selects the byte order GetValue and
                 // GetResolution use for this file.
-                bool littleEndian = (data[0] == 0x4D);//Motorola
+                bool bigEndian = (data[0] == 0x4D);//Motorola
 
 
                 long[] resolutionX_Glob = new long[2];
@@ -245,13 +245,13 @@ namespace IPSxCore
 
 
                 //index offset
-                long value = GetValue(ReadBytes(fs, 4), littleEndian);
+                long value = GetValue(ReadBytes(fs, 4), bigEndian);
 
                 //position
                 fs.Seek(value, SeekOrigin.Begin);
 
                 //no tags
-                long tag_count = GetValue(ReadBytes(fs, 2), littleEndian);
+                long tag_count = GetValue(ReadBytes(fs, 2), bigEndian);
                 //iterate tags
                 for (int i = 0; i < tag_count; i++)
                 {
@@ -259,10 +259,10 @@ namespace IPSxCore
                     // to it.
                     long[] tag = new long[2];
                     long[] value_lc = new long[2];
-                    tag[0] = GetValue(ReadBytes(fs, 2), littleEndian);
-                    tag[1] = GetValue(ReadBytes(fs, 2), littleEndian);
-                    value_lc[0] = GetValue(ReadBytes(fs, 4), littleEndian);
-                    value_lc[1] = GetValue(ReadBytes(fs, 4), littleEndian);
+                    tag[0] = GetValue(ReadBytes(fs, 2), bigEndian);
+                    tag[1] = GetValue(ReadBytes(fs, 2), bigEndian);
+                    value_lc[0] = GetValue(ReadBytes(fs, 4), bigEndian);
+                    value_lc[1] = GetValue(ReadBytes(fs, 4), bigEndian);
 
                     //Resolution_X
                     if (tag[0] == 282 && tag[1] == 5)
@@ -276,13 +276,13 @@ namespace IPSxCore
                 if (resolutionX_Glob[1] > 0)
                 {
                     fs.Seek(resolutionX_Glob[1], SeekOrigin.Begin);
-                    fs.Write(GetResolution(resolutionX, littleEndian), 0, 8);
+                    fs.Write(GetResolution(resolutionX, bigEndian), 0, 8);
                 }
                 //Resolution_Y
                 if (resolutionY_Glob[1] > 0)
                 {
                     fs.Seek(resolutionY_Glob[1], SeekOrigin.Begin);
-                    fs.Write(GetResolution(resolutionY, littleEndian), 0, 8);
+                    fs.Write(GetResolution(resolutionY, bigEndian), 0, 8);
                 }
             }
             catch (Exception ex)
