@@ -20,9 +20,9 @@ namespace IPSxCore {
 
 		public virtual void OnPrepareRedo() { }
 		public virtual void OnDelete() {
-			var z= this as IDisposable;
-			if (z== null) return;
-			z.Dispose();
+			var disposable= this as IDisposable;
+			if (disposable== null) return;
+			disposable.Dispose();
 		}
 
 		public abstract void Undo();
@@ -105,9 +105,9 @@ namespace IPSxCore {
 		/// </summary>
 		public void Dispose() {
 			foreach (var item in _collection) {
-				var z = item as IDisposable;
-				if (z == null) continue;
-				z.Dispose();
+				var disposable = item as IDisposable;
+				if (disposable == null) continue;
+				disposable.Dispose();
 			}
 		}
 
@@ -243,8 +243,8 @@ namespace IPSxCore {
 
 		public IEnumerable<Node> GetNodes(ChangeCollection collection) {
 			foreach (var change in collection) {
-				var nc = change as NodeChange;
-				if (nc != null) yield return nc.Node;
+				var nodeChange = change as NodeChange;
+				if (nodeChange != null) yield return nodeChange.Node;
 			}
 		}
 
