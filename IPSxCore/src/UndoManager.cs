@@ -59,9 +59,9 @@ namespace IPSxCore
 		public static void CancelLast()
 		{
 			var i = UndoManager.undo.Count - 1;
-			var c = UndoManager.context.Peek();
+			var context = UndoManager.context.Peek();
 			// Entries from an outer context are never cancelled.
-			if (i < c)
+			if (i < context)
 				return;
 			UndoManager.Delete(UndoManager.undo[i]);
 			UndoManager.undo.RemoveAt(i);
