@@ -170,8 +170,8 @@ namespace IPSxCore
             {
                 // A flag of 0 means Statistics was null when written; 1 means a Statistics block
                 // follows.
-                int c = reader.ReadInt32();
-                Statistics = c == 0 ? null : new Statistics(reader, version);
+                int statisticsFlag = reader.ReadInt32();
+                Statistics = statisticsFlag == 0 ? null : new Statistics(reader, version);
             }
         }
 
