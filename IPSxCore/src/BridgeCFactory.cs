@@ -193,9 +193,9 @@ namespace IPSxCore
 		{
 			Delegate del = null;
 			if (IsLoaded) {
-				IntPtr d = GetProcAddress (dllHandle, procedureName);
-				if (d != IntPtr.Zero)
-					del = Marshal.GetDelegateForFunctionPointer (d, t);
+				IntPtr address = GetProcAddress (dllHandle, procedureName);
+				if (address != IntPtr.Zero)
+					del = Marshal.GetDelegateForFunctionPointer (address, t);
 			}
 			return del;
 		}
