@@ -355,12 +355,12 @@ namespace IPSxCore
         /// <param name="streamData">Data file stream</param>
         public static void Read(Node root, Stream streamIndex, Stream streamData, bool isImporting = false)
         {
-            var rf = (RootFolder)root.Item;
+            var rootFolder = (RootFolder)root.Item;
             // Clears the shared scanning context list before a new read, so contexts from a
             // previous load do not stay in it.
             Node.ClearContextList();
-            rf.Open(streamIndex, streamData);
-            rf.Read(isImporting);
+            rootFolder.Open(streamIndex, streamData);
+            rootFolder.Read(isImporting);
         }
 
         /// <summary>
