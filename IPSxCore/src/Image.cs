@@ -547,7 +547,7 @@ namespace IPSxCore
                 var dy = Math.Max(1, (int)(image.Height / px));
 
                 var total = 0;
-                var cf = 0;
+                var matching = 0;
                 for (var x = 0; x < image.Width; x += dx)
                 {
                     for (var y = 0; y < image.Height; y += dy)
@@ -558,14 +558,14 @@ namespace IPSxCore
                         double h, s, v;
                         color.ToHSV(out h, out s, out v);
                         if (h > start && h < end && v > minValue && s > minSaturation)
-                            cf++;
+                            matching++;
                         total++;
                     }
                 }
 
                 // Total is at least 1 because pixel (0,0) is always sampled for a non-empty image;
                 // the cast truncates, so 2 of 3 gives 66.
-                return (int)(100.0 * cf / total);
+                return (int)(100.0 * matching / total);
             }
             finally
             {
