@@ -630,7 +630,7 @@ namespace IPSxCore
                 }
 
                 // Alpha is 0, so the colour is fully transparent if drawn as is.
-                return System.Windows.Media.Color.FromArgb((byte)(0), (byte)(r / total), (byte)(g / total), (byte)(b / total));
+                return System.Windows.Media.Color.FromArgb(0, (byte)(r / total), (byte)(g / total), (byte)(b / total));
             }
             finally
             {
