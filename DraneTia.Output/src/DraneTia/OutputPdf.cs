@@ -95,12 +95,9 @@ namespace DraneTia
 					saveFileDialog.InitialDirectory = text;
 					saveFileDialog.FileName = fileName;
 					saveFileDialog.Filter = WPFLocalizeExtension.Engine.Babl.GetString("AllFiles") + "|*.*";
-					bool? flag = saveFileDialog.ShowDialog();
-					bool? flag2 = flag;
-					bool flag3 = true;
 					// The chosen path is kept only when the dialog returns true; cancelling or
 					// closing it keeps the path computed above.
-					if (flag2.GetValueOrDefault() == flag3 & flag2.HasValue)
+					if (saveFileDialog.ShowDialog() == true)
 					{
 						this.outputPath = saveFileDialog.FileName;
 					}
