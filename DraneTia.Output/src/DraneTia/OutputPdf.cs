@@ -77,22 +77,22 @@ namespace DraneTia
 				}
 				if (outputPdfSettings.OutputCommonSettings.PromptForSettings)
 				{
-					string text = this.outputPath;
+					string initialDirectory = this.outputPath;
 					string fileName = "";
 					// Splits on the last backslash only; with no backslash, or one at index 0, the
 					// dialog opens with the full path as its directory and no file name.
-					int num = this.outputPath.LastIndexOf("\\");
-					if (num > 0)
+					int lastBackslash = this.outputPath.LastIndexOf("\\");
+					if (lastBackslash > 0)
 					{
-						text = this.outputPath.Substring(0, num);
-						fileName = this.outputPath.Substring(num + 1);
+						initialDirectory = this.outputPath.Substring(0, lastBackslash);
+						fileName = this.outputPath.Substring(lastBackslash + 1);
 					}
 					Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog();
 					saveFileDialog.Title = WPFLocalizeExtension.Engine.Babl.GetString("SaveFileAs");
 					saveFileDialog.CheckPathExists = true;
 					saveFileDialog.CheckFileExists = false;
 					saveFileDialog.RestoreDirectory = true;
-					saveFileDialog.InitialDirectory = text;
+					saveFileDialog.InitialDirectory = initialDirectory;
 					saveFileDialog.FileName = fileName;
 					saveFileDialog.Filter = WPFLocalizeExtension.Engine.Babl.GetString("AllFiles") + "|*.*";
 					// The chosen path is kept only when the dialog returns true; cancelling or
