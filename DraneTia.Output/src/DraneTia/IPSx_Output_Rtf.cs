@@ -156,8 +156,7 @@ namespace DraneTia
 		/// </summary>
 		public override bool SetOption(string name, string value)
 		{
-			bool result = true;
-			bool result2 = false;
+			bool result = false;
 			// A null or empty name or value is rejected without changing anything.
 			if (string.IsNullOrEmpty(name))
 			{
@@ -167,16 +166,15 @@ namespace DraneTia
 			{
 				return false;
 			}
-			string text = name.ToLower();
-			switch (text)
+			switch (name.ToLower())
 			{
 			case "output":
 				this.Output = value;
-				result2 = true;
+				result = true;
 				break;
 			case "external":
 				base.External = value;
-				result2 = false;
+				result = false;
 				break;
 			case "promptforsettings":
 			{
@@ -214,7 +212,7 @@ namespace DraneTia
 			default:
 				return base.SetOption(name, value);
 			}
-			return result & result2;
+			return result;
 		}
 
 		/// <summary>

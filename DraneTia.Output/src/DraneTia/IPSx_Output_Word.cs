@@ -146,18 +146,16 @@ namespace DraneTia
 		/// </summary>
 		public override bool SetOption(string name, string value)
 		{
-			bool result = true;
-			bool result2 = false;
+			bool result = false;
 			if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(value))
 			{
 				return false;
 			}
-			string text = name.ToLower();
-			switch (text)
+			switch (name.ToLower())
 			{
 			case "output":
 				this.Output = value;
-				result2 = true;
+				result = true;
 				break;
 			case "external":
 				base.External = value;
@@ -195,7 +193,7 @@ namespace DraneTia
 			default:
 				return base.SetOption(name, value);
 			}
-			return result & result2;
+			return result;
 		}
 
 		/// <summary>
