@@ -588,17 +588,17 @@ namespace DraneTia
             /// Sends every field under three names: "&lt;IndexingType&gt;.&lt;Field&gt;", the bare
             /// field name, and "&lt;extra&gt;.&lt;Field&gt;" when extra is given.
             /// </summary>
-            private void SetFields(ConnectorDrareNoSettings settings, Folder obj, string extra = null)
+            private void SetFields(ConnectorDrareNoSettings settings, Folder folder, string extra = null)
             {
-                if (obj?.Fields == null)
+                if (folder?.Fields == null)
                     return;
-                foreach (var field in obj.Fields)
+                foreach (var field in folder.Fields)
                 {
                     string value;
                     if (field.Descriptor.Type.Name != "TableField")
                     {
                         value = GetFieldValue(field, settings);
-                        _output.SetField(obj.IndexingType.DisplayName + "." + field.Name, value);
+                        _output.SetField(folder.IndexingType.DisplayName + "." + field.Name, value);
                         _output.SetField(field.Name, value);
                         if (!string.IsNullOrEmpty(extra))
                             _output.SetField(extra + "." + field.Name, value);
@@ -620,7 +620,7 @@ namespace DraneTia
                             // Each cell is also sent on its own with the row index, e.g.
                             // "Amount#0".
                             var name = $"{field2.Name}#{i}";
-                            _output.SetField(obj.IndexingType.DisplayName + "." + field.Name + "." + name, value);
+                            _output.SetField(folder.IndexingType.DisplayName + "." + field.Name + "." + name, value);
                             _output.SetField(field.Name + "." + name, value);
                             if (!string.IsNullOrEmpty(extra))
                                 _output.SetField(extra + "." + field.Name + "." + name, value);
@@ -634,7 +634,7 @@ namespace DraneTia
                     }
                     foreach (var key in multies.Keys)
                     {
-                        _output.SetField(obj.IndexingType.DisplayName + "." + field.Name + "." + key, multies[key]);
+                        _output.SetField(folder.IndexingType.DisplayName + "." + field.Name + "." + key, multies[key]);
                         _output.SetField(field.Name + "." + key, multies[key]);
                     }
                 }
@@ -1240,25 +1240,25 @@ namespace DraneTia
                             }
                         }
 
-                        var b = target.Equals("DrareNo.EvvaTro.dll", StringComparison.InvariantCultureIgnoreCase) || target.Equals("DrareNo.CaldeTia.dll", StringComparison.InvariantCultureIgnoreCase);
+                        var sendsImageObject = target.Equals("DrareNo.EvvaTro.dll", StringComparison.InvariantCultureIgnoreCase) || target.Equals("DrareNo.CaldeTia.dll", StringComparison.InvariantCultureIgnoreCase);
 
-                        if (!string.IsNullOrEmpty(target) && b)
+                        if (!string.IsNullOrEmpty(target) && sendsImageObject)
                         {
                             var image = Stream.Global.Image;
                             if (image != null && !image.Node.IsDeleted)
                             {
                                 // Send the image as an object
 
-                                var s = "FX";
+                                var objectType = "FX";
                                 if (image.Node.IsTrueColor)
-                                    s = image.Node.IsFront ? "FC" : "RC";
+                                    objectType = image.Node.IsFront ? "FC" : "RC";
                                 else if (image.Node.IsBitonal)
-                                    s = image.Node.IsFront ? "FB" : "RB";
+                                    objectType = image.Node.IsFront ? "FB" : "RB";
                                 else if (image.Node.IsGrayscale)
-                                    s = image.Node.IsFront ? "FG" : "RG";
+                                    objectType = image.Node.IsFront ? "FG" : "RG";
 
                                 var path = image.PathOnDisk;
-                                if (!_output.AddObject(s, attach ? "AttachedImage" : "Image", path))
+                                if (!_output.AddObject(objectType, attach ? "AttachedImage" : "Image", path))
                                 {
                                     if (target.Equals("drareno.evvatro.dll", StringComparison.InvariantCultureIgnoreCase))
                                     {
