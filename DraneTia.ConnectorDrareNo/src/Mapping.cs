@@ -81,25 +81,25 @@ namespace DraneTia
 			if (MappingValue == null)
 			{
 				string batchName = Project.Current != null && Project.Current.Batches != null && Project.Current.Batches.Count > 0 ? Project.Current.Batches[0].DisplayName : "Batch";
-				var s = source;
+				var sourceName = source;
 				// For this target '#' separates parts, so "Table#Col" is tried as
 				// "Batch.Table.Col".
 				if (target.Equals("DrareNo.Therefore.dll", StringComparison.InvariantCultureIgnoreCase))
 				{
-					s = s.Replace('#', '.');
+					sourceName = sourceName.Replace('#', '.');
 				}
-				SetMappingValue(batchName + "." + s);
+				SetMappingValue(batchName + "." + sourceName);
 			}
 			if (MappingValue == null)
 			{
 				string documentName = Project.Current != null && Project.Current.Documents != null && Project.Current.Documents.Count > 0 ? Project.Current.Documents[0].DisplayName : "Document";
-				var s = source;
+				var sourceName = source;
 				if (target.Equals("DrareNo.Therefore.dll", StringComparison.InvariantCultureIgnoreCase))
 				{
-					s = s.Replace('#', '.');
+					sourceName = sourceName.Replace('#', '.');
 				}
 
-				SetMappingValue(documentName + "." + s);
+				SetMappingValue(documentName + "." + sourceName);
 			}
 			// Without a current project the list is empty and MappingValue stays null, which fails
 			// IsValid for required fields.
