@@ -29,7 +29,7 @@ namespace DraneTia
         /// Gets the description.
         /// </summary>
         /// <returns>System.String.</returns>
-        public override string GetDescription() { return ((string)Babl.GetString("SelectObjectClass")); }
+        public override string GetDescription() { return Babl.GetString("SelectObjectClass"); }
 
         /// <summary>
         /// Always false, so this page shows only the list view; the tree-view branches in Fill,
@@ -118,7 +118,7 @@ namespace DraneTia
         {
             // Keeps the current selection because rebinding ItemsSource below can clear the
             // two-way bound SelectedItem.
-            var o = Settings.ObjectClass;
+            var selectedObjectClass = Settings.ObjectClass;
             ctlTreeView.Visibility = UsingTreeView ? Visibility.Visible : Visibility.Collapsed;
             brdListView.Visibility = UsingTreeView ? Visibility.Collapsed : Visibility.Visible;
             if (UsingTreeView) { FillTreeView(); }
@@ -126,7 +126,7 @@ namespace DraneTia
             // is assigned again.
             ctlListView.ItemsSource = null;
             ctlListView.ItemsSource = Settings.ObjectClasses;
-            Settings.ObjectClass = o;
+            Settings.ObjectClass = selectedObjectClass;
             // Falls back to the first class only when nothing was kept and the list is not empty.
             if (Settings.ObjectClass == null && Settings.ObjectClasses.Count > 0)
                 Settings.ObjectClass = Settings.ObjectClasses[0];

@@ -29,7 +29,7 @@ namespace DraneTia
         /// Gets the description.
         /// </summary>
         /// <returns>System.String.</returns>
-        public override string GetDescription() { return ((string)Babl.GetString(IsTherefore ? "WizardSelectCategoryTitle" : "SelectObjectType")); }
+        public override string GetDescription() { return Babl.GetString(IsTherefore ? "WizardSelectCategoryTitle" : "SelectObjectType"); }
 
         private readonly bool _canNext;
 
@@ -154,7 +154,7 @@ namespace DraneTia
         {
             // Keeps the current selection because rebinding ItemsSource below can clear the
             // two-way bound SelectedItem.
-            var o = Settings.ObjectType;
+            var selectedObjectType = Settings.ObjectType;
             ctlTreeView.Visibility = UsingTreeView ? Visibility.Visible : Visibility.Collapsed;
             brdListView.Visibility = UsingTreeView ? Visibility.Collapsed : Visibility.Visible;
             if (UsingTreeView) { FillTreeView(); }
@@ -162,7 +162,7 @@ namespace DraneTia
             // is assigned again.
             ctlListView.ItemsSource = null;
             ctlListView.ItemsSource = Settings.ObjectTypes;
-            Settings.ObjectType = o;
+            Settings.ObjectType = selectedObjectType;
             // Falls back to the first type only when nothing was kept and the list is not empty.
             if (Settings.ObjectType == null && Settings.ObjectTypes.Count > 0)
                 Settings.ObjectType = Settings.ObjectTypes[0];
