@@ -1172,8 +1172,8 @@ namespace DraneTia
                 license.SetLicense("Aspose.Pdf.lic");
 
                 FileStream outputStream = null;
-                FileStream s1 = null;
-                FileStream s2 = null;
+                FileStream sourceStream = null;
+                FileStream snapshotStream = null;
 
                 try
                 {
@@ -1195,13 +1195,13 @@ namespace DraneTia
                     FileIO.CopyFile(target, tempFile);
 
                     outputStream = new System.IO.FileStream(target, System.IO.FileMode.OpenOrCreate);
-                    s1 = new System.IO.FileStream(source, System.IO.FileMode.Open);
-                    s2 = new System.IO.FileStream(tempFile, System.IO.FileMode.Open);
+                    sourceStream = new System.IO.FileStream(source, System.IO.FileMode.Open);
+                    snapshotStream = new System.IO.FileStream(tempFile, System.IO.FileMode.Open);
 
                     PdfFileEditor pdfEditor = new PdfFileEditor();
                     // Order matters: the old content (the snapshot) comes first and the new source
                     // after it, so the pages are appended at the end.
-                    if (!pdfEditor.Concatenate(s2, s1, outputStream))
+                    if (!pdfEditor.Concatenate(snapshotStream, sourceStream, outputStream))
                     {
                         // Close outputStream in finally
                         throw new UserException(Babl.GetString("OpenFileError") + target);
@@ -1214,10 +1214,10 @@ namespace DraneTia
                 {
                     if (outputStream != null)
                         outputStream.Close();
-                    if (s1 != null)
-                        s1.Close();
-                    if (s2 != null)
-                        s2.Close();
+                    if (sourceStream != null)
+                        sourceStream.Close();
+                    if (snapshotStream != null)
+                        snapshotStream.Close();
                 }
             }
 
