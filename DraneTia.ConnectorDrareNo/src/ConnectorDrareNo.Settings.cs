@@ -1217,10 +1217,10 @@ namespace DraneTia
 
             if (!string.IsNullOrEmpty(Password))
             {
-                var p = Crypto.Encrypt(Password);
+                var encryptedPassword = Crypto.Encrypt(Password);
 
-                if (!string.IsNullOrEmpty(p))
-                    xml.WriteAttributeString("password", p);
+                if (!string.IsNullOrEmpty(encryptedPassword))
+                    xml.WriteAttributeString("password", encryptedPassword);
             }
 
             xml.WriteAttributeString("token", Token);
@@ -1480,10 +1480,10 @@ namespace DraneTia
 
                 if (Password != null)
                 {
-                    var p = DrareNo.Tools.Encrypt(Password);
+                    var encryptedPassword = DrareNo.Tools.Encrypt(Password);
 
-                    if (p != null)
-                        xml.WriteAttributeString("password", p);
+                    if (encryptedPassword != null)
+                        xml.WriteAttributeString("password", encryptedPassword);
                 }
 
                 if (!string.IsNullOrEmpty(database))
@@ -2711,12 +2711,12 @@ namespace DraneTia
                 if (indexField.Type.Equals("file", StringComparison.InvariantCultureIgnoreCase))
                     continue;
 
-                string type2 = indexField.Type;
+                string fieldType = indexField.Type;
 
                 if (!string.IsNullOrEmpty(indexField.List))
-                    type2 = "list";
+                    fieldType = "list";
 
-                if (type2.Equals("list", StringComparison.InvariantCultureIgnoreCase))
+                if (fieldType.Equals("list", StringComparison.InvariantCultureIgnoreCase))
                     DataSourceContext.Instance.Register("drareno:" + indexField.List, this);
             }
 
