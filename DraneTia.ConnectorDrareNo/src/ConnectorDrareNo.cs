@@ -1140,8 +1140,8 @@ namespace DraneTia
             /// </summary>
             public void Begin(Plugin plugin)
             {
-                int ll = Log.LogLevel == LogLevel.Debug ? 1 : (Log.LogLevel == LogLevel.Normal ? 2 : 3);
-                Logger.StartTracing(SystemVariables.ApplicationName, SourceLevels.All, Path.Combine(SystemVariables.TempDir, "Logs"), "DrareNo.log", "export", ll);
+                int traceLevel = Log.LogLevel == LogLevel.Debug ? 1 : (Log.LogLevel == LogLevel.Normal ? 2 : 3);
+                Logger.StartTracing(SystemVariables.ApplicationName, SourceLevels.All, Path.Combine(SystemVariables.TempDir, "Logs"), "DrareNo.log", "export", traceLevel);
                 _btcName = "";
                 _docName = "";
                 _pagName = "";
