@@ -217,10 +217,10 @@ namespace DraneTia
         /// </summary>
         private void StackPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            string s = e.PropertyName;
-            if (s != null)
+            string propertyName = e.PropertyName;
+            if (propertyName != null)
             {
-                if (s.Equals("HasError") || s.Equals("IsDisabled") || s.Equals("IsExpanded") || s.Equals("WarningOverlay") || s.Equals("HasGeneralOption"))
+                if (propertyName.Equals("HasError") || propertyName.Equals("IsDisabled") || propertyName.Equals("IsExpanded") || propertyName.Equals("WarningOverlay") || propertyName.Equals("HasGeneralOption"))
                 {
                     return;
                 }
