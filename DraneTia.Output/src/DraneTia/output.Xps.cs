@@ -116,17 +116,17 @@ namespace DraneTia
 
     public override bool SetOption(string name, string value)
     {
-      bool b = true;
+      bool result = true;
       // Option names match case-insensitively. "output" sets the output folder and returns true.
       // "external" sets a fixed output path and returns false. Any other name goes to the base
       // class.
       switch (name.ToLower())
       {
-        case "output": output = value; b = true; break;
-        case "external": External = value; b = false; break;
+        case "output": output = value; result = true; break;
+        case "external": External = value; result = false; break;
         default: return base.SetOption(name, value);
       }
-      return b;
+      return result;
     }
 
     public override void Read(System.Xml.XmlReader xml)
