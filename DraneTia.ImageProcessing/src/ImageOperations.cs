@@ -335,18 +335,18 @@ namespace DraneTia
 
         public override bool SetOption(string name, string value)
         {
-            bool flag;
+            bool parsed;
             switch (name.ToLower())
             {
                 case "vertical":
-                    if (!bool.TryParse(value, out flag))
+                    if (!bool.TryParse(value, out parsed))
                         return false;
-                    Vertical = flag;
+                    Vertical = parsed;
                     return true;
                 case "horizontal":
-                    if (!bool.TryParse(value, out flag))
+                    if (!bool.TryParse(value, out parsed))
                         return false;
-                    Horizontal = flag;
+                    Horizontal = parsed;
                     return true;
             }
             return base.SetOption(name, value);

@@ -283,14 +283,14 @@ namespace DraneTia
             // Image.Front, rear only gives 2 and Image.Rear, and both give 3, which sets no
             // condition.
             int side = 0;
-            bool b;
+            bool parsed;
             val = xml.GetAttribute("isFront", StringComparison.InvariantCultureIgnoreCase);
-            if (!String.IsNullOrEmpty(val) && Boolean.TryParse(val, out b) && b)
+            if (!String.IsNullOrEmpty(val) && Boolean.TryParse(val, out parsed) && parsed)
             {
                 ++side;
             }
             val = xml.GetAttribute("isRear", StringComparison.InvariantCultureIgnoreCase);
-            if (!String.IsNullOrEmpty(val) && Boolean.TryParse(val, out b) && b)
+            if (!String.IsNullOrEmpty(val) && Boolean.TryParse(val, out parsed) && parsed)
             {
                 side += 2;
             }

@@ -130,7 +130,7 @@ namespace DraneTia
 
         public override bool SetOption(string name, string value)
         {
-            bool flag;
+            bool parsed;
             int number;
             switch (name.ToLower())
             {
@@ -138,7 +138,7 @@ namespace DraneTia
                     Filepath = new StringExpression(value);
                     return true;
                 case "recurse":
-                    Recurse = bool.TryParse(value, out flag) && flag;
+                    Recurse = bool.TryParse(value, out parsed) && parsed;
                     return true;
                 case "includefolderlist":
                     IncludeFolderList = value;
@@ -153,13 +153,13 @@ namespace DraneTia
                     Sorting = sorting;
                     return true;
                 case "deleteafter":
-                    DeleteAfter = bool.TryParse(value, out flag) && flag;
+                    DeleteAfter = bool.TryParse(value, out parsed) && parsed;
                     return true;
                 case "duplex":
-                    IsDuplex = bool.TryParse(value, out flag) && flag;
+                    IsDuplex = bool.TryParse(value, out parsed) && parsed;
                     return true;
                 case "bitonal":
-                    Bitonal = bool.TryParse(value, out flag) && flag;
+                    Bitonal = bool.TryParse(value, out parsed) && parsed;
                     return true;
                 case "arrangement":
                     Arrangement arrangement;

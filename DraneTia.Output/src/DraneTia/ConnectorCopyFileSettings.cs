@@ -468,7 +468,7 @@ namespace DraneTia
         public override bool SetOption(string name, string value)
         {
             bool optionFound = false;
-            bool b;
+            bool parsed;
             // Names are lowered so options match regardless of case. Names not listed leave the
             // settings unchanged.
             name = name.ToLower();
@@ -481,9 +481,9 @@ namespace DraneTia
                     break;
                 case "showsaveasdialog":
                     // An unparsable boolean leaves the current value unchanged.
-                    if (bool.TryParse(value, out b))
+                    if (bool.TryParse(value, out parsed))
                     {
-                        ShowSaveAsDialog = b;
+                        ShowSaveAsDialog = parsed;
                     }
                     break;
                 case "login":
@@ -501,27 +501,27 @@ namespace DraneTia
                     OnPropertyChanged("CanAppendExistingFile");
                     break;
                 case "overwriteexistingfiles":
-                    if (bool.TryParse(value, out b))
+                    if (bool.TryParse(value, out parsed))
                     {
-                        OverwriteExistingFiles = b;
+                        OverwriteExistingFiles = parsed;
                     }
                     break;
                 case "appendexistingfiles":
-                    if (bool.TryParse(value, out b))
+                    if (bool.TryParse(value, out parsed))
                     {
-                        AppendExistingFiles = b;
+                        AppendExistingFiles = parsed;
                     }
                     break;
                 case "eliminatecounterforsingledocument":
-                    if (bool.TryParse(value, out b))
+                    if (bool.TryParse(value, out parsed))
                     {
-                        EliminateCounterForSingleDocument = b;
+                        EliminateCounterForSingleDocument = parsed;
                     }
                     break;
                 case "imagemode":
-                    if (bool.TryParse(value, out b))
+                    if (bool.TryParse(value, out parsed))
                     {
-                        ImageMode = b;
+                        ImageMode = parsed;
                     }
                     break;
                 case "output":

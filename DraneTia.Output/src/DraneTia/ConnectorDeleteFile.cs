@@ -46,7 +46,7 @@ namespace DraneTia
                     Path = value;
                     return true;
                 case "foldermode":
-                    FolderMode = bool.TryParse(value, out var flag) && flag;
+                    FolderMode = bool.TryParse(value, out var parsed) && parsed;
                     return true;
             }
             return base.SetOption(name, value);

@@ -208,9 +208,9 @@ namespace DraneTia
                 // MultipageTiff unchanged.
                 case "multipage":
                 case "multipagetiff":
-                    bool b;
-                    retval = bool.TryParse(value, out b);
-                    if (retval) MultipageTiff = b;
+                    bool parsed;
+                    retval = bool.TryParse(value, out parsed);
+                    if (retval) MultipageTiff = parsed;
                     break;
             }
             // Unknown names return false so the caller can tell the option was not taken.

@@ -182,13 +182,13 @@ namespace DraneTia
 
     public void SetAttribute(string name, string value)
     {
-      bool flag;
+      bool parsed;
       byte number;
       switch (name.ToLower())
       {
         case "includegraphics":
-          if (bool.TryParse(value, out flag))
-            IncludeGraphics = flag;
+          if (bool.TryParse(value, out parsed))
+            IncludeGraphics = parsed;
           break;
         case "retaincolormode":
           eRetainColorMode mode;
@@ -201,16 +201,16 @@ namespace DraneTia
             JpegQualityFactor = number;
           break;
         case "mergelinesintoparagraphs":
-          if (bool.TryParse(value, out flag))
-            MergeLinesIntoParagraphs = flag;
+          if (bool.TryParse(value, out parsed))
+            MergeLinesIntoParagraphs = parsed;
           break;
         case "addimageaspagebackground":
-          if (bool.TryParse(value, out flag))
-            AddImageAsPageBackground = flag;
+          if (bool.TryParse(value, out parsed))
+            AddImageAsPageBackground = parsed;
           break;
         case "promptforsettings":
-          if (bool.TryParse(value, out flag))
-            PromptForSettings = flag;
+          if (bool.TryParse(value, out parsed))
+            PromptForSettings = parsed;
           break;
       }
     }
