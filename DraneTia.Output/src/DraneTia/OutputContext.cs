@@ -192,7 +192,7 @@ namespace DraneTia
 			if (!File.Exists(pluginLauncher))
 				pluginLauncher = Path.Combine(SystemVariables.InstallDir, "IPSxConsole.exe");
 
-			var p = Process.Start(new ProcessStartInfo(pluginLauncher)
+			var process = Process.Start(new ProcessStartInfo(pluginLauncher)
 			{
 				CreateNoWindow = true,
 				UseShellExecute = false,
@@ -201,10 +201,10 @@ namespace DraneTia
 				Arguments = arguments
 			});
 
-			if (p == null)
+			if (process == null)
 				throw new Exception("Cannot start IPSxConsole");
 
-			return p;
+			return process;
 		}
 
 		const int CounterRetry = 10;
