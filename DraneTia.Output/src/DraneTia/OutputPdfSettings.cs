@@ -300,8 +300,7 @@ namespace DraneTia
 		/// </summary>
 		public override bool SetOption(string name, string value)
 		{
-			bool res = true;
-			bool output = false;
+			bool result = false;
 
 			// Forwarding to Metadatas settings
 			if (name.StartsWith("metadatas.", StringComparison.InvariantCultureIgnoreCase))
@@ -312,7 +311,7 @@ namespace DraneTia
 			{
 				case "output":
 					Output = value;
-					output = true;
+					result = true;
 					break;
 
 				case "external":
@@ -444,7 +443,7 @@ namespace DraneTia
 					return base.SetOption(name, value);
 			}
 
-			return res && output;
+			return result;
 		}
 
 		/// <summary>
