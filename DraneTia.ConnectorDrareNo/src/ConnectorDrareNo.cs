@@ -359,15 +359,15 @@ namespace DraneTia
                             {
                                 if (!_tiffConverter.IsPageAllowed(count, page))
                                     continue;
-                                var temp2 = $"{temp}_tiff_page{page}.tif";
+                                var pagePath = $"{temp}_tiff_page{page}.tif";
                                 // Each page name is checked up front (the probe leaves no file) and
                                 // _queue keeps page order before the converter writes it.
-                                if (!FileIO.TryWrite(temp2, CopyFlags.ReplaceExisting | CopyFlags.AccessShared, 5))
+                                if (!FileIO.TryWrite(pagePath, CopyFlags.ReplaceExisting | CopyFlags.AccessShared, 5))
                                 {
-                                    throw new FormatException(Babl.GetString("CannotGenerateTemporary") + " " + temp2);
+                                    throw new FormatException(Babl.GetString("CannotGenerateTemporary") + " " + pagePath);
                                 }
-                                _queue.Add(temp2);
-                                first ??= temp2;
+                                _queue.Add(pagePath);
+                                first ??= pagePath;
                             }
                             // The converter writes each page as the prefix plus "{page}.tif",
                             // matching the names queued above.
@@ -393,13 +393,13 @@ namespace DraneTia
                         var temp = Path.GetTempFileName();
                         for (var page = 1; page <= count; page++)
                         {
-                            var temp2 = $"{temp}_pdf_page{page}.jpg";
-                            if (!FileIO.TryWrite(temp2, CopyFlags.ReplaceExisting | CopyFlags.AccessShared, 5))
+                            var pagePath = $"{temp}_pdf_page{page}.jpg";
+                            if (!FileIO.TryWrite(pagePath, CopyFlags.ReplaceExisting | CopyFlags.AccessShared, 5))
                             {
-                                throw new FormatException(Babl.GetString("CannotGenerateTemporary") + " " + temp2);
+                                throw new FormatException(Babl.GetString("CannotGenerateTemporary") + " " + pagePath);
                             }
-                            _queue.Add(temp2);
-                            first ??= temp2;
+                            _queue.Add(pagePath);
+                            first ??= pagePath;
                         }
                         // "%d" is replaced by the page number, e.g. page 3 of temp "x" gives
                         // "x_pdf_page3.jpg", matching the queued names.
@@ -544,9 +544,9 @@ namespace DraneTia
                             // 10 is the length of "${counter_", so the index lands on the first
                             // character of the format inside the braces.
                             index += 10;
-                            var index2 = filename.IndexOf("}", index, StringComparison.Ordinal);
-                            if (index2 > -1)
-                                pattern = filename.Substring(index, index2 - index);
+                            var closeIndex = filename.IndexOf("}", index, StringComparison.Ordinal);
+                            if (closeIndex > -1)
+                                pattern = filename.Substring(index, closeIndex - index);
                         }
                         if (!string.IsNullOrEmpty(pattern) || filename.Contains("${counter"))
                         {
@@ -906,8 +906,8 @@ namespace DraneTia
                             // folder.
                             if (!Directory.Exists(baseDir))
                                 baseDir = SystemVariables.InstallDir;
-                            var path2 = Path.Combine(baseDir, "DrareNo.exe");
-                            if (File.Exists(path2))
+                            var drareNoExe = Path.Combine(baseDir, "DrareNo.exe");
+                            if (File.Exists(drareNoExe))
                             {
                                 foreach (var p in _parameters)
                                 {
@@ -927,7 +927,7 @@ namespace DraneTia
                                                settings.Target + " \"/error:" + configError + "\"";
                                     var info = new ProcessStartInfo
                                     {
-                                        FileName = path2,
+                                        FileName = drareNoExe,
                                         Arguments = args,
                                         CreateNoWindow = true,
                                         UseShellExecute = false,
@@ -947,9 +947,9 @@ namespace DraneTia
                                         error = "send fail";
                                         try
                                         {
-                                            var val = File.ReadAllText(configError);
-                                            if (!string.IsNullOrEmpty(val))
-                                                error = val;
+                                            var errorText = File.ReadAllText(configError);
+                                            if (!string.IsNullOrEmpty(errorText))
+                                                error = errorText;
                                         }
                                         catch (Exception ex)
                                         {
