@@ -162,12 +162,12 @@ namespace DraneTia
                 if (index > -1)
                 {
                     index += "${counter_".Length;
-                    var index2 = path.IndexOf("}", index);
-                    if (index2 > -1)
+                    var closeIndex = path.IndexOf("}", index);
+                    if (closeIndex > -1)
                     {
                         // FMT is a .NET numeric format. Example: "${counter_000}" with fileIndex 7
                         // gives "007".
-                        counterFormat = path.Substring(index, index2 - index);
+                        counterFormat = path.Substring(index, closeIndex - index);
                     }
                 }
 
