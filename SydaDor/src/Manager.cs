@@ -71,9 +71,9 @@ namespace SydaDor {
 		}
 
 		public static void RegisterButtonManager() {
-			foreach(string text in Directory.EnumerateFiles(SystemVariables.InstallDir, "ButtonManager*.exe")) {
+			foreach(string exePath in Directory.EnumerateFiles(SystemVariables.InstallDir, "ButtonManager*.exe")) {
 				// Each matching executable is started with /register and not waited on.
-				Process.Start(text, "/register");
+				Process.Start(exePath, "/register");
 			}
 		}
 
@@ -116,9 +116,9 @@ namespace SydaDor {
 			}
 			if(!HasPluginsFiles()) {
 				string installDir = SystemVariables.InstallDir;
-				string text = Path.Combine(installDir, "Plugins", name);
-				if(File.Exists(text)) {
-					FileIO.Extract(text, installDir, CopyFlags.Overwrite, null);
+				string zipPath = Path.Combine(installDir, "Plugins", name);
+				if(File.Exists(zipPath)) {
+					FileIO.Extract(zipPath, installDir, CopyFlags.Overwrite, null);
 				}
 			}
 			CheckPluginsFiles();
@@ -148,8 +148,8 @@ namespace SydaDor {
 		/// All over an empty list returns true.
 		/// </summary>
 		public static bool HasIdrsResources(IEnumerable<string> files) {
-			string text = SystemVariables.IdrsResourceDir;
-			return files.All((string file) => File.Exists(Path.Combine(text, file)));
+			string resourceDir = SystemVariables.IdrsResourceDir;
+			return files.All((string file) => File.Exists(Path.Combine(resourceDir, file)));
 		}
 
 		public static void CheckIdrsDlls() {
@@ -195,18 +195,18 @@ namespace SydaDor {
 		/// A missing zip skips extraction but still re-checks, which may signal an earlier install.
 		/// </summary>
 		public static void CopyIdrsDlls(string directory) {
-			string text = Path.Combine(directory, "dlls.zip");
-			if(File.Exists(text)) {
+			string zipPath = Path.Combine(directory, "dlls.zip");
+			if(File.Exists(zipPath)) {
 				string installDir = SystemVariables.InstallDir;
-				FileIO.Extract(text, Path.Combine(installDir, "iDRS"), CopyFlags.Overwrite, null);
+				FileIO.Extract(zipPath, Path.Combine(installDir, "iDRS"), CopyFlags.Overwrite, null);
 			}
 			CheckIdrsDlls();
 		}
 
 		public static void CopyIdrsResources(string directory) {
-			string text = Path.Combine(directory, "resources.zip");
-			if(File.Exists(text)) {
-				FileIO.Extract(text, SystemVariables.IdrsResourceDir, CopyFlags.Overwrite, null);
+			string zipPath = Path.Combine(directory, "resources.zip");
+			if(File.Exists(zipPath)) {
+				FileIO.Extract(zipPath, SystemVariables.IdrsResourceDir, CopyFlags.Overwrite, null);
 			}
 			CheckIdrsResources();
 		}
@@ -234,14 +234,14 @@ namespace SydaDor {
 		/// overwrites files already in DataDir\Backup.
 		/// </summary>
 		public static void CopyFiles(string zipFile, string targetDir, bool backup = false) {
-			string text = Path.Combine(SystemVariables.InstallDir, zipFile);
-			string text2 = Path.Combine(SystemVariables.GetDataDir(), "Backup");
-			if(!File.Exists(text)) {
+			string zipPath = Path.Combine(SystemVariables.InstallDir, zipFile);
+			string backupDir = Path.Combine(SystemVariables.GetDataDir(), "Backup");
+			if(!File.Exists(zipPath)) {
 				return;
 			}
-			FileIO.Extract(text, targetDir, CopyFlags.WriteThrough | CopyFlags.Rename | CopyFlags.AsDefault, null);
+			FileIO.Extract(zipPath, targetDir, CopyFlags.WriteThrough | CopyFlags.Rename | CopyFlags.AsDefault, null);
 			if(backup) {
-				CopyAll(targetDir, text2);
+				CopyAll(targetDir, backupDir);
 			}
 		}
 
@@ -250,16 +250,16 @@ namespace SydaDor {
 		/// DataDir\Foo, which is then mirrored into Backup.
 		/// </summary>
 		public static void CopyProjectFiles(string name) {
-			string extensionFileName = Path.GetFileNameWithoutExtension(name);
-			string fileName = Path.ChangeExtension(extensionFileName, "zip");
-			string text = Path.Combine(SystemVariables.InstallDir, extensionFileName, fileName);
-			string text2 = Path.Combine(SystemVariables.GetDataDir(), extensionFileName);
-			string text3 = Path.Combine(SystemVariables.GetDataDir(), "Backup");
-			if(!File.Exists(text)) {
+			string baseName = Path.GetFileNameWithoutExtension(name);
+			string fileName = Path.ChangeExtension(baseName, "zip");
+			string zipPath = Path.Combine(SystemVariables.InstallDir, baseName, fileName);
+			string targetDir = Path.Combine(SystemVariables.GetDataDir(), baseName);
+			string backupDir = Path.Combine(SystemVariables.GetDataDir(), "Backup");
+			if(!File.Exists(zipPath)) {
 				return;
 			}
-			FileIO.Extract(text, text2, CopyFlags.Rename, null);
-			CopyAll(text2, text3);
+			FileIO.Extract(zipPath, targetDir, CopyFlags.Rename, null);
+			CopyAll(targetDir, backupDir);
 		}
 
 		/// <summary>
@@ -268,13 +268,13 @@ namespace SydaDor {
 		private static void CopyAll(string sourceDir, string targetDir) {
 			string[] files = Directory.GetFiles(sourceDir);
 			for(int i = 0; i < files.Length; i++) {
-				string text = files[i];
-				string fileName = Path.Combine(targetDir, Path.GetFileName(text));
+				string sourceFile = files[i];
+				string fileName = Path.Combine(targetDir, Path.GetFileName(sourceFile));
 				if(!Directory.Exists(targetDir)) {
 					Directory.CreateDirectory(targetDir);
 				}
 				if(!File.Exists(fileName)) {
-					File.Copy(text, fileName);
+					File.Copy(sourceFile, fileName);
 				}
 			}
 			string[] directories = Directory.GetDirectories(sourceDir);
@@ -366,11 +366,11 @@ namespace SydaDor {
 			CheckIdrsResources();
 			string dataDir = SystemVariables.GetDataDir();
 			string path = Path.Combine(dataDir, "Default", "project.ipsx");
-			bool flag = false;
+			bool firstRun = false;
 			if(!File.Exists(path)) {
 				CopyFiles("DataMain.zip", dataDir, false);
 				CopyFiles("DataExtra.zip", dataDir, false);
-				flag = true;
+				firstRun = true;
 				CopyFiles("appdata.zip", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), false);
 				CopyFiles("programdata.zip", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), false);
 			}
@@ -382,15 +382,15 @@ namespace SydaDor {
 				return;
 			}
 			// On a first run DataExtra.zip was already copied above.
-			if(!flag) {
+			if(!firstRun) {
 				CopyFiles("DataExtra.zip", dataDir, false);
 			}
 			// Checked before LocalProjects.zip is extracted, so access files supplied only by the
 			// zip still trigger the loads below.
-			bool flag2 = File.Exists(Path.Combine(ProjectManager.LocalRepositoryPath, "users.ipmx")) && File.Exists(Path.Combine(ProjectManager.LocalRepositoryPath, "groups.ipmx")) && File.Exists(Path.Combine(ProjectManager.LocalRepositoryPath, "permissions.ipmx"));
+			bool hadAccessFiles = File.Exists(Path.Combine(ProjectManager.LocalRepositoryPath, "users.ipmx")) && File.Exists(Path.Combine(ProjectManager.LocalRepositoryPath, "groups.ipmx")) && File.Exists(Path.Combine(ProjectManager.LocalRepositoryPath, "permissions.ipmx"));
 			CopyFiles("LocalProjects\\LocalProjects.zip", ProjectManager.LocalRepositoryPath, false);
 			// Access data is loaded only while no users are configured.
-			if(!flag2 && ManagedProjectServiceFacade.ProjectManagerService != null && ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration != null && ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration.Users.Count < 1 && ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration.AccessControl != null) {
+			if(!hadAccessFiles && ManagedProjectServiceFacade.ProjectManagerService != null && ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration != null && ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration.Users.Count < 1 && ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration.AccessControl != null) {
 				string repositoryPath = ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration.RepositoryPath;
 				ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration.AccessControl.LoadPermissions(repositoryPath);
 				ManagedProjectServiceFacade.ProjectManagerService.CurrentConfiguration.AccessControl.LoadGroups(repositoryPath);
@@ -427,7 +427,7 @@ namespace SydaDor {
 		/// swallowed.
 		/// </summary>
 		public static string GetVersion(string path, string defaultVersion) {
-			string text = defaultVersion;
+			string version = defaultVersion;
 			XmlReader xmlReader = null;
 			try {
 				if(!string.IsNullOrEmpty(path) && File.Exists(path)) {
@@ -436,7 +436,7 @@ namespace SydaDor {
 					while(!xmlReader.EOF) {
 						if(xmlReader.IsStartElement()) {
 							if(string.Compare(xmlReader.Name, "Version", true) == 0) {
-								text = xmlReader.ReadElementContentAsString();
+								version = xmlReader.ReadElementContentAsString();
 							} else {
 								xmlReader.Read();
 							}
@@ -452,7 +452,7 @@ namespace SydaDor {
 					xmlReader2.Dispose();
 				}
 			}
-			return text;
+			return version;
 		}
 
 		/// <summary>
