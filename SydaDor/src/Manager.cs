@@ -447,9 +447,8 @@ namespace SydaDor {
 				}
 			} catch(Exception) {
 			} finally {
-				XmlReader xmlReader2 = xmlReader;
 				if(xmlReader != null) {
-					xmlReader2.Dispose();
+					xmlReader.Dispose();
 				}
 			}
 			return version;
@@ -472,9 +471,8 @@ namespace SydaDor {
 				xmlWriter.WriteCData(version);
 				xmlWriter.WriteEndElement();
 			} finally {
-				XmlWriter xmlWriter2 = xmlWriter;
 				if(xmlWriter != null) {
-					xmlWriter2.Dispose();
+					xmlWriter.Dispose();
 				}
 				if(fileStream != null) {
 					fileStream.Dispose();
