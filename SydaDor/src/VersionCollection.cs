@@ -62,11 +62,11 @@ namespace SydaDor
         {
             // Both snapshots are taken before anything changes, because changing Parent alters the
             // collection during the loops.
-            var array1 = other.ToArray();
-            var array2 = ToArray();
-            var versionRemoved = array2.Except(array1, _comparer);
-            var versionAdded = array1.Except(array2, _comparer);
-            var versionCommon = array1.Intersect(array2, _comparer);
+            var incoming = other.ToArray();
+            var current = ToArray();
+            var versionRemoved = current.Except(incoming, _comparer);
+            var versionAdded = incoming.Except(current, _comparer);
+            var versionCommon = incoming.Intersect(current, _comparer);
 
 
             // Except and Intersect are lazy, so each loop works from the arrays captured above.
@@ -78,7 +78,7 @@ namespace SydaDor
             }
             foreach (var versionC in versionCommon)
             {
-                var v = array2.FirstOrDefault(t => t.Id == versionC.Id);
+                var v = current.FirstOrDefault(t => t.Id == versionC.Id);
                 // The local copy is updated from the incoming one, so the existing object and its
                 // bindings stay in place.
                 v?.Update(versionC);
