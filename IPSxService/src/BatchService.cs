@@ -138,16 +138,16 @@ namespace IPSxService
                 return;
             ProjectManager currentConfiguration = this.localService.ProjectManagerService.CurrentConfiguration;
             string path = Path.Combine(currentConfiguration.RepositoryPath, "Server");
-            bool flag1 = false;
+            bool reconnect = false;
             string manageProjectServicesFilePath = ManagedProjectServiceSettings.ServiceSettingsPath;
-            bool flag2 = false;
+            bool serverReachable = false;
             if (string.IsNullOrEmpty(manageProjectServicesFilePath) || !File.Exists(manageProjectServicesFilePath))
             {
                 // MinValue marks "file absent", so a missing file triggers only one reload until
                 // the file reappears.
                 if (this.lastServicesWrite != DateTime.MinValue)
                 {
-                    flag1 = true;
+                    reconnect = true;
                     this.lastServicesWrite = DateTime.MinValue;
                 }
             }
@@ -157,11 +157,11 @@ namespace IPSxService
                 DateTime lastWriteTime = fileInfo.LastWriteTime;
                 // Same rule as for the activations file: the new write time must differ from the
                 // stored one and be older than 3 s before the settings are reloaded.
-                flag1 = lastWriteTime != this.lastServicesWrite && (DateTime.Now - lastWriteTime).TotalSeconds > 3.0;
-                if (flag1)
+                reconnect = lastWriteTime != this.lastServicesWrite && (DateTime.Now - lastWriteTime).TotalSeconds > 3.0;
+                if (reconnect)
                     this.lastServicesWrite = lastWriteTime;
             }
-            if (flag1)
+            if (reconnect)
             {
                 ManagedProjectServiceSettings.Load();
                 ManagedProjectServiceSettings settings = ManagedProjectServiceSettings.Settings;
@@ -169,30 +169,30 @@ namespace IPSxService
                 if (settings.UseRemoteServer && settings.CurrentServer != null)
                 {
                     // After a reload, the connection is only rebuilt when the remote mode or the
-                    // server name actually changed. Otherwise flag1 becomes false, and the ping
+                    // server name actually changed. Otherwise reconnect becomes false, and the ping
                     // branch below re-evaluates availability.
-                    flag1 = this.useRemote != settings.UseRemoteServer;
-                    if (!flag1)
-                        flag1 = !string.Equals(this.hostName, settings.CurrentServer.Name);
+                    reconnect = this.useRemote != settings.UseRemoteServer;
+                    if (!reconnect)
+                        reconnect = !string.Equals(this.hostName, settings.CurrentServer.Name);
                 }
                 this.hostName = settings.CurrentServer != null ? settings.CurrentServer.Name : string.Empty;
                 this.useRemote = settings.UseRemoteServer;
             }
-            // flag2 holds whether the server is reachable right now. A change from the last known
+            // serverReachable holds whether the server is reachable right now. A change from the last known
             // serverUsable forces a reconnect and a notification.
-            if (!flag1 && this.useRemote)
+            if (!reconnect && this.useRemote)
             {
                 ManagedProjectRemoteService remoteService = ManagedProjectServiceFacade.RemoteService;
                 if (remoteService == null)
                 {
-                    flag1 = ManagedProjectServiceFacade.CheckRemoteService();
-                    flag2 = false;
+                    reconnect = ManagedProjectServiceFacade.CheckRemoteService();
+                    serverReachable = false;
                 }
                 else
                 {
                     remoteService.CheckAvailability();
-                    flag2 = remoteService.Available;
-                    if (flag2)
+                    serverReachable = remoteService.Available;
+                    if (serverReachable)
                     {
                         try
                         {
@@ -201,21 +201,21 @@ namespace IPSxService
                         catch (Exception ex)
                         {
                             IPSxCore.Log.TraceInformation("Server ping exception: " + ex.Message);
-                            flag2 = false;
+                            serverReachable = false;
                         }
                     }
-                    flag1 = flag2 != this.serverUsable;
+                    reconnect = serverReachable != this.serverUsable;
                 }
             }
-            if (flag1)
+            if (reconnect)
             {
                 // serverUsable is cleared before the remote service is replaced, so the update
                 // thread does not sync against a half-switched connection.
                 this.serverUsable = false;
                 ManagedProjectServiceFacade.SetRemoteService(this.useRemote);
-                flag2 = this.useRemote && ManagedProjectServiceFacade.RemoteService != null;
-                this.serverUsable = flag2;
-                string message = "Server " + (flag2 ? "connected" : "disconnected");
+                serverReachable = this.useRemote && ManagedProjectServiceFacade.RemoteService != null;
+                this.serverUsable = serverReachable;
+                string message = "Server " + (serverReachable ? "connected" : "disconnected");
                 this.ServiceLog(message);
                 this.notifyHelper.Notify(message, IPSxCore.NotifyIcon.None);
             }
@@ -224,7 +224,7 @@ namespace IPSxService
             AccessControl accessControl = null;
             if (this.useRemote)
             {
-                if (flag2)
+                if (serverReachable)
                 {
                     ManagedProjectRemoteService remote = ManagedProjectServiceFacade.RemoteService;
                     try
@@ -235,10 +235,10 @@ namespace IPSxService
                     catch (Exception ex)
                     {
                         this.Log("Connection error", ex.Message);
-                        flag2 = false;
+                        serverReachable = false;
                     }
                 }
-                if (!flag2)
+                if (!serverReachable)
                     accessControl = AccessControl.Load(path);
             }
             if (accessControl == null)
@@ -248,17 +248,17 @@ namespace IPSxService
             // folder, and the local configuration is updated last.
             if (this.referenceAccessControl.HasChanges(accessControl))
             {
-                if (flag2)
+                if (serverReachable)
                 {
                     try
                     {
-                        ProjectManager currentConfiguration1 = ManagedProjectServiceFacade.RemoteService.ProjectManagerService.CurrentConfiguration;
-                        currentConfiguration1.AccessControl.Update(this.referenceAccessControl, true);
+                        ProjectManager serverConfiguration = ManagedProjectServiceFacade.RemoteService.ProjectManagerService.CurrentConfiguration;
+                        serverConfiguration.AccessControl.Update(this.referenceAccessControl, true);
                         if (!Directory.Exists(path))
                             Directory.CreateDirectory(path);
-                        currentConfiguration1.SaveGroups(path);
-                        currentConfiguration1.SavePermissions(path);
-                        currentConfiguration1.SaveUsers(path);
+                        serverConfiguration.SaveGroups(path);
+                        serverConfiguration.SavePermissions(path);
+                        serverConfiguration.SaveUsers(path);
                     }
                     catch (Exception ex)
                     {
@@ -272,17 +272,17 @@ namespace IPSxService
             // treated as a connected client user.
             if (clientId == User.AutomaticUserId)
                 clientId = Guid.Empty;
-            bool flag3;
+            bool clientChanged;
             if (this.ClientUser == null)
             {
-                flag3 = clientId != Guid.Empty;
+                clientChanged = clientId != Guid.Empty;
             }
             else
             {
                 Guid id = this.ClientUser.Id;
-                flag3 = clientId != id;
+                clientChanged = clientId != id;
             }
-            if (flag3)
+            if (clientChanged)
             {
                 // ClientUser becomes null when the id has no matching user in the configuration,
                 // which also clears clientConnected.
@@ -562,8 +562,8 @@ namespace IPSxService
                     dateTime = DateTime.Now;
                     if (this.serverUsable && this.clientConnected && this.hasShare)
                     {
-                        bool flag = false;
-                        string str = string.Empty;
+                        bool failed = false;
+                        string errorMessage = string.Empty;
                         // The synchronizer is re-initialised on every pass with the current remote
                         // service and client user, since either can change between checks.
                         this.sync.Init(ManagedProjectServiceFacade.RemoteService, this.ClientUser);
@@ -573,11 +573,11 @@ namespace IPSxService
                         }
                         catch (Exception ex)
                         {
-                            flag = true;
-                            str = ex.Message;
+                            failed = true;
+                            errorMessage = ex.Message;
                         }
-                        if (flag)
-                            this.Log("Synchronizer exception", str);
+                        if (failed)
+                            this.Log("Synchronizer exception", errorMessage);
                     }
                 }
                 else
@@ -621,7 +621,7 @@ namespace IPSxService
                     priorityClass = this.mainProcess.PriorityClass;
                     this.taskManager.UpdatePriorities(priorityClass);
                 }
-                bool flag1 = false;
+                bool failed = false;
                 try
                 {
                     this.CheckActivations();
@@ -634,32 +634,32 @@ namespace IPSxService
                     // ServiceDelay pause also breaks or returns when it is set.
                     if (this.doJob.WaitOne(1))
                         break;
-                    ManagedProjectTO[] array1 = this.currentService.Projects.ToArray();
-                    if (!((IEnumerable<ManagedProjectTO>)array1).Any<ManagedProjectTO>())
+                    ManagedProjectTO[] projects = this.currentService.Projects.ToArray();
+                    if (!((IEnumerable<ManagedProjectTO>)projects).Any<ManagedProjectTO>())
                     {
                         if (this.doJob.WaitOne(this.ServiceDelay))
                             break;
                     }
                     else
                     {
-                        List<Guid> list = ((IEnumerable<ManagedProjectTO>)array1).Select<ManagedProjectTO, Guid>((Func<ManagedProjectTO, Guid>)(p => p.Id)).ToList<Guid>();
-                        this.taskManager.Synchronize(list.ToArray());
+                        List<Guid> projectIds = ((IEnumerable<ManagedProjectTO>)projects).Select<ManagedProjectTO, Guid>((Func<ManagedProjectTO, Guid>)(p => p.Id)).ToList<Guid>();
+                        this.taskManager.Synchronize(projectIds.ToArray());
                         // If parentId is no longer among the projects, or is still Guid.Empty on
                         // the first pass, IndexOf returns -1 and the cycle starts from the first
                         // project.
-                        int num1 = list.IndexOf(parentId);
-                        if (num1 < 0)
-                            num1 = 0;
-                        int count = list.Count;
-                        bool flag2 = false;
-                        bool flag3 = false;
-                        for (int index1 = 0; index1 < list.Count; ++index1)
+                        int startIndex = projectIds.IndexOf(parentId);
+                        if (startIndex < 0)
+                            startIndex = 0;
+                        int count = projectIds.Count;
+                        bool taskManagerFull = false;
+                        bool taskStarted = false;
+                        for (int index1 = 0; index1 < projectIds.Count; ++index1)
                         {
                             // Round-robin start: the cycle resumes at the project that was skipped
                             // when the task manager was full (parentId), wrapping with modulo. For
                             // example, with 4 projects and parentId at index 2, the order is 2, 3,
                             // 0, 1.
-                            Guid pid = list[(num1 + index1) % count];
+                            Guid pid = projectIds[(startIndex + index1) % count];
                             this.currentProject = this.currentService.GetManagedProject(pid, false);
                             this.currentBatch = (ManagedBatch)null;
                             // In remote mode, only shared projects are processed by this service.
@@ -684,8 +684,8 @@ namespace IPSxService
                                         this.notifyHelper.Notify(this.currentProject.Name + " - " + projectError, NotifyIcon.Error);
                                         if (settings.EmailOnError)
                                         {
-                                            MailMessage @object = emailService.CreateMessage(WPFLocalizeExtension.Engine.Babl.GetString("Error") + " - " + this.currentProject.Name, projectError, true, (IEnumerable<string>)null);
-                                            emailService.TrySend(@object);
+                                            MailMessage message = emailService.CreateMessage(WPFLocalizeExtension.Engine.Babl.GetString("Error") + " - " + this.currentProject.Name, projectError, true, (IEnumerable<string>)null);
+                                            emailService.TrySend(message);
                                         }
                                     }
                                 }
@@ -716,13 +716,13 @@ namespace IPSxService
                                                     this.taskManager.ResetTask(pid, 0);
                                                 else
                                                 {
-                                                    // Once the task manager is reported full, flag2
+                                                    // Once the task manager is reported full, taskManagerFull
                                                     // stays set for the rest of the cycle. The current
                                                     // project is remembered so the next cycle starts
                                                     // there.
-                                                    if (!flag2)
-                                                        flag2 = this.taskManager.IsFull;
-                                                    if (flag2)
+                                                    if (!taskManagerFull)
+                                                        taskManagerFull = this.taskManager.IsFull;
+                                                    if (taskManagerFull)
                                                     {
                                                         parentId = pid;
                                                     }
@@ -735,11 +735,11 @@ namespace IPSxService
                                                         }
                                                         if (this.taskManager.CanCapture(pid))
                                                         {
-                                                            flag3 = this.taskManager.Capture(pid);
+                                                            taskStarted = this.taskManager.Capture(pid);
                                                             // After a task is started, the loop pauses for
-                                                            // ServiceDelay. flag3 then suppresses the
+                                                            // ServiceDelay. taskStarted then suppresses the
                                                             // end-of-cycle pause.
-                                                            if (flag3 && this.doJob.WaitOne(this.ServiceDelay))
+                                                            if (taskStarted && this.doJob.WaitOne(this.ServiceDelay))
                                                                 return;
                                                         }
                                                     }
@@ -767,8 +767,8 @@ namespace IPSxService
                                                                 this.currentBatch = this.currentService.GetManagedBatch(this.currentProject.Id, batchSnapshot.Id);
                                                                 projectTracker.ForgetBatch(this.currentBatch.Id);
                                                                 MailMessage message = emailService.CreateMessage(string.Format("{0} - {1} / {2}", (object)WPFLocalizeExtension.Engine.Babl.GetString("Error"), (object)this.currentProject.Name, (object)this.currentBatch.Name), this.currentBatch.CurrentActivityStatusComment, true, (IEnumerable<string>)null);
-                                                                string str = emailService.TrySend(message) ? "success" : "failure";
-                                                                this.Log(string.Format("Sending email to {0}: {1}", (object)emailService.To, (object)str), (string)null);
+                                                                string sendResult = emailService.TrySend(message) ? "success" : "failure";
+                                                                this.Log(string.Format("Sending email to {0}: {1}", (object)emailService.To, (object)sendResult), (string)null);
                                                             }
                                                         }
                                                         else
@@ -821,9 +821,9 @@ namespace IPSxService
                                                     continue;
                                                 if (this.currentProject.Validation.IsAutomatic && this.currentProject.Validation.AuthorizedGroup == Group.ServiceGroupId)
                                                 {
-                                                    if (!flag2)
-                                                        flag2 = this.taskManager.IsFull;
-                                                    if (flag2)
+                                                    if (!taskManagerFull)
+                                                        taskManagerFull = this.taskManager.IsFull;
+                                                    if (taskManagerFull)
                                                     {
                                                         parentId = pid;
                                                     }
@@ -839,8 +839,8 @@ namespace IPSxService
                                                              return false;
                                                          }))) != null && this.taskManager.CanValidate(pid, batchSnapshot.Id))
                                                         {
-                                                            flag3 = this.taskManager.Validate(pid, batchSnapshot.Id);
-                                                            if (flag3 && this.doJob.WaitOne(this.ServiceDelay))
+                                                            taskStarted = this.taskManager.Validate(pid, batchSnapshot.Id);
+                                                            if (taskStarted && this.doJob.WaitOne(this.ServiceDelay))
                                                                 return;
                                                         }
                                                     }
@@ -849,9 +849,9 @@ namespace IPSxService
                                                     continue;
                                                 if (this.currentProject.Exportation.IsAutomatic && this.currentProject.Exportation.AuthorizedGroup == Group.ServiceGroupId)
                                                 {
-                                                    if (!flag2)
-                                                        flag2 = this.taskManager.IsFull;
-                                                    if (flag2)
+                                                    if (!taskManagerFull)
+                                                        taskManagerFull = this.taskManager.IsFull;
+                                                    if (taskManagerFull)
                                                     {
                                                         parentId = pid;
                                                     }
@@ -865,8 +865,8 @@ namespace IPSxService
                                                             return false;
                                                         }))) != null && this.taskManager.CanExport(pid, batchSnapshot.Id))
                                                         {
-                                                            flag3 = this.taskManager.Export(pid, batchSnapshot.Id);
-                                                            if (flag3)
+                                                            taskStarted = this.taskManager.Export(pid, batchSnapshot.Id);
+                                                            if (taskStarted)
                                                             {
                                                                 if (this.doJob.WaitOne(this.ServiceDelay))
                                                                     return;
@@ -905,19 +905,19 @@ namespace IPSxService
                                 }
                             }
                         }
-                        if (!flag3 && this.doJob.WaitOne(this.ServiceDelay))
+                        if (!taskStarted && this.doJob.WaitOne(this.ServiceDelay))
                             break;
                     }
                 }
                 catch (Exception ex)
                 {
-                    flag1 = true;
+                    failed = true;
                     this.Log("Error", ex.Message, true);
                     this.notifyHelper.Notify(ex.Message, NotifyIcon.Error);
                 }
                 // After an exception, the error is stored on the project being processed, if any,
                 // and all locks are released before the next cycle.
-                if (flag1)
+                if (failed)
                 {
                     this.GetLastError();
                     if (this.currentService != null && this.currentProject != null)
