@@ -286,7 +286,7 @@ namespace IPSxService
             {
                 // ClientUser becomes null when the id has no matching user in the configuration,
                 // which also clears clientConnected.
-                this.ClientUser = clientId == Guid.Empty ? (User)null : currentConfiguration.Users.FirstOrDefault<User>((Func<User, bool>)(u => u.Id == clientId));
+                this.ClientUser = clientId == Guid.Empty ? null : currentConfiguration.Users.FirstOrDefault<User>((Func<User, bool>)(u => u.Id == clientId));
                 this.clientConnected = this.ClientUser != null;
             }
         }
@@ -407,7 +407,7 @@ namespace IPSxService
                 SystemVariables.AppRootDir = "M-Files Capture";
                 SystemVariables.ServiceName = "M-Files Capture Service";
             }
-            string appName = (string)null;
+            string appName = null;
             // The last 10 characters are compared, so the application name is taken from the
             // install folder except under the vshost debug host. The path is assumed to be at
             // least 10 characters long.
@@ -424,7 +424,7 @@ namespace IPSxService
             SystemVariables.ApplicationName = appName;
             SystemVariables.IsSharedData = true;
             Safenet2.Create(null);
-            Core.Context = (IContext)new Context();
+            Core.Context = new Context();
             SystemVariables.Load();
             Manager.CheckIdrsDlls();
             Manager.CheckIdrsResources();
@@ -457,7 +457,7 @@ namespace IPSxService
             else
             {
                 IPSxCore.Log.LogLevel = ManagedProjectServiceSettings.Settings.ServiceLogLevel;
-                PluginManager.Application = (IApplication)this;
+                PluginManager.Application = this;
                 PluginManager.Application.Event += new AppEventHandler(this.OnAppEvent);
                 this.localService.GetClientId();
                 ProjectManager currentConfiguration = this.localService.ProjectManagerService.CurrentConfiguration;
@@ -490,7 +490,7 @@ namespace IPSxService
                     this.thread.Abort();
                     this.UnlockAll();
                 }
-                this.thread = (Thread)null;
+                this.thread = null;
             }
             Manager.Stop();
             this.taskManager.KillAll();
@@ -518,7 +518,7 @@ namespace IPSxService
             this.doAutoCheck.Set();
             if (!this.checkThread.Join(3000))
                 this.checkThread.Abort();
-            this.checkThread = (Thread)null;
+            this.checkThread = null;
             this.doAutoCheck.Reset();
         }
 
@@ -542,7 +542,7 @@ namespace IPSxService
             this.doAutoUpdate.Set();
             if (!this.updateThread.Join(3000))
                 this.updateThread.Abort();
-            this.updateThread = (Thread)null;
+            this.updateThread = null;
             this.doAutoUpdate.Reset();
         }
 
@@ -610,7 +610,7 @@ namespace IPSxService
             EmailService emailService = settings.EmailService;
             this.ServiceDelay = settings.ServiceDelay;
             ProcessPriorityClass priorityClass = this.mainProcess.PriorityClass;
-            this.ServiceLog("Task manager uses " + (object)this.taskManager.Tasks + " slots");
+            this.ServiceLog("Task manager uses " + this.taskManager.Tasks + " slots");
             this.ServiceLog("Service delay set to " + this.ServiceDelay + " ms");
             while (true)
             {
@@ -627,8 +627,8 @@ namespace IPSxService
                     this.CheckActivations();
                     XtractFS.Instance.GenerateLicense();
                     this.currentService = this.localService;
-                    this.currentProject = (ManagedProject)null;
-                    this.currentBatch = (ManagedBatch)null;
+                    this.currentProject = null;
+                    this.currentBatch = null;
                     currentConfiguration.LoadManagedProjects(false);
                     // doJob is the stop signal. It is polled with short waits, and every
                     // ServiceDelay pause also breaks or returns when it is set.
@@ -661,7 +661,7 @@ namespace IPSxService
                             // 0, 1.
                             Guid pid = projectIds[(startIndex + index1) % count];
                             this.currentProject = this.currentService.GetManagedProject(pid, false);
-                            this.currentBatch = (ManagedBatch)null;
+                            this.currentBatch = null;
                             // In remote mode, only shared projects are processed by this service.
                             if (!this.useRemote || this.currentProject.ShareProject)
                             {
@@ -766,9 +766,9 @@ namespace IPSxService
                                                             {
                                                                 this.currentBatch = this.currentService.GetManagedBatch(this.currentProject.Id, batchSnapshot.Id);
                                                                 projectTracker.ForgetBatch(this.currentBatch.Id);
-                                                                MailMessage message = emailService.CreateMessage(string.Format("{0} - {1} / {2}", (object)WPFLocalizeExtension.Engine.Babl.GetString("Error"), (object)this.currentProject.Name, (object)this.currentBatch.Name), this.currentBatch.CurrentActivityStatusComment, true, (IEnumerable<string>)null);
+                                                                MailMessage message = emailService.CreateMessage(string.Format("{0} - {1} / {2}", WPFLocalizeExtension.Engine.Babl.GetString("Error"), this.currentProject.Name, this.currentBatch.Name), this.currentBatch.CurrentActivityStatusComment, true, (IEnumerable<string>)null);
                                                                 string sendResult = emailService.TrySend(message) ? "success" : "failure";
-                                                                this.Log(string.Format("Sending email to {0}: {1}", (object)emailService.To, (object)sendResult), (string)null);
+                                                                this.Log(string.Format("Sending email to {0}: {1}", emailService.To, sendResult), (string)null);
                                                             }
                                                         }
                                                         else
