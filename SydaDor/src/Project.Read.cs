@@ -725,13 +725,13 @@ namespace SydaDor
 
             IPSxCore.OcrSettings.ProjectLanguage = Language.PrimaryLanguage;
 
-            var s1 = System.IO.Path.Combine(_path, "Samples");
+            var samplesDir = System.IO.Path.Combine(_path, "Samples");
 
             // The Samples folder is created beforehand because the upgrade and cleanup steps below
             // move images into it and list its files.
-            if (!Directory.Exists(s1))
+            if (!Directory.Exists(samplesDir))
             {
-                Directory.CreateDirectory(s1);
+                Directory.CreateDirectory(samplesDir);
             }
 
             Upgrade = false;
@@ -745,15 +745,15 @@ namespace SydaDor
 
                 foreach (var page in Pages)
                 {
-                    page.Images.Upgrade(s1);
+                    page.Images.Upgrade(samplesDir);
 
                     if (page.Children != null)
                     {
                         foreach (var child in page.Children.OfType<PageDefinitionCollection>())
                         {
-                            foreach (PageDefinition page1 in child.Children)
+                            foreach (PageDefinition childPage in child.Children)
                             {
-                                page1.Images.Upgrade(s1);
+                                childPage.Images.Upgrade(samplesDir);
                             }
                         }
                     }
@@ -761,15 +761,15 @@ namespace SydaDor
 
                 foreach (var batch in Batches)
                 {
-                    batch.Upgrade(s1);
+                    batch.Upgrade(samplesDir);
                 }
 
                 foreach (var document in Documents)
                 {
-                    document.Upgrade(s1);
+                    document.Upgrade(samplesDir);
                 }
 
-                Images.Upgrade(s1);
+                Images.Upgrade(samplesDir);
 
                 Upgrade = true;
             }
@@ -861,15 +861,15 @@ namespace SydaDor
                 Parameters.AddParameter("StrictIndexValidation", SystemVariables.StrictIndexValidation ? "Yes" : "No", bools);
             }
 
-            var p1 = Parameters.GetParameter("StrictIndexEvaluation");
+            var evaluationParameter = Parameters.GetParameter("StrictIndexEvaluation");
 
-            var p2 = Parameters.GetParameter("StrictIndexValidation");
+            var validationParameter = Parameters.GetParameter("StrictIndexValidation");
 
             // Places StrictIndexValidation right next to StrictIndexEvaluation in the parameter
             // order.
-            if (p1 != null && p2 != null)
+            if (evaluationParameter != null && validationParameter != null)
             {
-                Parameters.Move(Parameters.IndexOf(p1), Parameters.IndexOf(p2));
+                Parameters.Move(Parameters.IndexOf(evaluationParameter), Parameters.IndexOf(validationParameter));
             }
 
             if (!Parameters.FindParameter("AllowSplitMergeInViewer"))
@@ -961,7 +961,7 @@ namespace SydaDor
             // Cleanup results are OR-ed into Upgrade, so removing any stale reference marks the
             // project as changed. imageList gathers every image still referenced, at project,
             // page, batch and document level.
-            Upgrade |= Images.Cleanup(s1);
+            Upgrade |= Images.Cleanup(samplesDir);
 
             foreach (var i in Images)
             {
@@ -972,7 +972,7 @@ namespace SydaDor
             {
                 if (page.Images != null)
                 {
-                    Upgrade |= page.Images.Cleanup(s1);
+                    Upgrade |= page.Images.Cleanup(samplesDir);
                 }
 
                 page.GetImages(imageList);
@@ -982,7 +982,7 @@ namespace SydaDor
             {
                 if (b.Images != null)
                 {
-                    Upgrade |= b.Images.Cleanup(s1);
+                    Upgrade |= b.Images.Cleanup(samplesDir);
                 }
 
                 // AddRange runs only when b.Images is not null, as Cleanup does.
@@ -1018,7 +1018,7 @@ namespace SydaDor
             {
                 if (d.Images != null)
                 {
-                    Upgrade |= d.Images.Cleanup(s1);
+                    Upgrade |= d.Images.Cleanup(samplesDir);
                 }
 
                 if (d.Images != null)
@@ -1047,7 +1047,7 @@ namespace SydaDor
                 }
             }
 
-            var directory = new DirectoryInfo(s1);
+            var directory = new DirectoryInfo(samplesDir);
 
             // Any file in Samples whose name matches no referenced image, compared
             // case-insensitively, is deleted. Failures are swallowed so a locked file does not
