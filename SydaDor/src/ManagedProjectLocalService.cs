@@ -129,9 +129,9 @@ namespace SydaDor
         {
             if (!token.HasValue || token.Equals(Guid.Empty))
                 return false;
-            Guid t = token.Value;
-            User user = ProjectManagerService.CurrentConfiguration.FindUser(t);
-            Token = t;
+            Guid tokenValue = token.Value;
+            User user = ProjectManagerService.CurrentConfiguration.FindUser(tokenValue);
+            Token = tokenValue;
             _currentUsername = user.Name;
             _currentIp = GetLocalIp();
             // The async service gets this instance as its token source, so Token must already hold
@@ -288,10 +288,10 @@ namespace SydaDor
         {
                 if (ProjectManagerService == null)
                     return new Guid[0];
-                Guid[] a = ProjectManagerService.GetBatchIds(Token, projectId);
-                if (a == null)
-                    a = new Guid[0];
-                return a;
+                Guid[] batchIds = ProjectManagerService.GetBatchIds(Token, projectId);
+                if (batchIds == null)
+                    batchIds = new Guid[0];
+                return batchIds;
         }
 
         public BatchSnapshot[] GetBatchSnapshots(Guid projectId)

@@ -75,8 +75,8 @@ namespace SydaDor
             if (!File.Exists(_logPath))
                 return;
 
-            var l = new FileInfo(_logPath);
-            if (l.Length < _defaultLogSize + _logMinSize)
+            var logFile = new FileInfo(_logPath);
+            if (logFile.Length < _defaultLogSize + _logMinSize)
                 return;
 
             var revPath = Path.Combine(_logDir, DateTime.Now.ToString("yyyyMMdd-HHmmss", System.Globalization.CultureInfo.InvariantCulture));

@@ -427,7 +427,7 @@ namespace SydaDor
         {
             var defaultUserName = Babl.GetString("User");
 
-            var defaultUserName2 = defaultUserName;
+            var candidateName = defaultUserName;
 
             var counter     = 0;
             var isUnique    = false;
@@ -444,17 +444,17 @@ namespace SydaDor
                     {
                         isUnique = true;
 
-                        if (user.Name == defaultUserName2)
+                        if (user.Name == candidateName)
                         {
                             isUnique = false;
-                            defaultUserName2 = defaultUserName + ++counter;
+                            candidateName = defaultUserName + ++counter;
                             break;
                         }
                     }
                 }
             }
 
-            return defaultUserName2;
+            return candidateName;
         }
 
         private User()
