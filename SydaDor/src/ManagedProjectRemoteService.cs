@@ -70,7 +70,7 @@ namespace SydaDor
             bool error = false;
             try
             {
-                ProjectManagerService = new ProjectManagerService((object)this as ProjectManagerRemoteService);
+                ProjectManagerService = new ProjectManagerService(this as ProjectManagerRemoteService);
             (  client).Init(ProjectManagerService.CurrentConfiguration);
             }
             catch (Exception x)
