@@ -135,17 +135,17 @@ namespace SydaDor
             // Returns the item after the one whose Id matches; returns null for the last item, an
             // unknown item or null.
             var currentFound = false;
-            Activity t = null;
+            Activity next = null;
             foreach (var item in this)
             {
                 if (currentFound)
                 {
-                    t = item;
+                    next = item;
                     break;
                 }
                 currentFound = (current != null && item.Id == current.Id);
             }
-            return t;
+            return next;
         }
 
         public Activity PreviousActivity(Activity current)

@@ -184,21 +184,21 @@ namespace SydaDor
                                 else
                                     xml.Read();
                             }
-                            Settings s2 = null;
+                            Settings settings = null;
                             if (!string.IsNullOrEmpty(plugin))
                             {
                                 // When GetFactory returns null, the exception is caught below and
                                 // loading stops with the formats read so far.
-                                s2 = PluginManager.GetFactory(plugin).CreateSettings();
+                                settings = PluginManager.GetFactory(plugin).CreateSettings();
                                 for (int i = 0; i < keyValues.Keys.Count; i++)
                                 {
                                     key = keyValues.Keys.ElementAt(i);
-                                    s2.SetOption(key, keyValues[key]);
+                                    settings.SetOption(key, keyValues[key]);
                                 }
                             }
                             // With no plugin attribute the format keeps null settings, even if the
                             // constructor created some.
-                            format.Settings = s2;
+                            format.Settings = settings;
                             allFormats.Add(format);
                         }
                         else
