@@ -39,10 +39,10 @@ namespace IPSxConsole
 			Manager.CheckIdrsResources();
 			Service.InitializeIdrs(Modules.All, null);
 			List<string> filenames = new List<string>();
-			int prim = 0;
+			int primary = 0;
 			int second = 0;
 			int third = 0;
-			int quatre = 0;
+			int fourth = 0;
 			int binarizationThreshold = SystemVariables.BinarizationThreshold;
 			bool newSmothing = SystemVariables.BinarizationSmoothing;
 			bool newAdvanced = SystemVariables.BinarizationAdvanced;
@@ -58,7 +58,7 @@ namespace IPSxConsole
 							string value = reader.GetAttribute("primaryLanguage");
 							if (value != null)
 							{
-								int.TryParse(value, out prim);
+								int.TryParse(value, out primary);
 							}
 							value = reader.GetAttribute("secondaryLanguage");
 							if (value != null)
@@ -73,7 +73,7 @@ namespace IPSxConsole
 							value = reader.GetAttribute("fourthLanguage");
 							if (value != null)
 							{
-								int.TryParse(value, out quatre);
+								int.TryParse(value, out fourth);
 							}
 							value = reader.GetAttribute("threshold");
 							if (value != null)
@@ -114,7 +114,7 @@ namespace IPSxConsole
 			var recog = new IDRSNET.CPageRecognition(Idrs.Instance);
 			// Languages missing from the Config element or failing to parse stay 0 and are still
 			// passed to OCR.
-			var cLanguages = new Int32Collection { prim, second, third, quatre };
+			var cLanguages = new Int32Collection { primary, second, third, fourth };
 			var ocrParameter = recog.CreateOCRParameters(cLanguages);
 			foreach (var filename in filenames)
 			{
@@ -350,10 +350,10 @@ namespace IPSxConsole
 				return false;
 			}
 
-			var cit = managedProjectService.BatchCheckIn(managedProject, batchWithoutChild);
+			var checkInTask = managedProjectService.BatchCheckIn(managedProject, batchWithoutChild);
 			try
 			{
-				cit.RunSynchronously();
+				checkInTask.RunSynchronously();
 			}
 			catch (Exception ex)
 			{
@@ -383,10 +383,10 @@ namespace IPSxConsole
 			{
 				newBatch.ClearChildren();
 			}
-			var cot = managedProjectService.BatchCheckOut(managedProject.Id, batch.Id, newBatch);
+			var checkOutTask = managedProjectService.BatchCheckOut(managedProject.Id, batch.Id, newBatch);
 			try
 			{
-				cot.RunSynchronously();
+				checkOutTask.RunSynchronously();
 			}
 			catch (Exception ex)
 			{
