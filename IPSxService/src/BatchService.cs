@@ -286,7 +286,7 @@ namespace IPSxService
             {
                 // ClientUser becomes null when the id has no matching user in the configuration,
                 // which also clears clientConnected.
-                this.ClientUser = clientId == Guid.Empty ? null : currentConfiguration.Users.FirstOrDefault<User>((Func<User, bool>)(u => u.Id == clientId));
+                this.ClientUser = clientId == Guid.Empty ? null : currentConfiguration.Users.FirstOrDefault(u => u.Id == clientId);
                 this.clientConnected = this.ClientUser != null;
             }
         }
@@ -635,14 +635,14 @@ namespace IPSxService
                     if (this.doJob.WaitOne(1))
                         break;
                     ManagedProjectTO[] projects = this.currentService.Projects.ToArray();
-                    if (!((IEnumerable<ManagedProjectTO>)projects).Any<ManagedProjectTO>())
+                    if (!projects.Any())
                     {
                         if (this.doJob.WaitOne(this.ServiceDelay))
                             break;
                     }
                     else
                     {
-                        List<Guid> projectIds = ((IEnumerable<ManagedProjectTO>)projects).Select<ManagedProjectTO, Guid>((Func<ManagedProjectTO, Guid>)(p => p.Id)).ToList<Guid>();
+                        List<Guid> projectIds = projects.Select(p => p.Id).ToList();
                         this.taskManager.Synchronize(projectIds.ToArray());
                         // If parentId is no longer among the projects, or is still Guid.Empty on
                         // the first pass, IndexOf returns -1 and the cycle starts from the first
@@ -776,7 +776,7 @@ namespace IPSxService
                                                     }
                                                 }
                                                 BatchSnapshot requestSnapshot;
-                                                if ((requestSnapshot = ((IEnumerable<BatchSnapshot>)batchSnapshots).FirstOrDefault<BatchSnapshot>((Func<BatchSnapshot, bool>)(b =>
+                                                if ((requestSnapshot = batchSnapshots.FirstOrDefault<BatchSnapshot>((Func<BatchSnapshot, bool>)(b =>
                                                  {
                                                      // Only unlocked, content-absent, ready batches whose
                                                      // current activity is authorized are requested, and
@@ -793,7 +793,7 @@ namespace IPSxService
                                                 // local mode, and never at activity 2.
                                                 if (!this.useRemote)
                                                 {
-                                                    foreach (BatchSnapshot batchSnapshot in ((IEnumerable<BatchSnapshot>)batchSnapshots).Where<BatchSnapshot>((Func<BatchSnapshot, bool>)(b =>
+                                                    foreach (BatchSnapshot batchSnapshot in batchSnapshots.Where<BatchSnapshot>((Func<BatchSnapshot, bool>)(b =>
                                                     {
                                                         if (!b.Locked && b.Activity != 2)
                                                             return b.Status == ActivityStatus.Discarded;
@@ -803,7 +803,7 @@ namespace IPSxService
                                                         this.currentBatch = this.currentService.GetManagedBatch(pid, batchSnapshot.Id);
                                                         this.DoSwitchDiscardedToReady();
                                                     }
-                                                    foreach (BatchSnapshot batchSnapshot in ((IEnumerable<BatchSnapshot>)batchSnapshots).Where<BatchSnapshot>((Func<BatchSnapshot, bool>)(b =>
+                                                    foreach (BatchSnapshot batchSnapshot in batchSnapshots.Where<BatchSnapshot>((Func<BatchSnapshot, bool>)(b =>
                                                     {
                                                         if (b.Available && b.Activity != 2)
                                                             return b.Status == ActivityStatus.Completed;
@@ -830,7 +830,7 @@ namespace IPSxService
                                                     else
                                                     {
                                                         BatchSnapshot batchSnapshot;
-                                                        if ((batchSnapshot = ((IEnumerable<BatchSnapshot>)batchSnapshots).FirstOrDefault<BatchSnapshot>((Func<BatchSnapshot, bool>)(b =>
+                                                        if ((batchSnapshot = batchSnapshots.FirstOrDefault<BatchSnapshot>((Func<BatchSnapshot, bool>)(b =>
                                                          {
                                                              // Validation picks the first available batch at
                                                              // activity 1 that the worker takes: Waiting or Started.
@@ -858,7 +858,7 @@ namespace IPSxService
                                                     else
                                                     {
                                                         BatchSnapshot batchSnapshot;
-                                                        if ((batchSnapshot = ((IEnumerable<BatchSnapshot>)batchSnapshots).FirstOrDefault<BatchSnapshot>((Func<BatchSnapshot, bool>)(b =>
+                                                        if ((batchSnapshot = batchSnapshots.FirstOrDefault<BatchSnapshot>((Func<BatchSnapshot, bool>)(b =>
                                                         {
                                                             if (b.Available && b.Activity == 2)
                                                                 return b.Status == ActivityStatus.Waiting;
@@ -896,7 +896,7 @@ namespace IPSxService
                                                 }
                                                 this.localService.ConcatLog("IPSxConsole-" + projectTask.pid.ToString());
                                             }
-                                            if (((IEnumerable<ProjectTask>)completedTasks).Any<ProjectTask>())
+                                            if (completedTasks.Any())
                                                 projectTracker.ComputeProcessSpeed();
                                             currentConfiguration.CommitProjectStats(this.currentProject.Id);
                                             this.notifyHelper.ProjectNotify(this.currentProject);
