@@ -630,7 +630,7 @@ namespace NorbeTo
             if (String.IsNullOrEmpty(_serviceNames))
                 return;
             List<ServiceController> list = new List<ServiceController>();            
-            ServiceController[] list2 = ServiceController.GetServices();
+            ServiceController[] installedServices = ServiceController.GetServices();
             // ServiceNames is a comma-separated list. Entries are trimmed, so "A, B" matches
             // services "A" and "B".
             foreach (string serviceName in ServiceNames.Split(','))
@@ -638,7 +638,7 @@ namespace NorbeTo
                 string name = serviceName.Trim();
                 // A name matches either the service name or its display name. Names matching no
                 // installed service are skipped silently.
-                if(list2.FirstOrDefault(s=> s.ServiceName == name || s.DisplayName == name) == null)
+                if(installedServices.FirstOrDefault(s=> s.ServiceName == name || s.DisplayName == name) == null)
                     continue;
                 try
                 {
@@ -1199,8 +1199,8 @@ namespace NorbeTo
                 {
                     // Groups with members need the member count confirmed in the prompt. Empty
                     // groups get the plain delete prompt.
-                    int current = selected.Members.Count();
-                    if (current == 0)
+                    int memberCount = selected.Members.Count();
+                    if (memberCount == 0)
                     {
                         if (CMessageBox.Show(Babl.GetString("Delete") + " " + selected.DisplayName + "?",
                             Babl.GetString("ConfirmDeleteTitle"),
@@ -1211,7 +1211,7 @@ namespace NorbeTo
                         }
                     }
                     else if (CMessageBox.Show(Babl.GetString("Delete") + " " + selected.DisplayName + " ?\n" +
-                        string.Format(Babl.GetString("GroupContainsUsersError"), current),
+                        string.Format(Babl.GetString("GroupContainsUsersError"), memberCount),
                         Babl.GetString("ConfirmDeleteTitle"), 
                         eMessageBoxButton.YesNo,eMessageBoxImage.Question, eMessageBoxResult.None) != eMessageBoxResult.Yes)
                     {
