@@ -389,7 +389,7 @@ namespace NorbeTo
                         if (parts.Length != 2) //т.е. это файл проекта, а не папка :-)
                             continue;
 
-                        string newName = parts[0].ToString();
+                        string newName = parts[0];
 
                         // The top-level folder name is checked on its own before it becomes a
                         // target name, so a name such as ".." is rejected before any renaming or
@@ -657,15 +657,15 @@ namespace NorbeTo
             foreach (ManagedProjectTO item in LocalProjectsList.SelectedItems)
                 sel.Add(item);
 
-            string capture = Babl.GetString("ConfirmDeleteTitle");
+            string caption = Babl.GetString("ConfirmDeleteTitle");
             string message = sel.Count > 1 ? Babl.GetString("DeleteSelectedProject") : String.Format(Babl.GetString("ConfirmDeleteProject"), sel[0].Name);
 
-            CMessageBox w = new CMessageBox(eMessageBoxButton.YesNo, eMessageBoxImage.Warning, message, capture, eMessageBoxResult.Yes, Application.Current.MainWindow);
-            w.ShowDialog();
+            CMessageBox messageBox = new CMessageBox(eMessageBoxButton.YesNo, eMessageBoxImage.Warning, message, caption, eMessageBoxResult.Yes, Application.Current.MainWindow);
+            messageBox.ShowDialog();
 
             // Any answer other than Yes cancels the whole deletion before the progress window
             // opens.
-            if (w.GetResult() != eMessageBoxResult.Yes) { return; }
+            if (messageBox.GetResult() != eMessageBoxResult.Yes) { return; }
 
             IdrsProgressWindow.Show(1000, Babl.GetString("DeletingDot"), Babl.GetString("DeletingDot"));
 
@@ -923,12 +923,12 @@ namespace NorbeTo
                 }
 
                 //Source and Destination directories
-                string localPath2 = Path.Combine(projectsDir, descriptor.Id.ToString());
+                string sourceProjectPath = Path.Combine(projectsDir, descriptor.Id.ToString());
                 // The source folder is looked up by id first and by name as a fallback.
-                if (!Directory.Exists(localPath2))
-                    localPath2 = Path.Combine(projectsDir, descriptor.Name);
+                if (!Directory.Exists(sourceProjectPath))
+                    sourceProjectPath = Path.Combine(projectsDir, descriptor.Name);
 
-                CloneDirectory(localPath2, Path.Combine(projectsDir, currentSourceProjectName));
+                CloneDirectory(sourceProjectPath, Path.Combine(projectsDir, currentSourceProjectName));
 
                 string newPath = Path.Combine(projectsDir, currentSourceProjectName);
                 Project currentProject = ProjectCollection.Instance.Load(Path.Combine(newPath, "project.ipsx"), true, true);
