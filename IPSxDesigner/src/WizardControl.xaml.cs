@@ -108,7 +108,7 @@ namespace IPSxDesigner
                         {
                             if (page.Control is ZoneProperties)
                             {
-                                ((page.Control as ZoneProperties) as RenvaVel.EditableControl)?.EndEdit();
+                                (page.Control as ZoneProperties)?.EndEdit();
                             }
                         }
                         return true;
@@ -456,10 +456,10 @@ namespace IPSxDesigner
             if (context.Storage == null || context.Summary == null) return;
             int blankIndex = -1;
             int colorIndex = -1;
-            int firstRotation = 0;
+            int lastRotation = 0;
             bool differentPageAngles = false;
             var batch = context.Summary;
-            // firstRotation holds the last nonzero angle seen. Unrotated pages are skipped, so
+            // lastRotation holds the last nonzero angle seen. Unrotated pages are skipped, so
             // angles 90, 0, 180 count as different, while 90, 90 gives a single rotation page for
             // 90.
             for (int i = 0; i < batch.Pages.Count; i++)
@@ -467,11 +467,11 @@ namespace IPSxDesigner
                 var page = batch.Pages[i];
                 if (page.Angle > 0)
                 {
-                    if (firstRotation > 0 && firstRotation != page.Angle)
+                    if (lastRotation > 0 && lastRotation != page.Angle)
                     {
                         differentPageAngles = true;
                     }
-                    firstRotation = page.Angle;
+                    lastRotation = page.Angle;
                 }
                 if (page.IsBlank && blankIndex < 0)
                     blankIndex = i;
@@ -490,7 +490,7 @@ namespace IPSxDesigner
             {
                 AddPage(new AutoLearningAutoRotateControl(context), "WizardAutoLearningAutoRotate");
             }
-            else if (firstRotation > 0)
+            else if (lastRotation > 0)
                 AddPage(new AutoLearningRotationControl(context), "WizardAutoLearningRotation");
 
             if (blankIndex > -1)
@@ -697,8 +697,8 @@ namespace IPSxDesigner
                 return value;
             else
             {          
-                bool b;
-                return Boolean.TryParse(option, out b) && b;
+                bool parsed;
+                return Boolean.TryParse(option, out parsed) && parsed;
             }
         }
         #endregion
@@ -1581,7 +1581,7 @@ namespace IPSxDesigner
             }
             else
             {
-                var host = (_zoneProperties as FrameworkElement)?.Parent as ContentControl;
+                var host = _zoneProperties.Parent as ContentControl;
                 if (host != null)
                     host.Content = null;
                 _zoneProperties.Set(Zone, create);
