@@ -138,13 +138,13 @@ namespace IPSxDesigner
 
 			// Splits at the first slash: "A/B/C" matches "A" here and passes on "B/C". Names
 			// compare case-insensitively.
-			var i = path.IndexOf("/", StringComparison.Ordinal);
-			if (i > -1)
+			var slash = path.IndexOf("/", StringComparison.Ordinal);
+			if (slash > -1)
 			{
-				var x = path.Substring(0, i);
+				var firstName = path.Substring(0, slash);
 				foreach (Node node in root.Children)
 				{
-					if (node.Name.Equals(x, StringComparison.InvariantCultureIgnoreCase))
+					if (node.Name.Equals(firstName, StringComparison.InvariantCultureIgnoreCase))
 					{
 						// Each matching level is expanded and selected on the way down, so it
 						// stays selected even when a deeper level fails.
@@ -153,7 +153,7 @@ namespace IPSxDesigner
 						ItemHelper.SelectItem(this, node.Item, 1);
 						// If sibling names repeat, each match is tried until one resolves the rest
 						// of the path.
-						if (SetValue(node, path.Substring(i + 1))) return true;
+						if (SetValue(node, path.Substring(slash + 1))) return true;
 					}
 				}
 				return false;
@@ -1031,7 +1031,7 @@ namespace IPSxDesigner
 			{
 				if (!GlobalContext.Instance.IsScanning)
 				{
-					if ((bool)SystemVariables.FastMode) Dispatcher.BeginInvoke(new Action(Update));
+					if (SystemVariables.FastMode) Dispatcher.BeginInvoke(new Action(Update));
 					else Update();
 				}
 			}
