@@ -364,13 +364,13 @@ namespace RenvaVel
         {
             // Centi-inch to units: 100 centi-inches × 0.96 = 96 units, one inch.
             double factor = 0.96;
-            return new Point((double)x * factor, (double)y * factor);
+            return new Point(x * factor, y * factor);
         }
 
         protected Point GetFromCentiInch(Point position)
         {
             double factor = 0.96;
-            return new Point((double)position.X * factor, (double)position.Y * factor);
+            return new Point(position.X * factor, position.Y * factor);
         }
 
         /// <summary>
