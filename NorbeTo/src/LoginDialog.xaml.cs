@@ -174,9 +174,9 @@ namespace NorbeTo
                 // the value read before the loop. That way the dialog shows it.
                 settings.CurrentServerUsername = login;
 
-                var dialog = ShowDialog(service, settings.CurrentServerUsername , error);
+                var dialogResult = ShowDialog(service, settings.CurrentServerUsername , error);
 
-                if (dialog != true)
+                if (dialogResult != true)
                     return null;
 
                 settings.CurrentServerUsername = Username;
@@ -222,8 +222,8 @@ namespace NorbeTo
                 if (result)
                     return true;
 
-                var dialog = ShowDialog(service, UserSettings.Current.AutoLoggedUser);
-                if (!dialog.HasValue) return null;
+                var dialogResult = ShowDialog(service, UserSettings.Current.AutoLoggedUser);
+                if (!dialogResult.HasValue) return null;
                 return true;
             }
             // pas de login s'il n'est pas necessaire
