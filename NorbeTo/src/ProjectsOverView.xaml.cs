@@ -64,8 +64,8 @@ namespace NorbeTo
 
             //add command to the overview
             this.CommandBindings.Add (  new CommandBinding (    Commands.Delete.Command,
-                                                                OnDeleteUser,
-                                                                CanDeleteUser           ) );
+                                                                OnDeleteProject,
+                                                                CanDeleteProject        ) );
 
         }
 
@@ -75,7 +75,7 @@ namespace NorbeTo
             /// </summary>
             /// <param name="sender">Commandbinding</param>
             /// <param name="e">CanExecute flag</param>
-            private void CanDeleteUser(object sender, CanExecuteRoutedEventArgs e)
+            private void CanDeleteProject(object sender, CanExecuteRoutedEventArgs e)
             {
                 // Whether delete is possible is decided by ProjectManagerHelper, not by the
                 // selection state of this list.
@@ -83,11 +83,11 @@ namespace NorbeTo
             }
 
             /// <summary>
-            /// Deletes the user
+            /// Deletes the project
             /// </summary>
             /// <param name="sender">Commandbinding</param>
             /// <param name="e">Executed flag</param>
-            private void OnDeleteUser(object sender, ExecutedRoutedEventArgs e)
+            private void OnDeleteProject(object sender, ExecutedRoutedEventArgs e)
             {
                 // Delete runs only when exactly one row is selected; with zero or several rows the
                 // command does nothing even if CanExecute was true.
