@@ -97,7 +97,7 @@ namespace NorbeTo
                     if (transferedItem is User && droppedData is Group)
                     {
 
-                        if ((droppedData as Group).Members.Contains(((User)(transferedItem as User)).Id))
+                        if ((droppedData as Group).Members.Contains((transferedItem as User).Id))
                         {
                             return false;
                         }
@@ -105,14 +105,14 @@ namespace NorbeTo
                     }
                     else if (transferedItem is Group && droppedData is User)
                     {
-                        if ((droppedData as User).Memberships.Contains(((Group)(transferedItem as Group)).Id))
+                        if ((droppedData as User).Memberships.Contains((transferedItem as Group).Id))
                         {
                             return false;
                         }
                     }
                     else if (transferedItem is Group && droppedData is Activity)
                     {
-                        if ((droppedData as Activity).AuthorizedGroupRefs.Contains(((Group)(transferedItem as Group)).Id))
+                        if ((droppedData as Activity).AuthorizedGroupRefs.Contains((transferedItem as Group).Id))
                         {
                             return false;
                         }
