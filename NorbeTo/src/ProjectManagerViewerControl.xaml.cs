@@ -22,8 +22,8 @@ namespace NorbeTo
         private static UsersOverView UsersOverView => _usersOverView ?? (_usersOverView = new UsersOverView());
         private static PermissionsOverView _permissionsOverView;
         private static PermissionsOverView PermissionsOverView => _permissionsOverView ?? (_permissionsOverView = new PermissionsOverView());
-        private static ActivitiesOverView _ativitiesOverView;
-        private static ActivitiesOverView ActivitiesOverView => _ativitiesOverView ?? (_ativitiesOverView = new ActivitiesOverView());
+        private static ActivitiesOverView _activitiesOverView;
+        private static ActivitiesOverView ActivitiesOverView => _activitiesOverView ?? (_activitiesOverView = new ActivitiesOverView());
         private static DashboardView _dashboardView;
         private static DashboardView DashboardView => _dashboardView ?? (_dashboardView = new DashboardView());
         private static LogsView _logsView;
