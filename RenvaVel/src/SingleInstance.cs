@@ -79,9 +79,9 @@ namespace RenvaVel
 
                     // The proxy is created without contacting the server, so connection failures
                     // appear on the next call.
-                    var message = (IpcObject)Activator.GetObject(typeof(IpcObject), uri);
+                    var proxy = (IpcObject)Activator.GetObject(typeof(IpcObject), uri);
 
-                    message.SignalNewInstance(args);
+                    proxy.SignalNewInstance(args);
                 }
             }
             catch (Exception exception)
@@ -109,9 +109,9 @@ namespace RenvaVel
 
                 ChannelServices.RegisterChannel(new IpcClientChannel(), false);
 
-                var message = (IpcObject)Activator.GetObject(typeof(IpcObject), uri);
+                var proxy = (IpcObject)Activator.GetObject(typeof(IpcObject), uri);
 
-                message.SignalNewInstance(args);
+                proxy.SignalNewInstance(args);
             }
             catch
             {
