@@ -62,10 +62,10 @@ namespace NorbeTo
         /// </summary>
         private void MembersList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            foreach (User g in e.AddedItems)
-                Members.Add(g.Id);
-            foreach (User g in e.RemovedItems)
-                Members.Remove(g.Id);
+            foreach (User user in e.AddedItems)
+                Members.Add(user.Id);
+            foreach (User user in e.RemovedItems)
+                Members.Remove(user.Id);
         }
     }
 }
