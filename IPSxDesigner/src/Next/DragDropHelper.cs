@@ -66,7 +66,7 @@ namespace Next
 
         protected override void OnRender(DrawingContext drawingContext)
         {
-            var bitmap = (AdornedElement as IPSxDesigner.TreeView)?.AdornerBitmap as BitmapSource;
+            var bitmap = (AdornedElement as IPSxDesigner.TreeView)?.AdornerBitmap;
             if (bitmap == null) return;
             drawingContext.PushOpacity(0.7);
             drawingContext.DrawImage(bitmap, new Rect(_offset.X + 8, _offset.Y + 8, bitmap.PixelWidth, bitmap.PixelHeight));
