@@ -18,20 +18,20 @@ namespace RenvaVel
             if (Value.IsInfinity(constraint.Height))
                 constraint.Height = 1280;
 
-            var i = base.MeasureOverride(constraint);
+            var measured = base.MeasureOverride(constraint);
             double mw, mh;
 
             // Only the part above MinWidth is scaled: content 300, MinWidth 100, multiplier 0.5
             // gives 200; without UseMinWidth it gives 150.
             if (UseMinWidth)
-                mw = (i.Width - MinWidth) * WidthMultiply + MinWidth;
+                mw = (measured.Width - MinWidth) * WidthMultiply + MinWidth;
             else
-                mw = i.Width * WidthMultiply;
+                mw = measured.Width * WidthMultiply;
 
             if (UseMinHeight)
-                mh = (i.Height - MinHeight) * HeightMultiply + MinHeight;
+                mh = (measured.Height - MinHeight) * HeightMultiply + MinHeight;
             else
-                mh = i.Height * HeightMultiply;
+                mh = measured.Height * HeightMultiply;
 
             if (mw > constraint.Width)
                 mw = constraint.Width;
