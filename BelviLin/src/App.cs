@@ -34,7 +34,7 @@ namespace BelviLin
             // Without a saved language, the one of the system's UI culture (or the first one).
             if (UserSettings.Current.Language == null)
                 UserSettings.Current.Language = Languages.GetAt(Math.Max(0, Languages.FindByCode(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)));
-            Babl.Instance.Culture = UserSettings.Current.Language.Culture;
+            LocalizeDictionary.Instance.Culture = UserSettings.Current.Language.Culture;
 
             new App().Run(new MainWindow());
             // Holds the instance's mutex until the editor closes.

@@ -46,7 +46,7 @@ namespace BelviLin
                     {
                         // The tooltip title appends the shortcut text by hand; it must be kept
                         // matching the KeyGesture display string below.
-                        _cut = new RenvaVel.ControlData() { Label = Babl.GetString("Cut"), ImageName = "MetroCutImage", ToolTipTitle = Babl.GetString("Cut") + " (Ctrl + X)", ToolTipDescription = Babl.GetString("CutTip"), Command = CutCommand };
+                        _cut = new RenvaVel.ControlData() { Label = LocalizeDictionary.GetString("Cut"), ImageName = "MetroCutImage", ToolTipTitle = LocalizeDictionary.GetString("Cut") + " (Ctrl + X)", ToolTipDescription = LocalizeDictionary.GetString("CutTip"), Command = CutCommand };
                         ((RoutedCommand)_cut.Command).InputGestures.Add(new KeyGesture(Key.X, ModifierKeys.Control, "Ctrl + X"));
                     }
                 }
@@ -79,7 +79,7 @@ namespace BelviLin
                 {
                     lock (_sync)
                     {
-                        _copy = new RenvaVel.ControlData() { Label = Babl.GetString("Copy"), ImageName = "MetroCopyImage", ToolTipTitle = Babl.GetString("Copy") + " (Ctrl + C)", ToolTipDescription = Babl.GetString("CopyTip"), Command = CopyCommand };
+                        _copy = new RenvaVel.ControlData() { Label = LocalizeDictionary.GetString("Copy"), ImageName = "MetroCopyImage", ToolTipTitle = LocalizeDictionary.GetString("Copy") + " (Ctrl + C)", ToolTipDescription = LocalizeDictionary.GetString("CopyTip"), Command = CopyCommand };
                         ((RoutedCommand)_copy.Command).InputGestures.Add(new KeyGesture(Key.C, ModifierKeys.Control, "Ctrl + C"));
                     }
                 }
@@ -113,7 +113,7 @@ namespace BelviLin
                 {
                     lock (_sync)
                     {
-                        _paste = new RenvaVel.ControlData() { Label = Babl.GetString("Paste"), ImageName = "MetroPaste2013Image", ToolTipTitle = Babl.GetString("Paste") + " (Ctrl + V)", ToolTipDescription = Babl.GetString("PasteTip"), Command = PasteCommand };
+                        _paste = new RenvaVel.ControlData() { Label = LocalizeDictionary.GetString("Paste"), ImageName = "MetroPaste2013Image", ToolTipTitle = LocalizeDictionary.GetString("Paste") + " (Ctrl + V)", ToolTipDescription = LocalizeDictionary.GetString("PasteTip"), Command = PasteCommand };
                         ((RoutedCommand)_paste.Command).InputGestures.Add(new KeyGesture(Key.V, ModifierKeys.Control, "Ctrl + V"));
                     }
                 }
@@ -147,7 +147,7 @@ namespace BelviLin
                     {
                         // Key.Add is the numeric keypad plus key, so the top-row plus key does not
                         // fire this command.
-                        _add = new RenvaVel.ControlData() { Label = Babl.GetString("Create"), ImageName = "MetroAddImage", ToolTipTitle = Babl.GetString("Create") + " (Ctrl + +)", ToolTipDescription = Babl.GetString("CreateTip"), Command = AddCommand };
+                        _add = new RenvaVel.ControlData() { Label = LocalizeDictionary.GetString("Create"), ImageName = "MetroAddImage", ToolTipTitle = LocalizeDictionary.GetString("Create") + " (Ctrl + +)", ToolTipDescription = LocalizeDictionary.GetString("CreateTip"), Command = AddCommand };
                         ((RoutedCommand)_add.Command).InputGestures.Add(new KeyGesture(Key.Add, ModifierKeys.Control, "Ctrl + +"));
                     }
                 }
@@ -181,7 +181,7 @@ namespace BelviLin
                     {
                         // The tooltip description uses the "Edit" label text, not a separate tip
                         // string.
-                        _edit = new RenvaVel.ControlData() { Label = Babl.GetString("Edit"), ImageName = "MetroEditImage", ToolTipTitle = Babl.GetString("Edit") + " (Ctrl + E)", ToolTipDescription = Babl.GetString("Edit"), Command = EditCommand };
+                        _edit = new RenvaVel.ControlData() { Label = LocalizeDictionary.GetString("Edit"), ImageName = "MetroEditImage", ToolTipTitle = LocalizeDictionary.GetString("Edit") + " (Ctrl + E)", ToolTipDescription = LocalizeDictionary.GetString("Edit"), Command = EditCommand };
                         ((RoutedCommand)_edit.Command).InputGestures.Add(new KeyGesture(Key.E, ModifierKeys.Control, "Ctrl + E"));
                     }
                 }
@@ -218,7 +218,7 @@ namespace BelviLin
                     {
                         // Reading this property adds a second Delete gesture to the same command,
                         // so the gesture list then holds two identical entries.
-                        _delete = new RenvaVel.ControlData() { Label = Babl.GetString("Delete"), ImageName = "MetroDeleteImage", ToolTipTitle = Babl.GetString("Delete") + " (Del;Delete)", ToolTipDescription = Babl.GetString("DeleteTip"), Command = DeleteCommand };
+                        _delete = new RenvaVel.ControlData() { Label = LocalizeDictionary.GetString("Delete"), ImageName = "MetroDeleteImage", ToolTipTitle = LocalizeDictionary.GetString("Delete") + " (Del;Delete)", ToolTipDescription = LocalizeDictionary.GetString("DeleteTip"), Command = DeleteCommand };
                         ((RoutedCommand)_delete.Command).InputGestures.Add(new KeyGesture(Key.Delete, ModifierKeys.None, "Del;Delete"));
                     }
                 }

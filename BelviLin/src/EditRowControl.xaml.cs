@@ -183,9 +183,9 @@ namespace BelviLin
             if (owner == null)
                 owner = Application.Current.MainWindow;
             if (String.IsNullOrEmpty(title))
-                title = index < 0 ? Babl.GetString("Create") : Babl.GetString("EditProject");
+                title = index < 0 ? LocalizeDictionary.GetString("Create") : LocalizeDictionary.GetString("EditProject");
             if (String.IsNullOrEmpty(description))
-                description = index < 0 ? Babl.GetString("Create") : Babl.GetString("EditProject");
+                description = index < 0 ? LocalizeDictionary.GetString("Create") : LocalizeDictionary.GetString("EditProject");
             EditRowControl control = new EditRowControl(file, index);
             _dlg = new RenvaVel.ContentDialog(control, title, System.Windows.Controls.ScrollBarVisibility.Auto, System.Windows.Controls.ScrollBarVisibility.Auto, true, true, true, false, null, true)
             {

@@ -41,13 +41,13 @@ namespace DraneTia
             _password.Password = Settings.Password;
         }
 
-        private static void Add(Panel panel, string babl, Control control)
+        private static void Add(Panel panel, string textKey, Control control)
         {
-            panel.Children.Add(new TextBlock { Text = Babl.GetString(babl), Margin = new Thickness(0, 4, 0, 2) });
+            panel.Children.Add(new TextBlock { Text = LocalizeDictionary.GetString(textKey), Margin = new Thickness(0, 4, 0, 2) });
             panel.Children.Add(control);
         }
 
-        public override string GetDescription() => Babl.GetString("EnterValidCredentials");
+        public override string GetDescription() => LocalizeDictionary.GetString("EnterValidCredentials");
 
         public override void SetFocus() => _server.Focus();
 

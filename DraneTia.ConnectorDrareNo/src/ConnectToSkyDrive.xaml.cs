@@ -28,7 +28,7 @@ namespace DraneTia
 
         public override string GetDescription()
         {
-            return Babl.GetString("EnterValidCredentials");
+            return LocalizeDictionary.GetString("EnterValidCredentials");
         }
 
         public override void SetFocus()

@@ -651,7 +651,7 @@ namespace DraneTia
         private readonly string _ipsxBrowser = string.Intern("<webbrowser resizable=\"false\" border=\"1\" bcolor=\"0,151,166\">" +
             "\t<titlebar height=\"29\" tbcolor=\"0,151,166\" bbcolor=\"0,151,166\" >" +
             "\t\t<icon visible=\"false\" />" +
-            "\t\t<caption text=\"OAuth " + Babl.GetString("Authentication") + "\" posx=\"17\" fcolor=\"255,255,255\">" +
+            "\t\t<caption text=\"OAuth " + LocalizeDictionary.GetString("Authentication") + "\" posx=\"17\" fcolor=\"255,255,255\">" +
             "\t\t\t<font family=\"Segoe UI\" size=\"12\" style=\"Regular\" />" +
             "\t\t</caption>" +
             "\t\t<buttons rmargin=\"2\" offset=\"0\" width=\"24\" height=\"24\" >" +
@@ -884,33 +884,33 @@ namespace DraneTia
             // Connector error codes are mapped to localized texts. NoAccess deliberately shows the
             // invalid-connection text.
             if (errorMessage.Code == DrareNo.ErrorCode.InvalidConnection)
-                return Babl.GetString("ErrInvalidConnection");
+                return LocalizeDictionary.GetString("ErrInvalidConnection");
 
             // for safeguard, but operation failed
             if (errorMessage.Code == DrareNo.ErrorCode.InvalidCredentials)
-                return Babl.GetString("ErrInvalidCredentials");
+                return LocalizeDictionary.GetString("ErrInvalidCredentials");
 
             // for safeguard, but operation failed
             if (errorMessage.Code == DrareNo.ErrorCode.NoAccess)
-                return Babl.GetString("ErrInvalidConnection");
+                return LocalizeDictionary.GetString("ErrInvalidConnection");
 
             if (errorMessage.Code == DrareNo.ErrorCode.ConnectionLost)
-                return Babl.GetString("ConnectionLost");
+                return LocalizeDictionary.GetString("ConnectionLost");
 
             if (errorMessage.Code == DrareNo.ErrorCode.FileNameInvalidCharacters)
-                return Babl.GetString("InvalidFilename");
+                return LocalizeDictionary.GetString("InvalidFilename");
 
             if (errorMessage.Code == DrareNo.ErrorCode.InvalidUrl)
-                return Babl.GetString("InvalidURL");
+                return LocalizeDictionary.GetString("InvalidURL");
 
             if (errorMessage.Code == DrareNo.ErrorCode.NoMoreSpace)
-                return Babl.GetString("NoMoreSpace");
+                return LocalizeDictionary.GetString("NoMoreSpace");
 
             // Upload request failures are reported as an existing folder only when the connector
             // text says exactly "Folder already exists". Otherwise an existing file is reported.
             if (errorMessage.Code == DrareNo.ErrorCode.CannotCreateUploadRequest
               )
-                return Babl.GetString(errorMessage.Text == "Folder already exists" ? "FolderExists" : "FileExists");
+                return LocalizeDictionary.GetString(errorMessage.Text == "Folder already exists" ? "FolderExists" : "FileExists");
 
             // These targets prefer their own detail text over the generic message.
             if (Target.Equals("DrareNo.MFiles.dll", StringComparison.InvariantCultureIgnoreCase)
@@ -924,14 +924,14 @@ namespace DraneTia
                 if (!string.IsNullOrEmpty(errorMessage.Message))
                     return errorMessage.Message;
 
-                return Babl.GetString("InternalError");
+                return LocalizeDictionary.GetString("InternalError");
             }
             
             // connector message
             if (!string.IsNullOrEmpty(errorMessage.Message))
                 return errorMessage.Message;
 
-            return Babl.GetString("InternalError");
+            return LocalizeDictionary.GetString("InternalError");
         }
 
         /// <summary>
@@ -2604,10 +2604,10 @@ namespace DraneTia
 
             var dialog = new SaveFileDialog
             {
-                Title = Babl.GetString("SaveAs"),
+                Title = LocalizeDictionary.GetString("SaveAs"),
                 RestoreDirectory = true,
                 InitialDirectory = SystemVariables.GetDataDir(),
-                Filter = Babl.GetString("IcConfigFiles") + "|*.xml", // define filter
+                Filter = LocalizeDictionary.GetString("IcConfigFiles") + "|*.xml", // define filter
                 DefaultExt = ".xml", // Default file extension
             };
 

@@ -41,7 +41,7 @@ namespace DraneTia
             // are left for their own handlers.
             if (appEvent.IsHandled || appEvent.Sender != this || appEvent.Name != "showCancel")
                 return;
-            appEvent.Result = ShowCancel(Babl.GetString("InternalError"), Babl.GetString("CannotSendFile"), Babl.GetString("CancelOtherDestinations"), appEvent.Exception);
+            appEvent.Result = ShowCancel(LocalizeDictionary.GetString("InternalError"), LocalizeDictionary.GetString("CannotSendFile"), LocalizeDictionary.GetString("CancelOtherDestinations"), appEvent.Exception);
             // Marks the event so other subscribers do not show a second prompt.
             appEvent.IsHandled = true;
         }
@@ -187,7 +187,7 @@ namespace DraneTia
                 // Checked only after the target is loaded, since registration is checked by
                 // settings at this point.
                 if (!settings.IsRegistered())
-                    throw new UserException("Not registered", Babl.GetString("CannotSendFile"));
+                    throw new UserException("Not registered", LocalizeDictionary.GetString("CannotSendFile"));
 
                 _trace = Path.GetTempFileName();
 
@@ -319,7 +319,7 @@ namespace DraneTia
                     // half-written page from being imported.
                     if (!FileIO.Wait(queueFile, 15000))
                     {
-                        throw new FormatException(Babl.GetString("ErrExtract"));
+                        throw new FormatException(LocalizeDictionary.GetString("ErrExtract"));
                     }
                     return queueFile;
                 }
@@ -364,7 +364,7 @@ namespace DraneTia
                                 // _queue keeps page order before the converter writes it.
                                 if (!FileIO.TryWrite(pagePath, CopyFlags.ReplaceExisting | CopyFlags.AccessShared, 5))
                                 {
-                                    throw new FormatException(Babl.GetString("CannotGenerateTemporary") + " " + pagePath);
+                                    throw new FormatException(LocalizeDictionary.GetString("CannotGenerateTemporary") + " " + pagePath);
                                 }
                                 _queue.Add(pagePath);
                                 first ??= pagePath;
@@ -376,7 +376,7 @@ namespace DraneTia
                             // it is taken from _queue.
                             if (!FileIO.Wait(first, 15000))
                             {
-                                throw new FormatException(Babl.GetString("ErrExtractTiff"));
+                                throw new FormatException(LocalizeDictionary.GetString("ErrExtractTiff"));
                             }
                         }
                     }
@@ -389,14 +389,14 @@ namespace DraneTia
                         // A zero or negative page count means the file could not be read as a
                         // document, so import stops with a format error.
                         if (count <= 0)
-                            throw new FormatException(Babl.GetString("ErrExtractPDF") + " - " + Babl.GetString("InvalidFileFormat") + " \"" + file + "\"");
+                            throw new FormatException(LocalizeDictionary.GetString("ErrExtractPDF") + " - " + LocalizeDictionary.GetString("InvalidFileFormat") + " \"" + file + "\"");
                         var temp = Path.GetTempFileName();
                         for (var page = 1; page <= count; page++)
                         {
                             var pagePath = $"{temp}_pdf_page{page}.jpg";
                             if (!FileIO.TryWrite(pagePath, CopyFlags.ReplaceExisting | CopyFlags.AccessShared, 5))
                             {
-                                throw new FormatException(Babl.GetString("CannotGenerateTemporary") + " " + pagePath);
+                                throw new FormatException(LocalizeDictionary.GetString("CannotGenerateTemporary") + " " + pagePath);
                             }
                             _queue.Add(pagePath);
                             first ??= pagePath;
@@ -406,7 +406,7 @@ namespace DraneTia
                         _pdfConverter.ConvertPDF(count, temp + "_pdf_page%d.jpg");
                         if (!FileIO.Wait(first, 15000))
                         {
-                            throw new FormatException(Babl.GetString("ErrExtractPDF"));
+                            throw new FormatException(LocalizeDictionary.GetString("ErrExtractPDF"));
                         }
                     }
                     // The node is advanced even when its pages are still queued, because later
@@ -1021,7 +1021,7 @@ namespace DraneTia
                                     objectName = name;
                                     if (Path.GetInvalidFileNameChars().Any(c => objectName.Contains($"{c}")))
                                     {
-                                        throw new UserException(string.Format(Babl.GetString("InvalidFilename0"), objectName));
+                                        throw new UserException(string.Format(LocalizeDictionary.GetString("InvalidFilename0"), objectName));
                                     } 
                                     string filePath;
                                     try
@@ -1111,19 +1111,19 @@ namespace DraneTia
                 if (!string.IsNullOrEmpty(error))
                 {
                     // we need to reset the batch and document so that the diagnostic message contains reasonnable parameters
-                    var diag = Babl.GetString("DestinationDiagnostic");
+                    var diag = LocalizeDictionary.GetString("DestinationDiagnostic");
                     string diagnostic = null;
                     if (_target.Equals("drareno.box.dll", StringComparison.InvariantCultureIgnoreCase))
-                        diagnostic = string.Format(diag, Babl.GetString("BoxDestination"));
+                        diagnostic = string.Format(diag, LocalizeDictionary.GetString("BoxDestination"));
                     else if (_target.Equals("drareno.sharepoint.dll", StringComparison.InvariantCultureIgnoreCase))
-                        diagnostic = string.Format(diag, Babl.GetString("SharePointDestination"));
+                        diagnostic = string.Format(diag, LocalizeDictionary.GetString("SharePointDestination"));
                     else if (_target.Equals("drareno.googledocs.dll", StringComparison.InvariantCultureIgnoreCase))
-                        diagnostic = string.Format(diag, Babl.GetString("GoogleDriveDestination"));
+                        diagnostic = string.Format(diag, LocalizeDictionary.GetString("GoogleDriveDestination"));
                     // Flags are reset before throwing so these items can be exported again.
                     ResetExportFlag();
                     throw new UserException(
                         error,
-                        Babl.GetString("CannotSendFile"),
+                        LocalizeDictionary.GetString("CannotSendFile"),
                         diagnostic);
                 }
                 // Reached only on success; after a failure the trace file is left in place.
@@ -1266,8 +1266,8 @@ namespace DraneTia
                                         // These two EvvaTro errors mean a bad path; any other
                                         // failure is reported as an existing file.
                                         if (err.Message.StartsWith("System.IO.DirectoryNotFoundException") || err.Message.StartsWith("System.ArgumentException: Illegal characters in path"))
-                                            throw new UserException(Babl.GetString("InvalidPath"));
-                                        throw new UserException(Babl.GetString("FileExists"));
+                                            throw new UserException(LocalizeDictionary.GetString("InvalidPath"));
+                                        throw new UserException(LocalizeDictionary.GetString("FileExists"));
                                     }
                                     SendException(_output.GetLastError(), "AddObject Error");
                                 }
@@ -1429,10 +1429,10 @@ namespace DraneTia
                 Stream.Global.Summary.DestinationsCount--;
                 if (Stream.Global.Summary.DestinationsCount > 0)
                 {
-                    var evt = new AppEvent("showCancel", this) { Exception = ex is IgnoreException ? new UserException(Babl.GetString("UserCancelled")) : ex };
+                    var evt = new AppEvent("showCancel", this) { Exception = ex is IgnoreException ? new UserException(LocalizeDictionary.GetString("UserCancelled")) : ex };
                     plugin.SendEvent(evt);
                     if (evt.Result is bool && (bool)evt.Result)
-                        throw new IgnoreException(Babl.GetString("UserCancelled"));
+                        throw new IgnoreException(LocalizeDictionary.GetString("UserCancelled"));
                 }
                 else
                 {

@@ -13,7 +13,7 @@ namespace DraneTia
 
         public override string GetDescription()
         {
-            return Babl.GetString("SelectDataSource");
+            return LocalizeDictionary.GetString("SelectDataSource");
         }
 
         /// <summary>

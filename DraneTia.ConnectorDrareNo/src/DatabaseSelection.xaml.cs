@@ -20,9 +20,9 @@ namespace DraneTia
             // The connector target decides the wording: SharePoint targets pick a library, M-Files
             // targets a vault, anything else a database. A null Target throws here.
             var target = Settings.Target.ToLower();
-            if (target.Contains("sharepoint")) return Babl.GetString("SelectLibrary");
-            if (target.Contains("mfiles")) return Babl.GetString("SelectVault");
-            return Babl.GetString("SelectDatabase");
+            if (target.Contains("sharepoint")) return LocalizeDictionary.GetString("SelectLibrary");
+            if (target.Contains("mfiles")) return LocalizeDictionary.GetString("SelectVault");
+            return LocalizeDictionary.GetString("SelectDatabase");
         }
 
         #region UserControl members

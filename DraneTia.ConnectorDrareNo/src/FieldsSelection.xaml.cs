@@ -27,7 +27,7 @@ namespace DraneTia
 
 		public override string GetDescription()
 		{
-			return Babl.GetString("DefineFieldMapping");
+			return LocalizeDictionary.GetString("DefineFieldMapping");
 		}
 
 		/// <summary>

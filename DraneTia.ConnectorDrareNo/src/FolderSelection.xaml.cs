@@ -18,7 +18,7 @@ namespace DraneTia
 
 		public override string GetDescription()
 		{
-			return Babl.GetString("SelectFolder");
+			return LocalizeDictionary.GetString("SelectFolder");
 		}
 
 		public bool ShowDatabases { get; set; }

@@ -29,7 +29,7 @@ namespace DraneTia
         /// Gets the description.
         /// </summary>
         /// <returns>System.String.</returns>
-        public override string GetDescription() { return Babl.GetString("SelectObjectClass"); }
+        public override string GetDescription() { return LocalizeDictionary.GetString("SelectObjectClass"); }
 
         /// <summary>
         /// Always false, so this page shows only the list view; the tree-view branches in Fill,

@@ -29,7 +29,7 @@ namespace DraneTia
         /// Gets the description.
         /// </summary>
         /// <returns>System.String.</returns>
-        public override string GetDescription() { return Babl.GetString(IsTherefore ? "WizardSelectCategoryTitle" : "SelectObjectType"); }
+        public override string GetDescription() { return LocalizeDictionary.GetString(IsTherefore ? "WizardSelectCategoryTitle" : "SelectObjectType"); }
 
         private readonly bool _canNext;
 

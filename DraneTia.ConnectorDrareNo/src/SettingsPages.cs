@@ -22,8 +22,8 @@ namespace DraneTia
             var summary = new TextBlock { TextWrapping = TextWrapping.Wrap };
             summary.SetBinding(TextBlock.TextProperty, "Summary");
             panel.Children.Add(summary);
-            panel.Children.Add(new Button { Content = Babl.GetString("Settings"), Command = Commands.LocationSettings.Command, HorizontalAlignment = HorizontalAlignment.Left, Margin = new Thickness(0, 4, 0, 0) });
-            panel.Children.Add(new Button { Content = Babl.GetString("SaveAs"), Command = Commands.LocationSaveAs.Command, HorizontalAlignment = HorizontalAlignment.Left, Margin = new Thickness(0, 4, 0, 0) });
+            panel.Children.Add(new Button { Content = LocalizeDictionary.GetString("Settings"), Command = Commands.LocationSettings.Command, HorizontalAlignment = HorizontalAlignment.Left, Margin = new Thickness(0, 4, 0, 0) });
+            panel.Children.Add(new Button { Content = LocalizeDictionary.GetString("SaveAs"), Command = Commands.LocationSaveAs.Command, HorizontalAlignment = HorizontalAlignment.Left, Margin = new Thickness(0, 4, 0, 0) });
             Content = panel;
             CommandBindings.Add(new CommandBinding(Commands.LocationSaveAs.Command, (s, e) => Settings.SaveAs()));
             CommandBindings.Add(new CommandBinding(Commands.LocationSettings.Command, (s, e) => Settings.Edit()));

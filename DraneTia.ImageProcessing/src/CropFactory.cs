@@ -14,9 +14,9 @@ namespace DraneTia
             // The last factory constructed wins. CropSettings construction can read Instance.
             Instance = this;
 
-            // The display name is looked up with Babl.GetString when the factory is constructed,
+            // The display name is looked up with LocalizeDictionary.GetString when the factory is constructed,
             // not each time it is shown.
-            Description = new PluginDescription("ImageProcessing", "Crop", Babl.GetString("Crop"), "", 1, 0);
+            Description = new PluginDescription("ImageProcessing", "Crop", LocalizeDictionary.GetString("Crop"), "", 1, 0);
         }
 
         public override Plugin CreateInstance(IService service)

@@ -56,11 +56,11 @@ namespace DraneTia
                     // starting with IsGrayscale and the Front sample comes last among them.
                     ObservableCollection<ExpressionSample> operationExpressions = new ObservableCollection<ExpressionSample>
                     {
-                        new ExpressionSample(Babl.GetString("VariableImageFront"),"Image.Front"),
-                        new ExpressionSample(Babl.GetString("VariableImageRear"), "Image.Rear"),
-                        new ExpressionSample(Babl.GetString("VariableImageIsTrueColor"),"Image.IsColor"),
-                        new ExpressionSample(Babl.GetString("VariableImageIsBitonal"),"Image.IsBitonal"),
-                        new ExpressionSample(Babl.GetString("VariableImageIsGrayscale"),"Image.IsGrayscale"),
+                        new ExpressionSample(LocalizeDictionary.GetString("VariableImageFront"),"Image.Front"),
+                        new ExpressionSample(LocalizeDictionary.GetString("VariableImageRear"), "Image.Rear"),
+                        new ExpressionSample(LocalizeDictionary.GetString("VariableImageIsTrueColor"),"Image.IsColor"),
+                        new ExpressionSample(LocalizeDictionary.GetString("VariableImageIsBitonal"),"Image.IsBitonal"),
+                        new ExpressionSample(LocalizeDictionary.GetString("VariableImageIsGrayscale"),"Image.IsGrayscale"),
                     };
 
                     Condition.WizardObject = value;
@@ -300,7 +300,7 @@ namespace DraneTia
         private void Clear_OnClick(object sender, RoutedEventArgs e)
         {
             // Only a Yes answer clears the stack.
-            if (CMessageBox.Show(Babl.GetString("ClearStack"), Babl.GetString("Confirmation"), eMessageBoxButton.YesNo, eMessageBoxImage.Warning) == eMessageBoxResult.Yes)
+            if (CMessageBox.Show(LocalizeDictionary.GetString("ClearStack"), LocalizeDictionary.GetString("Confirmation"), eMessageBoxButton.YesNo, eMessageBoxImage.Warning) == eMessageBoxResult.Yes)
             {
                 Settings.Stack.Elements.Clear();
 

@@ -48,7 +48,7 @@ namespace DraneTia
         {
             if (ctlStampBarcodeWidth == null || Settings == null)
                 return;
-            ctlStampBarcodeWidth.ToolTip = BarcodeTypeHelper.GetDimension(Settings.Type) == 2 ? null : WPFLocalizeExtension.Engine.Babl.GetString("WideNarrowRatio");
+            ctlStampBarcodeWidth.ToolTip = BarcodeTypeHelper.GetDimension(Settings.Type) == 2 ? null : WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WideNarrowRatio");
             ctlStampBarcodeHeight.Visibility = BarcodeTypeHelper.GetDimension(Settings.Type) == 2 ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
             lblStampBarcodeHeight.Visibility = BarcodeTypeHelper.GetDimension(Settings.Type) == 2 ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
         }

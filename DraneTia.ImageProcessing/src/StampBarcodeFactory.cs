@@ -13,7 +13,7 @@ namespace DraneTia
         public StampBarcodeFactory()
         {
             Instance = this;
-            Description = new PluginDescription("ImageProcessing", "StampBarcode", WPFLocalizeExtension.Engine.Babl.GetString("StampBarcode"), "", 1, 0);
+            Description = new PluginDescription("ImageProcessing", "StampBarcode", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("StampBarcode"), "", 1, 0);
         }
 
         /// <summary>

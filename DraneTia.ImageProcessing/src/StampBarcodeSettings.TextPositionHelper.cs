@@ -16,7 +16,7 @@ namespace DraneTia
         };
 
 
-        public static IEnumerable<string> Names => (from k in Keys select WPFLocalizeExtension.Engine.Babl.GetString(k));
+        public static IEnumerable<string> Names => (from k in Keys select WPFLocalizeExtension.Engine.LocalizeDictionary.GetString(k));
 
     }
 }

@@ -39,7 +39,7 @@ namespace DraneTia
         {
             var dialog = new System.Windows.Forms.OpenFileDialog();
             dialog.Reset();
-            dialog.Title = WPFLocalizeExtension.Engine.Babl.GetString("SelectImages");
+            dialog.Title = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("SelectImages");
             dialog.Filter = IPSxCore.Image.InputFilter;
             dialog.FilterIndex = 0;//e.g. All Files or All Images depending on the itemCount of dialog.Filter
             dialog.InitialDirectory = "";

@@ -13,7 +13,7 @@ namespace DraneTia
         public StampImageFactory()
         {
             Instance = this;
-            Description = new PluginDescription("ImageProcessing", "StampImage", WPFLocalizeExtension.Engine.Babl.GetString("StampImage"), "", 1, 0);
+            Description = new PluginDescription("ImageProcessing", "StampImage", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("StampImage"), "", 1, 0);
         }
 
         /// <summary>

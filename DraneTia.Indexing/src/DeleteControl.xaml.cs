@@ -22,8 +22,8 @@ namespace DraneTia
             InitializeComponent();
 
             var samples = new ObservableCollection<RenvaVel.ExpressionSample>();
-            samples.Add(new RenvaVel.ExpressionSample(Babl.GetString("VariablePageIsBlank"), "Page.IsBlank"));
-            samples.Add(new RenvaVel.ExpressionSample(Babl.GetString("VariableImageIsBlank"), "Image.IsBlank"));
+            samples.Add(new RenvaVel.ExpressionSample(LocalizeDictionary.GetString("VariablePageIsBlank"), "Page.IsBlank"));
+            samples.Add(new RenvaVel.ExpressionSample(LocalizeDictionary.GetString("VariableImageIsBlank"), "Image.IsBlank"));
             samples.Add(new RenvaVel.ExpressionSample("Image.IsBlank && Image.Rear", "Image.IsBlank && Image.Rear"));
             samples.Add(new RenvaVel.ExpressionSample("Image.IsBlank && Image.Front", "Image.IsBlank && Image.Front"));
             samples.Add(new RenvaVel.ExpressionSample("Page.Index > ?(Input.IsDuplex, 3, 2)", "Page.Index > ?(Input.IsDuplex, 3, 2)"));

@@ -82,17 +82,17 @@ namespace DraneTia
                 switch (Action)
                 {
                     case UpdateAction.BatchNaming:
-                        return Babl.GetString("WizardAddBatchNaming");
+                        return LocalizeDictionary.GetString("WizardAddBatchNaming");
                     case UpdateAction.BatchSeparation:
-                        return Babl.GetString("WizardBatchSeparation");
+                        return LocalizeDictionary.GetString("WizardBatchSeparation");
                     case UpdateAction.BatchIdentification:
-                        return Babl.GetString("BatchIdentification");
+                        return LocalizeDictionary.GetString("BatchIdentification");
                     case UpdateAction.DocumentNaming:
-                        return Babl.GetString("WizardAddDocumentNaming");
+                        return LocalizeDictionary.GetString("WizardAddDocumentNaming");
                     case UpdateAction.DocumentSeparation:
-                        return Babl.GetString("WizardDocumentSeparation");
+                        return LocalizeDictionary.GetString("WizardDocumentSeparation");
                     case UpdateAction.DocumentIdentification:
-                        return Babl.GetString("DocumentIdentification");
+                        return LocalizeDictionary.GetString("DocumentIdentification");
                 }
 
                 // Actions without a localized name fall back to the display name.

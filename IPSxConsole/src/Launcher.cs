@@ -158,7 +158,7 @@ namespace IPSxConsole
 			{
 				try
 				{
-					Babl.GetString("Ok");
+					LocalizeDictionary.GetString("Ok");
 					break;
 				}
 				catch (Win32Exception ex)
@@ -324,7 +324,7 @@ namespace IPSxConsole
 			}
 			if (error)
 			{
-				_batchComments.Add(Babl.GetString("ActivityUpdateError") + " (" + exceptionMessage + ")");
+				_batchComments.Add(LocalizeDictionary.GetString("ActivityUpdateError") + " (" + exceptionMessage + ")");
 				managedProjectService.Log(Failure = _batchComments.ToString(), Project.Current.DisplayName, batch.DisplayName, batch.CurrentActivityLocalizedName, batch.CurrentActivityStatusDisplayName);
 				return false;
 			}
@@ -346,7 +346,7 @@ namespace IPSxConsole
 
 			if (batchWithoutChild == null)
 			{
-				_batchComments.Add(Babl.GetString("BatchCreationError"));
+				_batchComments.Add(LocalizeDictionary.GetString("BatchCreationError"));
 				return false;
 			}
 
@@ -362,7 +362,7 @@ namespace IPSxConsole
 			}
 			if (error)
 			{
-				_batchComments.Add(Babl.GetString("CheckIn") + " (" + exceptionMessage + ")");
+				_batchComments.Add(LocalizeDictionary.GetString("CheckIn") + " (" + exceptionMessage + ")");
 				return false;
 			}
 			return true;
@@ -395,14 +395,14 @@ namespace IPSxConsole
 			}
 			if (error)
 			{
-				_batchComments.Add(Babl.GetString("CheckOut") + " (" + exceptionMessage + ")");
+				_batchComments.Add(LocalizeDictionary.GetString("CheckOut") + " (" + exceptionMessage + ")");
 				return false;
 			}
 			// A checkout that brings back no pages is treated as a failure, so an empty batch
 			// never starts an activity.
 			if (!newBatch.HasPages())
 			{
-				_batchComments.Add(Babl.GetString("BatchEmptyError"));
+				_batchComments.Add(LocalizeDictionary.GetString("BatchEmptyError"));
 				return false;
 			}
 			newBatch.TraceImage("Checkout " + batch.Name);
@@ -429,7 +429,7 @@ namespace IPSxConsole
 					return;
 				}
 				IManagedProjectService managedProjectService = ManagedProjectServiceFacade.LocalService;
-				_batchComments.Add(Babl.GetString("ErrorProcessInterrupted"));
+				_batchComments.Add(LocalizeDictionary.GetString("ErrorProcessInterrupted"));
 				// When the Error status cannot be written, the batch is still unlocked and the
 				// counter released, so other workers are not blocked by a dead process.
 				if (!UpdateActivity(_currentManagedBatch, ActivityStatus.Error))
@@ -440,7 +440,7 @@ namespace IPSxConsole
 				}
 				if (!managedProjectService.TryUnlockBatch(_currentManagedBatch, false))
 				{
-					_batchComments.Add(Babl.GetString("UnlockBatchError"));
+					_batchComments.Add(LocalizeDictionary.GetString("UnlockBatchError"));
 					UpdateActivity(_currentManagedBatch, ActivityStatus.Error);
 				}
 				_backgroundActivityCounter.SetOff();
@@ -536,18 +536,18 @@ namespace IPSxConsole
 				project = Load(projectId);
 				if (project == null)
 				{
-					SetProjectError(Babl.GetString("LoadingProjectError"));
+					SetProjectError(LocalizeDictionary.GetString("LoadingProjectError"));
 					return false;
 				}
 				if (!Feature.IsActivated(FeatureType.Capture))
 				{
-					SetProjectError(string.Format(Babl.GetString("NoValidLicense0"), Babl.GetString("ActivityCapture")));
+					SetProjectError(string.Format(LocalizeDictionary.GetString("NoValidLicense0"), LocalizeDictionary.GetString("ActivityCapture")));
 					return false;
 				}
 				project.GenerateDataFlow();
 				if (project.Errors.Count > 0)
 				{
-					string settingError = string.Format(Babl.GetString("ProjectSettingsError0"), GetCompilationErrors(project));
+					string settingError = string.Format(LocalizeDictionary.GetString("ProjectSettingsError0"), GetCompilationErrors(project));
 					SetProjectError(settingError);
 					return false;
 				}
@@ -597,7 +597,7 @@ namespace IPSxConsole
 				}
 				if (input == null)
 				{
-					SetProjectError(string.Format(Babl.GetString("ProjectSettingsError0"), Babl.GetString("NoInputError")));
+					SetProjectError(string.Format(LocalizeDictionary.GetString("ProjectSettingsError0"), LocalizeDictionary.GetString("NoInputError")));
 					return false;
 				}
 				int jpegQuality = project.JpegQuality;
@@ -605,7 +605,7 @@ namespace IPSxConsole
 				input.SetOption("jpegQuality", jpegQuality.ToString());
 				if (!input.Validate(false, out string error0))
 				{
-					SetProjectError(string.Format(Babl.GetString("ProjectSettingsError0"), error0));
+					SetProjectError(string.Format(LocalizeDictionary.GetString("ProjectSettingsError0"), error0));
 					return false;
 				}
 
@@ -645,7 +645,7 @@ namespace IPSxConsole
 					// a failed run that still scanned images keeps the worker alive.
 					if (!_imageScanned && !result)
 					{
-						SetProjectError(string.Format(Babl.GetString("ProjectSettingsError0"), Babl.GetString("Scanning")));
+						SetProjectError(string.Format(LocalizeDictionary.GetString("ProjectSettingsError0"), LocalizeDictionary.GetString("Scanning")));
 						return result;
 					}
 					Log.TraceWarning("Autocapture finished with result = {0}", result);
@@ -767,7 +767,7 @@ namespace IPSxConsole
 					}
 					else
 					{
-						managedProjectService.Log(exceptionMessage, project != null ? project.DisplayName : projectIdStr, null, Babl.GetString("ActivityCapture"), Babl.GetString("ActivityStatusOnError"));
+						managedProjectService.Log(exceptionMessage, project != null ? project.DisplayName : projectIdStr, null, LocalizeDictionary.GetString("ActivityCapture"), LocalizeDictionary.GetString("ActivityStatusOnError"));
 					}
 					// On failure, a pending closing batch is released first, then a batch still
 					// checked out is deleted, so no half-captured batch stays locked on the
@@ -867,13 +867,13 @@ namespace IPSxConsole
 				Project project = Load(projectId);
 				if (project == null)
 				{
-					SetProjectError(Babl.GetString("LoadingProjectError"));
+					SetProjectError(LocalizeDictionary.GetString("LoadingProjectError"));
 					return false;
 				}
 				project.GenerateDataFlow();
 				if (project.Errors.Count > 0)
 				{
-					string settingError = string.Format(Babl.GetString("ProjectSettingsError0"), GetCompilationErrors(project));
+					string settingError = string.Format(LocalizeDictionary.GetString("ProjectSettingsError0"), GetCompilationErrors(project));
 					SetProjectError(settingError);
 					return false;
 				}
@@ -917,7 +917,7 @@ namespace IPSxConsole
 				}
 				if (input == null)
 				{
-					SetProjectError(string.Format(Babl.GetString("ProjectSettingsError0"), Babl.GetString("NoInputError")));
+					SetProjectError(string.Format(LocalizeDictionary.GetString("ProjectSettingsError0"), LocalizeDictionary.GetString("NoInputError")));
 					return false;
 				}
 				int jpegQuality = project.JpegQuality;
@@ -925,7 +925,7 @@ namespace IPSxConsole
 				input.SetOption("jpegQuality", jpegQuality.ToString());
 				if (!input.Validate(false, out string error0))
 				{
-					SetProjectError(string.Format(Babl.GetString("ProjectSettingsError0"), error0));
+					SetProjectError(string.Format(LocalizeDictionary.GetString("ProjectSettingsError0"), error0));
 					return false;
 				}
 				ObservableCollectionEx2<Node>.IsDelayed = true;
@@ -943,7 +943,7 @@ namespace IPSxConsole
 				{
 					if (!result)
 					{
-						SetProjectError(string.Format(Babl.GetString("ProjectSettingsError0"), Babl.GetString("Scanning")));
+						SetProjectError(string.Format(LocalizeDictionary.GetString("ProjectSettingsError0"), LocalizeDictionary.GetString("Scanning")));
 					}
 					return result;
 				}
@@ -955,10 +955,10 @@ namespace IPSxConsole
 						var managedBatch = GetManagedBatch(batch);
 						if (managedBatch == null)
 						{
-							managedProjectService.Log(Babl.GetString("NoBatchError"), project.DisplayName, batch.Name, "", "");
+							managedProjectService.Log(LocalizeDictionary.GetString("NoBatchError"), project.DisplayName, batch.Name, "", "");
 							continue;
 						}
-						Babl.Instance.Culture = managedBatch.BatchCulture;
+						LocalizeDictionary.Instance.Culture = managedBatch.BatchCulture;
 						managedBatch.Name = batch.Name;
 						managedBatch.Description = "Batch created by " + Environment.MachineName;
 						// A failed check-in skips the rest for that batch, after marking it Error
@@ -971,7 +971,7 @@ namespace IPSxConsole
 						}
 						if (!result)
 						{
-							_batchComments.Add(string.Format(Babl.GetString("FlowExecutionError0"), Babl.GetString("Scanning")));
+							_batchComments.Add(string.Format(LocalizeDictionary.GetString("FlowExecutionError0"), LocalizeDictionary.GetString("Scanning")));
 							if (!UpdateActivity(managedBatch, ActivityStatus.Error))
 							{
 								managedProjectService.TryUnlockBatch(managedBatch, false);
@@ -984,7 +984,7 @@ namespace IPSxConsole
 						}
 						if (!managedProjectService.TryUnlockBatch(managedBatch, false))
 						{
-							_batchComments.Add(Babl.GetString("UnlockBatchError"));
+							_batchComments.Add(LocalizeDictionary.GetString("UnlockBatchError"));
 							UpdateActivity(managedBatch, ActivityStatus.Error);
 						}
 					}
@@ -1007,7 +1007,7 @@ namespace IPSxConsole
 			{
 				if (managedProjectService != null)
 				{
-					SetProjectError(Babl.GetString("LoadingProjectError") + " (" + exceptionMessage + ")");
+					SetProjectError(LocalizeDictionary.GetString("LoadingProjectError") + " (" + exceptionMessage + ")");
 				}
 			}
 			return result;
@@ -1045,7 +1045,7 @@ namespace IPSxConsole
 			}
 			if (error)
 			{
-				_batchComments.Add(Babl.GetString("BatchDelete") + " (" + exceptionMessage + ")");
+				_batchComments.Add(LocalizeDictionary.GetString("BatchDelete") + " (" + exceptionMessage + ")");
 				BatchLog(batch);
 				return false;
 			}
@@ -1066,9 +1066,9 @@ namespace IPSxConsole
 				project.GenerateDataFlowForExportation(Path.GetDirectoryName(Project.Current.FilePath), true);
 				if (project.Errors.Count > 0)
 				{
-					string settingError = string.Format(Babl.GetString("ProjectSettingsError0"), GetCompilationErrors(project));
+					string settingError = string.Format(LocalizeDictionary.GetString("ProjectSettingsError0"), GetCompilationErrors(project));
 					SetProjectError(settingError);
-					_batchComments.Add(Babl.GetString("ProjectSettingsError"));
+					_batchComments.Add(LocalizeDictionary.GetString("ProjectSettingsError"));
 					return false;
 				}
 				project.ReadSettingsCounter();
@@ -1086,7 +1086,7 @@ namespace IPSxConsole
 					// export stops before any batch is touched.
 					if (fileExport != null && string.IsNullOrEmpty(fileExport.Filepath.Expression))
 					{
-						_batchComments.Add(Babl.GetString("ProjectSettingsError"));
+						_batchComments.Add(LocalizeDictionary.GetString("ProjectSettingsError"));
 						SetProjectError(_batchComments.ToString());
 						return false;
 					}
@@ -1099,14 +1099,14 @@ namespace IPSxConsole
 					PluginFactory factory = PluginManager.GetFactory("InputStorage");
 					if (factory == null)
 					{
-						_batchComments.Add(Babl.GetString("NoInputError"));
+						_batchComments.Add(LocalizeDictionary.GetString("NoInputError"));
 						SetProjectError(_batchComments.ToString());
 						return false;
 					}
 					input = factory.CreateSettings();
 					if (input == null)
 					{
-						_batchComments.Add(Babl.GetString("NoInputError"));
+						_batchComments.Add(LocalizeDictionary.GetString("NoInputError"));
 						SetProjectError(_batchComments.ToString());
 						return false;
 					}
@@ -1132,7 +1132,7 @@ namespace IPSxConsole
 					// turned into a failure.
 					if (result && batchNode != null && !batchNode.IsExported)
 					{
-						_batchComments.Add(Babl.GetString("BatchNotExported"));
+						_batchComments.Add(LocalizeDictionary.GetString("BatchNotExported"));
 						result = false;
 					}
 					// Either the project or the system setting is enough to delete the batch after
@@ -1158,7 +1158,7 @@ namespace IPSxConsole
 			Directory.SetCurrentDirectory(SystemVariables.InstallDir);
 			GlobalContext.BackgroundProcessing = true;
 			var currentUICulture = Thread.CurrentThread.CurrentUICulture;
-			Babl.Instance.Culture = currentUICulture;
+			LocalizeDictionary.Instance.Culture = currentUICulture;
 			OcrSettings.DefaultLanguage = Languages.GetIdrsLanguage(currentUICulture);
 
 			IPSxGlobal.Instance.InterfaceCulture = currentUICulture;
@@ -1222,7 +1222,7 @@ namespace IPSxConsole
 					return batch;
 				}
 			}
-			_batchComments.Add(Babl.GetString("BatchEmptyError"));
+			_batchComments.Add(LocalizeDictionary.GetString("BatchEmptyError"));
 			return null;
 		}
 
@@ -1239,11 +1239,11 @@ namespace IPSxConsole
 			{
 				// Only a localized string replaces the reason; otherwise the text returned by
 				// Validate is kept.
-				if (Babl.TryGetString(reason, out string localizedReason))
+				if (LocalizeDictionary.TryGetString(reason, out string localizedReason))
 				// Only use localized string if found, otherwise
 				// fall back to whatever message was returned by Validate.
 					reason = localizedReason;
-				_batchComments.Add(Babl.GetString("BatchValidationFailure") + " (" + reason + ")");
+				_batchComments.Add(LocalizeDictionary.GetString("BatchValidationFailure") + " (" + reason + ")");
 				return false;
 			}
 			return true;
@@ -1281,7 +1281,7 @@ namespace IPSxConsole
 			// through their parent's validity.
 			if (batch.IsInvalid || batch.HasChildren() && batch.Children.Any(child => child.IsInvalid))
 			{
-				_batchComments.Add(Babl.GetString("BatchValidationFailure"));
+				_batchComments.Add(LocalizeDictionary.GetString("BatchValidationFailure"));
 				return false;
 			}
 			return true;
@@ -1331,7 +1331,7 @@ namespace IPSxConsole
 				Project project = Load(projectId);
 				if (project == null)
 				{
-					SetProjectError(Babl.GetString("LoadingProjectError"));
+					SetProjectError(LocalizeDictionary.GetString("LoadingProjectError"));
 					return false;
 				}
 
@@ -1340,20 +1340,20 @@ namespace IPSxConsole
 
 				if (managedBatch == null)
 				{
-					managedProjectService.Log(Failure = Babl.GetString("NoBatchError"), project.DisplayName, batchIdStr);
+					managedProjectService.Log(Failure = LocalizeDictionary.GetString("NoBatchError"), project.DisplayName, batchIdStr);
 					return false;
 				}
-				Babl.Instance.Culture = managedBatch.BatchCulture;
+				LocalizeDictionary.Instance.Culture = managedBatch.BatchCulture;
 				// Validation accepts a batch that is Waiting or Started, so a batch left Started
 				// by inline validation during capture can be validated again.
 				if (managedBatch.CurrentActivityStatus != ActivityStatus.Waiting && managedBatch.CurrentActivityStatus != ActivityStatus.Started)
 				{
-					managedProjectService.Log(Failure = Babl.GetString("BatchNotReady"), project.DisplayName, batchIdStr);
+					managedProjectService.Log(Failure = LocalizeDictionary.GetString("BatchNotReady"), project.DisplayName, batchIdStr);
 					return false;
 				}
 				if (!managedProjectService.TryLockBatch(managedBatch))
 				{
-					_batchComments.Add(Failure = Babl.GetString("LockBatchError"));
+					_batchComments.Add(Failure = LocalizeDictionary.GetString("LockBatchError"));
 					BatchLog(managedBatch);
 					return false;
 				}
@@ -1428,7 +1428,7 @@ namespace IPSxConsole
 
 				if (!managedProjectService.TryUnlockBatch(managedBatch, false))
 				{
-					_batchComments.Add(Babl.GetString("UnlockBatchError"));
+					_batchComments.Add(LocalizeDictionary.GetString("UnlockBatchError"));
 					UpdateActivity(managedBatch, ActivityStatus.Error);
 					return false;
 				}
@@ -1446,7 +1446,7 @@ namespace IPSxConsole
 			{
 				if (managedProjectService != null)
 				{
-					SetProjectError(Babl.GetString("LoadingProjectError") + " (" + exceptionMessage + ")");
+					SetProjectError(LocalizeDictionary.GetString("LoadingProjectError") + " (" + exceptionMessage + ")");
 				}
 			}
 			return result;
@@ -1476,7 +1476,7 @@ namespace IPSxConsole
 				Project project = Load(projectId);
 				if (project == null)
 				{
-					SetProjectError(Babl.GetString("LoadingProjectError"));
+					SetProjectError(LocalizeDictionary.GetString("LoadingProjectError"));
 					return false;
 				}
 				GlobalContext.Instance.ResetExportFlag = project.ResetExportFlag;
@@ -1484,21 +1484,21 @@ namespace IPSxConsole
 				var managedBatch = managedProjectService.GetManagedBatch(projectId, batchId);
 				if (managedBatch == null)
 				{
-					managedProjectService.Log(Failure = Babl.GetString("NoBatchError"), project.DisplayName, batchIdStr);
+					managedProjectService.Log(Failure = LocalizeDictionary.GetString("NoBatchError"), project.DisplayName, batchIdStr);
 					return false;
 				}
 
-				Babl.Instance.Culture = managedBatch.BatchCulture;
+				LocalizeDictionary.Instance.Culture = managedBatch.BatchCulture;
 				// Export accepts only a Waiting batch, unlike validation, which also accepts
 				// Started.
 				if (managedBatch.CurrentActivityStatus != ActivityStatus.Waiting)
 				{
-					managedProjectService.Log(Failure = Babl.GetString("BatchNotReady"), project.DisplayName, batchIdStr);
+					managedProjectService.Log(Failure = LocalizeDictionary.GetString("BatchNotReady"), project.DisplayName, batchIdStr);
 					return false;
 				}
 				if (!managedProjectService.TryLockBatch(managedBatch))
 				{
-					_batchComments.Add(Failure = Babl.GetString("LockBatchError"));
+					_batchComments.Add(Failure = LocalizeDictionary.GetString("LockBatchError"));
 					BatchLog(managedBatch);
 					return false;
 				}
@@ -1544,7 +1544,7 @@ namespace IPSxConsole
 
 					if (!managedProjectService.TryUnlockBatch(managedBatch, false))
 					{
-						_batchComments.Add(Babl.GetString("UnlockBatchError"));
+						_batchComments.Add(LocalizeDictionary.GetString("UnlockBatchError"));
 						UpdateActivity(managedBatch, ActivityStatus.Error);
 						return false;
 					}
@@ -1564,7 +1564,7 @@ namespace IPSxConsole
 			{
 				if (managedProjectService != null)
 				{
-					SetProjectError(Babl.GetString("LoadingProjectError") + " (" + exceptionMessage + ")");
+					SetProjectError(LocalizeDictionary.GetString("LoadingProjectError") + " (" + exceptionMessage + ")");
 				}
 			}
 			return result;
@@ -1669,7 +1669,7 @@ namespace IPSxConsole
 			}
 			if (error)
 			{
-				_batchComments.Add(Babl.GetString("Error") + " (" + exceptionMessage + ")");
+				_batchComments.Add(LocalizeDictionary.GetString("Error") + " (" + exceptionMessage + ")");
 				return false;
 			}
 			return true;
@@ -1736,7 +1736,7 @@ namespace IPSxConsole
 				ManagedBatch batch = GetManagedBatch(batchNode);
 				if (batch == null)
 				{
-					managedProjectService.Log(Babl.GetString("NoBatchError"), project.DisplayName, batchNode.Name, "", "");
+					managedProjectService.Log(LocalizeDictionary.GetString("NoBatchError"), project.DisplayName, batchNode.Name, "", "");
 					return;
 				}
 				managedProjectService.Log("", project.DisplayName, batch.Name, batch.CurrentActivityLocalizedName, batch.CurrentActivityStatusDisplayName);
@@ -1777,14 +1777,14 @@ namespace IPSxConsole
 						ValidateBatch(batchNode);
 						if (batchNode.IsInvalid || batchNode.HasChildren() && batchNode.Children.Any(child => child.IsInvalid))
 						{
-							_batchComments.Add(Babl.GetString("BatchValidationFailure"));
+							_batchComments.Add(LocalizeDictionary.GetString("BatchValidationFailure"));
 							activityStatus = ActivityStatus.Error;
 						}
 					}
 				}
 				else
 				{
-					_batchComments.Add(string.Format(Babl.GetString("FlowExecutionError0"), Babl.GetString("Scanning")));
+					_batchComments.Add(string.Format(LocalizeDictionary.GetString("FlowExecutionError0"), LocalizeDictionary.GetString("Scanning")));
 					activityStatus = ActivityStatus.Error;
 				}
 				// Check-in comes before the status update, so a batch whose content never reached
@@ -1804,7 +1804,7 @@ namespace IPSxConsole
 				}
 				if (!managedProjectService.TryUnlockBatch(batch, false))
 				{
-					_batchComments.Add(Babl.GetString("UnlockBatchError"));
+					_batchComments.Add(LocalizeDictionary.GetString("UnlockBatchError"));
 					UpdateActivity(batch, ActivityStatus.Error);
 				}
 				// Every exit path after SetOn in OnNodeEvent must reach SetOff, or the

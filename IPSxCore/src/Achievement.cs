@@ -92,7 +92,7 @@ namespace IPSxCore
             {
                 // The resource key is built from the number, e.g. category 2 looks up
                 // "AchievementCategory2".
-                return WPFLocalizeExtension.Engine.Babl.GetString("AchievementCategory" + category.ToString());
+                return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("AchievementCategory" + category.ToString());
             }
         }
 
@@ -103,7 +103,7 @@ namespace IPSxCore
         {
             get
             {
-                return WPFLocalizeExtension.Engine.Babl.GetString(Key);
+                return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString(Key);
             }
         }
 
@@ -115,7 +115,7 @@ namespace IPSxCore
             get
             {
                 // e.g. key "AchievementScan10" looks up "AchievementScan10Done".
-                return WPFLocalizeExtension.Engine.Babl.GetString(Key + "Done");
+                return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString(Key + "Done");
             }
         }
 

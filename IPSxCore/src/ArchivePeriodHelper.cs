@@ -43,7 +43,7 @@ namespace IPSxCore
         /// Localized names, looked up with resource keys of the form "ArchiveEach" plus the period
         /// name.
         /// </summary>
-        public static IEnumerable<string> All => Names.Select(n => Babl.GetString("ArchiveEach" + n));
+        public static IEnumerable<string> All => Names.Select(n => LocalizeDictionary.GetString("ArchiveEach" + n));
 
         public static FileArchivePeriod Parse(string value)
         {

@@ -11,7 +11,7 @@ namespace IPSxCore
         /// <summary>
         /// Yields localized display names, which Parse does not accept.
         /// </summary>
-        public static IEnumerable<string> All => names.Select(n => Babl.GetString(n));
+        public static IEnumerable<string> All => names.Select(n => LocalizeDictionary.GetString(n));
         /// <summary>
         /// Case-insensitive match on the invariant name; unknown, null or empty input falls back to
         /// Disabled.

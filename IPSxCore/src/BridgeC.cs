@@ -300,7 +300,7 @@ namespace IPSxCore
         {
             // The Run export is the marker that the DLL is a plugin of this kind, so its absence
             // is reported as a plugin error before any other entry point is bound.
-            if (!factory.HasDelegate(MakeNamedFunction("_DraneTiaRun@4"))) throw new DllException(Babl.GetString("PluginCError") + factory.Description.Name);
+            if (!factory.HasDelegate(MakeNamedFunction("_DraneTiaRun@4"))) throw new DllException(LocalizeDictionary.GetString("PluginCError") + factory.Description.Name);
             pluginInitialize = (InitializeDelegate)factory.GetDelegate(MakeNamedFunction("_DraneTiaInitialize@4"), typeof(InitializeDelegate));
             
             // Entry points bound with TryGetDelegate are optional and may stay null. Each caller
@@ -339,7 +339,7 @@ namespace IPSxCore
             abp.UserDataDir = SystemVariables.GetDataDir();
             // The plugin receives DataDir as a fixed buffer, so a missing folder is rejected here,
             // before the native initialize call.
-            if (!Directory.Exists(abp.DataDir)) throw new UserException(Babl.GetString("FolderNotExists") + " (" + abp.DataDir + ")");
+            if (!Directory.Exists(abp.DataDir)) throw new UserException(LocalizeDictionary.GetString("FolderNotExists") + " (" + abp.DataDir + ")");
             abp.Language = SystemVariables.LanguageCode;
 
             try
@@ -350,7 +350,7 @@ namespace IPSxCore
             }
             catch (Exception e)
             {
-                Log.TraceException(e, Babl.GetString("PluginCException") + factory.Description.Name);
+                Log.TraceException(e, LocalizeDictionary.GetString("PluginCException") + factory.Description.Name);
                 throw;
             }
 
@@ -537,7 +537,7 @@ namespace IPSxCore
             {
                 if (scanSettings.PrinterString.HasError)
                 {
-                    string errorMsg = string.Format(Babl.GetString("InvalidExpression0"), scanSettings.PrinterString);
+                    string errorMsg = string.Format(LocalizeDictionary.GetString("InvalidExpression0"), scanSettings.PrinterString);
                     isRunning = false;
                     readyEvent.Set();
                     throw new UserException(errorMsg);
@@ -559,7 +559,7 @@ namespace IPSxCore
                         accepted = pluginSetOption(scanSettings.ActualSettings, "PrinterExpression", scanSettings.PrinterString.Expression);
                     if (!accepted)
                     {
-                        var errorMsg = string.Format(Babl.GetString("ErrorOptionValue"), "PrinterString", printerString);
+                        var errorMsg = string.Format(LocalizeDictionary.GetString("ErrorOptionValue"), "PrinterString", printerString);
                         isRunning = false;
                         readyEvent.Set();
                         throw new UserException(errorMsg);

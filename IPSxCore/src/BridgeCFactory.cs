@@ -98,7 +98,7 @@ namespace IPSxCore
 			// before throwing, so a rejected plugin never keeps its handle.
 			if (!HasDelegate (MakeNamedFunction ("_DraneTiaCreateSettings@0"))) {
 				FreeDll ();
-				throw new DllException (dllName + WPFLocalizeExtension.Engine.Babl.GetString("PluginError"));
+				throw new DllException (dllName + WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("PluginError"));
 			}
 
 			string type = "Indexing";

@@ -7,7 +7,7 @@ namespace IPSxCore {
 
 		private static readonly string[] Keys = { "LeftToRight", "RightToLeft", "TopToBottom", "BottomToTop" };
 
-		public static IEnumerable<string> Names => Keys.Select(Babl.GetString);
+		public static IEnumerable<string> Names => Keys.Select(LocalizeDictionary.GetString);
 
 		/// <summary>
 		/// Zero means any direction. Otherwise the lowest set bit picks the name, so 0x06 gives
@@ -28,7 +28,7 @@ namespace IPSxCore {
 				}
 			}
 
-			return Babl.GetString(item);
+			return LocalizeDictionary.GetString(item);
 		}
 	}
 }

@@ -41,15 +41,15 @@ namespace IPSxCore
         {
             get
             {
-                return WPFLocalizeExtension.Engine.Babl.GetString("AllImageFiles") + "|" + SystemVariables.InputImagesWildcard + "|" +
-                        WPFLocalizeExtension.Engine.Babl.GetString("FileFilterJPG") + "|" + WPFLocalizeExtension.Engine.Babl.GetString("FileFilterTIF") + "|" + WPFLocalizeExtension.Engine.Babl.GetString("FileFilterPNG") + "|" +
-                        WPFLocalizeExtension.Engine.Babl.GetString("FileFilterBMP") + "|" + WPFLocalizeExtension.Engine.Babl.GetString("FileFilterPDF");
+                return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("AllImageFiles") + "|" + SystemVariables.InputImagesWildcard + "|" +
+                        WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("FileFilterJPG") + "|" + WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("FileFilterTIF") + "|" + WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("FileFilterPNG") + "|" +
+                        WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("FileFilterBMP") + "|" + WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("FileFilterPDF");
             }
         }
 
-        public static string InputFilter { get { return WPFLocalizeExtension.Engine.Babl.GetString("AllImageFiles") + "|" + SystemVariables.InputImagesWildcard; } }
+        public static string InputFilter { get { return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("AllImageFiles") + "|" + SystemVariables.InputImagesWildcard; } }
 
-        public static string Filter { get { return WPFLocalizeExtension.Engine.Babl.GetString("AllImageFiles") + "|" + SystemVariables.SampleImagesWildcard; } }
+        public static string Filter { get { return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("AllImageFiles") + "|" + SystemVariables.SampleImagesWildcard; } }
 
         #endregion
 
@@ -114,7 +114,7 @@ namespace IPSxCore
             }
             catch (Exception ex)
             {
-                Log.TraceException(ex, WPFLocalizeExtension.Engine.Babl.GetString("CloneDestination"));
+                Log.TraceException(ex, WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("CloneDestination"));
             }
         }
 
@@ -210,8 +210,8 @@ namespace IPSxCore
             {
                 var size = Size;
                 // Sizes above 1024 are shown in kilobytes with one decimal, so 2560 shows as 2.5.
-                if (size > 1024) return string.Format("{0:0.#}", size / 1024) + " " + WPFLocalizeExtension.Engine.Babl.GetString("KiloByte");
-                else return string.Format("{0:0.#}", size) + " " + WPFLocalizeExtension.Engine.Babl.GetString("Byte");
+                if (size > 1024) return string.Format("{0:0.#}", size / 1024) + " " + WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("KiloByte");
+                else return string.Format("{0:0.#}", size) + " " + WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Byte");
             }
         }
 
@@ -365,7 +365,7 @@ namespace IPSxCore
             if (fitsResolution) fitsResolution = CImageLimits.CheckPageResolution((uint)image.HorizontalResolution);
             if (fitsResolution) fitsResolution = CImageLimits.CheckPageResolution((uint)image.VerticalResolution);
             if (!fitsResolution) {
-                error = WPFLocalizeExtension.Engine.Babl.GetString("InvalidResolutionError");
+                error = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("InvalidResolutionError");
                 return false;
             }
 
@@ -375,7 +375,7 @@ namespace IPSxCore
             if (fitsSize) fitsSize = CImageLimits.CheckPageLimits((uint)image.Width, (uint)image.Height);
             if (!fitsSize)
             {
-                error = WPFLocalizeExtension.Engine.Babl.GetString("InvalidSizeError");
+                error = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("InvalidSizeError");
                 return false;
             }
             return true;
@@ -414,7 +414,7 @@ namespace IPSxCore
                 }
                 catch (Exception ex)
                 {
-                    message = WPFLocalizeExtension.Engine.Babl.GetString("InvalidFileFormat") + " \"" + path + "\" (" + ex.Message +")";
+                    message = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("InvalidFileFormat") + " \"" + path + "\" (" + ex.Message +")";
                     if (fs != null)
                     {
                         fs.Flush();
@@ -513,11 +513,11 @@ namespace IPSxCore
                 if (rotation != Rotation.Rotate0) options.Orientation = rotation;
                 if (overcrop > 0) options.SetCropPercent(overcrop);
                 image = new ImageData();
-                if (!image.LoadImage(source, options)) throw new UserException(WPFLocalizeExtension.Engine.Babl.GetString("CannotLoad") + source);
+                if (!image.LoadImage(source, options)) throw new UserException(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("CannotLoad") + source);
                 if (String.IsNullOrEmpty(target)) return source;
                 if (Directory.Exists(target)) target = System.IO.Path.Combine(target, System.Guid.NewGuid().ToString());
                 if (!System.IO.Path.HasExtension(target)) target += (image.d == 1 ? ".tif" : ".jpg");
-                if (!image.SaveImage(target)) throw new UserException(string.Format(WPFLocalizeExtension.Engine.Babl.GetString("SaveError"), target));
+                if (!image.SaveImage(target)) throw new UserException(string.Format(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("SaveError"), target));
                 return target;
             }
             finally

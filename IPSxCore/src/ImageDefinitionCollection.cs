@@ -20,7 +20,7 @@ namespace IPSxCore
             get
             {
                 // Localize
-                if (WPFLocalizeExtension.Engine.Babl.TryGetString(_displayName, out var result))
+                if (WPFLocalizeExtension.Engine.LocalizeDictionary.TryGetString(_displayName, out var result))
                     return result;
                 else
                     return _displayName;
@@ -31,7 +31,7 @@ namespace IPSxCore
                 // ordinal and case-sensitive, so "image" is still accepted. A null value throws
                 // NullReferenceException here.
                 if (value.Equals("Image"))
-                    throw new UserException(Babl.GetString("ImageNameError"));
+                    throw new UserException(LocalizeDictionary.GetString("ImageNameError"));
                 _displayName = value;
             }
         }
@@ -87,7 +87,7 @@ namespace IPSxCore
             // Make sure it is a valid image
             ImageType imageInfo = Image.GetFromPath(path);
             if (imageInfo == ImageType.None)
-                throw new UserException(Babl.GetString("InvalidFileFormat"));
+                throw new UserException(LocalizeDictionary.GetString("InvalidFileFormat"));
 
             // Copy the image to inner folder
             string to = Path.Combine(SystemVariables.SamplesDirectory, $"{Guid.NewGuid()}{Path.GetExtension(path)}");

@@ -229,7 +229,7 @@ namespace IPSxCore
             if (kind == null || kind.IsSingle())
                 return;
             text.AppendLine();
-            text.AppendFormat("{0} {1}", WPFLocalizeExtension.Engine.Babl.GetString("Type"), kind.DisplayName);
+            text.AppendFormat("{0} {1}", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Type"), kind.DisplayName);
         }
 
         protected override bool WriteFields(BinaryWriter writer)

@@ -128,7 +128,7 @@ namespace IPSxCore
                 }
                 catch (Exception e)
                 {
-                    Log.TraceException(e, Babl.GetString("ProgressLoading") + path);
+                    Log.TraceException(e, LocalizeDictionary.GetString("ProgressLoading") + path);
                 }
                 finally
                 {

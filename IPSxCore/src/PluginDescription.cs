@@ -75,7 +75,7 @@ namespace IPSxCore
         public string Description
         {
             // An empty or null description shows a localized placeholder text instead.
-            get => !string.IsNullOrEmpty(_description) ? _description : Babl.GetString("NoDescriptionError");
+            get => !string.IsNullOrEmpty(_description) ? _description : LocalizeDictionary.GetString("NoDescriptionError");
         }
 
         public int Version { get; }

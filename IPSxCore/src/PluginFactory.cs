@@ -44,7 +44,7 @@ namespace IPSxCore
         public bool IsMatching(string filter, StringComparison comparaison = StringComparison.InvariantCultureIgnoreCase)
         {
             // Check if it has a name
-            if (string.IsNullOrEmpty(filter)) throw new ArgumentNullException(Babl.GetString("Filter"));
+            if (string.IsNullOrEmpty(filter)) throw new ArgumentNullException(LocalizeDictionary.GetString("Filter"));
 
             // Check if it has the text
             return NiceName.Contains(filter, comparaison) || Category.Contains(filter, comparaison);

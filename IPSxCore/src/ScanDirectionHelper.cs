@@ -10,6 +10,6 @@ namespace IPSxCore {
 		/// <summary>
 		/// Names come out in Keys order, localized when enumerated.
 		/// </summary>
-		public static IEnumerable<string> Names => Keys.Select(Babl.GetString);
+		public static IEnumerable<string> Names => Keys.Select(LocalizeDictionary.GetString);
 	}
 }

@@ -671,7 +671,7 @@ namespace IPSxCore
             if (string.IsNullOrEmpty(path))
             {
                 if (string.IsNullOrEmpty(DefinitionPath))
-                    throw new ArgumentNullException(Babl.GetString("ConfigurationPathError"));
+                    throw new ArgumentNullException(LocalizeDictionary.GetString("ConfigurationPathError"));
                 path = Path.ChangeExtension(DefinitionPath, ".config");
             }
             SaveSettings(path, enabledOnly, rename);

@@ -56,9 +56,9 @@ namespace IPSxCore
         // NotInitialized and NotConnected share one localized text, so the user sees a plain "not
         // connected" message instead of the error table entry.
         if (index == ScannerError.NotInitialized || index == ScannerError.NotConnected)
-          return Babl.GetString("ScannerNotConnected");
+          return LocalizeDictionary.GetString("ScannerNotConnected");
         else if (index == ScannerError.ConnectionLost)
-          return Babl.GetString("ScannerConnectionLost");
+          return LocalizeDictionary.GetString("ScannerConnectionLost");
         // The table is indexed by the enum's numeric value, so its order must follow ScannerError
         // exactly.
         return string.Format("Scanner {0} Error {1} ({2})", this.name, messages[(int)index], this.extended); 

@@ -79,7 +79,7 @@ namespace IPSxCore
         public static ImageType GetValue(string name)
         {
             if (!TryGetValue(name, out ImageType value))
-                throw new ArgumentException(WPFLocalizeExtension.Engine.Babl.GetString("ImageType"));
+                throw new ArgumentException(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("ImageType"));
             return value;
         }
 

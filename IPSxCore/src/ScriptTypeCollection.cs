@@ -19,7 +19,7 @@ namespace IPSxCore
 
         public override string DisplayName
         {
-            get { return Babl.GetString("Scripts"); }
+            get { return LocalizeDictionary.GetString("Scripts"); }
         }
 
         public override ImageSource Icon

@@ -58,7 +58,7 @@ namespace IPSxCore {
 						// indexes aligned.
 						PluginContexts.Add(context);
 					} catch (System.Exception e) {
-						Log.TraceException(e, "  " + Babl.GetString("Plugin") + " " + setting.Factory.Name + Babl.GetString("Begin"));
+						Log.TraceException(e, "  " + LocalizeDictionary.GetString("Plugin") + " " + setting.Factory.Name + LocalizeDictionary.GetString("Begin"));
 						// The error is logged and then rethrown. Plugins already begun stay in the
 						// lists for End or FreeContext.
 						throw;
@@ -138,7 +138,7 @@ namespace IPSxCore {
 				} catch (System.Exception e) {
 					if (GlobalContext.Instance.IsExporting)
 						GlobalContext.Instance.ResetExport();
-					Log.TraceException(e, "  " + Babl.GetString("Plugin") + " " + setting.Name + Babl.GetString("RunWith") + ImagePath);
+					Log.TraceException(e, "  " + LocalizeDictionary.GetString("Plugin") + " " + setting.Name + LocalizeDictionary.GetString("RunWith") + ImagePath);
 					throw;
 				}
 			}
@@ -168,7 +168,7 @@ namespace IPSxCore {
 						plugin.Abort(context);
 					}
 				} catch (System.Exception e) {
-					Log.TraceException(e, " " + Babl.GetString("Plugin") + " " + setting.Factory.Name + Babl.GetString("RunWith") + ImagePath);
+					Log.TraceException(e, " " + LocalizeDictionary.GetString("Plugin") + " " + setting.Factory.Name + LocalizeDictionary.GetString("RunWith") + ImagePath);
 					throw;
 				}
 			}
@@ -188,7 +188,7 @@ namespace IPSxCore {
 				} catch (System.Exception e) {
 					var pluginFactory = setting.Factory;
 					var pluginName = pluginFactory != null ? pluginFactory.Name : "";
-					Log.TraceException(e, " " + Babl.GetString("Plugin") + " " + pluginName + Babl.GetString("PluginEnd"));
+					Log.TraceException(e, " " + LocalizeDictionary.GetString("Plugin") + " " + pluginName + LocalizeDictionary.GetString("PluginEnd"));
 					throw;
 				}
 			}
@@ -215,7 +215,7 @@ namespace IPSxCore {
 						PluginContexts[slot] = null;
 					}
 				} catch (System.Exception e) {
-					Log.TraceException(e, "  " + Babl.GetString("Plugin") + " " + setting.Factory.Name + ". " + Babl.GetString("Free"));
+					Log.TraceException(e, "  " + LocalizeDictionary.GetString("Plugin") + " " + setting.Factory.Name + ". " + LocalizeDictionary.GetString("Free"));
 					// Freeing continues after a failure. Only the last exception is rethrown,
 					// after the contexts are cleared.
 					exception = e;

@@ -182,23 +182,23 @@ namespace IPSxCore {
 		/// without a newline.
 		/// </summary>
 		public void Log (TextWriter stream) {
-			stream.WriteLine(Babl.GetString("ScanSummaryTitle"));
+			stream.WriteLine(LocalizeDictionary.GetString("ScanSummaryTitle"));
 
-			stream.Write(Babl.GetString("TotalPhysicalPagesScanned"));
+			stream.Write(LocalizeDictionary.GetString("TotalPhysicalPagesScanned"));
 			stream.WriteLine("{0}", ScannedPages);
-			stream.Write(Babl.GetString("TotalImagesScanned"));
+			stream.Write(LocalizeDictionary.GetString("TotalImagesScanned"));
 			stream.WriteLine("{0}", ScannedImages);
-			stream.Write(Babl.GetString("BlankPagesAutomaticallyDeleted"));
+			stream.Write(LocalizeDictionary.GetString("BlankPagesAutomaticallyDeleted"));
 			stream.WriteLine("{0}", AutomaticallyDeletedPages);
-			stream.Write(Babl.GetString("PagesManuallyDeleted"));
+			stream.Write(LocalizeDictionary.GetString("PagesManuallyDeleted"));
 			stream.WriteLine("{0}", ManuallyDeletedPages);
-			stream.Write(Babl.GetString("PagesSaved"));
+			stream.Write(LocalizeDictionary.GetString("PagesSaved"));
 			stream.WriteLine("{0}", SavedPages);
-			stream.Write(Babl.GetString("FilesCreated"));
+			stream.Write(LocalizeDictionary.GetString("FilesCreated"));
 			stream.WriteLine("{0}", CreatedFiles);
-			stream.Write(Babl.GetString("TemporaryFilesRetained"));
+			stream.Write(LocalizeDictionary.GetString("TemporaryFilesRetained"));
 			stream.WriteLine("{0}", TemporaryFiles);
-			stream.Write(Babl.GetString("OutputDirectories"));
+			stream.Write(LocalizeDictionary.GetString("OutputDirectories"));
 			var first= true;
 			foreach (var directory in Directories) {
 				if (!first)

@@ -61,7 +61,7 @@ namespace IPSxCore
                     if (!valid)
                     {
                         //P8-1415
-                        File.WriteAllText(pageFilename, WPFLocalizeExtension.Engine.Babl.GetString("InvalidFile"));
+                        File.WriteAllText(pageFilename, WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("InvalidFile"));
                         continue;
                     }
 
@@ -81,7 +81,7 @@ namespace IPSxCore
 
                     if (!File.Exists(pageFilename + ".tmp"))
                     {
-                        File.WriteAllText(pageFilename, WPFLocalizeExtension.Engine.Babl.GetString("InvalidFile"));
+                        File.WriteAllText(pageFilename, WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("InvalidFile"));
                         continue;
                     }
 

@@ -152,7 +152,7 @@ namespace IPSxCore
                 if ( !string.IsNullOrWhiteSpace( value ) )
                 {
                     if ( value.IndexOfAny( InvalidCharacters ) >= 0 )
-                        throw new ArgumentException( WPFLocalizeExtension.Engine.Babl.GetString( "IdInvalidCharError" ) );
+                        throw new ArgumentException( WPFLocalizeExtension.Engine.LocalizeDictionary.GetString( "IdInvalidCharError" ) );
                 }
                 name = value;
                 OnPropertyChanged( "Name" );

@@ -589,7 +589,7 @@ namespace IPSxCore
 
     private string GetDefaultName(int index)
     {
-      var zoneString = WPFLocalizeExtension.Engine.Babl.GetString("Zone");
+      var zoneString = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Zone");
       // Numbering is one-based, so index 0 gives the localized "Zone" text followed by 1.
       return GetUniqueName(string.Format("{0}{1}", zoneString, index + 1));
     }

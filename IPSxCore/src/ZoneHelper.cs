@@ -15,7 +15,7 @@ namespace IPSxCore
 		{
 			// Status 0 returns null without a lookup; other statuses use the member name as the
 			// key.
-			return (int)status == 0 ? null : Babl.GetString(status.ToString());
+			return (int)status == 0 ? null : LocalizeDictionary.GetString(status.ToString());
 		}
 	}
 }

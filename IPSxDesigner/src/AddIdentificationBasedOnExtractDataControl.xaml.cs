@@ -83,18 +83,18 @@ namespace IPSxDesigner
                 lstZones.SelectedIndex = 0;
             }
 
-            Operators.Add(new ExpressionItem("==", Babl.GetString("EqualsExpr")));
-            Operators.Add(new ExpressionItem("!=", Babl.GetString("NotEqualsExpr")));
-            Operators.Add(new ExpressionItem("<", Babl.GetString("LessThanExpr")));
-            Operators.Add(new ExpressionItem("<=", Babl.GetString("LessThanOrEqualsExpr")));
-            Operators.Add(new ExpressionItem(">", Babl.GetString("GreaterThanExpr")));
-            Operators.Add(new ExpressionItem(">=", Babl.GetString("GreaterThanOrEqualsExpr")));
-            Operators.Add(new ExpressionItem("IsNullOrEmpty", Babl.GetString("IsNullOrEmptyExpr")));
-            Operators.Add(new ExpressionItem("!IsNullOrEmpty", Babl.GetString("IsNotNullOrEmptyExpr")));
-            Operators.Add(new ExpressionItem("Contains", Babl.GetString("ContainsExpr")));
-            Operators.Add(new ExpressionItem("!Contains", Babl.GetString("NotContainsExpr")));
-            Operators.Add(new ExpressionItem("Match", Babl.GetString("MatchingExpr")));
-            Operators.Add(new ExpressionItem("!Match", Babl.GetString("NotMatchingExpr")));
+            Operators.Add(new ExpressionItem("==", LocalizeDictionary.GetString("EqualsExpr")));
+            Operators.Add(new ExpressionItem("!=", LocalizeDictionary.GetString("NotEqualsExpr")));
+            Operators.Add(new ExpressionItem("<", LocalizeDictionary.GetString("LessThanExpr")));
+            Operators.Add(new ExpressionItem("<=", LocalizeDictionary.GetString("LessThanOrEqualsExpr")));
+            Operators.Add(new ExpressionItem(">", LocalizeDictionary.GetString("GreaterThanExpr")));
+            Operators.Add(new ExpressionItem(">=", LocalizeDictionary.GetString("GreaterThanOrEqualsExpr")));
+            Operators.Add(new ExpressionItem("IsNullOrEmpty", LocalizeDictionary.GetString("IsNullOrEmptyExpr")));
+            Operators.Add(new ExpressionItem("!IsNullOrEmpty", LocalizeDictionary.GetString("IsNotNullOrEmptyExpr")));
+            Operators.Add(new ExpressionItem("Contains", LocalizeDictionary.GetString("ContainsExpr")));
+            Operators.Add(new ExpressionItem("!Contains", LocalizeDictionary.GetString("NotContainsExpr")));
+            Operators.Add(new ExpressionItem("Match", LocalizeDictionary.GetString("MatchingExpr")));
+            Operators.Add(new ExpressionItem("!Match", LocalizeDictionary.GetString("NotMatchingExpr")));
 
             cbxStringOperator.ItemsSource = Operators;
 

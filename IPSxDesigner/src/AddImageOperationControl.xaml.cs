@@ -419,7 +419,7 @@ namespace IPSxDesigner
     /// </summary>
     public class WizardControlImageOperation
     {
-        private string babl;
+        private string textKey;
 
         public string Code
         {
@@ -430,8 +430,8 @@ namespace IPSxDesigner
         {
             get
             {
-                string text = babl;
-                WPFLocalizeExtension.Engine.Babl.TryGetString(babl, out text);
+                string text = textKey;
+                WPFLocalizeExtension.Engine.LocalizeDictionary.TryGetString(textKey, out text);
                 return text;
             }
         }
@@ -445,10 +445,10 @@ namespace IPSxDesigner
             }
         }
 
-        public WizardControlImageOperation(string code, string babl)
+        public WizardControlImageOperation(string code, string textKey)
         {
             Code = code;
-            this.babl = babl;
+            this.textKey = textKey;
         }
     }
 }

@@ -246,7 +246,7 @@ namespace IPSxDesigner
                 }
             }
             // The "none" entry is always first, which is why index 0 is selected below.
-            Variables.Add(new WizardControlNamingItem("", "<" + Babl.GetString("NoneMasc") + ">"));
+            Variables.Add(new WizardControlNamingItem("", "<" + LocalizeDictionary.GetString("NoneMasc") + ">"));
             if (_flow == WizardFlow.addBatchNamingOnCreate || _flow == WizardFlow.addDocumentNamingOnCreate)
             {
                 // Naming on create offers only these two variables, and only where the project
@@ -272,39 +272,39 @@ namespace IPSxDesigner
             }
             Delimiters = new System.Collections.ObjectModel.ObservableCollection<WizardControlNamingItem>()
             {
-                new WizardControlNamingItem("", "<" + Babl.GetString("NoneMasc") + ">"),
-                new WizardControlNamingItem(" ", "<" + Babl.GetString("Space") + ">"),
+                new WizardControlNamingItem("", "<" + LocalizeDictionary.GetString("NoneMasc") + ">"),
+                new WizardControlNamingItem(" ", "<" + LocalizeDictionary.GetString("Space") + ">"),
                 new WizardControlNamingItem("_", "_"),
                 new WizardControlNamingItem("#", "#"),
                 new WizardControlNamingItem(".", ".")
             };
             DateFormats = new System.Collections.ObjectModel.ObservableCollection<WizardControlNamingItem>()
             {
-                new WizardControlNamingItem("", "<" + Babl.GetString("NoneMasc") + ">"),
-                new WizardControlNamingItem("yyyyMMdd", Babl.GetString("TimeFormatYYYYMMDDSimple")),
-                new WizardControlNamingItem("ddMMyyyy", Babl.GetString("TimeFormatDDMMYYYYSimple")),
-                new WizardControlNamingItem("MMddyyyy", Babl.GetString("TimeFormatMMDDYYYYSimple")),
-                new WizardControlNamingItem("yyyy MM dd", Babl.GetString("TimeFormatYYYYMMDDSpace")),
-                new WizardControlNamingItem("dd MM yyyy", Babl.GetString("TimeFormatDDMMYYYYSpace")),
-                new WizardControlNamingItem("MM dd yyyy", Babl.GetString("TimeFormatMMDDYYYYSpace")),
-                new WizardControlNamingItem("yyyy-MM-dd", Babl.GetString("TimeFormatYYYYMMDD")),
-                new WizardControlNamingItem("dd-MM-yyyy", Babl.GetString("TimeFormatDDMMYYYY")),
-                new WizardControlNamingItem("MM-dd-yyyy", Babl.GetString("TimeFormatMMDDYYYY")),
-                new WizardControlNamingItem("dd MMMM yy", Babl.GetString("TimeFormatDDMonthYYSpace")),
-                new WizardControlNamingItem("MMMM dd yy", Babl.GetString("TimeFormatMonthDDYYSpace")),
+                new WizardControlNamingItem("", "<" + LocalizeDictionary.GetString("NoneMasc") + ">"),
+                new WizardControlNamingItem("yyyyMMdd", LocalizeDictionary.GetString("TimeFormatYYYYMMDDSimple")),
+                new WizardControlNamingItem("ddMMyyyy", LocalizeDictionary.GetString("TimeFormatDDMMYYYYSimple")),
+                new WizardControlNamingItem("MMddyyyy", LocalizeDictionary.GetString("TimeFormatMMDDYYYYSimple")),
+                new WizardControlNamingItem("yyyy MM dd", LocalizeDictionary.GetString("TimeFormatYYYYMMDDSpace")),
+                new WizardControlNamingItem("dd MM yyyy", LocalizeDictionary.GetString("TimeFormatDDMMYYYYSpace")),
+                new WizardControlNamingItem("MM dd yyyy", LocalizeDictionary.GetString("TimeFormatMMDDYYYYSpace")),
+                new WizardControlNamingItem("yyyy-MM-dd", LocalizeDictionary.GetString("TimeFormatYYYYMMDD")),
+                new WizardControlNamingItem("dd-MM-yyyy", LocalizeDictionary.GetString("TimeFormatDDMMYYYY")),
+                new WizardControlNamingItem("MM-dd-yyyy", LocalizeDictionary.GetString("TimeFormatMMDDYYYY")),
+                new WizardControlNamingItem("dd MMMM yy", LocalizeDictionary.GetString("TimeFormatDDMonthYYSpace")),
+                new WizardControlNamingItem("MMMM dd yy", LocalizeDictionary.GetString("TimeFormatMonthDDYYSpace")),
             };
             TimeFormats = new System.Collections.ObjectModel.ObservableCollection<WizardControlNamingItem>()
             {
-                new WizardControlNamingItem("", "<" + Babl.GetString("NoneMasc") + ">"),
-                new WizardControlNamingItem("HHmm", Babl.GetString("TimeFormatHHMM")),
-                new WizardControlNamingItem("HHmmss", Babl.GetString("TimeFormatHHMMSS")),
-                new WizardControlNamingItem("HHmmssfff", Babl.GetString("TimeFormatHHMMSSmmm")),
-                new WizardControlNamingItem("HH mm", Babl.GetString("TimeFormatHHMMSpace")),
-                new WizardControlNamingItem("HH mm ss", Babl.GetString("TimeFormatHHMMSSSpace")),
-                new WizardControlNamingItem("HH mm ss fff", Babl.GetString("TimeFormatHHMMSSmmmSpace")),
-                new WizardControlNamingItem("HH-mm", Babl.GetString("TimeFormatHHMMDash")),
-                new WizardControlNamingItem("HH-mm-ss", Babl.GetString("TimeFormatHHMMSSDash")),
-                new WizardControlNamingItem("HH-mm-ss-fff", Babl.GetString("TimeFormatHHMMSSmmmDash")),
+                new WizardControlNamingItem("", "<" + LocalizeDictionary.GetString("NoneMasc") + ">"),
+                new WizardControlNamingItem("HHmm", LocalizeDictionary.GetString("TimeFormatHHMM")),
+                new WizardControlNamingItem("HHmmss", LocalizeDictionary.GetString("TimeFormatHHMMSS")),
+                new WizardControlNamingItem("HHmmssfff", LocalizeDictionary.GetString("TimeFormatHHMMSSmmm")),
+                new WizardControlNamingItem("HH mm", LocalizeDictionary.GetString("TimeFormatHHMMSpace")),
+                new WizardControlNamingItem("HH mm ss", LocalizeDictionary.GetString("TimeFormatHHMMSSSpace")),
+                new WizardControlNamingItem("HH mm ss fff", LocalizeDictionary.GetString("TimeFormatHHMMSSmmmSpace")),
+                new WizardControlNamingItem("HH-mm", LocalizeDictionary.GetString("TimeFormatHHMMDash")),
+                new WizardControlNamingItem("HH-mm-ss", LocalizeDictionary.GetString("TimeFormatHHMMSSDash")),
+                new WizardControlNamingItem("HH-mm-ss-fff", LocalizeDictionary.GetString("TimeFormatHHMMSSmmmDash")),
             };
 
             this.DataContext = this;
@@ -451,12 +451,12 @@ namespace IPSxDesigner
         {
             if (BatchNaming)
             {
-                SetBaseName(_wizard.BatchDefinition, Babl.GetString("Batch"));
+                SetBaseName(_wizard.BatchDefinition, LocalizeDictionary.GetString("Batch"));
             }
 
             if (DocumentNaming)
             {
-                SetBaseName(_wizard.DocumentDefinition, Babl.GetString("Document"));
+                SetBaseName(_wizard.DocumentDefinition, LocalizeDictionary.GetString("Document"));
             }
 
             if (_flow == WizardFlow.addOutputTypeNaming)

@@ -56,9 +56,9 @@ namespace IPSxDesigner
                     return (IHierarchicalData)outputs.AddOutputType();
                 case ProjectParametersCollection parameters:
                     var index = parameters.Count + 1;
-                    while (parameters.Any(p => p.DisplayName == Babl.GetString("Parameter") + index))
+                    while (parameters.Any(p => p.DisplayName == LocalizeDictionary.GetString("Parameter") + index))
                         index++;
-                    return new ProjectParameter(Babl.GetString("Parameter") + index, string.Empty, null, false, parameters);
+                    return new ProjectParameter(LocalizeDictionary.GetString("Parameter") + index, string.Empty, null, false, parameters);
             }
             return null;
         }

@@ -186,7 +186,7 @@ namespace IPSxDesigner
         {
             for (int i = 0; i < Pages.Count; i++)
             {
-                Pages[i].Name = String.Format(WPFLocalizeExtension.Engine.Babl.GetString("WizardStep"), i + 1);
+                Pages[i].Name = String.Format(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WizardStep"), i + 1);
             }
             SetSelectedPage();
             if (Step >= Pages.Count) return;
@@ -515,10 +515,10 @@ namespace IPSxDesigner
                             int code = -result.Patch;
                             if ((barcodePatchMask & (1 << code)) == 0)
                             {
-                                string title = String.Format(WPFLocalizeExtension.Engine.Babl.GetString("WizardAutoDetectionPatchCodeTitle"),
+                                string title = String.Format(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WizardAutoDetectionPatchCodeTitle"),
                                 i + 1);
                                 AddPage(new AutoLearningPatchCodeControl(context, code, i, barcodePatchCounter, result.BoundingRect),
-                                WPFLocalizeExtension.Engine.Babl.GetString("WizardAutoDetectionPatchCode"), title);
+                                WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WizardAutoDetectionPatchCode"), title);
                                 barcodePatchMask |= (1 << code);
                                 // barcodePatchCounter is the index of this page among patch-code
                                 // pages.
@@ -533,10 +533,10 @@ namespace IPSxDesigner
                             AdvancedBarcodeType type = AdvancedBarcodeTypes.Find(result.Type);
                             string symbol = type.Name;
                             symbol = String.IsNullOrEmpty(symbol) ? "" : "(" + symbol + ")";
-                            string title = String.Format(WPFLocalizeExtension.Engine.Babl.GetString("WizardAutoDetectionBarcodeTitle"),
+                            string title = String.Format(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WizardAutoDetectionBarcodeTitle"),
                                 symbol, i + 1);
                             AddPage(new AutoLearningBarcodeControl(context, result.Type, i, barcodes.Count, result.BoundingRect),
-                                WPFLocalizeExtension.Engine.Babl.GetString("WizardAutoDetectionBarcode"), title);
+                                WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WizardAutoDetectionBarcode"), title);
                             barcodes.Add(type);
                         }
                     }
@@ -569,9 +569,9 @@ namespace IPSxDesigner
         /// Appends at the end. InsertPage instead places the page right after the current step and
         /// refreshes, which is how choices splice in their follow-up pages.
         /// </summary>
-        private void AddPage(WizardPageControl control, string babl)
+        private void AddPage(WizardPageControl control, string textKey)
         {
-            this.Pages.Add(new WizardPage(control, babl));
+            this.Pages.Add(new WizardPage(control, textKey));
         }
 
         private void AddPage(WizardPageControl control, string description, string title)
@@ -581,9 +581,9 @@ namespace IPSxDesigner
         /// <summary>
         /// At Step 0 with three pages, the new page becomes index 1 and the others shift down.
         /// </summary>
-        private void InsertPage(WizardPageControl control, string babl)
+        private void InsertPage(WizardPageControl control, string textKey)
         {
-            this.Pages.Insert(this.Step + 1, new WizardPage(control, babl));
+            this.Pages.Insert(this.Step + 1, new WizardPage(control, textKey));
             Refresh();
         }
         /// <summary>
@@ -718,7 +718,7 @@ namespace IPSxDesigner
             Dialog = new WizardDialog(this, this, "", ScrollBarVisibility.Auto, ScrollBarVisibility.Auto)
             {
                 Owner = owner,
-                Title = WPFLocalizeExtension.Engine.Babl.GetString("Wizard"),
+                Title = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Wizard"),
                 Width = width,
                 Height = height,
             };
@@ -746,23 +746,23 @@ namespace IPSxDesigner
                 // was given.
                 if (!String.IsNullOrEmpty(PathOnDisk) && !FromDesigner)
                 {
-                    choiceControl.Choices.Add(new RenvaVel.WizardChoice("addImage", WPFLocalizeExtension.Engine.Babl.GetString("WizardChoiceAddImage"), "SamplesImage"));
+                    choiceControl.Choices.Add(new RenvaVel.WizardChoice("addImage", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WizardChoiceAddImage"), "SamplesImage"));
                 }
-                choiceControl.Choices.Add(new RenvaVel.WizardChoice("addOperation", WPFLocalizeExtension.Engine.Babl.GetString("WizardChoiceAddOperation"), "OperationsImage"));
-                choiceControl.Choices.Add(new RenvaVel.WizardChoice("addImageOperation", WPFLocalizeExtension.Engine.Babl.GetString("WizardChoiceAddImageOperation"), "OperationGreenImage"));
-                choiceControl.Choices.Add(new RenvaVel.WizardChoice("addPageType", WPFLocalizeExtension.Engine.Babl.GetString("WizardChoiceAddPageType"), "PageSmallImage"));
-                choiceControl.Choices.Add(new RenvaVel.WizardChoice("addDocumentType", WPFLocalizeExtension.Engine.Babl.GetString("WizardChoiceAddDocumentType"), "DocumentOpenSmallImage"));
+                choiceControl.Choices.Add(new RenvaVel.WizardChoice("addOperation", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WizardChoiceAddOperation"), "OperationsImage"));
+                choiceControl.Choices.Add(new RenvaVel.WizardChoice("addImageOperation", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WizardChoiceAddImageOperation"), "OperationGreenImage"));
+                choiceControl.Choices.Add(new RenvaVel.WizardChoice("addPageType", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WizardChoiceAddPageType"), "PageSmallImage"));
+                choiceControl.Choices.Add(new RenvaVel.WizardChoice("addDocumentType", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WizardChoiceAddDocumentType"), "DocumentOpenSmallImage"));
                 if (Zone != null && Zone.IsBarcodeOrPatch && selectedDocumentDefinition != null)
                 {
-                    choiceControl.Choices.Add(new RenvaVel.WizardChoice("addDocumentSeparationBasedOnZone", WPFLocalizeExtension.Engine.Babl.GetString("WizardChoiceAddDocumentSeparationBasedOnZone"), "DocumentOpenSmallImage"));
+                    choiceControl.Choices.Add(new RenvaVel.WizardChoice("addDocumentSeparationBasedOnZone", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WizardChoiceAddDocumentSeparationBasedOnZone"), "DocumentOpenSmallImage"));
                 }
-                choiceControl.Choices.Add(new RenvaVel.WizardChoice("addBatchType", WPFLocalizeExtension.Engine.Babl.GetString("WizardChoiceAddBatchType"), "BatchTypeImage"));
+                choiceControl.Choices.Add(new RenvaVel.WizardChoice("addBatchType", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WizardChoiceAddBatchType"), "BatchTypeImage"));
                 if (Zone != null && Zone.IsBarcodeOrPatch && selectedBatchDefinition != null)
                 {
-                    choiceControl.Choices.Add(new RenvaVel.WizardChoice("addBatchSeparationBasedOnZone", WPFLocalizeExtension.Engine.Babl.GetString("WizardChoiceAddBatchSeparationBasedOnZone"), "BatchTypeImage"));
+                    choiceControl.Choices.Add(new RenvaVel.WizardChoice("addBatchSeparationBasedOnZone", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WizardChoiceAddBatchSeparationBasedOnZone"), "BatchTypeImage"));
                 }
-                choiceControl.Choices.Add(new RenvaVel.WizardChoice("addOutputType", WPFLocalizeExtension.Engine.Babl.GetString("WizardChoiceAddOutputType"), "OutputsImage"));
-                choiceControl.Choices.Add(new RenvaVel.WizardChoice("addDataSource", WPFLocalizeExtension.Engine.Babl.GetString("WizardChoiceAddDataSource"), "DataSourceImage"));
+                choiceControl.Choices.Add(new RenvaVel.WizardChoice("addOutputType", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WizardChoiceAddOutputType"), "OutputsImage"));
+                choiceControl.Choices.Add(new RenvaVel.WizardChoice("addDataSource", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("WizardChoiceAddDataSource"), "DataSourceImage"));
 
                 AddPage(choiceControl, "WizardChoice");
             }

@@ -15,9 +15,9 @@ namespace IPSxDesigner
         private string _name;
         private bool _isSelected;
 
-        /// <summary>babl: the string-table key of the step's title.</summary>
-        public WizardPage(WizardPageControl control, string babl)
-            : this(control, control?.GetDescription(), Babl.GetString(babl))
+        /// <summary>textKey: the string-table key of the step's title.</summary>
+        public WizardPage(WizardPageControl control, string textKey)
+            : this(control, control?.GetDescription(), LocalizeDictionary.GetString(textKey))
         {
         }
 

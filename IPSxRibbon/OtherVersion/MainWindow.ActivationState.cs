@@ -271,7 +271,7 @@ namespace IPSxRibbon
             if (!UserSettings.Current.ShowGettingStarted)
                 return;
             GettingStarted control = new GettingStarted();
-            CMessageBox msgBox = new CMessageBox(eMessageBoxButton.Ok, eMessageBoxImage.None, "", WPFLocalizeExtension.Engine.Babl.GetString("GettingStarted"), eMessageBoxResult.Ok, this, null, null, control, null, false);
+            CMessageBox msgBox = new CMessageBox(eMessageBoxButton.Ok, eMessageBoxImage.None, "", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("GettingStarted"), eMessageBoxResult.Ok, this, null, null, control, null, false);
             msgBox.ShowDialog();
             UserSettings.Current.ShowGettingStarted = !control.DontShowThisAgain;
         }
@@ -341,7 +341,7 @@ namespace IPSxRibbon
                 string mailMsg = string.Empty;
                 if (Feature.IsDemo)
                 {
-                    mailMsg = Babl.GetString("Demo");
+                    mailMsg = LocalizeDictionary.GetString("Demo");
                     // Between 30 and 11 days left, a reminder mail is sent only when more than 30
                     // - daysLeft days have passed since the last check. With 20 days left, for
                     // example, the last check must be over 10 days old, so reminders get more
@@ -354,7 +354,7 @@ namespace IPSxRibbon
                         {
                             if (settings.LastLicenseMailCheckDate.AddDays(30 - daysLeft).Date < DateTime.Today.Date)
                             {
-                                SendMail(string.Format(Babl.GetString("DemoWarningPlural0"), daysLeft, daysTotal));
+                                SendMail(string.Format(LocalizeDictionary.GetString("DemoWarningPlural0"), daysLeft, daysTotal));
                             }
                         }
 
@@ -367,8 +367,8 @@ namespace IPSxRibbon
                     {
                         // The singular text is used at one day or fewer, and it takes only the
                         // total days.
-                        mailMsg = daysLeft > 1 ? string.Format(Babl.GetString("DemoWarningPlural0"), daysLeft, daysTotal)
-                            : string.Format(Babl.GetString("DemoWarningSingular0"), daysTotal);
+                        mailMsg = daysLeft > 1 ? string.Format(LocalizeDictionary.GetString("DemoWarningPlural0"), daysLeft, daysTotal)
+                            : string.Format(LocalizeDictionary.GetString("DemoWarningSingular0"), daysTotal);
                         if (settings.EmailOnError)
                         {
                             if (DateTime.Today.Date > settings.LastLicenseMailCheckDate.Date && daysLeft <= 10)
@@ -387,14 +387,14 @@ namespace IPSxRibbon
                         {
                             if (settings.LastLicenseMailCheckDate.AddDays(30 - daysLeft).Date < DateTime.Today.Date)
                             {
-                                SendMail(string.Format(Babl.GetString("TrialWarningPlural0"), daysLeft, daysTotal));
+                                SendMail(string.Format(LocalizeDictionary.GetString("TrialWarningPlural0"), daysLeft, daysTotal));
                             }
                         }
                     }
                     if (daysLeft <= 10)
                     {
-                        mailMsg = daysLeft > 1 ? string.Format(Babl.GetString("TrialWarningPlural0"), daysLeft, daysTotal)
-                            : string.Format(Babl.GetString("TrialWarningSingular0"), daysTotal);
+                        mailMsg = daysLeft > 1 ? string.Format(LocalizeDictionary.GetString("TrialWarningPlural0"), daysLeft, daysTotal)
+                            : string.Format(LocalizeDictionary.GetString("TrialWarningSingular0"), daysTotal);
                         if (settings.EmailOnError)
                         {
                             if (DateTime.Today.Date > settings.LastLicenseMailCheckDate.Date)
@@ -406,7 +406,7 @@ namespace IPSxRibbon
                 }
                 if (!string.IsNullOrEmpty(mailMsg))
                 {
-                    CMessageBox.Show(this, mailMsg, Babl.GetString("Warning"), eMessageBoxButton.Ok, eMessageBoxImage.Warning, eMessageBoxResult.Ok);
+                    CMessageBox.Show(this, mailMsg, LocalizeDictionary.GetString("Warning"), eMessageBoxButton.Ok, eMessageBoxImage.Warning, eMessageBoxResult.Ok);
                 }
             }
             if (!Safenet2.Instance.Perpetual)
@@ -423,14 +423,14 @@ namespace IPSxRibbon
                     {
                         if (settings.LastLicenseMailCheckDate.AddDays(30 - daysLeft).Date < DateTime.Today.Date)
                         {
-                            SendMail(string.Format(Babl.GetString("LicenseEndWarning0"), licenseEnd.ToString(Babl.Instance.Culture.DateTimeFormat.ShortDatePattern)));
+                            SendMail(string.Format(LocalizeDictionary.GetString("LicenseEndWarning0"), licenseEnd.ToString(LocalizeDictionary.Instance.Culture.DateTimeFormat.ShortDatePattern)));
                         }
                     }
                 }
                 else if (daysLeft <= 10)
                 {
-                    string msg = string.Format(Babl.GetString("LicenseEndWarning0"), licenseEnd.ToString(Babl.Instance.Culture.DateTimeFormat.ShortDatePattern));
-                    CMessageBox.Show(this, msg, Babl.GetString("Warning"), eMessageBoxButton.Ok, eMessageBoxImage.Warning, eMessageBoxResult.Ok);
+                    string msg = string.Format(LocalizeDictionary.GetString("LicenseEndWarning0"), licenseEnd.ToString(LocalizeDictionary.Instance.Culture.DateTimeFormat.ShortDatePattern));
+                    CMessageBox.Show(this, msg, LocalizeDictionary.GetString("Warning"), eMessageBoxButton.Ok, eMessageBoxImage.Warning, eMessageBoxResult.Ok);
 
                     if (settings.EmailOnError)
                     {
@@ -456,11 +456,11 @@ namespace IPSxRibbon
                     string message;
                     if (f.VolumeLeft > 1)
                     {
-                        message = string.Format(Babl.GetString("VolumeWarningDetailPlural0"), f.Name, f.VolumeLeft, f.VolumeTotal);
+                        message = string.Format(LocalizeDictionary.GetString("VolumeWarningDetailPlural0"), f.Name, f.VolumeLeft, f.VolumeTotal);
                     }
                     else
                     {
-                        message = string.Format(Babl.GetString("VolumeWarningDetailSingular0"), f.Name, f.VolumeTotal);
+                        message = string.Format(LocalizeDictionary.GetString("VolumeWarningDetailSingular0"), f.Name, f.VolumeTotal);
                     }
 
                     sb.AppendLine(message);
@@ -482,9 +482,9 @@ namespace IPSxRibbon
             if (count < 1)
                 return;
             StringBuilder all = new StringBuilder();
-            all.AppendLine(Babl.GetString(count > 1 ? "VolumeWarningPlural" : "VolumeWarningSingular"));
+            all.AppendLine(LocalizeDictionary.GetString(count > 1 ? "VolumeWarningPlural" : "VolumeWarningSingular"));
             all.AppendLine(sb.ToString());
-            CMessageBox.Show(this, all.ToString(), Babl.GetString("Warning"), eMessageBoxButton.Ok, eMessageBoxImage.Warning, eMessageBoxResult.Ok);
+            CMessageBox.Show(this, all.ToString(), LocalizeDictionary.GetString("Warning"), eMessageBoxButton.Ok, eMessageBoxImage.Warning, eMessageBoxResult.Ok);
             if (containsNew && settings.EmailOnError)
                 SendMail(all.ToString());
         }
@@ -510,7 +510,7 @@ namespace IPSxRibbon
             ActivateControl control = new ActivateControl();
             control.Error = error;
 
-            bool? result = new ContentDialog(control, Babl.GetString("Activation"), ScrollBarVisibility.Auto, ScrollBarVisibility.Auto, false, true, false, false, null, true)
+            bool? result = new ContentDialog(control, LocalizeDictionary.GetString("Activation"), ScrollBarVisibility.Auto, ScrollBarVisibility.Auto, false, true, false, false, null, true)
             {
                 Owner = this,
                 Icon = this.Icon,
@@ -634,7 +634,7 @@ namespace IPSxRibbon
             // The pane title and tree visibility are set even when the state does not change;
             // everything after the equality check runs only on a real switch.
             GlobalContext.InDesign = state == MainWindowState.Designer;
-            LeftPane.Title = Babl.GetString(state == MainWindowState.Navigator ? "Navigation" : "Designer");
+            LeftPane.Title = LocalizeDictionary.GetString(state == MainWindowState.Navigator ? "Navigation" : "Designer");
             Tree.Visibility = boolToVisibility(state == MainWindowState.Navigator);
             List.Visibility = boolToVisibility(state == MainWindowState.Navigator);
             projectTree.Visibility = boolToVisibility(state == MainWindowState.Designer);

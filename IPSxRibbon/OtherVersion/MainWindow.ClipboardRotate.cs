@@ -206,7 +206,7 @@ namespace IPSxRibbon {
         SydaDor.SimpleClipBoard.Instance.ClearClippedList();
         // The array is sized to the selection and replaced below once the copied nodes are known.
         this._clipboard = new IPSxCore.Node[((System.Collections.Generic.IEnumerable<IPSxCore.Node>)sortedNodes).Count<IPSxCore.Node>()];
-        RenvaVel.IdrsProgressWindow.Show(WPFLocalizeExtension.Engine.Babl.GetString("Copy"), WPFLocalizeExtension.Engine.Babl.GetString("Copying"), new System.Action(this.OnCancelCopy), (System.Windows.Window)this, 100, true, false);
+        RenvaVel.IdrsProgressWindow.Show(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Copy"), WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Copying"), new System.Action(this.OnCancelCopy), (System.Windows.Window)this, 100, true, false);
         System.Collections.Generic.List<IPSxCore.Node> nodeList = new System.Collections.Generic.List<IPSxCore.Node>();
         foreach (IPSxCore.Node node in sortedNodes) {
           // Items with errors are skipped, and so are image files that are not on disk.
@@ -391,7 +391,7 @@ namespace IPSxRibbon {
         SydaDor.SimpleClipBoard.Instance.Paste(sender, e);
       }
       else {
-        RenvaVel.IdrsProgressWindow.Show(WPFLocalizeExtension.Engine.Babl.GetString("Paste"), WPFLocalizeExtension.Engine.Babl.GetString("Pasting"), new System.Action(this.OnCancelPaste), (System.Windows.Window)this, 100, true, false);
+        RenvaVel.IdrsProgressWindow.Show(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Paste"), WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Pasting"), new System.Action(this.OnCancelPaste), (System.Windows.Window)this, 100, true, false);
         IPSxCore.Node node1 = this.SelectedItem;
         IPSxCore.Node node2 = this._clipboard[0];
         // Pasting a cut selection onto its own first node cancels the move and only clears the
@@ -432,7 +432,7 @@ namespace IPSxRibbon {
               // items.
               if (node1 == null || !node1.CanContains(this._clipboard[0], (IPSxCore.Node)null)) {
                 RenvaVel.IdrsProgressWindow.Close();
-                RenvaVel.CMessageBox.Show(string.Format(WPFLocalizeExtension.Engine.Babl.GetString("ErrPaste"), (object)node2.TypeName, (object)node2.Name, (object)System.Environment.NewLine, (object)node4.TypeName, (object)node4.Name), "", RenvaVel.eMessageBoxButton.OK, RenvaVel.eMessageBoxImage.Error, RenvaVel.eMessageBoxResult.None);
+                RenvaVel.CMessageBox.Show(string.Format(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("ErrPaste"), (object)node2.TypeName, (object)node2.Name, (object)System.Environment.NewLine, (object)node4.TypeName, (object)node4.Name), "", RenvaVel.eMessageBoxButton.OK, RenvaVel.eMessageBoxImage.Error, RenvaVel.eMessageBoxResult.None);
                 return;
               }
               node4 = node1;
@@ -450,7 +450,7 @@ namespace IPSxRibbon {
           nodeArray = this._clipboard;
           // Changes are recorded for undo before any node is moved or inserted.
           IPSxCore.UndoManager.AddChange((System.Collections.Generic.IEnumerable<IPSxCore.Node>)nodeArray, (string)null);
-          RenvaVel.IdrsProgressWindow.Instance.Start(WPFLocalizeExtension.Engine.Babl.GetString("Pasting"), (double)nodeArray.Length);
+          RenvaVel.IdrsProgressWindow.Instance.Start(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Pasting"), (double)nodeArray.Length);
           int index1 = 0;
           foreach (IPSxCore.Node node3 in nodeArray) {
             RenvaVel.IdrsProgressWindow.Instance.Set((double)index1++);
@@ -474,16 +474,16 @@ namespace IPSxRibbon {
             if (localService != null && node5.Type == IPSxCore.ItemType.Batch) {
               SydaDor.ManagedBatch managedBatch = SydaDor.ManagedProjectServiceFacade.GetManagedBatch(node5.Item.Guid, false);
               if (managedBatch == null)
-              throw new System.Exception(WPFLocalizeExtension.Engine.Babl.GetString("ManagedBatchNodeError"));
+              throw new System.Exception(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("ManagedBatchNodeError"));
               IPSxCore.ActivityStatus status = IPSxCore.ActivityStatus.Finished;
-              string comment = WPFLocalizeExtension.Engine.Babl.GetString("Finish");
+              string comment = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Finish");
               bool closeEntry = true;
               // A failed batch is restarted and its activity entry kept open; any other status is
               // marked finished and closed.
               if (managedBatch.CurrentActivityStatus == IPSxCore.ActivityStatus.Failed) {
                 status = IPSxCore.ActivityStatus.Started;
                 closeEntry = false;
-                comment = WPFLocalizeExtension.Engine.Babl.GetString("ActivityRestarted");
+                comment = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("ActivityRestarted");
               }
               localService.UpdateManagedBatch(managedBatch, status, ((IPSxCore.HierarchicalData)SydaDor.ProjectManager.CurrentUser).Id, comment, closeEntry);
             }

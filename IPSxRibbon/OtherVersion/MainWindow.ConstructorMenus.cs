@@ -562,11 +562,11 @@ namespace IPSxRibbon
             element.Visibility = visibility;
             if (btnFields.IsChecked == true)
             {
-                RightPane.Title = Babl.GetString("Fields");
+                RightPane.Title = LocalizeDictionary.GetString("Fields");
             }
             else if (btnOperations.IsChecked == true)
             {
-                RightPane.Title = Babl.GetString("Operations");
+                RightPane.Title = LocalizeDictionary.GetString("Operations");
             }
         }
 
@@ -618,11 +618,11 @@ namespace IPSxRibbon
             ContextMenu designMenu = new ContextMenu();
             designMenu.Items.Add(addProjectMenuItem = CreateMenuItem(Commands.DesignerAdd, "MetroAddImage"));
             addProjectMenuItem.Command = DesignerCommands.Add;
-            addProjectMenuItem.Header = Babl.GetString("CreateProject");
+            addProjectMenuItem.Header = LocalizeDictionary.GetString("CreateProject");
             designMenu.Items.Add(setAsDefaultSeparator = new Separator());
             designMenu.Items.Add(setAsDefaultItem = new MenuItem
                 {
-                    Header = Babl.GetString("SetAsDefault")
+                    Header = LocalizeDictionary.GetString("SetAsDefault")
                 });
             setAsDefaultItem.Click += SetAsDefaultItem_Click;
             designMenu.Items.Add(new Separator());

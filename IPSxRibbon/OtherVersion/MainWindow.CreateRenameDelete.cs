@@ -360,8 +360,8 @@ namespace IPSxRibbon
 
         bool MessageDelete( int count)
         {
-            string msg = string.Format(Babl.GetString("MultipleDelete"), count);
-            bool delete = RenvaVel.CMessageBox.Show(this, msg, Babl.GetString("ConfirmDeleteTitle"), RenvaVel.eMessageBoxButton.YesNo, RenvaVel.eMessageBoxImage.Question) == RenvaVel.eMessageBoxResult.Yes;
+            string msg = string.Format(LocalizeDictionary.GetString("MultipleDelete"), count);
+            bool delete = RenvaVel.CMessageBox.Show(this, msg, LocalizeDictionary.GetString("ConfirmDeleteTitle"), RenvaVel.eMessageBoxButton.YesNo, RenvaVel.eMessageBoxImage.Question) == RenvaVel.eMessageBoxResult.Yes;
             return delete;
         }
 
@@ -562,14 +562,14 @@ namespace IPSxRibbon
                     // selection. Otherwise the prompt shows the count of items.
                     if (null != itemToDelete || 1 == DesignerHelper.ProjectTree.SelectedItems.Count())
                     {
-                        msg = Babl.GetString("Delete") + " " + display + "?";
+                        msg = LocalizeDictionary.GetString("Delete") + " " + display + "?";
                     }
                     else
-                        msg = string.Format(Babl.GetString("MultipleDelete"), DesignerHelper.ProjectTree.SelectedItems.Count());
+                        msg = string.Format(LocalizeDictionary.GetString("MultipleDelete"), DesignerHelper.ProjectTree.SelectedItems.Count());
 
                     var buttonChosenByUser = RenvaVel.CMessageBox.Show(this,
                                                                            msg,
-                                                                           Babl.GetString("ConfirmDeleteTitle"),
+                                                                           LocalizeDictionary.GetString("ConfirmDeleteTitle"),
                                                                            RenvaVel.eMessageBoxButton.YesNo,
                                                                            RenvaVel.eMessageBoxImage.Question);
                     if (RenvaVel.eMessageBoxResult.Yes != buttonChosenByUser)
@@ -952,18 +952,18 @@ namespace IPSxRibbon
                 string msg;
                 if (count > 1)
                 {
-                    caption = Babl.GetString("MultipleDeleteTitle");
-                    msg = string.Format(Babl.GetString("MultipleDelete"), count);
+                    caption = LocalizeDictionary.GetString("MultipleDeleteTitle");
+                    msg = string.Format(LocalizeDictionary.GetString("MultipleDelete"), count);
                 }
                 else
                 {
-                    caption = Babl.GetString("ConfirmDeleteTitle");
+                    caption = LocalizeDictionary.GetString("ConfirmDeleteTitle");
                     // Newlines are removed and the name is capped at 255 characters so the
                     // confirmation text stays on one line and keeps a bounded length.
                     var name = first.Name.Replace(Environment.NewLine, "");
                     if (name.Length > 255)
                         name = name.Substring(0, 255);
-                    msg = string.Format(Babl.GetString("DeleteFormatString"), name);
+                    msg = string.Format(LocalizeDictionary.GetString("DeleteFormatString"), name);
                 }
 
                 if (CMessageBox.Show(this, msg, caption, RenvaVel.eMessageBoxButton.YesNo, RenvaVel.eMessageBoxImage.Question, RenvaVel.eMessageBoxResult.Yes) != RenvaVel.eMessageBoxResult.Yes)
@@ -1017,7 +1017,7 @@ namespace IPSxRibbon
                 // Soft deletes run on a separate STA thread behind a progress window. The item
                 // helper stays locked until the finalize step unlocks it, so this method returns
                 // early and does not finalize here.
-                RenvaVel.IdrsProgressWindow.Show(Babl.GetString("DeletingDot"), Babl.GetString("Preparing"), this.OnCancel, this);
+                RenvaVel.IdrsProgressWindow.Show(LocalizeDictionary.GetString("DeletingDot"), LocalizeDictionary.GetString("Preparing"), this.OnCancel, this);
                 Next.ItemHelper.Locked = true;
                 this.processThread = new Thread(Processing);
                 this.processThread.Name = "Delete";

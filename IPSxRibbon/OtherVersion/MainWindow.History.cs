@@ -306,7 +306,7 @@ namespace IPSxRibbon
 			var item = DesignerHelper.ProjectTree.SelectedItems.First();
 
 			// special case for some settings, since settings immediate parent are not idetifyable
-			if (item is SettingsCollection && item.DisplayName.Equals(Babl.GetString("Operations")))
+			if (item is SettingsCollection && item.DisplayName.Equals(LocalizeDictionary.GetString("Operations")))
 			{
 				var collection = item as SettingsCollection;
 				GoToDesignerSettings(collection, collection.Count > 0 ? collection.Last() : null, index);

@@ -61,7 +61,7 @@ namespace IPSxRibbon
             }
             else
             {
-                throw new Exception(Babl.GetString("NoProjectSelected"));
+                throw new Exception(LocalizeDictionary.GetString("NoProjectSelected"));
             }
         }
 
@@ -87,7 +87,7 @@ namespace IPSxRibbon
             {
                 // A corrupt cache is reported to the user but does not stop the project from
                 // loading.
-                MessageBox.Show(Babl.GetString("ErrorImageCache") + e);
+                MessageBox.Show(LocalizeDictionary.GetString("ErrorImageCache") + e);
             }
         }
 
@@ -167,8 +167,8 @@ namespace IPSxRibbon
                     {
                         var msgRes = CMessageBox.Show(
                             this,
-                            Babl.GetString("UntrustedScriptQuestion"),
-                            Babl.GetString("UntrustedScriptQuestionTitle") + " " + Project.Current.DisplayName,
+                            LocalizeDictionary.GetString("UntrustedScriptQuestion"),
+                            LocalizeDictionary.GetString("UntrustedScriptQuestionTitle") + " " + Project.Current.DisplayName,
                             eMessageBoxButton.YesNo,
                             eMessageBoxImage.Question
                         );
@@ -244,7 +244,7 @@ namespace IPSxRibbon
                 ctx.Add(new RibbonMenuItem
                 {
                     ImageSource = TryFindResource("MetroSettingsImage") as ImageSource,
-                    Header = Babl.GetString("Settings"),
+                    Header = LocalizeDictionary.GetString("Settings"),
                     DataContext = Commands.ScannerSettings,
                     Command = Commands.ScannerSettings.Command,
                     CanAddToQuickAccessToolBarDirectly = false,
@@ -255,7 +255,7 @@ namespace IPSxRibbon
             {
                 ctx.Add(new RibbonMenuItem
                 {
-                    Header = Babl.GetString("InsertBefore"),
+                    Header = LocalizeDictionary.GetString("InsertBefore"),
                     Command = ScannerCommands.InsertBefore,
                     CanAddToQuickAccessToolBarDirectly = false,
                 });
@@ -265,7 +265,7 @@ namespace IPSxRibbon
             {
                 ctx.Add(new RibbonMenuItem
                 {
-                    Header = Babl.GetString("InsertAfter"),
+                    Header = LocalizeDictionary.GetString("InsertAfter"),
                     Command = ScannerCommands.InsertAfter,
                     CanAddToQuickAccessToolBarDirectly = false,
                 });
@@ -275,7 +275,7 @@ namespace IPSxRibbon
             {
                 ctx.Add(new RibbonMenuItem
                 {
-                    Header = Babl.GetString("Attach"),
+                    Header = LocalizeDictionary.GetString("Attach"),
                     Command = ScannerCommands.Attach,
                     CanAddToQuickAccessToolBarDirectly = false,
                 });
@@ -314,7 +314,7 @@ namespace IPSxRibbon
         private void OnSaveAs(object sender, ExecutedRoutedEventArgs e)
         {
             SaveAsControl control = new SaveAsControl(Project.Current);
-            ContentDialog dialog = new ContentDialog(content: control, title: Babl.GetString("SaveAs"),
+            ContentDialog dialog = new ContentDialog(content: control, title: LocalizeDictionary.GetString("SaveAs"),
                  showMaximize: true, showMinimize: true)
             {
                 Width = 450,
@@ -394,10 +394,10 @@ namespace IPSxRibbon
                 ShowCache = hasProject,
                 ShowLog = true,
                 Question = false,
-                Description = Babl.GetString("ExportOptions")
+                Description = LocalizeDictionary.GetString("ExportOptions")
             };
 
-            if (ExportDialog.ShowDialog(owner, options, Babl.GetString("ExportDiagData")))
+            if (ExportDialog.ShowDialog(owner, options, LocalizeDictionary.GetString("ExportDiagData")))
             {
                 OnExportCurrent(ExportDialog.Options, false, owner);
             }
@@ -429,7 +429,7 @@ namespace IPSxRibbon
             try
             {
                 CMessageBox.Show(null, ExportDiagData, this, caller, true,
-                     Babl.GetString("Error"),
+                     LocalizeDictionary.GetString("Error"),
                     eMessageBoxButton.OK, eMessageBoxImage.Error);
             }
             catch
@@ -493,7 +493,7 @@ namespace IPSxRibbon
 
                 if (current == null)
                 {
-                    throw new Exception(Babl.GetString("NoProjectError"));
+                    throw new Exception(LocalizeDictionary.GetString("NoProjectError"));
                 }
             }
             OnExportProject(current, options, openLast, owner);
@@ -514,7 +514,7 @@ namespace IPSxRibbon
         {
             CancellationTokenSource cts = new CancellationTokenSource();
             CancellationToken token = cts.Token;
-            IdrsProgressWindow.Show(Babl.GetString("Exporting"), Babl.GetString("Exporting"), () => cts.Cancel(), owner);
+            IdrsProgressWindow.Show(LocalizeDictionary.GetString("Exporting"), LocalizeDictionary.GetString("Exporting"), () => cts.Cancel(), owner);
             ShowModalProgress();
             CMessageBox.ShowModal(owner);
 
@@ -634,20 +634,20 @@ namespace IPSxRibbon
 
             if (useProgressWindow)
             {
-                IdrsProgressWindow.Instance.SetCaption(Babl.GetString("Features"));
+                IdrsProgressWindow.Instance.SetCaption(LocalizeDictionary.GetString("Features"));
             }
 
             using (StreamWriter sw = new StreamWriter(tmpFile, true))
             {
                 sw.WriteLine(SystemVariables.ApplicationName);
-                sw.WriteLine("{0} {1}", Babl.GetString("ProgramVersion"), SystemVariables.ApplicationVersion);
+                sw.WriteLine("{0} {1}", LocalizeDictionary.GetString("ProgramVersion"), SystemVariables.ApplicationVersion);
 
                 if (Feature.IsTrial)
                 {
                     sw.WriteLine(Feature.TrialTitle);
                 }
 
-                sw.WriteLine("{0} {1}", Babl.GetString("SerialNumber"), Safenet2.Instance.SerialNumber);
+                sw.WriteLine("{0} {1}", LocalizeDictionary.GetString("SerialNumber"), Safenet2.Instance.SerialNumber);
                 sw.WriteLine();
 
                 if (Safenet2.Instance.Features != null)
@@ -680,7 +680,7 @@ namespace IPSxRibbon
 
             if (useProgressWindow)
             {
-                IdrsProgressWindow.Instance.SetCaption(Babl.GetString("SystemInfo"));
+                IdrsProgressWindow.Instance.SetCaption(LocalizeDictionary.GetString("SystemInfo"));
             }
 
             File.AppendAllText(tmpFile, "Current .NET CLR version: " + Environment.Version + Environment.NewLine);
@@ -752,7 +752,7 @@ namespace IPSxRibbon
 
                 if (IdrsProgressWindow.Instance != null)
                 {
-                    IdrsProgressWindow.Instance.SetTitle(Babl.GetString("ExportingProjects"), false);
+                    IdrsProgressWindow.Instance.SetTitle(LocalizeDictionary.GetString("ExportingProjects"), false);
                 }
 
                 foreach (var project in projects)
@@ -810,7 +810,7 @@ namespace IPSxRibbon
                         token.ThrowIfCancellationRequested();
                     }
 
-                    ManagedProjectServiceFacade.Log(Babl.GetString("Exported"), ManagedProjectServiceFacade.ManagedProject, null);
+                    ManagedProjectServiceFacade.Log(LocalizeDictionary.GetString("Exported"), ManagedProjectServiceFacade.ManagedProject, null);
                     ManagedProjectServiceFacade.CloseProject();
 
                     token.ThrowIfCancellationRequested();
@@ -858,7 +858,7 @@ namespace IPSxRibbon
             {
                 if (IdrsProgressWindow.Instance != null)
                 {
-                    IdrsProgressWindow.Instance.SetTitle(Babl.GetString("ExportingLogs"), false);
+                    IdrsProgressWindow.Instance.SetTitle(LocalizeDictionary.GetString("ExportingLogs"), false);
                 }
 
                 zipOut = ZipStorer.Create(tempName);
@@ -954,16 +954,16 @@ namespace IPSxRibbon
             SaveFileDialog dlg = new SaveFileDialog();
 
             // Falls back to GetString when TryGetString yields nothing for the key.
-            Babl.TryGetString("ExportSimple", out var tmp);
+            LocalizeDictionary.TryGetString("ExportSimple", out var tmp);
             if (string.IsNullOrEmpty(tmp))
             {
-                tmp = Babl.GetString("ExportSimple");
+                tmp = LocalizeDictionary.GetString("ExportSimple");
             }
 
             dlg.Title = tmp;
             dlg.FileName = fileName;
             dlg.DefaultExt = ".zip";
-            dlg.Filter = Babl.GetString("ZipFiles") + "|*.zip";
+            dlg.Filter = LocalizeDictionary.GetString("ZipFiles") + "|*.zip";
 
             // Reuses the folder from the last successful save while it still exists, otherwise
             // starts on the desktop.

@@ -114,11 +114,11 @@ namespace IPSxRibbon
 							NetworkStatusControl.Connected = status.Connected;
 							if (status.Connected)
 							{
-								NetworkStatusControl.ConnectionToolTip = string.Format(Babl.GetString("ConnectedTo"), ManagedProjectServiceSettings.Settings.CurrentServer?.Name);
+								NetworkStatusControl.ConnectionToolTip = string.Format(LocalizeDictionary.GetString("ConnectedTo"), ManagedProjectServiceSettings.Settings.CurrentServer?.Name);
 							}
 							else
 							{
-								NetworkStatusControl.ConnectionToolTip = Babl.GetString("Disconnected");
+								NetworkStatusControl.ConnectionToolTip = LocalizeDictionary.GetString("Disconnected");
 							}
 							connected = status.Connected;
 						}
@@ -166,7 +166,7 @@ namespace IPSxRibbon
 							_dataUpdate.Reset();
 							base.Dispatcher.BeginInvoke((Action)delegate
 							{
-								Show(string.Format(Babl.GetString("MarkedForDeletion0"), deletedBatch.Name), Babl.GetString("Warning"));
+								Show(string.Format(LocalizeDictionary.GetString("MarkedForDeletion0"), deletedBatch.Name), LocalizeDictionary.GetString("Warning"));
 								Node batch = root.Find(deletedBatch.Id);
 								if (batch != null)
 								{
@@ -355,13 +355,13 @@ namespace IPSxRibbon
 			// The lock is taken before any change; if it fails nothing has been altered yet.
 			if (checkoutBatch && !localService.TryLockBatch(batch))
 			{
-				throw new Exception(string.Format(Babl.GetString("UnableLockBatch"), batch.Name));
+				throw new Exception(string.Format(LocalizeDictionary.GetString("UnableLockBatch"), batch.Name));
 			}
 			// A batch waiting for validation is moved to Started under the current user so it is
 			// claimed before download.
 			if (batch.CurrentActivityStatus == ActivityStatus.Waiting && batch.CurrentActivity.IsValidation)
 			{
-				localService.UpdateManagedBatch(batch, ActivityStatus.Started, ProjectManager.CurrentUser.Id, Babl.GetString("UserCancelled"), force: false);
+				localService.UpdateManagedBatch(batch, ActivityStatus.Started, ProjectManager.CurrentUser.Id, LocalizeDictionary.GetString("UserCancelled"), force: false);
 			}
 			if (loadProject)
 			{
@@ -409,7 +409,7 @@ namespace IPSxRibbon
 					{
 						base.Dispatcher.BeginInvoke((Action)delegate
 						{
-							IdrsProgressWindow.Show(Babl.GetString("Downloading"), Babl.GetString("Preparing"), ManagedProjectServiceFacade.CancelBatchCheckout);
+							IdrsProgressWindow.Show(LocalizeDictionary.GetString("Downloading"), LocalizeDictionary.GetString("Preparing"), ManagedProjectServiceFacade.CancelBatchCheckout);
 						});
 						batchNode = BatchCheckOut(localService, batch);
 						if (batchNode == null)
@@ -468,7 +468,7 @@ namespace IPSxRibbon
 			ManagedProject project = ManagedProjectServiceFacade.ManagedProject;
 			IManagedProjectService localService = ManagedProjectServiceFacade.LocalService;
 			localService.InitCancel();
-			IdrsProgressWindow.Show(Babl.GetString("Downloading"), Babl.GetString("Preparing"), ManagedProjectServiceFacade.CancelBatchCheckout);
+			IdrsProgressWindow.Show(LocalizeDictionary.GetString("Downloading"), LocalizeDictionary.GetString("Preparing"), ManagedProjectServiceFacade.CancelBatchCheckout);
 			ShowModalProgress();
 			StopDataUpdate(false);
 			Task task = new Task(delegate
@@ -488,11 +488,11 @@ namespace IPSxRibbon
 						managedBatch = orderedBatch;
 						if (!localService.TryLockBatch(orderedBatch))
 						{
-							throw new UserException(Babl.GetString("LockBatchError"));
+							throw new UserException(LocalizeDictionary.GetString("LockBatchError"));
 						}
 						if (orderedBatch.CurrentActivityStatus == ActivityStatus.Waiting && orderedBatch.CurrentActivity.IsValidation)
 						{
-							localService.UpdateManagedBatch(orderedBatch, ActivityStatus.Started, ProjectManager.CurrentUser.Id, Babl.GetString("UserCancelled"), force: false);
+							localService.UpdateManagedBatch(orderedBatch, ActivityStatus.Started, ProjectManager.CurrentUser.Id, LocalizeDictionary.GetString("UserCancelled"), force: false);
 						}
 						IdrsProgressWindow.Instance.Set(index++);
 						IdrsProgressWindow.Instance.SetMessage(orderedBatch.DisplayName);
@@ -538,7 +538,7 @@ namespace IPSxRibbon
 			ManagedProject project = ManagedProjectServiceFacade.ManagedProject;
 			IManagedProjectService local = ManagedProjectServiceFacade.LocalService;
 			local.InitCancel();
-			IdrsProgressWindow.Show(Babl.GetString("Uploading"), Babl.GetString("Preparing"), ManagedProjectServiceFacade.CancelBatchCheckIn);
+			IdrsProgressWindow.Show(LocalizeDictionary.GetString("Uploading"), LocalizeDictionary.GetString("Preparing"), ManagedProjectServiceFacade.CancelBatchCheckIn);
 			ShowModalProgress();
 			StopDataUpdate(false);
 			Task task = new Task(delegate
@@ -584,7 +584,7 @@ namespace IPSxRibbon
 							extent++;
 						}
 						IdrsProgressWindow.Instance.Reset(extent);
-						IdrsProgressWindow.Instance.SetMessage(Babl.GetString("Uploading"));
+						IdrsProgressWindow.Instance.SetMessage(LocalizeDictionary.GetString("Uploading"));
 						Guid userGuid = ProjectManager.CurrentUser.Id;
 						if (scanArguments != null)
 						{
@@ -656,7 +656,7 @@ namespace IPSxRibbon
 			ManagedProject project = ManagedProjectServiceFacade.ManagedProject;
 			IManagedProjectService local = ManagedProjectServiceFacade.LocalService;
 			local.InitCancel();
-			IdrsProgressWindow.Show(Babl.GetString("Discard"), Babl.GetString("Preparing"), ManagedProjectServiceFacade.CancelBatchCheckIn);
+			IdrsProgressWindow.Show(LocalizeDictionary.GetString("Discard"), LocalizeDictionary.GetString("Preparing"), ManagedProjectServiceFacade.CancelBatchCheckIn);
 			ShowModalProgress();
 			StopDataUpdate(false);
 			Task task = new Task(delegate
@@ -787,7 +787,7 @@ namespace IPSxRibbon
 					MenuOpenProjects(true);
 					IsLoadingProject = false;
 					HideModalProgress();
-					Application.Current.Dispatcher.Invoke(() => throw new Exception(Babl.GetString("LoadingProjectError")));
+					Application.Current.Dispatcher.Invoke(() => throw new Exception(LocalizeDictionary.GetString("LoadingProjectError")));
 				}
 				OnFinishLoading(t.Result);
 				IsLoadingProject = false;

@@ -57,7 +57,7 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 		}
 		else
 		{
-			System.Windows.MessageBox.Show(Babl.GetString("CannotLoad") + file);
+			System.Windows.MessageBox.Show(LocalizeDictionary.GetString("CannotLoad") + file);
 		}
 	}
 
@@ -133,7 +133,7 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 		if (!isRescanning)
 		{
 			// The progress window is opened here only for imports.
-			IdrsProgressWindow.Show(Babl.GetString("Processing"), Babl.GetString("Preparing"), OnCancel, this, 100);
+			IdrsProgressWindow.Show(LocalizeDictionary.GetString("Processing"), LocalizeDictionary.GetString("Preparing"), OnCancel, this, 100);
 		}
 		processingFlow = flow;
 		hasError = false;
@@ -153,7 +153,7 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 			node3.Add(new Batch(node2.Name)).AdoptChildren(node2);
 			originalBatch = node2;
 			node2 = node3;
-			ManagedProjectServiceFacade.UpdateManagedBatch(GetManagedBatch(node2), ActivityStatus.Running, ProjectManager.CurrentUser.Id, Babl.GetString("ActivityStatusInProgress"), "Capture");
+			ManagedProjectServiceFacade.UpdateManagedBatch(GetManagedBatch(node2), ActivityStatus.Running, ProjectManager.CurrentUser.Id, LocalizeDictionary.GetString("ActivityStatusInProgress"), "Capture");
 		}
 		processThread = new Thread(Processing)
 		{
@@ -189,7 +189,7 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 				ManagedBatch managedBatch = GetManagedBatch(item3);
 				if (managedBatch != null)
 				{
-					ManagedProjectServiceFacade.UpdateManagedBatch(managedBatch, ActivityStatus.Running, ProjectManager.CurrentUser.Id, Babl.GetString("ActivityStatusInProgress"), "Exportation", isPrinting: true);
+					ManagedProjectServiceFacade.UpdateManagedBatch(managedBatch, ActivityStatus.Running, ProjectManager.CurrentUser.Id, LocalizeDictionary.GetString("ActivityStatusInProgress"), "Exportation", isPrinting: true);
 				}
 			}
 		}
@@ -265,7 +265,7 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 				{
 					if (!isStopping && !hasError)
 					{
-						ManagedProjectServiceFacade.UpdateManagedBatch(managedBatch, ActivityStatus.Ended_Successfully, ProjectManager.CurrentUser.Id, Babl.GetString("Finish"), "Capture");
+						ManagedProjectServiceFacade.UpdateManagedBatch(managedBatch, ActivityStatus.Ended_Successfully, ProjectManager.CurrentUser.Id, LocalizeDictionary.GetString("Finish"), "Capture");
 						SydaDor.Activity nextActivity = managedBatch.NextActivity;
 						// A manual next activity the user may run is moved straight to Endingup
 						// after the capture step succeeds.
@@ -277,13 +277,13 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 					else
 					{
 						ActivityStatus status = ActivityStatus.Ended_InError;
-						string ending = Babl.GetString("Error");
+						string ending = LocalizeDictionary.GetString("Error");
 						// A stop without error is reported as Endingup and "Stopped" rather than
 						// as an error.
 						if (!hasError)
 						{
 							status = ActivityStatus.Endingup;
-							ending = Babl.GetString("Stopped");
+							ending = LocalizeDictionary.GetString("Stopped");
 						}
 						ManagedProjectServiceFacade.UpdateManagedBatch(managedBatch, status, ProjectManager.CurrentUser.Id, ending, "Capture");
 					}
@@ -291,7 +291,7 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 				else
 				{
 					ActivityStatus status2 = ActivityStatus.Ended_InError;
-					string ending2 = Babl.GetString("Error");
+					string ending2 = LocalizeDictionary.GetString("Error");
 					// Without an error, an export that left the batch unexported is reported as
 					// Endingup with an empty message, not as finished.
 					if (!hasError)
@@ -299,7 +299,7 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 						if (item.IsExported)
 						{
 							status2 = ActivityStatus.Ended_Successfully;
-							ending2 = Babl.GetString("Finish");
+							ending2 = LocalizeDictionary.GetString("Finish");
 						}
 						else
 						{
@@ -355,7 +355,7 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 		if (ctx.Operation == ScanOperation.Delete || ctx.Operation == ScanOperation.ManagedDelete)
 		{
 			ChangeCollection changeCollection = new ChangeCollection();
-			IdrsProgressWindow.Instance.Start(Babl.GetString("Preparing"), ctx.Inputs.Count());
+			IdrsProgressWindow.Instance.Start(LocalizeDictionary.GetString("Preparing"), ctx.Inputs.Count());
 			foreach (Node input in ctx.Inputs)
 			{
 				NodeSelection.Remove(input);
@@ -448,7 +448,7 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 		catch (Exception exception)
 		{
 			Log.TraceException(exception);
-			System.Windows.MessageBox.Show(string.Format(Babl.GetString("ConfigSettingsError"), settings.Name));
+			System.Windows.MessageBox.Show(string.Format(LocalizeDictionary.GetString("ConfigSettingsError"), settings.Name));
 		}
 		return result;
 	}
@@ -467,7 +467,7 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 		{
 			return true;
 		}
-		System.Windows.MessageBox.Show(Babl.GetString("LoadProjectError"));
+		System.Windows.MessageBox.Show(LocalizeDictionary.GetString("LoadProjectError"));
 		return false;
 	}
 
@@ -475,7 +475,7 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 	{
 		if (SydaDor.Project.Current == null)
 		{
-			System.Windows.MessageBox.Show(Babl.GetString("LoadProjectError"));
+			System.Windows.MessageBox.Show(LocalizeDictionary.GetString("LoadProjectError"));
 		}
 		else if (SystemVariables.VelvaNia())
 		{
@@ -506,7 +506,7 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 		{
 			return;
 		}
-		bool? flag = new ContentDialog(settings.CreateUserInterface(parameter), Babl.GetString("Settings"), ScrollBarVisibility.Auto, ScrollBarVisibility.Auto, useScroll: true, showOKCancel: true, hasCancel)
+		bool? flag = new ContentDialog(settings.CreateUserInterface(parameter), LocalizeDictionary.GetString("Settings"), ScrollBarVisibility.Auto, ScrollBarVisibility.Auto, useScroll: true, showOKCancel: true, hasCancel)
 		{
 			SizeToContent = SizeToContent.Height,
 			Width = 500.0,
@@ -527,7 +527,7 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 	{
 		if (SydaDor.Project.Current == null)
 		{
-			System.Windows.MessageBox.Show(Babl.GetString("LoadProjectError"));
+			System.Windows.MessageBox.Show(LocalizeDictionary.GetString("LoadProjectError"));
 		}
 		else
 		{
@@ -577,8 +577,8 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 		{
 			return;
 		}
-		string caption = Babl.GetString("RescanConfirmationTitle");
-		string text = Babl.GetString("RescanConfirmationMessage");
+		string caption = LocalizeDictionary.GetString("RescanConfirmationTitle");
+		string text = LocalizeDictionary.GetString("RescanConfirmationMessage");
 		CMessageBox cMessageBox = new CMessageBox(eMessageBoxButton.YesNo, eMessageBoxImage.Question, text, caption, eMessageBoxResult.Yes);
 		cMessageBox.ShowDialog();
 		if (cMessageBox.GetResult() == eMessageBoxResult.Yes)
@@ -687,7 +687,7 @@ public partial class MainWindow : RibbonWindow, IProgressListener, IApplication,
 		isStopping = false;
 		AbortEvent.Reset();
 		Progress.Reset();
-		IdrsProgressWindow.Show(Babl.GetString("Printing"), Babl.GetString("Preparing"), OnCancel, null, 100);
+		IdrsProgressWindow.Show(LocalizeDictionary.GetString("Printing"), LocalizeDictionary.GetString("Preparing"), OnCancel, null, 100);
 		processThread = new Thread(Processing)
 		{
 			Name = "Printing"

@@ -43,7 +43,7 @@ namespace IPSxRibbon
 			// passed to the task, so cancelling does not stop the export.
 			var cancelSource = new CancellationTokenSource();
 
-			IdrsProgressWindow.Show(Babl.GetString("Save"), Babl.GetString("Saving"), () => cancelSource.Cancel(), null, 100, true, false);
+			IdrsProgressWindow.Show(LocalizeDictionary.GetString("Save"), LocalizeDictionary.GetString("Saving"), () => cancelSource.Cancel(), null, 100, true, false);
 
 			// The export runs off the UI thread, and the finally block always resets the flag,
 			// closes the progress window and restarts data updates, even when the export throws.

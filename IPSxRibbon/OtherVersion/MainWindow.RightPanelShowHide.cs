@@ -138,15 +138,15 @@ namespace IPSxRibbon
 			// Title priority is Fields, then Operations, then Properties as the fallback.
 			if (bShowFields && btnFields.IsChecked == true)
 			{
-				RightPane.Title = Babl.GetString("Fields");
+				RightPane.Title = LocalizeDictionary.GetString("Fields");
 			}
 			else if (showDesigner && btnOperations.IsChecked == true)
 			{
-				RightPane.Title = Babl.GetString("Operations");
+				RightPane.Title = LocalizeDictionary.GetString("Operations");
 			}
 			else
 			{
-				RightPane.Title = Babl.GetString("Properties");
+				RightPane.Title = LocalizeDictionary.GetString("Properties");
 			}
 		}
 

@@ -93,7 +93,7 @@ namespace IPSxRibbon
                     if (currentActivity.IsCapture)
                     {
                         managedBatch.ImageCount = batch.CountExternalFiles();
-                        ManagedProjectServiceFacade.UpdateManagedBatch(managedBatch, ActivityStatus.EnumActivityStatusFinished, ProjectManager.CurrentUser.Id, Babl.GetString("Finish"), silentUpdate: false);
+                        ManagedProjectServiceFacade.UpdateManagedBatch(managedBatch, ActivityStatus.EnumActivityStatusFinished, ProjectManager.CurrentUser.Id, LocalizeDictionary.GetString("Finish"), silentUpdate: false);
                         // A manual, authorized next step is also set to NotStarted, with a silent
                         // update, so it becomes available to pick up.
                         if (nextActivity != null && nextActivity.IsManual && nextActivity.IsAuthorized)
@@ -112,7 +112,7 @@ namespace IPSxRibbon
             UserSettings.Current.AddScannedPages(_flow.Summary.ScannedPages);
             if (_scanFlow.Summary.Skipped > 0)
             {
-                CMessageBox.Show(this, string.Format(Babl.GetString("SkippedImages"), _scanFlow.Summary.Skipped), Babl.GetString("Warning"), eMessageBoxButton.OK, eMessageBoxImage.Warning, eMessageBoxResult.None);
+                CMessageBox.Show(this, string.Format(LocalizeDictionary.GetString("SkippedImages"), _scanFlow.Summary.Skipped), LocalizeDictionary.GetString("Warning"), eMessageBoxButton.OK, eMessageBoxImage.Warning, eMessageBoxResult.None);
             }
 
             var project = Project.Current;
@@ -215,7 +215,7 @@ namespace IPSxRibbon
             var project = Project.Current;
             if (project == null)
             {
-                MessageBox.Show(Babl.GetString("LoadProject"));
+                MessageBox.Show(LocalizeDictionary.GetString("LoadProject"));
                 return false;
             }
             project.GenerateDataFlow(files);
@@ -253,7 +253,7 @@ namespace IPSxRibbon
             var project = Project.Current;
             if (project == null)
             {
-                MessageBox.Show(Babl.GetString("LoadProject"));
+                MessageBox.Show(LocalizeDictionary.GetString("LoadProject"));
                 return;
             }
 
@@ -307,14 +307,14 @@ namespace IPSxRibbon
             }
             if (source == null)
             {
-                CMessageBox.Show(Babl.GetString("NoInputError"), "", eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.None);
+                CMessageBox.Show(LocalizeDictionary.GetString("NoInputError"), "", eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.None);
                 return;
             }
             // Nothing is enabled, so the user may enable the first source. The flow is then saved
             // to a ".scan" copy and reloaded from it.
             if (enabledInput == null)
             {
-                if (MessageBox.Show(string.Format(Babl.GetString("NoInputMessage"), source.Name), Babl.GetString("ScanningSimple"), MessageBoxButton.YesNo) !=
+                if (MessageBox.Show(string.Format(LocalizeDictionary.GetString("NoInputMessage"), source.Name), LocalizeDictionary.GetString("ScanningSimple"), MessageBoxButton.YesNo) !=
                     MessageBoxResult.Yes)
                 {
                     return;
@@ -626,7 +626,7 @@ namespace IPSxRibbon
             }
             catch (FileNotFoundException ex)
             {
-                Log.TraceException(ex, Babl.GetString("Reverting"));
+                Log.TraceException(ex, LocalizeDictionary.GetString("Reverting"));
             }
         }
 
@@ -770,7 +770,7 @@ namespace IPSxRibbon
                 }
             }
             bool invalid = false;
-            string caption = $"{Babl.GetString("Confirm")} {Babl.GetString("ActivityValidation")}";
+            string caption = $"{LocalizeDictionary.GetString("Confirm")} {LocalizeDictionary.GetString("ActivityValidation")}";
             List<Tuple<Node, bool, long>> list = new List<Tuple<Node, bool, long>>();
             foreach (Node node in validation)
             {
@@ -778,7 +778,7 @@ namespace IPSxRibbon
                 ManagedBatch managedBatch = GetManagedBatch(node);
                 if (managedBatch == null)
                 {
-                    throw new Exception(Babl.GetString("ManagedBatchNodeError"));
+                    throw new Exception(LocalizeDictionary.GetString("ManagedBatchNodeError"));
                 }
                 Activity activity = managedBatch.CurrentActivity;
                 // If the current step is finished or is capture, the decision uses the next step.
@@ -793,7 +793,7 @@ namespace IPSxRibbon
                 bool needToCheckIn = activity != null && activity.IsValidation && activity.IsAuthorized && activity.IsManual;
                 if (managedBatch.ContentState == ContentState.EnumContentStateMarkedForDeletion)
                 {
-                    Show(Babl.GetString("MarkedForDeletion"), Babl.GetString("Warning"), eMessageBoxButton.OK,
+                    Show(LocalizeDictionary.GetString("MarkedForDeletion"), LocalizeDictionary.GetString("Warning"), eMessageBoxButton.OK,
                         eMessageBoxImage.Error, eMessageBoxResult.None);
                     needToCheckIn = false;
                 }
@@ -814,12 +814,12 @@ namespace IPSxRibbon
                 {
                     if (SystemVariables.StrictIndexValidation)
                     {
-                        Show(Babl.GetString("ExportInvalidDocuments"), caption, eMessageBoxButton.OK,
+                        Show(LocalizeDictionary.GetString("ExportInvalidDocuments"), caption, eMessageBoxButton.OK,
                             eMessageBoxImage.Warning, eMessageBoxResult.OK);
                         continue;
                     }
 
-                    if (Show(Babl.GetString("ExportInvalidDocumentsQuestion"), caption, eMessageBoxButton.YesNo,
+                    if (Show(LocalizeDictionary.GetString("ExportInvalidDocumentsQuestion"), caption, eMessageBoxButton.YesNo,
                             eMessageBoxImage.Question, eMessageBoxResult.Yes) == eMessageBoxResult.Yes)
                     {
                         // Each tuple carries LastMod, the batch's modification stamp from the
@@ -845,12 +845,12 @@ namespace IPSxRibbon
                 {
                     if (SystemVariables.StrictIndexValidation)
                     {
-                        Show(Babl.GetString("ExportInvalidDocuments"), caption, eMessageBoxButton.OK,
+                        Show(LocalizeDictionary.GetString("ExportInvalidDocuments"), caption, eMessageBoxButton.OK,
                             eMessageBoxImage.Warning, eMessageBoxResult.OK);
                         return;
                     }
 
-                    if (Show(Babl.GetString("ExportInvalidDocumentsQuestion"), caption, eMessageBoxButton.YesNo,
+                    if (Show(LocalizeDictionary.GetString("ExportInvalidDocumentsQuestion"), caption, eMessageBoxButton.YesNo,
                             eMessageBoxImage.Question, eMessageBoxResult.Yes) != eMessageBoxResult.Yes)
                     {
                         return;
@@ -905,22 +905,22 @@ namespace IPSxRibbon
                 }
             }
 
-            string caption = $"{Babl.GetString("Confirm")} {Babl.GetString("Discard")}";
+            string caption = $"{LocalizeDictionary.GetString("Confirm")} {LocalizeDictionary.GetString("Discard")}";
             List<Tuple<Node, long>> list = new List<Tuple<Node, long>>();
             foreach (Node node in discarding)
             {
                 ManagedBatch managedBatch = GetManagedBatch(node);
                 if (managedBatch == null)
                 {
-                    throw new Exception(Babl.GetString("ManagedBatchNodeError"));
+                    throw new Exception(LocalizeDictionary.GetString("ManagedBatchNodeError"));
                 }
                 // A batch marked for deletion only triggers a warning and can still be discarded.
                 if (managedBatch.ContentState == ContentState.EnumContentStateMarkedForDeletion)
                 {
-                    Show(Babl.GetString("MarkedForDeletion"), Babl.GetString("Warning"), eMessageBoxButton.OK,
+                    Show(LocalizeDictionary.GetString("MarkedForDeletion"), LocalizeDictionary.GetString("Warning"), eMessageBoxButton.OK,
                         eMessageBoxImage.Error, eMessageBoxResult.None);
                 }
-                if (Show(Babl.GetString("DiscardBatchQuestion"), caption, eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.Yes) == eMessageBoxResult.Yes)
+                if (Show(LocalizeDictionary.GetString("DiscardBatchQuestion"), caption, eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.Yes) == eMessageBoxResult.Yes)
                 {
                     list.Add(new Tuple<Node, long>(node, managedBatch.LastMod));
                 }
@@ -943,7 +943,7 @@ namespace IPSxRibbon
             }
 
             StringBuilder message = new StringBuilder();
-            string text = Babl.GetString("BatchEmptyError0");
+            string text = LocalizeDictionary.GetString("BatchEmptyError0");
             foreach (Node emptyBatch in emptyBatches)
             {
                 message.AppendLine(string.Format(text, emptyBatch.Name));
@@ -951,7 +951,7 @@ namespace IPSxRibbon
 
             Dispatcher.Invoke(() =>
             {
-                Show(message.ToString(), Babl.GetString("Error"), eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.None);
+                Show(message.ToString(), LocalizeDictionary.GetString("Error"), eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.None);
             });
         }
 

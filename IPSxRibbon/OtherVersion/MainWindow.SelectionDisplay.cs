@@ -672,7 +672,7 @@ namespace IPSxRibbon {
                     PluginManager.AddFactory(new InputScanIsis32Factory(), null, true);
                 }
             } catch(Exception ex) {
-                Log.TraceException(ex, Babl.GetString("ScannerPlugin"));
+                Log.TraceException(ex, LocalizeDictionary.GetString("ScannerPlugin"));
             }
 
             RenvaVel.AppHelper.ExceptionHandler.ExceptionEvent += OnExceptionEvent;

@@ -862,8 +862,8 @@ namespace IPSxRibbon
             {
                 if (!Project.Current.WizardBased && !saveAs)
                 {
-                    var title = Babl.GetString("ConfirmReloadTitle");
-                    var message = string.Format(Babl.GetString("ConfirmReload"), projectName);
+                    var title = LocalizeDictionary.GetString("ConfirmReloadTitle");
+                    var message = string.Format(LocalizeDictionary.GetString("ConfirmReload"), projectName);
 
                     if (CMessageBox.Show(this, message, title, eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.Yes)
                         != eMessageBoxResult.Yes)
@@ -990,7 +990,7 @@ namespace IPSxRibbon
                 // A missing project keeps the window in its limited start state before the error
                 // is thrown to the caller.
                 IsLimitedOnStart = true;
-                throw new Exception(string.Format(Babl.GetString("ProjectNotFoundError"), projectName));
+                throw new Exception(string.Format(LocalizeDictionary.GetString("ProjectNotFoundError"), projectName));
             }
         }
 
@@ -1007,8 +1007,8 @@ namespace IPSxRibbon
                 return;
             }
 
-            IdrsProgressWindow.Show(Babl.GetString("OpeningProject"),
-                Babl.GetString("OpeningDot"), ManagedProjectServiceFacade.CancelLoadProject);
+            IdrsProgressWindow.Show(LocalizeDictionary.GetString("OpeningProject"),
+                LocalizeDictionary.GetString("OpeningDot"), ManagedProjectServiceFacade.CancelLoadProject);
 
             ShowModalProgress();
         }

@@ -433,7 +433,7 @@ namespace IPSxRibbon
                     // The exception is thrown inside a UI-thread callback with Send priority so it
                     // surfaces on the UI thread; the worker continues with begin still false.
                     Dispatcher.Invoke(DispatcherPriority.Send, new DispatcherOperationCallback(
-                        a => { throw new Exception(Babl.GetString("ErrInitializing") + flow.Name, ex); }), null);
+                        a => { throw new Exception(LocalizeDictionary.GetString("ErrInitializing") + flow.Name, ex); }), null);
                 }
                 finally
                 {
@@ -565,7 +565,7 @@ namespace IPSxRibbon
                     // User exceptions are shown as they are; any other exception is wrapped with
                     // the flow name.
                     Send(Dispatcher, (ex is UserException) ?
-                        ex : new Exception(Babl.GetString("ErrRunning") + flow.Name, ex));
+                        ex : new Exception(LocalizeDictionary.GetString("ErrRunning") + flow.Name, ex));
                 }
 
 
@@ -582,7 +582,7 @@ namespace IPSxRibbon
                     }
                     catch (Exception exception)
                     {
-                        Send(Application.Current.Dispatcher, new Exception(Babl.GetString("ErrEnding") + flow.Name, exception));
+                        Send(Application.Current.Dispatcher, new Exception(LocalizeDictionary.GetString("ErrEnding") + flow.Name, exception));
                     }
                     finally
                     {
@@ -651,7 +651,7 @@ namespace IPSxRibbon
                     }
 
                     Dispatcher.Invoke(DispatcherPriority.Send, new DispatcherOperationCallback(
-                        a => { throw new Exception(Babl.GetString("ErrInitializing") + flow.Name, ex); }), null);
+                        a => { throw new Exception(LocalizeDictionary.GetString("ErrInitializing") + flow.Name, ex); }), null);
                 }
                 finally
                 {
@@ -806,7 +806,7 @@ namespace IPSxRibbon
                     if (ex is UserException || ex is ScannerException)
                         Send(Dispatcher, ex);
                     else
-                        Send(Dispatcher, new Exception(Babl.GetString("ErrRunning") + flow.Name, ex));
+                        Send(Dispatcher, new Exception(LocalizeDictionary.GetString("ErrRunning") + flow.Name, ex));
                 }
 
                 // Ignore exception while scanning
@@ -825,7 +825,7 @@ namespace IPSxRibbon
                             _tokenSource.Cancel();
                         }
 
-                        Send(Application.Current.Dispatcher, new Exception(Babl.GetString("ErrEnding") + flow.Name, exception));
+                        Send(Application.Current.Dispatcher, new Exception(LocalizeDictionary.GetString("ErrEnding") + flow.Name, exception));
                     }
                     finally
                     {
@@ -972,7 +972,7 @@ namespace IPSxRibbon
             }
             else if (name.Equals("applyOperationStack", StringComparison.InvariantCulture))
             {
-                IdrsProgressWindow.Show(Babl.GetString("Processing"), Babl.GetString("Preparing"), OnCancel, this, 100);
+                IdrsProgressWindow.Show(LocalizeDictionary.GetString("Processing"), LocalizeDictionary.GetString("Preparing"), OnCancel, this, 100);
                 // A new thread
                 this.editThread = new Thread(Edit) { Name = "Edit", Priority = ThreadPriority.AboveNormal };
                 // The edit thread runs in a single-threaded apartment, which some image and UI
@@ -987,7 +987,7 @@ namespace IPSxRibbon
             var col = new ChangeCollection();
             // The progress maximum is the number of selected nodes; for 3 nodes the values set are
             // 0, 1 and 2.
-            IdrsProgressWindow.Instance.Start(Babl.GetString("Processing"), (double)NodeSelection.Nodes.Count);
+            IdrsProgressWindow.Instance.Start(LocalizeDictionary.GetString("Processing"), (double)NodeSelection.Nodes.Count);
 
             var i = 0;
             foreach (var n in NodeSelection.Nodes)

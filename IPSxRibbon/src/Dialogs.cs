@@ -17,12 +17,12 @@ namespace IPSxRibbon
     /// <summary>The "getting started" box shown at start; its tick turns the box off.</summary>
     public class GettingStarted : UserControl
     {
-        private readonly CheckBox _dontShow = new CheckBox { Content = Babl.GetString("DontShowThisAgain"), Margin = new Thickness(4) };
+        private readonly CheckBox _dontShow = new CheckBox { Content = LocalizeDictionary.GetString("DontShowThisAgain"), Margin = new Thickness(4) };
 
         public GettingStarted()
         {
             var panel = new StackPanel();
-            panel.Children.Add(new TextBlock { Text = Babl.GetString("GettingStartedText"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(4) });
+            panel.Children.Add(new TextBlock { Text = LocalizeDictionary.GetString("GettingStartedText"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(4) });
             panel.Children.Add(_dontShow);
             Content = panel;
         }
@@ -41,7 +41,7 @@ namespace IPSxRibbon
         public ActivateControl()
         {
             var panel = new StackPanel();
-            panel.Children.Add(new TextBlock { Text = Babl.GetString("ActivationText"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(4), MaxWidth = 400 });
+            panel.Children.Add(new TextBlock { Text = LocalizeDictionary.GetString("ActivationText"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(4), MaxWidth = 400 });
             panel.Children.Add(_error);
             Content = panel;
         }
@@ -68,7 +68,7 @@ namespace IPSxRibbon
         {
             _name.Text = project?.DisplayName;
             var panel = new StackPanel();
-            panel.Children.Add(new TextBlock { Text = Babl.GetString("Name"), Margin = new Thickness(4) });
+            panel.Children.Add(new TextBlock { Text = LocalizeDictionary.GetString("Name"), Margin = new Thickness(4) });
             panel.Children.Add(_name);
             Content = panel;
         }
@@ -95,9 +95,9 @@ namespace IPSxRibbon
 
         private CountDownControl()
         {
-            var scanNow = new Button { Content = Babl.GetString("Scan"), Margin = new Thickness(4) };
+            var scanNow = new Button { Content = LocalizeDictionary.GetString("Scan"), Margin = new Thickness(4) };
             scanNow.Click += (s, e) => ScanNow();
-            var finish = new Button { Content = Babl.GetString("Finish"), Margin = new Thickness(4) };
+            var finish = new Button { Content = LocalizeDictionary.GetString("Finish"), Margin = new Thickness(4) };
             finish.Click += (s, e) => Finish();
             var buttons = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
             buttons.Children.Add(scanNow);
@@ -142,7 +142,7 @@ namespace IPSxRibbon
         public void StartScanning()
         {
             _timer.Stop();
-            Dispatcher.Invoke(() => _text.Text = Babl.GetString("Scanning"));
+            Dispatcher.Invoke(() => _text.Text = LocalizeDictionary.GetString("Scanning"));
         }
 
         /// <summary>The scan ended: the count down to the next one starts.</summary>
@@ -157,7 +157,7 @@ namespace IPSxRibbon
             });
         }
 
-        private void ShowLeft() => _text.Text = string.Format("{0} {1}", Babl.GetString("NextScanIn"), _left);
+        private void ShowLeft() => _text.Text = string.Format("{0} {1}", LocalizeDictionary.GetString("NextScanIn"), _left);
 
         private void ScanNow()
         {
@@ -192,7 +192,7 @@ namespace IPSxRibbon
         public static void ShowDialog(Action<ManagedBatch[]> checkOut)
         {
             var control = new BatchCheckOutControl();
-            var dialog = new ContentDialog(control, Babl.GetString("CheckOut")) { Owner = Application.Current.MainWindow };
+            var dialog = new ContentDialog(control, LocalizeDictionary.GetString("CheckOut")) { Owner = Application.Current.MainWindow };
             if (dialog.ShowDialog() == true)
                 checkOut(control.SelectedBatches);
         }
@@ -206,7 +206,7 @@ namespace IPSxRibbon
     {
         private readonly Folder _folder;
         private readonly TextBox _name = new TextBox { Margin = new Thickness(4), MinWidth = 250 };
-        private readonly CheckBox _startScan = new CheckBox { Content = Babl.GetString("StartScanAtCreation"), Margin = new Thickness(4) };
+        private readonly CheckBox _startScan = new CheckBox { Content = LocalizeDictionary.GetString("StartScanAtCreation"), Margin = new Thickness(4) };
 
         public static CreateFolderControl Current { get; private set; }
 
@@ -231,7 +231,7 @@ namespace IPSxRibbon
             WindowStartupLocation location, Node parent, VariableCollection variables)
         {
             Current = new CreateFolderControl(folder, parent, variables);
-            var dialog = new ContentDialog(Current, title ?? Babl.GetString("Create"))
+            var dialog = new ContentDialog(Current, title ?? LocalizeDictionary.GetString("Create"))
             {
                 Owner = owner ?? Application.Current.MainWindow,
                 WindowStartupLocation = location,
@@ -247,7 +247,7 @@ namespace IPSxRibbon
     {
         public static bool? ShowDialog(FrameworkElement userInterface, Window owner = null)
         {
-            var dialog = new ContentDialog(userInterface, Babl.GetString("InputSettings"))
+            var dialog = new ContentDialog(userInterface, LocalizeDictionary.GetString("InputSettings"))
             {
                 Owner = owner ?? Application.Current.MainWindow,
                 SizeToContent = SizeToContent.WidthAndHeight
@@ -283,7 +283,7 @@ namespace IPSxRibbon
     {
         private readonly TextBox _name = new TextBox { Margin = new Thickness(4), MinWidth = 250, HorizontalAlignment = HorizontalAlignment.Left };
         private readonly ContentControl _managed = new ContentControl { Margin = new Thickness(4) };
-        private readonly Button _apply = new Button { Content = Babl.GetString("Apply"), Margin = new Thickness(4), HorizontalAlignment = HorizontalAlignment.Left };
+        private readonly Button _apply = new Button { Content = LocalizeDictionary.GetString("Apply"), Margin = new Thickness(4), HorizontalAlignment = HorizontalAlignment.Left };
 
         public static Action RefreshPermCallback { get; set; }
         public static Action StartDataUpdate { get; set; }
@@ -293,7 +293,7 @@ namespace IPSxRibbon
         public ProjectPropertiesControl()
         {
             var panel = new StackPanel();
-            panel.Children.Add(new TextBlock { Text = Babl.GetString("Name"), Margin = new Thickness(4) });
+            panel.Children.Add(new TextBlock { Text = LocalizeDictionary.GetString("Name"), Margin = new Thickness(4) });
             panel.Children.Add(_name);
             panel.Children.Add(_managed);
             panel.Children.Add(_apply);
@@ -360,8 +360,8 @@ namespace IPSxRibbon
     {
         private readonly ComboBox _projects = new ComboBox { DisplayMemberPath = "Name", Margin = new Thickness(4), MinWidth = 250, HorizontalAlignment = HorizontalAlignment.Left };
         private readonly ListView _batches = new ListView { SelectionMode = SelectionMode.Single, MinHeight = 200, Margin = new Thickness(4) };
-        private readonly Button _open = new Button { Content = Babl.GetString("Open"), Margin = new Thickness(4) };
-        private readonly Button _delete = new Button { Content = Babl.GetString("Delete"), Margin = new Thickness(4) };
+        private readonly Button _open = new Button { Content = LocalizeDictionary.GetString("Open"), Margin = new Thickness(4) };
+        private readonly Button _delete = new Button { Content = LocalizeDictionary.GetString("Delete"), Margin = new Thickness(4) };
 
         public static Action<ManagedProjectTO> OpeningCallback { get; set; }
         public static Action<ManagedBatch> OpenAndImportCallback { get; set; }
@@ -372,9 +372,9 @@ namespace IPSxRibbon
         public BatchesViewMainApp()
         {
             var view = new GridView();
-            view.Columns.Add(new GridViewColumn { Header = Babl.GetString("Name"), DisplayMemberBinding = new Binding("Name"), Width = 200 });
-            view.Columns.Add(new GridViewColumn { Header = Babl.GetString("Activity"), DisplayMemberBinding = new Binding("CurrentActivityLocalizedName"), Width = 150 });
-            view.Columns.Add(new GridViewColumn { Header = Babl.GetString("Status"), DisplayMemberBinding = new Binding("CurrentActivityStatusDisplayName"), Width = 150 });
+            view.Columns.Add(new GridViewColumn { Header = LocalizeDictionary.GetString("Name"), DisplayMemberBinding = new Binding("Name"), Width = 200 });
+            view.Columns.Add(new GridViewColumn { Header = LocalizeDictionary.GetString("Activity"), DisplayMemberBinding = new Binding("CurrentActivityLocalizedName"), Width = 150 });
+            view.Columns.Add(new GridViewColumn { Header = LocalizeDictionary.GetString("Status"), DisplayMemberBinding = new Binding("CurrentActivityStatusDisplayName"), Width = 150 });
             _batches.View = view;
             var buttons = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
             buttons.Children.Add(_open);
@@ -450,7 +450,7 @@ namespace IPSxRibbon
 
         public BatchViewCustomItemMainApp(ManagedBatch batch)
         {
-            var open = new Button { Content = Babl.GetString("Open"), Margin = new Thickness(8, 8, 8, 0), HorizontalAlignment = HorizontalAlignment.Left, IsEnabled = CanOpenAndImportCallback(batch) };
+            var open = new Button { Content = LocalizeDictionary.GetString("Open"), Margin = new Thickness(8, 8, 8, 0), HorizontalAlignment = HorizontalAlignment.Left, IsEnabled = CanOpenAndImportCallback(batch) };
             open.Click += (s, e) => OpenAndImportCallback(batch);
             var panel = new DockPanel();
             DockPanel.SetDock(open, Dock.Top);
@@ -495,10 +495,10 @@ namespace IPSxRibbon
         {
             var level = new ComboBox { ItemsSource = new[] { LogLevel.Error, LogLevel.Warning, LogLevel.Debug, LogLevel.Info, LogLevel.Document, LogLevel.Scanning }, SelectedItem = Log.LogLevel, Margin = new Thickness(4), MinWidth = 150 };
             level.SelectionChanged += (s, e) => Log.LogLevel = (LogLevel)level.SelectedItem;
-            var export = new Button { Content = Babl.GetString("ExportDiagData"), Margin = new Thickness(4) };
+            var export = new Button { Content = LocalizeDictionary.GetString("ExportDiagData"), Margin = new Thickness(4) };
             export.Click += (s, e) => ExportDiag(Window.GetWindow(this));
             var panel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
-            panel.Children.Add(new TextBlock { Text = Babl.GetString("Logging"), Margin = new Thickness(4), VerticalAlignment = VerticalAlignment.Center });
+            panel.Children.Add(new TextBlock { Text = LocalizeDictionary.GetString("Logging"), Margin = new Thickness(4), VerticalAlignment = VerticalAlignment.Center });
             panel.Children.Add(level);
             panel.Children.Add(export);
             Content = panel;

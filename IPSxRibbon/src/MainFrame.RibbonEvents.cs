@@ -19,7 +19,7 @@ using SydaDor;
 using Microsoft.Win32;
 using Window = System.Windows.Window;
 using System.Windows.Controls.Ribbon;
-using Babl = WPFLocalizeExtension.Engine;
+using Engine = WPFLocalizeExtension.Engine;
 
 namespace IPSxRibbon
 {
@@ -47,7 +47,7 @@ namespace IPSxRibbon
                 scanModes.Add(new RibbonMenuItem
                 {
                     ImageSource = TryFindResource("MetroSettingsImage") as System.Windows.Media.ImageSource,
-                    Header = Babl.Babl.GetString("Settings"),
+                    Header = Engine.LocalizeDictionary.GetString("Settings"),
                     DataContext = Commands.ScannerSettings,
                     Command = Commands.ScannerSettings.Command,
                     CanAddToQuickAccessToolBarDirectly = false
@@ -58,7 +58,7 @@ namespace IPSxRibbon
             {
                 scanModes.Add(new RibbonMenuItem
                 {
-                    Header = Babl.Babl.GetString("InsertBefore"),
+                    Header = Engine.LocalizeDictionary.GetString("InsertBefore"),
                     Command = ScannerCommands.InsertBefore,
                     CanAddToQuickAccessToolBarDirectly = false
                 });
@@ -68,7 +68,7 @@ namespace IPSxRibbon
             {
                 scanModes.Add(new RibbonMenuItem
                 {
-                    Header = Babl.Babl.GetString("InsertAfter"),
+                    Header = Engine.LocalizeDictionary.GetString("InsertAfter"),
                     Command = ScannerCommands.InsertAfter,
                     CanAddToQuickAccessToolBarDirectly = false
                 });
@@ -78,7 +78,7 @@ namespace IPSxRibbon
             {
                 scanModes.Add(new RibbonMenuItem
                 {
-                    Header = Babl.Babl.GetString("Attach"),
+                    Header = Engine.LocalizeDictionary.GetString("Attach"),
                     Command = ScannerCommands.Attach,
                     CanAddToQuickAccessToolBarDirectly = false
                 });
@@ -128,7 +128,7 @@ namespace IPSxRibbon
         private void OnSaveAs(object sender, ExecutedRoutedEventArgs e)
         {
             var control = new SaveAsControl(Project.Current);
-            var folderDialog = new ContentDialog(control, Babl.Babl.GetString("SaveAs"))
+            var folderDialog = new ContentDialog(control, Engine.LocalizeDictionary.GetString("SaveAs"))
             {
                 Width = 450,
                 Height = 170,
@@ -206,10 +206,10 @@ namespace IPSxRibbon
                 ShowCache = exist,
                 ShowLog = true,
                 Question = false,
-                Description = Babl.Babl.GetString("ExportOptions")
+                Description = Engine.LocalizeDictionary.GetString("ExportOptions")
             };
 
-            if (ExportDialog.ShowDialog(owner, defaultOptions, Babl.Babl.GetString("ExportDiagData"), null))
+            if (ExportDialog.ShowDialog(owner, defaultOptions, Engine.LocalizeDictionary.GetString("ExportDiagData"), null))
             {
                 OnExportCurrent(ExportDialog.Options, false, owner);
             }
@@ -233,7 +233,7 @@ namespace IPSxRibbon
                 // diagnostics export from the error message. Failures showing it are swallowed,
                 // and the event is still marked handled.
                 CMessageBox.Show(null, ExportDiagData, this, text, true,
-                    Babl.Babl.GetString("Error"));
+                    Engine.LocalizeDictionary.GetString("Error"));
             }
             catch
             {
@@ -297,7 +297,7 @@ namespace IPSxRibbon
                 // Exporting a project requires the open managed project to be present in the
                 // service configuration.
                 if (current == null)
-                    throw new Exception(Babl.Babl.GetString("NoProjectError"));
+                    throw new Exception(Engine.LocalizeDictionary.GetString("NoProjectError"));
 
             }
 
@@ -316,7 +316,7 @@ namespace IPSxRibbon
             var cts = new CancellationTokenSource();
             var token = cts.Token;
 
-            IdrsProgressWindow.Show(Babl.Babl.GetString("Exporting"), Babl.Babl.GetString("Exporting"),
+            IdrsProgressWindow.Show(Engine.LocalizeDictionary.GetString("Exporting"), Engine.LocalizeDictionary.GetString("Exporting"),
                 () => cts.Cancel(), owner);
             // The modal state shown here is undone in the task's finally block, whether the export
             // succeeds, fails or is cancelled.
@@ -426,20 +426,20 @@ namespace IPSxRibbon
 
             if (useUI)
             {
-                IdrsProgressWindow.Instance.SetCaption(Babl.Babl.GetString("Features"));
+                IdrsProgressWindow.Instance.SetCaption(Engine.LocalizeDictionary.GetString("Features"));
             }
 
             using (var sw = new StreamWriter(fileName, true))
             {
                 sw.WriteLine(SystemVariables.ApplicationName);
-                sw.WriteLine("{0} {1}", Babl.Babl.GetString("ProgramVersion"), SystemVariables.ApplicationVersion);
+                sw.WriteLine("{0} {1}", Engine.LocalizeDictionary.GetString("ProgramVersion"), SystemVariables.ApplicationVersion);
 
                 if (Feature.IsTrial)
                 {
                     sw.WriteLine(Feature.TrialTitle);
                 }
 
-                sw.WriteLine("{0} {1}", Babl.Babl.GetString("SerialNumber"), Safenet2.Instance.SerialNumber);
+                sw.WriteLine("{0} {1}", Engine.LocalizeDictionary.GetString("SerialNumber"), Safenet2.Instance.SerialNumber);
                 sw.WriteLine();
 
                 foreach (var feature in Safenet2.Instance.Features)
@@ -466,7 +466,7 @@ namespace IPSxRibbon
 
             if (useUI)
             {
-                IdrsProgressWindow.Instance.SetCaption(Babl.Babl.GetString("SystemInfo"));
+                IdrsProgressWindow.Instance.SetCaption(Engine.LocalizeDictionary.GetString("SystemInfo"));
             }
 
             File.AppendAllText(fileName, "Current .NET CLR version: " + Environment.Version + Environment.NewLine);
@@ -540,7 +540,7 @@ namespace IPSxRibbon
 
                 if (IdrsProgressWindow.Instance != null)
                 {
-                    IdrsProgressWindow.Instance.SetTitle(Babl.Babl.GetString("ExportingProjects"), false);
+                    IdrsProgressWindow.Instance.SetTitle(Engine.LocalizeDictionary.GetString("ExportingProjects"), false);
                 }
 
                 foreach (var project in projects)
@@ -603,7 +603,7 @@ namespace IPSxRibbon
                     //===================================================
                     // Se deja un registro del backup
                     //===================================================
-                    ManagedProjectServiceFacade.Log(Babl.Babl.GetString("Exported"));
+                    ManagedProjectServiceFacade.Log(Engine.LocalizeDictionary.GetString("Exported"));
                     ManagedProjectServiceFacade.CloseProject(false);
                     token.ThrowIfCancellationRequested();
                 }
@@ -643,7 +643,7 @@ namespace IPSxRibbon
             {
                 if (IdrsProgressWindow.Instance != null)
                 {
-                    IdrsProgressWindow.Instance.SetTitle(Babl.Babl.GetString("ExportingLogs"), false);
+                    IdrsProgressWindow.Instance.SetTitle(Engine.LocalizeDictionary.GetString("ExportingLogs"), false);
                 }
 
                 zipper = ZipStorer.Create(temp);
@@ -733,11 +733,11 @@ namespace IPSxRibbon
 
                 string title;
                 // Falls back to GetString when TryGetString yields no text.
-                Babl.Babl.TryGetString("ExportSimple", out title);
-                dialog.Title = string.IsNullOrEmpty(title) ? Babl.Babl.GetString("ExportSimple") : title;
+                Engine.LocalizeDictionary.TryGetString("ExportSimple", out title);
+                dialog.Title = string.IsNullOrEmpty(title) ? Engine.LocalizeDictionary.GetString("ExportSimple") : title;
                 dialog.FileName = fileName;
                 dialog.DefaultExt = ".zip";
-                dialog.Filter = Babl.Babl.GetString("ZipFiles") + "|*.zip";
+                dialog.Filter = Engine.LocalizeDictionary.GetString("ZipFiles") + "|*.zip";
                 var folder = !string.IsNullOrEmpty(_destinationFolder) && Directory.Exists(_destinationFolder)
                     ? _destinationFolder
                     : Environment.GetFolderPath(Environment.SpecialFolder.Desktop);

@@ -133,7 +133,7 @@ namespace IPSxRibbon
                 return;
             GettingStarted gettingStarted = new GettingStarted();
             new CMessageBox(eMessageBoxButton.YesNo, eMessageBoxImage.None, "",
-                Babl.GetString("GettingStarted"),
+                LocalizeDictionary.GetString("GettingStarted"),
                 eMessageBoxResult.Yes, this, userControl: gettingStarted).ShowDialog();
             // The setting is turned off only when the box is ticked. The dialog's Yes or No answer
             // is not used.
@@ -198,7 +198,7 @@ namespace IPSxRibbon
                 {
                     // In demo mode the message starts as the Demo text, so a box appears on every
                     // check even outside the warning windows, unless that text is empty.
-                    message = Babl.GetString("Demo");
+                    message = LocalizeDictionary.GetString("Demo");
                     //Message prior planning a demo license expiration still not activated
                     if (trialDaysLeft <= 30 && trialDaysLeft > 10)
                     {
@@ -210,7 +210,7 @@ namespace IPSxRibbon
                             if (settings.LastLicenseMailCheckDate.AddDays(30 - trialDaysLeft).Date <
                                 DateTime.Today.Date)
                             {
-                                SendMail(string.Format(Babl.GetString("DemoWarningPlural0"), trialDaysLeft,
+                                SendMail(string.Format(LocalizeDictionary.GetString("DemoWarningPlural0"), trialDaysLeft,
                                     trialDaysTotal));
                             }
                     }
@@ -221,8 +221,8 @@ namespace IPSxRibbon
                     if (trialDaysLeft > -1 && trialDaysTotal > -1)
                     {
                         message = trialDaysLeft > 1
-                            ? string.Format(Babl.GetString("DemoWarningPlural0"), trialDaysLeft, trialDaysTotal)
-                            : string.Format(Babl.GetString("DemoWarningSingular0"), trialDaysTotal);
+                            ? string.Format(LocalizeDictionary.GetString("DemoWarningPlural0"), trialDaysLeft, trialDaysTotal)
+                            : string.Format(LocalizeDictionary.GetString("DemoWarningSingular0"), trialDaysTotal);
                         if ((settings.EmailOnError == true))
                         {
                             // With 10 days or less left, a mail is sent at most once per calendar
@@ -245,7 +245,7 @@ namespace IPSxRibbon
                             if (settings.LastLicenseMailCheckDate.AddDays(30 - trialDaysLeft).Date <
                                 DateTime.Today.Date)
                             {
-                                SendMail(string.Format(Babl.GetString("TrialWarningPlural0"), trialDaysLeft,
+                                SendMail(string.Format(LocalizeDictionary.GetString("TrialWarningPlural0"), trialDaysLeft,
                                     trialDaysTotal));
                             }
                         }
@@ -254,8 +254,8 @@ namespace IPSxRibbon
                     if (trialDaysLeft <= 10)
                     {
                         message = trialDaysLeft > 1
-                            ? string.Format(Babl.GetString("TrialWarningPlural0"), trialDaysLeft, trialDaysTotal)
-                            : string.Format(Babl.GetString("TrialWarningSingular0"), trialDaysTotal);
+                            ? string.Format(LocalizeDictionary.GetString("TrialWarningPlural0"), trialDaysLeft, trialDaysTotal)
+                            : string.Format(LocalizeDictionary.GetString("TrialWarningSingular0"), trialDaysTotal);
                         if ((settings.EmailOnError == true))
                         {
                             if (DateTime.Today.Date > settings.LastLicenseMailCheckDate.Date)
@@ -267,7 +267,7 @@ namespace IPSxRibbon
                 }
 
                 if (!string.IsNullOrEmpty(message))
-                    CMessageBox.Show(this, message, Babl.GetString("Warning"), eMessageBoxButton.YesNo, eMessageBoxImage.Warning,
+                    CMessageBox.Show(this, message, LocalizeDictionary.GetString("Warning"), eMessageBoxButton.YesNo, eMessageBoxImage.Warning,
                         eMessageBoxResult.Yes);
             }
 
@@ -283,15 +283,15 @@ namespace IPSxRibbon
                     if (settings.EmailOnError == true)
                         if (settings.LastLicenseMailCheckDate.AddDays(30 - ts).Date < DateTime.Today.Date)
                         {
-                            SendMail(string.Format(Babl.GetString("LicenseEndWarning0"),
-                                end.ToString(Babl.Instance.Culture.DateTimeFormat.ShortDatePattern)));
+                            SendMail(string.Format(LocalizeDictionary.GetString("LicenseEndWarning0"),
+                                end.ToString(LocalizeDictionary.Instance.Culture.DateTimeFormat.ShortDatePattern)));
                         }
                 }
                 else if (ts <= 10)
                 {
-                    var message = string.Format(Babl.GetString("LicenseEndWarning0"),
-                        end.ToString(Babl.Instance.Culture.DateTimeFormat.ShortDatePattern));
-                    CMessageBox.Show(this, message, Babl.GetString("Warning"), eMessageBoxButton.YesNo,
+                    var message = string.Format(LocalizeDictionary.GetString("LicenseEndWarning0"),
+                        end.ToString(LocalizeDictionary.Instance.Culture.DateTimeFormat.ShortDatePattern));
+                    CMessageBox.Show(this, message, LocalizeDictionary.GetString("Warning"), eMessageBoxButton.YesNo,
                         eMessageBoxImage.Warning, eMessageBoxResult.Yes);
                     if ((settings.EmailOnError == true))
                     {
@@ -318,12 +318,12 @@ namespace IPSxRibbon
                     string limited;
                     if (f.VolumeLeft > 1)
                     {
-                        limited = string.Format(Babl.GetString("VolumeWarningDetailPlural0"), f.Name,
+                        limited = string.Format(LocalizeDictionary.GetString("VolumeWarningDetailPlural0"), f.Name,
                             f.VolumeLeft, f.VolumeTotal);
                     }
                     else
                     {
-                        limited = string.Format(Babl.GetString("VolumeWarningDetailSingular0"), f.Name,
+                        limited = string.Format(LocalizeDictionary.GetString("VolumeWarningDetailSingular0"), f.Name,
                             f.VolumeTotal);
                     }
 
@@ -345,9 +345,9 @@ namespace IPSxRibbon
             if (volumeWarningsCount < 1)
                 return;
             StringBuilder alert = new StringBuilder();
-            alert.AppendLine(Babl.GetString("VolumeWarning" + (volumeWarningsCount > 1 ? "Plural" : "Singular")));
+            alert.AppendLine(LocalizeDictionary.GetString("VolumeWarning" + (volumeWarningsCount > 1 ? "Plural" : "Singular")));
             alert.AppendLine(volumeLimited.ToString());
-            CMessageBox.Show(this, alert.ToString(), Babl.GetString("Warning"), eMessageBoxButton.YesNo, eMessageBoxImage.Warning,
+            CMessageBox.Show(this, alert.ToString(), LocalizeDictionary.GetString("Warning"), eMessageBoxButton.YesNo, eMessageBoxImage.Warning,
                 eMessageBoxResult.Yes);
             if (saveEmmiter && settings.EmailOnError == true)
             {
@@ -374,7 +374,7 @@ namespace IPSxRibbon
         {
             ActivateControl activateControl = new ActivateControl();
             activateControl.Error = error;
-            var value = new ContentDialog(activateControl, Babl.GetString("Activation"))
+            var value = new ContentDialog(activateControl, LocalizeDictionary.GetString("Activation"))
             {
                 Owner = this,
                 Icon = this.Icon,
@@ -500,7 +500,7 @@ namespace IPSxRibbon
             // These panes are re-applied even when the state does not change, before the early
             // return below.
             GlobalContext.InDesign = (state == MainWindowState.Designer);
-            LeftPane.Title = Babl.GetString(state == MainWindowState.Navigator ? "Navigation" : "Designer");
+            LeftPane.Title = LocalizeDictionary.GetString(state == MainWindowState.Navigator ? "Navigation" : "Designer");
             Tree.Visibility = boolToVisibility(state == MainWindowState.Navigator);
             List.Visibility = boolToVisibility(state == MainWindowState.Navigator);
             projectTree.Visibility = boolToVisibility(state == MainWindowState.Designer);
@@ -726,11 +726,11 @@ namespace IPSxRibbon
             // The Fields title wins over Operations, and Properties is used when neither of them
             // is checked.
             if (areFieldsVisible && btnFields.IsChecked == true)
-                RightPane.Title = Babl.GetString("Fields");
+                RightPane.Title = LocalizeDictionary.GetString("Fields");
             else if (isFieldsVisible && btnOperations.IsChecked == true)
-                RightPane.Title = Babl.GetString("Operations");
+                RightPane.Title = LocalizeDictionary.GetString("Operations");
             else
-                RightPane.Title = Babl.GetString("Properties");
+                RightPane.Title = LocalizeDictionary.GetString("Properties");
         }
 
         private void SaveState()

@@ -567,9 +567,9 @@ namespace IPSxRibbon {
             }
             this.NetworkStatusControl.Connected = status.Connected;
             if (status.Connected == true) {
-              this.NetworkStatusControl.ConnectionToolTip = string.Format(Babl.GetString("ConnectedTo"), ManagedProjectServiceSettings.Settings.CurrentServer?.Name);
+              this.NetworkStatusControl.ConnectionToolTip = string.Format(LocalizeDictionary.GetString("ConnectedTo"), ManagedProjectServiceSettings.Settings.CurrentServer?.Name);
             } else {
-              this.NetworkStatusControl.ConnectionToolTip = Babl.GetString("Disconnected");
+              this.NetworkStatusControl.ConnectionToolTip = LocalizeDictionary.GetString("Disconnected");
             }
             connected = status.Connected;
           }));
@@ -602,7 +602,7 @@ namespace IPSxRibbon {
               // on.
               _dataUpdate.Reset();
               Dispatcher.BeginInvoke(new Action(() => {
-                Show(string.Format(Babl.GetString("MarkedForDeletion0"), deletedBatch.Name), Babl.GetString("Warning"), eMessageBoxButton.OK, eMessageBoxImage.Error);
+                Show(string.Format(LocalizeDictionary.GetString("MarkedForDeletion0"), deletedBatch.Name), LocalizeDictionary.GetString("Warning"), eMessageBoxButton.OK, eMessageBoxImage.Error);
                 // verifier si la batch est chargé
                 var node = root.Find(deletedBatch.Id);
                 if (node == null) {

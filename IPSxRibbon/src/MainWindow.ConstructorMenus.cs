@@ -466,9 +466,9 @@ namespace IPSxRibbon
             // Fields takes precedence over Operations. If neither is checked, the title is left
             // unchanged.
             if (btnFields.IsChecked == true)
-                RightPane.Title = Babl.GetString("Fields");
+                RightPane.Title = LocalizeDictionary.GetString("Fields");
             else if (btnOperations.IsChecked == true)
-                RightPane.Title = Babl.GetString("Operations");
+                RightPane.Title = LocalizeDictionary.GetString("Operations");
         }
 
         private void ImageView_ImageChanged( object sender)
@@ -532,12 +532,12 @@ namespace IPSxRibbon
 
             addProjectMenuItem = CreateMenuItem(Commands.DesignerAdd, "MetroAddImage");
             addProjectMenuItem.Command = DesignerCommands.Add;
-            addProjectMenuItem.Header = Babl.GetString("CreateProject");
+            addProjectMenuItem.Header = LocalizeDictionary.GetString("CreateProject");
             rightClickDesignMenu.Items.Add(addProjectMenuItem);
 
             setAsDefaultSeparator = new Separator();
             rightClickDesignMenu.Items.Add(setAsDefaultSeparator);
-            setAsDefaultItem = new MenuItem { Header = Babl.GetString("SetAsDefault") };
+            setAsDefaultItem = new MenuItem { Header = LocalizeDictionary.GetString("SetAsDefault") };
             setAsDefaultItem.Click += SetAsDefaultItem_Click;
             rightClickDesignMenu.Items.Add(setAsDefaultItem);
 

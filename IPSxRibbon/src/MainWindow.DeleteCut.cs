@@ -48,10 +48,10 @@ namespace IPSxRibbon
 
     private bool MessageDelete(int count)
     {
-      var message = String.Format(Babl.GetString("MultipleDelete"), count);
+      var message = String.Format(LocalizeDictionary.GetString("MultipleDelete"), count);
 
       var ret = CMessageBox.Show(this, message, 
-        Babl.GetString("ConfirmDeleteTitle"), 
+        LocalizeDictionary.GetString("ConfirmDeleteTitle"), 
         eMessageBoxButton.YesNo, eMessageBoxImage.Question);
 
       return ret == eMessageBoxResult.Yes;
@@ -231,14 +231,14 @@ namespace IPSxRibbon
           // than one item.
           if (itemToDelete == null && DesignerHelper.ProjectTree.SelectedItems.Count() > 1)
           {
-            strTitle = String.Format(Babl.GetString("MultipleDelete"), DesignerHelper.ProjectTree.SelectedItems.Count());
+            strTitle = String.Format(LocalizeDictionary.GetString("MultipleDelete"), DesignerHelper.ProjectTree.SelectedItems.Count());
           }
           else
           {
-            strTitle = Babl.GetString("Delete") + " " + name + "?";
+            strTitle = LocalizeDictionary.GetString("Delete") + " " + name + "?";
           }
 
-          if (CMessageBox.Show(this, strTitle, Babl.GetString("ConfirmDeleteTitle"), eMessageBoxButton.YesNo, eMessageBoxImage.Question) != eMessageBoxResult.Yes)
+          if (CMessageBox.Show(this, strTitle, LocalizeDictionary.GetString("ConfirmDeleteTitle"), eMessageBoxButton.YesNo, eMessageBoxImage.Question) != eMessageBoxResult.Yes)
           {
             isDeleting = false;
             return;
@@ -652,12 +652,12 @@ namespace IPSxRibbon
 
       if (!isQuiet)
       {
-        string strTitle = Babl.GetString("ConfirmDeleteTitle");
+        string strTitle = LocalizeDictionary.GetString("ConfirmDeleteTitle");
         string strMessage;
         if (count > 1)
         {
-          strTitle = Babl.GetString("MultipleDeleteTitle");
-          strMessage = String.Format(Babl.GetString("MultipleDelete"), count);
+          strTitle = LocalizeDictionary.GetString("MultipleDeleteTitle");
+          strMessage = String.Format(LocalizeDictionary.GetString("MultipleDelete"), count);
         }
         else
         {
@@ -668,7 +668,7 @@ namespace IPSxRibbon
           {
             name = name.Substring(0, 255);
           }
-          strMessage = string.Format(Babl.GetString("DeleteFormatString"), name);
+          strMessage = string.Format(LocalizeDictionary.GetString("DeleteFormatString"), name);
         }
 
         // Yes is the default button.
@@ -717,7 +717,7 @@ namespace IPSxRibbon
       else
       {
         // Starting process in its own thread.
-        IdrsProgressWindow.Show(Babl.GetString("DeletingDot"), Babl.GetString("Preparing"), () => OnCancel(), this);
+        IdrsProgressWindow.Show(LocalizeDictionary.GetString("DeletingDot"), LocalizeDictionary.GetString("Preparing"), () => OnCancel(), this);
 
         // Disable navigation.
         Next.ItemHelper.Locked = true;

@@ -149,7 +149,7 @@ namespace
                 // If every node is skipped or no image file exists, _clipboard keeps this array of
                 // nulls. CanPaste then refuses to paste because the first entry is null.
                 _clipboard = new Node[nodes.Count];
-                IdrsProgressWindow.Show(Babl.GetString("Copy"), Babl.GetString("Copying"), OnCancelCopy, this, 100);
+                IdrsProgressWindow.Show(LocalizeDictionary.GetString("Copy"), LocalizeDictionary.GetString("Copying"), OnCancelCopy, this, 100);
                 List<Node> copies = new List<Node>();
                 foreach (Node node in nodes)
                 {
@@ -364,7 +364,7 @@ namespace
                 return;
             }
 
-            IdrsProgressWindow.Show(Babl.GetString("Paste"), Babl.GetString("Pasting"), OnCancelPaste, this, 100);
+            IdrsProgressWindow.Show(LocalizeDictionary.GetString("Paste"), LocalizeDictionary.GetString("Pasting"), OnCancelPaste, this, 100);
 
             Node node = SelectedItem;
             Node clip = _clipboard[0];
@@ -408,7 +408,7 @@ namespace
                 }
                 else
                 {
-                    CMessageBox.Show(string.Format(Babl.GetString("ErrPaste"), clip.TypeName, clip.Name, Environment.NewLine, target.TypeName, target.Name), string.Empty, eMessageBoxButton.OK, eMessageBoxImage.Error);
+                    CMessageBox.Show(string.Format(LocalizeDictionary.GetString("ErrPaste"), clip.TypeName, clip.Name, Environment.NewLine, target.TypeName, target.Name), string.Empty, eMessageBoxButton.OK, eMessageBoxImage.Error);
                     return;
                 }
             }
@@ -428,7 +428,7 @@ namespace
 
             // The whole set is registered as one change before any node is inserted.
             UndoManager.AddChange(nodesToPaste);
-            IdrsProgressWindow.Instance.Start(Babl.GetString("Pasting"), nodesToPaste.Length);
+            IdrsProgressWindow.Instance.Start(LocalizeDictionary.GetString("Pasting"), nodesToPaste.Length);
             int i = 0;
             foreach (Node item in nodesToPaste)
             {

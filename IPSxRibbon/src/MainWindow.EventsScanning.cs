@@ -155,7 +155,7 @@ namespace IPSxRibbon
 
             if (eventName.Equals("applyOperationStack", StringComparison.InvariantCulture))
             {
-                IdrsProgressWindow.Show(Engine.Babl.GetString("Processing"),Engine.Babl.GetString("Preparing"), OnCancel, this,100, true, false);
+                IdrsProgressWindow.Show(Engine.LocalizeDictionary.GetString("Processing"),Engine.LocalizeDictionary.GetString("Preparing"), OnCancel, this,100, true, false);
                 // The edit runs on its own thread so the progress window opened above stays
                 // responsive. The thread is not joined; OnFinishEdit is posted back to the UI
                 // thread when it is done.
@@ -184,7 +184,7 @@ namespace IPSxRibbon
         private void Edit()
         {
             ChangeCollection changes = new ChangeCollection();
-            IdrsProgressWindow.Instance.Start(Engine.Babl.GetString("Processing"), NodeSelection.Nodes.Count);
+            IdrsProgressWindow.Instance.Start(Engine.LocalizeDictionary.GetString("Processing"), NodeSelection.Nodes.Count);
             int i = 0;
             // Progress counts top-level selected nodes, not images. With 3 nodes the bar is
             // started with 3 and set to 0, 1 and 2.
@@ -588,7 +588,7 @@ namespace IPSxRibbon
                 // The throw is dispatched with Send priority and Invoke, so the UI thread raises
                 // it before scanning goes on. Execute then returns, but the finally block in
                 // Scanning still runs.
-                Dispatcher.Invoke(DispatcherPriority.Send, new DispatcherOperationCallback(delegate { throw new Exception(Engine.Babl.GetString("ErrInitializing") + "Fastlink", exp); }), null);
+                Dispatcher.Invoke(DispatcherPriority.Send, new DispatcherOperationCallback(delegate { throw new Exception(Engine.LocalizeDictionary.GetString("ErrInitializing") + "Fastlink", exp); }), null);
 
                 return;
             }
@@ -610,7 +610,7 @@ namespace IPSxRibbon
                 catch (Exception exp)
                 {
                     hasError = true;
-                    Dispatcher.Invoke(DispatcherPriority.Send, new DispatcherOperationCallback(delegate { throw new Exception(Engine.Babl.GetString("ErrInitializing") + flow.Name, exp); }), null);
+                    Dispatcher.Invoke(DispatcherPriority.Send, new DispatcherOperationCallback(delegate { throw new Exception(Engine.LocalizeDictionary.GetString("ErrInitializing") + flow.Name, exp); }), null);
                 }
                 finally
                 {
@@ -724,7 +724,7 @@ namespace IPSxRibbon
                 }
                 catch (Exception exp)
                 {
-                    Send(Dispatcher, exp is UserException ? exp : new Exception(Engine.Babl.GetString("ErrRunning") + flow.Name, exp));
+                    Send(Dispatcher, exp is UserException ? exp : new Exception(Engine.LocalizeDictionary.GetString("ErrRunning") + flow.Name, exp));
                 }
 
                 // End runs unless the user stopped a run without error. EndInError is always reset
@@ -738,7 +738,7 @@ namespace IPSxRibbon
                     }
                     catch (Exception exp)
                     {
-                        Send(System.Windows.Application.Current.Dispatcher, new Exception(Engine.Babl.GetString("ErrEnding") + flow.Name, exp));
+                        Send(System.Windows.Application.Current.Dispatcher, new Exception(Engine.LocalizeDictionary.GetString("ErrEnding") + flow.Name, exp));
                     }
                     finally
                     {
@@ -814,7 +814,7 @@ namespace IPSxRibbon
                      if (currentActivity.IsCapture)
                      {
                          batch.ImageCount = node.CountExternalFiles();
-                         ManagedProjectServiceFacade.UpdateManagedBatch(batch, ActivityStatus.Forwarded, ProjectManager.CurrentUser.Id, Engine.Babl.GetString("Finish"), false);
+                         ManagedProjectServiceFacade.UpdateManagedBatch(batch, ActivityStatus.Forwarded, ProjectManager.CurrentUser.Id, Engine.LocalizeDictionary.GetString("Finish"), false);
                          if (nextActivity != null && nextActivity.IsManual && nextActivity.IsAuthorized)
                          {
                              ManagedProjectServiceFacade.UpdateManagedBatch(batch, ActivityStatus.Reserved, ProjectManager.CurrentUser.Id, "", true);
@@ -831,8 +831,8 @@ namespace IPSxRibbon
                 UserSettings.Current.AddScannedPages(_flow.Summary.ScannedPages);
                 if (_flow.Summary.Skipped > 0)
                 {
-                    string message = string.Format(Engine.Babl.GetString("SkippedImages"), _flow.Summary.Skipped);
-                    CMessageBox.Show(this, message, Engine.Babl.GetString("Warning"), eMessageBoxButton.OK, eMessageBoxImage.Warning);
+                    string message = string.Format(Engine.LocalizeDictionary.GetString("SkippedImages"), _flow.Summary.Skipped);
+                    CMessageBox.Show(this, message, Engine.LocalizeDictionary.GetString("Warning"), eMessageBoxButton.OK, eMessageBoxImage.Warning);
                 }
             }
             var project = SydaDor.Project.Current;
@@ -910,7 +910,7 @@ namespace IPSxRibbon
             var project = SydaDor.Project.Current;
             if (project == null)
             {
-                MessageBox.Show(Engine.Babl.GetString("LoadProject"));
+                MessageBox.Show(Engine.LocalizeDictionary.GetString("LoadProject"));
                 return false;
             }
             project.GenerateDataFlow(files);

@@ -68,7 +68,7 @@ namespace IPSxRibbon
                 // display name.
                 if (SystemVariables.AssemblyName == "VelvaNia File" && !string.IsNullOrEmpty(header))
                 {
-                    if (!WPFLocalizeExtension.Engine.Babl.TryGetString(itype.DisplayName, out header))
+                    if (!WPFLocalizeExtension.Engine.LocalizeDictionary.TryGetString(itype.DisplayName, out header))
                     {
                         header = itype.DisplayName;
                     }
@@ -122,9 +122,9 @@ namespace IPSxRibbon
                 inputTypes.Add(new RibbonSeparator());
                 inputTypes.Add(new RibbonMenuItem()
                 {
-                    Header = WPFLocalizeExtension.Engine.Babl.GetString("Select"),
+                    Header = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Select"),
                     Command = ScannerCommands.Select,
-                    ToolTip = WPFLocalizeExtension.Engine.Babl.GetString("Select"),
+                    ToolTip = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Select"),
                     CanAddToQuickAccessToolBarDirectly = false
                 });
                 if (mnu != null)
@@ -842,8 +842,8 @@ namespace IPSxRibbon
             {
                 return;
             }
-            if (CMessageBox.Show(this, Babl.GetString("DoYouWantToSaveChanges"),
-                Babl.GetString("Save") + " " + Project.Current.DisplayName, eMessageBoxButton.YesNo,
+            if (CMessageBox.Show(this, LocalizeDictionary.GetString("DoYouWantToSaveChanges"),
+                LocalizeDictionary.GetString("Save") + " " + Project.Current.DisplayName, eMessageBoxButton.YesNo,
                 eMessageBoxImage.Question, eMessageBoxResult.None) == eMessageBoxResult.Yes)
             {
                 SaveProject(Project.Current);

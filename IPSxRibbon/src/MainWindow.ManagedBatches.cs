@@ -124,11 +124,11 @@ namespace IPSxRibbon
             bool checkoutBatch = batch.CheckedIn;
 
             if (checkoutBatch && !service.TryLockBatch(batch))
-                throw new Exception(string.Format(Babl.GetString("UnableLockBatch"), batch.Name));
+                throw new Exception(string.Format(LocalizeDictionary.GetString("UnableLockBatch"), batch.Name));
 
             // A validation left in progress is marked Cancelled so the batch can be opened here.
             if (batch.CurrentActivityStatus == ActivityStatus.InProgress && batch.CurrentActivity.IsValidation)
-                service.UpdateManagedBatch(batch, ActivityStatus.Cancelled, ProjectManager.CurrentUser.Id, Babl.GetString("UserCancelled"));
+                service.UpdateManagedBatch(batch, ActivityStatus.Cancelled, ProjectManager.CurrentUser.Id, LocalizeDictionary.GetString("UserCancelled"));
 
             if (loadProject)
             {
@@ -177,7 +177,7 @@ namespace IPSxRibbon
 
                     if (checkoutBatch == true)
                     {
-                        Dispatcher.BeginInvoke(new Action(() => IdrsProgressWindow.Show(Babl.GetString("Downloading"), Babl.GetString("Preparing"),
+                        Dispatcher.BeginInvoke(new Action(() => IdrsProgressWindow.Show(LocalizeDictionary.GetString("Downloading"), LocalizeDictionary.GetString("Preparing"),
                         ManagedProjectServiceFacade.CancelBatchCheckout)));
 
                         batchNode = BatchCheckOut(service, batch);
@@ -239,7 +239,7 @@ namespace IPSxRibbon
             var project = ManagedProjectServiceFacade.ManagedProject;
             IManagedProjectService service = ManagedProjectServiceFacade.LocalService;
             service.InitCancel();
-            IdrsProgressWindow.Show(Babl.GetString("Downloading"), Babl.GetString("Preparing"), ManagedProjectServiceFacade.CancelBatchCheckout);
+            IdrsProgressWindow.Show(LocalizeDictionary.GetString("Downloading"), LocalizeDictionary.GetString("Preparing"), ManagedProjectServiceFacade.CancelBatchCheckout);
             ShowModalProgress();
             StopDataUpdate(false);
 
@@ -263,10 +263,10 @@ namespace IPSxRibbon
                         // A lock failure stops the loop. Batches already checked out before it
                         // stay checked out.
                         if (!service.TryLockBatch(batch))
-                            throw new UserException(Babl.GetString("LockBatchError"));
+                            throw new UserException(LocalizeDictionary.GetString("LockBatchError"));
 
                         if (batch.CurrentActivityStatus == ActivityStatus.InProgress && batch.CurrentActivity.IsValidation)
-                            service.UpdateManagedBatch(batch, ActivityStatus.Cancelled, ProjectManager.CurrentUser.Id, Babl.GetString("UserCancelled"));
+                            service.UpdateManagedBatch(batch, ActivityStatus.Cancelled, ProjectManager.CurrentUser.Id, LocalizeDictionary.GetString("UserCancelled"));
 
                         IdrsProgressWindow.Instance.Set(done++);
                         IdrsProgressWindow.Instance.SetMessage(batch.DisplayName);
@@ -310,7 +310,7 @@ namespace IPSxRibbon
             var project = ManagedProjectServiceFacade.ManagedProject;
             IManagedProjectService service = ManagedProjectServiceFacade.LocalService;
             service.InitCancel();
-            IdrsProgressWindow.Show(Babl.GetString("Uploading"), Babl.GetString("Preparing"), ManagedProjectServiceFacade.CancelBatchCheckIn);
+            IdrsProgressWindow.Show(LocalizeDictionary.GetString("Uploading"), LocalizeDictionary.GetString("Preparing"), ManagedProjectServiceFacade.CancelBatchCheckIn);
             ShowModalProgress();
             StopDataUpdate(false);
 
@@ -384,7 +384,7 @@ namespace IPSxRibbon
             var project = ManagedProjectServiceFacade.ManagedProject;
             IManagedProjectService service = ManagedProjectServiceFacade.LocalService;
             service.InitCancel();
-            IdrsProgressWindow.Show(Babl.GetString("Discard"), Babl.GetString("Preparing"), ManagedProjectServiceFacade.CancelBatchCheckIn);
+            IdrsProgressWindow.Show(LocalizeDictionary.GetString("Discard"), LocalizeDictionary.GetString("Preparing"), ManagedProjectServiceFacade.CancelBatchCheckIn);
             ShowModalProgress();
             StopDataUpdate(false);
 
@@ -531,7 +531,7 @@ namespace IPSxRibbon
                     MenuOpenProjects(true);
                     IsLoadingProject = false;
                     HideModalProgress();
-                    Application.Current.Dispatcher.Invoke(new Action(() => throw new Exception(Babl.GetString("LoadingProjectError"))));
+                    Application.Current.Dispatcher.Invoke(new Action(() => throw new Exception(LocalizeDictionary.GetString("LoadingProjectError"))));
                 }
                 OnFinishLoading(t.Result);
                 IsLoadingProject = false;
@@ -632,7 +632,7 @@ namespace IPSxRibbon
                 return;
             _isSaving = true;
             CancellationTokenSource tokenSource = new CancellationTokenSource();
-            IdrsProgressWindow.Show(Babl.GetString("Save"), Babl.GetString("Saving"), () => tokenSource.Cancel());
+            IdrsProgressWindow.Show(LocalizeDictionary.GetString("Save"), LocalizeDictionary.GetString("Saving"), () => tokenSource.Cancel());
             var saveTask = new Task(() =>
             {
                 try

@@ -110,7 +110,7 @@ namespace IPSxRibbon
             var focused = DesignerHelper.ProjectTree.SelectedItems.First();
             // The operations node is recognised by its localized display name, so the check
             // depends on the current language string. An empty collection passes null settings.
-            if (focused is SettingsCollection && focused.DisplayName.Equals(Babl.GetString("Operations")))
+            if (focused is SettingsCollection && focused.DisplayName.Equals(LocalizeDictionary.GetString("Operations")))
             {
                 var collection = focused as SettingsCollection;
                 GoToDesignerSettings(collection, collection.Count > 0 ? collection.Last() : null, index);

@@ -52,7 +52,7 @@ namespace IPSxRibbon
                 // Only the local folder destination gets a localized header; if the lookup fails,
                 // headerText keeps its value from the out parameter.
                 if (headerText.Equals("Folder", StringComparison.InvariantCultureIgnoreCase))
-                    Babl.TryGetString("FolderDestination", out headerText);
+                    LocalizeDictionary.TryGetString("FolderDestination", out headerText);
 
                 // The tag is the lowercased display name of the first destination;
                 // UpdateDestinationIcon switches on exactly these strings, for example "google

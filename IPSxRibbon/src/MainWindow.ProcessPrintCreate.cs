@@ -112,14 +112,14 @@ namespace IPSxRibbon
 								// Defaults to Suspended with the "Error" text. These stay for any
 								// run that had an error.
 								ActivityStatus status = ActivityStatus.Suspended;
-								var errorMsg = Babl.GetString("Error");
+								var errorMsg = LocalizeDictionary.GetString("Error");
 								if (isRescanning) {
 									// A clean rescan passes the capture step. The batch is then
 									// set to Waiting only if the next activity is manual and this
 									// user is authorized for it.
 									if (!isStopping && !hasError) {
 										ManagedProjectServiceFacade.UpdateManagedBatch(batch, ActivityStatus.Pass,
-											ProjectManager.CurrentUser.Id, Babl.GetString("Finish"), "Capture");
+											ProjectManager.CurrentUser.Id, LocalizeDictionary.GetString("Finish"), "Capture");
 										var nextActivity = batch.NextActivity;
 										if (nextActivity != null && nextActivity.IsManual &&
 										    nextActivity.IsAuthorized) {
@@ -132,7 +132,7 @@ namespace IPSxRibbon
 										// marked "Stopped". With an error it stays Suspended.
 										if (!hasError) {
 											status = ActivityStatus.Waiting;
-											errorMsg = Babl.GetString("Stopped");
+											errorMsg = LocalizeDictionary.GetString("Stopped");
 										}
 										ManagedProjectServiceFacade.UpdateManagedBatch(batch, status,
 											ProjectManager.CurrentUser.Id, errorMsg, "Capture");
@@ -144,7 +144,7 @@ namespace IPSxRibbon
 									if (!hasError) {
 										if (node.IsExported) {
 											status = ActivityStatus.Pass;
-											errorMsg = Babl.GetString("Finish");
+											errorMsg = LocalizeDictionary.GetString("Finish");
 										}
 										else {
 											status = ActivityStatus.Waiting;
@@ -213,7 +213,7 @@ namespace IPSxRibbon
 			// not posted for them.
 			if (ctx.Operation == ScanOperation.PhysicalDelete || ctx.Operation == ScanOperation.VirtualDelete) {
 				var changes = new ChangeCollection(0);
-				IdrsProgressWindow.Instance.Start(Babl.GetString("Preparing"), ctx.Inputs.Count());
+				IdrsProgressWindow.Instance.Start(LocalizeDictionary.GetString("Preparing"), ctx.Inputs.Count());
 				foreach (var input in ctx.Inputs) {
 					NodeSelection.Remove(input);
 					HardDeleteChange change;
@@ -316,7 +316,7 @@ namespace IPSxRibbon
             catch (Exception exception)
             {
                 Log.TraceException(exception);
-                MessageBox.Show(string.Format(Babl.GetString("ConfigSettingsError"), settings.Name));
+                MessageBox.Show(string.Format(LocalizeDictionary.GetString("ConfigSettingsError"), settings.Name));
             }
 
 			return success;
@@ -334,14 +334,14 @@ namespace IPSxRibbon
 			if (Project.Current != null)
 				return true;
 
-			MessageBox.Show(Babl.GetString("LoadProjectError"));
+			MessageBox.Show(LocalizeDictionary.GetString("LoadProjectError"));
 			return false;
 		}
 
 		private void ScannerSettingsCmd_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
 			if (SydaDor.Project.Current == null) {
-				MessageBox.Show(Babl.GetString("LoadProjectError"));
+				MessageBox.Show(LocalizeDictionary.GetString("LoadProjectError"));
 				return;
 			}
 			if (SystemVariables.AssemblyName == "VelvaNia File") {
@@ -380,7 +380,7 @@ namespace IPSxRibbon
 				return;
 			var userInterface = settings.CreateUserInterface(parameter);
 
-			var contentDialog = new ContentDialog(userInterface, Babl.GetString("Settings"),
+			var contentDialog = new ContentDialog(userInterface, LocalizeDictionary.GetString("Settings"),
 				ScrollBarVisibility.Auto, ScrollBarVisibility.Auto, true, true, hasCancel, false, null, true) { SizeToContent = SizeToContent.Height, Width = 500.0, Owner = this, ResizeMode = ResizeMode.NoResize };
 
 			var result = contentDialog.ShowDialog();
@@ -397,7 +397,7 @@ namespace IPSxRibbon
 		private void ShowInputUserInterface(object parameter = null)
 		{
 			if (SydaDor.Project.Current == null) {
-				MessageBox.Show(Babl.GetString("LoadProjectError"));
+				MessageBox.Show(LocalizeDictionary.GetString("LoadProjectError"));
 				return;
 			}
 
@@ -447,8 +447,8 @@ namespace IPSxRibbon
 		{
 			if (!SystemVariables.ShowRescan) return;
 
-			var title = Babl.GetString("RescanConfirmationTitle");
-			var message = Babl.GetString("RescanConfirmationMessage");
+			var title = LocalizeDictionary.GetString("RescanConfirmationTitle");
+			var message = LocalizeDictionary.GetString("RescanConfirmationMessage");
 			var box = new CMessageBox(eMessageBoxButton.YesNo, eMessageBoxImage.Question, message, title,
 				eMessageBoxResult.Yes);
 
@@ -547,7 +547,7 @@ namespace IPSxRibbon
 			AbortEvent.Reset();
 			Progress.Reset(ProgressPhase.Prepare);
 
-			IdrsProgressWindow.Show(Babl.GetString("Printing"), Babl.GetString("Preparing"), OnCancel, null, 100, true, false);
+			IdrsProgressWindow.Show(LocalizeDictionary.GetString("Printing"), LocalizeDictionary.GetString("Preparing"), OnCancel, null, 100, true, false);
 			processThread = new Thread(Processing) {Name = "Printing"};
 			// WPF objects need an STA thread, so the print worker is created as STA.
 			processThread.SetApartmentState(ApartmentState.STA);

@@ -278,8 +278,8 @@ namespace IPSxRibbon
 
             // Cancelling the progress window calls CancelLoadProject, which aborts the loading
             // project.
-            IdrsProgressWindow.Show(Localization.Babl.GetString("OpeningProject"),
-                              Localization.Babl.GetString("OpeningDot"),
+            IdrsProgressWindow.Show(Localization.LocalizeDictionary.GetString("OpeningProject"),
+                              Localization.LocalizeDictionary.GetString("OpeningDot"),
                               ManagedProjectServiceFacade.CancelLoadProject,
                               Value: 100,
                               ShowCancel: true);
@@ -622,8 +622,8 @@ namespace IPSxRibbon
             {
                 if (!(Project.Current as Project).WizardBased && !saveAs)
                 {
-                    string title = Localization.Babl.GetString("ConfirmReloadTitle");
-                    string message = string.Format(Localization.Babl.GetString("ConfirmReload"), projectName);
+                    string title = Localization.LocalizeDictionary.GetString("ConfirmReloadTitle");
+                    string message = string.Format(Localization.LocalizeDictionary.GetString("ConfirmReload"), projectName);
                     if (CMessageBox.Show(this, message, title, eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.Yes) != eMessageBoxResult.Yes)
                     {
                         this.Dispatcher.Invoke(new Action(() => {
@@ -737,7 +737,7 @@ namespace IPSxRibbon
             }
 
             IsLimitedOnStart = true;
-            throw new Exception(string.Format(Localization.Babl.GetString("ProjectNotFoundError"), projectName));
+            throw new Exception(string.Format(Localization.LocalizeDictionary.GetString("ProjectNotFoundError"), projectName));
         }
 
         private void OnLoadingProject(Guid id, string name)
@@ -766,7 +766,7 @@ namespace IPSxRibbon
                 return;
             }
 
-            throw new Exception(Localization.Babl.GetString("NoProjectSelected"));
+            throw new Exception(Localization.LocalizeDictionary.GetString("NoProjectSelected"));
         }
 
         /// <summary>
@@ -792,7 +792,7 @@ namespace IPSxRibbon
             }
             catch (Exception ex)
             {
-                MessageBox.Show(Localization.Babl.GetString("ErrorImageCache") + ex);
+                MessageBox.Show(Localization.LocalizeDictionary.GetString("ErrorImageCache") + ex);
             }
         }
 

@@ -41,7 +41,7 @@ namespace IPSxRibbon
             var project = Project.Current;
             if (project == null)
             {
-                MessageBox.Show(Babl.GetString("LoadProject"));
+                MessageBox.Show(LocalizeDictionary.GetString("LoadProject"));
                 return;
             }
 
@@ -91,14 +91,14 @@ namespace IPSxRibbon
 
             if (inputSettings == null)
             {
-                CMessageBox.Show(Babl.GetString("NoInputError"));
+                CMessageBox.Show(LocalizeDictionary.GetString("NoInputError"));
                 return;
             }
 
             // If no input is enabled, the user may turn on the fallback. Declining ends the scan.
             if (inputInUse == null)
             {
-                if (MessageBox.Show(string.Format(Babl.GetString("NoInputMessage"), inputSettings.Name), Babl.GetString("ScanningSimple"), MessageBoxButton.YesNo) != MessageBoxResult.Yes)
+                if (MessageBox.Show(string.Format(LocalizeDictionary.GetString("NoInputMessage"), inputSettings.Name), LocalizeDictionary.GetString("ScanningSimple"), MessageBoxButton.YesNo) != MessageBoxResult.Yes)
                 {
                     return;
                 }
@@ -216,7 +216,7 @@ namespace IPSxRibbon
 
             ManagedProjectServiceFacade.UpdateManagedBatch(GetManagedBatch(node),
                 ActivityStatus.InProgress, ProjectManager.CurrentUser.Id,
-                Babl.GetString("ActivityStatusInProgress"), "Capture",
+                LocalizeDictionary.GetString("ActivityStatusInProgress"), "Capture",
                 false);
 
             GlobalContext.TemporaryStorage = false;
@@ -376,7 +376,7 @@ namespace IPSxRibbon
             }
             catch (FileNotFoundException ex)
             {
-                Log.TraceException(ex, Babl.GetString("Reverting"));
+                Log.TraceException(ex, LocalizeDictionary.GetString("Reverting"));
             }
         }
 
@@ -435,7 +435,7 @@ namespace IPSxRibbon
             var nodesToExport = new List<Node>();
             var nodesToCheckIn = new List<Node>();
 
-            string messageValidation = Babl.GetString("Confirm") + " " + Babl.GetString("ActivityValidation");
+            string messageValidation = LocalizeDictionary.GetString("Confirm") + " " + LocalizeDictionary.GetString("ActivityValidation");
             var batchList = new List<Tuple<Node, bool, long>>();
 
             emptyBatches.Clear();
@@ -502,7 +502,7 @@ namespace IPSxRibbon
                 // Is the node a batch and it must be checkin?
                 ManagedBatch managedBatch = GetManagedBatch(batch);
                 if (managedBatch == null)
-                    throw new Exception(Babl.GetString("ManagedBatchNodeError"));
+                    throw new Exception(LocalizeDictionary.GetString("ManagedBatchNodeError"));
 
                 // an activity has been sent or a last activity is a capture, we want the next to configure validator
                 // manually for the next activity
@@ -519,7 +519,7 @@ namespace IPSxRibbon
                 bool isAssignedValidator = activity != null && activity.IsValidation && activity.IsAuthorized && activity.IsManual;
                 if (managedBatch.ContentState == ContentState.MarkForDeletion)
                 {
-                    Show(Babl.GetString("MarkedForDeletion"), Babl.GetString("Warning"), eMessageBoxButton.OK,
+                    Show(LocalizeDictionary.GetString("MarkedForDeletion"), LocalizeDictionary.GetString("Warning"), eMessageBoxButton.OK,
                         eMessageBoxImage.Error, eMessageBoxResult.None);
                     isAssignedValidator = false;
                 }
@@ -545,11 +545,11 @@ namespace IPSxRibbon
                     // batch is left out.
                     if (SystemVariables.StrictIndexValidation)
                     {
-                        Show(Babl.GetString("ExportInvalidDocuments"), messageValidation, eMessageBoxButton.OK, eMessageBoxImage.Warning, eMessageBoxResult.OK);
+                        Show(LocalizeDictionary.GetString("ExportInvalidDocuments"), messageValidation, eMessageBoxButton.OK, eMessageBoxImage.Warning, eMessageBoxResult.OK);
                     }
                     else
                     {
-                        doExport = Show(Babl.GetString("ExportInvalidDocumentsQuestion"), messageValidation, eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.Yes) == eMessageBoxResult.Yes;
+                        doExport = Show(LocalizeDictionary.GetString("ExportInvalidDocumentsQuestion"), messageValidation, eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.Yes) == eMessageBoxResult.Yes;
                     }
                 }
                 else
@@ -581,11 +581,11 @@ namespace IPSxRibbon
                 {
                     if (SystemVariables.StrictIndexValidation)
                     {
-                        Show(Babl.GetString("ExportInvalidDocuments"), messageValidation, eMessageBoxButton.OK, eMessageBoxImage.Warning, eMessageBoxResult.OK);
+                        Show(LocalizeDictionary.GetString("ExportInvalidDocuments"), messageValidation, eMessageBoxButton.OK, eMessageBoxImage.Warning, eMessageBoxResult.OK);
                         return;
                     }
 
-                    if (Show(Babl.GetString("ExportInvalidDocumentsQuestion"), messageValidation, eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.Yes) != eMessageBoxResult.Yes)
+                    if (Show(LocalizeDictionary.GetString("ExportInvalidDocumentsQuestion"), messageValidation, eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.Yes) != eMessageBoxResult.Yes)
                         return;
                 }
 
@@ -629,23 +629,23 @@ namespace IPSxRibbon
             }
             // Discard Batch
 
-            string message = Babl.GetString("Confirm") + " " + Babl.GetString("Discard");
+            string message = LocalizeDictionary.GetString("Confirm") + " " + LocalizeDictionary.GetString("Discard");
             var batchList = new List<Tuple<Node, long>>();
             foreach (var batch in nodesToDiscard)
             {
                 ManagedBatch managedBatch = GetManagedBatch(batch);
                 if (managedBatch == null)
-                    throw new Exception(Babl.GetString("ManagedBatchNodeError"));
+                    throw new Exception(LocalizeDictionary.GetString("ManagedBatchNodeError"));
 
                 // A batch marked for deletion only gets a warning; the user is still asked whether
                 // to discard it.
                 if (managedBatch.ContentState == ContentState.MarkForDeletion)
                 {
-                    Show(Babl.GetString("MarkedForDeletion"), Babl.GetString("Warning"), eMessageBoxButton.OK,
+                    Show(LocalizeDictionary.GetString("MarkedForDeletion"), LocalizeDictionary.GetString("Warning"), eMessageBoxButton.OK,
                         eMessageBoxImage.Error, eMessageBoxResult.None);
                 }
 
-                if (Show(Babl.GetString("DiscardBatchQuestion"), message,
+                if (Show(LocalizeDictionary.GetString("DiscardBatchQuestion"), message,
                         eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.Yes) == eMessageBoxResult.Yes)
                     batchList.Add(new Tuple<Node, long>(batch, managedBatch.LastMod));
             }
@@ -661,7 +661,7 @@ namespace IPSxRibbon
                 return;
 
             var message = new StringBuilder();
-            string formatMessage = Babl.GetString("BatchEmptyError0");
+            string formatMessage = LocalizeDictionary.GetString("BatchEmptyError0");
 
             foreach (Node node in emptyBatches)
             {
@@ -673,7 +673,7 @@ namespace IPSxRibbon
             // thread.
             Dispatcher.Invoke((Action)(() =>
             {
-                Show(message.ToString(), Babl.GetString("Error"), eMessageBoxButton.OK,
+                Show(message.ToString(), LocalizeDictionary.GetString("Error"), eMessageBoxButton.OK,
                     eMessageBoxImage.Error, eMessageBoxResult.None);
             }));
         }
@@ -715,7 +715,7 @@ namespace IPSxRibbon
             if (flow.LoadSettings(file, true))
                 Process(flow, isRescanning, stream);
             else
-                MessageBox.Show(Babl.GetString("CannotLoad") + file);
+                MessageBox.Show(LocalizeDictionary.GetString("CannotLoad") + file);
         }
 
         private void Process(DataFlow flow, bool isRescanning, string stream = null, List<Node> nodes = null)
@@ -792,7 +792,7 @@ namespace IPSxRibbon
             Progress.Reset(ProgressPhase.Entire);
             IdrsProgressWindow.Listener = this;
             if (!isRescanning)
-                IdrsProgressWindow.Show(Babl.GetString("Processing"), Babl.GetString("Preparing"), OnCancel,
+                IdrsProgressWindow.Show(LocalizeDictionary.GetString("Processing"), LocalizeDictionary.GetString("Preparing"), OnCancel,
                     this);
 
             
@@ -823,7 +823,7 @@ namespace IPSxRibbon
 
                 ManagedProjectServiceFacade.UpdateManagedBatch(GetManagedBatch(node),
                     ActivityStatus.InProgress, ProjectManager.CurrentUser.Id,
-                    Babl.GetString("ActivityStatusInProgress"), "Capture",
+                    LocalizeDictionary.GetString("ActivityStatusInProgress"), "Capture",
                     false);
             }
 
@@ -858,7 +858,7 @@ namespace IPSxRibbon
                     if (managedBatch != null)
                         ManagedProjectServiceFacade.UpdateManagedBatch(managedBatch,
                             ActivityStatus.InProgress, ProjectManager.CurrentUser.Id,
-                            Babl.GetString("ActivityStatusInProgress"), "Exportation",
+                            LocalizeDictionary.GetString("ActivityStatusInProgress"), "Exportation",
                             true);
                 }
             }

@@ -613,7 +613,7 @@ namespace IPSxRibbon
 			}
 			catch (Exception ex)
 			{
-				Log.TraceException(ex, Babl.GetString("ScannerPlugin"));
+				Log.TraceException(ex, LocalizeDictionary.GetString("ScannerPlugin"));
 			}
 
 			// AppHelper.ExceptionHandler was set to this window above, so the subscription goes to

@@ -122,7 +122,7 @@ namespace IPSxRibbon
             // if we're scanning or processing last scan result on this main menu , don't allow the user to close the application
             if (IsScanning || IsProcessing)
             {
-                CMessageBox.Show(this, Babl.GetString("OnClosingWait"), Babl.GetString("Warning"),
+                CMessageBox.Show(this, LocalizeDictionary.GetString("OnClosingWait"), LocalizeDictionary.GetString("Warning"),
                     eMessageBoxButton.OK, eMessageBoxImage.Warning, eMessageBoxResult.None);
                 // Cancelling keeps the window open; nothing is saved and no project is closed in
                 // this branch.
@@ -233,7 +233,7 @@ namespace IPSxRibbon
                 }
                 catch (Exception err)
                 {
-                    Log.TraceException(err, Babl.GetString("ScannerPlugin"));
+                    Log.TraceException(err, LocalizeDictionary.GetString("ScannerPlugin"));
                 }
             }
 
@@ -292,18 +292,18 @@ namespace IPSxRibbon
             if (File.Exists(_runFile))
             {
                 bool isWorkflow = _lastProject != null;
-                string message = isWorkflow ? string.Format(Babl.GetString("CrashMessage0"), _lastProject) : Babl.GetString("CrashMessage");
-                message = string.Format("{0} {1}", message, Babl.GetString("ExportingLogsQuestion"));
+                string message = isWorkflow ? string.Format(LocalizeDictionary.GetString("CrashMessage0"), _lastProject) : LocalizeDictionary.GetString("CrashMessage");
+                message = string.Format("{0} {1}", message, LocalizeDictionary.GetString("ExportingLogsQuestion"));
                 ExportUiOptions eo = new ExportUiOptions
                 {
                     ShowProject = isWorkflow,
                     ShowCache = isWorkflow,
                     ShowLog = true,
                     Question = true,
-                    Description = Babl.GetString("ExportOptions")
+                    Description = LocalizeDictionary.GetString("ExportOptions")
                 };
 
-                if (ExportDialog.ShowDialog(this, eo, Babl.GetString("Warning"), message,
+                if (ExportDialog.ShowDialog(this, eo, LocalizeDictionary.GetString("Warning"), message,
                     eMessageBoxImage.Warning))
                 {
                     // export the last open project and the feedback
@@ -517,7 +517,7 @@ namespace IPSxRibbon
 
             if (IPSxCore.SystemVariables.AssemblyName == "VelvaNia File")
             {
-                homeTab.Header = Babl.GetString("HOME");
+                homeTab.Header = LocalizeDictionary.GetString("HOME");
 
                 // Move removes before inserting, so the target index refers to the list after
                 // removal.
@@ -525,7 +525,7 @@ namespace IPSxRibbon
                 Move(grpEdit.Items, 4, 2);
                 Move(grpEdit.Items, 0, 2); // 取り消しを削除の前にする
 
-                CheckOutIMF.Label = Babl.GetString("Tasks");
+                CheckOutIMF.Label = LocalizeDictionary.GetString("Tasks");
                 CheckOut.Visibility = Visibility.Collapsed;
             }
         }

@@ -97,7 +97,7 @@ namespace IPSxRibbon
                 // Passing false hides the panes without moving focus back to the image view,
                 // because a new pane is about to be shown.
                 HidePanes(false);
-                PaneTitle.Text = Babl.GetString(tag);
+                PaneTitle.Text = LocalizeDictionary.GetString(tag);
             }
 
             switch (tag)
@@ -654,7 +654,7 @@ namespace IPSxRibbon
         /// </summary>
         private void Restart(string user = null)
         {
-            if (CMessageBox.Show(this, Babl.GetString("RestartNow"), Babl.GetString("Login"),
+            if (CMessageBox.Show(this, LocalizeDictionary.GetString("RestartNow"), LocalizeDictionary.GetString("Login"),
                     eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.None) != eMessageBoxResult.Yes)
                 return;
             UserSettings.Current.LoginAsked = user == null;
@@ -666,7 +666,7 @@ namespace IPSxRibbon
             // starting it again would not relaunch the application.
             if (fileName.EndsWith("vshost.exe", StringComparison.InvariantCultureIgnoreCase))
             {
-                CMessageBox.Show(this, "Restart doesn't work if the application is launched from Visual Studio",Babl.GetString("Login"), eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.None);
+                CMessageBox.Show(this, "Restart doesn't work if the application is launched from Visual Studio",LocalizeDictionary.GetString("Login"), eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.None);
                 return;
             }
             System.Diagnostics.Process.Start(fileName, "/restart");
@@ -712,7 +712,7 @@ namespace IPSxRibbon
             var update = new UpdateSettings();
             update.CheckForUpdate();
 
-            var messageBox = new CMessageBox(eMessageBoxButton.OK, eMessageBoxImage.Update, "", Babl.GetString("Update"),
+            var messageBox = new CMessageBox(eMessageBoxButton.OK, eMessageBoxImage.Update, "", LocalizeDictionary.GetString("Update"),
                 eMessageBoxResult.OK, Application.Current.MainWindow, null, null, update, null, false);
 
             messageBox.ShowDialog();

@@ -11,7 +11,7 @@ namespace IPSxRibbon
     {
         internal static RoutedUICommand Create(string name, System.Type owner)
         {
-            return new RoutedUICommand(Babl.GetString(name), name, owner);
+            return new RoutedUICommand(LocalizeDictionary.GetString(name), name, owner);
         }
     }
 

@@ -51,7 +51,7 @@ namespace IPSxRibbon
         {
             double minutes = (DateTime.Now - _start).TotalMinutes;
             int pages = CountPages() - _startPages;
-            _text.Text = string.Format("{0:0} {1}", minutes > 0 ? pages / minutes : 0, Babl.GetString("PagesPerMinute"));
+            _text.Text = string.Format("{0:0} {1}", minutes > 0 ? pages / minutes : 0, LocalizeDictionary.GetString("PagesPerMinute"));
         }
     }
 
@@ -73,7 +73,7 @@ namespace IPSxRibbon
                 return;
             Children.Add(new TextBlock { Text = _node.Name, FontWeight = FontWeights.Bold });
             Children.Add(new TextBlock { Text = _node.TypeName });
-            Children.Add(new TextBlock { Text = string.Format("{0}: {1}", Babl.GetString("Pages"), _node.GetPageCount()) });
+            Children.Add(new TextBlock { Text = string.Format("{0}: {1}", LocalizeDictionary.GetString("Pages"), _node.GetPageCount()) });
         }
     }
 

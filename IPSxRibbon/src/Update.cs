@@ -84,7 +84,7 @@ namespace IPSxRibbon
                     return;
                 dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (CMessageBox.Show(string.Format(Babl.GetString("UpdateAvailable"), newest), Babl.GetString("Update"),
+                    if (CMessageBox.Show(string.Format(LocalizeDictionary.GetString("UpdateAvailable"), newest), LocalizeDictionary.GetString("Update"),
                             eMessageBoxButton.YesNo, eMessageBoxImage.Question) == eMessageBoxResult.Yes)
                         UpdateManager.AskedVersion = newest.ToString();
                 }));
@@ -99,7 +99,7 @@ namespace IPSxRibbon
     public class UpdateSettings : UserControl
     {
         private readonly TextBlock _text = new TextBlock { Margin = new Thickness(4), TextWrapping = TextWrapping.Wrap };
-        private readonly Button _install = new Button { Content = Babl.GetString("Install"), Margin = new Thickness(4), Visibility = Visibility.Collapsed };
+        private readonly Button _install = new Button { Content = LocalizeDictionary.GetString("Install"), Margin = new Thickness(4), Visibility = Visibility.Collapsed };
         private Version _newest;
 
         public UpdateSettings()
@@ -119,7 +119,7 @@ namespace IPSxRibbon
         {
             _newest = UpdateManager.GetAvailableVersions().FirstOrDefault();
             bool isNewer = _newest != null && _newest > SystemVariables.ApplicationVersion;
-            _text.Text = isNewer ? string.Format(Babl.GetString("UpdateAvailable"), _newest) : Babl.GetString("NoUpdate");
+            _text.Text = isNewer ? string.Format(LocalizeDictionary.GetString("UpdateAvailable"), _newest) : LocalizeDictionary.GetString("NoUpdate");
             _install.Visibility = isNewer ? Visibility.Visible : Visibility.Collapsed;
         }
     }

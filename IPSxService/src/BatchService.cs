@@ -361,7 +361,7 @@ namespace IPSxService
         protected override void OnStop()
         {
             this.ServiceLog("Stopped");
-            this.notifyHelper.Notify(BatchService.Name + " " + WPFLocalizeExtension.Engine.Babl.GetString("Stopped"), IPSxCore.NotifyIcon.None);
+            this.notifyHelper.Notify(BatchService.Name + " " + WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Stopped"), IPSxCore.NotifyIcon.None);
             TrayIconNotification.StopNotifications();
             // The stop work runs on its own STA thread, so OnStop returns at once. The joins below
             // can take up to 3 s per thread.
@@ -441,7 +441,7 @@ namespace IPSxService
                 Manager.SetVersion(Path.Combine(localRepositoryPath, "Install.xml"), version1);
             }
             CultureInfo currentUiCulture = Thread.CurrentThread.CurrentUICulture;
-            WPFLocalizeExtension.Engine.Babl.Instance.Culture = currentUiCulture;
+            WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.Culture = currentUiCulture;
             OcrSettings.DefaultLanguage = Languages.GetIdrsLanguage(currentUiCulture);
             IPSxGlobal.Instance.InterfaceCulture =
             IPSxGlobal.Instance.ParsingCulture =
@@ -472,7 +472,7 @@ namespace IPSxService
                 this.StartAutoCheck();
                 this.StartAutoUpdate();
                 this.ServiceLog("Started");
-                this.notifyHelper.Notify(BatchService.Name + " " + WPFLocalizeExtension.Engine.Babl.GetString("Started"), IPSxCore.NotifyIcon.None);
+                this.notifyHelper.Notify(BatchService.Name + " " + WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Started"), IPSxCore.NotifyIcon.None);
             }
         }
 
@@ -684,7 +684,7 @@ namespace IPSxService
                                         this.notifyHelper.Notify(this.currentProject.Name + " - " + projectError, NotifyIcon.Error);
                                         if (settings.EmailOnError)
                                         {
-                                            MailMessage message = emailService.CreateMessage(WPFLocalizeExtension.Engine.Babl.GetString("Error") + " - " + this.currentProject.Name, projectError, true, (IEnumerable<string>)null);
+                                            MailMessage message = emailService.CreateMessage(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Error") + " - " + this.currentProject.Name, projectError, true, (IEnumerable<string>)null);
                                             emailService.TrySend(message);
                                         }
                                     }
@@ -766,7 +766,7 @@ namespace IPSxService
                                                             {
                                                                 this.currentBatch = this.currentService.GetManagedBatch(this.currentProject.Id, batchSnapshot.Id);
                                                                 projectTracker.ForgetBatch(this.currentBatch.Id);
-                                                                MailMessage message = emailService.CreateMessage(string.Format("{0} - {1} / {2}", WPFLocalizeExtension.Engine.Babl.GetString("Error"), this.currentProject.Name, this.currentBatch.Name), this.currentBatch.CurrentActivityStatusComment, true, (IEnumerable<string>)null);
+                                                                MailMessage message = emailService.CreateMessage(string.Format("{0} - {1} / {2}", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Error"), this.currentProject.Name, this.currentBatch.Name), this.currentBatch.CurrentActivityStatusComment, true, (IEnumerable<string>)null);
                                                                 string sendResult = emailService.TrySend(message) ? "success" : "failure";
                                                                 this.Log(string.Format("Sending email to {0}: {1}", emailService.To, sendResult), (string)null);
                                                             }

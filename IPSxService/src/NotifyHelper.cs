@@ -62,7 +62,7 @@ namespace IPSxService
                     return;
                 if (_icon == null)
                     _icon = new System.Windows.Forms.NotifyIcon { Icon = System.Drawing.SystemIcons.Application, Text = BatchService.Name, Visible = true };
-                _icon.ShowBalloonTip(5000, BatchService.Name, WPFLocalizeExtension.Engine.Babl.TryGetString(message, out var text) && !string.IsNullOrEmpty(text) ? text : message,
+                _icon.ShowBalloonTip(5000, BatchService.Name, WPFLocalizeExtension.Engine.LocalizeDictionary.TryGetString(message, out var text) && !string.IsNullOrEmpty(text) ? text : message,
                     icon == IPSxCore.NotifyIcon.Error ? ToolTipIcon.Error : icon == IPSxCore.NotifyIcon.Warning ? ToolTipIcon.Warning : ToolTipIcon.Info);
             }
         }

@@ -26,12 +26,12 @@ namespace NorbeTo
         {
             var content = new AuthorizedGroupsDialog { Selected = selected };
             content.GroupsList.ItemsSource = groups == null ? null : ProjectManagerHelper.FindGroups(groups);
-            return new ContentDialog(content, Babl.GetString("AddAuthorizedGroup"))
+            return new ContentDialog(content, LocalizeDictionary.GetString("AddAuthorizedGroup"))
             {
                 Owner = owner ?? Application.Current.MainWindow,
                 SizeToContent = SizeToContent.WidthAndHeight,
                 ResizeMode = ResizeMode.NoResize,
-                Description = Babl.GetString("SelectGroup")
+                Description = LocalizeDictionary.GetString("SelectGroup")
             }.ShowDialog();
         }
 

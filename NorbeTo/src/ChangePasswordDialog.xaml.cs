@@ -32,12 +32,12 @@ namespace NorbeTo
         {
             if (!_toCurrent && !string.IsNullOrEmpty(_user.Password) && !Crypto.CheckUserPwd(OldPasswordBox.Password, _user.Password))
             {
-                ErrorText.Text = Babl.GetString("WrongPassword");
+                ErrorText.Text = LocalizeDictionary.GetString("WrongPassword");
                 return false;
             }
             if (NewPasswordBox.Password != ConfirmPasswordBox.Password)
             {
-                ErrorText.Text = Babl.GetString("PasswordsDoNotMatch");
+                ErrorText.Text = LocalizeDictionary.GetString("PasswordsDoNotMatch");
                 return false;
             }
             return true;
@@ -51,7 +51,7 @@ namespace NorbeTo
 
         public static bool? ShowDialog(User user, Window owner, string oldPassword, string newPassword, bool toCurrent)
         {
-            return new ContentDialog(new ChangePasswordDialog(user, oldPassword, newPassword, toCurrent), Babl.GetString("ChangePassword"))
+            return new ContentDialog(new ChangePasswordDialog(user, oldPassword, newPassword, toCurrent), LocalizeDictionary.GetString("ChangePassword"))
             {
                 Owner = owner,
                 SizeToContent = SizeToContent.WidthAndHeight,

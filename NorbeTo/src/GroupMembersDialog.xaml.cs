@@ -46,12 +46,12 @@ namespace NorbeTo
         public static bool? ShowDialog(IEnumerable<Guid> notMembers, List<Guid> members, Window owner = null, string description = null)
         {
             GroupMembersDialog content = new GroupMembersDialog() { NotMembers = notMembers, Members = members};
-            var childWindow = new RenvaVel.ContentDialog(content, WPFLocalizeExtension.Engine.Babl.GetString("AddMember"))
+            var childWindow = new RenvaVel.ContentDialog(content, WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("AddMember"))
             {
                 Owner = owner ?? Application.Current.MainWindow,
                 SizeToContent = SizeToContent.WidthAndHeight,
                 ResizeMode = ResizeMode.NoResize,
-                Description = description ?? WPFLocalizeExtension.Engine.Babl.GetString("SelectUser")
+                Description = description ?? WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("SelectUser")
             };
             return childWindow.ShowDialog();
         }

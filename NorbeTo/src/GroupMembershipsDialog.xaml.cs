@@ -47,12 +47,12 @@ namespace NorbeTo
         public static bool? ShowDialog(IEnumerable<Guid> notMemberGroups, List<Guid> memberGroups, Window owner = null, string description = null)
         {
             GroupMembershipsDialog content = new GroupMembershipsDialog { NotMemberGroups = notMemberGroups, MemberGroups = memberGroups };
-            dlg = new RenvaVel.ContentDialog(content, WPFLocalizeExtension.Engine.Babl.GetString("AddGroupMembership"))
+            dlg = new RenvaVel.ContentDialog(content, WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("AddGroupMembership"))
             {
                 Owner = owner ?? Application.Current.MainWindow,
                 SizeToContent = SizeToContent.WidthAndHeight,
                 ResizeMode = ResizeMode.NoResize,
-                Description = description ?? WPFLocalizeExtension.Engine.Babl.GetString("SelectGroupSimple")
+                Description = description ?? WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("SelectGroupSimple")
             };
             return dlg.ShowDialog();
         }

@@ -30,12 +30,12 @@ namespace NorbeTo
 
         public static bool ShowDialog(Group group)
         {
-            var dialog = new ContentDialog(new GroupPermissionsControl(group), Babl.GetString("Permissions"), ScrollBarVisibility.Auto, ScrollBarVisibility.Auto, true, true, true)
+            var dialog = new ContentDialog(new GroupPermissionsControl(group), LocalizeDictionary.GetString("Permissions"), ScrollBarVisibility.Auto, ScrollBarVisibility.Auto, true, true, true)
             {
                 Width = 600,
                 Height = 480,
                 ResizeMode = ResizeMode.NoResize,
-                Description = Babl.GetString("Permissions"),
+                Description = LocalizeDictionary.GetString("Permissions"),
 				WindowStartupLocation = WindowStartupLocation.CenterScreen
 				};
 

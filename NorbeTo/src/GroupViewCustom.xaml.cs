@@ -210,14 +210,14 @@ namespace NorbeTo
 
             if (PermissionChanged(group.Permissions))
             {
-                if ((CMessageBox.Show(Application.Current.MainWindow, Babl.GetString("GroupPermissionChange"), Babl.GetString("Info"), eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.Yes)) == eMessageBoxResult.Yes)
+                if ((CMessageBox.Show(Application.Current.MainWindow, LocalizeDictionary.GetString("GroupPermissionChange"), LocalizeDictionary.GetString("Info"), eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.Yes)) == eMessageBoxResult.Yes)
                 {
                     var executable = System.Diagnostics.Process.GetCurrentProcess().Modules[0].FileName;
                     // Compares the last 10 characters of the module path with "vshost.exe". In
                     // that case the process is not relaunched.
                     if (executable.Substring(executable.Length - 10).CompareTo("vshost.exe") == 0)
                     {
-                        CMessageBox.Show(Application.Current.MainWindow, "Restart doesn't work if the application is launched from Visual Studio", Babl.GetString("Info"), eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.OK);
+                        CMessageBox.Show(Application.Current.MainWindow, "Restart doesn't work if the application is launched from Visual Studio", LocalizeDictionary.GetString("Info"), eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.OK);
                     }
                     else
                     {
@@ -243,7 +243,7 @@ namespace NorbeTo
 
         public static bool ShowDialog(Group group, bool isNew)
         {
-            var dlg = new ContentDialog(new GroupViewCustom(group, ProjectManagerHelper.SaveConfiguration, isNew), Babl.GetString("Group"), ScrollBarVisibility.Disabled, ScrollBarVisibility.Disabled, true, true, true)
+            var dlg = new ContentDialog(new GroupViewCustom(group, ProjectManagerHelper.SaveConfiguration, isNew), LocalizeDictionary.GetString("Group"), ScrollBarVisibility.Disabled, ScrollBarVisibility.Disabled, true, true, true)
             {
                 Owner = Application.Current.MainWindow,
                 Width = 700,

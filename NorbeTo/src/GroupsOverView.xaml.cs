@@ -207,7 +207,7 @@ namespace NorbeTo
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            Group group = ProjectManagerHelper.Configuration.AddGroup(null, Babl.GetString("GroupDescription"), new ObservableCollection<Guid>());
+            Group group = ProjectManagerHelper.Configuration.AddGroup(null, LocalizeDictionary.GetString("GroupDescription"), new ObservableCollection<Guid>());
             GroupList.SelectedItem = group;
             EditGroup(true);
             ProjectManagerHelper.Configuration.ResetAuthorizeGroups();
@@ -232,7 +232,7 @@ namespace NorbeTo
             // nothing.
             if (group.IsSupervisors)
             {
-                CMessageBox.Show(Babl.GetString("SupervisorReadOnlyMessage"), Babl.GetString("Info"), eMessageBoxButton.OK, eMessageBoxImage.Asterisk);
+                CMessageBox.Show(LocalizeDictionary.GetString("SupervisorReadOnlyMessage"), LocalizeDictionary.GetString("Info"), eMessageBoxButton.OK, eMessageBoxImage.Asterisk);
             }
             else
             {
@@ -265,14 +265,14 @@ namespace NorbeTo
 
             if (groupMemberCount == 0)
             {
-                if (CMessageBox.Show(Babl.GetString("Delete") + " " + group.DisplayName + "?", Babl.GetString("ConfirmDeleteTitle"), eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.None) != eMessageBoxResult.Yes)
+                if (CMessageBox.Show(LocalizeDictionary.GetString("Delete") + " " + group.DisplayName + "?", LocalizeDictionary.GetString("ConfirmDeleteTitle"), eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.None) != eMessageBoxResult.Yes)
                 {
                     return;
                 }
             }
             else
             {
-                if (CMessageBox.Show(Babl.GetString("Delete") + " " + group.DisplayName + " ?\n" + String.Format(Babl.GetString("GroupContainsUsersError"), groupMemberCount) + "", Babl.GetString("ConfirmDeleteTitle"), eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.None) != eMessageBoxResult.Yes)
+                if (CMessageBox.Show(LocalizeDictionary.GetString("Delete") + " " + group.DisplayName + " ?\n" + String.Format(LocalizeDictionary.GetString("GroupContainsUsersError"), groupMemberCount) + "", LocalizeDictionary.GetString("ConfirmDeleteTitle"), eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.None) != eMessageBoxResult.Yes)
                 {
                     return;
                 }

@@ -56,7 +56,7 @@ namespace NorbeTo
                 control.UsernameBox.Select(control.UsernameBox.Text.Length,0);
             }
             control.CurrentService = service;
-            _dialog = new ContentDialog(control, Babl.GetString("Login2"), ScrollBarVisibility.Auto, ScrollBarVisibility.Auto, true, true, true)
+            _dialog = new ContentDialog(control, LocalizeDictionary.GetString("Login2"), ScrollBarVisibility.Auto, ScrollBarVisibility.Auto, true, true, true)
             {
                 Width = 400,
                 SizeToContent = SizeToContent.Height,
@@ -138,7 +138,7 @@ namespace NorbeTo
                 // The connection is reopened on every pass, including retries after the dialog.
                 if (false == remoteService.Open())
                 {
-                    CMessageBox.Show(remoteService.ConnectionError, Babl.GetString("ConnectionError"), eMessageBoxButton.OK, eMessageBoxImage.Error);
+                    CMessageBox.Show(remoteService.ConnectionError, LocalizeDictionary.GetString("ConnectionError"), eMessageBoxButton.OK, eMessageBoxImage.Error);
                     return null;
                 }
 
@@ -168,7 +168,7 @@ namespace NorbeTo
                     break;
 
                 if (!string.IsNullOrEmpty(error))
-                    CMessageBox.Show(error, Babl.GetString("ConnectionError"), eMessageBoxButton.OK, eMessageBoxImage.Error);
+                    CMessageBox.Show(error, LocalizeDictionary.GetString("ConnectionError"), eMessageBoxButton.OK, eMessageBoxImage.Error);
 
                 // The guest and Windows attempts overwrite the stored user name, so it is reset to
                 // the value read before the loop. That way the dialog shows it.
@@ -239,7 +239,7 @@ namespace NorbeTo
         {
             LoginDialog control = new LoginDialog();
 
-            _dialog = new ContentDialog(control, Babl.GetString("Login2"), ScrollBarVisibility.Auto, ScrollBarVisibility.Auto, true, true, true)
+            _dialog = new ContentDialog(control, LocalizeDictionary.GetString("Login2"), ScrollBarVisibility.Auto, ScrollBarVisibility.Auto, true, true, true)
             {
                 Width = 400,
                 SizeToContent = SizeToContent.Height,

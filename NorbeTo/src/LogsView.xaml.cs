@@ -33,7 +33,7 @@ namespace NorbeTo
             {
                 // SelectedItem is cast with as, so an item that is not a LogEntry reaches
                 // LogDetails as null.
-                new ContentDialog(new LogDetails(Log.SelectedItem as LogEntry), Babl.GetString("Details"), ScrollBarVisibility.Disabled, ScrollBarVisibility.Disabled, false, true, false)
+                new ContentDialog(new LogDetails(Log.SelectedItem as LogEntry), LocalizeDictionary.GetString("Details"), ScrollBarVisibility.Disabled, ScrollBarVisibility.Disabled, false, true, false)
                 {
                     Owner = Application.Current.MainWindow,
                     MinWidth = 400,

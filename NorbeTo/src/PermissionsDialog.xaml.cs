@@ -50,7 +50,7 @@ namespace NorbeTo
 
         public static bool? ShowAddDialog(PermissionCollection permissions)
         {
-            return Show(new PermissionsDialog(null, permissions), Babl.GetString("AddPermission"));
+            return Show(new PermissionsDialog(null, permissions), LocalizeDictionary.GetString("AddPermission"));
         }
 
         public static bool? ShowEditDialog(Permission permission)

@@ -574,8 +574,8 @@ namespace NorbeTo
             // Yes saves, No throws away the edits, and Cancel returns false so the caller can
             // abort. A dismissed dialog (None) also returns true without saving.
             var result = CMessageBox.Show(
-                string.Format(Babl.GetString("SaveProjectChanges"), CurrentManagedProject.DisplayName),
-                Babl.GetString("SaveProjectTitle"), eMessageBoxButton.YesNoCancel, eMessageBoxImage.Error,
+                string.Format(LocalizeDictionary.GetString("SaveProjectChanges"), CurrentManagedProject.DisplayName),
+                LocalizeDictionary.GetString("SaveProjectTitle"), eMessageBoxButton.YesNoCancel, eMessageBoxImage.Error,
                 eMessageBoxResult.None);            
 
             if (result == eMessageBoxResult.Yes)
@@ -721,7 +721,7 @@ namespace NorbeTo
             // ServiceTimeOut (default 15000 ms) bounds each service separately. For example, three
             // services can take up to 45 s in total.
             TimeSpan timeOut = TimeSpan.FromMilliseconds(ServiceTimeOut);
-            IdrsProgressWindow.Show(Babl.GetString("StartService"), Babl.GetString("Starting"), null, null, 100, false, false);
+            IdrsProgressWindow.Show(LocalizeDictionary.GetString("StartService"), LocalizeDictionary.GetString("Starting"), null, null, 100, false, false);
             
             var task = new Task(() =>
             {
@@ -780,7 +780,7 @@ namespace NorbeTo
             TimeSpan timeOut = TimeSpan.FromMilliseconds(ServiceTimeOut);
             // The title key is "StartService" in both directions; only the message differs
             // ("Stopping").
-            IdrsProgressWindow.Show(Babl.GetString("StartService"), Babl.GetString("Stopping"), null, null, 100, false, false);
+            IdrsProgressWindow.Show(LocalizeDictionary.GetString("StartService"), LocalizeDictionary.GetString("Stopping"), null, null, 100, false, false);
 
             var task = new Task(() =>
             {
@@ -919,7 +919,7 @@ namespace NorbeTo
                 }
                 else if (SelectedData is GroupCollection)
                 {
-                    Group newGroup = Configuration.AddGroup(null, Babl.GetString("GroupDescription"), new ObservableCollection<Guid>());
+                    Group newGroup = Configuration.AddGroup(null, LocalizeDictionary.GetString("GroupDescription"), new ObservableCollection<Guid>());
                     if (GroupViewCustom.ShowDialog(newGroup, true))
                         Tree.SelectItem(newGroup);
                     // Authorized groups are reset after any group dialog, whether it was confirmed
@@ -1097,7 +1097,7 @@ namespace NorbeTo
             if (!ManagedProjectServiceFacade.LockProject(managedProject.Id, managedProject.Name))
                 return;
             ManagedProjectServiceFacade.InitCancel();
-            IdrsProgressWindow.Show(Babl.GetString("ProjectDelete"), Babl.GetString("DeletingDot"),()=>
+            IdrsProgressWindow.Show(LocalizeDictionary.GetString("ProjectDelete"), LocalizeDictionary.GetString("DeletingDot"),()=>
             {
                 ManagedProjectServiceFacade.CancelProjectDelete();
             },null, 100, true, false);
@@ -1131,7 +1131,7 @@ namespace NorbeTo
             }, TaskContinuationOptions.AttachedToParent | TaskContinuationOptions.NotOnFaulted |
                TaskContinuationOptions.NotOnCanceled);
             ManagedProjectServiceFacade.InitCancel();
-            IdrsProgressWindow.Show(Babl.GetString("BatchDelete"), Babl.GetString("DeletingDot"),()=>
+            IdrsProgressWindow.Show(LocalizeDictionary.GetString("BatchDelete"), LocalizeDictionary.GetString("DeletingDot"),()=>
             {
                 ManagedProjectServiceFacade.CancelBatchDelete();
             },null, 100, true, false);
@@ -1140,7 +1140,7 @@ namespace NorbeTo
             if (!ManagedProjectServiceFacade.TryLockBatch(managedBatch))
             {
                 IdrsProgressWindow.Close();
-                throw new Exception(string.Format(Babl.GetString("UnableLockBatch"), managedBatch.DisplayName));
+                throw new Exception(string.Format(LocalizeDictionary.GetString("UnableLockBatch"), managedBatch.DisplayName));
             }
             task.Start(); 
         }
@@ -1154,8 +1154,8 @@ namespace NorbeTo
             if (SelectedData is Dashboard)
             {
                 var batch = DashboardView.SelectedBatch;
-                if (CMessageBox.Show(Babl.GetString("Delete") + " " + batch.DisplayName + "?",
-                    Babl.GetString("ConfirmDeleteTitle"),
+                if (CMessageBox.Show(LocalizeDictionary.GetString("Delete") + " " + batch.DisplayName + "?",
+                    LocalizeDictionary.GetString("ConfirmDeleteTitle"),
                     eMessageBoxButton.YesNo,eMessageBoxImage.Question, eMessageBoxResult.None) != eMessageBoxResult.Yes)
                 {
                     return;
@@ -1168,8 +1168,8 @@ namespace NorbeTo
                 User selected = UsersOverView.SelectedUser;
                 if ((selected != null) && !selected.IsAdmin && ProjectManager.CurrentUser != selected)
                 {
-                    if (CMessageBox.Show(Babl.GetString("Delete") + " " + selected.DisplayName + "?",
-                        Babl.GetString("ConfirmDeleteTitle"),
+                    if (CMessageBox.Show(LocalizeDictionary.GetString("Delete") + " " + selected.DisplayName + "?",
+                        LocalizeDictionary.GetString("ConfirmDeleteTitle"),
                         eMessageBoxButton.YesNo,eMessageBoxImage.Question, eMessageBoxResult.None) != eMessageBoxResult.Yes)
                     {
                         return;
@@ -1183,12 +1183,12 @@ namespace NorbeTo
                 }
                 else if ((selected != null) && selected.IsAdmin && ProjectManager.CurrentUser != selected)
                 {
-                    CMessageBox.Show(Babl.GetString("SysAdminDeleteError"), Babl.GetString("Info"),
+                    CMessageBox.Show(LocalizeDictionary.GetString("SysAdminDeleteError"), LocalizeDictionary.GetString("Info"),
                         eMessageBoxButton.Ok,eMessageBoxImage.Information, eMessageBoxResult.None);
                 }
                 else if ((selected != null) && (selected == ProjectManager.CurrentUser))
                 {
-                    CMessageBox.Show(Babl.GetString("CurrentUserDeleteError"), Babl.GetString("Info"),
+                    CMessageBox.Show(LocalizeDictionary.GetString("CurrentUserDeleteError"), LocalizeDictionary.GetString("Info"),
                         eMessageBoxButton.Ok, eMessageBoxImage.Information,eMessageBoxResult.None);
                 }
             }
@@ -1202,17 +1202,17 @@ namespace NorbeTo
                     int memberCount = selected.Members.Count();
                     if (memberCount == 0)
                     {
-                        if (CMessageBox.Show(Babl.GetString("Delete") + " " + selected.DisplayName + "?",
-                            Babl.GetString("ConfirmDeleteTitle"),
+                        if (CMessageBox.Show(LocalizeDictionary.GetString("Delete") + " " + selected.DisplayName + "?",
+                            LocalizeDictionary.GetString("ConfirmDeleteTitle"),
                             eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.None) !=
                             eMessageBoxResult.Yes)
                         {
                             return;
                         }
                     }
-                    else if (CMessageBox.Show(Babl.GetString("Delete") + " " + selected.DisplayName + " ?\n" +
-                        string.Format(Babl.GetString("GroupContainsUsersError"), memberCount),
-                        Babl.GetString("ConfirmDeleteTitle"), 
+                    else if (CMessageBox.Show(LocalizeDictionary.GetString("Delete") + " " + selected.DisplayName + " ?\n" +
+                        string.Format(LocalizeDictionary.GetString("GroupContainsUsersError"), memberCount),
+                        LocalizeDictionary.GetString("ConfirmDeleteTitle"), 
                         eMessageBoxButton.YesNo,eMessageBoxImage.Question, eMessageBoxResult.None) != eMessageBoxResult.Yes)
                     {
                         return;
@@ -1224,7 +1224,7 @@ namespace NorbeTo
                 }
                 else if ((selected != null) && selected.IsSupervisors)
                 {
-                    CMessageBox.Show(Babl.GetString("SupervisorReadOnlyMessage"),Babl.GetString("Info"),
+                    CMessageBox.Show(LocalizeDictionary.GetString("SupervisorReadOnlyMessage"),LocalizeDictionary.GetString("Info"),
                         eMessageBoxButton.Ok,eMessageBoxImage.Information,eMessageBoxResult.None);
                 }
             }
@@ -1233,8 +1233,8 @@ namespace NorbeTo
                 ManagedProject selected = ProjectsOverView.SelectedProject;
                 if (selected == null)
                     return;
-                if (CMessageBox.Show(Babl.GetString("Delete") + " " + selected.DisplayName + "?",
-                        Babl.GetString("ConfirmDeleteTitle"),
+                if (CMessageBox.Show(LocalizeDictionary.GetString("Delete") + " " + selected.DisplayName + "?",
+                        LocalizeDictionary.GetString("ConfirmDeleteTitle"),
                         eMessageBoxButton.YesNo, eMessageBoxImage.Question, eMessageBoxResult.None) != eMessageBoxResult.Yes)
                 {
                     return;
@@ -1245,8 +1245,8 @@ namespace NorbeTo
             }
             else
             {
-                if (CMessageBox.Show(Babl.GetString("Delete") + " " + SelectedData.DisplayName + "?",
-                    Babl.GetString("ConfirmDeleteTitle"),
+                if (CMessageBox.Show(LocalizeDictionary.GetString("Delete") + " " + SelectedData.DisplayName + "?",
+                    LocalizeDictionary.GetString("ConfirmDeleteTitle"),
                     eMessageBoxButton.YesNo, eMessageBoxImage.Error, eMessageBoxResult.None) != eMessageBoxResult.Yes)
                 {
                     return;
@@ -1262,8 +1262,8 @@ namespace NorbeTo
                         DeleteManagedProject(selected);
                     else
                     {
-                        CMessageBox.Show(string.Format(Babl.GetString("UnableLockProject"), selected.DisplayName),
-                            Babl.GetString("Error"), eMessageBoxButton.Ok, eMessageBoxImage.Error,eMessageBoxResult.None);
+                        CMessageBox.Show(string.Format(LocalizeDictionary.GetString("UnableLockProject"), selected.DisplayName),
+                            LocalizeDictionary.GetString("Error"), eMessageBoxButton.Ok, eMessageBoxImage.Error,eMessageBoxResult.None);
                     }
                 }
                 else if (SelectedData is Group)
@@ -1299,14 +1299,14 @@ namespace NorbeTo
         {
             if ((current == null) || (current.Parent == null))
             {
-                CMessageBox.Show(Babl.GetString("NoBatchError"), Babl.GetString("Error"),
+                CMessageBox.Show(LocalizeDictionary.GetString("NoBatchError"), LocalizeDictionary.GetString("Error"),
                     eMessageBoxButton.Ok, eMessageBoxImage.Error,eMessageBoxResult.None);
                 return;
             }
             if (!ManagedProjectServiceFacade.TryLockBatch(current))
             {
-                CMessageBox.Show(string.Format(Babl.GetString("UnableLockBatch"), current.DisplayName),
-                    Babl.GetString("Error"), eMessageBoxButton.Ok, eMessageBoxImage.Error,eMessageBoxResult.None);
+                CMessageBox.Show(string.Format(LocalizeDictionary.GetString("UnableLockBatch"), current.DisplayName),
+                    LocalizeDictionary.GetString("Error"), eMessageBoxButton.Ok, eMessageBoxImage.Error,eMessageBoxResult.None);
                 return;
             }
             // Advance and restart both set the status to Current. Only the final flag differs:
@@ -1315,8 +1315,8 @@ namespace NorbeTo
             ManagedProjectServiceFacade.UpdateActivity(current, ActivityStatus.Current, ProjectManager.CurrentUser.Id,
                 "", true);
             if (!ManagedProjectServiceFacade.TryUnlockBatch(current, false))
-                CMessageBox.Show(string.Format(Babl.GetString("UnableUnlockBatch"), current.DisplayName),
-                    Babl.GetString("Error"), eMessageBoxButton.Ok, eMessageBoxImage.Error,eMessageBoxResult.None);
+                CMessageBox.Show(string.Format(LocalizeDictionary.GetString("UnableUnlockBatch"), current.DisplayName),
+                    LocalizeDictionary.GetString("Error"), eMessageBoxButton.Ok, eMessageBoxImage.Error,eMessageBoxResult.None);
         }
         /// <summary>
         /// Determines whether this instance [can restart activity] the specified current.
@@ -1338,21 +1338,21 @@ namespace NorbeTo
         {
             if ((current == null) || (current.Parent == null))
             {
-                CMessageBox.Show(Babl.GetString("NoBatchError"), Babl.GetString("Error"),
+                CMessageBox.Show(LocalizeDictionary.GetString("NoBatchError"), LocalizeDictionary.GetString("Error"),
                     eMessageBoxButton.Ok, eMessageBoxImage.Error,eMessageBoxResult.None);
                 return;
             }
             if (!ManagedProjectServiceFacade.TryLockBatch(current))
             {
-                CMessageBox.Show(string.Format(Babl.GetString("UnableLockBatch"), current.DisplayName),
-                    Babl.GetString("Error"), eMessageBoxButton.Ok, eMessageBoxImage.Error,eMessageBoxResult.None);
+                CMessageBox.Show(string.Format(LocalizeDictionary.GetString("UnableLockBatch"), current.DisplayName),
+                    LocalizeDictionary.GetString("Error"), eMessageBoxButton.Ok, eMessageBoxImage.Error,eMessageBoxResult.None);
                 return;
             }
             ManagedProjectServiceFacade.UpdateActivity(current, ActivityStatus.Current, ProjectManager.CurrentUser.Id,
                 "", false);
             if (!ManagedProjectServiceFacade.TryUnlockBatch(current, false))
-                CMessageBox.Show(string.Format(Babl.GetString("UnableUnlockBatch"), current.DisplayName),
-                    Babl.GetString("Error"), eMessageBoxButton.Ok, eMessageBoxImage.Error,eMessageBoxResult.None);
+                CMessageBox.Show(string.Format(LocalizeDictionary.GetString("UnableUnlockBatch"), current.DisplayName),
+                    LocalizeDictionary.GetString("Error"), eMessageBoxButton.Ok, eMessageBoxImage.Error,eMessageBoxResult.None);
         }
 
         /// <summary>
@@ -1389,14 +1389,14 @@ namespace NorbeTo
         {
             if ((current == null) || (current.Parent == null))
             {
-                CMessageBox.Show(Babl.GetString("NoBatchError"), Babl.GetString("Error"),eMessageBoxButton.Ok,
+                CMessageBox.Show(LocalizeDictionary.GetString("NoBatchError"), LocalizeDictionary.GetString("Error"),eMessageBoxButton.Ok,
                     eMessageBoxImage.Error, eMessageBoxResult.None);
                 return;
             }
             if (!ManagedProjectServiceFacade.TryLockBatch(current))
             {
-                CMessageBox.Show(string.Format(Babl.GetString("UnableLockBatch"), current.DisplayName),
-                    Babl.GetString("Error"), eMessageBoxButton.Ok,
+                CMessageBox.Show(string.Format(LocalizeDictionary.GetString("UnableLockBatch"), current.DisplayName),
+                    LocalizeDictionary.GetString("Error"), eMessageBoxButton.Ok,
                     eMessageBoxImage.Error, eMessageBoxResult.None);
                 return;
             }
@@ -1426,7 +1426,7 @@ namespace NorbeTo
         {
             if ((current == null) || (current.Parent == null))
             {
-                CMessageBox.Show(Babl.GetString("NoBatchError"), Babl.GetString("Error"),
+                CMessageBox.Show(LocalizeDictionary.GetString("NoBatchError"), LocalizeDictionary.GetString("Error"),
                     eMessageBoxButton.Ok, eMessageBoxImage.Error,eMessageBoxResult.None);
                 return;
             }
@@ -1434,7 +1434,7 @@ namespace NorbeTo
             // user must confirm before the forced unlock that follows.
             if (!ManagedProjectServiceFacade.TryUnlockBatch(current, false))
             {
-                if (CMessageBox.Show(Babl.GetString("BatchLockOtherApp"), Babl.GetString("UnlockBatch"),
+                if (CMessageBox.Show(LocalizeDictionary.GetString("BatchLockOtherApp"), LocalizeDictionary.GetString("UnlockBatch"),
                     eMessageBoxButton.OkCancel, eMessageBoxImage.Warning, eMessageBoxResult.None) == eMessageBoxResult.Cancel)
                 {
                     return;
@@ -1442,8 +1442,8 @@ namespace NorbeTo
             }
             // After a successful normal unlock, the forced unlock still runs.
             if (!ManagedProjectServiceFacade.TryUnlockBatch(current, true))
-                CMessageBox.Show(string.Format(Babl.GetString("UnableUnlockBatch"), current.DisplayName),
-                    Babl.GetString("Error"), eMessageBoxButton.Ok, eMessageBoxImage.Error,eMessageBoxResult.None);
+                CMessageBox.Show(string.Format(LocalizeDictionary.GetString("UnableUnlockBatch"), current.DisplayName),
+                    LocalizeDictionary.GetString("Error"), eMessageBoxButton.Ok, eMessageBoxImage.Error,eMessageBoxResult.None);
         }
 
         /// <summary>
@@ -1753,8 +1753,8 @@ namespace NorbeTo
         {
             if (permissions == null || Configuration == null || Configuration.Permissions == null)
                 return;
-            if (CMessageBox.Show(Babl.GetString("Delete") + Babl.GetString("SelectedPermissions"),
-                Babl.GetString("ConfirmDeleteTitle"), 
+            if (CMessageBox.Show(LocalizeDictionary.GetString("Delete") + LocalizeDictionary.GetString("SelectedPermissions"),
+                LocalizeDictionary.GetString("ConfirmDeleteTitle"), 
                 eMessageBoxButton.YesNo, eMessageBoxImage.Error, eMessageBoxResult.None) != eMessageBoxResult.Yes)
             {
                 return;

@@ -170,7 +170,7 @@ namespace NorbeTo
             ManagedProjectServiceFacade.SetRemoteService(true);
             if (ManagedProjectServiceFacade.RemoteService == null)
             {
-                CMessageBox.Show(service.ConnectionError, Babl.GetString("ConnectionError"), eMessageBoxButton.OK, eMessageBoxImage.Error);
+                CMessageBox.Show(service.ConnectionError, LocalizeDictionary.GetString("ConnectionError"), eMessageBoxButton.OK, eMessageBoxImage.Error);
                 return;
             }
             // The Server folder under the local repository must exist before the groups,
@@ -198,11 +198,11 @@ namespace NorbeTo
             string msg = String.Empty;
             if (connected)
             {
-                msg = string.Format(Babl.GetString("ConnectionSuccessfullTo"), settings.CurrentServer.Name);
+                msg = string.Format(LocalizeDictionary.GetString("ConnectionSuccessfullTo"), settings.CurrentServer.Name);
             }
             else
             {
-                msg = Babl.GetString("ApplicationDisconnected");
+                msg = LocalizeDictionary.GetString("ApplicationDisconnected");
             }
             if (CMessageBox.Show(msg, "MelmeNex 11", eMessageBoxButton.YesNo, eMessageBoxImage.Question) == eMessageBoxResult.Yes)
             {

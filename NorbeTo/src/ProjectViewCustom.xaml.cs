@@ -90,7 +90,7 @@ namespace NorbeTo
             IManagedProjectService service      = ManagedProjectServiceFacade.LocalService;
             if (service == null)
             {
-                CMessageBox.Show(Babl.GetString("CurrentServiceError"), Babl.GetString("Error"), eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.OK);
+                CMessageBox.Show(LocalizeDictionary.GetString("CurrentServiceError"), LocalizeDictionary.GetString("Error"), eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.OK);
                 return;
             }
 
@@ -98,7 +98,7 @@ namespace NorbeTo
             // in-memory project keeps the edits but nothing is saved.
             if (!service.TryLockProject(this.managedProject, true))
             {
-                CMessageBox.Show(string.Format(Babl.GetString("ManagedProjectLockedError"), managedProject.Name), Babl.GetString("Error"), eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.OK);
+                CMessageBox.Show(string.Format(LocalizeDictionary.GetString("ManagedProjectLockedError"), managedProject.Name), LocalizeDictionary.GetString("Error"), eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.OK);
                 return;
             }
 
@@ -131,7 +131,7 @@ namespace NorbeTo
             IManagedProjectService managedProjectService = ManagedProjectServiceFacade.LocalService;
             if (managedProjectService == null)
             {
-                CMessageBox.Show(Babl.GetString("CurrentServiceError"), Babl.GetString("Error"), eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.OK);
+                CMessageBox.Show(LocalizeDictionary.GetString("CurrentServiceError"), LocalizeDictionary.GetString("Error"), eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.OK);
                 return;
             }
             // These are read under the names "batch" and "document" but written under

@@ -271,10 +271,10 @@ namespace NorbeTo
                 ShowCache = true,
                 ShowLog = true,
                 Question = false,
-                Description = Babl.GetString("AdvancedOptions")
+                Description = LocalizeDictionary.GetString("AdvancedOptions")
             };
 
-            if (ExportDialog.ShowDialog(Application.Current.MainWindow, uiOptions, Babl.GetString("ExportProject")))
+            if (ExportDialog.ShowDialog(Application.Current.MainWindow, uiOptions, LocalizeDictionary.GetString("ExportProject")))
                 ExportProjects(projectTos.ToArray(), ExportDialog.Options, false, null);
         }
 
@@ -289,10 +289,10 @@ namespace NorbeTo
             string sourcePath;
             OpenFileDialog dialog = new OpenFileDialog()
             {
-                Title = Babl.GetString("Open"),
+                Title = LocalizeDictionary.GetString("Open"),
                 FileName = "",
                 DefaultExt = ".zip",
-                Filter = Babl.GetString("ZipFiles") + "|*.zip"
+                Filter = LocalizeDictionary.GetString("ZipFiles") + "|*.zip"
             };
 
             if (dialog.ShowDialog() == true)
@@ -314,8 +314,8 @@ namespace NorbeTo
 
             // The progress window's cancel action cancels the token that ImportProjects checks.
             IdrsProgressWindow.Show(
-                Babl.GetString("ImportingProjects"),
-                Babl.GetString("Importing"),
+                LocalizeDictionary.GetString("ImportingProjects"),
+                LocalizeDictionary.GetString("Importing"),
                 () => tokenSource.Cancel());
 
             var task = new Task(() =>
@@ -549,7 +549,7 @@ namespace NorbeTo
                         Directory.Move(tempBatchDir, Path.Combine(batchesDir, newManProject.Id.ToString()));
                     }
 
-                    ManagedProjectServiceFacade.Log(Babl.GetString("Imported"), newManProject, null);
+                    ManagedProjectServiceFacade.Log(LocalizeDictionary.GetString("Imported"), newManProject, null);
                 }
             }
             catch (Exception)
@@ -657,8 +657,8 @@ namespace NorbeTo
             foreach (ManagedProjectTO item in LocalProjectsList.SelectedItems)
                 sel.Add(item);
 
-            string caption = Babl.GetString("ConfirmDeleteTitle");
-            string message = sel.Count > 1 ? Babl.GetString("DeleteSelectedProject") : String.Format(Babl.GetString("ConfirmDeleteProject"), sel[0].Name);
+            string caption = LocalizeDictionary.GetString("ConfirmDeleteTitle");
+            string message = sel.Count > 1 ? LocalizeDictionary.GetString("DeleteSelectedProject") : String.Format(LocalizeDictionary.GetString("ConfirmDeleteProject"), sel[0].Name);
 
             CMessageBox messageBox = new CMessageBox(eMessageBoxButton.YesNo, eMessageBoxImage.Warning, message, caption, eMessageBoxResult.Yes, Application.Current.MainWindow);
             messageBox.ShowDialog();
@@ -667,7 +667,7 @@ namespace NorbeTo
             // opens.
             if (messageBox.GetResult() != eMessageBoxResult.Yes) { return; }
 
-            IdrsProgressWindow.Show(1000, Babl.GetString("DeletingDot"), Babl.GetString("DeletingDot"));
+            IdrsProgressWindow.Show(1000, LocalizeDictionary.GetString("DeletingDot"), LocalizeDictionary.GetString("DeletingDot"));
 
             // Находим номер элемента в списке проектов, который будет выбран после удаления.
             int lastSelectedIndex = 0;
@@ -893,7 +893,7 @@ namespace NorbeTo
                 // A missing managed project aborts the whole paste; clones already made for
                 // earlier entries stay.
                 if (project == null)
-                    throw new Exception(Babl.GetString("NoManagedProjectError"));
+                    throw new Exception(LocalizeDictionary.GetString("NoManagedProjectError"));
 
                 ManagedProjectServiceFacade.TryUnlockProject(project, false);
 
@@ -938,7 +938,7 @@ namespace NorbeTo
                 {
                     FileIO.TryDeleteDirectory(newPath, "*.*");
 
-                    throw new Exception(String.Format(Babl.GetString("ProjectNotFoundError"), currentSourceProjectName));
+                    throw new Exception(String.Format(LocalizeDictionary.GetString("ProjectNotFoundError"), currentSourceProjectName));
                 }
 
                 // The display name and the stored name are both set before saving; otherwise the

@@ -83,7 +83,7 @@ namespace NorbeTo
             if (ElementStateOperations.HasPropertyValue(Target, Property))
                 return ElementStateOperations.GetPropertyValue(Target, Property);
             else
-                throw new ArgumentException(String.Format(Babl.GetString("PropertyStateError"), Target, Property.Name));
+                throw new ArgumentException(String.Format(LocalizeDictionary.GetString("PropertyStateError"), Target, Property.Name));
 
         }
 

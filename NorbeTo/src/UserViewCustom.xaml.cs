@@ -288,14 +288,14 @@ namespace NorbeTo
 
             if (!delta) return;
 
-            if (CMessageBox.Show(Application.Current.MainWindow, Babl.GetString("UserLanguageColorChange"), Babl.GetString("Info"), eMessageBoxButton.OkCancel, eMessageBoxImage.Information, eMessageBoxResult.None) != eMessageBoxResult.Ok) return;
+            if (CMessageBox.Show(Application.Current.MainWindow, LocalizeDictionary.GetString("UserLanguageColorChange"), LocalizeDictionary.GetString("Info"), eMessageBoxButton.OkCancel, eMessageBoxImage.Information, eMessageBoxResult.None) != eMessageBoxResult.Ok) return;
 
             var sProcessName = Process.GetCurrentProcess().Modules[0].FileName;
 
             // Compares the last 10 characters of the executable path with "vshost.exe".
             if (sProcessName.Substring(sProcessName.Length - 10).CompareTo("vshost.exe") == 0)
             {
-                CMessageBox.Show(Application.Current.MainWindow, $"Restart doesn't work if the application is launched from Visual Studio", Babl.GetString("Info"), eMessageBoxButton.Ok, eMessageBoxImage.Error, eMessageBoxResult.None);
+                CMessageBox.Show(Application.Current.MainWindow, $"Restart doesn't work if the application is launched from Visual Studio", LocalizeDictionary.GetString("Info"), eMessageBoxButton.Ok, eMessageBoxImage.Error, eMessageBoxResult.None);
                 return;
             }
 
@@ -324,7 +324,7 @@ namespace NorbeTo
         public static bool ShowDialog(User user, bool isNew)
         {
             // Returns true only when the dialog result is true. Both false and null give false.
-            return (new ContentDialog(new UserViewCustom(user, new System.Action(ProjectManagerHelper.SaveConfiguration), isNew), Babl.GetString("User"), ScrollBarVisibility.Disabled, ScrollBarVisibility.Disabled, true, true, true, false, null, true)
+            return (new ContentDialog(new UserViewCustom(user, new System.Action(ProjectManagerHelper.SaveConfiguration), isNew), LocalizeDictionary.GetString("User"), ScrollBarVisibility.Disabled, ScrollBarVisibility.Disabled, true, true, true, false, null, true)
             {
                 Owner = Application.Current.MainWindow,
                 Width = 700,

@@ -67,7 +67,7 @@ namespace RenvaVel
             {
                 _action = action;
                 _actionOwner = actionOwner;
-                btnAction.Content = Babl.GetString(action.Method.Name);
+                btnAction.Content = LocalizeDictionary.GetString(action.Method.Name);
                 btnAction.Visibility = Visibility.Visible;
             }
 
@@ -117,7 +117,7 @@ namespace RenvaVel
                 var result = results[index];
                 var control = new Button
                 {
-                    Content = Babl.GetString(result.ToString()),
+                    Content = LocalizeDictionary.GetString(result.ToString()),
                     MinWidth = 75,
                     Margin = new Thickness(4, 0, 0, 0),
                     IsDefault = result == defaultResult || (defaultResult == eMessageBoxResult.None && index == 0),

@@ -28,7 +28,7 @@ namespace RenvaVel
             foreach (var color in palette)
                 _panel.Children.Add(CreateSwatch(color));
             _custom = CreateSwatch(Colors.White);
-            _custom.ToolTip = Babl.GetString("CustomColor");
+            _custom.ToolTip = LocalizeDictionary.GetString("CustomColor");
             _panel.Children.Add(_custom);
             Content = _panel;
         }

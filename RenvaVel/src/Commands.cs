@@ -152,13 +152,13 @@ namespace RenvaVel
             for (var index = 0; index < all.Length; index++)
             {
                 var data = all[index];
-                var label = Babl.GetString(labels[index]);
+                var label = LocalizeDictionary.GetString(labels[index]);
                 var command = (RoutedUICommand)data.Command;
                 command.Text = label;
                 data.Label = label;
                 var gesture = command.InputGestures.Count > 0 ? command.InputGestures[0] as KeyGesture : null;
                 data.ToolTipTitle = gesture == null ? label : label + " (" + gesture.DisplayString + ")";
-                data.ToolTipDescription = Babl.GetString(labels[index] + "Tip");
+                data.ToolTipDescription = LocalizeDictionary.GetString(labels[index] + "Tip");
             }
         }
     }

@@ -51,14 +51,14 @@ namespace RenvaVel
             if (!string.IsNullOrEmpty(message))
                 panel.Children.Add(new TextBlock { Text = message, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 0, 0, 8), MaxWidth = 420 });
 
-            var project = new CheckBox { Content = Babl.GetString("ExportProjectOption"), IsChecked = Options.Project, Margin = new Thickness(2) };
-            var cache = new CheckBox { Content = Babl.GetString("ExportCacheOption"), IsChecked = Options.Cache, Margin = new Thickness(2) };
+            var project = new CheckBox { Content = LocalizeDictionary.GetString("ExportProjectOption"), IsChecked = Options.Project, Margin = new Thickness(2) };
+            var cache = new CheckBox { Content = LocalizeDictionary.GetString("ExportCacheOption"), IsChecked = Options.Cache, Margin = new Thickness(2) };
             var log = new ComboBox { ItemsSource = new[] { LogType.None, LogType.Normal, LogType.Extended }, SelectedItem = Options.Log, Margin = new Thickness(2) };
             if (ui.ShowProject) panel.Children.Add(project);
             if (ui.ShowCache) panel.Children.Add(cache);
             if (ui.ShowLog)
             {
-                panel.Children.Add(new Label { Content = Babl.GetString("ExportLogOption") });
+                panel.Children.Add(new Label { Content = LocalizeDictionary.GetString("ExportLogOption") });
                 panel.Children.Add(log);
             }
 
@@ -73,8 +73,8 @@ namespace RenvaVel
                 dialog.Owner = owner;
             if (ui.Question)
             {
-                dialog.SetAcceptLabel(Babl.GetString("Yes"));
-                dialog.SetCancelLabel(Babl.GetString("No"));
+                dialog.SetAcceptLabel(LocalizeDictionary.GetString("Yes"));
+                dialog.SetCancelLabel(LocalizeDictionary.GetString("No"));
             }
             if (dialog.ShowDialog() != true)
                 return false;

@@ -20,9 +20,9 @@ namespace RenvaVel
 
             if (includeFunctions)
             {
-                samples.Add(new ExpressionSample(Babl.GetString("IsNullOrEmptyExpr"), "IsNullOrEmpty(Field)"));
-                samples.Add(new ExpressionSample(Babl.GetString("ContainsExpr"), "Contains(Field, \"abc\")"));
-                samples.Add(new ExpressionSample(Babl.GetString("MatchingExpr"), "Match(Field, \"[0-9]+\")"));
+                samples.Add(new ExpressionSample(LocalizeDictionary.GetString("IsNullOrEmptyExpr"), "IsNullOrEmpty(Field)"));
+                samples.Add(new ExpressionSample(LocalizeDictionary.GetString("ContainsExpr"), "Contains(Field, \"abc\")"));
+                samples.Add(new ExpressionSample(LocalizeDictionary.GetString("MatchingExpr"), "Match(Field, \"[0-9]+\")"));
                 samples.Add(new ExpressionSample("String", "String(Field)"));
                 samples.Add(new ExpressionSample("Integer", "Integer(Field)"));
                 samples.Add(new ExpressionSample("Double", "Double(Field)"));
@@ -41,12 +41,12 @@ namespace RenvaVel
 
             if (includeOperators)
             {
-                samples.Add(new ExpressionSample(Babl.GetString("EqualsExpr"), "Field == \"abc\""));
-                samples.Add(new ExpressionSample(Babl.GetString("NotEqualsExpr"), "Field != \"abc\""));
-                samples.Add(new ExpressionSample(Babl.GetString("LessThanExpr"), "Integer(Field) < 0"));
-                samples.Add(new ExpressionSample(Babl.GetString("GreaterThanExpr"), "Integer(Field) > 0"));
-                samples.Add(new ExpressionSample(Babl.GetString("And"), "Field1 == \"a\" && Field2 == \"b\""));
-                samples.Add(new ExpressionSample(Babl.GetString("Or"), "Field1 == \"a\" || Field2 == \"b\""));
+                samples.Add(new ExpressionSample(LocalizeDictionary.GetString("EqualsExpr"), "Field == \"abc\""));
+                samples.Add(new ExpressionSample(LocalizeDictionary.GetString("NotEqualsExpr"), "Field != \"abc\""));
+                samples.Add(new ExpressionSample(LocalizeDictionary.GetString("LessThanExpr"), "Integer(Field) < 0"));
+                samples.Add(new ExpressionSample(LocalizeDictionary.GetString("GreaterThanExpr"), "Integer(Field) > 0"));
+                samples.Add(new ExpressionSample(LocalizeDictionary.GetString("And"), "Field1 == \"a\" && Field2 == \"b\""));
+                samples.Add(new ExpressionSample(LocalizeDictionary.GetString("Or"), "Field1 == \"a\" || Field2 == \"b\""));
             }
 
             if (includeLookups && context != null)

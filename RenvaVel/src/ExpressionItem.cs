@@ -35,7 +35,7 @@ namespace RenvaVel
             get
             {
                 if (Variable != null && Variable.IsLiteral)
-                    return Babl.GetString("Literal");
+                    return LocalizeDictionary.GetString("Literal");
                 return string.IsNullOrEmpty(Description) ? Code : Description;
             }
         }

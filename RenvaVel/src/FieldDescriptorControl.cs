@@ -220,9 +220,9 @@ namespace RenvaVel
 
             if (Descriptor.Type.BaseType == BaseType.String)
             {
-                newSamples.Add(new ExpressionSample(Babl.GetString("IsNotNullOrEmptyExpr"), "!IsNullOrEmpty(Field)"));
-                newSamples.Add(new ExpressionSample(Babl.GetString("Equals"), "Field == \"abc\""));
-                newSamples.Add(new ExpressionSample(Babl.GetString("Contains"), "Contains(Field, \"abc\")"));
+                newSamples.Add(new ExpressionSample(LocalizeDictionary.GetString("IsNotNullOrEmptyExpr"), "!IsNullOrEmpty(Field)"));
+                newSamples.Add(new ExpressionSample(LocalizeDictionary.GetString("Equals"), "Field == \"abc\""));
+                newSamples.Add(new ExpressionSample(LocalizeDictionary.GetString("Contains"), "Contains(Field, \"abc\")"));
             }
 
             if (Descriptor.Type.BaseType == BaseType.Money
@@ -230,23 +230,23 @@ namespace RenvaVel
                 || Descriptor.Type.BaseType == BaseType.Decimal
                 || Descriptor.Type.BaseType == BaseType.Float) 
             {
-                newSamples.Add(new ExpressionSample(Babl.GetString("NotZeroExpr"), "Double(Field) != 0"));
-                newSamples.Add(new ExpressionSample(Babl.GetString("LessThanExpr"), "Double(Field) < 0"));
-                newSamples.Add(new ExpressionSample(Babl.GetString("GreaterThanExpr"), "Double(Field) > 0"));
+                newSamples.Add(new ExpressionSample(LocalizeDictionary.GetString("NotZeroExpr"), "Double(Field) != 0"));
+                newSamples.Add(new ExpressionSample(LocalizeDictionary.GetString("LessThanExpr"), "Double(Field) < 0"));
+                newSamples.Add(new ExpressionSample(LocalizeDictionary.GetString("GreaterThanExpr"), "Double(Field) > 0"));
             }
 
             if (Descriptor.Type.BaseType == BaseType.Integer)
             {
-                newSamples.Add(new ExpressionSample(Babl.GetString("NotZeroExpr"), "Integer(Field) != 0"));
-                newSamples.Add(new ExpressionSample(Babl.GetString("LessThanExpr"), "Integer(Field) < 0"));
-                newSamples.Add(new ExpressionSample(Babl.GetString("GreaterThanExpr"), "Integer(Field) > 0"));
+                newSamples.Add(new ExpressionSample(LocalizeDictionary.GetString("NotZeroExpr"), "Integer(Field) != 0"));
+                newSamples.Add(new ExpressionSample(LocalizeDictionary.GetString("LessThanExpr"), "Integer(Field) < 0"));
+                newSamples.Add(new ExpressionSample(LocalizeDictionary.GetString("GreaterThanExpr"), "Integer(Field) > 0"));
             }
 
             if (Descriptor.Type.BaseType == BaseType.DateTime || Descriptor.Type.BaseType == BaseType.FiscalPeriod
                 || Descriptor.Type.BaseType == BaseType.Month)
             {
-                newSamples.Add(new ExpressionSample(Babl.GetString("PastExpr"), "DateTime(Field) < Now"));
-                newSamples.Add(new ExpressionSample(Babl.GetString("FutureExpr"), "DateTime(Field) > Now"));
+                newSamples.Add(new ExpressionSample(LocalizeDictionary.GetString("PastExpr"), "DateTime(Field) < Now"));
+                newSamples.Add(new ExpressionSample(LocalizeDictionary.GetString("FutureExpr"), "DateTime(Field) > Now"));
             }
 
             Condition.Samples = null;

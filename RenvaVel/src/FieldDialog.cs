@@ -12,7 +12,7 @@ namespace RenvaVel
     {
         public static bool? Edit(FieldDescriptor fieldDescriptor, bool isCreating = false, Window owner = null)
         {
-            string title = isCreating ? Babl.GetString("NewField") : Babl.GetString("Properties");
+            string title = isCreating ? LocalizeDictionary.GetString("NewField") : LocalizeDictionary.GetString("Properties");
             // Adding a sub-field calls back into this method from the control it opens, so dialogs
             // can nest.
             var control = new FieldDescriptorControl(fieldDescriptor);

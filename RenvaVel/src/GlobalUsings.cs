@@ -1,2 +1,2 @@
-// The library's files read the string table through Babl without naming its namespace.
+// The library's files read the string table through LocalizeDictionary without naming its namespace.
 global using WPFLocalizeExtension.Engine;

@@ -159,7 +159,7 @@ namespace RenvaVel
         private void OnCancel(object sender, RoutedEventArgs e)
         {
             btnCancel.IsEnabled = false;
-            txtCaption.Text = Babl.GetString("Cancelling");
+            txtCaption.Text = LocalizeDictionary.GetString("Cancelling");
             _onCancel?.Invoke();
         }
     }

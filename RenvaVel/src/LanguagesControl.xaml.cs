@@ -22,10 +22,10 @@ namespace RenvaVel
         {
             InitializeComponent();
             var languages = IdrsLanguage.Language.Available
-                .Select(id => new Entry { Id = id, Name = Babl.GetString(IdrsLanguage.Language.GetName(id)) })
+                .Select(id => new Entry { Id = id, Name = LocalizeDictionary.GetString(IdrsLanguage.Language.GetName(id)) })
                 .OrderBy(entry => entry.Name)
                 .ToList();
-            var optional = new List<Entry> { new Entry { Id = None, Name = Babl.GetString("None") } };
+            var optional = new List<Entry> { new Entry { Id = None, Name = LocalizeDictionary.GetString("None") } };
             optional.AddRange(languages);
             cbxPrimary.ItemsSource = languages;
             cbxSecondary.ItemsSource = optional;

@@ -67,13 +67,13 @@ namespace RenvaVel
             var name = txtName.Text;
             string error = null;
             if (string.IsNullOrWhiteSpace(name))
-                error = Babl.GetString("NameEmpty");
+                error = LocalizeDictionary.GetString("NameEmpty");
             else if (name.Any(c => !char.IsLetterOrDigit(c) && c != '_' && c != '-'))
-                error = Babl.GetString("NameInvalid");
+                error = LocalizeDictionary.GetString("NameInvalid");
             else if (_object?.Parent?.Children != null &&
                      _object.Parent.Children.OfType<IHierarchicalData>().Any(sibling => sibling != _object &&
                          string.Equals(sibling.DisplayName, name, StringComparison.InvariantCultureIgnoreCase)))
-                error = Babl.GetString("NameExists");
+                error = LocalizeDictionary.GetString("NameExists");
 
             HasError = error != null;
             txtName.ToolTip = error;

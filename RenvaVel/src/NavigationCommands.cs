@@ -28,7 +28,7 @@ namespace RenvaVel
 
         private static RoutedUICommand Create(string name, Key key = Key.None, ModifierKeys modifiers = ModifierKeys.None, string gesture = null)
         {
-            var command = new RoutedUICommand(Babl.GetString(name), name, typeof(NavigationCommands));
+            var command = new RoutedUICommand(LocalizeDictionary.GetString(name), name, typeof(NavigationCommands));
             if (gesture != null)
                 command.InputGestures.Add(new KeyGesture(key, modifiers, gesture));
             return command;

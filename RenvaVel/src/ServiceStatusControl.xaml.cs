@@ -30,7 +30,7 @@ namespace RenvaVel
             private set
             {
                 _status = value;
-                txtStatus.Text = Babl.GetString("Service" + value);
+                txtStatus.Text = LocalizeDictionary.GetString("Service" + value);
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Status)));
             }
         }

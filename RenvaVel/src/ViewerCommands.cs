@@ -24,7 +24,7 @@ namespace RenvaVel
 
         private static RoutedUICommand Create(string name, Key key = Key.None, ModifierKeys modifiers = ModifierKeys.None, string gesture = null)
         {
-            var command = new RoutedUICommand(Babl.GetString(name), name, typeof(ViewerCommands));
+            var command = new RoutedUICommand(LocalizeDictionary.GetString(name), name, typeof(ViewerCommands));
             if (gesture != null)
                 command.InputGestures.Add(new KeyGesture(key, modifiers, gesture));
             return command;

@@ -48,7 +48,7 @@ namespace SydaDor
         {
             // Falls back to the localized "Documents" text until a name is set. Setting null
             // brings the fallback back.
-            get { return displayName ?? Babl.GetString("Documents"); }
+            get { return displayName ?? LocalizeDictionary.GetString("Documents"); }
             set
             {
                 displayName = value;

@@ -31,7 +31,7 @@ namespace SydaDor
                     {
                         hasHandle = mutex.WaitOne(30000, false);
                         if (hasHandle == false)
-                            throw new TimeoutException(Babl.GetString("TimeoutMutexError"));
+                            throw new TimeoutException(LocalizeDictionary.GetString("TimeoutMutexError"));
                     }
                     catch (AbandonedMutexException)
                     {
@@ -294,12 +294,12 @@ namespace SydaDor
         public void Attach(ProjectManager projectManager)
         {
             if (projectManager.AccessControl != null)
-                throw new Exception(Babl.GetString("PMDataError"));
+                throw new Exception(LocalizeDictionary.GetString("PMDataError"));
 
             if (this.Permissions.Parent != null ||
                 this.Groups.Parent != null ||
                 this.Users.Parent != null)
-                throw new Exception(Babl.GetString("DataParentError"));
+                throw new Exception(LocalizeDictionary.GetString("DataParentError"));
 
             Groups.Parent = projectManager;
             Users.Parent = projectManager;

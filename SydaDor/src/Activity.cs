@@ -39,7 +39,7 @@ namespace SydaDor
             {
                 // The localization key is "Activity" followed by the raw name, so renaming a stage
                 // also needs a matching resource entry.
-                return Babl.GetString(@"Activity" + name);
+                return LocalizeDictionary.GetString(@"Activity" + name);
             }
         }
 

@@ -19,7 +19,7 @@ namespace SydaDor
 
         #region Properties (HierarchicalData)
 
-        public override string DisplayName { get { return Engine.Babl.GetString("Batches"); } }
+        public override string DisplayName { get { return Engine.LocalizeDictionary.GetString("Batches"); } }
         public override ImageSource Icon { get { return Application.Current.TryFindResource("DashboardSmallImage") as ImageSource; } }
 
         public bool IsDirty { get { return isDirty; } }

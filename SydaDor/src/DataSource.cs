@@ -211,7 +211,7 @@ namespace SydaDor
         public Project ProjectParent = null;
         #region Properties (HierarchicalData)
 
-        public override string DisplayName { get { return Engine.Babl.GetString("Datasources"); } }
+        public override string DisplayName { get { return Engine.LocalizeDictionary.GetString("Datasources"); } }
         public override ImageSource Icon { get { return Application.Current.TryFindResource("DataSourcesImage") as ImageSource; } }
         public override ImageSource WarningOverlay { get { return HasError ? Application.Current.TryFindResource("WarningOverlayImage") as ImageSource : null; } }
         public override bool HasError { get { return this.Any(d => d.HasError); } }

@@ -208,7 +208,7 @@ namespace SydaDor
         /// </summary>
         private static string GetUniqueDefaultGroupName(GroupCollection groups)
         {            
-            var name = Engine.Babl.GetString("Group");
+            var name = Engine.LocalizeDictionary.GetString("Group");
             var result = name;
             var count = 0;
 
@@ -360,7 +360,7 @@ namespace SydaDor
                     allUserGroup = new Group();
                     // The built-in groups are created once and shared by every caller. Each has a
                     // fixed Id from the constants above.
-                    allUserGroup.DisplayName = Engine.Babl.GetString("All");
+                    allUserGroup.DisplayName = Engine.LocalizeDictionary.GetString("All");
                     allUserGroup.id = AllUserId;
                 }
 
@@ -375,7 +375,7 @@ namespace SydaDor
                 if (serverGroup == null)
                 {
                     serverGroup = new Group();
-                    serverGroup.DisplayName = Engine.Babl.GetString("Server");
+                    serverGroup.DisplayName = Engine.LocalizeDictionary.GetString("Server");
                     serverGroup.id = ServerGroupId;
                     serverGroup.IconPath = "ServerImage";
                 }
@@ -391,7 +391,7 @@ namespace SydaDor
                 if (serviceGroup == null)
                 {
                     serviceGroup = new Group();
-                    serviceGroup.DisplayName = Engine.Babl.GetString("Service");
+                    serviceGroup.DisplayName = Engine.LocalizeDictionary.GetString("Service");
                     serviceGroup.id = ServiceGroupId;
                     serviceGroup.IconPath = "ServiceImage";
                 }

@@ -16,7 +16,7 @@ namespace SydaDor
         private string footprint;
         #region Properties (HierarchicalData)
         
-        public override string DisplayName { get { return Engine.Babl.GetString("Groups"); } }
+        public override string DisplayName { get { return Engine.LocalizeDictionary.GetString("Groups"); } }
         public override ImageSource Icon { get { return Application.Current.TryFindResource("GroupsSmallImage") as ImageSource; } }
         public override bool HasError { get { return false; } }
         #endregion

@@ -57,7 +57,7 @@ namespace SydaDor
             {
                 // Falls back to the enum name when no localized "ActivityStatus<name>" string
                 // exists.
-                if (!Babl.TryGetString("ActivityStatus" + Status, out var result))
+                if (!LocalizeDictionary.TryGetString("ActivityStatus" + Status, out var result))
                     result = Status.ToString();
                 return result;
             }

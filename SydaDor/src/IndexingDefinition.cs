@@ -25,7 +25,7 @@ namespace SydaDor
         {
             IndexingType = new IndexingType(null);
             Images = new ImageDefinitionCollection(this);
-            Operations = new SettingsCollection("Operations", this) { DisplayName = WPFLocalizeExtension.Engine.Babl.GetString("Operations") };
+            Operations = new SettingsCollection("Operations", this) { DisplayName = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Operations") };
             Condition = new BooleanExpression();
         }
 

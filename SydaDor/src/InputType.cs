@@ -35,8 +35,8 @@ namespace SydaDor
         {
             return new[]
             {
-                new InputType("InputFile", "Folders", WPFLocalizeExtension.Engine.Babl.GetString("Folders")),
-                new InputType("InputScan", "Scanner", WPFLocalizeExtension.Engine.Babl.GetString("Scanner")),
+                new InputType("InputFile", "Folders", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Folders")),
+                new InputType("InputScan", "Scanner", WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Scanner")),
             };
         }
 
@@ -140,7 +140,7 @@ namespace SydaDor
 
         public static ProjectCollection Instance => _instance ?? (_instance = new ProjectCollection());
 
-        public override string DisplayName => WPFLocalizeExtension.Engine.Babl.GetString("Projects");
+        public override string DisplayName => WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Projects");
 
         /// <summary>
         /// Reads the project file at path into a project of this collection (an already listed
@@ -164,7 +164,7 @@ namespace SydaDor
         /// <summary>A project name not used yet ("Project 1", "Project 2"...).</summary>
         public string GetUniqueName()
         {
-            var baseName = WPFLocalizeExtension.Engine.Babl.GetString("Project");
+            var baseName = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Project");
             int index = 1;
             string name;
             do

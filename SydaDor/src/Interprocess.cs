@@ -39,7 +39,7 @@ namespace SydaDor
                     {
                         acquired = mutex.WaitOne(Timeout, false);
                         if (!acquired)
-                            throw new TimeoutException(WPFLocalizeExtension.Engine.Babl.GetString("TimeoutMutexError"));
+                            throw new TimeoutException(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("TimeoutMutexError"));
                     }
                     catch (AbandonedMutexException)
                     {

@@ -93,7 +93,7 @@ namespace SydaDor
             {
                 string message;
 
-                if (!WPFLocalizeExtension.Engine.Babl.TryGetString(messageId, out message))
+                if (!WPFLocalizeExtension.Engine.LocalizeDictionary.TryGetString(messageId, out message))
                 {
                     message = messageId;
                 }

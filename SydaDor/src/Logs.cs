@@ -52,7 +52,7 @@ namespace SydaDor
 
         public string FilePath => Path.Combine(_manager.RepositoryPath, "Logs", "current");
 
-        public override string DisplayName => Babl.GetString("Logs");
+        public override string DisplayName => LocalizeDictionary.GetString("Logs");
 
         public override void Update()
         {

@@ -399,7 +399,7 @@ namespace SydaDor
                 }
 
                 // XAML localization engine already provides fallback on invariant culture strings if needed
-                if (Babl.TryGetString("Activity" + CurrentActivity.Name, out res))
+                if (LocalizeDictionary.TryGetString("Activity" + CurrentActivity.Name, out res))
                 {
                     return res;
                 }
@@ -445,7 +445,7 @@ namespace SydaDor
                 string res = string.Empty;
 
                 // XAML localization engine already provides fallback on invariant culture strings if needed
-                if (Babl.TryGetString("ActivityStatus" + CurrentActivityStatusName, out res))
+                if (LocalizeDictionary.TryGetString("ActivityStatus" + CurrentActivityStatusName, out res))
                 {
                     return res;
                 }

@@ -316,7 +316,7 @@ namespace SydaDor
             Parent = parent;
         }
 
-        public override string DisplayName => WPFLocalizeExtension.Engine.Babl.GetString("Projects");
+        public override string DisplayName => WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Projects");
 
         public ManagedProject Find(Guid id) => this.ToArray().FirstOrDefault(p => p.Id == id);
 

@@ -63,13 +63,13 @@ namespace SydaDor
 
             if (string.IsNullOrEmpty(_name))
             {
-                ConnectionError = Babl.GetString("InvalidHostNameError");
+                ConnectionError = LocalizeDictionary.GetString("InvalidHostNameError");
                 return;
             }
 
             if (string.IsNullOrEmpty(_host))
             {
-                ConnectionError = Babl.GetString("InvalidHostNameError");
+                ConnectionError = LocalizeDictionary.GetString("InvalidHostNameError");
                 return;
             }
 
@@ -87,13 +87,13 @@ namespace SydaDor
                         break;
                     else
                     {
-                        ConnectionError = $"{Babl.GetString("ConnectionFail")} ({reply.Status})";
+                        ConnectionError = $"{LocalizeDictionary.GetString("ConnectionFail")} ({reply.Status})";
                         --triesLeft;
                     }
                 }
                 catch (Exception e)
                 {
-                    ConnectionError = $"{Babl.GetString("ConnectionFail")} ({e.Message})";
+                    ConnectionError = $"{LocalizeDictionary.GetString("ConnectionFail")} ({e.Message})";
                     --triesLeft;
                 }
             }
@@ -112,7 +112,7 @@ namespace SydaDor
             }
             catch (Exception e)
             {
-                ConnectionError = $"{Babl.GetString("ConnectionFail")} ({e.Message})";
+                ConnectionError = $"{LocalizeDictionary.GetString("ConnectionFail")} ({e.Message})";
                 return;
             }
 

@@ -81,16 +81,16 @@ namespace SydaDor
 
             if (service == null)
             {
-                CMessageBox.Show(WPFLocalizeExtension.Engine.Babl.GetString("NoProjectError"),
-                    WPFLocalizeExtension.Engine.Babl.GetString("Error"),
+                CMessageBox.Show(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("NoProjectError"),
+                    WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Error"),
                     eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.None);
                 return null;
             }
 
             if (service.Available) return service;
 
-            CMessageBox.Show(WPFLocalizeExtension.Engine.Babl.GetString("ServiceUnavailableManagedProjectError") + projectName,
-                WPFLocalizeExtension.Engine.Babl.GetString("Error"),
+            CMessageBox.Show(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("ServiceUnavailableManagedProjectError") + projectName,
+                WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Error"),
                 eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.None);
             return null;
         }
@@ -108,8 +108,8 @@ namespace SydaDor
 
             if (service.TryLockProject(project, true)) return true;
 
-            CMessageBox.Show(string.Format(WPFLocalizeExtension.Engine.Babl.GetString("ManagedProjectLockedError"), projectName),
-                WPFLocalizeExtension.Engine.Babl.GetString("Error"),
+            CMessageBox.Show(string.Format(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("ManagedProjectLockedError"), projectName),
+                WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Error"),
                 eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.None);
             return false;
         }
@@ -131,8 +131,8 @@ namespace SydaDor
 
             if (!service.TryLockProject(project, lockProject))
             {
-                CMessageBox.Show(string.Format(WPFLocalizeExtension.Engine.Babl.GetString("ManagedProjectLockedError"), projectName),
-                    WPFLocalizeExtension.Engine.Babl.GetString("Error"),
+                CMessageBox.Show(string.Format(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("ManagedProjectLockedError"), projectName),
+                    WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Error"),
                     eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.None);
                 return false;
             }
@@ -161,8 +161,8 @@ namespace SydaDor
             }
 
             if (!service.Available)
-                throw new Exception(WPFLocalizeExtension.Engine.Babl.GetString("ServiceUnavailableManagedProjectError") + projectId +
-                                    WPFLocalizeExtension.Engine.Babl.GetString("ManagedProjectOpenError"));
+                throw new Exception(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("ServiceUnavailableManagedProjectError") + projectId +
+                                    WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("ManagedProjectOpenError"));
 
             service.TryUnlockProject(ManagedProject, false);
             ManagedProject = null;
@@ -350,13 +350,13 @@ namespace SydaDor
             get
             {
                 if ((_hasManagedProject && _managedProject == null) || (!_hasManagedProject && _managedProject != null))
-                    throw new Exception(WPFLocalizeExtension.Engine.Babl.GetString("InvalidStateError"));
+                    throw new Exception(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("InvalidStateError"));
                 return (_managedProject != null);
             }
             set
             {
                 if ((value && _managedProject == null) || (!value && _managedProject != null))
-                    throw new Exception(WPFLocalizeExtension.Engine.Babl.GetString("InvalidStateError"));
+                    throw new Exception(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("InvalidStateError"));
                 _hasManagedProject = value;
             }
         }
@@ -426,12 +426,12 @@ namespace SydaDor
         public static VersionCollection GetVersions()
         {
             if (ManagedProject == null)
-                throw new Exception(WPFLocalizeExtension.Engine.Babl.GetString("CurrentManagedProjectError"));
+                throw new Exception(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("CurrentManagedProjectError"));
 
             var service = LocalService;
 
             if (service == null)
-                throw new Exception(WPFLocalizeExtension.Engine.Babl.GetString("CurrentServiceError"));
+                throw new Exception(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("CurrentServiceError"));
 
             VersionCollection result = service.GetVersionCollection(ManagedProject.Id);
             result.Parent = ManagedProject;
@@ -450,7 +450,7 @@ namespace SydaDor
         public static ManagedBatch GetManagedBatch(Guid batchId, bool reload = true)
         {
             if (ManagedProject == null)
-                throw new Exception(WPFLocalizeExtension.Engine.Babl.GetString("CurrentManagedProjectError"));
+                throw new Exception(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("CurrentManagedProjectError"));
 
             ManagedBatch result;
 
@@ -462,7 +462,7 @@ namespace SydaDor
                 var service = LocalService;
 
                 if (service == null)
-                    throw new Exception(WPFLocalizeExtension.Engine.Babl.GetString("CurrentServiceError"));
+                    throw new Exception(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("CurrentServiceError"));
 
                 result = service.GetManagedBatch(ManagedProject.Id, batchId);
             }
@@ -725,7 +725,7 @@ namespace SydaDor
 
             if (!result)
             {
-                throw new Exception(WPFLocalizeExtension.Engine.Babl.GetString("LockProjectError"));
+                throw new Exception(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("LockProjectError"));
             }
 
             // These tasks are run synchronously in order: create, end create, then upload. Each

@@ -88,7 +88,7 @@ namespace SydaDor
         {
             if (ManagedProjectServiceSettings.settings == null)
             {
-                throw new InvalidOperationException(Babl.GetString("ServiceSettingsNotLoadedError"));
+                throw new InvalidOperationException(LocalizeDictionary.GetString("ServiceSettingsNotLoadedError"));
             }
             using (XmlWriter xml = XmlWriter.Create(ManagedProjectServiceSettings.serviceSettingsPath, ManagedProjectServiceSettings.xmlSettings))
             {

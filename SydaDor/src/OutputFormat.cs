@@ -24,7 +24,7 @@ namespace SydaDor
                 string val = Key;
                 // Without a translation for Key, the text shown depends on what TryGetString puts
                 // in val.
-                Babl.TryGetString(Key, out val);
+                LocalizeDictionary.TryGetString(Key, out val);
                 return val;
             }
         }

@@ -57,7 +57,7 @@ namespace SydaDor
             get
             {
                 if (string.IsNullOrEmpty(name))
-                    return Babl.GetString("Output");
+                    return LocalizeDictionary.GetString("Output");
                 return name;
             }
             set
@@ -323,7 +323,7 @@ namespace SydaDor
                         }
                     } else if (n.Equals("Operations") && SystemVariables.ShowOperationsInOutputs) {
                         Operations.Read(xml);
-                        Operations.DisplayName = Babl.GetString("Operations");
+                        Operations.DisplayName = LocalizeDictionary.GetString("Operations");
                         if (!Children.Contains(Operations))
                             Children.Add(Operations);
                     }

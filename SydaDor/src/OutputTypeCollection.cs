@@ -14,7 +14,7 @@ namespace SydaDor
             get
             {
                 // The label does not depend on the contained outputs.
-                return Babl.GetString("Outputs");
+                return LocalizeDictionary.GetString("Outputs");
             }
         }
 

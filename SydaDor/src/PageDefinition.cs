@@ -151,7 +151,7 @@ namespace SydaDor
         {
         }
 
-        public override string DisplayName => WPFLocalizeExtension.Engine.Babl.GetString("Pages");
+        public override string DisplayName => WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Pages");
 
         public override ImageSource Icon => Application.Current?.TryFindResource("PageTypesImage") as ImageSource;
 

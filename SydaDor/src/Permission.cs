@@ -72,10 +72,10 @@ namespace SydaDor
         {
             get
             {
-                // A non-empty localized name is used as a key for Babl.GetString. Otherwise the
+                // A non-empty localized name is used as a key for LocalizeDictionary.GetString. Otherwise the
                 // plain name is shown.
                 if (!String.IsNullOrEmpty(_localizedName))
-                    return Babl.GetString(_localizedName);
+                    return LocalizeDictionary.GetString(_localizedName);
 
                 return _name;
             }

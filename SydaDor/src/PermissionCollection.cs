@@ -126,7 +126,7 @@ namespace SydaDor
         {
             get
             {
-                return WPFLocalizeExtension.Engine.Babl.GetString("Permissions");
+                return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Permissions");
             }
         }
 

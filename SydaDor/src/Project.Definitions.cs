@@ -87,7 +87,7 @@ namespace SydaDor
             ModificationDateTime = DateTime.UtcNow;
             Properties = new ProjectProperties(this);
             Images = new ImageDefinitionCollection(this);
-            Operations = new SettingsCollection("Operations", this) { DisplayName = Babl.GetString("Operations") };
+            Operations = new SettingsCollection("Operations", this) { DisplayName = LocalizeDictionary.GetString("Operations") };
             Pages = new PageDefinitionCollection(SystemVariables.ShowPages ? this : null);
             Documents = new DocumentDefinitionCollection(this);
             Batches = new BatchDefinitionCollection(this);
@@ -204,15 +204,15 @@ namespace SydaDor
             errorMessage = null;
             if (string.IsNullOrEmpty(name))
             {
-                errorMessage = Babl.GetString("ProjectNameError");
+                errorMessage = LocalizeDictionary.GetString("ProjectNameError");
             }
             else if (char.IsWhiteSpace(name.First()) || char.IsWhiteSpace(name.Last()))
             {
-                errorMessage = Babl.GetString("ProjectNameInvalidCharacter");
+                errorMessage = LocalizeDictionary.GetString("ProjectNameInvalidCharacter");
             }
             else if (string.IsNullOrEmpty(name.Replace(".", "")))
             {
-                errorMessage = Babl.GetString("InvalidValueError");
+                errorMessage = LocalizeDictionary.GetString("InvalidValueError");
             }
             else
             {
@@ -222,7 +222,7 @@ namespace SydaDor
                 // cannot be obtained.
                 if (managedProjectList != null && managedProjectList.Any(m => string.Equals(m.Name, name, StringComparison.InvariantCultureIgnoreCase)))
                 {
-                    errorMessage = Babl.GetString("ProjectNameExists");
+                    errorMessage = LocalizeDictionary.GetString("ProjectNameExists");
                 }
             }
 
@@ -238,7 +238,7 @@ namespace SydaDor
             int index = 1;
             if (prefix == null)
             {
-                prefix = Babl.GetString("Page");
+                prefix = LocalizeDictionary.GetString("Page");
             }
             string result = prefix;
             while (FindPageDefinition(result) != null)
@@ -314,7 +314,7 @@ namespace SydaDor
             int index = 1;
             if (prefix == null)
             {
-                prefix = Babl.GetString("Batch");
+                prefix = LocalizeDictionary.GetString("Batch");
             }
             string result = prefix;
             while (FindBatchDefinition(result) != null)
@@ -334,7 +334,7 @@ namespace SydaDor
             int index = 1;
             if (prefix == null)
             {
-                prefix = Babl.GetString("Document");
+                prefix = LocalizeDictionary.GetString("Document");
             }
             string result = prefix;
             while (FindDocumentDefinition(result) != null)
@@ -354,7 +354,7 @@ namespace SydaDor
             int index = 1;
             if (prefix == null)
             {
-                prefix = Babl.GetString("Output");
+                prefix = LocalizeDictionary.GetString("Output");
             }
             string result = prefix;
             while (FindOutputType(result) != null)
@@ -674,7 +674,7 @@ namespace SydaDor
             {
                 if (page.Condition.HasError)
                 {
-                    errors.Add(new CompilationError(page, string.Format(Babl.GetString("InvalidExpression0"), page.Condition.Expression)));
+                    errors.Add(new CompilationError(page, string.Format(LocalizeDictionary.GetString("InvalidExpression0"), page.Condition.Expression)));
                 }
                 pageCondition.Condition.Expression = page.Condition.Expression;
             }
@@ -724,7 +724,7 @@ namespace SydaDor
                 {
                     if (outputType.Condition.HasError)
                     {
-                        errors.Add(new CompilationError(outputType, string.Format(Babl.GetString("InvalidExpression0"), outputType.Condition.Expression)));
+                        errors.Add(new CompilationError(outputType, string.Format(LocalizeDictionary.GetString("InvalidExpression0"), outputType.Condition.Expression)));
                     }
                     condition = outputType.Condition.Expression;
                     skipFlow = new DataFlow(outputType.Format.Name, false, LogLevel.Scanning);

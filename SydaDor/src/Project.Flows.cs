@@ -239,23 +239,23 @@ namespace SydaDor
             foreach (DocumentDefinition document in Documents)
             {
                 if (document.IndexingType.Naming != null && document.IndexingType.Naming.HasError)
-                    errors.Add(new CompilationError(document, String.Format(Babl.GetString("InvalidExpression0"), document.IndexingType.Naming.Expression)));
+                    errors.Add(new CompilationError(document, String.Format(LocalizeDictionary.GetString("InvalidExpression0"), document.IndexingType.Naming.Expression)));
 
                 foreach (FieldDescriptor fd in document.IndexingType.Fields)
                 {
                     if (fd.Format != null && fd.Format.HasError)
-                        errors.Add(new CompilationError(fd, String.Format(Babl.GetString("InvalidExpression0"), fd.Format.Expression)));
+                        errors.Add(new CompilationError(fd, String.Format(LocalizeDictionary.GetString("InvalidExpression0"), fd.Format.Expression)));
                     if (fd.Formula != null && fd.Formula.HasError)
-                        errors.Add(new CompilationError(fd, String.Format(Babl.GetString("InvalidExpression0"), fd.Formula.Expression)));
+                        errors.Add(new CompilationError(fd, String.Format(LocalizeDictionary.GetString("InvalidExpression0"), fd.Formula.Expression)));
                     if (fd.Condition != null && fd.Condition.HasError)
-                        errors.Add(new CompilationError(fd, String.Format(Babl.GetString("InvalidExpression0"), fd.Condition.Expression)));
+                        errors.Add(new CompilationError(fd, String.Format(LocalizeDictionary.GetString("InvalidExpression0"), fd.Condition.Expression)));
                 }
 
                 BooleanExpression condition = document.Condition;
                 if (condition != null && !string.IsNullOrEmpty(condition.Expression))
                 {
                     if (condition.HasError)
-                        errors.Add(new CompilationError(document, String.Format(Babl.GetString("InvalidExpression0"), condition.Expression)));
+                        errors.Add(new CompilationError(document, String.Format(LocalizeDictionary.GetString("InvalidExpression0"), condition.Expression)));
 
                     DataFlow part = new DataFlow(document.DisplayName);
                     // A document type is only assigned while DocumentTypePreview is still empty,
@@ -274,22 +274,22 @@ namespace SydaDor
             foreach (BatchDefinition batch in Batches)
             {
                 if (batch.IndexingType.Naming != null && batch.IndexingType.Naming.HasError)
-                    errors.Add(new CompilationError(batch, String.Format(Babl.GetString("InvalidExpression0"), batch.IndexingType.Naming.Expression)));
+                    errors.Add(new CompilationError(batch, String.Format(LocalizeDictionary.GetString("InvalidExpression0"), batch.IndexingType.Naming.Expression)));
 
                 foreach (FieldDescriptor fd in batch.IndexingType.Fields)
                 {
                     if (fd.Format != null && fd.Format.HasError)
-                        errors.Add(new CompilationError(fd, String.Format(Babl.GetString("InvalidExpression0"), fd.Format.Expression)));
+                        errors.Add(new CompilationError(fd, String.Format(LocalizeDictionary.GetString("InvalidExpression0"), fd.Format.Expression)));
                     if (fd.Formula != null && fd.Formula.HasError)
-                        errors.Add(new CompilationError(fd, String.Format(Babl.GetString("InvalidExpression0"), fd.Formula.Expression)));
+                        errors.Add(new CompilationError(fd, String.Format(LocalizeDictionary.GetString("InvalidExpression0"), fd.Formula.Expression)));
                     if (fd.Condition != null && fd.Condition.HasError)
-                        errors.Add(new CompilationError(fd, String.Format(Babl.GetString("InvalidExpression0"), fd.Condition.Expression)));
+                        errors.Add(new CompilationError(fd, String.Format(LocalizeDictionary.GetString("InvalidExpression0"), fd.Condition.Expression)));
                 }
                 BooleanExpression condition = batch.Condition;
                 if (!string.IsNullOrEmpty(condition?.Expression))
                 {
                     if (condition.HasError)
-                        errors.Add(new CompilationError(batch, String.Format(Babl.GetString("InvalidExpression0"), condition.Expression)));
+                        errors.Add(new CompilationError(batch, String.Format(LocalizeDictionary.GetString("InvalidExpression0"), condition.Expression)));
 
                     DataFlow part = new DataFlow(batch.DisplayName);
                     // Batch conditions are evaluated before Document.Type is set, so
@@ -469,9 +469,9 @@ namespace SydaDor
         public string GetUniqueDataSourceName()
         {
             int count = 1;
-            string dataSourceName = string.Format(Babl.GetString("DataSourceCounter"), count++);
+            string dataSourceName = string.Format(LocalizeDictionary.GetString("DataSourceCounter"), count++);
             while (FindDataSource(dataSourceName) != null)
-                dataSourceName = string.Format(Babl.GetString("DataSourceCounter"), count++);
+                dataSourceName = string.Format(LocalizeDictionary.GetString("DataSourceCounter"), count++);
             return dataSourceName;
         }
 
@@ -506,7 +506,7 @@ namespace SydaDor
                 return;
             ManagedBatch batch = ManagedProjectServiceFacade.GetManagedBatch(guid, true);
             if (batch != null)
-                ManagedProjectServiceFacade.UpdateActivity(batch, ActivityStatus.Closed, ProjectManager.CurrentUser.Id, Babl.GetString("Separation"), false);
+                ManagedProjectServiceFacade.UpdateActivity(batch, ActivityStatus.Closed, ProjectManager.CurrentUser.Id, LocalizeDictionary.GetString("Separation"), false);
         }
 
         /// <summary>

@@ -118,9 +118,9 @@ namespace SydaDor
                 {
                     Version = 0; // not set
 
-                    throw new InvalidProjectVersionException(Babl.GetString("OpenProjectError")
-                        + Babl.GetString("ActivityStatusUnSet")
-                        + Babl.GetString("OpenProjectExpected")
+                    throw new InvalidProjectVersionException(LocalizeDictionary.GetString("OpenProjectError")
+                        + LocalizeDictionary.GetString("ActivityStatusUnSet")
+                        + LocalizeDictionary.GetString("OpenProjectExpected")
                         + 7 + ".");
                 }
 
@@ -132,8 +132,8 @@ namespace SydaDor
                 {
                     Version = 0; // version unrecognized
 
-                    throw new InvalidProjectVersionException(Babl.GetString("OpenProjectError")
-                        + version + Babl.GetString("OpenProjectExpected")
+                    throw new InvalidProjectVersionException(LocalizeDictionary.GetString("OpenProjectError")
+                        + version + LocalizeDictionary.GetString("OpenProjectExpected")
                         + 7 + ".");
                 }
 

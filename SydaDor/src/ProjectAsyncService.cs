@@ -178,7 +178,7 @@ namespace SydaDor
             var localDir = DownloadProjectFiles(managedProject, cancellationToken);
             var path = Path.Combine(localDir, "project.ipsx");
             if (!File.Exists(path))
-                throw new FileNotFoundException(Babl.GetString("NoProjectError"), path);
+                throw new FileNotFoundException(LocalizeDictionary.GetString("NoProjectError"), path);
             return ProjectCollection.Instance.Load(path, true, false);
         }
 
@@ -221,9 +221,9 @@ namespace SydaDor
             {
                 var batch = _http.GetManagedBatch(Token, projectId, batchId);
                 if (batch == null)
-                    throw new Exception(Babl.GetString("NoBatchError"));
+                    throw new Exception(LocalizeDictionary.GetString("NoBatchError"));
                 if (!_http.TryLockBatch(Token, projectId, batch))
-                    throw new Exception(Babl.GetString("LockBatchError"));
+                    throw new Exception(LocalizeDictionary.GetString("LockBatchError"));
                 var remoteDir = GetRemoteBatchDir(projectId, batchId);
                 var localDir = GetTransferDir(batchId);
                 DownloadDirectory(remoteDir, localDir, cancellationToken);

@@ -206,11 +206,11 @@ namespace SydaDor
             {
                 using (var connection = new OdbcConnection(ConnectionString))
                     connection.Open();
-                CMessageBox.Show(Babl.GetString("OdbcConnectionSuccess"), Babl.GetString("Information"), eMessageBoxButton.OK, eMessageBoxImage.Information, eMessageBoxResult.None);
+                CMessageBox.Show(LocalizeDictionary.GetString("OdbcConnectionSuccess"), LocalizeDictionary.GetString("Information"), eMessageBoxButton.OK, eMessageBoxImage.Information, eMessageBoxResult.None);
             }
             catch (Exception ex)
             {
-                CMessageBox.Show(ex.Message, Babl.GetString("Error"), eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.None);
+                CMessageBox.Show(ex.Message, LocalizeDictionary.GetString("Error"), eMessageBoxButton.OK, eMessageBoxImage.Error, eMessageBoxResult.None);
             }
         }
     }

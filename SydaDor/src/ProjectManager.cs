@@ -63,7 +63,7 @@ namespace SydaDor
         public static string TranslateErrorMessage(string message)
         {
             string text;
-            if (!string.IsNullOrEmpty(message) && Babl.TryGetString(message, out text) && !string.IsNullOrEmpty(text))
+            if (!string.IsNullOrEmpty(message) && LocalizeDictionary.TryGetString(message, out text) && !string.IsNullOrEmpty(text))
                 return text;
             return message;
         }

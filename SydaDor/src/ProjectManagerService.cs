@@ -350,7 +350,7 @@ namespace SydaDor
         {
             var user = CurrentConfiguration.FindUser(token);
             if (user == null)
-                throw new FaultException(Babl.GetString("NoUserError"));
+                throw new FaultException(LocalizeDictionary.GetString("NoUserError"));
             user.LastUpdated = DateTime.UtcNow;
         }
 
@@ -423,10 +423,10 @@ namespace SydaDor
             if (string.IsNullOrEmpty(directoryPath))
                 throw new FaultException("Error: no directory specified");
             if (Path.IsPathRooted(directoryPath))
-                throw new FaultException(string.Format(Babl.GetString("RootedDirectoryError"), directoryPath));
+                throw new FaultException(string.Format(LocalizeDictionary.GetString("RootedDirectoryError"), directoryPath));
             var absolutePath = Path.Combine(CurrentConfiguration.RepositoryPath, directoryPath).TrimEnd(Path.DirectorySeparatorChar);
             if (!IsWithinFolder(CurrentConfiguration.RepositoryPath, absolutePath))
-                throw new FaultException(string.Format(Babl.GetString("RootedDirectoryError"), directoryPath));
+                throw new FaultException(string.Format(LocalizeDictionary.GetString("RootedDirectoryError"), directoryPath));
             return absolutePath;
         }
 
@@ -481,14 +481,14 @@ namespace SydaDor
         public DownloadData Download(DownloadParameters parameters)
         {
             if (string.IsNullOrEmpty(parameters.path))
-                throw new FaultException(Babl.GetString("FileRequestedError"));
+                throw new FaultException(LocalizeDictionary.GetString("FileRequestedError"));
             if (Path.IsPathRooted(parameters.path))
-                throw new FaultException(string.Format(Babl.GetString("RootedDirectoryError"), parameters.path));
+                throw new FaultException(string.Format(LocalizeDictionary.GetString("RootedDirectoryError"), parameters.path));
             var path = Path.Combine(CurrentConfiguration.RepositoryPath, parameters.path);
             if (!IsWithinFolder(CurrentConfiguration.RepositoryPath, path))
-                throw new FaultException(string.Format(Babl.GetString("RootedDirectoryError"), parameters.path));
+                throw new FaultException(string.Format(LocalizeDictionary.GetString("RootedDirectoryError"), parameters.path));
             if (!File.Exists(path))
-                throw new FaultException(Babl.GetString("FileRequestedExistError"));
+                throw new FaultException(LocalizeDictionary.GetString("FileRequestedExistError"));
             try
             {
                 byte[] buffer = File.ReadAllBytes(path);
@@ -496,7 +496,7 @@ namespace SydaDor
             }
             catch (Exception e)
             {
-                throw new Exception(string.Format(Babl.GetString("WriteFileDataError"), path, e.Message));
+                throw new Exception(string.Format(LocalizeDictionary.GetString("WriteFileDataError"), path, e.Message));
             }
         }
 
@@ -513,14 +513,14 @@ namespace SydaDor
         public void Upload(UploadData data)
         {
             if (!data.stream.CanRead)
-                throw new FaultException(Babl.GetString("ReadStreamDataError"));
+                throw new FaultException(LocalizeDictionary.GetString("ReadStreamDataError"));
             if (string.IsNullOrEmpty(data.path))
-                throw new FaultException(Babl.GetString("PathError"));
+                throw new FaultException(LocalizeDictionary.GetString("PathError"));
             if (Path.IsPathRooted(data.path))
-                throw new FaultException(string.Format(Babl.GetString("RootedParametersError"), data.path));
+                throw new FaultException(string.Format(LocalizeDictionary.GetString("RootedParametersError"), data.path));
             var path = Path.Combine(CurrentConfiguration.RepositoryPath, data.path);
             if (!IsWithinFolder(CurrentConfiguration.RepositoryPath, path))
-                throw new FaultException(string.Format(Babl.GetString("RootedParametersError"), data.path));
+                throw new FaultException(string.Format(LocalizeDictionary.GetString("RootedParametersError"), data.path));
             FileIO.PrepareWrite(path, CopyFlags.None | CopyFlags.Block | CopyFlags.Share);
             try
             {
@@ -553,7 +553,7 @@ namespace SydaDor
 
             var managed = CurrentConfiguration.ManagedProjects;
             if (managed == null)
-                throw new FaultException(Babl.GetString("ManagedProjectListError"));
+                throw new FaultException(LocalizeDictionary.GetString("ManagedProjectListError"));
 
             List<ManagedProjectTO> managedProjectTable = new List<ManagedProjectTO>();
             foreach (ManagedProject mp in managed.ToArray())
@@ -572,7 +572,7 @@ namespace SydaDor
 
             CurrentManagedProject = load ? CurrentConfiguration.LoadProject(projectId, CurrentConfiguration.ManagedProjects) : CurrentConfiguration.FindProject(projectId);
             if (CurrentManagedProject == null)
-                throw new FaultException(Babl.GetString("NoManagedProjectError"));
+                throw new FaultException(LocalizeDictionary.GetString("NoManagedProjectError"));
             return CurrentManagedProject;
         }
 
@@ -741,7 +741,7 @@ namespace SydaDor
 
             ManagedProject mp = CurrentConfiguration.FindProject(managedProject.Id);
             if (mp == null)
-                throw new FaultException(Babl.GetString("ManagedProjectCreatedError"));
+                throw new FaultException(LocalizeDictionary.GetString("ManagedProjectCreatedError"));
             CurrentConfiguration.ManagedProjects.Remove(mp);
             managedProject.Parent = CurrentConfiguration.ManagedProjects;
         }
@@ -756,7 +756,7 @@ namespace SydaDor
         public int GetBatchCount(Guid token, ManagedProject project)
         {
             if (project == null)
-                throw new FaultException(Babl.GetString("NoProjectError"));
+                throw new FaultException(LocalizeDictionary.GetString("NoProjectError"));
             var counterPath = Path.Combine(GetAbsolutePath("Projects"), project.Id.ToString(), "batch.counter");
             return FileIO.ReadInteger(counterPath, 0);
         }
@@ -764,7 +764,7 @@ namespace SydaDor
         public void SetBatchCount(Guid token, ManagedProject project, int count)
         {
             if (project == null)
-                throw new FaultException(Babl.GetString("NoProjectError"));
+                throw new FaultException(LocalizeDictionary.GetString("NoProjectError"));
             var counterPath = Path.Combine(GetAbsolutePath("Projects"), project.Id.ToString(), "batch.counter");
             GetBatchCount(token, project);
             FileIO.WriteInteger(counterPath, count);
@@ -860,17 +860,17 @@ namespace SydaDor
         {
             CheckToken(token);
             if (CurrentConfiguration.ManagedProjects == null)
-                throw new FaultException(Babl.GetString("NoProjectsError"));
+                throw new FaultException(LocalizeDictionary.GetString("NoProjectsError"));
             var project = CurrentConfiguration.FindProject(projectId);
             if (project == null)
-                throw new FaultException(Babl.GetString("NoProjectError"));
-            var machine = Babl.GetString("BatchCreatedOn") + System.Environment.MachineName;
+                throw new FaultException(LocalizeDictionary.GetString("NoProjectError"));
+            var machine = LocalizeDictionary.GetString("BatchCreatedOn") + System.Environment.MachineName;
             var versionId = project.LastVersion == null ? Guid.Empty : project.LastVersion.Id;
             var path = Path.Combine("Batches", project.Id.ToString(), batchId.ToString());
             if (!LockDirectory(token, path, true))
-                throw new FaultException(Babl.GetString("LockBatchError"));
+                throw new FaultException(LocalizeDictionary.GetString("LockBatchError"));
             var batch = new ManagedBatch(batchName, machine, batchId, versionId, project, CurrentConfiguration, ContentState.Complete) { Owner = GetCurrentUser(token) };
-            Log(token, Babl.GetString("Create"), GetCurrentUser(token).Name, "", project.Name, batch.Name, batch.CurrentActivityName, batch.CurrentActivityStatusName);
+            Log(token, LocalizeDictionary.GetString("Create"), GetCurrentUser(token).Name, "", project.Name, batch.Name, batch.CurrentActivityName, batch.CurrentActivityStatusName);
             return batch;
         }
 
@@ -880,7 +880,7 @@ namespace SydaDor
 
             var managed = CurrentConfiguration.ManagedProjects;
             if (managed == null)
-                throw new FaultException(Babl.GetString("NoProjectsError"));
+                throw new FaultException(LocalizeDictionary.GetString("NoProjectsError"));
             ManagedProject project = null;
             ManagedBatch batch = null;
             foreach (ManagedProject p in managed)
@@ -943,7 +943,7 @@ namespace SydaDor
                             locked = false;
                         }
                         if (!locked)
-                            throw new System.TimeoutException(Babl.GetString("TimeoutMutexError"));
+                            throw new System.TimeoutException(LocalizeDictionary.GetString("TimeoutMutexError"));
                     }
                     catch (AbandonedMutexException)
                     {
@@ -957,10 +957,10 @@ namespace SydaDor
                         foreach (string file in Directory.GetFiles(parent, searchPattern))
                         {
                             if (!FileIO.TryDelete(file))
-                                throw new FaultException(Babl.GetString("DeleteFileError") + file);
+                                throw new FaultException(LocalizeDictionary.GetString("DeleteFileError") + file);
                         }
                         if (!FileIO.TryDeleteDirectory(path, "*.*"))
-                            throw new FaultException(Babl.GetString("DeleteDirError") + path);
+                            throw new FaultException(LocalizeDictionary.GetString("DeleteDirError") + path);
                         batch.Parent = null;
                         if (batch.ProjectRef.Invoice)
                             XtractFS.Instance.DropDiscardSignal(batchId);
@@ -975,7 +975,7 @@ namespace SydaDor
                     }
                 }
             }
-            Log(token, Babl.GetString("Delete"), GetCurrentUser(token).Name, "", project.Name, batch.Name, batch.CurrentActivityName, batch.CurrentActivityStatusName);
+            Log(token, LocalizeDictionary.GetString("Delete"), GetCurrentUser(token).Name, "", project.Name, batch.Name, batch.CurrentActivityName, batch.CurrentActivityStatusName);
         }
 
         public void SaveManagedBatchState(Guid token, ManagedBatch batch)
@@ -1005,7 +1005,7 @@ namespace SydaDor
                     {
                         locked = m.WaitOne(timeout, false);
                         if (!locked)
-                            throw new System.TimeoutException(Babl.GetString("TimeoutMutexError"));
+                            throw new System.TimeoutException(LocalizeDictionary.GetString("TimeoutMutexError"));
                     }
                     catch (AbandonedMutexException)
                     {
@@ -1096,10 +1096,10 @@ namespace SydaDor
 
             var managed = CurrentConfiguration.ManagedProjects;
             if (managed == null)
-                throw new FaultException(Babl.GetString("NoProjectsError"));
+                throw new FaultException(LocalizeDictionary.GetString("NoProjectsError"));
             var project = managed.FirstOrDefault(p => p.Id == projectId);
             if (project == null)
-                throw new FaultException(Babl.GetString("NoCurrentProjectError"));
+                throw new FaultException(LocalizeDictionary.GetString("NoCurrentProjectError"));
 
             // Acquire locks
             var tag = project.Id.ToString().ToLower();
@@ -1124,7 +1124,7 @@ namespace SydaDor
                             locked = false;
                         }
                         if (!locked)
-                            throw new System.TimeoutException(Babl.GetString("TimeoutMutexError"));
+                            throw new System.TimeoutException(LocalizeDictionary.GetString("TimeoutMutexError"));
                     }
                     catch (AbandonedMutexException)
                     {
@@ -1138,10 +1138,10 @@ namespace SydaDor
                         foreach (string file in Directory.GetFiles(parent, searchPattern))
                         {
                             if (!FileIO.TryDelete(file))
-                                throw new FaultException(Babl.GetString("DeleteFileError") + file);
+                                throw new FaultException(LocalizeDictionary.GetString("DeleteFileError") + file);
                         }
                         if (!FileIO.TryDeleteDirectory(path, "*.*"))
-                            throw new FaultException(Babl.GetString("DeleteDirError") + path);
+                            throw new FaultException(LocalizeDictionary.GetString("DeleteDirError") + path);
                         project.Parent = null;
                     }
                 }
@@ -1203,7 +1203,7 @@ namespace SydaDor
                     {
                         acquired = mutex.WaitOne(timeout, false);
                         if (!acquired)
-                            throw new System.TimeoutException(Babl.GetString("TimeoutMutexError"));
+                            throw new System.TimeoutException(LocalizeDictionary.GetString("TimeoutMutexError"));
                     }
                     catch (AbandonedMutexException)
                     {
@@ -1245,7 +1245,7 @@ namespace SydaDor
                     {
                         acquired = mutex.WaitOne(timeout, false);
                         if (!acquired)
-                            throw new System.TimeoutException(Babl.GetString("TimeoutMutexError"));
+                            throw new System.TimeoutException(LocalizeDictionary.GetString("TimeoutMutexError"));
                     }
                     catch (AbandonedMutexException)
                     {
@@ -1316,7 +1316,7 @@ namespace SydaDor
             }
             catch (Exception e)
             {
-                throw new FaultException(string.Format(Babl.GetString("GetListError"), e.Message));
+                throw new FaultException(string.Format(LocalizeDictionary.GetString("GetListError"), e.Message));
             }
         }
 
@@ -1339,7 +1339,7 @@ namespace SydaDor
             }
             catch (Exception e)
             {
-                throw new FaultException(string.Format(Babl.GetString("GetListError"), e.Message));
+                throw new FaultException(string.Format(LocalizeDictionary.GetString("GetListError"), e.Message));
             }
         }
 
@@ -1357,7 +1357,7 @@ namespace SydaDor
         {
             var projects = CurrentConfiguration.ManagedProjects;
             if (projects == null)
-                throw new FaultException(Babl.GetString("NoProjectsError"));
+                throw new FaultException(LocalizeDictionary.GetString("NoProjectsError"));
             foreach (ManagedProject p in projects)
             {
                 if (p.Batches.FirstOrDefault(b => b.Id == batchId) != null)
@@ -1689,9 +1689,9 @@ namespace SydaDor
             bool autoLogin = string.IsNullOrEmpty(IPSxCore.UserSettings.Current?.AutoLoggedUser);
             
             if (!autoLogin && string.IsNullOrEmpty(username))
-                throw new Exception(Babl.GetString("NoUsernameError"));
+                throw new Exception(LocalizeDictionary.GetString("NoUsernameError"));
             if (CurrentConfiguration == null)
-                throw new FaultException(Babl.GetString("NoConfigError"));
+                throw new FaultException(LocalizeDictionary.GetString("NoConfigError"));
 
             string machineName = string.Empty;
             try
@@ -1750,10 +1750,10 @@ namespace SydaDor
             }
 
             if (u == null)
-                throw new Exception(Babl.GetString("UserUnknownError"));
+                throw new Exception(LocalizeDictionary.GetString("UserUnknownError"));
 
             if (u.Status == UserStatus.Inactive)
-                throw new Exception(string.Format(Babl.GetString("InactiveUserError"), u.Name));
+                throw new Exception(string.Format(LocalizeDictionary.GetString("InactiveUserError"), u.Name));
 
             bool success;
             if (windowsUser)
@@ -1762,23 +1762,23 @@ namespace SydaDor
                 {
                     var expectedDomain = noPassword ? u.Domain : domain;
                     if (string.IsNullOrEmpty(Environment.UserDomainName))
-                        throw new Exception(Babl.GetString("NoDomainError"));
+                        throw new Exception(LocalizeDictionary.GetString("NoDomainError"));
                     if (!string.Equals(expectedDomain, Environment.UserDomainName, StringComparison.InvariantCultureIgnoreCase))
-                        throw new Exception(string.Format(Babl.GetString("WrongDomainError"), expectedDomain, Environment.UserDomainName));
+                        throw new Exception(string.Format(LocalizeDictionary.GetString("WrongDomainError"), expectedDomain, Environment.UserDomainName));
                     success = true;
                 }
                 else
-                    throw new Exception(Babl.GetString("WrongUserError"));
+                    throw new Exception(LocalizeDictionary.GetString("WrongUserError"));
             }
             else
             {
                 success = interactive ? Crypto.CheckUserPwd(passwordHash, u.Password) : u.Password == passwordHash;
             }
             if (!success)
-                throw new Exception(Babl.GetString("WrongPwd"));
+                throw new Exception(LocalizeDictionary.GetString("WrongPwd"));
 
             if (SecurityManager.AdministratorOnly && !CurrentConfiguration.GetUserPermissions(u).Contains("Administrate"))
-                throw new Exception(Babl.GetString("UnauthorizedAccess"));
+                throw new Exception(LocalizeDictionary.GetString("UnauthorizedAccess"));
 
             if (!GlobalContext.BackgroundProcessing)
             {
@@ -1807,7 +1807,7 @@ namespace SydaDor
             }
             catch (Exception ex)
             {
-                throw new Exception(Babl.GetString("LoginFailedError"), ex);
+                throw new Exception(LocalizeDictionary.GetString("LoginFailedError"), ex);
             }
         }
 

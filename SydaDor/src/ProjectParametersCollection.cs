@@ -18,7 +18,7 @@ namespace SydaDor
     {
         public override string DisplayName
         {
-            get { return Babl.GetString("ParametersSimple"); }
+            get { return LocalizeDictionary.GetString("ParametersSimple"); }
         }
 
         public ProjectParametersCollection(IHierarchicalData parent)
@@ -40,12 +40,12 @@ namespace SydaDor
         /// </summary>
         public string GetNewName()
         {
-            string candidate = Babl.GetString("Parameter");
+            string candidate = LocalizeDictionary.GetString("Parameter");
             int i = 1;
 
             while (Children.OfType<IHierarchicalData>().Where(x => x.DisplayName == candidate).FirstOrDefault() != null)
             {
-                candidate = Babl.GetString("Parameter") + i;
+                candidate = LocalizeDictionary.GetString("Parameter") + i;
                 i++;
             }
 

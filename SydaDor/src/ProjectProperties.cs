@@ -16,7 +16,7 @@ namespace SydaDor
         {
             // The label is always the localized "Properties" text, and the setter ignores input so
             // the node cannot be renamed.
-            get { return WPFLocalizeExtension.Engine.Babl.GetString("Properties"); }
+            get { return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Properties"); }
             set { }
         }
 

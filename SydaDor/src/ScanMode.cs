@@ -23,7 +23,7 @@ namespace SydaDor
 
         public override string ToString()
         {
-            return Babl.GetString(names[(int) Mode]);
+            return LocalizeDictionary.GetString(names[(int) Mode]);
         }
 
         public static IEnumerable<ScanMode> All

@@ -425,7 +425,7 @@ namespace SydaDor
 
         private static string GetUniqueDefaultUserName(UserCollection users)
         {
-            var defaultUserName = Babl.GetString("User");
+            var defaultUserName = LocalizeDictionary.GetString("User");
 
             var candidateName = defaultUserName;
 
@@ -478,8 +478,8 @@ namespace SydaDor
             if (!string.IsNullOrEmpty(Language))
                 return new System.Globalization.CultureInfo(Language);
 
-            if (Babl.Instance.Culture != null && !String.IsNullOrEmpty(Babl.Instance.Culture.Name))
-                return Babl.Instance.Culture;
+            if (LocalizeDictionary.Instance.Culture != null && !String.IsNullOrEmpty(LocalizeDictionary.Instance.Culture.Name))
+                return LocalizeDictionary.Instance.Culture;
 
             // Order: the user's own language, then the current UI culture, then English.
             return Languages.GetCulture("En");
@@ -698,13 +698,13 @@ namespace SydaDor
             switch (connectionCount)
             {
                 case 0:
-                    ConnectionToolTip = Babl.GetString("NoConnections");
+                    ConnectionToolTip = LocalizeDictionary.GetString("NoConnections");
                     break;
                 case 1:
-                    ConnectionToolTip = Babl.GetString("OneConnection");
+                    ConnectionToolTip = LocalizeDictionary.GetString("OneConnection");
                     break;
                 default:
-                    ConnectionToolTip = String.Format(Babl.GetString("NumConnections"), connectionCount);
+                    ConnectionToolTip = String.Format(LocalizeDictionary.GetString("NumConnections"), connectionCount);
                     break;
             }
 

@@ -19,7 +19,7 @@ namespace SydaDor
         {
             get
             {
-                return Babl.GetString("Users");
+                return LocalizeDictionary.GetString("Users");
             }
         }
 

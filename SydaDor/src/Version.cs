@@ -196,7 +196,7 @@ namespace SydaDor
         {
             if (project == null)
             {
-                throw new Exception(WPFLocalizeExtension.Engine.Babl.GetString("CurrentManagedProjectError"));
+                throw new Exception(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("CurrentManagedProjectError"));
             }
 
             if (project.Versions == null)

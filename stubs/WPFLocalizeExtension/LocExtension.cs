@@ -1,6 +1,6 @@
 // Stand-in for the outside localisation library "WPFLocalizeExtension": the XAML markup extension
 // {lex:Loc Key} under the XAML namespace "http://wpflocalizeextension.codeplex.com". It gives the
-// text Engine.Babl finds for the key.
+// text Engine.LocalizeDictionary finds for the key.
 using System;
 using System.Windows.Markup;
 using WPFLocalizeExtension.Engine;
@@ -21,7 +21,7 @@ namespace WPFLocalizeExtension.Extensions
 
         public override object ProvideValue(IServiceProvider serviceProvider)
         {
-            return Babl.GetString(Key);
+            return LocalizeDictionary.GetString(Key);
         }
     }
 }

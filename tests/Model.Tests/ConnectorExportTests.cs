@@ -122,7 +122,7 @@ namespace Model.Tests
         {
             // Its refusal without a licence (no access), in the words 017 gives it.
             var error = Export("tif", Destination("EvvaTro"));
-            Assert.Equal(WPFLocalizeExtension.Engine.Babl.GetString("ErrInvalidConnection"), error?.Message);
+            Assert.Equal(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("ErrInvalidConnection"), error?.Message);
         }
 
         [Fact]

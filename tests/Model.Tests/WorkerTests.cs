@@ -107,8 +107,8 @@ namespace Model.Tests
         public void AutoCaptureEndsAtTheLicenceRefusal_AnUnknownProjectAtItsLoadError()
         {
             var managed = Publish(dir, "Refused");
-            Assert.Equal("1 " + string.Format(Babl.GetString("NoValidLicense0"), Babl.GetString("ActivityCapture")), Worker("autocapture", managed.Id).Trim());
-            Assert.Equal("1 " + Babl.GetString("LoadingProjectError"), Worker("autocapture", Guid.NewGuid()).Trim());
+            Assert.Equal("1 " + string.Format(LocalizeDictionary.GetString("NoValidLicense0"), LocalizeDictionary.GetString("ActivityCapture")), Worker("autocapture", managed.Id).Trim());
+            Assert.Equal("1 " + LocalizeDictionary.GetString("LoadingProjectError"), Worker("autocapture", Guid.NewGuid()).Trim());
         }
 
         /// <summary>

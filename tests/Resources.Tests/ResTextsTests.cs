@@ -9,12 +9,12 @@ namespace Resources.Tests
         [Fact]
         public void ServesTheTableTextAndGivesBackTheKeyWhenThereIsNone()
         {
-            Assert.Equal("The selected project cannot be opened, because it is in use", Babl.GetString("ManagedProjectInUseError"));
-            Assert.True(Babl.TryGetString("ManagedProjectInUseError", out _));
+            Assert.Equal("The selected project cannot be opened, because it is in use", LocalizeDictionary.GetString("ManagedProjectInUseError"));
+            Assert.True(LocalizeDictionary.TryGetString("ManagedProjectInUseError", out _));
 
             // NoInputFolder is declared in ResTexts, but its file gives no text for it.
-            Assert.Equal("NoInputFolder", Babl.GetString("NoInputFolder"));
-            Assert.False(Babl.TryGetString("NoInputFolder", out var missing));
+            Assert.Equal("NoInputFolder", LocalizeDictionary.GetString("NoInputFolder"));
+            Assert.False(LocalizeDictionary.TryGetString("NoInputFolder", out var missing));
             Assert.Null(missing);
         }
     }

@@ -109,7 +109,7 @@ namespace DraneTia
             }
 
             CollisionControl control = new CollisionControl(source, target);
-            ContentDialog dialog = new ContentDialog(control, Babl.GetString("CopyFile"),
+            ContentDialog dialog = new ContentDialog(control, LocalizeDictionary.GetString("CopyFile"),
                                                      ScrollBarVisibility.Auto, ScrollBarVisibility.Disabled, true, true, true, false, null, true)
             {
                 Owner = mainWindow,
@@ -122,7 +122,7 @@ namespace DraneTia
             // The default accept button is given no label; choices are made through this control's
             // own buttons.
             dialog.SetAcceptLabel(null);
-            dialog.SetCancelLabel(Babl.GetString("Cancel"));
+            dialog.SetCancelLabel(LocalizeDictionary.GetString("Cancel"));
             dialog.ShowDialog();
 
             return control.Handling;

@@ -154,7 +154,7 @@ namespace DraneTia
 
             if (string.IsNullOrEmpty(Filepath?.Expression) || Filepath.HasError)
             {
-                message = Babl.GetString("InvalidPath");
+                message = LocalizeDictionary.GetString("InvalidPath");
                 return false;
             }
 

@@ -69,9 +69,9 @@ namespace DraneTia
             public static void OnShowCancel(AppEvent appEvent)
             {
                 appEvent.Result = ShowCancel(
-                    Babl.GetString("InternalError"),
-                    Babl.GetString("CannotCopyFile"),
-                    Babl.GetString("CancelOtherDestinations"),
+                    LocalizeDictionary.GetString("InternalError"),
+                    LocalizeDictionary.GetString("CannotCopyFile"),
+                    LocalizeDictionary.GetString("CancelOtherDestinations"),
                     appEvent.Exception);
                 appEvent.IsHandled = true;
             }
@@ -86,42 +86,42 @@ namespace DraneTia
                     return;
 
                 var filepath = GetFilename(_target, Settings as ConnectorCopyFileSettings);
-                var filter = Babl.GetString("FileFilterAny");
+                var filter = LocalizeDictionary.GetString("FileFilterAny");
                 var ext =  Path.GetExtension(filepath);
 
                 if (ext != null)
                 {
                     if (ext.Equals(".pdf", StringComparison.InvariantCultureIgnoreCase))
-                        filter = Babl.GetString("FileFilterPDF");
+                        filter = LocalizeDictionary.GetString("FileFilterPDF");
                     else if (ext.Equals(".doc", StringComparison.InvariantCultureIgnoreCase))
-                        filter = Babl.GetString("FileFilterDOC");
+                        filter = LocalizeDictionary.GetString("FileFilterDOC");
                     else if (ext.Equals(".docx", StringComparison.InvariantCultureIgnoreCase))
-                        filter = Babl.GetString("FileFilterDOCX");
+                        filter = LocalizeDictionary.GetString("FileFilterDOCX");
                     else if (ext.Equals(".tif", StringComparison.InvariantCultureIgnoreCase))
-                        filter = Babl.GetString("FileFilterTIF");
+                        filter = LocalizeDictionary.GetString("FileFilterTIF");
                     else if (ext.Equals(".tiff", StringComparison.InvariantCultureIgnoreCase))
-                        filter = Babl.GetString("FileFilterTIFF");
+                        filter = LocalizeDictionary.GetString("FileFilterTIFF");
                     else if (ext.Equals(".jpg", StringComparison.InvariantCultureIgnoreCase))
-                        filter = Babl.GetString("FileFilterJPG");
+                        filter = LocalizeDictionary.GetString("FileFilterJPG");
                     else if (ext.Equals(".jpeg", StringComparison.InvariantCultureIgnoreCase))
-                        filter = Babl.GetString("FileFilterJPEG");
+                        filter = LocalizeDictionary.GetString("FileFilterJPEG");
                     else if (ext.Equals(".png", StringComparison.InvariantCultureIgnoreCase))
-                        filter = Babl.GetString("FileFilterPNG");
+                        filter = LocalizeDictionary.GetString("FileFilterPNG");
                     else if (ext.Equals(".bmp", StringComparison.InvariantCultureIgnoreCase))
-                        filter = Babl.GetString("FileFilterBMP");
+                        filter = LocalizeDictionary.GetString("FileFilterBMP");
                     else if (ext.Equals(".xps", StringComparison.InvariantCultureIgnoreCase))
-                        filter = Babl.GetString("FileFilterXPS");
+                        filter = LocalizeDictionary.GetString("FileFilterXPS");
                     else if (ext.Equals(".rtf", StringComparison.InvariantCultureIgnoreCase))
-                        filter = Babl.GetString("FileFilterRTF");
+                        filter = LocalizeDictionary.GetString("FileFilterRTF");
                     else if (ext.Equals(".txt", StringComparison.InvariantCultureIgnoreCase))
-                        filter = Babl.GetString("FileFilterTXT");
+                        filter = LocalizeDictionary.GetString("FileFilterTXT");
                 }
                 
 
                 var dlg = new SaveFileDialog
                 { 
                     CreatePrompt = false,
-                    Title = Babl.GetString("SaveAs"),
+                    Title = LocalizeDictionary.GetString("SaveAs"),
                     InitialDirectory = Path.GetDirectoryName(filepath),
                     FileName = Path.GetFileNameWithoutExtension(filepath),
                     Filter = filter,
@@ -256,7 +256,7 @@ namespace DraneTia
                     if (path.Contains(invalidChar))
                     {
                         throw new UserException(
-                            string.Format(Babl.GetString("InvalidPath0"), path));
+                            string.Format(LocalizeDictionary.GetString("InvalidPath0"), path));
                     }
                 }
             }
@@ -268,7 +268,7 @@ namespace DraneTia
                     if (name.Contains(invalidChar))
                     {
                         throw new UserException(
-                            string.Format(Babl.GetString("InvalidFilename0"), name));
+                            string.Format(LocalizeDictionary.GetString("InvalidFilename0"), name));
                     }
                 }
             }
@@ -620,7 +620,7 @@ namespace DraneTia
                 catch (UnauthorizedAccessException ex)
                 {
                     throw new UserException(
-                            string.Format(Babl.GetString("UnauthorizedAccess0"), target),
+                            string.Format(LocalizeDictionary.GetString("UnauthorizedAccess0"), target),
                             null,
                             null,
                             target,
@@ -629,7 +629,7 @@ namespace DraneTia
                 catch (System.IO.DriveNotFoundException ex)
                 {
                     throw new UserException(
-                            string.Format(Babl.GetString("InvalidPath0"), target),
+                            string.Format(LocalizeDictionary.GetString("InvalidPath0"), target),
                             null,
                             null,
                             target,
@@ -638,7 +638,7 @@ namespace DraneTia
                 catch (System.IO.DirectoryNotFoundException ex)
                 {
                     throw new UserException(
-                            string.Format(Babl.GetString("InvalidPath0"), target),
+                            string.Format(LocalizeDictionary.GetString("InvalidPath0"), target),
                             null,
                             null,
                             target,
@@ -651,11 +651,11 @@ namespace DraneTia
                     if (error == 0x27 || error == 0x70)
                     {
                         // Eroros 0x27 & 0x70 are about lack of disk space
-                        throw new UserException(Babl.GetString("DiskFull"), ex);
+                        throw new UserException(LocalizeDictionary.GetString("DiskFull"), ex);
                     }
 
                     throw new UserException(
-                            string.Format(Babl.GetString("CannotCopyFile0"), target),
+                            string.Format(LocalizeDictionary.GetString("CannotCopyFile0"), target),
                             null,
                             null,
                             target,
@@ -668,7 +668,7 @@ namespace DraneTia
                 catch (Exception ex)
                 {
                     throw new UserException(
-                            string.Format(Babl.GetString("CannotCopyFile0"), target),
+                            string.Format(LocalizeDictionary.GetString("CannotCopyFile0"), target),
                             null,
                             null,
                             target,
@@ -725,8 +725,8 @@ namespace DraneTia
                                 if (gutil.BackgroundProcessing)
                                 {
                                     throw new UserException(
-                                            string.Format(Babl.GetString("CannotCopyFile0"), target) + " " +
-                                            Babl.GetString("CopyFileAlreadyExists"));
+                                            string.Format(LocalizeDictionary.GetString("CannotCopyFile0"), target) + " " +
+                                            LocalizeDictionary.GetString("CopyFileAlreadyExists"));
                                 }
 
                                 if (handling != CollisionHandling.ReplaceAll)
@@ -755,7 +755,7 @@ namespace DraneTia
 
                                     if (handling == CollisionHandling.Cancel)
                                     {
-                                        throw new UserException(Babl.GetString("UserCancelled"));
+                                        throw new UserException(LocalizeDictionary.GetString("UserCancelled"));
                                     }
                                 }
                             }
@@ -780,7 +780,7 @@ namespace DraneTia
 
                                             if (argsSaveAs.Result == null)
                                             {
-                                                throw new UserException(Babl.GetString("UserCancelled"));
+                                                throw new UserException(LocalizeDictionary.GetString("UserCancelled"));
                                             }
 
                                             if (argsSaveAs.Result is string)
@@ -843,7 +843,7 @@ namespace DraneTia
                 }
                 catch (Exception ex)
                 {
-                    throw new UserException(Babl.GetString("InternalError"), ex);
+                    throw new UserException(LocalizeDictionary.GetString("InternalError"), ex);
                 }
                 finally
                 {
@@ -992,14 +992,14 @@ namespace DraneTia
                     var evt = new AppEvent("showCancel", this);
 
                     // A UserException is shown as a cancel message instead of its own text.
-                    evt.Exception = (ex is UserException) ? new UserException(Babl.GetString("UserCancelled")) : ex;
+                    evt.Exception = (ex is UserException) ? new UserException(LocalizeDictionary.GetString("UserCancelled")) : ex;
                     plugin.SendEvent(evt);
 
                     if (evt.Result is bool)
                     {
                         if ((bool)evt.Result)
                         {
-                            throw new UserException(Babl.GetString("UserCancelled"));
+                            throw new UserException(LocalizeDictionary.GetString("UserCancelled"));
                         }
 
                         return;
@@ -1204,7 +1204,7 @@ namespace DraneTia
                     if (!pdfEditor.Concatenate(snapshotStream, sourceStream, outputStream))
                     {
                         // Close outputStream in finally
-                        throw new UserException(Babl.GetString("OpenFileError") + target);
+                        throw new UserException(LocalizeDictionary.GetString("OpenFileError") + target);
                     }
 
                     OpenBookmarkPanelIfAny(outputStream);

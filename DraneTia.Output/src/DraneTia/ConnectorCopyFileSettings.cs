@@ -275,7 +275,7 @@ namespace DraneTia
 
             if (filepath == null || string.IsNullOrEmpty(filepath.Expression) || filepath.HasError)
             {
-                message = Babl.GetString("InvalidPath");
+                message = LocalizeDictionary.GetString("InvalidPath");
                 return false;
             }
 
@@ -285,7 +285,7 @@ namespace DraneTia
             {
                 return true;
             }
-            message = Babl.GetString("InvalidPath");
+            message = LocalizeDictionary.GetString("InvalidPath");
             return false;
         }
 

@@ -348,7 +348,7 @@ namespace DraneTia
                 if (Stream.Global.PageIndex < 2 && System.Windows.Application.Current != null)
                 {
                     IdrsProgressWindow.Instance.SetCaption(Stream.Global.Caption);
-                    IdrsProgressWindow.Instance.SetMessage(WPFLocalizeExtension.Engine.Babl.GetString("ProgressCreateImages"));
+                    IdrsProgressWindow.Instance.SetMessage(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("ProgressCreateImages"));
                     IdrsProgressWindow.Instance.Reset(Stream.Global.PageCount);
                 }
                 if (System.Windows.Application.Current != null)

@@ -258,7 +258,7 @@ namespace DraneTia
 		{
 			if (Application.Current != null)
 			{
-				IdrsProgressWindow.Instance.SetMessage(Babl.GetString("ProgressCreateImages"));
+				IdrsProgressWindow.Instance.SetMessage(LocalizeDictionary.GetString("ProgressCreateImages"));
 				IdrsProgressWindow.Instance.Reset(Stream.Global.PageCount);
 			}
 
@@ -339,7 +339,7 @@ namespace DraneTia
 				if (Application.Current != null)
 				{
 					IdrsProgressWindow.Instance.SetCaption(Stream.Global.Caption);
-					IdrsProgressWindow.Instance.SetMessage(Babl.GetString("ProgressCreateDocuments"));
+					IdrsProgressWindow.Instance.SetMessage(LocalizeDictionary.GetString("ProgressCreateDocuments"));
 					IdrsProgressWindow.Instance.Reset(_files.Count);
 				}
 

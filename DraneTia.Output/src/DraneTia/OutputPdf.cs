@@ -88,13 +88,13 @@ namespace DraneTia
 						fileName = this.outputPath.Substring(lastBackslash + 1);
 					}
 					Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog();
-					saveFileDialog.Title = WPFLocalizeExtension.Engine.Babl.GetString("SaveFileAs");
+					saveFileDialog.Title = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("SaveFileAs");
 					saveFileDialog.CheckPathExists = true;
 					saveFileDialog.CheckFileExists = false;
 					saveFileDialog.RestoreDirectory = true;
 					saveFileDialog.InitialDirectory = initialDirectory;
 					saveFileDialog.FileName = fileName;
-					saveFileDialog.Filter = WPFLocalizeExtension.Engine.Babl.GetString("AllFiles") + "|*.*";
+					saveFileDialog.Filter = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("AllFiles") + "|*.*";
 					// The chosen path is kept only when the dialog returns true; cancelling or
 					// closing it keeps the path computed above.
 					if (saveFileDialog.ShowDialog() == true)

@@ -163,7 +163,7 @@ namespace DraneTia
 		{
 			int selected = 0;
 
-			certificates.Add(Babl.GetString("None"));
+			certificates.Add(LocalizeDictionary.GetString("None"));
 
 			X509Store store = new X509Store("MY", StoreLocation.CurrentUser);
 			store.Open(OpenFlags.OpenExistingOnly);
@@ -206,9 +206,9 @@ namespace DraneTia
 				return _printingAllowedValues ??
 					(_printingAllowedValues = new ObservableCollection<string>()
 						{
-							Babl.GetString("PrintingAllowed0"),
-							Babl.GetString("PrintingAllowed1"),
-							Babl.GetString("PrintingAllowed2")
+							LocalizeDictionary.GetString("PrintingAllowed0"),
+							LocalizeDictionary.GetString("PrintingAllowed1"),
+							LocalizeDictionary.GetString("PrintingAllowed2")
 						});
 			}
 		}
@@ -220,11 +220,11 @@ namespace DraneTia
 				return _changesAllowedValues ??
 					(_changesAllowedValues = new ObservableCollection<string>()
 						{
-							Babl.GetString("ChangesAllowed0"),
-							Babl.GetString("ChangesAllowed1"),
-							Babl.GetString("ChangesAllowed2"),
-							Babl.GetString("ChangesAllowed3"),
-							Babl.GetString("ChangesAllowed4")
+							LocalizeDictionary.GetString("ChangesAllowed0"),
+							LocalizeDictionary.GetString("ChangesAllowed1"),
+							LocalizeDictionary.GetString("ChangesAllowed2"),
+							LocalizeDictionary.GetString("ChangesAllowed3"),
+							LocalizeDictionary.GetString("ChangesAllowed4")
 						});
 			}
 		}

@@ -1,7 +1,7 @@
 using System;
 using IDRSNET;
 using WPFLocalizeExtension.Engine;
-using B = WPFLocalizeExtension.Engine.Babl;
+using B = WPFLocalizeExtension.Engine.LocalizeDictionary;
 
 namespace DraneTia
 {

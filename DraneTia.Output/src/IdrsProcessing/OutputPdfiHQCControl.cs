@@ -46,15 +46,15 @@ namespace IdrsProcessing
 				// normal use.
 				switch (_quality)
 				{
-					case 1:  return WPFLocalizeExtension.Engine.Babl.GetString("MinimalSize");
-					case 2:  return WPFLocalizeExtension.Engine.Babl.GetString("VerySmallSize");
-					case 3:  return WPFLocalizeExtension.Engine.Babl.GetString("SmallSize");
-					case 4:  return WPFLocalizeExtension.Engine.Babl.GetString("FavorSizeOverQuality");
-					case 5:  return WPFLocalizeExtension.Engine.Babl.GetString("Medium");
-					case 6:  return WPFLocalizeExtension.Engine.Babl.GetString("FavorQualityOverSize");
-					case 7:  return WPFLocalizeExtension.Engine.Babl.GetString("HighQuality");
-					case 8:  return WPFLocalizeExtension.Engine.Babl.GetString("VeryHighQuality");
-					default: return WPFLocalizeExtension.Engine.Babl.GetString("MaximalQuality");
+					case 1:  return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("MinimalSize");
+					case 2:  return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("VerySmallSize");
+					case 3:  return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("SmallSize");
+					case 4:  return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("FavorSizeOverQuality");
+					case 5:  return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("Medium");
+					case 6:  return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("FavorQualityOverSize");
+					case 7:  return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("HighQuality");
+					case 8:  return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("VeryHighQuality");
+					default: return WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("MaximalQuality");
 				}
 			}
 		}

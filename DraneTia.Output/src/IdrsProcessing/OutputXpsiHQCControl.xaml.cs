@@ -33,23 +33,23 @@ namespace IdrsProcessing
                 switch (quality)
                 {
                     case 1:
-                        return Babl.GetString("MinimalSize");
+                        return LocalizeDictionary.GetString("MinimalSize");
                     case 2:
-                        return Babl.GetString("VerySmallSize");
+                        return LocalizeDictionary.GetString("VerySmallSize");
                     case 3:
-                        return Babl.GetString("SmallSize");
+                        return LocalizeDictionary.GetString("SmallSize");
                     case 4:
-                        return Babl.GetString("FavorSizeOverQuality");
+                        return LocalizeDictionary.GetString("FavorSizeOverQuality");
                     case 5:
-                        return Babl.GetString("Medium");
+                        return LocalizeDictionary.GetString("Medium");
                     case 6:
-                        return Babl.GetString("FavorQualityOverSize");
+                        return LocalizeDictionary.GetString("FavorQualityOverSize");
                     case 7:
-                        return Babl.GetString("HighQuality");
+                        return LocalizeDictionary.GetString("HighQuality");
                     case 8:
-                        return Babl.GetString("VeryHighQuality");
+                        return LocalizeDictionary.GetString("VeryHighQuality");
                     default:
-                        return Babl.GetString("MaximalQuality");
+                        return LocalizeDictionary.GetString("MaximalQuality");
                 }
             }
         }

@@ -29,15 +29,15 @@ namespace IPSxCore.Extensions
             // read only once. A later culture switch is not picked up.
             if (nextYearString != null) return;
 
-            nextYearString = WPFLocalizeExtension.Engine.Babl.GetString("NextYear");
+            nextYearString = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("NextYear");
             for (int i = 0; i < 3; i++) {
-                dayAgoString[i] = WPFLocalizeExtension.Engine.Babl.GetString(dayAgoKey[i]);
+                dayAgoString[i] = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString(dayAgoKey[i]);
             }
             for (int i = 0; i < 7; i++) {
-                agoString[i]    = WPFLocalizeExtension.Engine.Babl.GetString(agoKey[i]);
+                agoString[i]    = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString(agoKey[i]);
             }
             for (int i = 0; i < 4; i++) {
-                lastString[i]   = WPFLocalizeExtension.Engine.Babl.GetString(lastKey[i]);
+                lastString[i]   = WPFLocalizeExtension.Engine.LocalizeDictionary.GetString(lastKey[i]);
             }
         }
 

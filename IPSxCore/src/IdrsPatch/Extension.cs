@@ -22,7 +22,7 @@ namespace IdrsPatch
 
     public static readonly string[] Names = {
       //Patch.Type_None
-                                            Babl.GetString("Any"),
+                                            LocalizeDictionary.GetString("Any"),
       //Patch.Type_1, 
                                             "Patch I",
       //Patch.Type_2, 

@@ -19,7 +19,7 @@ namespace IdrsZone
 
         public static string GetName(byte type)
         {
-            return type<names.Length ? Babl.GetString(keys[type]) : "Unknown";
+            return type<names.Length ? LocalizeDictionary.GetString(keys[type]) : "Unknown";
         }
 
         public static bool TryParse(string name, out byte type)

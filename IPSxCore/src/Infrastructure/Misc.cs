@@ -237,6 +237,6 @@ namespace IPSxCore
     public static class LocalizationExtensions
     {
         /// <summary>The text of the resource key in the user's language.</summary>
-        public static string GetString(this string key) => WPFLocalizeExtension.Engine.Babl.GetString(key);
+        public static string GetString(this string key) => WPFLocalizeExtension.Engine.LocalizeDictionary.GetString(key);
     }
 }

@@ -74,7 +74,7 @@ namespace IPSxCore
     {
         public void Notify(string message, NotifyIcon icon)
         {
-            string text = WPFLocalizeExtension.Engine.Babl.TryGetString(message, out string localized) && !string.IsNullOrEmpty(localized) ? localized : message;
+            string text = WPFLocalizeExtension.Engine.LocalizeDictionary.TryGetString(message, out string localized) && !string.IsNullOrEmpty(localized) ? localized : message;
             switch (icon)
             {
                 case NotifyIcon.Error:

@@ -28,7 +28,7 @@ namespace IPSxCore
 
         public static void SetCulture()
         {
-            LocalizedTypeNames = TypeNames.Select(n => WPFLocalizeExtension.Engine.Babl.TryGetString(n, out var text) ? text : n).ToArray();
+            LocalizedTypeNames = TypeNames.Select(n => WPFLocalizeExtension.Engine.LocalizeDictionary.TryGetString(n, out var text) ? text : n).ToArray();
         }
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]

@@ -95,7 +95,7 @@ namespace IPSxCore
                 if (scanners.SelectedItem is Scanner scanner && scanner != settings.Scanner)
                     settings.SetScanner(scanner.Name);
             };
-            var configure = new Button { Content = Babl.GetString("ScannerSettings"), Margin = new Thickness(4) };
+            var configure = new Button { Content = LocalizeDictionary.GetString("ScannerSettings"), Margin = new Thickness(4) };
             configure.Click += (s, e) => PluginManager.GetPlugin(settings.Factory)?.Configure(Window.GetWindow(this), settings);
             var panel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
             panel.Children.Add(scanners);

@@ -66,7 +66,7 @@ namespace IPSxCore
             get
             {
                 var name = Factory?.NiceName ?? Name;
-                return !string.IsNullOrEmpty(name) && Babl.TryGetString(name, out var text) ? text : name;
+                return !string.IsNullOrEmpty(name) && LocalizeDictionary.TryGetString(name, out var text) ? text : name;
             }
         }
 
@@ -236,7 +236,7 @@ namespace IPSxCore
             message = null;
             if (Condition != null && Condition.HasError)
             {
-                message = string.Format(Babl.GetString("InvalidExpression0"), Condition.Expression);
+                message = string.Format(LocalizeDictionary.GetString("InvalidExpression0"), Condition.Expression);
                 return false;
             }
             return true;

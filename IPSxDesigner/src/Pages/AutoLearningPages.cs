@@ -31,10 +31,10 @@ namespace IPSxDesigner
         protected readonly AutoLearningContext Context;
         private readonly CheckBox _accept;
 
-        protected AutoLearningControl(AutoLearningContext context, string babl)
+        protected AutoLearningControl(AutoLearningContext context, string textKey)
         {
             Context = context;
-            _accept = new CheckBox { Content = Babl.GetString(babl), IsChecked = true };
+            _accept = new CheckBox { Content = LocalizeDictionary.GetString(textKey), IsChecked = true };
             Content = _accept;
         }
 

@@ -19,24 +19,24 @@ namespace IPSxDesigner
             Content = Panel;
         }
 
-        protected TextBox AddText(string babl, string value)
+        protected TextBox AddText(string textKey, string value)
         {
-            Panel.Children.Add(new TextBlock { Text = Babl.GetString(babl), Margin = new Thickness(0, 4, 0, 2) });
+            Panel.Children.Add(new TextBlock { Text = LocalizeDictionary.GetString(textKey), Margin = new Thickness(0, 4, 0, 2) });
             var box = new TextBox { Text = value };
             Panel.Children.Add(box);
             return box;
         }
 
-        protected CheckBox AddCheck(string babl, bool value)
+        protected CheckBox AddCheck(string textKey, bool value)
         {
-            var box = new CheckBox { Content = Babl.GetString(babl), IsChecked = value, Margin = new Thickness(0, 4, 0, 2) };
+            var box = new CheckBox { Content = LocalizeDictionary.GetString(textKey), IsChecked = value, Margin = new Thickness(0, 4, 0, 2) };
             Panel.Children.Add(box);
             return box;
         }
 
-        protected ListBox AddList(string babl, System.Collections.IEnumerable items, object selected = null)
+        protected ListBox AddList(string textKey, System.Collections.IEnumerable items, object selected = null)
         {
-            Panel.Children.Add(new TextBlock { Text = Babl.GetString(babl), Margin = new Thickness(0, 4, 0, 2) });
+            Panel.Children.Add(new TextBlock { Text = LocalizeDictionary.GetString(textKey), Margin = new Thickness(0, 4, 0, 2) });
             var list = new ListBox { ItemsSource = items, SelectedItem = selected, MinHeight = 120 };
             Panel.Children.Add(list);
             return list;

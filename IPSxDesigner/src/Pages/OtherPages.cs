@@ -17,9 +17,9 @@ namespace IPSxDesigner
         private readonly TextBox _format;
         private readonly TextBox _culture;
 
-        public FormatControl(WizardControl wizard, string babl) : base(wizard)
+        public FormatControl(WizardControl wizard, string textKey) : base(wizard)
         {
-            _format = AddText(babl, _wizard.FieldDescriptor?.Format?.Expression);
+            _format = AddText(textKey, _wizard.FieldDescriptor?.Format?.Expression);
             _culture = AddText("Culture", _wizard.FieldDescriptor?.Culture?.Name);
         }
 
@@ -79,9 +79,9 @@ namespace IPSxDesigner
             Content = panel;
         }
 
-        private static void AddList(Panel panel, string babl, System.Collections.IEnumerable items)
+        private static void AddList(Panel panel, string textKey, System.Collections.IEnumerable items)
         {
-            panel.Children.Add(new TextBlock { Text = Babl.GetString(babl), Margin = new System.Windows.Thickness(0, 4, 0, 2) });
+            panel.Children.Add(new TextBlock { Text = LocalizeDictionary.GetString(textKey), Margin = new System.Windows.Thickness(0, 4, 0, 2) });
             var box = new System.Windows.FrameworkElementFactory(typeof(TextBox));
             box.SetBinding(TextBox.TextProperty, new System.Windows.Data.Binding("Regex") { Mode = System.Windows.Data.BindingMode.TwoWay, UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged });
             panel.Children.Add(new ItemsControl { ItemsSource = items, ItemTemplate = new System.Windows.DataTemplate { VisualTree = box } });
@@ -93,9 +93,9 @@ namespace IPSxDesigner
     /// <summary>What to do with a zone found by the extraction: a separation or a condition.</summary>
     public class ZoneOperationControl : DesignerPage
     {
-        private readonly RadioButton _batch = new RadioButton { Content = Babl.GetString("WizardChoiceAddBatchSeparationBasedOnZone"), IsChecked = true };
-        private readonly RadioButton _document = new RadioButton { Content = Babl.GetString("WizardChoiceAddDocumentSeparationBasedOnZone") };
-        private readonly RadioButton _page = new RadioButton { Content = Babl.GetString("WizardAddPageTypeCondition") };
+        private readonly RadioButton _batch = new RadioButton { Content = LocalizeDictionary.GetString("WizardChoiceAddBatchSeparationBasedOnZone"), IsChecked = true };
+        private readonly RadioButton _document = new RadioButton { Content = LocalizeDictionary.GetString("WizardChoiceAddDocumentSeparationBasedOnZone") };
+        private readonly RadioButton _page = new RadioButton { Content = LocalizeDictionary.GetString("WizardAddPageTypeCondition") };
 
         public ZoneOperationControl(WizardControl wizard) : base(wizard)
         {
@@ -134,9 +134,9 @@ namespace IPSxDesigner
     public class CreateProjectSeparationControl : DesignerPage
     {
         private readonly bool _batch;
-        private readonly RadioButton _none = new RadioButton { Content = Babl.GetString("None"), IsChecked = true };
-        private readonly RadioButton _pageType = new RadioButton { Content = Babl.GetString("WizardAddSeparationBasedOnPageType") };
-        private readonly RadioButton _extract = new RadioButton { Content = Babl.GetString("WizardAddSeparationBasedOnExtractData") };
+        private readonly RadioButton _none = new RadioButton { Content = LocalizeDictionary.GetString("None"), IsChecked = true };
+        private readonly RadioButton _pageType = new RadioButton { Content = LocalizeDictionary.GetString("WizardAddSeparationBasedOnPageType") };
+        private readonly RadioButton _extract = new RadioButton { Content = LocalizeDictionary.GetString("WizardAddSeparationBasedOnExtractData") };
         private readonly CheckBox _delete;
 
         public CreateProjectSeparationControl(WizardControl wizard, bool batch) : base(wizard)

@@ -156,9 +156,9 @@ namespace IPSxDesigner
     {
         protected readonly ListBox List;
 
-        protected SelectDefinitionControl(WizardControl wizard, string babl, System.Collections.IEnumerable items) : base(wizard)
+        protected SelectDefinitionControl(WizardControl wizard, string textKey, System.Collections.IEnumerable items) : base(wizard)
         {
-            List = AddList(babl, items);
+            List = AddList(textKey, items);
         }
 
         public override bool IsValid() => List.SelectedItem != null;
@@ -192,7 +192,7 @@ namespace IPSxDesigner
 
         public AddOperationTargetPageControl(WizardControl wizard) : base(wizard)
         {
-            var targets = new System.Collections.Generic.List<object> { WPFLocalizeExtension.Engine.Babl.GetString("AllPages") };
+            var targets = new System.Collections.Generic.List<object> { WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("AllPages") };
             var project = _wizard.Project ?? Project.Current;
             if (project != null) targets.AddRange(project.Pages.Cast<object>());
             _list = AddList("WizardAddOperationTarget", targets, targets[0]);

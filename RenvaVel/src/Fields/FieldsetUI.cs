@@ -16,7 +16,7 @@ namespace RenvaVel.Fields
     public static class FieldsetCommands
     {
         /// <summary>Adds a field to the document type of the shown node (needs the design permission).</summary>
-        public static readonly RoutedUICommand CreateField = new RoutedUICommand(Babl.GetString("CreateField"), "CreateField", typeof(FieldsetCommands));
+        public static readonly RoutedUICommand CreateField = new RoutedUICommand(LocalizeDictionary.GetString("CreateField"), "CreateField", typeof(FieldsetCommands));
     }
 
     /// <summary>Which fields panel the navigation commands work on.</summary>

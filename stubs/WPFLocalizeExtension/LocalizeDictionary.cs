@@ -1,5 +1,5 @@
 // Stand-in for the outside localisation library "WPFLocalizeExtension": the string look-up the
-// callers use (Engine.Babl, Engine.LocalizeDictionary). Strings come from the resource table
+// callers use (Engine.LocalizeDictionary). Strings come from the resource table
 // "GartaTro.Resources.ResTexts" in the GartaTro.Resources assembly; a key without a value there
 // comes back as the key itself. This class uses no WPF type, so it loads without WPF.
 using System.Globalization;
@@ -8,14 +8,14 @@ using System.Resources;
 
 namespace WPFLocalizeExtension.Engine
 {
-    public class Babl
+    public class LocalizeDictionary
     {
-        private static Babl instance;
+        private static LocalizeDictionary instance;
         private static ResourceManager resources;
 
-        public static Babl Instance
+        public static LocalizeDictionary Instance
         {
-            get { return instance ?? (instance = new Babl()); }
+            get { return instance ?? (instance = new LocalizeDictionary()); }
         }
 
         /// <summary>The culture strings are looked up in; null means the current UI culture.</summary>
@@ -43,14 +43,6 @@ namespace WPFLocalizeExtension.Engine
         {
             string value;
             return TryGetString(key, out value) ? value : key;
-        }
-    }
-
-    public static class LocalizeDictionary
-    {
-        public static string GetString(string key)
-        {
-            return Babl.GetString(key);
         }
     }
 }
