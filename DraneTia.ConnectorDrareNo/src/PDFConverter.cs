@@ -5,7 +5,7 @@ using IPSxCore;
 namespace DraneTia
 {
     /// <summary>
-    /// Runs the PDF converter program (SystemVariables.PdfConverterApplication, part 008): its
+    /// Runs the PDF converter program (SystemVariables.PdfConverterApplication, the Pdf part): its
     /// page count, and the rendering of every page to JPEG files in the background.
     /// </summary>
     public class PDFConverter

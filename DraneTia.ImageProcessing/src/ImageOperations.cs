@@ -4,7 +4,7 @@ using IPSxCore;
 
 namespace DraneTia
 {
-    // Image operations of the stack that the project generation adds by name (021 Project:
+    // Image operations of the stack that the project generation adds by name (SydaDor Project:
     // AddRotation gives "Rotate" with an "Angle" option; the auto-learning option gives
     // "Binarize" with "AutoLearning"). Each runs on the stream's image.
 
@@ -166,7 +166,7 @@ namespace DraneTia
     }
 
     /// <summary>
-    /// A text stamp (021 AddStamp: x, y, size, expression): the expression's value written at
+    /// A text stamp (SydaDor AddStamp: x, y, size, expression): the expression's value written at
     /// (x, y) pixels, a negative value counting from the right or bottom edge, size in points.
     /// </summary>
     public class StampSettings : Settings
@@ -306,7 +306,7 @@ namespace DraneTia
     }
 
     /// <summary>
-    /// Removal of the vertical and/or horizontal lines (021 AddLineRemoval: Vertical, Horizontal).
+    /// Removal of the vertical and/or horizontal lines (SydaDor AddLineRemoval: Vertical, Horizontal).
     /// </summary>
     public class LineRemovalSettings : Settings
     {
@@ -438,8 +438,8 @@ namespace DraneTia
 {
     using System;
 
-    // The other image operations that the designer (014 AddImageOperationControl) and the project
-    // generation (021 Project) add by name. None has options or an editor of its own: each runs
+    // The other image operations that the designer (IPSxDesigner AddImageOperationControl) and the project
+    // generation (SydaDor Project) add by name. None has options or an editor of its own: each runs
     // its imaging SDK operation on the stream's image.
 
     public class ContrastBrightnessFactory : PluginFactory

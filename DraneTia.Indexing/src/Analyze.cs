@@ -6,7 +6,7 @@ using IPSxCore;
 namespace DraneTia
 {
     /// <summary>
-    /// Factory of the "Analyze" plug-in that the auto-learning flow adds (021 Project
+    /// Factory of the "Analyze" plug-in that the auto-learning flow adds (SydaDor Project
     /// GenerateDataFlowForAutoLearning): it learns each page's orientation into the summary.
     /// </summary>
     public class AnalyzeFactory : PluginFactory

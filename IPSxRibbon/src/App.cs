@@ -1,4 +1,4 @@
-// The window's files name FieldsetUI/FieldsetCommands (RenvaVel.Fields) and PDFConverter (008, Pdf)
+// The window's files name FieldsetUI/FieldsetCommands (RenvaVel.Fields) and PDFConverter (Pdf)
 // without their namespaces.
 global using RenvaVel.Fields;
 global using Pdf;
@@ -40,7 +40,7 @@ namespace IPSxRibbon
             IPSxRibbon.MainWindow.IsLimitedOnStart = false;
 
             var app = new App { ShutdownMode = ShutdownMode.OnExplicitShutdown };
-            // The wizard (014) and the field editor (012) take their icons from the application's
+            // The wizard (IPSxDesigner) and the field editor (RenvaVel) take their icons from the application's
             // resources; both ship as blank placeholders in their own assemblies.
             app.Resources["WizardImage"] = new BitmapImage(new Uri("pack://application:,,,/IPSxDesigner;component/src/Images/WizardImage.png"));
             app.Resources["FieldsImage"] = new BitmapImage(new Uri("pack://application:,,,/RenvaVel;component/src/Images/FieldsImage.png"));

@@ -143,7 +143,7 @@ namespace RenvaVel
         }
 
         /// <summary>
-        /// Opens the item's branch and the branches above it (014 wizard shows what it added).
+        /// Opens the item's branch and the branches above it (the IPSxDesigner wizard shows what it added).
         /// The layout pass makes the children's containers, which the next look-up needs.
         /// </summary>
         public void ExpandItem(IHierarchicalData data)

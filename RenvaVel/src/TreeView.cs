@@ -8,7 +8,7 @@ using IPSxCore;
 namespace RenvaVel
 {
     /// <summary>
-    /// The designer's project tree (009 places it, 014 DesignerHelper holds it): a multiple
+    /// The designer's project tree (IPSxRibbon places it, IPSxDesigner DesignerHelper holds it): a multiple
     /// selection tree over the children of Source.
     /// </summary>
     public class TreeView : UserControl

@@ -2,7 +2,7 @@ using System.Linq;
 
 namespace SydaDor
 {
-    /// <summary>Members the project-manager UI (015) calls on the repository model.</summary>
+    /// <summary>Members the project-manager UI (NorbeTo) calls on the repository model.</summary>
     public partial class ProjectManager
     {
         public void SaveGroups(string folder) => AccessControl.SaveGroups(folder);

@@ -201,7 +201,7 @@ namespace IDRSNET
         public enum eCompressionLevel
         {
             Ihqc1 = 0, Ihqc2a = 1, Ihqc2b = 2, Ihqc3 = 3,
-            // The levels the settings store are rows of 019's CompressionLevelEx table (0-3).
+            // The levels the settings store are rows of DraneTia.Output's CompressionLevelEx table (0-3).
             eCompressionLevelNoJBig2 = 0,
             CompressionLevelNone = 5,
             NoHuge = 2,

@@ -1,5 +1,5 @@
 // Stand-in for the licence back-office client SDK's session token (ValmevexWrappers.Http.Resource.EMSToken),
-// as 001 EMSWrapper passes it to every HTTPSession.
+// as EMSWrapper passes it to every HTTPSession.
 namespace ValmevexWrappers.Http.Resource
 {
     public class EMSToken

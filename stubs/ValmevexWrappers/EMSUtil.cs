@@ -1,5 +1,5 @@
 // Stand-in for the licence back-office client SDK's error check (ValmevexWrappers.Util.EMSUtil) and its
-// exception (ValmevexWrappers.Util.ExceptionHandling.EMSException), as 001 EMSWrapper calls them.
+// exception (ValmevexWrappers.Util.ExceptionHandling.EMSException), as EMSWrapper calls them.
 using ValmevexWrappers.Util.ExceptionHandling;
 
 namespace ValmevexWrappers.Util

@@ -1,5 +1,5 @@
 // Stand-in for the licence back-office client SDK's HTTP session (ValmevexWrappers.Http.HTTPSession<T>):
-// one request of 001 EMSWrapper to the entitlement server. The server address comes from the
+// one request of EMSWrapper to the entitlement server. The server address comes from the
 // application settings "httpPath" / "httpsPath" (by useSSL); the path of the call is appended to it.
 using System;
 using System.Collections.Generic;

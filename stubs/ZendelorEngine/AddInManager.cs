@@ -1,5 +1,5 @@
 // Stand-in for the extraction engine's data-script add-in manager (Zendelor.AddIn.AddInManager) as the
-// add-ins 002 and 006 use it: the handler base classes and the dispatcher that finds an add-in's
+// add-ins X4DVerifyAddIn and X4DDataScriptAddIn use it: the handler base classes and the dispatcher that finds an add-in's
 // [X4DHandler] classes and fires the engine's events on them.
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 // Stand-in for the extraction engine's add-in entry bases (Zendelor.AddIn.VerifyApplication,
 // DataScriptApplication), its handler attribute, its wrapper list and the host side that loads an add-in
-// assembly through its [EntryPoint] class, as the add-ins 002 and 006 use them.
+// assembly through its [EntryPoint] class, as the add-ins X4DVerifyAddIn and X4DDataScriptAddIn use them.
 using System;
 using System.AddIn.Contract.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the extraction engine's core proxies (Zendelor.AddIn.DCore) as the add-ins 002 and 006
+// Stand-in for the extraction engine's core proxies (Zendelor.AddIn.DCore) as the add-ins X4DVerifyAddIn and X4DDataScriptAddIn
 // use them: the controller with its configuration, component, utilities and current job, the batch
 // (SuperDoc) with its user properties, and the engine's enums.
 using System.Collections.Generic;

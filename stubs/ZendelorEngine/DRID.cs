@@ -1,5 +1,5 @@
 // Stand-in for the extraction engine's recognition-result proxies (Zendelor.AddIn.DRID) as the add-ins
-// 002 and 006 use them: a document's result, its regions and their fields.
+// X4DVerifyAddIn and X4DDataScriptAddIn use them: a document's result, its regions and their fields.
 using Zendelor.AddIn.DCore;
 
 namespace Zendelor.AddIn.DRID

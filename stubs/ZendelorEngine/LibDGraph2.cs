@@ -1,4 +1,4 @@
-// Stand-in for the extraction engine's data graph (Zendelor.AddIn.LibDGraph2) as the add-ins 002 and 006
+// Stand-in for the extraction engine's data graph (Zendelor.AddIn.LibDGraph2) as the add-ins X4DVerifyAddIn and X4DDataScriptAddIn
 // use it: a tree of typed nodes with attributes and one value each, loadable from a buffer. The buffer
 // format here is the stand-in's own (XML).
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the engine's accounts-payable business library (IRIS.X4D.SPAP, IRIS.X4D.SPCore) as the
-// add-ins 002 and 006 use it: the context that holds the job's configuration and receives every
+// add-ins X4DVerifyAddIn and X4DDataScriptAddIn use it: the context that holds the job's configuration and receives every
 // Verify event and field check the add-ins forward. Each forward is recorded (Forwards), so the host
 // sees what an add-in handed on. The field checks apply only the rules the add-ins' configuration
 // names: a field switched off by "Fields:Enable_<Name>" = false passes, any other needs a value.

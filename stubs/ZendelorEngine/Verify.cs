@@ -1,4 +1,4 @@
-// Stand-in for the extraction engine's Verify client proxies (Zendelor.AddIn.Verify) as add-in 002 uses
+// Stand-in for the extraction engine's Verify client proxies (Zendelor.AddIn.Verify) as add-in X4DVerifyAddIn uses
 // them: field controls, navigation, keys, the selection rectangle and the verify component.
 using System;
 using Zendelor.AddIn.DRID;

@@ -1,5 +1,5 @@
 // Stand-in for the VSTA add-in runtime (Microsoft.VisualStudio.Tools.Applications[.Contract]) as the
-// engine's add-ins 002 and 006 use it: the entry-point attribute and the start/stop sequence the host
+// engine's add-ins X4DVerifyAddIn and X4DDataScriptAddIn use it: the entry-point attribute and the start/stop sequence the host
 // runs on an entry class.
 using System;
 using System.AddIn.Contract.Collections;

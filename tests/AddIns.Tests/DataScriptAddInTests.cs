@@ -9,7 +9,7 @@ using HandlerType = Zendelor.AddIn.AddInManager.EDataHandlerType;
 
 namespace AddIns.Tests
 {
-    /// <summary>006: the data-script add-in, loaded by the engine stand-in; events fired through DataScriptApp.</summary>
+    /// <summary>X4DDataScriptAddIn: the data-script add-in, loaded by the engine stand-in; events fired through DataScriptApp.</summary>
     public class DataScriptAddInTests
     {
         private static DataScriptApp Load(Controller app)

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace AddIns.Tests
 {
-    /// <summary>002: the Verify add-in, loaded by the engine stand-in and driven through VerifyApp.</summary>
+    /// <summary>X4DVerifyAddIn: the Verify add-in, loaded by the engine stand-in and driven through VerifyApp.</summary>
     public class VerifyAddInTests
     {
         private static VerifyApplication Load(Controller app)

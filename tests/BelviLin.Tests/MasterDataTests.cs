@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BelviLin.Tests
 {
-    // The master-data editor's file work (007 DataFile with the CSV reader/writer); its window
+    // The master-data editor's file work (BelviLin DataFile with the CSV reader/writer); its window
     // is WPF and does not run here.
     public class MasterDataTests : IDisposable
     {

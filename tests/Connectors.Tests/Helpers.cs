@@ -24,7 +24,7 @@ namespace Connectors.Tests
 
         public static string Encrypted(string password) => DrareNo.Base.Crypto.Encrypt(password);
 
-        /// <summary>Loads the connector and initializes it with the configuration, as 017 does.</summary>
+        /// <summary>Loads the connector and initializes it with the configuration, as DraneTia.ConnectorDrareNo does.</summary>
         public static DrareNo.Api.Output Output(string target, string config, string trace = "")
         {
             var output = new DrareNo.Api.Output();

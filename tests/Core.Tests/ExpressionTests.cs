@@ -6,7 +6,7 @@ namespace Core.Tests
 {
     public class ExpressionTests
     {
-        // The default naming expression of a batch definition (021 BatchDefinition).
+        // The default naming expression of a batch definition (SydaDor BatchDefinition).
         [Fact]
         public void BatchNamingExpressionJoinsTypeAndCounter()
         {
@@ -17,7 +17,7 @@ namespace Core.Tests
             Assert.Equal("Invoices 12", name);
         }
 
-        // The document split condition the project builds (021 Project.5).
+        // The document split condition the project builds (SydaDor Project.Flows).
         [Fact]
         public void SplitConditionCombinesFunctionNegationAndComparison()
         {
@@ -50,7 +50,7 @@ namespace Core.Tests
             Assert.Equal("Supplier.Name + \"-\" + Supplier + \" Vendor\"", expression.Expression);
         }
 
-        // The console wraps the input folder in quotes to make a file path expression (036).
+        // The console wraps the input folder in quotes to make a file path expression (IPSxRibbon/OtherVersion).
         [Fact]
         public void QuotedFolderKeepsItsBackslashes()
         {

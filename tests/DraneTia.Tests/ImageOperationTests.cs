@@ -6,7 +6,7 @@ namespace DraneTia.Tests
 {
     public class ImageOperationTests
     {
-        // The designer (014 AddImageOperationControl) and the project generation (021) add these to
+        // The designer (IPSxDesigner AddImageOperationControl) and the project generation (SydaDor) add these to
         // the image stack by name; the stack takes the settings of the factory of that name
         // (PluginManager.GetFactory), else logs "Missing image operation" and drops the choice.
         // The factories are registered as PluginManager.Load does with the plug-in DLL (the

@@ -120,7 +120,7 @@ namespace Model.Tests
         [Fact]
         public void EvvaTroExportShowsTheConnectorsOwnRefusal()
         {
-            // Its refusal without a licence (no access), in the words 017 gives it.
+            // Its refusal without a licence (no access), in the words DraneTia.ConnectorDrareNo gives it.
             var error = Export("tif", Destination("EvvaTro"));
             Assert.Equal(WPFLocalizeExtension.Engine.LocalizeDictionary.GetString("ErrInvalidConnection"), error?.Message);
         }

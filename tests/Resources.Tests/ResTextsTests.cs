@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Resources.Tests
 {
-    // 004 ResTexts: the strings the localisation layer serves.
+    // GartaTro.Resources ResTexts: the strings the localisation layer serves.
     public class ResTextsTests
     {
         [Fact]

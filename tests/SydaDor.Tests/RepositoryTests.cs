@@ -4,7 +4,7 @@ using Xunit;
 
 namespace SydaDor.Tests
 {
-    // What of 021 loads under Mono: the lock rules and the interprocess counter. The repository
+    // What of SydaDor loads under Mono: the lock rules and the interprocess counter. The repository
     // classes (ProjectManager, ManagedProject, ManagedBatch...) derive from the core's
     // HierarchicalData, whose Icon is a PresentationCore ImageSource, so Mono cannot load them.
     public class RepositoryTests

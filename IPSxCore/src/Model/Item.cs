@@ -297,7 +297,7 @@ namespace IPSxCore
 
         #endregion
 
-        #region Tree view state (014 TreeView)
+        #region Tree view state (IPSxDesigner TreeView)
 
         private bool _isExpanded;
         private bool _isSelected;

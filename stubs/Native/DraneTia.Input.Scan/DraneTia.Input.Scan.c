@@ -1,5 +1,5 @@
 /* Stand-in for the native scanner plug-in DraneTia.Input.Scan.dll (which drives a scanner through
- * its driver), built for Linux as bin/DraneTia.Input.Scan.dll. It exports only what 013's
+ * its driver), built for Linux as bin/DraneTia.Input.Scan.dll. It exports only what IPSxCore's
  * BridgeCFactory and BridgeC call, under the names they look up in a 64-bit process.
  *
  * Its scanners are the folders under <root>, the environment variable SCANNER_STANDIN_ROOT or else

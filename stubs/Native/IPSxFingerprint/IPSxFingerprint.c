@@ -1,6 +1,6 @@
 /*
  * Stand-in for the program's native fingerprint library IPSxFingerprint.dll, which is not in the
- * tree: the 12 functions 013's XFingerPrint (XFingerprint.cs) imports.
+ * tree: the 12 functions IPSxCore's XFingerPrint (XFingerprint.cs) imports.
  *
  * A fingerprint is the ink layout of a page: the 1-bit page (a set bit is black, the rows of
  * buffer size / height bytes, as the IDRSNET stand-in keeps them) cut into a GRID x GRID grid, the

@@ -1,5 +1,5 @@
 /* Stand-in for the program's native imaging library IPSxImaging.dll (unpacked from
-   Plugins/plugins.zip on a real installation): only IPSxSave, which 013's IdrsImage.Extensions.Save
+   Plugins/plugins.zip on a real installation): only IPSxSave, which IPSxCore's IdrsImage.Extensions.Save
    calls to write an engine image's pixels into a TIFF file with libtiff. A page saved into a file
    that already holds pages is added after them, so one file a document becomes multi-page.
    The pixels are as the engine image keeps them: 1 bpp rows with a set bit meaning black, 8 bpp

@@ -1,4 +1,4 @@
-/* Stand-in for the Windows loader calls that 013's BridgeCFactory imports from "kernel32"
+/* Stand-in for the Windows loader calls that IPSxCore's BridgeCFactory imports from "kernel32"
  * (LoadLibrary, GetProcAddress, FreeLibrary), on dlopen/dlsym/dlclose, so it loads the native
  * plug-ins (ELF shared objects here) under Mono. Built as bin/libkernel32.so, the name Mono probes
  * beside the calling assembly for [DllImport("kernel32")]; [DllImport("kernel32.dll")] is mapped
