@@ -2,7 +2,8 @@
 // which cannot be had here. It answers, on 127.0.0.1, the routes TorroVan.API / TorroVan.SDK use
 // for: log-in with a session cookie, database load, current user, office integration
 // configuration, object types, index models, document creation (multipart or large file
-// upload), document load and download, and search (field filters and full text). It keeps what
+// upload), document load and download, search (field filters and full text), and subtask
+// creation and subtask lock state (the lock flag sent is kept per task). It keeps what
 // it is sent in memory; the databases, users, object types and index models are given by the
 // code starting it.
 using System;
@@ -46,6 +47,7 @@ namespace TorroVanServer
             public Dictionary<string, JObject> ObjectTypes = new Dictionary<string, JObject>();
             public JObject OfficeIntegration;
             public List<ObjectState> Objects = new List<ObjectState>();
+            public Dictionary<string, string> TaskLocks = new Dictionary<string, string>();
         }
 
         private class UserState
@@ -143,6 +145,17 @@ namespace TorroVanServer
             }
         }
 
+        /// <summary>
+        /// The lock flag last sent for the task ("true" or "false"), or null when none was sent.
+        /// </summary>
+        public string TaskLock(string database, string task)
+        {
+            lock (sync) {
+                string flag;
+                return databases[database].TaskLocks.TryGetValue(task, out flag) ? flag : null;
+            }
+        }
+
         #endregion
 
         #region Listener
@@ -154,6 +167,7 @@ namespace TorroVanServer
         {
             public string HttpMethod;
             public string Path;
+            public string Query;
             public System.Collections.Specialized.NameValueCollection Headers = new System.Collections.Specialized.NameValueCollection(StringComparer.OrdinalIgnoreCase);
             public byte[] Body = new byte[0];
 
@@ -252,6 +266,7 @@ namespace TorroVanServer
             string[] line = first.Split(' ');
             request.HttpMethod = line[0];
             request.Path = line[1].Split('?')[0];
+            request.Query = line[1].Contains("?") ? line[1].Substring(line[1].IndexOf('?') + 1) : "";
             string header;
             while ((header = ReadLine(stream)).Length > 0) {
                 int colon = header.IndexOf(':');
@@ -430,6 +445,16 @@ namespace TorroVanServer
             Match search = Regex.Match(rest, @"^/dcobject/search/format\((\w+)\)$");
             if (search.Success && method == "POST") {
                 WriteJson(response, 200, Search(db, JObject.Parse(ReadText(context.Request)), search.Groups[1].Value));
+                return;
+            }
+            Match subtask = Regex.Match(rest, @"^/activetask/code\(([^)/]*)\)/(createsubtask|updatesubstasklockstate)$");
+            if (subtask.Success && method == "POST") {
+                // The parent task is locked on creation; the subtask named in the body on update.
+                bool create = subtask.Groups[2].Value == "createsubtask";
+                string task = create ? Uri.UnescapeDataString(subtask.Groups[1].Value) : (string)JObject.Parse(ReadText(context.Request))["code"];
+                string flag = context.Request.Query.Split('&').FirstOrDefault(q => q.StartsWith((create ? "lockParent" : "lockState") + "="));
+                db.TaskLocks[task] = flag?.Substring(flag.IndexOf('=') + 1);
+                WriteEmpty(response, 204);
                 return;
             }
             Match m = CodeRoute.Match(rest);
