@@ -199,6 +199,18 @@ namespace TorroVan.Tests
             Assert.Equal("invoice-3003.txt", Path.GetFileName(file));
             Assert.Equal("Stapler, red.", File.ReadAllText(file));
         }
+
+        [Fact]
+        public void Subtask_calls_send_the_lock_flags_to_the_server()
+        {
+            TorroVan.LowLevel.Connection connection = Login("alice").ServiceFactory.Connection;
+
+            Services.API.ActiveTask.CreateSubtask(new MCode("TASK1"), new MTaskCreateData(), new MBool { Value = true }, connection);
+            Services.API.ActiveTask.UpdateSubtaskLockState(new MCode("TASK1"), new MCode("SUB1"), new MBool { Value = false }, connection);
+
+            Assert.Equal("true", fixture.Server.TaskLock("DOCS", "TASK1"));
+            Assert.Equal("false", fixture.Server.TaskLock("DOCS", "SUB1"));
+        }
     }
 
     public class SdkToolTests

@@ -160,8 +160,8 @@ namespace TorroVan.Services.API
         /// <param name="connection_">IRIS API connection</param>
         public static void CreateSubtask(MCode activetask_, MTaskCreateData subtaskData_, MBool lockParent_, Connection connection_)
         {
-            // Only the subtask data is sent as the body.
-            connection_.SendPost<Object>("/database/code({database})/activetask/code({activetask})/createsubtask", new string[] { "activetask" }, new IMessage[] { activetask_ }, subtaskData_);
+            // The subtask data is sent as the body and the lock-parent flag as a query value.
+            connection_.SendPost<Object>("/database/code({database})/activetask/code({activetask})/createsubtask?lockParent={lockParent}", new string[] { "activetask", "lockParent" }, new IMessage[] { activetask_, lockParent_ }, subtaskData_);
         }
 
         /// <summary>
@@ -173,9 +173,9 @@ namespace TorroVan.Services.API
         /// <param name="connection_">IRIS API connection</param>
         public static void UpdateSubtaskLockState(MCode activetask_, MCode subtaskId_, MBool lockState_, Connection connection_)
         {
-            // The subtask id is sent as the body. The path segment is spelled
-            // "updatesubstasklockstate" and has to stay as the server expects it.
-            connection_.SendPost<Object>("/database/code({database})/activetask/code({activetask})/updatesubstasklockstate", new string[] { "activetask" }, new IMessage[] { activetask_ }, subtaskId_);
+            // The subtask id is sent as the body and the lock state as a query value. The path
+            // segment is spelled "updatesubstasklockstate" and has to stay as the server expects it.
+            connection_.SendPost<Object>("/database/code({database})/activetask/code({activetask})/updatesubstasklockstate?lockState={lockState}", new string[] { "activetask", "lockState" }, new IMessage[] { activetask_, lockState_ }, subtaskId_);
         }
     }
 }
