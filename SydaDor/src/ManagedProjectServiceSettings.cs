@@ -432,7 +432,10 @@ namespace SydaDor
                     {
                         Settings.currentServer = new ManagedProjectServer(host, port, name);
                         Settings.CurrentServerUsername = xml.GetAttribute("user");
-                        Settings.CurrentServerPassword = xml.GetAttribute("password");
+                        // Write stores the password encrypted ("hash:"); a plain one from an older
+                        // file is taken as it is.
+                        stringValue = xml.GetAttribute("password");
+                        Settings.CurrentServerPassword = stringValue != null && stringValue.StartsWith("hash:") ? Crypto.Decrypt(stringValue) : stringValue;
                     }
                     else if (xml.Name == "ManagedProjectServer")
                     {
@@ -476,7 +479,7 @@ namespace SydaDor
                 xml.WriteAttributeString("name", this.currentServer.Name);
                 xml.WriteAttributeString("port", this.currentServer.Port.ToString());
                 xml.WriteAttributeString("user", this.CurrentServerUsername);
-                xml.WriteAttributeString("password", this.CurrentServerPassword);
+                xml.WriteAttributeString("password", Crypto.Encrypt(this.CurrentServerPassword));
                 xml.WriteEndElement();
             }
 

@@ -59,6 +59,30 @@ namespace Model.Tests
         }
 
         [Fact]
+        public void ServerPasswordIsNotSavedAsTypedAndAnOlderPlainOneIsRead()
+        {
+            var path = ManagedProjectServiceSettings.ServiceSettingsPath;
+            var before = File.ReadAllBytes(path);
+            var settings = ManagedProjectServiceSettings.Settings;
+            try
+            {
+                settings.CurrentServer = new ManagedProjectServer("localhost", 8080, "Main");
+                settings.CurrentServerPassword = "Server-pw1";
+                ManagedProjectServiceSettings.Save();
+                Assert.DoesNotContain("Server-pw1", File.ReadAllText(path));
+
+                File.WriteAllText(path, "<ManagedProjectServiceSettings safe=\"true\"><CurrentManagedProjectServer host=\"localhost\" name=\"Main\" port=\"8080\" user=\"alice\" password=\"Server-pw2\" /></ManagedProjectServiceSettings>");
+                ManagedProjectServiceSettings.Load();
+                Assert.Equal("Server-pw2", settings.CurrentServerPassword);
+            }
+            finally
+            {
+                File.WriteAllBytes(path, before);
+                ManagedProjectServiceSettings.Load();
+            }
+        }
+
+        [Fact]
         public void PublishedProjectIsListedAndItsBatchCheckedInCheckedOutAndDiscarded()
         {
             // The desktop's Create from the Default template, ExportToService, then LoadManagedProject and OnFinishLoading.
