@@ -1686,7 +1686,9 @@ namespace SydaDor
         {
             bool windowsUser = false;
             bool noPassword = false;
-            bool autoLogin = string.IsNullOrEmpty(IPSxCore.UserSettings.Current?.AutoLoggedUser);
+            // Falling back to the guest or the Windows account is only for a sign-in without a name
+            // when no user is remembered; a name given must be a known user.
+            bool autoLogin = string.IsNullOrEmpty(username) && string.IsNullOrEmpty(IPSxCore.UserSettings.Current?.AutoLoggedUser);
             
             if (!autoLogin && string.IsNullOrEmpty(username))
                 throw new Exception(LocalizeDictionary.GetString("NoUsernameError"));

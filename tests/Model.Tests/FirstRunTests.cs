@@ -59,6 +59,21 @@ namespace Model.Tests
         }
 
         [Fact]
+        public void UnknownUserIsRefusedWhenNoUserIsRemembered()
+        {
+            var remembered = UserSettings.Current.AutoLoggedUser;
+            UserSettings.Current.AutoLoggedUser = null;
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => ManagedProjectServiceFacade.LocalService.Login("nobody", ""));
+            }
+            finally
+            {
+                UserSettings.Current.AutoLoggedUser = remembered;
+            }
+        }
+
+        [Fact]
         public void ServerPasswordIsNotSavedAsTypedAndAnOlderPlainOneIsRead()
         {
             var path = ManagedProjectServiceSettings.ServiceSettingsPath;
