@@ -480,6 +480,7 @@ namespace SydaDor
 
         public DownloadData Download(DownloadParameters parameters)
         {
+            CheckToken(parameters.token);
             if (string.IsNullOrEmpty(parameters.path))
                 throw new FaultException(LocalizeDictionary.GetString("FileRequestedError"));
             if (Path.IsPathRooted(parameters.path))
@@ -512,6 +513,7 @@ namespace SydaDor
 
         public void Upload(UploadData data)
         {
+            CheckToken(data.token);
             if (!data.stream.CanRead)
                 throw new FaultException(LocalizeDictionary.GetString("ReadStreamDataError"));
             if (string.IsNullOrEmpty(data.path))

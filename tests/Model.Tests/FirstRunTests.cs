@@ -74,6 +74,19 @@ namespace Model.Tests
         }
 
         [Fact]
+        public void RepositoryFilesAreUploadedAndDownloadedOnlyWithASignedInToken()
+        {
+            var service = ManagedProjectServiceFacade.ProjectManagerService;
+            var file = Path.Combine(Configuration.RepositoryPath, "upload.txt");
+            Assert.ThrowsAny<Exception>(() => service.Upload(new UploadData(Guid.NewGuid(), "upload.txt", new MemoryStream(new byte[] { 1 }))));
+            Assert.False(File.Exists(file));
+            service.Upload(new UploadData(ProjectManager.CurrentUser.Id, "upload.txt", new MemoryStream(new byte[] { 1 })));
+            Assert.ThrowsAny<Exception>(() => service.Download(new DownloadParameters(Guid.NewGuid(), "upload.txt")));
+            Assert.Equal(1, service.Download(new DownloadParameters(ProjectManager.CurrentUser.Id, "upload.txt")).size);
+            File.Delete(file);
+        }
+
+        [Fact]
         public void ServerPasswordIsNotSavedAsTypedAndAnOlderPlainOneIsRead()
         {
             var path = ManagedProjectServiceSettings.ServiceSettingsPath;
