@@ -324,8 +324,10 @@ namespace IPSxCore
 
             Statistics statistics = null;
             Stream streamIndex = null;
-            // A throwaway root folder is used, so reading statistics does not touch the main tree.
+            // A throwaway root folder is used, so reading statistics does not touch the main tree;
+            // the shared scanning contexts the read clears are put back afterwards.
             RootFolder root = new RootFolder(".", false);
+            List<ScanningContext> contexts = new List<ScanningContext>(Node.ContextList);
 
             try
             {
@@ -342,6 +344,8 @@ namespace IPSxCore
             {
                 if (streamIndex != null)
                     streamIndex.Dispose();
+                Node.ClearContextList();
+                contexts.ForEach(Node.AddContext);
             }
 
             return statistics;

@@ -63,6 +63,31 @@ namespace Model.Tests
             Assert.Equal(image.PathOnDisk, read.PathOnDisk);
         }
 
+        // Reading another set's statistics keeps the loaded tree's scan sessions, so moving the
+        // cache (a project rename) still moves the loaded images.
+        [Fact]
+        public void StatisticsOfASetKeepTheLoadedTreesSessions()
+        {
+            SystemVariables.CacheDirectory = _dir;
+            var session = Node.NewScanningContext();
+            var root = new RootFolder(".").Node;
+            var batch = new Batch("B1");
+            var image = new Image(".png", ImageType.Rgb24, ImageSide.Front);
+            root.Add(batch.Node);
+            batch.Node.Add(image.Node);
+            Node.StopScanningContext(session);
+            var cache = Path.Combine(_dir, "default.idx");
+            Storage.Save(root, cache);
+            var reloaded = new RootFolder(".").Node;
+            Storage.Load(reloaded, cache, false);
+
+            Assert.Equal(1, Storage.GetStatistics(cache).GetCounter(ItemType.Image));
+            var moved = Path.Combine(_dir, "moved");
+            Storage.UpdatePaths(moved);
+            var read = reloaded.Descendants().Single(n => n.Type == ItemType.Image).Item as Image;
+            Assert.StartsWith(moved, read.PathOnDisk);
+        }
+
         [Fact]
         public void OutputImageReachesOutImagePath()
         {
