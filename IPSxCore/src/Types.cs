@@ -25,19 +25,19 @@ namespace IPSxCore
         }
 
         /// <summary>
-        /// Every call reassigns the static Type properties, so after both static fields run in
-        /// declaration order they refer to the entries of DefaultNoTable, not Default.
+        /// The first call (Default, built first) creates the static Type properties; later lists
+        /// hold the same entries, so the static properties are entries of Default.
         /// </summary>
         private Types(bool withTableField)
         {
-            this.Add( String   = new Type( "String"   , BaseType.String   ) );
-            this.Add( Boolean  = new Type( "Boolean"  , BaseType.Bool     ) );
-            this.Add( Integer  = new Type( "Integer"  , BaseType.Int32    ) );
-            this.Add( Double   = new Type( "Double"   , BaseType.Double   ) );
-            this.Add( Number   = new Type( "Number"   , BaseType.Number   ) );
-            this.Add( Currency = new Type( "Currency" , BaseType.Currency ) );
-            this.Add( Percentage = new Type( "Percentage" , BaseType.Percentage ) );
-            this.Add( DateTime = new Type( "DateTime" , BaseType.DateTime ) );
+            this.Add( String   ??= new Type( "String"   , BaseType.String   ) );
+            this.Add( Boolean  ??= new Type( "Boolean"  , BaseType.Bool     ) );
+            this.Add( Integer  ??= new Type( "Integer"  , BaseType.Int32    ) );
+            this.Add( Double   ??= new Type( "Double"   , BaseType.Double   ) );
+            this.Add( Number   ??= new Type( "Number"   , BaseType.Number   ) );
+            this.Add( Currency ??= new Type( "Currency" , BaseType.Currency ) );
+            this.Add( Percentage ??= new Type( "Percentage" , BaseType.Percentage ) );
+            this.Add( DateTime ??= new Type( "DateTime" , BaseType.DateTime ) );
         }
 
         /// <summary>

@@ -45,6 +45,14 @@ namespace Core.Tests
             Assert.Equal(BaseType.String, type.BaseType);
         }
 
+        // A project's types list is Types.Default (TypesContext); the named built-ins are its entries.
+        [Fact]
+        public void BuiltInTypesAreTheEntriesOfTheDefaultList()
+        {
+            Assert.Same(Types.Default.LocalFind("String"), Types.String);
+            Assert.Same(Types.Default.LocalFind("Integer"), Types.Integer);
+        }
+
         [Fact]
         public void PasswordHashChecksTheRightPasswordOnly()
         {
