@@ -120,7 +120,7 @@ namespace IPSxCore.Extensions
 
         }
 
-        public static void FromHSV(this Color color, double hue, double saturation, double value)
+        public static void FromHSV(ref this Color color, double hue, double saturation, double value)
         {
             color = GetColorFromHSV(hue, saturation, value);
         }
