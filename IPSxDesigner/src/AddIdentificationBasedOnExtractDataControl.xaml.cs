@@ -225,10 +225,10 @@ namespace IPSxDesigner
                 }
                 else
                 {
-                    // With match case on, the operator code sits between the variable and the
-                    // quoted value, for example X >= "10". With it off, the Equals call with
-                    // ignore-case true is used for every operator in this branch.
-                    if (cbxMatchCase.IsChecked.Value)
+                    // With match case on, and for the ordering operators, the operator code sits
+                    // between the variable and the quoted value, for example X >= "10". With it
+                    // off, == and != use the Equals call with ignore-case true.
+                    if (cbxMatchCase.IsChecked.Value || !(selectedOperator.Code.Equals("==") || selectedOperator.Code.Equals("!=")))
                     {
                         expression = expression + " " + selectedOperator.Code + " \"" + StringValue + "\"";
                     }
