@@ -236,5 +236,27 @@ namespace Model.Tests
             }
             Assert.Equal(settings.BookHeadFootFilePath, reloaded.BookHeadFootFilePath);
         }
+
+        [Fact]
+        public void ImageDocumentUncompressedChoiceSurvivesSaveAndReload()
+        {
+            // Uncompressed (Raw) for colour and bitonal pages, saved and read as a project does.
+            var settings = PluginManager.CreateSettings("AdvancedOutputImageFile");
+            settings.SetOption("tiffCompression", "Raw");
+            var text = new StringWriter();
+            using (var xml = System.Xml.XmlWriter.Create(text))
+            {
+                xml.WriteStartElement("Plugin");
+                settings.Write(xml);
+            }
+
+            var reloaded = (AdvancedOutputImageFileSettings)PluginManager.CreateSettings("AdvancedOutputImageFile");
+            using (var xml = System.Xml.XmlReader.Create(new StringReader(text.ToString())))
+            {
+                xml.MoveToContent();
+                reloaded.Read(xml);
+            }
+            Assert.Equal(new[] { IDRSNET.TiffCompression.Raw, IDRSNET.TiffCompression.Raw }, new[] { reloaded.TiffColorCompression, reloaded.TiffBlackAndWhiteCompression });
+        }
     }
 }

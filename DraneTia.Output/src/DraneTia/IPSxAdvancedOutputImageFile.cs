@@ -136,9 +136,9 @@ namespace DraneTia
         }
 
         /// <summary>
-        /// Only non-default values are written: quality other than 75, compressions other than Raw,
-        /// MultipageTiff when true. A Raw compression is therefore not written, and on reading
-        /// keeps whatever value the settings already hold.
+        /// Quality is written when other than 75 and MultipageTiff when true; both compressions
+        /// are always written, since Raw (uncompressed) is a choice of its own and not the
+        /// Jpeg/Group4 default.
         /// </summary>
         public override void Write(XmlWriter xml)
         {
@@ -147,14 +147,8 @@ namespace DraneTia
             {
                 xml.WriteAttributeString("jpegQuality", JpegQuality.ToString());
             }
-            if (TiffColorCompression != TiffCompression.Raw)
-            {
-                xml.WriteAttributeString("tiffColorCompression", TiffColorCompression.ToString());
-            }
-            if (TiffBlackAndWhiteCompression != TiffCompression.Raw)
-            {
-                xml.WriteAttributeString("tiffBlackAndWhiteCompression", TiffBlackAndWhiteCompression.ToString());
-            }
+            xml.WriteAttributeString("tiffColorCompression", TiffColorCompression.ToString());
+            xml.WriteAttributeString("tiffBlackAndWhiteCompression", TiffBlackAndWhiteCompression.ToString());
             if (MultipageTiff)
             {
                 xml.WriteAttributeString("multipageTiff", MultipageTiff.ToString());
