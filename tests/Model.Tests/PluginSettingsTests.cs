@@ -258,5 +258,18 @@ namespace Model.Tests
             }
             Assert.Equal(new[] { IDRSNET.TiffCompression.Raw, IDRSNET.TiffCompression.Raw }, new[] { reloaded.TiffColorCompression, reloaded.TiffBlackAndWhiteCompression });
         }
+
+        [Fact]
+        public void CopiedXpsAndPdfSettingsKeepTheirRetainColourMode()
+        {
+            // As a copied output format clones its settings (OutputFormat's copy).
+            var xps = (OutputXpsSettings)PluginManager.CreateSettings("OutputXps");
+            xps.OutputCommonSettings.RetainColorMode = IDRSNET.eRetainColorMode.RETAIN_COLOR_ON;
+            var pdf = (OutputPdfSettings)PluginManager.CreateSettings("OutputPdf");
+            pdf.OutputCommonSettings.RetainColorMode = IDRSNET.eRetainColorMode.eRetainColorAll;
+
+            Assert.Equal(IDRSNET.eRetainColorMode.RETAIN_COLOR_ON, ((OutputXpsSettings)xps.Clone()).OutputCommonSettings.RetainColorMode);
+            Assert.Equal(IDRSNET.eRetainColorMode.eRetainColorAll, ((OutputPdfSettings)pdf.Clone()).OutputCommonSettings.RetainColorMode);
+        }
     }
 }

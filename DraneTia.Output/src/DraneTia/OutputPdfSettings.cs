@@ -246,10 +246,10 @@ namespace DraneTia
 
 		/// <summary>
 		/// Order matters inside the initializer. J2kCompressionMode must come before
-		/// J2kCompressionValue, or the value lands in the wrong mode's slot. PdfTypeEx is last, and
-		/// its setter runs Refresh on the cloned common settings, so the clone's retain-colour mode
-		/// and filters follow the type rather than the source. pdfOutputParameters is shared by
-		/// reference, not copied.
+		/// J2kCompressionValue, or the value lands in the wrong mode's slot. PdfTypeEx comes before
+		/// the cloned common settings: its setter runs Refresh, which sets the type's embed-font
+		/// filter and iHQC flag, while the clone's retain-colour mode and include-graphics filter
+		/// come from the source. pdfOutputParameters is shared by reference, not copied.
 		/// </summary>
 		public override object Clone()
 		{
@@ -261,7 +261,6 @@ namespace DraneTia
 				, BookmarksMode = BookmarksMode
 				, EmbedFont = EmbedFont
 				, UseHeaderFooter = UseHeaderFooter
-				, OutputCommonSettings = (OutputCommonSettings)OutputCommonSettings.Clone()
 				, OutputImageSettings = (OutputImageSettings)OutputImageSettings.Clone()
 				, OutputIhqcSettings = (OutputIhqcSettings)OutputIhqcSettings.Clone()
 				, OutputMetaDatasSettings = (OutputMetaDatasSettings)OutputMetaDatasSettings.Clone()
@@ -270,6 +269,7 @@ namespace DraneTia
 				, J2kCompressionValue = J2kCompressionValue
 				, pdfOutputParameters = pdfOutputParameters
 				, PdfTypeEx = PdfTypeEx
+				, OutputCommonSettings = (OutputCommonSettings)OutputCommonSettings.Clone()
 				, Output = Output,
 			};
 

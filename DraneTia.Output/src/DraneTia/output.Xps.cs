@@ -97,17 +97,18 @@ namespace DraneTia
 
     public override object Clone()
     {
-      // XpsType is assigned after the cloned sub-settings, so its setter re-applies the type's
-      // iHQC, include-graphics and retain-color defaults to the clones. The parameters object is
-      // shared by reference with the source until either side rebuilds it.
+      // XpsType is assigned before the cloned common settings, so its setter sets the type's iHQC
+      // flag on the cloned iHQC settings while the include-graphics and retain-color options come
+      // from the source. The parameters object is shared by reference with the source until
+      // either side rebuilds it.
       var xps = new OutputXpsSettings()
       {
-        OutputCommonSettings = (OutputCommonSettings)OutputCommonSettings.Clone(),
         OutputIhqcSettings = (OutputIhqcSettings)OutputIhqcSettings.Clone(),
         OutputImageSettings = (OutputImageSettings)OutputImageSettings.Clone(),
         xpsOutputParameters = xpsOutputParameters,
         CreateBookmark = CreateBookmark,
         XpsType = XpsType,
+        OutputCommonSettings = (OutputCommonSettings)OutputCommonSettings.Clone(),
         output = output,
       };
       xps.CopyBase(this);
