@@ -271,5 +271,27 @@ namespace Model.Tests
             Assert.Equal(IDRSNET.eRetainColorMode.RETAIN_COLOR_ON, ((OutputXpsSettings)xps.Clone()).OutputCommonSettings.RetainColorMode);
             Assert.Equal(IDRSNET.eRetainColorMode.eRetainColorAll, ((OutputPdfSettings)pdf.Clone()).OutputCommonSettings.RetainColorMode);
         }
+
+        [Fact]
+        public void PdfDocumentThatFailsAtEndIsReportedToTheFlow()
+        {
+            // The page count is unknown, so End writes the document through IPSxConsole -exec,
+            // which beside the tests ends with an error (it cannot start without the WPF stand-ins).
+            var settings = PluginManager.CreateSettings("OutputPdf");
+            settings.SetOption("output", dir);
+            var global = new GlobalContext { ImportMode = HardwareMode.InPlace };
+            global.Initialize();
+            var plugin = PluginManager.GetPlugin(settings.Factory);
+            var context = plugin.Begin(settings);
+            context.Stream = new StreamContext(global);
+            var page = Path.Combine(dir, "page.png");
+            using (var bitmap = new Bitmap(80, 100))
+                bitmap.Save(page, ImageFormat.Png);
+            global.NewImage(page, ImageType.None, false, 1, context.Stream);
+            plugin.Run(context);
+
+            Assert.Throws<IPSxCore.Exceptions.UserException>(() => plugin.End(context));
+            Assert.Empty(Directory.GetFiles(dir, "*.pdf"));
+        }
     }
 }

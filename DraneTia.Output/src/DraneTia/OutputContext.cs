@@ -670,6 +670,7 @@ namespace DraneTia
 		public void End()
 		{
 			var success = false;
+			ExceptionDispatchInfo error = null;
 			try
 			{
 				// A negative total means the page count was unknown, so the document is always
@@ -682,15 +683,17 @@ namespace DraneTia
 			catch (Exception e)
 			{
 				Log.TraceException(e);
+				error = ExceptionDispatchInfo.Capture(e);
 			}
 
 			// Kept because Free may reset state; a failed document is deleted after resources are
-			// released.
+			// released, and its error then goes on to the caller.
 			var outputName = outputPath;
 			Free();
 
 			if (!success && File.Exists(outputName))
 				File.Delete(outputName);
+			error?.Throw();
 		}
 	}
 }
