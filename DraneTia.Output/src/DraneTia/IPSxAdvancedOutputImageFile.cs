@@ -136,9 +136,9 @@ namespace DraneTia
         }
 
         /// <summary>
-        /// Quality is written when other than 75 and MultipageTiff when true; both compressions
-        /// are always written, since Raw (uncompressed) is a choice of its own and not the
-        /// Jpeg/Group4 default.
+        /// Only non-default values are written: quality other than 75, compressions other than
+        /// Jpeg (colour) and Group4 (black and white), MultipageTiff when true. A value not written
+        /// keeps, on reading, the default the settings already hold.
         /// </summary>
         public override void Write(XmlWriter xml)
         {
@@ -147,8 +147,14 @@ namespace DraneTia
             {
                 xml.WriteAttributeString("jpegQuality", JpegQuality.ToString());
             }
-            xml.WriteAttributeString("tiffColorCompression", TiffColorCompression.ToString());
-            xml.WriteAttributeString("tiffBlackAndWhiteCompression", TiffBlackAndWhiteCompression.ToString());
+            if (TiffColorCompression != TiffCompression.Jpeg)
+            {
+                xml.WriteAttributeString("tiffColorCompression", TiffColorCompression.ToString());
+            }
+            if (TiffBlackAndWhiteCompression != TiffCompression.Group4)
+            {
+                xml.WriteAttributeString("tiffBlackAndWhiteCompression", TiffBlackAndWhiteCompression.ToString());
+            }
             if (MultipageTiff)
             {
                 xml.WriteAttributeString("multipageTiff", MultipageTiff.ToString());
