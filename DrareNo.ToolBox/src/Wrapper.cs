@@ -9,6 +9,7 @@ using System.Threading;
 using System.Net;
 using System.Diagnostics;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 using DrareNo.Base;
 using DrareNo.Api;
@@ -424,28 +425,89 @@ namespace DrareNo.ToolBox {
 		static void ExecuteCommand (Config.Rule rule, Evaluator evaluator, Dictionary<string, string> fields) {
 			string path = evaluator.Evaluate (rule.Path ?? "", fields);
 			string name = evaluator.Evaluate (rule.Name ?? "", fields);
-			string command = String.Format ("\"{0}\"", Path.Combine (path, name));
-			string parameters = Parser.Evaluate (rule.Command ?? "", evaluator, fields);
-			// ReSharper disable once InvertIf
-			if (!String.IsNullOrEmpty (parameters)) {
-				command = String.Format ("\"{0} {1}\"", command, parameters);
-			}
+			string command = Path.Combine (path, name);
+			string parameters = String.Join (" ", GetArguments (rule.Command ?? "", evaluator, fields).Select (QuoteArgument));
 			if (String.IsNullOrEmpty (command)) {
 				return;
 			}
 
 			if (rule.Synchronous) {
-				ExecuteCommandSync (command);
+				ExecuteCommandSync (new[] { command, parameters });
 			}
 			else {
-				ExecuteCommandAsync (command);
+				ExecuteCommandAsync (new[] { command, parameters });
 			}
 		}
 
+		/// <summary>
+		/// Splits the parameters at spaces outside double quotes and outside expressions in braces,
+		/// drops those quotes, and evaluates each part on its own into one argument. A part without
+		/// quotes that evaluates to nothing gives no argument.
+		/// </summary>
+		static IEnumerable<string> GetArguments (string parameters, Evaluator evaluator, Dictionary<string, string> fields) {
+			var argument = new StringBuilder ();
+			bool kept = false, quoted = false, expression = false;
+			char literal = '\0';
+			for (int i = 0; i <= parameters.Length; i++) {
+				if (i == parameters.Length || !expression && !quoted && Char.IsWhiteSpace (parameters [i])) {
+					string value = Parser.Evaluate (argument.ToString (), evaluator, fields);
+					if (value.Length > 0 || kept) {
+						yield return value;
+					}
+					argument.Clear ();
+					kept = false;
+					continue;
+				}
+				char c = parameters [i];
+				if (expression) {
+					if (literal != '\0') {
+						if (c == '\\' && i + 1 < parameters.Length) {
+							argument.Append (c);
+							c = parameters [++i];
+						}
+						else if (c == literal) {
+							literal = '\0';
+						}
+					}
+					else if (c == '"' || c == '\'') {
+						literal = c;
+					}
+					else if (c == '}') {
+						expression = false;
+					}
+				}
+				else if (c == '"') {
+					quoted = !quoted;
+					kept = true;
+					continue;
+				}
+				else if ((c == '{' || c == '}') && i + 1 < parameters.Length && parameters [i + 1] == c) {
+					argument.Append (c);
+					i++;
+				}
+				else if (c == '{') {
+					expression = true;
+				}
+				argument.Append (c);
+			}
+		}
+
+		/// <summary>
+		/// Quotes an argument so that the program's command line gives it back unchanged: POSIX
+		/// quoting under Mono, the Windows rules for backslashes and quotes elsewhere.
+		/// </summary>
+		static string QuoteArgument (string argument) {
+			if (Environment.OSVersion.Platform == PlatformID.Unix) {
+				return "'" + argument.Replace ("'", "'\\''") + "'";
+			}
+			argument = Regex.Replace (Regex.Replace (argument, @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1");
+			return "\"" + argument + "\"";
+		}
+
 		static void ExecuteCommandSync (object command) {
-			// Commands run through the platform's shell: cmd on Windows, sh elsewhere.
-			var unix = Environment.OSVersion.Platform == PlatformID.Unix;
-			var procStartInfo = new ProcessStartInfo (unix ? "/bin/sh" : "cmd", String.Format (unix ? "-c {0}" : "/c {0}", command)) {
+			// The program runs without a shell; its arguments come quoted one by one.
+			var commandLine = (string[])command;
+			var procStartInfo = new ProcessStartInfo (commandLine [0], commandLine [1]) {
 				RedirectStandardOutput = true,
 				UseShellExecute = false,
 				CreateNoWindow = true
@@ -459,7 +521,7 @@ namespace DrareNo.ToolBox {
 			Logger.TraceVerbose (proc.StandardOutput.ReadToEnd ());
 		}
 
-		static void ExecuteCommandAsync (string command) {
+		static void ExecuteCommandAsync (string[] command) {
 			var thread = new Thread (ExecuteCommandSync) {
 				IsBackground = false,
 				Priority = ThreadPriority.AboveNormal

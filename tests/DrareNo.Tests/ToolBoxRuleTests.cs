@@ -7,7 +7,7 @@ using static DrareNo.Tests.Helpers;
 namespace DrareNo.Tests
 {
     /// <summary>
-    /// ToolBox rules: commands without synchronous="true", the file overwrite modes, and a
+    /// ToolBox rules: commands without synchronous="true" and their arguments, the file overwrite modes, and a
     /// chained connector that fails.
     /// </summary>
     public class ToolBoxRuleTests
@@ -44,6 +44,26 @@ namespace DrareNo.Tests
                 Assert.Equal(0, process.ExitCode);
             }
             Assert.Equal(6, File.ReadAllLines(Path.Combine(dir, "runs.txt")).Length);
+        }
+
+        /// <summary>
+        /// A command rule with several parameters: each reaches the program as one argument,
+        /// field values with spaces, quotes and ampersands as they are.
+        /// </summary>
+        [Fact]
+        public void CommandGetsEachParameterAsOneArgument()
+        {
+            var dir = NewDir();
+            var script = Path.Combine(dir, "run.sh");
+            File.WriteAllText(script, $"#!/bin/sh\nprintf '%s|' \"$@\" > \"{dir}/args.txt\"\n");
+            Process.Start("chmod", $"+x \"{script}\"").WaitForExit();
+            var output = Load("DrareNo.Toolbox.dll");
+            Assert.True(output.Initialize(Config(dir, dir, $@"<rule type=""command"" path=""'{dir}'"" name=""'run.sh'"" command=""-n {{fields['Invoice.Number']}} &quot;{{fields['Invoice.Customer']}}&quot; {{fields['Invoice.Note']}}"" synchronous=""true""/>"), "", ""), output.GetLastError().Message);
+            output.SetField("Invoice.Number", "42");
+            output.SetField("Invoice.Customer", "O'Brien & Sons");
+            output.SetField("Invoice.Note", "paid in full");
+            Assert.True(output.AddObject("Document", "D", Page(dir, "p1.tif", "one")), output.GetLastError().Message);
+            Assert.Equal("-n|42|O'Brien & Sons|paid in full|", File.ReadAllText(Path.Combine(dir, "args.txt")));
         }
 
         [Fact]
