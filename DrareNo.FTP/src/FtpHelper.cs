@@ -165,6 +165,8 @@ namespace DrareNo.FTP
 
         internal static void CheckFtpsConnection(string host, int port, string path, string username, string password)
         {
+            // Set only while this check connects: the process's own certificate check comes back after it.
+            var processCheck = ServicePointManager.ServerCertificateValidationCallback;
             try
             {
                 Uri address = new UriBuilder("ftp", host, port, path).Uri;
@@ -182,6 +184,10 @@ namespace DrareNo.FTP
             catch (Exception e)
             {
                 throw new ICException(ErrorCode.ResourceError, "Invalid connection", $"FTPs connection failed to {host}:{port}/{path} through FTPs", e);
+            }
+            finally
+            {
+                ServicePointManager.ServerCertificateValidationCallback = processCheck;
             }
         }
         

@@ -139,6 +139,22 @@ namespace FTP.Tests
         }
 
         /// <summary>
+        /// The FTPS connection check leaves the process's own certificate check as it was.
+        /// </summary>
+        [Fact]
+        public void FtpsConnectKeepsProcessCertificateCheck()
+        {
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = null;
+            var config = new DrareNo.Api.Config();
+            config.SetParameter("baseDirectory", Folder);
+            Assert.True(config.Load("DrareNo.FTP.dll"), config.GetLastError().Message);
+            foreach (var (label, value) in new[] { ("protocol", "1"), ("server", "127.0.0.1"), ("port", "2990"), ("username", "ftpuser"), ("password", "ftppass") })
+                config.SetParameter(label, value);
+            Assert.True(config.Connect(), config.GetLastError().Message);
+            Assert.Null(System.Net.ServicePointManager.ServerCertificateValidationCallback);
+        }
+
+        /// <summary>
         /// A wrong password stops the export at the connection, with the server's refusal.
         /// </summary>
         [Fact]
