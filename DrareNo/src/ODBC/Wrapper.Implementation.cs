@@ -711,10 +711,8 @@ namespace DrareNo.ODBC
 
         /// <summary>
         /// Waits up to ten times, two seconds apart (about 20 seconds in all), for the shared lock
-        /// file to disappear, then creates it. If it is still present after that, the next free
-        /// numbered file c:\bob50_1.lck, c:\bob50_2.lck and so on is created instead and kept in
-        /// _lockBob, so the matching UnlockBob50 deletes that file. Because _lockBob is
-        /// overwritten, later calls on this instance use the numbered name.
+        /// file to disappear, then creates it. If it is still present after that, another run
+        /// holds it and the lock fails.
         /// </summary>
         private void LockBob50()
         {
@@ -732,24 +730,11 @@ namespace DrareNo.ODBC
                 return;
             }
 
-            try
-            { 
-                int ix = 1;
-                do
-                {
-                    _lockBob = $@"c:\bob50_{ix++}.lck";
-                } while (File.Exists(_lockBob));
-
-                Ini.WriteValue(_lockBob, "DrareNo", "Lock", "1");
-            }
-            catch (Exception ex)
-            {
-                throw new ICException(ErrorCode.INTERNAL_ERROR, "Internal error", "Lock failed", ex);
-            }
+            throw new ICException(ErrorCode.INTERNAL_ERROR, "Internal error", $"Lock failed: {_lockBob} is still present");
         }
 
         /// <summary>
-        /// Deletes whichever lock file LockBob50 last chose. Every exit path of InsertBob50 and
+        /// Deletes the lock file LockBob50 created. Every exit path of InsertBob50 and
         /// UpdateBob50 must reach this exactly once, or later runs wait out the full retry loop.
         /// </summary>
         private void UnlockBob50()
