@@ -12,8 +12,8 @@ namespace DrareNo.ODBC
 {
     partial class Wrapper : DrareNo.Base.Wrapper
     {
-        const long SQL_FETCH_NEXT = 1;
-        const long SQL_FETCH_FIRST_SYSTEM = 32;
+        const ushort SQL_FETCH_NEXT = 1;
+        const ushort SQL_FETCH_FIRST_SYSTEM = 32;
 
         string _server = null;
         string _username = null;
@@ -127,7 +127,7 @@ namespace DrareNo.ODBC
         /// </summary>
         private bool SetDatabases()
         {
-            long envHandle=0;
+            IntPtr envHandle = IntPtr.Zero;
 
             if (OdbcWrapper.SQLAllocEnv(ref envHandle) == -1)
             {
@@ -136,10 +136,10 @@ namespace DrareNo.ODBC
 
             StringBuilder svr = new StringBuilder(1024);
             StringBuilder desc = new StringBuilder(1024);
-            long svrLen = 0;
-            long descLen = 0;
+            short svrLen = 0;
+            short descLen = 0;
 
-            int retVal = OdbcWrapper.SQLDataSources(envHandle, SQL_FETCH_FIRST_SYSTEM, svr, svr.Capacity, ref svrLen, desc, desc.Capacity, ref descLen);
+            int retVal = OdbcWrapper.SQLDataSources(envHandle, SQL_FETCH_FIRST_SYSTEM, svr, (short)svr.Capacity, ref svrLen, desc, (short)desc.Capacity, ref descLen);
             while (retVal == 0)
             {
                 var database = new Database
@@ -148,7 +148,7 @@ namespace DrareNo.ODBC
                     Name = svr.ToString()
                 };
                 this._databases.Add(database);
-                retVal = OdbcWrapper.SQLDataSources(envHandle, SQL_FETCH_NEXT, svr, svr.Capacity, ref svrLen, desc, desc.Capacity, ref descLen);
+                retVal = OdbcWrapper.SQLDataSources(envHandle, SQL_FETCH_NEXT, svr, (short)svr.Capacity, ref svrLen, desc, (short)desc.Capacity, ref descLen);
             }
 
             return true;

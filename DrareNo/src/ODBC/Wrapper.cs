@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
 using DrareNo.Base;
@@ -35,15 +36,15 @@ namespace DrareNo.ODBC
         public static class OdbcWrapper
         {
             [DllImport("odbc32.dll")]
-            public static extern int SQLDataSources(long EnvHandle, long Direction,
-                StringBuilder ServerName, long ServerNameBufferLenIn,
-                ref long ServerNameBufferLenOut, StringBuilder Driver,
-                long DriverBufferLenIn,
-                ref long DriverBufferLenOut);
+            public static extern short SQLDataSources(IntPtr EnvHandle, ushort Direction,
+                StringBuilder ServerName, short ServerNameBufferLenIn,
+                ref short ServerNameBufferLenOut, StringBuilder Driver,
+                short DriverBufferLenIn,
+                ref short DriverBufferLenOut);
 
             [DllImport("odbc32.dll")]
-            public static extern int
-                SQLAllocEnv(ref long EnvHandle);
+            public static extern short
+                SQLAllocEnv(ref IntPtr EnvHandle);
         }
     }
 }
