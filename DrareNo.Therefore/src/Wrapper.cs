@@ -2641,7 +2641,7 @@ namespace DrareNo.Therefore
                                     }
                                     if (keywordId >= 0)
                                     {
-                                        if (!this._theServer.HasPermission(Therefore.API.TheObjectType.CategoryObject, theCaseDefinitionId, keywordId, Therefore.API.ThePermissionType.CategoryArchivePermission))
+                                        if (!this._theServer.HasPermission(Therefore.API.TheObjectType.CaseDefinition, theCaseDefinitionId, keywordId, Therefore.API.ThePermissionType.CategoryArchivePermission))
                                         {
                                             Config.Err(ErrorCode.AccessDenied, "Access denied", string.Format("CreateCaseIndexCard()::access denied to sub-case {0} in category {1}", theDestCaseId, theCaseDefinition.Name), null);
                                             return false;

@@ -64,6 +64,43 @@ namespace Connectors.Tests
             Assert.Contains("<prop name=\"f:6\">Springfield</prop>", items);
         }
 
+        /// <summary>
+        /// A document in category 3, bound to case definition 7 whose sub-case field is Phase: the
+        /// case is created for the phase the user may archive in, and refused for one denied to
+        /// the user on the case definition.
+        /// </summary>
+        [Fact]
+        public void CreatesCaseWithSubCaseFieldByCaseDefinitionPermission()
+        {
+            var dir = NewDir();
+            var server = NewDir("therefore");
+            string Field(string owner, int no, string name, string type, string props = "") =>
+                $@"<item id=""{owner}f{no}"" parent=""{owner}"" kind=""field"" name=""{name}""><prop name=""fieldNo"">{no}</prop><prop name=""type"">{type}</prop>{props}</item>";
+            File.WriteAllText(Path.Combine(server, "items.xml"), $@"<store next=""1000"">
+  <item id=""0"" kind=""folder"" name=""Therefore""><prop name=""parent"">-1</prop></item>
+  <item id=""1"" kind=""folder"" name=""Projects""><prop name=""parent"">0</prop></item>
+  <item id=""3"" kind=""category"" name=""Project Documents""><prop name=""folder"">1</prop><prop name=""caseDef"">7</prop></item>
+  {Field("category3", 1, "Case No", "IntField", @"<prop name=""foreign"">true</prop><prop name=""typeGroup"">CaseDefinitionTypeGroup</prop><prop name=""colName"">CaseNo</prop>")}
+  {Field("category3", 2, "Project", "StringField", @"<prop name=""belongsTo"">1</prop><prop name=""foreignCol"">Project</prop>")}
+  {Field("category3", 3, "Phase", "IntField", @"<prop name=""belongsTo"">1</prop><prop name=""foreignCol"">Phase</prop>")}
+  <item id=""7"" kind=""casedef"" name=""Projects""><prop name=""folder"">1</prop><prop name=""subField"">2</prop><prop name=""deny:6"">scan</prop></item>
+  {Field("casedef7", 1, "Project", "StringField", @"<prop name=""colName"">Project</prop>")}
+  {Field("casedef7", 2, "Phase", "IntField", @"<prop name=""colName"">Phase</prop>")}
+</store>");
+            var page = Path.Combine(dir, "page1.pdf");
+            File.WriteAllText(page, "pdf");
+            var output = Export(dir, server, @"<rule path=""1"" type=""3@@7""><field label=""2"">fields['Project']</field><field label=""3"">fields['Phase']</field></rule>");
+
+            output.SetField("Project", "Apollo");
+            output.SetField("Phase", "5");
+            Assert.True(output.AddObject("Document", "Doc1", page), output.GetLastError().Message);
+            output.SetField("Phase", "6");
+            Assert.False(output.AddObject("Document", "Doc2", page));
+            output.Release();
+            var items = File.ReadAllText(Path.Combine(server, "items.xml"));
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(items, @"kind=""case"""));
+        }
+
         [Fact]
         public void InvalidObjectTypeIsRefused()
         {
