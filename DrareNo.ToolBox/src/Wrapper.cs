@@ -446,10 +446,9 @@ namespace DrareNo.ToolBox {
 		/// </summary>
 		static IEnumerable<string> GetArguments (string parameters, Evaluator evaluator, Dictionary<string, string> fields) {
 			var argument = new StringBuilder ();
-			bool kept = false, quoted = false, expression = false;
-			char literal = '\0';
+			bool kept = false, quoted = false;
 			for (int i = 0; i <= parameters.Length; i++) {
-				if (i == parameters.Length || !expression && !quoted && Char.IsWhiteSpace (parameters [i])) {
+				if (i == parameters.Length || !quoted && Char.IsWhiteSpace (parameters [i])) {
 					string value = Parser.Evaluate (argument.ToString (), evaluator, fields);
 					if (value.Length > 0 || kept) {
 						yield return value;
@@ -459,36 +458,26 @@ namespace DrareNo.ToolBox {
 					continue;
 				}
 				char c = parameters [i];
-				if (expression) {
-					if (literal != '\0') {
-						if (c == '\\' && i + 1 < parameters.Length) {
-							argument.Append (c);
-							c = parameters [++i];
-						}
-						else if (c == literal) {
-							literal = '\0';
-						}
+				if ((c == '{' || c == '}') && i + 1 < parameters.Length && parameters [i + 1] == c) {
+					argument.Append (c, 2);
+					i++;
+				}
+				else if (c == '{') {
+					// An expression goes into the argument whole; one left open takes the rest.
+					int end = Parser.FindEnd (parameters, i + 1);
+					if (end < 0) {
+						end = parameters.Length - 1;
 					}
-					else if (c == '"' || c == '\'') {
-						literal = c;
-					}
-					else if (c == '}') {
-						expression = false;
-					}
+					argument.Append (parameters, i, end - i + 1);
+					i = end;
 				}
 				else if (c == '"') {
 					quoted = !quoted;
 					kept = true;
-					continue;
 				}
-				else if ((c == '{' || c == '}') && i + 1 < parameters.Length && parameters [i + 1] == c) {
+				else {
 					argument.Append (c);
-					i++;
 				}
-				else if (c == '{') {
-					expression = true;
-				}
-				argument.Append (c);
 			}
 		}
 

@@ -45,7 +45,7 @@ namespace DrareNo.Base
         /// <summary>
         /// Position of the brace closing an expression, skipping braces inside string literals.
         /// </summary>
-        private static int FindEnd(string template, int start)
+        public static int FindEnd(string template, int start)
         {
             char quote = '\0';
             for (var i = start; i < template.Length; i++)
