@@ -221,6 +221,16 @@ namespace Model.Tests
             var settings = (OutputPdfSettings)PluginManager.CreateSettings("OutputPdf");
             settings.UseHeaderFooter = true;
             settings.BookHeadFootFilePath = Path.Combine(dir, "headfoot.xml");
+            var reloaded = (OutputPdfSettings)Reload(settings, "OutputPdf");
+            Assert.Equal(settings.BookHeadFootFilePath, reloaded.BookHeadFootFilePath);
+        }
+
+        /// <summary>
+        /// Writes the settings and reads them into new settings of the plug-in, as a project is
+        /// saved and opened.
+        /// </summary>
+        private static IPSxCore.Settings Reload(IPSxCore.Settings settings, string name)
+        {
             var text = new StringWriter();
             using (var xml = System.Xml.XmlWriter.Create(text))
             {
@@ -228,13 +238,13 @@ namespace Model.Tests
                 settings.Write(xml);
             }
 
-            var reloaded = (OutputPdfSettings)PluginManager.CreateSettings("OutputPdf");
+            var reloaded = PluginManager.CreateSettings(name);
             using (var xml = System.Xml.XmlReader.Create(new StringReader(text.ToString())))
             {
                 xml.MoveToContent();
                 reloaded.Read(xml);
             }
-            Assert.Equal(settings.BookHeadFootFilePath, reloaded.BookHeadFootFilePath);
+            return reloaded;
         }
 
         [Fact]
@@ -243,19 +253,7 @@ namespace Model.Tests
             // Uncompressed (Raw) for colour and bitonal pages, saved and read as a project does.
             var settings = PluginManager.CreateSettings("AdvancedOutputImageFile");
             settings.SetOption("tiffCompression", "Raw");
-            var text = new StringWriter();
-            using (var xml = System.Xml.XmlWriter.Create(text))
-            {
-                xml.WriteStartElement("Plugin");
-                settings.Write(xml);
-            }
-
-            var reloaded = (AdvancedOutputImageFileSettings)PluginManager.CreateSettings("AdvancedOutputImageFile");
-            using (var xml = System.Xml.XmlReader.Create(new StringReader(text.ToString())))
-            {
-                xml.MoveToContent();
-                reloaded.Read(xml);
-            }
+            var reloaded = (AdvancedOutputImageFileSettings)Reload(settings, "AdvancedOutputImageFile");
             Assert.Equal(new[] { IDRSNET.TiffCompression.Raw, IDRSNET.TiffCompression.Raw }, new[] { reloaded.TiffColorCompression, reloaded.TiffBlackAndWhiteCompression });
         }
 
