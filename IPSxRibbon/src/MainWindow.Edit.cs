@@ -151,6 +151,7 @@ namespace
                 _clipboard = new Node[nodes.Count];
                 IdrsProgressWindow.Show(LocalizeDictionary.GetString("Copy"), LocalizeDictionary.GetString("Copying"), OnCancelCopy, this, 100);
                 List<Node> copies = new List<Node>();
+                HashSet<Node> cloned = new HashSet<Node>();
                 foreach (Node node in nodes)
                 {
                     // Nodes whose item has an error are left out of the copy.
@@ -161,11 +162,11 @@ namespace
                     if (type == ItemType.KELine)
                     {
                         // Copying an image line puts its file on the clipboard and clones the
-                        // whole page node.
+                        // whole page node, once even if the page or more of its lines are selected.
                         if (CopyImage(sender, e, node.Item as Image, false))
                         {
                             Node parent = node.RealParent;
-                            copies.Add(parent.Clone() as Node);
+                            if (cloned.Add(parent)) copies.Add(parent.Clone() as Node);
                         }
                     }
                     else
@@ -190,8 +191,8 @@ namespace
                             }
                         }
                         // A node is cloned only if its image file was found, or if it is not a
-                        // page.
-                        if (copied) copies.Add(node.Clone() as Node);
+                        // page, and only if a selected line of it has not cloned it already.
+                        if (copied && cloned.Add(node)) copies.Add(node.Clone() as Node);
                     }
                 }
                 if (copies.Any()) _clipboard = copies.ToArray();
