@@ -231,8 +231,7 @@ namespace DraneTia
         {
             xml.WriteAttributeString("target", Target);
             xml.WriteAttributeString("username", Username);
-            // The password is encrypted in the XML, but Read assigns the attribute to Password as
-            // written, without decrypting it.
+            // The password is encrypted in the XML; SetOption decrypts it when Read passes it on.
             xml.WriteAttributeString("password", Crypto.Encrypt(Password));
 
             Filepath?.Write(xml, "Filepath");
@@ -258,7 +257,7 @@ namespace DraneTia
                     found = true;
                     break;
                 case "password":
-                    Password = value;
+                    Password = Crypto.Decrypt(value);
                     found = true;
                     break;
             }
