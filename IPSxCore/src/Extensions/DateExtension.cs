@@ -8,7 +8,7 @@ namespace IPSxCore.Extensions
     /// Formats a DateTime or TimeSpan as relative wording. Anything that is not covered falls back
     /// to the value's own string form.
     /// </summary>
-    public class DateExtension
+    public static class DateExtension
     {
         /// <summary>
         /// These key arrays are parallel to the string arrays below, index for index.
@@ -41,7 +41,7 @@ namespace IPSxCore.Extensions
             }
         }
 
-        public static string ToString(object? obj, bool isDateOnly, IFormatProvider? formatProvider = null)
+        public static string ToString(this object? obj, bool isDateOnly, IFormatProvider? formatProvider = null)
         {
             if (obj == null) return string.Empty;
 

@@ -1,6 +1,3 @@
-using System;
-using System.Globalization;
-
 namespace IPSxCore
 {
     /// <summary>A point in pixels or hundredths of an inch, the companion of IpsRect.</summary>
@@ -21,38 +18,7 @@ namespace IPSxCore
 
 namespace IPSxCore.Notifier
 {
-    /// <summary>"Ago" texts for notifications: "just now", "5 minutes ago", "yesterday"...</summary>
-    public static class AgoExtensions
-    {
-        /// <summary>How long ago date was; with isDateOnly, whole days ("today", "3 days ago").</summary>
-        public static string ToString(this DateTime date, bool isDateOnly, IFormatProvider formatProvider)
-        {
-            if (isDateOnly)
-            {
-                int days = (int)(DateTime.Today - date.Date).TotalDays;
-                if (days <= 0) return "today";
-                if (days == 1) return "yesterday";
-                if (days < 30) return days + " days ago";
-                return date.ToString("d", formatProvider ?? CultureInfo.CurrentCulture);
-            }
-            return (DateTime.Now - date).ToString(false, formatProvider);
-        }
-
-        /// <summary>The span as its largest unit ("just now", "2 hours ago"); isDateOnly counts whole days.</summary>
-        public static string ToString(this TimeSpan span, bool isDateOnly, IFormatProvider formatProvider)
-        {
-            if (isDateOnly || span.TotalDays >= 1)
-            {
-                int days = (int)span.TotalDays;
-                return days <= 0 ? "today" : days == 1 ? "yesterday" : days + " days ago";
-            }
-            if (span.TotalHours >= 1) return Plural((int)span.TotalHours, "hour");
-            if (span.TotalMinutes >= 1) return Plural((int)span.TotalMinutes, "minute");
-            return "just now";
-        }
-
-        private static string Plural(int count, string unit) => count + " " + unit + (count == 1 ? "" : "s") + " ago";
-    }
+    // Left empty: DateTimeExtensions has "using IPSxCore.Notifier;", which needs the namespace to exist.
 }
 
 namespace IPSxCore
