@@ -354,7 +354,7 @@ namespace DrareNo.CMIS
             return Connected;
         }
 
-        private bool SetDatabases()
+        private bool SetDatabases(bool retried = false)
         {
             cmisRepositoryEntryType[] repositories;
             try
@@ -364,11 +364,11 @@ namespace DrareNo.CMIS
             catch (FaultException err)
             {
                 Logger.TraceException(err);
-                if ("MessageExpired".Equals(err.Code?.Name))
+                if ("MessageExpired".Equals(err.Code?.Name) && !retried)
                 {
-                    // An expired message is retried with no limit, counting on the clock-sync
-                    // behavior on each endpoint to correct the timestamp.
-                    return SetDatabases();
+                    // An expired message is retried once, counting on the clock-sync behavior on
+                    // each endpoint to have corrected the timestamp from the fault's reply.
+                    return SetDatabases(true);
                 }
                 if ("Server".Equals(err.Code?.Name))
                 {

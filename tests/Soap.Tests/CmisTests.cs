@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
+using System.Xml.Linq;
 using DrareNo;
 using SoapServers;
 using Xunit;
@@ -126,6 +128,24 @@ namespace Soap.Tests
             output.SetField("Invoice.Number", "42");
             Assert.False(output.AddObject("Invoice", "Doc1", WriteFile(dir, "scan.txt", "again")));
             Assert.Equal("Object already exists", output.GetLastError().Text);
+        }
+
+        private class ExpiredServer : SoapServer
+        {
+            protected override XElement Handle(string path, XElement request, XElement header, HttpListenerContext context) =>
+                throw new SoapFault("MessageExpired", "The message has expired") { CodeNamespace = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd" };
+        }
+
+        [Fact]
+        public void ServerAlwaysAnsweringExpiredIsRefused()
+        {
+            using (var expired = new ExpiredServer())
+            {
+                var config = Connect();
+                config.SetParameter("server", expired.BaseUrl + "cmis");
+                Assert.False(config.Connect());
+                Assert.Equal(ErrorCode.ErrBadServerName, config.GetLastError().Code);
+            }
         }
 
         [Fact]
